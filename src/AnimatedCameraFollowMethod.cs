@@ -1,0 +1,8 @@
+/// <summary>
+/// A zero-initialized field reads as Update.
+/// </summary>
+public enum AnimatedCameraFollowMethod
+{
+    Update = 0,
+    Animation = 1,
+}

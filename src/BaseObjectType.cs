@@ -1,0 +1,9 @@
+/// <summary>
+/// Text is zero, so an unset field defaults to Text.
+/// </summary>
+public enum BaseObjectType
+{
+    Text,
+    Image,
+    Object
+}

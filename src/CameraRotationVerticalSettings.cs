@@ -1,0 +1,37 @@
+using UnityEngine;
+
+[System.Serializable]
+public class CameraRotationVerticalSettings : MonoBehaviour {
+	public float pitchSpeed = 1.0f;
+	[Range(0.0f, 1.0f)]	public float rotationYMin = 0.33f;
+	[Range(0.0f, 1.0f)]	public float rotationYMax = 0.66f;
+	[HideInInspector] public string additionalProperties;
+	
+	private float lastPitchSpeed = 1.0f;
+	private float lastRotationYMin = 0.33f;
+	private float lastRotationYMax = 0.66f;
+	
+	private kCameraOrbit cameraOrbit;
+	
+	public virtual void  Start () {
+		cameraOrbit = (kCameraOrbit)gameObject.GetComponent<kCameraOrbit>();
+		if(cameraOrbit != null){
+			// The range is skipped at start when the orbit camera has no vertical limits (both are
+			// zero).
+			if(cameraOrbit.orbitMinimumY != 0 || cameraOrbit.orbitMaximumY != 0){
+				cameraOrbit.SetRotationY(pitchSpeed, rotationYMin, rotationYMax);
+			}
+		}
+	}
+	
+	public virtual void  Update () {
+		// Update has no null or limit check, so a change here requires a kCameraOrbit on this
+		// object. It also bypasses the zero-limit test that Start applies.
+		if(lastPitchSpeed != pitchSpeed || lastRotationYMin != rotationYMin || lastRotationYMax != rotationYMax){
+			lastPitchSpeed = pitchSpeed;
+			lastRotationYMin = rotationYMin;
+			lastRotationYMax = rotationYMax;
+			cameraOrbit.SetRotationY(pitchSpeed, rotationYMin, rotationYMax);
+		}
+	}
+}

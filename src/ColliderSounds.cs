@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class ColliderSounds
+{
+	public Collider click;
+	public AudioSource sound;
+}

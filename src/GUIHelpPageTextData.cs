@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds no page-specific text beyond the base page data.
+/// </summary>
+[System.Serializable]
+public class GUIHelpPageTextData : GUIPageTextData
+{
+	public GUIHelpPageTextData() 
+	{
+	}
+}

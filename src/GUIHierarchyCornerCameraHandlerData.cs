@@ -1,0 +1,23 @@
+using System;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Events;
+using UnityEngine.UI;
+using UnityEngine.UI.Extensions;
+
+/// <summary>
+/// Holds references to a corner camera view: the wrapper, the render image and its border pieces,
+/// plus the layer it uses.
+/// </summary>
+[Serializable]
+public class GUIHierarchyCornerCameraHandlerData
+{
+	public GUIHierarchyElement 	 			 imageWrapper;
+	public GUIHierarchyImage     		  	 cornerCameraRenderImage;
+	public GUIHierarchyImage         		 cornerCameraRenderImageTop;
+	public GUIHierarchyElement		 		 cornerCameraRenderImageMiddle;
+	public GUIHierarchyImage     			 cornerCameraRenderImageLeft;
+	public GUIHierarchyImage     			 cornerCameraRenderImageRight;
+	public GUIHierarchyImage     			 cornerCameraRenderImageBottom;
+	public int								 usedLayer;
+}

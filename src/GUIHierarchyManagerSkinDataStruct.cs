@@ -1,0 +1,10 @@
+using UnityEngine;
+
+[System.Serializable]
+public class GUIHierarchyManagerSkinDataStruct{
+
+	public string name;
+	public GUIHierarchyImageDataManager imageDataManager;
+	public GUIFontDatabase guiFontDatabase;
+
+}

@@ -1,0 +1,16 @@
+using System;
+using UnityEngine;
+using RenderSharp;
+
+[Serializable]
+public class GUIHierarchyTableEditStruct
+{
+	public bool setNode;
+
+	public bool addRow;
+	public GUIHierarchyTableElementDraft draft;
+
+	public bool createDraft;
+
+	public bool useDraft;
+}

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class GalvoDexAppStructs : MonoBehaviour
+{
+    [HideInInspector]
+    public string additionalProperties;
+}

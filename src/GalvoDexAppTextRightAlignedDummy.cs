@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+[System.Serializable]
+public class GalvoDexAppTextRightAlignedDummy : MonoBehaviour {
+    [HideInInspector]
+    public string additionalProperties;
+}

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class Menu3DWallActivator : MonoBehaviour
+{
+	[HideInInspector]
+	public string additionalProperties;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+[ExecuteInEditMode]
+[System.Serializable]
+public class ProjectionImageCreator : MonoBehaviour
+{
+	[HideInInspector]
+	public string additionalProperties;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+[ExecuteInEditMode]
+[System.Serializable]
+public class ProjectionImageCreatorManager : MonoBehaviour
+{
+	[HideInInspector]
+	public string additionalProperties;
+}

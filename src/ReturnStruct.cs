@@ -1,0 +1,14 @@
+using UnityEngine;
+using System;
+using RenderSharp;
+
+
+/// <summary>
+/// Pairs a boolean result with a related GameObject.
+/// </summary>
+[System.Serializable]
+public class ReturnStruct
+{
+    public bool value;
+    public GameObject obj;
+}

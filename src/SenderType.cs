@@ -1,0 +1,12 @@
+/// <summary>
+/// Anything is last, so adding members before it shifts its value.
+/// </summary>
+public enum SenderType
+{
+    Value,
+    ToolButton,
+    PopupMenuItem,
+    SubmenuItem,
+    Setting,
+    Anything
+}

@@ -1,0 +1,46 @@
+using UnityEngine;
+
+[System.Serializable]
+public class SoundList
+{
+	public bool loop = false;
+	public float startTime = 0.0f;
+	public float endTime = 0.0f;
+	public bool autoplay = true;
+	public bool autorewind = true;
+	public AudioSource[] sounds = new AudioSource[0];
+}
+
+[AddComponentMenu("Accessories/Dummy/SoundPlayerList")]
+[System.Serializable]
+public class SoundPlayerList : MonoBehaviour
+{
+	[HideInInspector] //removes the additional properties from the Inspector View
+	public string additionalProperties;
+	
+	public SoundPlayerList()
+	{ // Constructor
+	}
+
+	public int ID = 0; // aktuelle ID
+	public Texture2D downloadingButton; // 128 x 128 transparent image
+	public Texture2D playButton; // 128 x 128 transparent image
+	public Texture2D pauseButton; // 128 x 128 transparent image
+	public bool hideOnPause = false;
+	/// <summary>
+	/// This index selects an entry in soundList and is only valid while it is below
+	/// soundList.Length. The list defaults to empty.
+	/// </summary>
+	public int soundIndex = 0;
+	
+	public int left = 10;
+	public int top = 10;
+	public int width = 400;
+	public HorzAlign horzAlign = HorzAlign.Center;
+	public VertAlign vertAlign = VertAlign.Bottom;
+	public int horzOffset = 10;
+	public int vertOffset = 10;
+	public float fadeTime = 2.0f;
+	public float fadeSpeed = 3.0f;
+	public SoundList[] soundList = new SoundList[0];
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+[System.Serializable]
+[ExecuteInEditMode]
+public class SpriteManager : MonoBehaviour
+{
+	[HideInInspector]
+	public string additionalProperties = null;
+}

@@ -1,0 +1,6 @@
+public enum StartOption
+{
+    None,
+    StartLogicByIndex, 
+    StartGameQueue
+}

@@ -1,0 +1,8 @@
+public enum StringFindMode
+{
+    All,
+    None,
+    Begin,
+    End, 
+    Both
+}

@@ -1,0 +1,8 @@
+public enum SubmenuItemRegion
+{
+    None,   
+    Icon,
+    Label,
+    IconLeft,
+    IconRight
+}

@@ -1,0 +1,7 @@
+public enum SubmenuItemType
+{
+    None,
+    Common,
+    DoubleIcon,
+    DoubleSizedIcon
+}

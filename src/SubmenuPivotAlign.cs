@@ -1,0 +1,5 @@
+public enum SubmenuPivotAlign
+{
+    Right,
+    Left
+}

@@ -1,0 +1,8 @@
+public enum TargetStoreOption
+{
+    None,
+    PlayStore,
+    HuaweiAppGallery,
+    LeiaLoft,
+    AppStore
+}

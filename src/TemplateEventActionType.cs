@@ -1,0 +1,5 @@
+public enum TemplateEventActionType
+{
+    None,
+    Button
+}

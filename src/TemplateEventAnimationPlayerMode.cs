@@ -1,0 +1,6 @@
+public enum TemplateEventAnimationPlayerMode
+{
+    OnPlay,
+    OnPause,
+    OnEnd
+}

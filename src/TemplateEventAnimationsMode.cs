@@ -1,0 +1,9 @@
+using UnityEngine;
+
+[ExecuteInEditMode]
+public enum TemplateEventAnimationsMode
+{
+    Play,
+    Stop,
+    Reset
+}

@@ -1,0 +1,10 @@
+public enum TemplateEventAnimationsSetTimeMode
+{
+    Default,
+    SetToStart,
+    SetToEnd,
+    ClampToStart, 
+    ClampToEnd, 
+    ToClosestTimePosition,
+    ToNextTimePosition
+}

@@ -1,0 +1,7 @@
+public enum TemplateEventAnimatorCrossFadeFreezeType
+{
+    Time, 
+    Progress,
+    Any,
+    None
+}

@@ -1,0 +1,7 @@
+public enum TemplateEventAnimatorParameterType
+{
+    Float,
+    Int,
+    Bool,
+    Trigger
+}

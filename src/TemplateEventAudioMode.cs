@@ -1,0 +1,6 @@
+public enum TemplateEventAudioMode
+{
+    Play,
+    Stop,
+    Reset
+}

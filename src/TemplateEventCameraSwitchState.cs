@@ -1,0 +1,10 @@
+public enum TemplateEventCameraSwitchState
+{
+    None, 
+
+    Switching, 
+
+    Interrupted, 
+    
+    Ended
+}

@@ -1,0 +1,11 @@
+public enum TemplateEventCaseGlobalStateType
+{
+    None,
+    Texts,
+    Panning,
+    Rotating,
+    TemplateManager,
+    ProjectId,
+    ButtonState,
+    Language
+}

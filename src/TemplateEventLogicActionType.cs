@@ -1,0 +1,9 @@
+public enum TemplateEventLogicActionType
+{
+    None,
+    StartQueue,
+    ExitLogic,
+    StartLogicByIndex,
+    StartSpecificQueue,
+    StartLogicByReference
+}

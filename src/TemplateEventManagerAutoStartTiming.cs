@@ -1,0 +1,6 @@
+public enum TemplateEventManagerAutoStartTiming
+{
+    OnReady,
+    OnFadingIn,
+    OnStart
+}

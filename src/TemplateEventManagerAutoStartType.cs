@@ -1,0 +1,5 @@
+public enum TemplateEventManagerAutoStartType
+{
+    Single, 
+    Progress
+}

@@ -1,0 +1,6 @@
+public enum TemplateEventReconPhotosActionType
+{
+    None, 
+    Enable,
+    Disable
+}

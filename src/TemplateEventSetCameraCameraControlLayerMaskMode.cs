@@ -1,0 +1,6 @@
+public enum TemplateEventSetCameraCameraControlLayerMaskMode
+{
+    Set,
+    Add,
+    Subtract
+}

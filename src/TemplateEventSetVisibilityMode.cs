@@ -1,0 +1,7 @@
+public enum TemplateEventSetVisibilityMode
+{
+    Visible,
+    Hidden,
+    Set,
+    Reset
+}

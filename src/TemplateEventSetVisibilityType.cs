@@ -1,0 +1,7 @@
+public enum TemplateEventSetVisibilityType
+{
+    GameObject, 
+    Renderer, 
+    Text2D, 
+    Text3D
+}

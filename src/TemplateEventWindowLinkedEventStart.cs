@@ -1,0 +1,5 @@
+public enum TemplateEventWindowLinkedEventStart
+{
+    OnAny,
+    OnUserAction
+}

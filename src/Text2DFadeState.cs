@@ -1,0 +1,8 @@
+public enum Text2DFadeState
+{
+    None,
+    FadingIn,
+    FadingOut, 
+    FadedIn,
+    FadedOut
+}

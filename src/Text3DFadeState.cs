@@ -1,0 +1,6 @@
+public enum Text3DFadeState
+{
+    None,
+    FadingIn,
+    FadingOut
+}

@@ -1,0 +1,6 @@
+public enum Text3DShaderType
+{
+    Normal,
+    Shadowed,
+    NormalAlwaysOnTop
+}

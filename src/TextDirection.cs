@@ -1,0 +1,5 @@
+public enum TextDirection
+{
+    LeftToRight,
+    RightToLeft
+}

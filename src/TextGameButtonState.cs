@@ -1,0 +1,6 @@
+public enum TextGameButtonState
+{
+    None,
+    Selected,
+    Wrong
+}

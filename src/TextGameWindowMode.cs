@@ -1,0 +1,5 @@
+public enum TextGameWindowMode
+{
+    Compact, 
+    Full
+}

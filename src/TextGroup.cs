@@ -1,0 +1,12 @@
+public enum TextGroup
+{
+    None,
+    H1,
+    H2,
+    Giant,
+    Big,
+    Normal,
+    Small,
+    ExtraSmall,
+    SpecialDetailsFunctions
+}

@@ -1,0 +1,5 @@
+public enum TextHiddenState
+{
+    Visible,
+    Hidden
+}

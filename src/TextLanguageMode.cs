@@ -1,0 +1,5 @@
+public enum TextLanguageMode
+{
+    Primary,
+    Secondary
+}

@@ -1,0 +1,7 @@
+public enum TextMode
+{
+    Common,
+    ExtraVisible,
+    ExtraHidden,
+    Game
+}

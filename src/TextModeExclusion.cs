@@ -1,0 +1,6 @@
+public enum TextModeExclusion
+{
+    None,
+    GameOnly,
+    AllModes
+}

@@ -1,0 +1,8 @@
+public enum TextRegion
+{
+    None, 
+    Text, 
+    Flag,
+    Hint,
+    Link
+}

@@ -1,0 +1,6 @@
+public enum TextSelectedState
+{
+    None, 
+    Normal, 
+    Wrong
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[System.Serializable]
+public class TitleScript : MonoBehaviour {
+	[HideInInspector]
+	public string additionalProperties;
+}

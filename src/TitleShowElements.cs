@@ -1,0 +1,6 @@
+public enum TitleShowElements
+{
+    TitleOnly,
+    ButtonOnly,
+    TitleAndButton
+}

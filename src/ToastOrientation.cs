@@ -1,0 +1,5 @@
+public enum ToastOrientation
+{
+    portrait, 
+    landscape
+}

@@ -1,0 +1,5 @@
+public enum ToastType
+{
+    rounded, 
+    elipsis
+}

@@ -1,0 +1,9 @@
+public enum ToolBarState
+{
+    None,
+    Opening,
+    Opened,
+    Closing,
+    Closed,
+    Changing
+}

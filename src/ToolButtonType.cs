@@ -1,0 +1,6 @@
+public enum ToolButtonType
+{
+    None,
+    Button,
+    Slider
+}

@@ -1,0 +1,5 @@
+public enum TransformDebuggerDataType
+{
+    Line,
+    Arrow
+}

@@ -1,0 +1,9 @@
+public enum TransitionType
+{
+    None,
+    Switch,
+    Match,
+    LayerMaskChange,
+    FadingMatch,
+    TransformedFadingMatch
+}

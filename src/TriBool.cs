@@ -1,0 +1,6 @@
+public enum TriBool
+{
+    None,
+    True,
+    False
+}

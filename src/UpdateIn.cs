@@ -1,0 +1,6 @@
+public enum UpdateIn
+{
+    Update,
+    LateUpdate,
+    FixedUpdate
+}

@@ -1,0 +1,7 @@
+public enum VertAlign
+{
+    Top,
+    Center,
+    Bottom,
+    None
+}

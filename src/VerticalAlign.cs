@@ -1,0 +1,7 @@
+public enum VerticalAlign
+{
+    Top,
+    Center,
+    Bottom,
+    None
+}

@@ -1,0 +1,6 @@
+public enum VerticalCornerButtonAlign
+{
+    Top,
+    Center,
+    Bottom
+}

@@ -1,0 +1,6 @@
+public enum VerticalStick
+{
+    None,
+    Top,
+    Bottom
+}

@@ -1,0 +1,7 @@
+public enum ViewType
+{
+    none,
+    big,
+    list,
+    tablet
+}

@@ -1,0 +1,5 @@
+public enum VirtualCameraMenuPanelButtonLayoutMode
+{
+    Layout3D,
+    Layout2D
+}

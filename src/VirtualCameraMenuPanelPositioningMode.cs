@@ -1,0 +1,5 @@
+public enum VirtualCameraMenuPanelPositioningMode
+{
+    Orbit,
+    FreeView
+}

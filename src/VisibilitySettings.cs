@@ -1,0 +1,6 @@
+public enum VisibilitySettings
+{
+    None,
+    Visible,
+    Hidden
+}

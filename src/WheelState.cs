@@ -1,0 +1,8 @@
+public enum WheelState
+{
+    Zero,
+    LeCsavaroz,
+    LeVesz,
+    FelTesz,
+    FelCsavaroz
+}

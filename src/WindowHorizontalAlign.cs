@@ -1,0 +1,6 @@
+public enum WindowHorizontalAlign
+{
+    Left,
+    Center,
+    Right
+}

@@ -1,0 +1,10 @@
+public enum WindowIconType
+{
+    None, 
+    Custom,
+    Quiz,
+    OtherGame,
+    TextGame,
+    Eye,
+    ChemGame
+}

@@ -1,0 +1,8 @@
+public enum WindowImageLoadingState
+{
+    None,
+    Started, 
+    Done,
+    Error,
+    AllDone
+}

@@ -1,0 +1,5 @@
+public enum WindowImagesFadingState
+{
+    None,
+    Fading
+}

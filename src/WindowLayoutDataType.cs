@@ -1,0 +1,7 @@
+public enum WindowLayoutDataType
+{
+    Content,
+    Image,
+    Label,
+    Row
+}

@@ -1,0 +1,4 @@
+public enum WindowLogicColorItemType
+{
+    Button, Image
+}

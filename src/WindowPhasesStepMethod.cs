@@ -1,0 +1,5 @@
+public enum WindowPhasesStepMethod
+{
+    BothWays,
+    ForwardOnly
+}

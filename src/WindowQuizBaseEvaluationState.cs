@@ -1,0 +1,6 @@
+public enum WindowQuizBaseEvaluationState
+{
+    None,
+    Evaluate,
+    Quiz
+}

@@ -1,0 +1,6 @@
+public enum WindowSoldarelModelButtonStructDataType
+{
+    GoBack,
+    Continue,
+    Completed
+}

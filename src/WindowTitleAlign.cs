@@ -1,0 +1,5 @@
+public enum WindowTitleAlign
+{
+    Side,
+    Center
+}

@@ -1,0 +1,7 @@
+public enum WindowType
+{
+    Header,
+    HeaderAndFooter,
+    Quiz,
+    Panel
+}

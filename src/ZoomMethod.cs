@@ -1,0 +1,6 @@
+public enum ZoomMethod
+{
+    Position,
+    FieldOfView,
+    Orthographic
+}

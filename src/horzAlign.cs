@@ -1,0 +1,7 @@
+public enum horzAlign
+{
+    None,
+    Left,
+    Center,
+    Right
+}

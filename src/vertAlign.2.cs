@@ -1,0 +1,7 @@
+public enum vertAlign
+{
+    None,
+    Top,
+    Center,
+    Bottom
+}
