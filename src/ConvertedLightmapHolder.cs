@@ -10,33 +10,6 @@ using UnityEngine;
 /// at runtime
 /// </summary>
 
-/// <summary>
-/// kapselt die Lightmap-Information in einem serializeable struct, um es auch im inspector abspeichern zu können
-/// </summary>
-[System.Serializable]
-public struct LightmapSettingsDataStruct
-{
-  public Texture2D lightmapFar;
-  public Texture2D lightmapNear;
-
-  /// <summary>
-  /// Copies only the far and near textures; other LightmapData fields are not kept.
-  /// </summary>
-  public LightmapSettingsDataStruct(LightmapData lightmapData)
-  {
-    lightmapFar = lightmapData.lightmapFar;
-    lightmapNear = lightmapData.lightmapNear;
-  }
-
-  public LightmapData GetLightmapData()
-  {
-    LightmapData lightmapData = new LightmapData();
-    lightmapData.lightmapNear = lightmapNear;
-    lightmapData.lightmapFar = lightmapFar;
-    return lightmapData;
-  }
-}
-
 [ExecuteInEditMode]
 public class ConvertedLightmapHolder : MonoBehaviour {
 

@@ -3801,24 +3801,3 @@ public class GUIHierarchyLayoutDefaultAppearanceSettings
     public bool contrastBar;
     public bool popupMenuButton;
 }
-
-[System.Serializable] 
-public class GUIHierarchyLayoutDefaultFullScreenSettings
-{
-    public bool preferUserSettings;
-    public bool userSettings;
-    public bool preferUserSettingsAlways;
-    public bool drawToolSettings;
-    public bool stereoViewSettings;
-    public bool screenshotSettings;
-    public bool animationPlayerSettings;
-    public bool disableOnInitialization;
-
-    public bool UserSettingsChanged()
-    {
-
-        return userSettings != lastUserSettings;
-    }
-
-    private bool lastUserSettings;
-}

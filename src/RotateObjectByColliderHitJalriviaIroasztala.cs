@@ -812,23 +812,3 @@ public class SceneDemoManagerCameraData
 	}
 }
 #endregion
-[Serializable]
-#region Development/SceneDemoManager/Scripts/SceneDemoManager.cs
-
-public class SceneDemoManagerEdit
-{
-	public bool startDemo;
-
-	public TemplateEventButton[] buttons;
-	public TemplateEvent[] demoEvents;
-
-	public bool initialize;
-	public bool addAnimationPlayerEvent;
-
-	public SceneDemoManagerCameraData[] cameraData;
-	public bool getCameraData;
-
-	public bool rotating;
-	public float rotationSpeed;
-}
-#endregion

@@ -3115,21 +3115,3 @@ public class kTextManager : kAsset {
 	}
 
 }
-
-[Serializable]
-public class TextClickStruct{
-	
-	public kText2D text2D;
-	public kText3D text3D;
-	public TextRegion region;
-
-}
-
-public enum TextRegion{
-	
-	Text,
-	Flag,
-	Hint,
-	Link
-	
-}
