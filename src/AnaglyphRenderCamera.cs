@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using RenderSharp;
 
 [System.Serializable()]
 public class AnaglyphRenderCamera : MonoBehaviour {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using LitJson;
 using UnityEngine;
-using kCore;
 
 [Serializable]
 public class AppOffline : MonoBehaviour
@@ -152,7 +151,7 @@ public class AppOffline : MonoBehaviour
 		// The global offline flag is set even when activateOfflineMode is false; only the local
 		// flag follows the argument.
 		offlineModeActivated = activateOfflineMode;
-		kCore.kGlobals.offlineModeActive = true;
+		kGlobals.offlineModeActive = true;
 		app.manager.SetLoading("OfflineMainPage");
 		containers = new List<OfflineContainer>();
 		

@@ -3,7 +3,6 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using System.Collections;
-using RenderSharp;
 using LitJson;
 using System.Text.RegularExpressions;
 using System.Linq;

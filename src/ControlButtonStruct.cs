@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using LitJson;
 using UnityEngine;
-using RenderSharp;
 using Debug = UnityEngine.Debug;
 
 /// <summary>

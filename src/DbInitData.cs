@@ -4,7 +4,6 @@ using System.Linq;
 using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
-using RenderSharp;
 using Debug = RenderSharp.Debug;
 
 

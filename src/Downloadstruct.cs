@@ -1,4 +1,3 @@
-using RTL;
 using LitJson;
 using UnityEngine;
 using System;

@@ -1,4 +1,3 @@
-using Unity;
 using UnityEngine;
 
 [System.Serializable]

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using LitJson;
 using UnityEngine;
-using RTLTMPro;
 
 [Serializable]
 public class ExternalTextureManager : MonoBehaviour

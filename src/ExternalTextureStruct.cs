@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using RTLTMPro;
 
 [Serializable]
 public class ExternalTextureStruct

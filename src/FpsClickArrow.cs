@@ -1,5 +1,4 @@
 using UnityEngine;
-using RenderSharp;
 
 /// <summary>
 /// Fps click arrow structure, used to store our renderer originals.

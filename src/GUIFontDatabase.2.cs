@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Linq;
 using UnityEngine;
-using RenderSharp;
 using Debug = RenderSharp.Debug;
 
 [System.Serializable]

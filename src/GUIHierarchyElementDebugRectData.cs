@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using System.Linq;
 
-using ObtaniaLib.Unity;
 
 /// <summary>
 /// A debug outline around one element, drawn from line segments with a shared alpha.

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
-using ObtaniaLib.Unity;
 
 /// <summary>
 /// On-screen stick that turns drag distance from the drag start into normalized axes and forwards

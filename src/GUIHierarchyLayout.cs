@@ -3,10 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
-using RTLTMPro;
 
-using ObtaniaLib;
-using ObtaniaLib.Unity;
 
 /// <summary>
 /// Toggles for optional bars and the popup button in the default layout.

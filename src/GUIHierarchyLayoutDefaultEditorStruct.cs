@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
-using ObtaniaLib.Unity;
 
 [System.Serializable]
 public class GUIHierarchyLayoutDefaultEditorStruct {

@@ -3,8 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
-using ObtaniaLib;
-using ObtaniaLib.Unity;
 
 [System.Serializable]
 public class GUIHierarchyLayoutDefaultFullScreenSettings {

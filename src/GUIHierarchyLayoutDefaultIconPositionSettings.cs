@@ -3,10 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
-using RTLTMPro;
 
-using ObtaniaLib;
-using ObtaniaLib.Unity;
 
 /// <summary>
 /// Places one icon by id, with iconOrder setting its order within that position.

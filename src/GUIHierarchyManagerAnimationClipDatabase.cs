@@ -2,7 +2,6 @@ using System;
 
 using UnityEngine;
 
-using RenderSharp;
 
 /// <summary>
 /// Serializable so Unity stores the clip slots inline in the owning asset database. Any slot may be

@@ -2,7 +2,6 @@ using System;
 
 using UnityEngine;
 
-using RenderSharp;
 
 /// <summary>
 /// Scene component that holds the animation clips and a hidden free-form string; the lifecycle

@@ -3,7 +3,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 
-using RenderSharp;
 
 /// <summary>
 /// Clipping element that hides its children outside its bounds while drawing nothing itself.

@@ -7,31 +7,9 @@ using UnityEngine.Networking;
 using UnityEngine.Rendering;
 using UnityEngine.EventSystems;
 using UnityEngine.Networking.NetworkSystem;
-using HighlightingSystem;
-using RenderSharp;
 using LitJson;
-using TouchScript.Gestures;
-using TouchScript.Gestures.TransformGestures;
-using MultiKeyDictionary;
-using SwipeFramework;
 using UnityEngine.Video;
 using EasyAR;
-using RTLNamespace;
-using kTools;
-using kTools.Instantiator;
-using kTools.KeyboardTyper;
-using KeyboardTyper;
-using kTools.AudioSequencer;
-using kTools.UnityEvents;
-using kTools.VirtualExperience;
-using kTools.IconFactory;
-using kTools.SequenceSystem;
-using kTools.Localizer;
-using kTools.TouchInformer;
-using kTools.ControlBar;
-using kTools.ToolBar;
-using kTools.HierarchySystem;
-using kTools.Core;
 
 /// <summary>
 /// Pop-up menu window. A root menu reads its entries from the localized text data and builds one

@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
-using RenderSharp;
 
 /// <summary>
 /// Scroll bar that fades and can deactivate itself when the content fits in its view.

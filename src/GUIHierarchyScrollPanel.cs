@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
-using RenderSharp;
 
 /// <summary>
 /// Panel with a flexible scroll content area, followed by an optional scroll bar.

@@ -2,7 +2,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using RenderSharp;
 using Debug = RenderSharp.Debug;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using RenderSharp;
 using Debug = RenderSharp.Debug;
 
 /// <summary>

@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using DG.Tweening;
-using InControl;
 using UnityEngine.Events;
 using ZXing;
 using ZXing.Common;

@@ -6,7 +6,6 @@ using UnityEditor;
 #endif
 using System.Linq;
 using System.Xml.Serialization;
-using RenderSharp;
 
 [ExecuteInEditMode]
 [Serializable]

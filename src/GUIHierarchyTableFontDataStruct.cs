@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using RenderSharp;
 
 [Serializable]
 public class GUIHierarchyTableFontDataStruct

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using RenderSharp;
 
 /// <summary>
 /// Preview image shown beside one control bar button, tied to that button by its

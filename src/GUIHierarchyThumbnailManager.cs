@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using RenderSharp;
 
 /// <summary>
 /// Creates one preview per control button and keeps the control bar content after them in sibling

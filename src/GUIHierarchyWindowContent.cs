@@ -2,7 +2,6 @@ using System;
 
 using UnityEngine;
 
-using RenderSharp;
 
 /// <summary>
 /// Content panel of a window: when made active it selects its own page in the owning window and

@@ -9,7 +9,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
-using Welvetro;
 
 /// <summary>
 /// This difficulty panel has three fixed buttons. A click sends index 0, 1 or 2 to the logic object

@@ -3,7 +3,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using RenderSharp;
 
 /// <summary>
 /// Results window shown at the end of a quiz. It lists the total, correct and wrong counts and a

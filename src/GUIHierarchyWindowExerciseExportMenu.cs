@@ -6,7 +6,6 @@ using UnityEngine.EventSystems;
 using EasyAR;
 using UnityEngine.SceneManagement;
 using UnityEngine.Events;
-using MultiKeyDictionary;
 using LitJson;
 
 /// <summary>

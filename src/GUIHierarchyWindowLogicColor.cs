@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using System.Linq;
-using TarodevController;
 
 /// <summary>
 /// Window that builds one content page per WindowLogicColorContentData, each page holding groups of

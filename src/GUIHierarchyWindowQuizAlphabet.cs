@@ -8,7 +8,7 @@ public class GUIHierarchyWindowQuizAlphabet : GUIHierarchyWindowQuiz
 
     public GUIHierarchyImage imageElement;
 
-    public WindowQuizAlphabet windowQuizAlphabet;
+    public WindowQuizBetuKereso windowQuizAlphabet;
 
     public override void Awake()
     {
@@ -57,7 +57,7 @@ public class GUIHierarchyWindowQuizAlphabet : GUIHierarchyWindowQuiz
         base.InitializeCustomWindow();
 
         //customWindow
-        windowQuizAlphabet = customWindow.gameObject.GetComponent<WindowQuizAlphabet>();
+        windowQuizAlphabet = customWindow.gameObject.GetComponent<WindowQuizBetuKereso>();
     }
 
     //WINDOW

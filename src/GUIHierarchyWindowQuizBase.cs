@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Linq;
 
-using BralaVel;
 using UnityEngine.UI;
 
 [System.Serializable()]

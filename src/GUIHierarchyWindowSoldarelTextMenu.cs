@@ -10,7 +10,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
-using Welvetro;
 
 [System.Serializable]
 public class GUIHierarchyWindowSoldarelTextMenu : GUIHierarchyWindow {

@@ -3,7 +3,6 @@ using System.Linq;
 
 using UnityEngine;
 
-using RenderSharp;
 
 /// <summary>
 /// Moves the canvas between a screen overlay and world space just beyond the camera's near plane,

@@ -3,7 +3,6 @@ using System.Linq;
 
 using UnityEngine;
 
-using RenderSharp;
 
 /// <summary>
 /// In the inspector of GUISpriteDataInspector, the compareSkinStructs can be check true

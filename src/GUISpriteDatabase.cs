@@ -3,7 +3,6 @@ using System.Collections;
 
 using UnityEngine;
 
-using RenderSharp;
 
 /// <summary>
 /// One stored image with its source texture, sprite and pixel size.

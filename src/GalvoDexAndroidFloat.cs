@@ -7,7 +7,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using LitJson;
-using UnityEngine.UI.Extensions;
 using EasyAR;
 
 

@@ -6,7 +6,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using RenderSharp;
 
 /// <summary>
 /// Shared UI helpers: button debounce, password visibility, toasts, quitting, version text and

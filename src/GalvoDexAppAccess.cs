@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using LitJson;
 using UnityEngine.UI;
-using RenderSharp;
 using System.Linq;
 
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Linq;
-using RenderSharp;
 
 /// <summary>
 /// Remembers which screen each back press should return to. Entry 0 is always the main page, so

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
-using Welvovik.m3D;
 
 [Serializable]
 public class GalvoDexAppCacheSlider : MonoBehaviour {

@@ -3,9 +3,7 @@ using System;
 using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
-using SimpleJSON;
 using UnityEngine.UI;
-using RenderSharp;
 
 
 [Serializable]

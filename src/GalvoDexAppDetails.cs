@@ -1,5 +1,4 @@
 using UnityEngine;
-using RenderSharp;
 using UnityEngine.UI;
 using LitJson;
 using System.Collections;

@@ -1,4 +1,3 @@
-using RTLNet;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Networking;

@@ -1,4 +1,3 @@
-using RenderSharp;
 using UnityEngine;
 
 [System.Serializable]

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using LitJson;
-using RenderSharp;
-using Tablet;
 using UnityEngine;
 using UnityEngine.UI;
 using Debug = RenderSharp.Debug;
@@ -58,7 +56,7 @@ public class GalvoDexAppLang : MonoBehaviour
 
         // Supported languages are read in Awake, so GetJSON can decide RTL on the first
         // InitLanguage.
-        JsonData _service = JsonMapper.ToObject<JsonData>(Tablet.kJson.CleanJsonDataString(FindObjectOfType<InternalData>().internalFiles.service.text));
+        JsonData _service = JsonMapper.ToObject<JsonData>(kJson.CleanJsonDataString(FindObjectOfType<InternalData>().internalFiles.service.text));
         supportedLanguages = GetSupportedLanguages(_service);
     }
 
@@ -106,7 +104,7 @@ public class GalvoDexAppLang : MonoBehaviour
             app.manager.languageId = app.manager.defaultLanguageId;
         }
 
-        json = JsonMapper.ToObject<JsonData>(Tablet.kJson.CleanJsonDataString(service));
+        json = JsonMapper.ToObject<JsonData>(kJson.CleanJsonDataString(service));
 
         // isRTL ends false unless the selected language is listed with textDir "rtl". It also ends
         // false when supportedLanguages is empty.
@@ -142,7 +140,7 @@ public class GalvoDexAppLang : MonoBehaviour
         {
             try
             {
-                s = Tablet.kJson.JsonToString(json["valdatroApp"][id]);
+                s = kJson.JsonToString(json["valdatroApp"][id]);
             }
             catch (Exception)
             {
@@ -156,7 +154,7 @@ public class GalvoDexAppLang : MonoBehaviour
                 {
                     // The default file is parsed again on every lookup here, not cached like json.
                     // Its cost grows with the number of keys that fall back to it.
-                    s = Tablet.kJson.JsonToString(JsonMapper.ToObject<JsonData>(Tablet.kJson.CleanJsonDataString(serviceDefault))["valdatroApp"][id]);
+                    s = kJson.JsonToString(JsonMapper.ToObject<JsonData>(kJson.CleanJsonDataString(serviceDefault))["valdatroApp"][id]);
                 }
                 catch (Exception)
                 {
@@ -183,7 +181,7 @@ public class GalvoDexAppLang : MonoBehaviour
             try
             {
 
-                s = Tablet.kJson.JsonToString(json["windows"][parent][id]);
+                s = kJson.JsonToString(json["windows"][parent][id]);
             }
             catch (Exception)
             {
@@ -200,7 +198,7 @@ public class GalvoDexAppLang : MonoBehaviour
         {
             try
             {
-                s = Tablet.kJson.JsonToString(JsonMapper.ToObject<JsonData>(Tablet.kJson.CleanJsonDataString(serviceDefault))["windows"][parent][id]);
+                s = kJson.JsonToString(JsonMapper.ToObject<JsonData>(kJson.CleanJsonDataString(serviceDefault))["windows"][parent][id]);
             }
             catch (Exception)
             {
@@ -221,7 +219,7 @@ public class GalvoDexAppLang : MonoBehaviour
         {
             try
             {
-                s = Tablet.kJson.JsonToString(json[parent][id]);
+                s = kJson.JsonToString(json[parent][id]);
             }
             catch (Exception)
             {
@@ -234,7 +232,7 @@ public class GalvoDexAppLang : MonoBehaviour
         {
             try
             {
-                s = Tablet.kJson.JsonToString(JsonMapper.ToObject<JsonData>(Tablet.kJson.CleanJsonDataString(serviceDefault))[parent][id]);
+                s = kJson.JsonToString(JsonMapper.ToObject<JsonData>(kJson.CleanJsonDataString(serviceDefault))[parent][id]);
             }
             catch (Exception)
             {
@@ -253,7 +251,7 @@ public class GalvoDexAppLang : MonoBehaviour
 
         // Without a "supportedLanguages" key, a single left-to-right Hungarian entry is used, so
         // the picker and the RTL check always have at least one entry.
-        if (_service != null && Tablet.kJson.JsonContainsKey(_service, "supportedLanguages"))
+        if (_service != null && kJson.JsonContainsKey(_service, "supportedLanguages"))
         {
             _supportedLanguages = new SupportedLanguageStruct[] { };
 
@@ -270,19 +268,19 @@ public class GalvoDexAppLang : MonoBehaviour
 
                     // Keys are uppercased so they compare equal with languageId and with the
                     // picker item ids.
-                    supportedLanguageStruct.id = LanguageData.GetUppercaseLanguageId(Tablet.kJson.JsonToString(id));
-                    supportedLanguageStruct.caption = Tablet.kJson.JsonToString(supportedLanguageData["caption"]);
-                    supportedLanguageStruct.captionHu = Tablet.kJson.JsonToString(supportedLanguageData["captionHu"]);
-                    supportedLanguageStruct.isLatin = Tablet.kJson.JsonToBoolean(supportedLanguageData["latin"]);
-                    supportedLanguageStruct.arabNum = Tablet.kJson.JsonToBoolean(supportedLanguageData["arNum"]);
-                    supportedLanguageStruct.order = Tablet.kJson.JsonToInt(supportedLanguageData["order"]);
-                    supportedLanguageStruct.textDirection = TextDirectionToEnumApp(Tablet.kJson.JsonToString(supportedLanguageData["textDir"]));
+                    supportedLanguageStruct.id = LanguageData.GetUppercaseLanguageId(kJson.JsonToString(id));
+                    supportedLanguageStruct.caption = kJson.JsonToString(supportedLanguageData["caption"]);
+                    supportedLanguageStruct.captionHu = kJson.JsonToString(supportedLanguageData["captionHu"]);
+                    supportedLanguageStruct.isLatin = kJson.JsonToBoolean(supportedLanguageData["latin"]);
+                    supportedLanguageStruct.arabNum = kJson.JsonToBoolean(supportedLanguageData["arNum"]);
+                    supportedLanguageStruct.order = kJson.JsonToInt(supportedLanguageData["order"]);
+                    supportedLanguageStruct.textDirection = TextDirectionToEnumApp(kJson.JsonToString(supportedLanguageData["textDir"]));
 
                     if (supportedLanguageStruct.textDirection == TextDirection.RightToLeft)
                     {
                         // RTL captions are converted once here, so the picker can show them
                         // without converting per frame.
-                        supportedLanguageStruct.caption = Tablet.kConverter.TextToRTL(supportedLanguageStruct.caption);
+                        supportedLanguageStruct.caption = kConverter.TextToRTL(supportedLanguageStruct.caption);
                         // Entries keep the JSON enumeration order. The "order" value is stored but
                         // not used for sorting here.
                         _supportedLanguages = _supportedLanguages.Concat(new SupportedLanguageStruct[] { supportedLanguageStruct }).ToArray();
@@ -374,7 +372,7 @@ public class GalvoDexAppLang : MonoBehaviour
         // RTL conversion runs on every call, including when the key itself was returned because no
         // translation matched.
         if (isRTL && !string.IsNullOrEmpty(retVal))
-            retVal = Tablet.kConverter.TextToRTL(retVal);
+            retVal = kConverter.TextToRTL(retVal);
 
         return retVal;
     }
@@ -433,7 +431,7 @@ public class GalvoDexAppLang : MonoBehaviour
             {
                 // The RTL path reorders and wraps using the field's current rect width. A field
                 // that has not been laid out yet gets the wrong width.
-                id = Tablet.kConverter.TextToRTL(id, _field.rectTransform.rect.width, font, false, false, true, _field.gameObject, false);
+                id = kConverter.TextToRTL(id, _field.rectTransform.rect.width, font, false, false, true, _field.gameObject, false);
             }
             else
             {
@@ -455,7 +453,7 @@ public class GalvoDexAppLang : MonoBehaviour
         // duplicate picker entries.
         if (supportedLanguages != null && picker.transform.childCount == 0)
         {
-            JsonData _service = JsonMapper.ToObject<JsonData>(Tablet.kJson.CleanJsonDataString(FindObjectOfType<InternalData>().internalFiles.service.text));
+            JsonData _service = JsonMapper.ToObject<JsonData>(kJson.CleanJsonDataString(FindObjectOfType<InternalData>().internalFiles.service.text));
             // Supported languages are read again from the bundled service file. This overwrites
             // whatever was set since Awake.
             supportedLanguages = GetSupportedLanguages(_service);
@@ -832,7 +830,7 @@ public class GalvoDexAppLang : MonoBehaviour
             if (isRTL)
             {
                 var font = m3DStatic.GetDefaultStyle(objs[i].element.field);
-                objs[i].element.field.text = Tablet.kConverter.TextToRTL(GetTranslation(objs[i].element.translationID), objs[i].element.field.rectTransform.rect.width, font, false, false, true, objs[i].element.field.gameObject);
+                objs[i].element.field.text = kConverter.TextToRTL(GetTranslation(objs[i].element.translationID), objs[i].element.field.rectTransform.rect.width, font, false, false, true, objs[i].element.field.gameObject);
                 app.texts.AddToText(objs[i].element);
             }
             else
@@ -950,7 +948,7 @@ public class GalvoDexAppLang : MonoBehaviour
     {
         if (!string.IsNullOrEmpty(serviceDefault) && serviceDefault.Contains(id))
         {
-            return Tablet.kJson.JsonToString(JsonMapper.ToObject<JsonData>(Tablet.kJson.CleanJsonDataString(serviceDefault))["valdatroApp"][id]);
+            return kJson.JsonToString(JsonMapper.ToObject<JsonData>(kJson.CleanJsonDataString(serviceDefault))["valdatroApp"][id]);
         }
 
         // This placeholder is shown when neither file contains the id.

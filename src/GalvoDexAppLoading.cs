@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using UnityEngine.SceneManagement;
-using RTLUtils = RTL.Utils;
 
 [System.Serializable]
 public partial class GalvoDexAppLoading : MonoBehaviour

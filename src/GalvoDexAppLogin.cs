@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using LitJson;
 using System.Collections;
 using System.Collections.Generic;
-using RTLTMPro;
 
 [System.Serializable]
 public class GalvoDexAppLogin : MonoBehaviour

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using RTLUtils = RTL.Utils;
 using LitJson;
 
 [Serializable]

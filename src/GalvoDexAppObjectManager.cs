@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Linq;
-using RenderSharp;
 using Debug = RenderSharp.Debug;
 
 

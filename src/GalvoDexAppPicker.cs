@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using Welvovik.m3D;
 
 [Serializable]
 public static class GalvoDexAppPicker {

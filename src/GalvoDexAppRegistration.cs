@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using LitJson;
-using RenderSharp;
 
 [Serializable]
 public class GalvoDexAppRegistration : MonoBehaviour

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using System.Linq;
-using Welvovik.m3D;
 
 #region WaitingToast
 

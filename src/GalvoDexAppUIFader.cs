@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using Welvovik.m3D;
 
 public class GalvoDexAppUIFader : MonoBehaviour {
 	[HideInInspector] public string additionalProperties;

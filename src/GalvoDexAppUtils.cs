@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Sentry;
-using RenderSharp;
 
 [System.Serializable]
 public class GalvoDexAppUtils

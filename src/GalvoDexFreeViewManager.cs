@@ -7,7 +7,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.Networking;
 using LitJson;
-using RTL;
 using Debug = RenderSharp.Debug;
 
 [Serializable]

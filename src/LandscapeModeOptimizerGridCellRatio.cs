@@ -1,5 +1,4 @@
 using System.Collections;
-using RenderSharp;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

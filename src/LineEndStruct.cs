@@ -2,7 +2,6 @@ using System;
 
 using UnityEngine;
 
-using kEnums = GlobalMembersKEnums;
 
 [Serializable()]
 public class LineEndStruct

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Linq;
 using LitJson;
-using RTL;
 using NVorbis;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -10,7 +9,6 @@ using UnityEngine.EventSystems;
 using System.Security.Cryptography;
 using System.Collections.Generic;
 using System;
-using MultiKeyDictionary;
 using Debug = UnityEngine.Debug;
 
 /// <summary>

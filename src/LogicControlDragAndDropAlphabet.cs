@@ -1,13 +1,11 @@
 using System.Linq;
 using LitJson;
-using RTL;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using System.Security.Cryptography;
 using System;
-using MultiKeyDictionary;
 using Debug = UnityEngine.Debug;
 
 [System.Serializable]

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using UnityEngine.Networking;
-using Tablet;
 
 /// <summary>
 /// Holds every registered text element and the size groups. Font sizes are worked out per group so

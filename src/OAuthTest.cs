@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Networking;
-using RenderSharp;
 
 public class OAuthTest : MonoBehaviour
 {

@@ -1,4 +1,3 @@
-using RenderSharp;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

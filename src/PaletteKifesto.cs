@@ -14,7 +14,7 @@ public class PaletteKifesto : MonoBehaviour {
 
 	public ColorSelection[] colorSelections  = new ColorSelection[0];
     private Color color                      = Color.white;
-	public horzAlign horzAlign;
+	public HorzAlign horzAlign;
 	public vertAlign vertAlign;
 
 	public bool showing;

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Rendering;
 using UnityEngine.SceneManagement;
-using Utils;
 
 /// <summary>
 /// Runs in edit mode too, so selection tinting and panel facing are previewed in the editor; camera

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Linq;
 
-using MultiKeyDictionary;
 
 [System.Serializable]
 public class QuitScreenCleaner : MonoBehaviour

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using Utils;
 
 [System.Serializable]
 public class RaceInfoWindowCircusMaximus : kWindow {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using LitJson;
-using RenderSharp;
 
 /// <summary>
 /// One related-content entry, filled from JSON by JsonToObject; the labels hold the text drawn with

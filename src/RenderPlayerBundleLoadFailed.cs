@@ -67,8 +67,8 @@ public class RenderPlayerBundleLoadFailed : MonoBehaviour {
 		yield return new WaitForSeconds(0.5f);
 		service = kData.language.service;
 		// Makes sure the message key exists before it is assigned further down.
-		if(!service["windows"]["loadFailedDialog"].Contains("dialogMessage"))
-			service["windows"]["loadFailedDialog"].Add("dialogMessage","");
+		if(!service["windows"]["loadFailedDialog"].ContainsKey("dialogMessage"))
+			service["windows"]["loadFailedDialog"]["dialogMessage"] = "";
 		if(string.IsNullOrEmpty(errorId))
 			errorId = "errorUnknown";
 

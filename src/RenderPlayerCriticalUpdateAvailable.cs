@@ -57,8 +57,8 @@ public class RenderPlayerCriticalUpdateAvailable : MonoBehaviour {
 		yield return new WaitForSeconds(0.5f);
 		service = kData.language.service;
 		// Makes sure the message key exists so the dialog can bind to it.
-		if(!service["windows"]["criticalUpdateDialog"].Contains("dialogMessage"))
-			service["windows"]["criticalUpdateDialog"].Add("dialogMessage","");
+		if(!service["windows"]["criticalUpdateDialog"].ContainsKey("dialogMessage"))
+			service["windows"]["criticalUpdateDialog"]["dialogMessage"] = "";
 		k.windowDialogManager.ShowCriticalUpdateDialog();
 	}
 

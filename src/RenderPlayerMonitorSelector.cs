@@ -59,8 +59,8 @@ public class MonitorInfo
     /// before the call.
     /// </summary>
     public uint cbSize = 0;
-    public RectNative rcMonitor;
-    public RectNative rcWork;
+    public RectNativeClass rcMonitor = new RectNativeClass();
+    public RectNativeClass rcWork = new RectNativeClass();
     public uint dwFlags = 0;
 }
 

@@ -1,10 +1,8 @@
 using UnityEngine;
 using System.Diagnostics;
 using ProcessExtensions;
-using ProcessExtensions.Helper;
 using System.IO.Ports;
 using System;
-using ProcessExtensions.Struct;
 
 [System.Serializable]
 public class RenderPlayerProcessManagement : MonoBehaviour { 

@@ -7,9 +7,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Collections.Generic;
 
-using Generics;
-using ValmetiaElnono;
-using kGUI;
 using LitJson;
 using Debug = RenderSharp.Debug;
 

@@ -3,7 +3,6 @@ using UnityEngine;
 
 using System;
 
-using kGUI;
 
 [System.Serializable]
 public class RenderPlayerSetupManager : MonoBehaviour {

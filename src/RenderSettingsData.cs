@@ -6,10 +6,6 @@ using System;
 
 using UnityEngine;
 
-using k = GlobalMembers;
-using kUtils = GlobalMembersKDataUtils;
-using kSCN = GlobalMembersKSceneFile;
-using kGlobals = GlobalMembersKGlobals;
 using Debug = RenderSharp.Debug;
 
 /// <summary>

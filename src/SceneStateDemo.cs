@@ -2,7 +2,6 @@ using UnityEngine;
 
 using LitJson;
 
-using MultiKeyDictionary;
 
 [System.Serializable]
 public class SceneStateDemo : MonoBehaviour

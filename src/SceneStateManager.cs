@@ -3,7 +3,6 @@ using System.Linq;
 
 using LitJson;
 
-using MultiKeyDictionary;
 
 [System.Serializable]
 public class SceneStateManager : MonoBehaviour

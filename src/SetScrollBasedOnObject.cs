@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Prototype.Scripts.HelixUI.Utility.RectTransforms.Static;
 
 #pragma warning disable 1591
 

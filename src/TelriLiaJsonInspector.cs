@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using RenderSharp;
 using Debug = RenderSharp.Debug;
 
 /// <summary>

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Linq;
-using RenderSharp;
 using LitJson;
 using Debug = RenderSharp.Debug;
 

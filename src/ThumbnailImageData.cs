@@ -5,13 +5,8 @@ using System.Xml.Serialization;
 using UnityEngine;
 using UnityEngine.UI;
 
-using MultiKey = MultiKeyVal.MultiKey;
 
-using k = GlobalMembers;
-using kUtils = GlobalMembersKDataUtils;
-using kUser = GlobalMembersKUser;
 
-using RenderSharp;
 
 [Serializable()]
 [ExecuteInEditMode()]

@@ -6,8 +6,6 @@ using System;
 /************ Unity dlls ************/
 using UnityEngine;
 
-using k = GlobalMembers;
-using kGlobals = GlobalMembersKGlobals;
 
 [Serializable()]
 public class UIOffsetScaler : MonoBehaviour

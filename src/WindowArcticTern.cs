@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using RTL;
 
 [System.Serializable]
 public class WindowArcticTern : kWindow

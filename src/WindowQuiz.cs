@@ -1,5 +1,4 @@
 using UnityEngine;
-using RTL;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 
-using RenderSharp;
-using RTL;
 
 /// <summary>
 /// Map-colouring quiz window: draws the colour palette in two rows, then the question, then a

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 
-using RenderSharp;
-using RTL;
 
 /// <summary>
 /// Quiz window whose body is drawn by an attached info window and sized from the area that window

@@ -2,7 +2,6 @@ using System;
 
 using UnityEngine;
 
-using RenderSharp;
 
 /// <summary>
 /// Picture quiz window: a question with one image below it, scaled to fit the window.

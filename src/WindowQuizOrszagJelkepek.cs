@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 
-using RenderSharp;
 
 /// <summary>
 /// Quiz window for info-sheet questions, drawn by an attached info window and sized from what that

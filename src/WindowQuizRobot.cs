@@ -3,7 +3,6 @@ using System.Linq;
 
 using UnityEngine;
 
-using RenderSharp;
 
 /// <summary>
 /// Picture quiz that draws an optional silhouette under the image and lists lettered answers below.

@@ -2,8 +2,6 @@ using System;
 
 using UnityEngine;
 
-using RenderSharp;
-using RTL;
 
 /// <summary>
 /// Scale quiz window with its own footer showing the question count and a next button.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 
-using RenderSharp;
 
 /// <summary>
 /// Info-sheet quiz window that also holds its own hierarchy view and the info window's view.

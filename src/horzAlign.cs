@@ -1,4 +1,4 @@
-public enum horzAlign
+public enum HorzAlign
 {
     None,
     Left,

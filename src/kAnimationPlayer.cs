@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using BralaVel;
 
 [AddComponentMenu("Teltatix Assets NG/Players/AnimationPlayer")]
 [System.Serializable]

@@ -1,5 +1,4 @@
 using UnityEngine;
-using kUI;
 
 [System.Serializable()]
 [AddComponentMenu("Teltatix Assets NG/Cameras/CameraAnimated")]

@@ -1,4 +1,3 @@
-using RenderSharp;
 using System;
 using UnityEngine;
 using Debug = RenderSharp.Debug;

@@ -2849,7 +2849,7 @@ public class kControl : kAsset
 				if(kGlobals.sceneStarted)
 					{
 						CameraChangeMethod cameraChangeMethod = (CameraChangeMethod)_params[2];
-						StaticStruct staticData = _params[3] != null ? _params[3] as StaticStruct : null;
+						FlyingStruct staticData = _params[3] != null ? _params[3] as FlyingStruct : null;
 						FadingStruct fadingData = _params[4] != null ? _params[4] as FadingStruct : null;
 
 						bool solidColorOrTextureFade = false;

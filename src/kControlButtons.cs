@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using LitJson;
-using RenderSharp;
 using UnityEngine;
 
 [Serializable]

@@ -1,4 +1,3 @@
-using RenderSharp;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
 using LitJson;
-using RTL;
 using UnityEngine;
 using Debug = RenderSharp.Debug;
 

@@ -1,4 +1,3 @@
-using Assets.Scripts.Teltatix.Data;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using LitJson;
 
-using RenderSharp;
 using Unity = UnityEngine;
 
 [System.Serializable]

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.Rendering;
 using UnityEngine.Serialization;
 using System.Collections.Generic;
-using RenderSharp;
 
 /// <summary>
 ///		Line display.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using RenderSharp;
 
 /// <summary>
 /// Loader that will be serialized by the service(supposely).

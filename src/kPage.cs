@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using RenderSharp;
 
 [Serializable()]
 [AddComponentMenu("Teltatix Assets NG/Base Classes/Page")]

@@ -4,7 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using LitJson;
-using Debug = kDebug;
+using Debug = RenderSharp.Debug;
 
 /// <summary>
 /// Provides all necessary methods to manage in-game user settings on a GUI settings page.

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using LitJson;
-using Debug = kDebug;
+using Debug = RenderSharp.Debug;
 
 /// <summary>
 /// A skin change held until it can be applied; hasBeenSet marks it as done.

@@ -2,9 +2,7 @@ using UnityEngine;
 using UnityEngine.Serialization;
 using System;
 using System.Linq;
-using RenderSharp;
 using LitJson;
-using RTL;
 
 
 [AddComponentMenu("Teltatix Assets NG/Text Elements/Text2D/Text2D")]

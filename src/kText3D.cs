@@ -1,6 +1,4 @@
-using RenderSharp;
 using UnityEngine;
-using RTL;
 
 [AddComponentMenu("Teltatix Assets NG/Text Elements/Text3D/Text3D")]
 [RequireComponent(typeof(TextMesh))]

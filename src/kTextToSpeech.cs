@@ -64,7 +64,7 @@ public class kTextToSpeech : kAsset {
 
   public virtual void OnText2DClick (object[] _params) {
     kText2D text2D = _params[0] as kText2D;
-    if (((TextRegion)_params[1]) == TextRegion.Text && text2D.GetHiddenState() == HiddenState.Visible && !k.textGameWindow.enabled) {
+    if (((TextRegion)_params[1]) == TextRegion.Text && text2D.GetHiddenState() == TextHiddenState.Visible && !k.textGameWindow.enabled) {
       speechType = "Text2D";
       if (text2D.GetLanguageMode() == TextLanguageMode.Secondary) {
         GetSpeech(text2D.GetRawText(), kData.secondaryLanguage.id);
@@ -76,7 +76,7 @@ public class kTextToSpeech : kAsset {
 
   public virtual void OnText3DClick (object[] _params) {
     kText3D text3D = _params[0] as kText3D;
-    if (((TextRegion)_params[1]) == TextRegion.Text && text3D.GetHiddenState() == HiddenState.Visible && !k.textGameWindow.enabled) {
+    if (((TextRegion)_params[1]) == TextRegion.Text && text3D.GetHiddenState() == TextHiddenState.Visible && !k.textGameWindow.enabled) {
       speechType = "Text3D";
       if (text3D.GetLanguageMode() == TextLanguageMode.Secondary) {
         GetSpeech(text3D.GetRawText(), kData.secondaryLanguage.id);

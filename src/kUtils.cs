@@ -6,7 +6,6 @@ using System.Linq;
 using System.Xml.Schema;
 using System.Xml.Serialization;
 using System.IO;
-using BralaVel;
 
 [Serializable]
 [AddComponentMenu("Teltatix Assets NG/Service/Utils/Utils")]

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using RenderSharp;
 using Debug = UnityEngine.Debug;
 
 /// <summary>

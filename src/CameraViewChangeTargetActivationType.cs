@@ -1,0 +1,5 @@
+public enum CameraViewChangeTargetActivationType
+{
+    ZoomingIn = 0,
+    ZoomingOut = 1,
+}

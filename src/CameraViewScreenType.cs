@@ -1,0 +1,6 @@
+public enum CameraViewScreenType
+{
+    Close = 0,
+    Current = 1,
+    Maximum = 2,
+}

@@ -1,0 +1,5 @@
+public enum CameraViewStructType
+{
+    Landscape = 0,
+    Portrait = 1,
+}

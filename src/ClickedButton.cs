@@ -1,0 +1,4 @@
+public enum ClickedButton
+{
+    Touch = 0,
+}

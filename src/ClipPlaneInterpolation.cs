@@ -1,0 +1,5 @@
+public enum ClipPlaneInterpolation
+{
+    SeeBothCameras = 0,
+    Lerp = 1,
+}

@@ -1,0 +1,5 @@
+public enum ColliderGridManagerLightMode
+{
+    Directonal = 0,
+    Point = 1,
+}

@@ -1,0 +1,5 @@
+public enum ColliderPlace
+{
+    Children = 0,
+    Renderers = 1,
+}

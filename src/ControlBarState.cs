@@ -1,0 +1,8 @@
+public enum ControlBarState
+{
+    Closed = 0,
+    Opening = 1,
+    Opened = 2,
+    Closing = 3,
+    Changing = 4,
+}

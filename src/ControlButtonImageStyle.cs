@@ -1,0 +1,6 @@
+public enum ControlButtonImageStyle
+{
+    None = 0,
+    Normal = 1,
+    Separated = 2,
+}

@@ -1,0 +1,21 @@
+public enum ControlButtonStyle
+{
+    None = 0,
+    NarrAnim = 1,
+    Narration = 2,
+    Animation = 3,
+    QuizGame = 4,
+    OtherGame = 5,
+    Timeline = 6,
+    Walking = 7,
+    Globe = 8,
+    Related = 9,
+    Custom = 10,
+    Add = 11,
+    Lock = 12,
+    LockHalf = 13,
+    Remove = 14,
+    Template = 15,
+    Unlock = 16,
+    Unlocked = 17,
+}

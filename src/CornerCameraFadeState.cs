@@ -1,0 +1,6 @@
+public enum CornerCameraFadeState
+{
+    None = 0,
+    FadingIn = 1,
+    FadingOut = 2,
+}

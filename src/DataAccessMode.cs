@@ -1,0 +1,6 @@
+public enum DataAccessMode
+{
+    Internal = 0,
+    External = 1,
+    NoData = 2,
+}

@@ -1,0 +1,5 @@
+public enum DataType
+{
+    Json = 0,
+    XML = 1,
+}

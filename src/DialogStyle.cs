@@ -1,0 +1,7 @@
+public enum DialogStyle
+{
+    android = 0,
+    elnono = 1,
+    custom = 2,
+    mozaik = 3,
+}

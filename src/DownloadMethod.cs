@@ -1,0 +1,6 @@
+public enum DownloadMethod
+{
+    UnityWWW = 0,
+    UnityWebClient = 1,
+    WebRequest = 2,
+}

@@ -1,0 +1,6 @@
+public enum DragAndDropClickPositionState
+{
+    None = 0,
+    Correct = 1,
+    Wrong = 2,
+}

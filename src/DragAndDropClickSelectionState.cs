@@ -1,0 +1,5 @@
+public enum DragAndDropClickSelectionState
+{
+    None = 0,
+    Progress = 1,
+}

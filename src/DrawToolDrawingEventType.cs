@@ -1,0 +1,5 @@
+public enum DrawToolDrawingEventType
+{
+    strokeCreated = 0,
+    allDeleted = 1,
+}

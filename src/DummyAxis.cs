@@ -1,0 +1,6 @@
+public enum DummyAxis
+{
+    x = 0,
+    y = 1,
+    z = 2,
+}

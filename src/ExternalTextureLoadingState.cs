@@ -1,0 +1,4 @@
+public enum ExternalTextureLoadingState
+{
+    None = 0,
+}

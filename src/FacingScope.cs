@@ -1,0 +1,5 @@
+public enum FacingScope
+{
+    Self = 0,
+    Scene = 1,
+}

@@ -1,0 +1,6 @@
+public enum FadingState
+{
+    None = 0,
+    FadingIn = 1,
+    FadingOut = 2,
+}

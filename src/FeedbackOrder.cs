@@ -1,0 +1,6 @@
+public enum FeedbackOrder
+{
+    Loop = 0,
+    PingPong = 1,
+    Random = 2,
+}

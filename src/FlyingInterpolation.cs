@@ -1,0 +1,5 @@
+public enum FlyingInterpolation
+{
+    Linear = 0,
+    Spherical = 1,
+}

@@ -1,0 +1,5 @@
+public enum FlyingMethod
+{
+    Simple = 0,
+    LookAtTarget = 1,
+}

@@ -1,0 +1,6 @@
+public enum GUIHierarchyElementAnimationAction
+{
+    None = 0,
+    GameObjectActive = 1,
+    GameObjectInactive = 2,
+}

@@ -1,0 +1,5 @@
+public enum GUIHierarchyElementDebugLineType
+{
+    From = 0,
+    To = 1,
+}

@@ -1,0 +1,5 @@
+public enum GUIHierarchyScrollPanelOrientation
+{
+    Vertical = 0,
+    Horizontal = 1,
+}

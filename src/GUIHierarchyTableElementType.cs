@@ -1,0 +1,6 @@
+public enum GUIHierarchyTableElementType
+{
+    Table = 0,
+    Row = 1,
+    Cell = 2,
+}

@@ -1,0 +1,5 @@
+public enum GUIHierarchyToolBarDisplayMode
+{
+    Narrow = 0,
+    Wide = 1,
+}

@@ -1,0 +1,6 @@
+public enum GUIHierarchyVirtualScreenLinkType
+{
+    CustomUI = 0,
+    Overlay = 1,
+    Screen = 2,
+}

@@ -1,0 +1,5 @@
+public enum GUIHierarchyWindowDrawToolPanelType
+{
+    Color = 0,
+    Line = 1,
+}

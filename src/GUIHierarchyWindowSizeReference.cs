@@ -1,0 +1,5 @@
+public enum GUIHierarchyWindowSizeReference
+{
+    Window = 0,
+    Content = 1,
+}

@@ -1,0 +1,4 @@
+public enum HanoiRobotArmCounterPanelHandlerType
+{
+    Progress = 0,
+}

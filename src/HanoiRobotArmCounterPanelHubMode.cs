@@ -1,0 +1,5 @@
+public enum HanoiRobotArmCounterPanelHubMode
+{
+    Progress = 0,
+    StandBy = 1,
+}

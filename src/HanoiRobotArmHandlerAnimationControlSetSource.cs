@@ -1,0 +1,5 @@
+public enum HanoiRobotArmHandlerAnimationControlSetSource
+{
+    Queue = 0,
+    InAndOut = 1,
+}

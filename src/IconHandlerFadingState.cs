@@ -1,0 +1,6 @@
+public enum IconHandlerFadingState
+{
+    None = 0,
+    FadingIn = 1,
+    FadingOut = 2,
+}

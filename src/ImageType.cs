@@ -1,0 +1,6 @@
+public enum ImageType
+{
+    icon = 0,
+    small = 1,
+    full = 2,
+}

@@ -1,0 +1,5 @@
+public enum InternetType
+{
+    mobile = 0,
+    wifi = 1,
+}

@@ -1,0 +1,5 @@
+public enum LinkType
+{
+    Scene3D = 0,
+    WebPage = 1,
+}

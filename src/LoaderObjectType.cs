@@ -1,0 +1,5 @@
+public enum LoaderObjectType
+{
+    Flat = 0,
+    Default = 1,
+}

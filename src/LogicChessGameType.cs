@@ -1,0 +1,5 @@
+public enum LogicChessGameType
+{
+    FreePlay = 0,
+    Quiz = 1,
+}

@@ -1,0 +1,5 @@
+public enum LogicChessPieceColor
+{
+    White = 0,
+    Black = 1,
+}

@@ -1,0 +1,5 @@
+public enum LogicChessPieceNoPositionType
+{
+    Base = 0,
+    KnockOut = 1,
+}

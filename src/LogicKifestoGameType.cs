@@ -1,0 +1,5 @@
+public enum LogicKifestoGameType
+{
+    Menu = 0,
+    Sheets = 1,
+}

@@ -1,0 +1,5 @@
+public enum LogicNemzetiParkokGameType
+{
+    Info = 0,
+    Game = 1,
+}

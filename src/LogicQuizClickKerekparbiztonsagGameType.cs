@@ -1,0 +1,5 @@
+public enum LogicQuizClickKerekparbiztonsagGameType
+{
+    ClickQuiz = 0,
+    Info = 1,
+}

@@ -1,0 +1,5 @@
+public enum LogicQuizClickTortTopoCsatakGameType
+{
+    Info = 0,
+    Game = 1,
+}

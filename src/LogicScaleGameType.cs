@@ -1,0 +1,5 @@
+public enum LogicScaleGameType
+{
+    Simple = 0,
+    LightOnly = 1,
+}

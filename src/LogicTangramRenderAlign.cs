@@ -1,0 +1,5 @@
+public enum LogicTangramRenderAlign
+{
+    Normal = 0,
+    Slanted = 1,
+}

@@ -1,0 +1,5 @@
+public enum LogicTangramType
+{
+    Quad = 0,
+    Double = 1,
+}

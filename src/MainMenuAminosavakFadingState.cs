@@ -1,0 +1,5 @@
+public enum MainMenuAminosavakFadingState
+{
+    FadingIn = 0,
+    FadingOut = 1,
+}

@@ -1,0 +1,5 @@
+public enum MessageSendingMethod
+{
+    Send = 0,
+    Broadcast = 1,
+}

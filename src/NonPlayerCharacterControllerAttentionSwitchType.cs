@@ -1,0 +1,5 @@
+public enum NonPlayerCharacterControllerAttentionSwitchType
+{
+    Focused = 0,
+    Off = 1,
+}

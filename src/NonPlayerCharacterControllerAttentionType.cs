@@ -1,0 +1,6 @@
+public enum NonPlayerCharacterControllerAttentionType
+{
+    Full = 0,
+    Partial = 1,
+    Ignore = 2,
+}

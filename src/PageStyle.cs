@@ -1,0 +1,5 @@
+public enum PageStyle
+{
+    Light = 0,
+    Dark = 1,
+}

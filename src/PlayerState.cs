@@ -1,0 +1,6 @@
+public enum PlayerState
+{
+    Downloading = 0,
+    Paused = 1,
+    Playing = 2,
+}

@@ -1,0 +1,5 @@
+public enum PopupMenuItemType
+{
+    Common = 0,
+    Slider = 1,
+}

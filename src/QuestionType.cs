@@ -1,0 +1,5 @@
+public enum QuestionType
+{
+    Map = 0,
+    ThreeDimensional = 1,
+}

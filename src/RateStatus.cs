@@ -1,0 +1,5 @@
+public enum RateStatus
+{
+    askToRate = 0,
+    neverAgain = 1,
+}

@@ -1,0 +1,6 @@
+public enum RenderPlayerMenuProjectDataImageState
+{
+    Downloading = 0,
+    Done = 1,
+    Error = 2,
+}

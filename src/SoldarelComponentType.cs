@@ -1,0 +1,6 @@
+public enum SoldarelComponentType
+{
+    None = 0,
+    Highvoltage = 1,
+    Peripheral = 2,
+}

@@ -1,0 +1,5 @@
+public enum SoldarelHotSpotManagerState
+{
+    Active = 0,
+    Inactive = 1,
+}

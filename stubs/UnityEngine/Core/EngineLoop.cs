@@ -1,0 +1,212 @@
+// Stand-in for the game engine's player loop, driven by the host: each RunFrame advances Time, sends
+// Start to scripts not yet started, then FixedUpdate (in steps of Time.fixedDeltaTime), Update, Invoke timers,
+// coroutines, LateUpdate, OnGUI (with a Repaint event), end-of-frame coroutines, and finally the
+// Destroy calls and a pending scene load. It also keeps the live objects and delivers the engine's
+// messages by name through reflection (any visibility, up the class chain).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public static class EngineLoop
+    {
+        public static bool QuitRequested { get; private set; }
+
+        internal static readonly List<GameObject> GameObjects = new List<GameObject>();
+        internal static readonly List<MonoBehaviour> Behaviours = new List<MonoBehaviour>();
+        internal static readonly List<Object> ScriptableObjects = new List<Object>();
+        internal static readonly List<InvokeEntry> Invokes = new List<InvokeEntry>();
+        static readonly List<Coroutine> coroutines = new List<Coroutine>();
+        static readonly List<(Object obj, float due)> destroyQueue = new List<(Object, float)>();
+        static float fixedClock;
+
+        internal sealed class InvokeEntry
+        {
+            public readonly MonoBehaviour target; public readonly string method; public float due; public readonly float repeat;
+            public InvokeEntry(MonoBehaviour target, string method, float due, float repeat) { this.target = target; this.method = method; this.due = due; this.repeat = repeat; }
+        }
+
+        public static void RunFrame(float deltaTime)
+        {
+            Time.Advance(deltaTime);
+            RunStarts();
+            while (fixedClock + Time.fixedDeltaTime <= Time.time)
+            {
+                fixedClock += Time.fixedDeltaTime;
+                ForEachRunning("FixedUpdate");
+                StepCoroutines(c => c.wait is WaitForFixedUpdate);
+            }
+            RunStarts();
+            ForEachRunning("Update");
+            RunInvokes();
+            StepCoroutines(c => !(c.wait is WaitForEndOfFrame || c.wait is WaitForFixedUpdate));
+            ForEachRunning("LateUpdate");
+            foreach (var mb in Behaviours.ToArray())
+                if (mb.enabledState && !mb.destroyed && Find(mb.GetType(), "OnGUI").Length > 0)
+                {
+                    Event.current = new Event { type = EventType.Repaint };
+                    SendMessageTo(mb, "OnGUI", null);
+                }
+            StepCoroutines(c => c.wait is WaitForEndOfFrame);
+            foreach (var d in destroyQueue.ToArray())
+                if (d.due <= Time.time) { destroyQueue.Remove(d); Object.DestroyImmediate(d.obj); }
+            SceneManagement.SceneManager.FinishLoad();
+            Input.EndFrame();
+        }
+
+        static void RunStarts()
+        {
+            for (int pass = 0; pass < 100; pass++)
+            {
+                var pending = Behaviours.Where(b => !b.started && b.enabledState && !b.destroyed).ToArray();
+                if (pending.Length == 0) return;
+                foreach (var mb in pending)
+                    if (!mb.started && mb.enabledState && !mb.destroyed) { mb.started = true; SendMessageTo(mb, "Start", null); }
+            }
+        }
+
+        static void ForEachRunning(string message)
+        {
+            foreach (var mb in Behaviours.ToArray())
+                if (mb.started && mb.enabledState && !mb.destroyed) SendMessageTo(mb, message, null);
+        }
+
+        static void RunInvokes()
+        {
+            foreach (var i in Invokes.ToArray())
+            {
+                if (!Invokes.Contains(i) || i.due > Time.time) continue;
+                if (i.target.destroyed || i.repeat < 0f) Invokes.Remove(i); else i.due = Time.time + i.repeat;
+                if (!i.target.destroyed) InvokeMethod(i.target, i.method, null, out _);
+            }
+        }
+
+        internal static void QueueDestroy(Object obj, float t)
+        {
+            if (!destroyQueue.Any(d => ReferenceEquals(d.obj, obj))) destroyQueue.Add((obj, Time.time + t));
+        }
+
+        internal static void Quit()
+        {
+            if (QuitRequested) return;
+            QuitRequested = true;
+            foreach (var mb in Behaviours.ToArray()) if (!mb.destroyed) SendMessageTo(mb, "OnApplicationQuit", null);
+            PlayerPrefs.Save();
+        }
+
+        // ---- messages by name ----
+        // The methods of that name with no parameter (param null) or one, most derived class first.
+        static readonly Dictionary<(Type, string), (MethodInfo m, Type param)[]> methodCache = new Dictionary<(Type, string), (MethodInfo, Type)[]>();
+        static (MethodInfo m, Type param)[] Find(Type type, string name)
+        {
+            if (methodCache.TryGetValue((type, name), out var found)) return found;
+            var list = new List<(MethodInfo, Type)>();
+            for (var t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (var m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (m.Name == name && !m.ContainsGenericParameters && m.GetParameters() is var ps && ps.Length <= 1)
+                        list.Add((m, ps.Length == 0 ? null : ps[0].ParameterType));
+            return methodCache[(type, name)] = list.ToArray();
+        }
+
+        // Calls the method (the one-argument form when a value is given and fits, else the
+        // parameterless one); an IEnumerator it returns is started as a coroutine. Exceptions are
+        // logged and the loop goes on, as the engine does.
+        internal static bool SendMessageTo(MonoBehaviour mb, string name, object value)
+        {
+            if (!InvokeMethod(mb, name, value, out var result)) return false;
+            if (result is IEnumerator e && mb.go != null && !mb.destroyed) StartCoroutine(mb, e, name);
+            return true;
+        }
+
+        internal static bool InvokeMethod(MonoBehaviour mb, string name, object value, out object result)
+        {
+            result = null;
+            MethodInfo pick = null;
+            bool withArg = false;
+            foreach (var (m, param) in Find(mb.GetType(), name))
+            {
+                if (param != null && value != null && param.IsInstanceOfType(value)) { pick = m; withArg = true; break; }
+                if (param == null && (pick == null || withArg)) { pick = m; withArg = false; }
+                else if (param != null && value == null && !param.IsValueType && pick == null) { pick = m; withArg = true; }
+            }
+            if (pick == null) return false;
+            try { result = pick.Invoke(mb, withArg ? new[] { value } : null); }
+            catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException ?? ex); }
+            return true;
+        }
+
+        // ---- coroutines ----
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        {
+            if (routine == null) return null;
+            if (owner.go == null || !owner.go.activeInHierarchy)
+            {
+                Debug.LogError("StartCoroutine on the inactive object " + owner.name + ": the coroutine does not run.");
+                return null;
+            }
+            var c = new Coroutine(owner, routine, methodName);
+            coroutines.Add(c);
+            Advance(c);
+            return c;
+        }
+
+        internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> which)
+        {
+            foreach (var c in coroutines.ToArray())
+                if (ReferenceEquals(c.owner, owner) && which(c)) Finish(c);
+        }
+
+        static void StepCoroutines(Func<Coroutine, bool> phase)
+        {
+            foreach (var c in coroutines.ToArray())
+                if (!c.done && phase(c) && Ready(c)) Advance(c);
+        }
+
+        static bool Ready(Coroutine c) => c.wait switch
+        {
+            WaitForSeconds => Time.frameCount > c.waitFrame && Time.time >= c.waitUntil,
+            Coroutine other => other.done,
+            AsyncOperation op => Time.frameCount > c.waitFrame && op.isDone,
+            WaitForEndOfFrame or WaitForFixedUpdate => true,
+            _ => Time.frameCount > c.waitFrame,
+        };
+
+        // Runs the coroutine to its next yield. A yielded IEnumerator (also CustomYieldInstruction
+        // and WWW) runs nested at once, and its parent goes on when it ends.
+        static void Advance(Coroutine c)
+        {
+            while (!c.done && c.stack.Count > 0)
+            {
+                var top = c.stack.Peek();
+                bool more;
+                try { more = top.MoveNext(); }
+                catch (Exception ex) { Debug.LogException(ex); break; }
+                if (c.done) return;
+                if (!more) { c.stack.Pop(); continue; }
+                var y = top.Current;
+                c.wait = y; c.waitFrame = Time.frameCount;
+                switch (y)
+                {
+                    case IEnumerator nested: c.stack.Push(nested); continue;
+                    case Coroutine other when other.done: continue;
+                    case WaitForSeconds w: c.waitUntil = Time.time + w.seconds; break;
+                }
+                return;
+            }
+            Finish(c);
+        }
+
+        static void Finish(Coroutine c)
+        {
+            if (c.done) return;
+            c.done = true;
+            c.stack.Clear();
+            coroutines.Remove(c);
+            foreach (var waiting in coroutines.ToArray())
+                if (!waiting.done && waiting.wait == c) Advance(waiting);
+        }
+    }
+}
