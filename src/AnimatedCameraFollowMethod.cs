@@ -5,4 +5,5 @@ public enum AnimatedCameraFollowMethod
 {
     Update = 0,
     Animation = 1,
+    cameraAttributes = 2,
 }

@@ -4,6 +4,7 @@
 public enum ApplicationQuitEvent
 {
     ToolBarExitButton = 0,
+    QuitButton = 0,
     EscapeKeyCode = 1,
     QuitDialogWindowYes = 2,
 }

@@ -464,7 +464,7 @@ public class BezierCurveStruct
 		{ 
 			CalculateNormalsByAnchors();
 		}
-		else if(rotationType == BezierCurveStructRotationType.Default)
+		else if(rotationType == BezierCurveStructRotationType.None)
 		{ 
 			CalculateNormals();
 		}

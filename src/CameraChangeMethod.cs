@@ -6,4 +6,5 @@ public enum CameraChangeMethod
     Switch = 0x0,
     Match = 0x1,
     Other = 0x2,
+    Fade = 0x3,
 }

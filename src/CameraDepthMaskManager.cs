@@ -335,7 +335,7 @@ public class CameraDepthMaskManager : MonoBehaviour
 				}
 			}
 			bool appendSkyImage = false;
-			if( !insideOutScan && data.cameraOrbit != null && data.cameraOrbit.zoomMethod == kCameraOrbit.ZoomMethod.Position )
+			if( !insideOutScan && data.cameraOrbit != null && data.cameraOrbit.zoomMethod == ZoomMethod.Position )
 			{
 				maxTargetDistance = data.cameraOrbit.zoomPositionMaximum;
 			}

@@ -272,7 +272,7 @@ public class CameraRestrictionManager : MonoBehaviour
         int j = 0;
         float increaseMinDistance = 0;
         float decreaseMaxDistance = Mathf.Infinity;
-        if (cam.zoomMethod == kCameraOrbit.ZoomMethod.ZoomPosition)
+        if (cam.zoomMethod == ZoomMethod.Position)
         {
             for (j = 0; j < points.Length; j++)
             {

@@ -805,7 +805,7 @@ public class GUIHierarchyManager : MonoBehaviour
 		return hierarchyMask;
 	}
 	
-	public virtual GUIHierarchyButton CreateGUIHierarchyButton( string name, Transform parent, string id )
+	public virtual GUIHierarchyButton CreateGUIHierarchyButton( string name, Transform parent, string id = "" )
 	{
 		return CreateGUIHierarchyButton( name, parent, id, "" );
 	}
@@ -926,7 +926,7 @@ public class GUIHierarchyManager : MonoBehaviour
 		return hierarchyImage;
 	}
 	
-	public virtual GUIHierarchyImage CreateGUIHierarchyImage( string name, Transform parent, string id )
+	public virtual GUIHierarchyImage CreateGUIHierarchyImage( string name, Transform parent, string id = "" )
 	{	
 		return CreateGUIHierarchyImage( name, parent, id, false );
 	}

@@ -104,8 +104,8 @@ public class GUIHierarchyPopupMenu:GUIHierarchyWindow, IDragHandler
 		// point, not docked to an edge.
 		CreateHideAction(animationClipClose, transitionDuration);
 
-		horizontalAlign=GUIHierarchyPopupMenu.HorizontalAlign.None;
-		verticalAlign=GUIHierarchyPopupMenu.VerticalAlign.None;
+		horizontalAlign=HorizontalAlign.None;
+		verticalAlign=VerticalAlign.None;
 
 		base.Show(position);
 	}
@@ -479,7 +479,7 @@ public class GUIHierarchyPopupMenu:GUIHierarchyWindow, IDragHandler
 
 
 			popupMenu.closable=false;
-			popupMenu.windowType=GUIHierarchyWindow.WindowType.Panel;
+			popupMenu.windowType=WindowType.Panel;
 
 			popupMenu.parentPopupMenu=this;
 			popupMenu.parentPopupMenuItem=GetPopupMenuItem(this,popupMenuTextItemData.popupMenuItemStruct.id);
@@ -761,7 +761,7 @@ public class GUIHierarchyPopupMenu:GUIHierarchyWindow, IDragHandler
 		}
 	}
 		
-	public override void ForceUpdateAutoLayout(GUIHierarchyElement.GUIHierarchyLayoutChangeType changeType)
+	public override void ForceUpdateAutoLayout(GUIHierarchyLayoutChangeType changeType)
 	{
 		base.ForceUpdateAutoLayout(changeType);
 	}
@@ -910,8 +910,8 @@ public class GUIHierarchyPopupMenu:GUIHierarchyWindow, IDragHandler
 		// long press there does not pop the menu.
 		if(!IsMouseOver() && !layoutDefault.controlBar.IsMouseOver() && !layoutDefault.toolBar.IsMouseOver() && !layoutDefault.IsMouseOverPage() && !layoutDefault.IsMouseOverWindow() && !layoutDefault.IsMouseOverText2D() && !layoutDefault.IsMouseOverText3D())
 		{
-			horizontalAlign=GUIHierarchyPopupMenu.HorizontalAlign.None;
-			verticalAlign=GUIHierarchyPopupMenu.VerticalAlign.None;
+			horizontalAlign=HorizontalAlign.None;
+			verticalAlign=VerticalAlign.None;
 
 			Show(new Vector2(position.x,position.y));
 		}

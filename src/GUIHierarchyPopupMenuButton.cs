@@ -105,7 +105,7 @@ public class GUIHierarchyPopupMenuButton:GUIHierarchyButton, IPointerClickHandle
 		base.UpdateAutoLayout();
 	}
 	
-	public override void ForceUpdateAutoLayout(GUIHierarchyElement.GUIHierarchyLayoutChangeType changeType)
+	public override void ForceUpdateAutoLayout(GUIHierarchyLayoutChangeType changeType)
 	{
 		base.ForceUpdateAutoLayout(changeType);
 	}
@@ -148,16 +148,16 @@ public class GUIHierarchyPopupMenuButton:GUIHierarchyButton, IPointerClickHandle
 					
 					if(leftRightCondition)
 					{
-						layoutDefault.popupMenu.horizontalAlign=GUIHierarchyPopupMenu.HorizontalAlign.Left;
+						layoutDefault.popupMenu.horizontalAlign=HorizontalAlign.Left;
 					}
 					else
 					{
-						layoutDefault.popupMenu.horizontalAlign=GUIHierarchyPopupMenu.HorizontalAlign.Right;
+						layoutDefault.popupMenu.horizontalAlign=HorizontalAlign.Right;
 					}
 
 					// Docked to the bottom, and shown through Show() so the alignment is used
 					// instead of a click point.
-					layoutDefault.popupMenu.verticalAlign=GUIHierarchyPopupMenu.VerticalAlign.Bottom;
+					layoutDefault.popupMenu.verticalAlign=VerticalAlign.Bottom;
 					
 					layoutDefault.popupMenu.Show();
 				}

@@ -156,6 +156,7 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 	protected int doStartContentChangeMax = 2;
 
 	protected GUIHierarchyLayoutDefault layoutDefault;
+	protected GUIHierarchyLayoutDefault ur { get { return layoutDefault; } set { layoutDefault = value; } }
 
 	private Vector2 tmpV2;
 	private Vector3 tmpV3;
@@ -1121,7 +1122,7 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 						break;
 				}
 
-				if ( this.iconType != WindowIconType.Nothing && this.iconType != WindowIconType.Custom ) {
+				if ( this.iconType != WindowIconType.None && this.iconType != WindowIconType.Custom ) {
 					CreateIcon( "GUI Window Icon " + this.iconType.ToString() );
 				} else {
 					CreateIcon( "" );

@@ -64,7 +64,7 @@ public class GUIHierarchyWindowEventPopupMenu : GUIHierarchyWindow
     popupPositions = Vector2.zero;
     // In right-to-left layouts the popup anchors to the right edge of the active button, otherwise
     // to its left edge; both are shifted down by half the popup height.
-    if (uq.data.IsRightToLeft())
+    if (k.data.IsRightToLeft())
     {
       popupPositions = new Vector2
       (

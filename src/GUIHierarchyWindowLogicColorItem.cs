@@ -112,7 +112,7 @@ public class GUIHierarchyWindowLogicColorItem : GUIHierarchyElement {
 			SetVerticalLayoutGroup( layoutGroupSettings );
 		}
 		
-		if( itemData.type == WindowLogicColorItemType.Label ){
+		if( itemData.type == WindowLogicColorItemType.Button ){
 			itemButton = uq.CreateGUIHierarchyButton( "itemButton" , rectTransform , "" , "" );
 			itemButton.SetClickCallbackObject( gameObject );
 			

@@ -184,7 +184,7 @@ public class GalvoDexAndroidUtilities : MonoBehaviour
     /// The time argument is ignored and every toast lasts 2 seconds. Any type other than normal is
     /// shown as ellipsis.
     /// </summary>
-    public virtual void PopToast(string _id, int time)
+    public virtual void PopToast(string _id, int time = 2)
     {
         if (toastBodyType == ToastType.normal)
         {

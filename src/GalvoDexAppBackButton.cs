@@ -165,7 +165,7 @@ public class GalvoDexAppBackButton : MonoBehaviour
 	public virtual ReturnStruct DialogBoxActive()
 	{
 		ReturnStruct temp = new ReturnStruct();
-		GalvoDexAppDialog dialog = GalvoDexAppDialog.activateDialog;
+		DialogBox dialog = GalvoDexAppDialog.activateDialog;
 
 		if (dialog != null)
 		{

@@ -1153,7 +1153,7 @@ public class GalvoDexAppPanels : MonoBehaviour
             }
         }
 
-        if (b.statusSetFromCode != TriBool.Null)
+        if (b.statusSetFromCode != TriBool.None)
         {
             if (b.statusSetFromCode == TriBool.True)
             {

@@ -309,7 +309,7 @@ public class Logic : MonoBehaviour
 		ResetMainCamera();
 	}
 
-	public virtual void DoExitLogic( bool needReset )
+	public virtual void DoExitLogic( bool needReset = true )
 	{
 		isActive = false;
 

@@ -347,7 +347,7 @@ public class LogicQuiz : Logic
 		int cur = Mathf.FloorToInt(logicControl.scores.current);
 		int max = Mathf.FloorToInt(logicControl.scores.maxQuestion);
 		
-		kService.events.DoCustomEvent("OnQuizShowScore", sr, sw, cur, max);
+		kService.events.DoCustomEvent("OnQuizShowScore", new object[] { sr, sw, cur, max });
 
 		if (windowQuiz)
 		{

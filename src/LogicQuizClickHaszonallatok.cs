@@ -228,7 +228,7 @@ public class LogicQuizClickHaszonallatok : LogicQuizClick
 
                 if (commonClickHandler.leftButton.click)
                 {
-                    kCameraControl camera = this.k.cameraManager.GetCurrentCamera();
+                    kCameraControl camera = global::k.cameraManager.GetCurrentCamera();
                     RaycastHit[] hits = null;
 
                     // Uses the current camera's culling mask, so colliders on layers that camera

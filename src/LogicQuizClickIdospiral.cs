@@ -74,7 +74,7 @@ public class LogicQuizClickIdospiral : LogicQuizClick
         int i = 0;
         int j = 0;
 
-        clickObjects = new LogicQuizClickObjectData[0];
+        this.clickObjects = new LogicQuizClickObjectData[0];
         GameObject[] meshObjects = new GameObject[0];
         // This local array hides the field of the same name; the field is written through
         // this.clickObjects below.
@@ -202,7 +202,7 @@ public class LogicQuizClickIdospiral : LogicQuizClick
 
                 if (commonClickHandler.leftButton.click)
                 {
-                    kCameraControl currentCamera = this.k.cameraManager.GetCurrentCamera();
+                    kCameraControl currentCamera = global::k.cameraManager.GetCurrentCamera();
                     RaycastHit[] raycastHitArray = null;
 
                     raycastHitArray = Physics.RaycastAll(currentCamera.GetComponent<Camera>().ScreenPointToRay(Input.mousePosition), Mathf.Infinity, currentCamera.GetComponent<Camera>().cullingMask);

@@ -495,7 +495,7 @@ public class LogicTangram : LogicQuiz
 
 			// Question is at asked index:
 			windowQuiz.SetQuestion(isQuestion, true);		
-			(windowQuiz as WindowTangram).SetImage(null);
+			(windowQuiz as WindowTangram).SetImage((Texture2D)null);
 			windowQuiz.ClearAnswers();
 
 

@@ -75,9 +75,9 @@ public class MemGameLogic : LogicQuiz
 			if (mouse || (touches == 1 && Input.GetTouch(0).phase == TouchPhase.Ended))
 			{
 				if (mouse)
-					ray = this.k.cameraManager.GetCurrentCamera().GetComponent<Camera>().ScreenPointToRay(Input.mousePosition);
+					ray = k.cameraManager.GetCurrentCamera().GetComponent<Camera>().ScreenPointToRay(Input.mousePosition);
 				else
-					ray = this.k.cameraManager.GetCurrentCamera().GetComponent<Camera>().ScreenPointToRay(Input.GetTouch(0).position);
+					ray = k.cameraManager.GetCurrentCamera().GetComponent<Camera>().ScreenPointToRay(Input.GetTouch(0).position);
 
 				int lastCard = 0;
 				foreach (Renderer card in cards) {

@@ -54,12 +54,12 @@ public class PaletteKifesto : MonoBehaviour {
 
 			Vector2 size = GetSize();
 
-			if ( horzAlign == horzAlign.Left ) {
+			if ( horzAlign == HorzAlign.Left ) {
 				position.x = padding.x * kGlobals.skinSize;
-			} else if ( horzAlign == horzAlign.Center ) {
+			} else if ( horzAlign == HorzAlign.Center ) {
 				// Centered axes ignore padding.
 				position.x = Mathf.Round(Screen.width / 2 - size.x / 2);
-			} else if ( horzAlign == horzAlign.Right ) {
+			} else if ( horzAlign == HorzAlign.Right ) {
 				position.x = Screen.width - size.x - padding.x * kGlobals.skinSize;
 			}
 

@@ -148,7 +148,7 @@ public class PanTargetManager
     /// </summary>
     public virtual float GetMaxFoV(kCameraOrbit _cameraOrbit)
     {
-        if (_cameraOrbit.zoomMethod == ZoomMethod.Positional)
+        if (_cameraOrbit.zoomMethod == ZoomMethod.Position)
         {
             return _cameraOrbit.GetComponent<Camera>().fieldOfView;
         }
@@ -157,7 +157,7 @@ public class PanTargetManager
 
     public virtual float GetMinFoV(kCameraOrbit _cameraOrbit)
     {
-        if (_cameraOrbit.zoomMethod == ZoomMethod.Positional)
+        if (_cameraOrbit.zoomMethod == ZoomMethod.Position)
         {
             return _cameraOrbit.GetComponent<Camera>().fieldOfView;
         }
@@ -170,7 +170,7 @@ public class PanTargetManager
     /// </summary>
     public virtual float GetMaxDistance(kCameraOrbit _cameraOrbit)
     {
-        if (_cameraOrbit.zoomMethod == ZoomMethod.Positional)
+        if (_cameraOrbit.zoomMethod == ZoomMethod.Position)
         {
             return _cameraOrbit.zoomPositionMaximum;
         }
@@ -179,7 +179,7 @@ public class PanTargetManager
 
     public virtual float GetMinDistance(kCameraOrbit _cameraOrbit)
     {
-        if (_cameraOrbit.zoomMethod == ZoomMethod.Positional)
+        if (_cameraOrbit.zoomMethod == ZoomMethod.Position)
         {
             return _cameraOrbit.zoomPositionMinimum;
         }

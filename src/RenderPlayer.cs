@@ -82,6 +82,8 @@ public partial class RenderPlayer : MonoBehaviour
 
     public GameObject[] keepTheseObjects = new GameObject[] { };
     public static kDownloadManager downloadManager;
+    public static kSkinManager skinManager { get { return k.skinManager; } }
+    public static kControlButtons controlButtons { get { return k.controlButtons; } }
     private kDrawTool drawToolLoader = null;
     public AssetBundleContainer[] customBundleLoading = new AssetBundleContainer[0];
     private bool kioskMode = false;
@@ -412,7 +414,7 @@ public partial class RenderPlayer : MonoBehaviour
 
         if(!galvoDexFreeViewCanvas.initialized)
         {
-            StartCoroutine(galvoDexFreeViewCanvas.InitLangAndDoAction(GetPreferableLanguage(), _params));
+            StartCoroutine(galvoDexFreeViewCanvas.InitLangAndDoAction(GetPreferableLanguage(), _params, true));
         }
         else
         {
@@ -721,7 +723,7 @@ public partial class RenderPlayer : MonoBehaviour
             ExternalAudio[] externalAudios = FindObjectsOfType<ExternalAudio>();
             for (int i = 0; i < externalAudios.Length; i++)
             {
-                if (externalAudios[i] && externalAudios[i].type == ExternalAudio.ExternalAudioType.Narration)
+                if (externalAudios[i] && externalAudios[i].type == ExternalAudioType.Narration)
                 {
                     externalAudios[i].SetWaitBundleLoad(true);
                     externalAudios[i].SetWasBundleLoad(false);
@@ -735,7 +737,7 @@ public partial class RenderPlayer : MonoBehaviour
         ExternalAudio[] externalAudios = FindObjectsOfType<ExternalAudio>();
         for (int i = 0; i < externalAudios.Length; i++)
         {
-            if (externalAudios[i] && externalAudios[i].type == ExternalAudio.ExternalAudioType.Narration)
+            if (externalAudios[i] && externalAudios[i].type == ExternalAudioType.Narration)
             {
                 externalAudios[i].SetWaitBundleLoad(false);
                 externalAudios[i].Load(true);

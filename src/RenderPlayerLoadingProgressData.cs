@@ -161,7 +161,7 @@ public class RenderPlayerLoadingProgressData : MonoBehaviour {
     if (menuLogoData == null) {
       i = 0;
       for (; i < RenderPlayer.renderPlayer.internalDataService.internalFiles.texts.Length; i++) {
-        if (kUtils.StringsEqual(RenderPlayer.renderPlayer.internalDataService.internalFiles.texts[i].name, Path.GetFileNameWithoutExtension(RenderPlayer.renderPlayer.logoDataFileName))) {
+        if (kUtils.StringsEqual(RenderPlayer.renderPlayer.internalDataService.internalFiles.texts[i].name, Path.GetFileNameWithoutExtension(kConstants.FILENAME_MENU_LOGO_DATA))) {
           menuLogoData = JsonMapper.ToObject<JsonData>(RenderPlayer.renderPlayer.internalDataService.internalFiles.texts[i].text);
         }
       }

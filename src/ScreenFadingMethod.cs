@@ -4,5 +4,6 @@
 public enum ScreenFadingMethod
 {
     Animated,
-    Scriptable
+    Scriptable,
+    CameraView
 }

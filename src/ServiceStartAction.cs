@@ -4,5 +4,6 @@ public enum ServiceStartAction
     /// Start is 0, so an unset start action means Start, not Wait.
     /// </summary>
     Start,
+    InitializeImmediately = Start,
     Wait
 }

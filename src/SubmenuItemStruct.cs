@@ -78,14 +78,14 @@ public class SubmenuItemStruct{
 				
 				// type must be parsed before LoadIcons on line 78, because the asset names and the
 				// choice to load right icons both depend on it.
-				this.type = ItemTypeToEnum(jsonData["type"].JsonToString());
-				this.order = jsonData["order"].JsonToInt();
-				this.visible = jsonData["visible"].JsonToBoolean();
+				this.type = ItemTypeToEnum(kJson.JsonToString(jsonData["type"]));
+				this.order = kJson.JsonToInt(jsonData["order"]);
+				this.visible = kJson.JsonToBoolean(jsonData["visible"]);
 				
 				LoadIcons();
 				
-				if(jsonData.JsonContainsKey("minVersion")){
-					var version = jsonData["minVersion"].JsonToString();
+				if(kJson.JsonContainsKey(jsonData, "minVersion")){
+					var version = kJson.JsonToString(jsonData["minVersion"]);
 					// An item whose minVersion is newer than the running version is disabled, and
 					// SetVisible can then never make it visible.
 					if(kService.self.GetVersionInfo().CompareTo(version) < 0){
@@ -189,7 +189,7 @@ public class SubmenuItemStruct{
 		this.label.SetRawText(this.tempText);
 		
 		// Check if this is a right to left language
-		if(kService.data.IsRightToLeft() && !_text.StringEmpty()){
+		if(kService.data.IsRightToLeft() && !kUtils.StringEmpty(_text)){
 			
 			try{
 				var skin = kService.skinManager.GetCurrentGUISkin();
@@ -218,7 +218,7 @@ public class SubmenuItemStruct{
 		this.tempText = _altText;
 		this.altLabel.SetRawText(this.tempText);
 		
-		if(kService.data.IsRightToLeft() && !_altText.StringEmpty()){
+		if(kService.data.IsRightToLeft() && !kUtils.StringEmpty(_altText)){
 			_altText = kConverter.TextToRTL(_altText);
 		}
 		

@@ -12,6 +12,15 @@ public static class TabletMain
 
     private static float physicalSize;
 
+    /// <summary>
+    /// Set when a developer forces tablet mode; the device then counts as a tablet whatever its size.
+    /// </summary>
+    public static bool Test;
+    /// <summary>
+    /// The views' tablet mode setting, copied here when the views wake.
+    /// </summary>
+    public static bool TabletModeEnabled;
+
     static TabletMain()
     {
         CheckScreenPhysicalSize();
@@ -20,7 +29,7 @@ public static class TabletMain
     public static bool IsDeviceTablet()
     {
         // A diagonal of 7 inches or more counts as a tablet.
-        return GetScreenPhysicalSize() >= 7;
+        return Test || GetScreenPhysicalSize() >= 7;
     }
 
     public static float GetScreenPhysicalSize()
@@ -64,6 +73,26 @@ public static class TabletMain
         // For example, a 9.6-inch screen gives 4.801842 / 9.6 ≈ 0.5.
         return (REFERENCE_PHYSICAL_SIZE / physicalSize);
     }
+    /// <summary>
+    /// On tablets, the texts under each rect that TabletScaleFix scaled are fitted again after a
+    /// language change, since the new texts may not fit the smaller rect.
+    /// </summary>
+    public static void RescaleTextsOnLanguageChange()
+    {
+        if (!IsDeviceTablet())
+            return;
+
+        foreach (TabletScaleFix fix in GameObject.FindObjectsOfType<TabletScaleFix>())
+        {
+            if (fix.scale)
+            {
+                ProccesTextParameterObject obj = new ProccesTextParameterObject();
+                obj.obj = fix.gameObject;
+                obj.divider = GetDividerByScreenSize();
+                app.texts.ProcessTextsAfterScaling(obj);
+            }
+        }
+    }
 }
 /// <summary>
 /// On tablets only, rescales this RectTransform once at Start by GetDividerByScreenSize.
@@ -87,7 +116,7 @@ public class TabletScaleFix : MonoBehaviour
                 Vector3 originalPositon = rTransform.localPosition;
                 // localPosition is saved and restored around the anchor change so the element
                 // keeps its place.
-                rTransform.ApplyAnchorPreset(TextAnchor.MiddleCenter, false, false);
+                Prototype.Scripts.HelixUI.Utility.RectTransforms.Static.RectTransformAnchorPresets.ApplyAnchorPreset(rTransform, TextAnchor.MiddleCenter, false, false);
 
                 rTransform.sizeDelta = new Vector2(rTransform.sizeDelta.x * divider, rTransform.sizeDelta.x * divider);
 

@@ -6,5 +6,6 @@ public enum TemplateEventAnimationsSetTimeMode
     ClampToStart, 
     ClampToEnd, 
     ToClosestTimePosition,
-    ToNextTimePosition
+    ToNextTimePosition,
+    SetTo
 }

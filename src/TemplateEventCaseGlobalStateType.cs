@@ -7,5 +7,6 @@ public enum TemplateEventCaseGlobalStateType
     TemplateManager,
     ProjectId,
     ButtonState,
-    Language
+    Language,
+    Value
 }

@@ -1,5 +1,6 @@
 public enum TemplateEventManagerAutoStartType
 {
     Single, 
-    Progress
+    Progress,
+    GazeTime
 }

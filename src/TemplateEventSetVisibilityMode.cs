@@ -3,5 +3,6 @@ public enum TemplateEventSetVisibilityMode
     Visible,
     Hidden,
     Set,
-    Reset
+    Reset,
+    Show = Visible
 }

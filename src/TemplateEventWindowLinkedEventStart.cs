@@ -1,5 +1,6 @@
 public enum TemplateEventWindowLinkedEventStart
 {
     OnAny,
-    OnUserAction
+    OnUserAction,
+    OnActive
 }

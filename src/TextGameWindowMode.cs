@@ -1,5 +1,6 @@
 public enum TextGameWindowMode
 {
     Compact, 
-    Full
+    Full,
+    None
 }

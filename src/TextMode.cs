@@ -3,5 +3,7 @@ public enum TextMode
     Common,
     ExtraVisible,
     ExtraHidden,
-    Game
+    Game,
+    Default = Common,
+    Visible = Common
 }

@@ -1,5 +1,7 @@
 public enum ToastType
 {
     rounded, 
-    elipsis
+    elipsis,
+    normal,
+    elnono
 }

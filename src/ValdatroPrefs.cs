@@ -298,7 +298,7 @@ public class ValdatroPrefs : MonoBehaviour {
 	/// copies over the guest's settings.
 	/// </summary>
 	public virtual void DialogCallbackTransferData(ButtonValue value) {
-		if( value == ButtonValue.Confirm ) {
+		if( value == ButtonValue.positive ) {
 			UserData pd = GetData();
 			UserData gd = GetData("guest");
 			

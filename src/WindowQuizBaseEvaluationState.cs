@@ -2,5 +2,6 @@ public enum WindowQuizBaseEvaluationState
 {
     None,
     Evaluate,
-    Quiz
+    Quiz,
+    Unknown = None
 }

@@ -594,7 +594,7 @@ public class GUIHierarchyPage : GUIHierarchyWindow, IBeginDragHandler, IDragHand
     public virtual void CloseButtonClick()
     {
         Hide();
-        app.control.SetPage(pageId.ToLower(), false);
+        k.control.SetPage(pageId.ToLower(), false);
     }
 
     /// <summary>

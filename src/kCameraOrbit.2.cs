@@ -851,7 +851,7 @@ public class kCameraOrbit : kCameraControl
 			if (rotating && kGlobals.rotatingVisible && kGlobals.sceneStarted)
 			{
 				AddDesiredDeltaX(appliedRotationSpeed * Time.deltaTime * (rotationDirection == RotationDirection.AntiClockwise ? 1 : -1));
-				if (rotationDirectionVertical != RotationDirectionVertical.Idle)
+				if (rotationDirectionVertical != RotationDirectionVertical.None)
 				{
 					
 					AddDesiredDeltaY(appliedRotationYSpeed * Time.deltaTime * (rotationDirectionVertical == RotationDirectionVertical.Up ? 1 : -1));
@@ -1224,7 +1224,7 @@ public class kCameraOrbit : kCameraControl
     {
 		// If first than desired value is nearest to max...
 		// if last than desired value is nearest to min...
-		if (rotationDirectionVertical == RotationDirectionVertical.Idle)
+		if (rotationDirectionVertical == RotationDirectionVertical.None)
 		{
 			// Vertical auto-rotation first heads toward whichever normalized limit is nearer the
 			// current Y percentage. Example: 0.7 with limits 0.2 and 0.8 goes Up.

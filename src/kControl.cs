@@ -3002,7 +3002,7 @@ public class kControl : kAsset
 							}
 
 						if(automated.changeTitle && !cbs.toggle)
-							k.toolBar.SetTitleText (k.toolBar.GetDefaultTitleText (), k.toolBar.GetDefaultTitleText (true));
+							k.toolBar.SetTitleText (k.toolBar.GetDefaultTitleText (false), k.toolBar.GetDefaultTitleText (true));
 
 						if(automated.changeInfo && !cbs.toggle)
 							{

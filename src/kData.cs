@@ -7,7 +7,7 @@ using LitJson;
 
 [AddComponentMenu("Teltatix Assets NG/Service/Data/Data")]
 [System.Serializable]
-public class kData : kAsset
+public class kData : k
 {
     public static ConfigStruct config = new ConfigStruct();
 
@@ -21,6 +21,7 @@ public class kData : kAsset
     public static string defaultLanguage = "";
     public static string sceneId = "";
     public static XMLNode dataXML;
+    public static bool StringsEqual(string s1, string s2) { return kUtils.StringsEqual(s1, s2); }
 
     public string languageId = "";
     public string secondaryLanguageId = "";

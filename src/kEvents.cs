@@ -128,7 +128,7 @@ public class kEvents : kAsset
 	}
 
 	// MBP Extend: Add an object to notify its OnSendMsg etc. functions
-	public virtual void AddToReceivers(GameObject receiver, MessageSendingMethod sendingMethod, bool receiveAfterSceneStarted)
+	public virtual void AddToReceivers(GameObject receiver, MessageSendingMethod sendingMethod = MessageSendingMethod.Send, bool receiveAfterSceneStarted = false)
 	{
 		// Registering an object twice updates its existing entry and never adds a duplicate. The
 		// array therefore holds each GameObject at most once.

@@ -153,7 +153,7 @@ public class kInput : kAsset {
 	/// A null exclude list checks every area; otherwise each listed area is skipped. Even when
 	/// every check passes, the result is false until the scene has started.
 	/// </summary>
-	public virtual bool IsMouseFree(FreeExclude[] exclude) {
+	public virtual bool IsMouseFree(params FreeExclude[] exclude) {
 		if (exclude == null || Array.IndexOf<FreeExclude>(exclude, FreeExclude.Screen) < 0) {
 			if (!IsMouseOnScreen()) {
 				return false;
@@ -299,7 +299,7 @@ public class kInput : kAsset {
 
 	/*-----------------------------------------------------------*/
 	
-	public virtual bool IsTouchFree(FreeExclude[] exclude) {
+	public virtual bool IsTouchFree(params FreeExclude[] exclude) {
 		if(Array.IndexOf<FreeExclude>(exclude, FreeExclude.GUI) < 0) {
 			if(IsTouchOverGUI()) {
 				return false;

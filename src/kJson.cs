@@ -15,7 +15,7 @@ public class kJson : kAsset
 	public static JsonData JsonGetData(JsonData jsonData, string key)
 	{
 		JsonData value = null;
-		if(!key.StringEmpty())
+		if(!kUtils.StringEmpty(key))
 		{
 			// Leading and trailing slashes are dropped, so "/a/b/" and "a/b" walk the same path;
 			// an empty segment inside, as in "a//b", stays and is looked up as an empty key.
@@ -54,7 +54,7 @@ public class kJson : kAsset
 */
 	public static JsonData JsonSetData(JsonData jsonData, string key, string newValue)
 	{
-		if(!key.StringEmpty())
+		if(!kUtils.StringEmpty(key))
 		{
 			string[] keyAdress = JsonSplitKeyString(key);
 			try
@@ -92,7 +92,7 @@ public class kJson : kAsset
 	public static bool JsonContainsKey(JsonData jsonData, string key)
 	{
 		var value = false;
-		if(!key.StringEmpty())
+		if(!kUtils.StringEmpty(key))
 		{
 			string[] keyAdress = JsonSplitKeyString(key);
 			try
@@ -131,7 +131,7 @@ public class kJson : kAsset
 		string value = "";
 		if(jsonData != null && jsonData.IsString)
 		{
-			value = jsonData.ToString().Trim().BBCodesToHTML().HTMLEntitiesToChar();
+			value = kConverter.HTMLEntitiesToChar(kConverter.BBCodesToHTML(jsonData.ToString().Trim()));
 		}
 		return value;
 	}
@@ -179,7 +179,7 @@ public class kJson : kAsset
 	public static string CleanJsonDataString(string dataString)
 	{
 		string value = dataString;
-		if(!value.StringEmpty())
+		if(!kUtils.StringEmpty(value))
 		{
 			if(value.IndexOf("{")>-1)
 			{
@@ -205,7 +205,7 @@ public class kJson : kAsset
 	static string[] JsonSplitKeyString(string key)
 	{
 		string[] value = new string[0];
-		if(!key.StringEmpty())
+		if(!kUtils.StringEmpty(key))
 		{
 			// A key of just "/" trims to an empty string, which splits into one empty segment.
 			if(key[0].ToString()=="/")

@@ -202,7 +202,7 @@ public class kService : kAsset {
 	/// <returns></returns>
 	public virtual bool HasRenderPlayer()
 	{
-		// True only if an object named by kConstants.NodeNames.MANAGER existed when Awake ran.
+		// True only if an object named by kConstants.RENDERPLAYER_UNIQUE_NAME existed when Awake ran.
 		return renderPlayerLauncher != null;
 	}
 
@@ -247,7 +247,7 @@ public class kService : kAsset {
 		kExternal.files.Clear();
 
 		downloadManagerComponent = FindObjectOfType<kDownloadManager>();
-		renderPlayerLauncher = GameObject.Find (kConstants.NodeNames.MANAGER);
+		renderPlayerLauncher = GameObject.Find (kConstants.RENDERPLAYER_UNIQUE_NAME);
 
 		// ----
 		// Set initial variables
@@ -1450,7 +1450,7 @@ public class kService : kAsset {
 		{
 			// Service state is serialized to JSON, encoded as UTF-8 and then Base64; nothing is
 			// sent unless the mode is InternalService and dbinit is non-null.
-			var _bytes = Encoding.UTF8.GetBytes(JsonMapper.ToJson(k.jsonDataConverter.ParseServiceStateIntoTelriLiaJson(kData.service, dbinit)));
+			var _bytes = Encoding.UTF8.GetBytes(JsonMapper.ToJson(k.jsonDataConverter.ParseServiceStateIntoTelriLiaJson(kData.service, dbinit, false)));
 			var _base64 = Convert.ToBase64String(_bytes);
 			Debug.Log("************************************************\n" + _base64 + "\n************************************************");
 

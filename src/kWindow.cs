@@ -502,6 +502,7 @@ public class kWindow : kCustomWindow {
 	
 	protected string title = ""; // The title.
 	protected string uo = ""; // The raw title.
+	protected string rawTitle { get { return uo; } set { uo = value; } } // The raw title, under its other name.
 	
 	protected GUIStyle headerStyle = null;
 	protected GUIStyle contentStyle = null;

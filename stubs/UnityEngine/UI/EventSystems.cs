@@ -184,4 +184,6 @@ namespace UnityEngine.EventSystems
             }
         }
     }
+    // The touch input module: a plain component here; the StandaloneInputModule beside it sends the pointer events.
+    public class TouchInputModule : UIBehaviour { }
 }
