@@ -26,7 +26,7 @@ namespace UnityEngine
             string text = message?.ToString() ?? "Null";
             stackTrace ??= type == LogType.Log ? "" : new StackTrace(2, true).ToString();
             if (type == LogType.Log) Console.Out.WriteLine(text);
-            else Console.Error.WriteLine((type == LogType.Warning ? "Warning: " : type == LogType.Exception ? "Exception: " : "Error: ") + text);
+            else Console.Error.WriteLine((type == LogType.Warning ? "Warning: " : type == LogType.Exception ? "Exception: " : "Error: ") + text + (type == LogType.Exception ? "\n" + stackTrace : ""));
             Application.RaiseLog(text, stackTrace, type);
         }
     }

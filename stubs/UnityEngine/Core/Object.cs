@@ -29,7 +29,7 @@ namespace UnityEngine
         public override bool Equals(object other) => other is Object o ? this == o : other == null && !IsAlive(this);
         public override string ToString() => IsAlive(this) ? name + " (" + GetType().FullName + ")" : "null";
 
-        static bool IsAlive(Object o) => (object)o != null && !o.destroyed;
+        internal static bool IsAlive(Object o) => (object)o != null && !o.destroyed;
         public static implicit operator bool(Object o) => IsAlive(o);
         public static bool operator ==(Object a, Object b)
         {

@@ -1,8 +1,9 @@
 // Stand-in for the game engine's Resources and TextAsset: Load reads the folder named by the
 // environment variable PLAYER_RESOURCES_PATH (default ./PlayerData/Resources). A path names a file
 // without its extension; a text or .bytes file loads as a TextAsset, a .png/.jpg file as a
-// Texture2D. Prefabs, materials, skins and fonts are engine assets that are not written, so for
-// them (and for any path with no file) Load answers null, as the engine does for a missing asset.
+// Texture2D, a .prefab placeholder as a prefab asset (see Prefab.cs). Materials, skins and fonts are
+// engine assets that are not written, so for them (and for any path with no file) Load answers null,
+// as the engine does for a missing asset.
 using System;
 using System.IO;
 using System.Linq;
@@ -13,6 +14,7 @@ namespace UnityEngine
     {
         byte[] data = new byte[0];
         public TextAsset() { }
+        public TextAsset(string text) { this.data = System.Text.Encoding.UTF8.GetBytes(text); }
         internal TextAsset(string name, byte[] data) { this.name = name; this.data = data; }
         public string text => System.Text.Encoding.UTF8.GetString(data).TrimStart('\uFEFF');
         public byte[] bytes => data;
@@ -41,6 +43,8 @@ namespace UnityEngine
             foreach (var file in Directory.GetFiles(dir).Where(f => Path.GetFileNameWithoutExtension(f) == name))
             {
                 var ext = Path.GetExtension(file).ToLowerInvariant();
+                if (ext == ".prefab" && systemTypeInstance.IsAssignableFrom(typeof(GameObject)))
+                    return Prefab.Load(file);
                 if (TextExtensions.Contains(ext) && systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
                     return new TextAsset(name, File.ReadAllBytes(file));
                 if (ImageExtensions.Contains(ext) && systemTypeInstance.IsAssignableFrom(typeof(Texture2D)))

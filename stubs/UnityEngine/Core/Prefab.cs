@@ -1,0 +1,64 @@
+// Stand-in for the game engine's prefab assets. The scenes' prefabs are not written; a prefab that a job
+// needs is a blank placeholder file "<path>.prefab" in the Resources folder, holding the object tree that
+// the code looks up in it, as JSON: {"name": "...", "components": [...], "children": [...]}. A component
+// is its type name, or {"type": "TypeName", "fields": {"field": "path"}} where each field is set, as the
+// prefab's inspector sets it, to the object at that path below the prefab's root ("" is the root), or
+// to that object's component of the field's type.
+// Resources.Load answers it as an asset: a GameObject that is not in the scene (no messages, not found
+// by the Find look-ups) until Instantiate clones it.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json;
+
+namespace UnityEngine
+{
+    internal static class Prefab
+    {
+        static readonly Dictionary<string, GameObject> Loaded = new Dictionary<string, GameObject>();
+
+        internal static GameObject Load(string file)
+        {
+            if (Loaded.TryGetValue(file, out var asset) && Object.IsAlive(asset)) return asset;
+            using var doc = JsonDocument.Parse(System.IO.File.ReadAllText(file));
+            var references = new List<(Component, string, string)>();
+            asset = Build(doc.RootElement, null, references);
+            foreach (var (component, field, path) in references)
+            {
+                var f = component.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                var target = path.Length == 0 ? asset.transform : asset.transform.Find(path);
+                f.SetValue(component, f.FieldType == typeof(GameObject) ? (object)target.gameObject : target.GetComponent(f.FieldType));
+            }
+            TakeOutOfScene(asset);
+            return Loaded[file] = asset;
+        }
+
+        static GameObject Build(JsonElement e, Transform parent, List<(Component, string, string)> references)
+        {
+            var go = new GameObject(e.TryGetProperty("name", out var n) ? n.GetString() : "GameObject", typeof(Transform), false);
+            if (parent != null) go.transform.SetParent(parent, false);
+            if (e.TryGetProperty("components", out var cs))
+                foreach (var c in cs.EnumerateArray())
+                {
+                    if (c.ValueKind == JsonValueKind.String) { go.AddComponentSilently(FindType(c.GetString())); continue; }
+                    var component = go.AddComponentSilently(FindType(c.GetProperty("type").GetString()));
+                    if (c.TryGetProperty("fields", out var fields))
+                        foreach (var f in fields.EnumerateObject()) references.Add((component, f.Name, f.Value.GetString()));
+                }
+            if (e.TryGetProperty("children", out var children))
+                foreach (var child in children.EnumerateArray()) Build(child, go.transform, references);
+            return go;
+        }
+
+        static void TakeOutOfScene(GameObject go)
+        {
+            EngineLoop.GameObjects.Remove(go);
+            foreach (var c in go.components) if (c is MonoBehaviour mb) EngineLoop.Behaviours.Remove(mb);
+            foreach (Transform child in go.transform) TakeOutOfScene(child.gameObject);
+        }
+
+        static Type FindType(string name) =>
+            AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name) ?? a.GetType("UnityEngine." + name)).FirstOrDefault(t => t != null)
+            ?? throw new ArgumentException("Prefab component type not found: " + name);
+    }
+}
