@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The start. In the engine the player starts from its first scene, whose RENDERPLAYER_MANAGER object
@@ -49,7 +50,9 @@ public static class Program
         Environment.SetEnvironmentVariable("PLAYER_STREAMING_ASSETS_PATH", Setting("PLAYER_STREAMING_ASSETS_PATH", Path.Combine(dataPath, "StreamingAssets")));
         Environment.SetEnvironmentVariable("PLAYER_PERSISTENT_DATA_PATH", Setting("PLAYER_PERSISTENT_DATA_PATH", Path.Combine(dataPath, "persistent")));
         RenderPlayer player = CreateFirstScene(Console.Out);
-        Run(player, incoming, SettingInt("PLAYER_SETTLE_FRAMES", 300));
+        // Loading the first scene again (kScenes reloads the active one) builds it anew.
+        SceneManager.sceneLoaded += (scene, mode) => player = CreateFirstScene(Console.Out);
+        Run(() => player, incoming, SettingInt("PLAYER_SETTLE_FRAMES", 300));
         return 0;
     }
 
@@ -93,7 +96,7 @@ public static class Program
     /// Runs frames, handing each incoming message to the player as it arrives, until the player quits
     /// or the input has ended and settleFrames more frames have run; then the player is closed.
     /// </summary>
-    public static void Run(RenderPlayer player, BlockingCollection<string> incoming, int settleFrames)
+    public static void Run(Func<RenderPlayer> player, BlockingCollection<string> incoming, int settleFrames)
     {
         int framesSinceInput = 0;
         while (!EngineLoop.QuitRequested)
@@ -101,7 +104,7 @@ public static class Program
             string message;
             while (incoming.TryTake(out message))
             {
-                player.externalCommunication.OnReceiveJsonMsgFromTelriLia(message);
+                player().externalCommunication.OnReceiveJsonMsgFromTelriLia(message);
                 framesSinceInput = 0;
             }
             EngineLoop.RunFrame(FrameTime);

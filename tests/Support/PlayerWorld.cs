@@ -1,0 +1,84 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Base of the tests. The engine stand-in keeps one world per process, so tests run one at a time, and each
+/// starts and ends with no objects in the world and no quit requested. The player's folders are one fresh
+/// temporary copy of the host's PlayerData for the whole run.
+/// </summary>
+public abstract class PlayerWorld : IDisposable
+{
+    protected static readonly string DataPath;
+
+    static PlayerWorld()
+    {
+        DataPath = CreateDataPath();
+    }
+
+    protected PlayerWorld()
+    {
+        Clear();
+    }
+
+    public virtual void Dispose()
+    {
+        Clear();
+    }
+
+    static string CreateDataPath()
+    {
+        string path = Path.Combine(Path.GetTempPath(), "player-tests-" + Guid.NewGuid().ToString("N"));
+        string source = Path.Combine(AppContext.BaseDirectory, "PlayerData");
+        foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+        {
+            string target = Path.Combine(path, Path.GetRelativePath(source, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(target));
+            File.Copy(file, target);
+        }
+        Environment.SetEnvironmentVariable("PLAYER_DATA_PATH", path);
+        Environment.SetEnvironmentVariable("PLAYER_RESOURCES_PATH", Path.Combine(path, "Resources"));
+        Environment.SetEnvironmentVariable("PLAYER_STREAMING_ASSETS_PATH", Path.Combine(path, "StreamingAssets"));
+        Environment.SetEnvironmentVariable("PLAYER_PERSISTENT_DATA_PATH", Path.Combine(path, "persistent"));
+        AppDomain.CurrentDomain.ProcessExit += (sender, e) => { try { Directory.Delete(path, true); } catch (IOException) { } };
+        return path;
+    }
+
+    protected static void Clear()
+    {
+        foreach (GameObject go in Resources.FindObjectsOfTypeAll<GameObject>())
+        {
+            if (go && go.transform.parent == null)
+            {
+                UnityEngine.Object.DestroyImmediate(go);
+            }
+        }
+        typeof(EngineLoop).GetProperty("QuitRequested").GetSetMethod(true).Invoke(null, new object[] { false });
+    }
+
+    /// <summary>Runs n frames of 1/60 s.</summary>
+    protected static void Frames(int n)
+    {
+        for (int i = 0; i < n; i++)
+        {
+            EngineLoop.RunFrame(1f / 60f);
+        }
+    }
+
+    /// <summary>Runs frames (giving background downloads real time) until the condition holds; false if it never does.</summary>
+    protected static bool FramesUntil(Func<bool> condition, int maxFrames = 600)
+    {
+        for (int i = 0; i < maxFrames; i++)
+        {
+            if (condition())
+            {
+                return true;
+            }
+            EngineLoop.RunFrame(1f / 60f);
+            System.Threading.Thread.Sleep(1);
+        }
+        return condition();
+    }
+}
