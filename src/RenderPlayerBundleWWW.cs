@@ -188,9 +188,9 @@ public class RenderPlayerBundleWWW : MonoBehaviour {
 				// offline set.
 				if(loadFailed)
 					RenderPlayer.offlineBundleManager.RemoveFromOfflineSet(bundleID, false);
-			}else{
-				RenderPlayer.renderPlayer.SetBundleLoadFailedErrorIdFromWWWError(download.error);
 			}
+		}else{
+			RenderPlayer.renderPlayer.SetBundleLoadFailedErrorIdFromWWWError(download.error);
 		}
 	}
 	

@@ -9,6 +9,11 @@ public class RenderPlayerOfflineBundleStruct
     public RenderPlayerBundleVersionData bundleInfo;
     public bool mainBundle;
 
+    public RenderPlayerOfflineBundleStruct()
+    {
+
+    }
+
     public RenderPlayerOfflineBundleStruct(string mainCategory, string subCategory, string bundleID, RenderPlayerBundleVersionData bundleInfo, bool mainBundle)
     {
         this.mainCategory = mainCategory;

@@ -23,7 +23,9 @@ namespace UnityEngine
         public static int width { get; set; } = 1280;
         public static int height { get; set; } = 720;
         public static float dpi { get; set; } = 96f;
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
+        static ScreenOrientation current = ScreenOrientation.LandscapeLeft;
+        // Setting AutoRotation lets the device turn the screen: the orientation read stays the one the screen has.
+        public static ScreenOrientation orientation { get => current; set { if (value != ScreenOrientation.AutoRotation) current = value; } }
         public static bool autorotateToPortrait { get; set; } = true;
         public static bool autorotateToPortraitUpsideDown { get; set; } = true;
         public static bool autorotateToLandscapeLeft { get; set; } = true;

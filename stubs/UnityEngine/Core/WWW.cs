@@ -61,6 +61,8 @@ namespace UnityEngine
         static byte[] ReadFile(string url)
         {
             string path;
+            // "file:///" before an absolute path ("file:////tmp/x") names that path, as the engine reads it.
+            if (url.StartsWith("file:////")) url = "file:///" + url.Substring("file:////".Length);
             try { path = new Uri(url).LocalPath; } catch (UriFormatException) { path = url.Substring("file://".Length); }
             if (!File.Exists(path)) throw new FileNotFoundException("Couldn't open file " + path);
             return File.ReadAllBytes(path);
