@@ -923,8 +923,8 @@ public class kCameraFirstPerson : kCameraControl
 		// Parameter fix for OnGUI virtual joystick controller
 		if(k.service.UsingOnGUI())
 		{
-			externalMove.y = System.Convert.ToSingle(_params[0]);
-			externalTurn.x = System.Convert.ToSingle(_params[1]);
+			externalMove.y = ((Vector2) _params[0]).y;
+			externalTurn.x = ((Vector2) _params[1]).x;
 		}
 		else
 		{
