@@ -1,0 +1,152 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Quizzes and their evaluation: the quiz logic of a template asks the questions of its queue in the quiz
+/// window, counts the right and wrong answers and ends with the evaluation; the questions it takes from
+/// the data, the shuffled answers and the pictures the score earns.
+/// </summary>
+public class QuizTests : PlayerWorld
+{
+    public override void Dispose()
+    {
+        base.Dispose();
+        ServiceParts.Reset();
+    }
+
+    static string Questions(int count, string extra = "")
+    {
+        string xml = "<quiz>";
+        for (int i = 1; i <= count; i++) xml += "<q kerdes=\"" + i + " + 1?\" valasz1=\"" + (i + 1) + "\" valasz2=\"" + (i + 2) + "\" nolang_helyes=\"1\"/>";
+        return xml + extra + "</quiz>";
+    }
+
+    static ServiceParts Service(string data)
+    {
+        Program.CreateFirstScene(TextWriter.Null);
+        var parts = new ServiceParts();
+        parts.Add<kEvents>();
+        parts.Add<kData>();
+        parts.Add<kSkinManager>();
+        parts.Add<kControl>();
+        // The control buttons are only drawn here.
+        parts.Add<kControlButtons>().enabled = false;
+        parts.Add<kTemporary>().Create();
+        parts.Add<kTextToSpeech>();
+        parts.Add<kWindowManager>().Initialize();
+        kData.language = new LanguageStruct { id = "hu", dataXML = kXML.Parse(data), service = LitJson.JsonMapper.ToObject(
+            "{\"windows\":{\"evaluate\":{\"evaluation_4\":\"Jó\",\"evaluation_6\":\"Kiváló\",\"restartButton\":\"Újra\"}}}") };
+        return parts;
+    }
+
+    /// <summary>The quiz of a project's template: its window, its logic and the control that runs the queue.</summary>
+    static LogicControl Quiz(string queue, out WindowQuiz window)
+    {
+        var template = new GameObject("Main Template");
+        template.AddComponent<TemplateEventManager>();
+        var quiz = new GameObject("Quiz");
+        quiz.SetActive(false);
+        quiz.transform.SetParent(template.transform);
+        window = quiz.AddComponent<WindowQuiz>();
+        var logicObject = new GameObject("Quiz Logic");
+        logicObject.transform.SetParent(quiz.transform);
+        LogicQuiz logic = logicObject.AddComponent<LogicQuiz>();
+        logic.windowQuiz = window;
+        LogicControl control = quiz.AddComponent<LogicControl>();
+        control.logics = new Logic[] { logic };
+        control.gameQueue = queue;
+        control.scores = new Scores();
+        quiz.SetActive(true);
+        Frames(2);
+        window.SetDataReady();
+        return control;
+    }
+
+    [Fact]
+    public void QuizAsksTheQueuedQuestionsCountsTheAnswersAndEvaluatesAtTheEnd()
+    {
+        Service(Questions(5));
+        LogicControl control = Quiz("0,0,0", out WindowQuiz window);
+
+        control.DoStartQueue();
+        Frames(1);
+        Assert.True(window.enabled);
+        string first = window.GetQuestion();
+        Assert.EndsWith(" + 1?", first);
+        Assert.Equal(2, window.GetAnswersCount());
+        window.DoAnswerClick(window.GetCorrectAnswers()[0]);
+        Assert.Equal(1f, control.scores.scoreRight);
+
+        window.DoNextClick();
+        Frames(1);
+        Assert.NotEqual(first, window.GetQuestion());
+        window.DoAnswerClick(1 - window.GetCorrectAnswers()[0]);
+        Assert.Equal(1f, control.scores.scoreWrong);
+        window.DoNextClick();
+        Frames(1);
+        window.DoAnswerClick(window.GetCorrectAnswers()[0]);
+        Assert.NotEqual(QuizButtonState.Evaluate, window.GetButtonState());
+
+        window.DoNextClick();
+
+        Assert.Equal(QuizButtonState.Evaluate, window.GetButtonState());
+        Assert.Equal(2f, control.scores.scoreRight);
+        Assert.Equal(1f, control.scores.scoreWrong);
+        Assert.True(window.enabled);
+        // Two of three is 67 %, the verdict for 60-79 %.
+        Assert.Equal("Jó", window.GetEvaluationText(67));
+    }
+
+    [Theory]
+    [InlineData(5, "", 5, true)]
+    [InlineData(4, "<q kerdes=\"Egy?\" valasz1=\"a\" nolang_helyes=\"1\"/><q kerdes=\"\" valasz1=\"a\" valasz2=\"b\"/>", 4, false)]
+    [InlineData(4, "<q valasz1=\"a\" valasz2=\"\" valasz3=\"b\" nolang_helyes=\"1\"/>", 5, true)]
+    public void QuizTakesTheQuestionsWithTwoAnswersAndNeedsFive(int valid, string other, int taken, bool available)
+    {
+        Service(Questions(valid, other));
+        LogicControl control = Quiz("0", out WindowQuiz window);
+
+        control.DoStartQueue();
+
+        Assert.Equal(taken, kData.language.dataXML.children[0].children.Length);
+        Assert.Equal(available, k.control.IsQuizAvailable());
+    }
+
+    [Fact]
+    public void ShuffledAnswersKeepTheirRightOne()
+    {
+        Service(Questions(5));
+        Quiz("0", out WindowQuiz window);
+        for (int round = 0; round < 20; round++)
+        {
+            window.ClearAnswers();
+            window.ResetCorrectAnswer();
+            foreach (string answer in new[] { "a", "b", "c", "d" }) window.AddAnswer(answer);
+            window.SetCorrectAnswer(2);
+
+            window.ShuffleAnswers(25);
+
+            Assert.Equal("c", window.GetRawAnswers()[window.GetCorrectAnswers()[0]]);
+            Assert.Equal(new[] { "a", "b", "c", "d" }, window.GetRawAnswers().OrderBy(a => a).ToArray());
+        }
+    }
+
+    [Theory]
+    [InlineData(3, 0, true)]
+    [InlineData(4, 1, true)]
+    [InlineData(3, 1, false)]
+    [InlineData(0, 0, false)]
+    public void ScoreOfEightyPercentOrMoreShowsAPicture(int right, int wrong, bool picture)
+    {
+        Service(Questions(5));
+        Quiz("0", out WindowQuiz window);
+        window.imagesExcellent = new[] { new Texture2D(2, 2) };
+        window.imagesRight = new[] { new Texture2D(2, 2) };
+
+        window.SetScores(right, wrong, 0, right + wrong);
+
+        Assert.Equal(picture, window.GetTexturesVisible());
+    }
+}

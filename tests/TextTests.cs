@@ -1,0 +1,150 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Texts and languages: the service's languages load from the project's language files, switching the
+/// language tells the service, which turns the texts of the new language right to left where it is
+/// written so; a language picked in the popup menu's language list; the right-to-left conversion itself;
+/// and the choice of the start language.
+/// </summary>
+public class TextTests : PlayerWorld
+{
+    public override void Dispose()
+    {
+        base.Dispose();
+        ServiceParts.Reset();
+    }
+
+    const string Service = "{\"popupMenu\":{\"Languages\":{\"type\":\"common\",\"order\":0,\"visible\":true}},\"supportedLanguages\":{"
+        + "\"hu\":{\"caption\":\"Magyar\",\"captionHu\":\"Magyar\",\"latin\":true,\"arNum\":false,\"order\":0,\"textDir\":\"ltr\"},"
+        + "\"ar\":{\"caption\":\"Arab\",\"captionHu\":\"Arab\",\"latin\":false,\"arNum\":true,\"order\":1,\"textDir\":\"rtl\"}}}";
+
+    static InternalFileLanguageStruct Language(string id, string quitTitle, string text) => new InternalFileLanguageStruct
+    {
+        id = id,
+        service = new TextAsset("{\"windows\":{\"quitWindow\":{\"titleMessage\":\"" + quitTitle + "\"}}}"),
+        dbinit = new TextAsset("{}"),
+        dataXML = new TextAsset("<texts><text text=\"" + text + "\"/></texts>"),
+    };
+
+    /// <summary>The service parts that load and switch languages, with the languages' own files built in.</summary>
+    static ServiceParts Languages(params InternalFileLanguageStruct[] files)
+    {
+        Program.CreateFirstScene(TextWriter.Null);
+        var parts = new ServiceParts();
+        parts.Add<kEvents>();
+        kDataSource dataSource = parts.Add<kDataSource>();
+        dataSource.accessMode = DataAccessMode.Internal;
+        dataSource.internalFiles.languages = files;
+        parts.Add<kData>();
+        parts.Add<GUITextDataManager>();
+        parts.Add<kSkinManager>();
+        parts.Add<kAudioListener>();
+        parts.Add<kPopupMenu>();
+        parts.Add<kSubmenu>();
+        parts.Add<kSettingsPage>();
+        parts.Add<kPageManager>();
+        parts.Add<kControl>();
+        // The bars and the screen only measure the drawn interface here.
+        parts.Add<kScreen>().enabled = false;
+        parts.Add<kToolBar>().enabled = false;
+        parts.Add<kControlBar>().enabled = false;
+        parts.Add<LanguageData>();
+        return parts;
+    }
+
+    /// <summary>As the service's start does: the service and dbinit data, then the languages, then the default one.</summary>
+    void StartWithDefaultLanguage()
+    {
+        k.data.ParseService(Service);
+        k.data.SetupSupportedLanguages();
+        k.data.ParseDbinit("{\"settings\":{\"languages\":[\"hu\",\"ar\"],\"language\":\"hu\"}}");
+        k.data.SetupDefaultLanguage();
+        k.languageData.Initialize();
+        Assert.True(FramesUntil(() => k.languageData.IsInitialized(), 10));
+        k.popupMenu.Initialize();
+        Assert.True(FramesUntil(() => k.popupMenu.IsInitialized(), 10));
+        k.data.SetLanguage(kData.defaultLanguage);
+        kGlobals.sceneStarted = true;
+    }
+
+    [Fact]
+    public void SwitchingToArabicLoadsItAndTurnsTheTextsRightToLeft()
+    {
+        ServiceParts parts = Languages(Language("HU", "Kilépés", "Szív 12"), Language("AR", "خروج", "قلب 12"));
+        parts.Add<kWindowManager>().Initialize();
+        kWindowDialogManager dialogs = parts.Add<kWindowDialogManager>();
+        dialogs.Initialize();
+        parts.Add<kTemporary>().Create();
+        parts.Add<kTextHint>();
+        parts.Add<kInfoPage>();
+        parts.Add<kTextManager>();
+        StartWithDefaultLanguage();
+        dialogs.ShowQuitWindowDialog();
+        kWindow quit = dialogs.GetWindowDialog("quitWindow");
+        Assert.Equal("Kilépés", quit.GetTitle());
+        Assert.Equal("12 بلق", kConverter.TextToRTL("قلب 12"));
+
+        k.data.SetLanguage("ar");
+        Assert.True(FramesUntil(() => kData.language.id == "ar", 10));
+
+        Assert.True(k.data.IsRightToLeft());
+        Assert.Equal("ar", kGlobals.languageId);
+        Assert.Equal("جورخ", quit.GetTitle());
+        TextData text = k.textManager.GetTextData(kData.language.dataXML, 0, 0);
+        Assert.Equal("قلب 12", text.text);
+        // Arabic writes its own digits, and a text converted before the switch is converted again.
+        Assert.Equal("١٢ بلق", kConverter.TextToRTL(text.text));
+    }
+
+    [Theory]
+    [InlineData(SubmenuItemRegion.Label, "ar", "ar")]
+    [InlineData(SubmenuItemRegion.IconRight, "hu", "ar")]
+    public void LanguagePickedInThePopupMenuIsLoadedSetAndRemembered(SubmenuItemRegion region, string primary, string secondary)
+    {
+        Languages(Language("HU", "Kilépés", "Szív"), Language("AR", "خروج", "قلب"));
+        StartWithDefaultLanguage();
+        PopupMenuItemStruct menu = k.popupMenu.GetItem("Languages");
+        SubmenuItemStruct arabic = k.submenu.GetItem(menu.id, "Languages_ar");
+        PlayerPrefs.DeleteKey("user_selected_lang");
+
+        k.events.DoSubmenuItemClick(menu, arabic, region);
+        Assert.True(FramesUntil(() => kData.language.id == primary && kData.secondaryLanguage.id == secondary, 10));
+
+        Assert.Equal(region == SubmenuItemRegion.Label, arabic.state);
+        Assert.Equal(region == SubmenuItemRegion.Label, !k.submenu.GetItem(menu.id, "Languages_hu").state);
+        Assert.Equal(region == SubmenuItemRegion.Label ? "ar" : "", PlayerPrefs.GetString("user_selected_lang"));
+    }
+
+    [Theory]
+    [InlineData("אב (cd)", false, "(cd) בא")]
+    [InlineData("שלום 123 עולם", false, "םלוע 123 םולש")]
+    [InlineData("א hello world ב", false, "ב hello world א")]
+    [InlineData("<b>אב</b> cd", true, "cd <b>בא</b>")]
+    [InlineData("אב\nגד", false, "בא\nדג")]
+    public void RightToLeftTextIsReversedAroundItsLeftToRightRuns(string text, bool richText, string shown)
+    {
+        kData.language = new LanguageStruct { id = "he" };
+        Assert.Equal(shown, kConverter.TextToRTL(text, false, true, richText));
+    }
+
+    [Theory]
+    [InlineData("\"languages\":[\"hu\",\"de\",\"fr\"],\"language\":\"it\"", "{\"fallbackLanguages\":{\"it\":[\"es\",\"fr\",\"de\"]}}", "fr")]
+    [InlineData("\"languages\":[\"de\",\"en\",\"hu\"],\"language\":\"it\"", "{}", "en")]
+    [InlineData("\"languages\":[\"de\",\"hu\"],\"language\":\"it\"", "{}", "hu")]
+    [InlineData("\"languages\":[\"de\",\"fr\"],\"language\":\"it\"", "{}", "de")]
+    [InlineData("\"languages\":[\"de\",\"fr\"],\"language\":\"de\",\"allowedLanguages\":[\"fr\"]", "{}", "fr")]
+    [InlineData("\"languages\":[\"de\",\"fr\"],\"language\":\"FR\"", "{\"settings\":{\"allowedLanguages\":\"all\"}}", "fr")]
+    public void StartLanguageIsTheSetOneIfAllowedElseTheFirstFallbackThatIs(string settings, string service, string expected)
+    {
+        Program.CreateFirstScene(TextWriter.Null);
+        kData data = new ServiceParts().Add<kData>();
+        data.ParseService(service);
+        data.ParseDbinit("{\"settings\":{" + settings + "}}");
+
+        data.SetupDefaultLanguage();
+
+        Assert.Equal(expected, kData.defaultLanguage);
+    }
+}
