@@ -1446,8 +1446,9 @@ public class DataFilterPopupMenu : kGUIBase
 		{
 			// The state is flipped first, then the new state is passed on, so the filter manager
 			// and the checkbox icon always agree.
-			this.SetItemState(item.id, !item.GetState());
-			this.filterManager.ApplyDataFilter(item.id, item.GetState());
+			bool state = !item.GetState();
+			this.SetItemState(item.id, state);
+			this.filterManager.ApplyDataFilter(item.id, state);
 		}
 	}
 

@@ -40,14 +40,28 @@ namespace UnityEngine
             if (e.TryGetProperty("components", out var cs))
                 foreach (var c in cs.EnumerateArray())
                 {
-                    if (c.ValueKind == JsonValueKind.String) { go.AddComponentSilently(FindType(c.GetString())); continue; }
+                    if (c.ValueKind == JsonValueKind.String) { Deserialized(go.AddComponentSilently(FindType(c.GetString()))); continue; }
                     var component = go.AddComponentSilently(FindType(c.GetProperty("type").GetString()));
+                    Deserialized(component);
                     if (c.TryGetProperty("fields", out var fields))
                         foreach (var f in fields.EnumerateObject()) references.Add((component, f.Name, f.Value.GetString()));
                 }
             if (e.TryGetProperty("children", out var children))
                 foreach (var child in children.EnumerateArray()) Build(child, go.transform, references);
             return go;
+        }
+
+        // As the engine's serializer leaves them: a serialized field (public or [SerializeField]) of a
+        // [Serializable] class type of the scripts holds an instance, never null.
+        static void Deserialized(Component component)
+        {
+            foreach (var f in component.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+            {
+                Type t = f.FieldType;
+                if ((f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsNotSerialized && !f.IsInitOnly && t.IsClass && t != typeof(string)
+                    && !t.IsArray && !typeof(Object).IsAssignableFrom(t) && t.IsSerializable && !(t.Namespace ?? "").StartsWith("System") && t.GetConstructor(Type.EmptyTypes) != null && f.GetValue(component) == null)
+                    f.SetValue(component, Activator.CreateInstance(t));
+            }
         }
 
         static void TakeOutOfScene(GameObject go)

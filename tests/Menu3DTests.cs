@@ -1,0 +1,348 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The 3D menu, as the scene of its project ("3dmenu") holds it: the catalogue (a data manager with main and
+/// sub categories, synthetic categories and projects), the walls that lay a category's projects out, the
+/// search with its stored word lists, and the data filter of the filter popup menu.
+/// </summary>
+public class Menu3DTests : PlayerWorld
+{
+    GameObject catalogue;
+    RenderPlayerMenuDataManager dataManager;
+
+    public Menu3DTests()
+    {
+        catalogue = new GameObject("RenderPlayerMenuDataManager");
+        catalogue.SetActive(false);
+        dataManager = catalogue.AddComponent<RenderPlayerMenuDataManager>();
+        dataManager.source.languageIdReplacements = new RenderPlayerMenuLanguageIdReplacement[0];
+        dataManager.source.languages = new string[0];
+    }
+
+    RenderPlayerMenuProjectData Project(string id, float priority = 0f, string[] icons = null, string[] languages = null)
+    {
+        var go = new GameObject(id);
+        go.transform.SetParent(catalogue.transform);
+        var project = go.AddComponent<RenderPlayerMenuProjectData>();
+        project.id = id;
+        project.priority = priority;
+        project.available = true;
+        project.icons = icons ?? new string[0];
+        project.languages = languages ?? new string[0];
+        dataManager.projects = dataManager.projects.Append(project).ToArray();
+        return project;
+    }
+
+    RenderPlayerMenuSyntheticCategoryData Category(string id, params RenderPlayerMenuProjectData[] projects)
+    {
+        var go = new GameObject(id);
+        go.transform.SetParent(catalogue.transform);
+        var category = go.AddComponent<RenderPlayerMenuSyntheticCategoryData>();
+        category.SetType(id);
+        category.projects = projects;
+        foreach (var project in projects) project.mainSyntheticCategory ??= category;
+        dataManager.syntheticCategories = dataManager.syntheticCategories.Append(category).ToArray();
+        return category;
+    }
+
+    /// <summary>The search of the catalogue with the stored word list of one language (word: project ids).</summary>
+    RenderPlayerMenuSearch Search(string languageId, params (string word, string[] ids)[] titleWords)
+    {
+        var go = new GameObject("search");
+        go.transform.SetParent(catalogue.transform);
+        var search = go.AddComponent<RenderPlayerMenuSearch>();
+        AddWords(search, languageId, titleWords, new (string, string[])[0]);
+        dataManager.search = search;
+        return search;
+    }
+
+    static void AddWords(RenderPlayerMenuSearch search, string languageId, (string word, string[] ids)[] titleWords, (string word, string[] ids)[] keywords)
+    {
+        var go = new GameObject("searchData_" + languageId);
+        go.transform.SetParent(search.transform);
+        var data = go.AddComponent<RenderPlayerMenuSearchData>();
+        data.languageId = languageId;
+        data.searchDataTitleContainer.serializedData = Words(titleWords);
+        data.searchDataKeywordContainer.serializedData = Words(keywords);
+        search.languageData = search.languageData.Append(data).ToArray();
+    }
+
+    static SerializableRenderPlayerMenuSearchData Words((string word, string[] ids)[] words)
+    {
+        var list = (SerializableRenderPlayerMenuSearchData)ScriptableObject.CreateInstance(typeof(SerializableRenderPlayerMenuSearchData));
+        list.searchData = words.Select(w => new SerializableRenderPlayerMenuSearchDataStruct(w.word, w.ids)).ToArray();
+        return list;
+    }
+
+    /// <summary>A wall of the menu with rows, and the menu manager with the dummy tile for empty cells.</summary>
+    Menu3DWall Wall(int rowCount, int columnCount, params RenderPlayerMenuSyntheticCategoryData[] categories)
+    {
+        var cameraManagerHolder = new GameObject("Camera");
+        cameraManagerHolder.SetActive(false);
+        k.cameraManager = cameraManagerHolder.AddComponent<kCameraManager>();
+
+        var menu = new GameObject("Menu3DManager");
+        menu.SetActive(false);
+        var manager = menu.AddComponent<Menu3DManager>();
+        manager.data.settings.projectDummy = new GameObject("dummy").AddComponent<RenderPlayerMenuData>();
+
+        var wallObject = new GameObject("wall");
+        wallObject.transform.SetParent(menu.transform);
+        var wall = wallObject.AddComponent<Menu3DWall>();
+        wall.updateCurveSize = false;
+        wall.manager = manager;
+        wall.sceneData.fullColumnCount = columnCount;
+        wall.sceneData.syntheticCategories = categories;
+        wall.rows = Enumerable.Range(0, rowCount).Select(i =>
+        {
+            var row = new GameObject("row" + i);
+            row.transform.SetParent(wallObject.transform);
+            return row.AddComponent<Menu3DRow>();
+        }).ToArray();
+        catalogue.SetActive(true);
+        menu.SetActive(true);
+        Frames(1);
+        return wall;
+    }
+
+    string[] Layout(Menu3DWall wall)
+    {
+        wall.sceneData.create = true;
+        Frames(1);
+        RenderPlayerMenuData dummy = wall.manager.data.settings.projectDummy;
+        return wall.sceneData.dataRow.Select(cell => cell == dummy ? "-" : cell is RenderPlayerMenuProjectData p ? p.id : cell is RenderPlayerMenuSyntheticCategoryData c ? "[" + c.id + "]" : "?").ToArray();
+    }
+
+    // ---- categories ----
+
+    [Fact]
+    public void CategoryWallLaysOutItsProjectsHighestPriorityInTheMiddleRows()
+    {
+        var okor = Category("okor", Project("low1"), Project("top1", 5), Project("top2", 5), Project("low2"), Project("mid", 3));
+        Menu3DWall wall = Wall(3, 2, okor);
+
+        // Column by column: rows 1 and 2 take the highest priorities, row 0 the lowest; the rest is the dummy tile.
+        Assert.Equal(new[] { "low1", "top1", "top2", "low2", "mid", "-" }, Layout(wall));
+    }
+
+    [Fact]
+    public void ExcludedSceneAndWallExceptionAreLeftOffTheWall()
+    {
+        RenderPlayerMenuProjectData excepted;
+        var okor = Category("okor", Project("a", 5), Project("b", 5), Project("hidden", 5), excepted = Project("c"));
+        Menu3DWall wall = Wall(2, 2, okor);
+        wall.manager.data.settings.excludedScenes = new[] { "hidden" };
+        wall.gameObject.AddComponent<Menu3DWallProjectExceptionSettings>().exceptions = new[] { excepted };
+
+        string[] layout = Layout(wall);
+
+        Assert.Equal(new[] { "a", "b" }, layout.Where(id => id != "-").OrderBy(id => id));
+    }
+
+    [Fact]
+    public void MainWallGivesEachCategoryATileAndShowsASharedProjectUnderItsMainCategoryOnly()
+    {
+        RenderPlayerMenuProjectData shared = Project("shared", 5);
+        var okor = Category("okor", shared, Project("o1"));
+        var ujkor = Category("ujkor", Project("u1"), shared);
+        Menu3DWall wall = Wall(3, 2, okor, ujkor);
+        wall.sceneData.minimumSceneCount = 0;
+
+        Assert.Equal(new[] { "o1", "[Okor]", "shared", "u1", "[Ujkor]", "-" }, Layout(wall));
+    }
+
+    [Theory]
+    [InlineData("tortenelem_okor")]
+    [InlineData("muveszetek_okor")]
+    [InlineData("OKOR")]
+    public void HistoryAndArtsPeriodsShareOneCategory(string sourceId)
+    {
+        var okor = Category("okor");
+        catalogue.SetActive(true);
+
+        Assert.Same(okor, dataManager.GetSyntheticCategory(sourceId));
+    }
+
+    [Theory]
+    [InlineData("MOZ", "tool", new[] { "p1" }, true, false)]
+    [InlineData("MOZ", "", new[] { "tool" }, true, true)]
+    [InlineData("", "", new[] { "other" }, false, true)]
+    public void ListOfTheAccessServiceShowsOnlyTheListedEntries(string mainId, string subId, string[] list, bool mainVisible, bool p2Available)
+    {
+        var main = new GameObject("MOZ").AddComponent<RenderPlayerMenuMainCategoryData>();
+        main.id = "MOZ";
+        main.visible = true;
+        var sub = new GameObject("tool").AddComponent<RenderPlayerMenuSubCategoryData>();
+        sub.id = "tool";
+        sub.mainCategory = main;
+        sub.projects = new[] { Project("p1"), Project("p2") };
+        main.subCategories = new[] { sub };
+        dataManager.mainCategories = new[] { main };
+        var access = catalogue.AddComponent<RenderPlayerMenuAccessManager>();
+        catalogue.SetActive(true);
+
+        access.UseList(mainId, subId, string.Join("\r\n", list));
+
+        Assert.Equal(mainVisible, main.visible);
+        Assert.Equal(mainId == "MOZ" && subId == "", sub.visible);
+        Assert.True(sub.projects[0].IsVisible());
+        Assert.Equal(p2Available, sub.projects[1].IsVisible());
+    }
+
+    // ---- search ----
+
+    [Fact]
+    public void TypingAKeywordListsTheMatchingProjectsHighestPriorityFirst()
+    {
+        Project("lake", 1);
+        Project("river", 4);
+        Project("castle", 5);
+        RenderPlayerMenuSearch search = Search("hu", ("viz", new[] { "lake", "river" }), ("var", new[] { "castle" }));
+        catalogue.SetActive(true);
+        Frames(1);
+
+        search.keyword = "Viz";
+        Frames(1);
+
+        Assert.Equal(new[] { "river", "lake" }, search.searchResults.Select(p => p.id));
+    }
+
+    [Theory]
+    [InlineData("v", new[] { "castle", "river", "lake" })]
+    [InlineData("vizek", new string[0])]
+    [InlineData("var viz", new[] { "castle", "river", "lake" })]
+    [InlineData("", new string[0])]
+    public void KeywordMatchesTheStartOfStoredWordsAndEachWordAddsItsProjects(string keyword, string[] expected)
+    {
+        Project("lake", 1);
+        Project("river", 4);
+        Project("castle", 5);
+        RenderPlayerMenuSearch search = Search("hu", ("viz", new[] { "lake", "river" }), ("var", new[] { "castle" }));
+        catalogue.SetActive(true);
+        search.keyword = "x";
+        Frames(1);
+
+        search.keyword = keyword;
+        Frames(1);
+
+        Assert.Equal(expected, search.searchResults.Select(p => p.id));
+    }
+
+    [Fact]
+    public void TitleHitsComeBeforeKeywordHitsAndExcludedProjectsAreLeftOut()
+    {
+        Project("titled", 0);
+        Project("tagged", 5);
+        Project("menu", 5);
+        var go = new GameObject("search");
+        go.transform.SetParent(catalogue.transform);
+        var search = go.AddComponent<RenderPlayerMenuSearch>();
+        search.excludedProjectIds = new[] { "menu" };
+        AddWords(search, "hu", new[] { ("hajo", new[] { "titled", "menu" }) }, new[] { ("hajo", new[] { "tagged", "titled" }) });
+        dataManager.search = search;
+        catalogue.SetActive(true);
+        Frames(1);
+
+        search.Search("hajo");
+
+        Assert.Equal(new[] { "titled", "tagged" }, search.searchResults.Select(p => p.id));
+    }
+
+    [Fact]
+    public void SearchUsesTheWordListOfTheLanguageSwitchedTo()
+    {
+        Project("ship");
+        Project("hajo");
+        RenderPlayerMenuSearch search = Search("hu", ("hajo", new[] { "hajo" }));
+        AddWords(search, "en", new[] { ("ship", new[] { "ship" }) }, new (string, string[])[0]);
+        catalogue.SetActive(true);
+        Frames(1);
+
+        search.OnLanguageChanged(new object[] { "hu", "en" });
+        search.Search("ship");
+
+        Assert.Equal(new[] { "ship" }, search.searchResults.Select(p => p.id));
+    }
+
+    // ---- filter ----
+
+    [Fact]
+    public void SwitchingOnAFilterItemDeniesTheProjectsWithoutIt()
+    {
+        var withIcon = Project("quiz", icons: new[] { "3" });
+        var without = Project("plain", icons: new[] { "5" });
+        var menu = new GameObject("DataFilterPopupMenu");
+        var filterManager = menu.AddComponent<Menu3DFilterManager>();
+        var popupMenu = menu.AddComponent<DataFilterPopupMenu>();
+        popupMenu.filterManager = filterManager;
+        popupMenu.items = new[] { new PopupMenuItemStruct { id = "3", visible = true } };
+        catalogue.SetActive(true);
+        Frames(1);
+
+        popupMenu.ClickItem(popupMenu.GetItem("3"));
+
+        Assert.True(withIcon.IsVisible());
+        Assert.False(without.IsVisible());
+        Assert.True(filterManager.HasFilterOn());
+    }
+
+    [Fact]
+    public void ImageInViewShowsTheIconsOfItsProjectAndHandsItsOverlayOnWhenItLeaves()
+    {
+        var menu = new GameObject("Menu3DManager");
+        menu.SetActive(false);
+        var manager = menu.AddComponent<Menu3DManager>();
+        var overlays = menu.AddComponent<Menu3DFilterDisplayManager>();
+        var prototype = new GameObject("filterDisplay");
+        prototype.SetActive(false);
+        var overlay = prototype.AddComponent<Menu3DFilterDisplay>();
+        overlay.iconPivot = overlay.languagePivot = prototype.transform;
+        overlay.iconPlanes = new[] { "3", "5" }.Select(id => { var plane = new GameObject(id); plane.transform.SetParent(prototype.transform); return (Renderer)plane.AddComponent<MeshRenderer>(); }).ToArray();
+        overlay.languagePlanes = new Renderer[0];
+        overlays.filterDisplayPrototype = overlay;
+        Menu3DImagePreview Preview(RenderPlayerMenuProjectData project)
+        {
+            var preview = new GameObject(project.id + "_preview").AddComponent<Menu3DImagePreview>();
+            (preview.manager, preview.data) = (manager, project);
+            return preview;
+        }
+        Menu3DImagePreview quiz = Preview(Project("quiz", icons: new[] { "3" })), plain = Preview(Project("plain", icons: new[] { "5" }));
+        catalogue.SetActive(true);
+        menu.SetActive(true);
+        Frames(1);
+
+        quiz.AttachFilterDisplay();
+        Frames(1);
+        Menu3DFilterDisplay shown = quiz.filterDisplay;
+        Assert.Same(quiz.transform, shown.transform.parent);
+        Assert.Equal(new[] { true, false }, shown.iconPlanes.Select(p => p.gameObject.activeSelf));
+
+        quiz.DeatchFilterDisplay();
+        plain.AttachFilterDisplay();
+        Frames(1);
+        Assert.Null(quiz.filterDisplay);
+        Assert.Same(shown, plain.filterDisplay);
+        Assert.Equal(new[] { false, true }, shown.iconPlanes.Select(p => p.gameObject.activeSelf));
+    }
+
+    [Fact]
+    public void EveryFilterOnMustHoldAndSwitchingOneOffLetsItsProjectsBack()
+    {
+        var both = Project("both", icons: new[] { "3" }, languages: new[] { "hu" });
+        var iconOnly = Project("iconOnly", icons: new[] { "3" }, languages: new[] { "en" });
+        var filterManager = new GameObject("filter").AddComponent<Menu3DFilterManager>();
+        catalogue.SetActive(true);
+
+        filterManager.ApplyDataFilter("3", true);
+        filterManager.ApplyDataFilter("hu", true);
+        Assert.True(both.IsVisible());
+        Assert.False(iconOnly.IsVisible());
+
+        filterManager.ApplyDataFilter("hu", false);
+        Assert.True(iconOnly.IsVisible());
+        filterManager.ApplyDataFilter("3", false);
+        Assert.False(filterManager.HasFilterOn());
+    }
+}

@@ -1,0 +1,476 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The mobile app's screens: the player in the Android app mode starts the app canvas
+/// ("galvoDexFreeViewCanvas", with the parts and objects that its prefab holds and the screens look
+/// up) and its English texts. The canvas's controller and manager wake (the controller registers the
+/// app's parts in app.*) but their per-frame start-up (auto sign-in, main page, adverts) does not
+/// run: a test makes the calls that it and the screens' buttons make. The app's server list points
+/// at a local server started by the test, which refuses every sign-in and grants no access.
+/// </summary>
+public class MobileAppTests : PlayerWorld
+{
+    readonly LocalServer server = new LocalServer();
+    RenderPlayer player;
+    GameObject canvas;
+    readonly (int, int, float, ScreenOrientation) screen = (Screen.width, Screen.height, Screen.dpi, Screen.orientation);
+
+    public MobileAppTests()
+    {
+        // A phone held upright.
+        (Screen.width, Screen.height, Screen.dpi) = (1080, 1920, 440f);
+        GalvoDexAppDialog.activateDialog = null;
+        GalvoDexAppToast.isToasting = false;
+        GalvoDexAppToast.toastQueue = new WaitingToast[0];
+        DataManager.Delete();
+        PlayerPrefs.DeleteKey("logintoken");
+        server.Answer("/Auth/api/requestMwId", "{\"mwid\":\"m1\"}");
+        StartApp();
+    }
+
+    void StartApp()
+    {
+        string mode = Environment.GetEnvironmentVariable("PLAYER_MODE");
+        Environment.SetEnvironmentVariable("PLAYER_MODE", RenderPlayerMode.GalvoDex_Android.ToString());
+        player = Program.CreateFirstScene(TextWriter.Null);
+        Environment.SetEnvironmentVariable("PLAYER_MODE", mode);
+        canvas = new GameObject("galvoDexFreeViewCanvas");
+        canvas.SetActive(false);
+        Parts();
+        Wake();
+    }
+
+    /// <summary>The app closed and started again: only its files are left.</summary>
+    void Restart()
+    {
+        Clear();
+        StartApp();
+    }
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        server.Dispose();
+        (Screen.width, Screen.height, Screen.dpi, Screen.orientation) = screen;
+    }
+
+    GameObject Child(string name, GameObject parent = null, params Type[] components)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent((parent ?? canvas).transform, false);
+        foreach (Type type in components) go.AddComponent(type);
+        return go;
+    }
+
+    GameObject Field(string name, GameObject parent = null) => Child(name, parent, typeof(InputField), typeof(NativeEditBox));
+
+    /// <summary>
+    /// The canvas with its parts and the objects that they look up by name or hold as references.
+    /// </summary>
+    void Parts()
+    {
+        var controller = canvas.AddComponent<GalvoDexAppController>();
+        controller.enabled = false;
+        (controller.favorites, controller.played) = ("", "");
+        controller.scriptHolder = Child("ScriptHolder");
+        Child("Offline", controller.scriptHolder, typeof(AppOffline));
+        Child("CenterDummy", null, typeof(GalvoDexAppCenterDummy));
+        GameObject adverts = Child("Adverts");
+        (controller.adv_guest, controller.adv_user, controller.adv_premium) = (Child("Guest", adverts), Child("User", adverts), Child("Premium", adverts));
+        controller.moreButton = Child("MoreButton");
+        Child("MoreBackground", controller.moreButton);
+        Child("MoreHolder", null, typeof(RectTransform));
+        Child("Language Picker Holder");
+        var manager = canvas.AddComponent<GalvoDexFreeViewManager>();
+        manager.enabled = false;
+        manager.languageId = "EN";
+        manager.defaultLanguageId = "EN";
+        manager.numberOfTilesPerPage = 12;
+        manager.pageScroll = Child("Scroll", null, typeof(RectTransform), typeof(ScrollRect), typeof(GalvoDexAppScrollExtensions), typeof(CanvasGroup));
+        manager.pageHolder = Child("PageHolder", manager.pageScroll, typeof(RectTransform));
+        manager.pageScroll.GetComponent<ScrollRect>().content = manager.pageHolder.GetComponent<RectTransform>();
+        manager.pageState = Child("PageState", null, typeof(CanvasGroup));
+        manager.galvodexProfileInfo = new GalvodexProfileInfo("", "", "", "");
+        var appServer = canvas.AddComponent<GalvoDexAppServer>();
+        appServer.servers = new[] { new Server { id = "eu", coreID = "eu", serverPrefix = server.Host, serverPostfix = "app", useWWW = false } };
+        appServer.forcedCoreID = "eu";
+        appServer.internet.online = true;
+        canvas.AddComponent<ValdatroPrefs>();
+        canvas.AddComponent<GalvoDexAppLang>();
+        canvas.AddComponent<GalvoDexAppCategory>();
+        var search = canvas.AddComponent<GalvoDexAppSearch>();
+        search.searchInputField = Field("SearchInputField").GetComponent<InputField>();
+        search.cancelSearchButton = Child("CancelSearch");
+        search.searchButton = Child("SearchButton");
+        Child("HSearchImage", null, typeof(Image));
+        var loading = canvas.AddComponent<GalvoDexAppLoading>();
+        loading.loadingPanel = Child("LoadingPanel", null, typeof(Image), typeof(CanvasGroup));
+        loading.loadingCircle = Child("LoadingCircle", loading.loadingPanel);
+        loading.loadingError = Child("LoadingError", loading.loadingPanel);
+        Child("EventSystem", null, typeof(UnityEngine.EventSystems.EventSystem));
+        var views = canvas.AddComponent<GalvoDexAppViews>();
+        views.appBackgroundObject = Child("AppBackground", null, typeof(Image));
+        views.views = new[] { new View { name = "big", type = ViewType.big, holder = manager.pageHolder, containerName = "projectContainer_big" } };
+        views.activeView = views.views[0];
+        canvas.AddComponent<GalvoDexAppState>();
+        var version = Child("AboutVersion", null, typeof(Text), typeof(GalvoDexAppTextItem));
+        version.GetComponent<GalvoDexAppTextItem>().element = new GalvoDexAppTextElement(TextGroup.None, version.GetComponent<Text>(), "");
+        canvas.AddComponent<GalvoDexAndroidUtilities>().about_version = version.GetComponent<Text>();
+        canvas.AddComponent<GalvoDexAppOptions>().options = new Option[0];
+        canvas.AddComponent<GalvoDexAppBackButton>().statusHistoryStack = new AppStatus[0];
+        var header = canvas.AddComponent<GalvoDexAppHeader>();
+        header.header = Child("Header", null, typeof(RectTransform), typeof(CanvasGroup)).GetComponent<RectTransform>();
+        header.scroll = manager.pageScroll.GetComponent<ScrollRect>();
+        canvas.AddComponent<GalvoDexAppModel>();
+        canvas.AddComponent<GalvoDexAppObjectManager>();
+        canvas.AddComponent<GalvoDexAppText>();
+        canvas.AddComponent<GalvoDexAppAccess>();
+        var panels = canvas.AddComponent<GalvoDexAppPanels>();
+        panels.storedPanels = new[] { "Login", "QRMain", "DetailsSheet" }.Select(name => new _Panel(Child(name, null, typeof(RectTransform), typeof(CanvasGroup)), AnimType.Fade, AnimDirection.None, 0f, false, false, 0)).ToArray();
+        foreach (_Panel panel in panels.storedPanels) panel._obj.GetComponent<CanvasGroup>().alpha = 0f;
+        canvas.AddComponent<GalvoDexAppWebView>();
+        canvas.AddComponent<GalvoDexAppWebViewController>().whiteBar = Child("WhiteBar");
+        canvas.AddComponent<GalvoDexAppQR>().backgroundImage = Child("QRBackground", null, typeof(RawImage)).GetComponent<RawImage>();
+        canvas.AddComponent<GalvoDexAppCountry>().countryList = new[] { new CountryInfo("HU", "Magyarország") };
+        canvas.AddComponent<GalvoDexAppRegistration>().notificationPanel = Child("Notification", null, typeof(Image));
+        GameObject registerErrors = Child("RegisterErrors");
+        Child("register_error", registerErrors, typeof(Text));
+        Child("register_online", registerErrors, typeof(Text), typeof(Button));
+        foreach (string field in new[] { "REmail", "RPassword", "RConfirmPassword", "RName" }) Field(field);
+        Child("RCountryInput", null, typeof(Text)).GetComponent<Text>().text = "Magyarország";
+        var login = canvas.AddComponent<GalvoDexAppLogin>();
+        Field("LLogin");
+        Field("LPassword");
+        login.loginErrorText = Child("LoginError", Child("LoginErrorPanel"), typeof(Text));
+        (login.loginButton, login.profileButton) = (Child("LoginButton"), Child("ProfileButton"));
+        var details = canvas.AddComponent<GalvoDexAppDetails>();
+        (details.title, details.description) = (Child("DetailsTitle", null, typeof(Text)), Child("DetailsDescription", null, typeof(Text)));
+        (details.play, details.played) = (Child("DetailsPlay"), Child("DetailsPlayed"));
+        foreach (string scroll in new[] { "Corusel", "ExtrasScroll", "RelatedsScroll" }) Child(scroll, null, typeof(ScrollRect));
+        foreach (string holder in new[] { "KeywordsHolder", "CoruselHolder", "RelatedsHolder", "FunctionsHolder" }) Child(holder);
+        Child("FavoriteImage", null, typeof(Image));
+        Child("MainImage", null, typeof(Image));
+        Child("OfflineSaveButtonDownload", null, typeof(GalvoDexAppSandwichMenuButton));
+        Child("OfflineSaveButtonDelete", null, typeof(GalvoDexAppSandwichMenuButton));
+        GameObject extras = Child("ExtrasNewContent", null, typeof(RectTransform));
+        foreach (string extra in new[] { "Free", "VR", "Animation", "Walk", "Exercises", "Game" }) Child("Icon", Child("Details Extras " + extra, extras), typeof(Image));
+    }
+
+    const string EnglishTexts = "{\"valdatroApp\":{"
+        + "\"register_failure\":\"Registration failed.\",\"register_online\":\"Register online\","
+        + "\"register_password_confirm_doesnt_match\":\"The passwords differ.\",\"registration_form_error_fullname\":\"Give your full name.\","
+        + "\"feedback_error_email_format\":\"Not an e-mail address.\",\"register_username_invalid\":\"Letters only.\","
+        + "\"login_no_fill\":\"Fill in your name and password.\"}}";
+
+    /// <summary>
+    /// The player, finding no project opened from outside, starts the app on its canvas (with the
+    /// English texts among the player's own files); returns when the start has finished loading.
+    /// </summary>
+    void Wake()
+    {
+        player.internalDataService.internalFiles.languages = new[] { new InternalFileLanguageStruct { id = "EN", service = new TextAsset(EnglishTexts) } };
+        player.galvoDexFreeViewCanvas = canvas.GetComponent<GalvoDexFreeViewManager>();
+        Assert.True(FramesUntil(() => canvas.activeSelf && app.manager.initialized && !app.manager.IsLoading()));
+    }
+
+    // ---- cache settings ----
+
+    [Fact]
+    public void CacheSliderDialogStoresTheChosenSizeForTheUserAndThePlayer()
+    {
+        app.options.CacheSizeSlider();
+        var slider = canvas.GetComponentInChildren<GalvoDexAppCacheSlider>();
+        slider.GetComponent<Slider>().maxValue = 1000;
+        slider.GetComponent<Slider>().value = 300;
+        slider.Set();
+        m3DStatic.FindObject(canvas, "Ok").GetComponent<GalvoDexAppDialogEntityButton>().OnButtonClicked();
+        Frames(30);
+
+        Assert.Equal(300, player.bundleCacheSizeInMB);
+        Assert.Equal(300, DataManager.Load().dataSet.Single(u => u.username == "guest").cacheSize);
+        Assert.Null(canvas.GetComponentInChildren<GalvoDexAppCacheSlider>());
+        Assert.True(app.controller.detectSwipes);
+    }
+
+    [Theory]
+    [InlineData(150, 0xdf, 0x14)]
+    [InlineData(300, 0xdf, 0x7a)]
+    [InlineData(600, 0x14, 0xdf)]
+    public void CacheSizeLabelTurnsFromGreenToOrangeToRedAsTheSizeShrinks(int size, byte red, byte green)
+    {
+        app.options.CacheSizeSlider();
+        var slider = canvas.GetComponentInChildren<GalvoDexAppCacheSlider>();
+        slider.GetComponent<Slider>().maxValue = 1000;
+        slider.GetComponent<Slider>().value = size;
+        slider.Set();
+
+        Assert.Equal(new Color32(red, green, 0x14, 0xff), (Color32)slider.textField.color);
+        Assert.Equal(size, app.options.tempCacheSize);
+    }
+
+    [Theory]
+    [InlineData("isSaveEnergy", 1)]
+    [InlineData("isStayLoggedIn", 0)]
+    public void OptionSwitchIsKeptInTheUsersRecord(string option, int value)
+    {
+        app.options.SetOption(option, value);
+
+        UserData saved = DataManager.Load().dataSet.Single(u => u.username == "guest");
+        Assert.Equal(value == 1, app.options.GetOptionValue(option));
+        Assert.Equal(value == 1, option == "isSaveEnergy" ? saved.isSaveEnergy : saved.stayLoggedIn);
+    }
+
+    [Fact]
+    public void SavedUsersOutliveARestartAndAreFoundWhateverTheCasing()
+    {
+        app.prefs.SetException("Kid");
+        app.prefs.SetData(new UserData("Kid", "pw", true, "eu", "EN"));
+        app.prefs.SetData(new UserData("Anna", "secret", false, "eu", "DE") { cacheSize = 250, favorites = "1#2", rateStatus = RateStatus.neverAgain });
+
+        Restart();
+
+        UserData anna = app.prefs.GetData("ANNA");
+        Assert.Equal(("Anna", "secret", false, "DE", 250, "1#2", RateStatus.neverAgain), (anna.username, anna.password, anna.stayLoggedIn, anna.language, anna.cacheSize, anna.favorites, anna.rateStatus));
+        Assert.False(app.prefs.DataExist("kid"));
+        Assert.False(app.prefs.HasStayLoggedIn());
+    }
+
+    // ---- login ----
+
+    [Fact]
+    public void RefusedAutomaticSignInEndsStayingLoggedIn()
+    {
+        server.Answer("/Mobile/api/auth", "{\"error\":\"login_failed\"}");
+        app.prefs.SetData(new UserData("Anna", "secret", true, "eu", "EN"));
+
+        app.login.StartCoroutine(app.login.Init());
+        Assert.True(FramesUntil(() => !app.manager.IsLoading("AutoLogin")));
+
+        Assert.Contains(server.Requests, r => r.Contains("/Mobile/api/auth?") && r.Contains("loginname=Anna"));
+        Assert.False(app.login.IsLoggedIn());
+        Assert.False(DataManager.Load().dataSet.Single(u => u.username == "Anna").stayLoggedIn);
+    }
+
+    [Fact]
+    public void EmptySignInFormIsRefusedWithoutAskingTheServer()
+    {
+        app.login.LoginFromButton();
+        Frames(2);
+
+        Assert.True(app.login.loginErrorText.transform.parent.gameObject.activeSelf);
+        Assert.Equal("Fill in your name and password.", app.login.loginErrorText.GetComponent<Text>().text);
+        Assert.DoesNotContain(server.Requests, r => r.Contains("/Mobile/api/auth"));
+        Assert.False(app.manager.IsLoading("Login"));
+    }
+
+    // ---- offline ----
+
+    [Fact]
+    public void OfflineOnlyTheAllowedPanelsOpen()
+    {
+        app.server.internet.online = false;
+        app.offline.allowedPanelNames = new[] { "Login" };
+
+        app.panels.PanelTransitionByName("QRMain", true);
+        Frames(5);
+        Assert.False(app.panels.IsPanelActive("QRMain"));
+
+        app.panels.PanelTransitionByName("Login", true);
+        Assert.True(FramesUntil(() => app.panels.IsPanelActive("Login")));
+    }
+
+    static void Type(string field, string text) => m3DStatic.FindObject(GameObject.Find("galvoDexFreeViewCanvas"), field).GetComponent<InputField>().text = text;
+
+    static string Shown(string name) => GameObject.Find(name)?.GetComponent<Text>().text;
+
+    // ---- registration ----
+
+    [Fact]
+    public void RegistrationFormGoesToTheRegisterServiceAndItsRefusalIsShown()
+    {
+        server.Answer("/Mobile/api/register", "{\"success\":false}");
+        Type("REmail", "anna@example.org");
+        Type("RPassword", "secret123");
+        Type("RConfirmPassword", "secret123");
+        Type("RName", "Anna Kovacs");
+
+        app.register.RegisterWrapper();
+        Assert.True(FramesUntil(() => Shown("register_error") == "Registration failed."));
+
+        Assert.Contains(server.Requests, r => r.StartsWith("/galvodex.app/en/Mobile/api/register?reg_email=anna@example.org&reg_name=Anna Kovacs&reg_password=secret123") && r.EndsWith("&reg_country_id=HU"));
+        Assert.Equal("Register online", Shown("register_online"));
+        Assert.Equal("", m3DStatic.FindObject(canvas, "RPassword").GetComponent<InputField>().text);
+    }
+
+    [Theory]
+    [InlineData("anna@example.org", "secret123", "secret124", "Anna Kovacs", "The passwords differ.")]
+    [InlineData("anna@example.org", "secret123", "secret123", "Anna", "Give your full name.")]
+    [InlineData("anna.example.org", "secret123", "secret123", "Anna Kovacs", "Not an e-mail address.")]
+    [InlineData("anna@example.org", "secret123", "secret123", "Anna K0vacs", "Letters only.")]
+    public void InvalidRegistrationFormIsRefusedWithoutAskingTheServer(string email, string password, string confirm, string name, string shown)
+    {
+        Type("REmail", email);
+        Type("RPassword", password);
+        Type("RConfirmPassword", confirm);
+        Type("RName", name);
+
+        app.register.RegisterWrapper();
+        Frames(2);
+
+        Assert.Equal(shown, Shown("register_online"));
+        Assert.DoesNotContain(server.Requests, r => r.Contains("register"));
+    }
+
+    // ---- QR code ----
+
+    [Theory]
+    [InlineData("{\"valid\":false,\"access\":{\"reason\":\"demo_limit_reached\"}}")]
+    [InlineData("{\"valid\":true,\"access\":{\"reason\":\"session\"}}")]
+    [InlineData("")]
+    public void ScannedCodeOfASceneWithoutAccessSendsTheGuestToSignInAndWaits(string accessAnswer)
+    {
+        server.Answer("/Lexikon/api/open3D", accessAnswer);
+        app.qr.ParseQRData("{\"k7\":{\"categoryPath\":\"MOZ/tool\",\"sceneId\":\"1234\"}}");
+
+        app.qr.StartCoroutine(app.qr.ScanQR("https://qrlink.example/qr/k7"));
+        Assert.True(FramesUntil(() => app.panels.IsPanelActive("Login")));
+
+        string query = server.Requests.Single(r => r.Contains("/Lexikon/api/open3D?")).Split('?')[1];
+        Assert.Contains("\"scene_id\":\"1234\"", Encoding.UTF8.GetString(Convert.FromBase64String(query)));
+        Assert.Equal("https://qrlink.example/qr/k7", app.qr.waitingUrl);
+        Assert.True(app.qr.callbackAfterLogin);
+    }
+
+    [Fact]
+    public void UnknownCodeAsksForNoAccess()
+    {
+        app.qr.ParseQRData("{\"k7\":{\"categoryPath\":\"MOZ/tool\",\"sceneId\":\"1234\"}}");
+
+        app.qr.StartCoroutine(app.qr.ScanQR("https://qrlink.example/qr/zz"));
+        Frames(5);
+
+        Assert.DoesNotContain(server.Requests, r => r.Contains("open3D"));
+        Assert.False(app.panels.IsPanelActive("Login"));
+        Assert.Equal("", app.qr.waitingUrl);
+    }
+
+    // ---- web view ----
+
+    [Fact]
+    public void PageOpensInTheWebViewTurnedSidewaysAndTheBackKeyClosesIt()
+    {
+        app.webview.ShowWebViewOther(new WebviewParameters("http://pages.example/video", null, false, false, false, true, false));
+        var webView = canvas.GetComponentInChildren<UniWebView>();
+
+        Assert.NotNull(webView);
+        Assert.True(app.webviewController.whiteBar.activeSelf);
+        Assert.Equal(ScreenOrientation.Landscape, Screen.orientation);
+
+        app.webviewController.OnKeyCodeReceived(webView, AndroidKeyCode.BACK);
+        Frames(1);
+
+        Assert.Null(canvas.GetComponentInChildren<UniWebView>());
+        Assert.False(app.webviewController.whiteBar.activeSelf);
+        Assert.Equal(ScreenOrientation.Portrait, Screen.orientation);
+    }
+
+    [Fact]
+    public void PageThatNeedsSignInOpensTheLoginFirst()
+    {
+        app.webview.ShowWebViewOther(new WebviewParameters("http://pages.example/profile", null, true, false, false, false, false));
+        Assert.True(FramesUntil(() => app.panels.IsPanelActive("Login")));
+
+        Assert.Null(canvas.GetComponentInChildren<UniWebView>());
+        Assert.True(app.webviewController.webviewAfterLogin);
+    }
+
+    // ---- details ----
+
+    [Fact]
+    public void DetailsSheetShowsTheSceneTextsAndTheFeaturesItsProjectHas()
+    {
+        server.Answer("/elnono3D/MOZ/tool/777/dbinit.txt", "{\"narranim\":1,\"walking\":1}");
+        var scene = new GalvoDex3DContainer("volcano-777", "Volcano", "Lava and ash", false, "1234", "777", "MOZ/tool");
+
+        app.details.CallDetailsLoading(scene);
+        Assert.True(FramesUntil(() => server.Requests.Any(r => r.Contains("/lexikon.php?acmd=related_json&azon=777&lang_id=EN"))));
+        Frames(2);
+
+        Assert.Equal("Volcano", app.details.title.GetComponent<Text>().text);
+        Assert.Equal("Lava and ash", app.details.description.GetComponent<Text>().text);
+        Color32 on = new Color32(45, 209, 252, 255), off = new Color32(164, 164, 164, 255);
+        Assert.Equal(on, (Color32)IconColor("Animation"));
+        Assert.Equal(on, (Color32)IconColor("Walk"));
+        Assert.Equal(off, (Color32)IconColor("Game"));
+        Assert.False(GameObject.Find("Details Extras Free"));
+    }
+
+    static Color IconColor(string extra) => GameObject.Find("Details Extras " + extra).GetComponentInChildren<Image>().color;
+
+    // ---- catalogue ----
+
+    [Fact]
+    public void CategoryPageListsTheScenesOfTheServiceAsTiles()
+    {
+        server.Answer("/EN/Media/api/list", "{\"data\":{\"number_of_pages\":1,\"number_of_items\":2,\"items\":{"
+            + "\"1234\":{\"url\":\"https://pages.example/volcano-777\",\"title\":\"Volcano\",\"description\":\"Lava\",\"isFree\":true,\"category\":\"MOZ/tool\",\"fileUrl\":\"f?PHPSESSID=s1&x=1\"},"
+            + "\"1235\":{\"url\":\"https://pages.example/glacier-778\",\"title\":\"Glacier\",\"description\":\"Ice\",\"isFree\":false,\"category\":\"MOZ/tool\",\"fileUrl\":\"f?PHPSESSID=s1&x=1\"}}}}");
+
+        app.manager.SetCategoryFilter(CatType.MOZ);
+        Assert.True(FramesUntil(() => !app.manager.IsLoading("MainPage")));
+
+        Assert.Contains(server.Requests, r => r.Contains("/EN/Media/api/list?") && r.Contains("subject_id=MOZ") && r.Contains("page=1"));
+        Assert.Equal(new[] { "1234", "1235" }, app.manager.containers.Select(c => c.sceneId));
+        Assert.Equal(new[] { "Volcano", "Glacier" }, app.manager.pageHolder.GetComponentsInChildren<GalvoDexAppProject>().Select(p => p.transform.Find("Title").GetComponent<Text>().text));
+    }
+
+    /// <summary>
+    /// A server on 127.0.0.1 standing in for the app's web service: it answers the paths it is given
+    /// (by their end) and 404 to anything else, and keeps every request's path and query.
+    /// </summary>
+    sealed class LocalServer : IDisposable
+    {
+        readonly HttpListener listener = new HttpListener();
+        readonly ConcurrentDictionary<string, string> answers = new ConcurrentDictionary<string, string>();
+        public readonly ConcurrentQueue<string> Requests = new ConcurrentQueue<string>();
+        public readonly string Host;
+
+        public LocalServer()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Host = "127.0.0.1:" + port + "/";
+            listener.Prefixes.Add("http://" + Host);
+            listener.Start();
+            listener.BeginGetContext(Serve, null);
+        }
+
+        public void Answer(string pathEnd, string body) => answers[pathEnd] = body;
+
+        void Serve(IAsyncResult result)
+        {
+            HttpListenerContext context;
+            try { context = listener.EndGetContext(result); listener.BeginGetContext(Serve, null); }
+            catch (Exception) { return; }
+            Requests.Enqueue(WebUtility.UrlDecode(context.Request.Url.PathAndQuery));
+            string body = answers.FirstOrDefault(a => context.Request.Url.AbsolutePath.EndsWith(a.Key)).Value;
+            context.Response.StatusCode = body == null ? 404 : 200;
+            byte[] bytes = Encoding.UTF8.GetBytes(body ?? "");
+            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            context.Response.Close();
+        }
+
+        public void Dispose() => listener.Close();
+    }
+}
