@@ -265,7 +265,8 @@ public class WindowExerciseExport : kWindow {
 	}
 
 	/// <summary>
-	/// Sends the captured image (Base64 PNG in _params[0]) with the exercise type and its data.
+	/// Sends the captured image (Base64 PNG in _params[0]) with the exercise type and its data (JSON,
+	/// Base64 encoded like the other texts of the messages, since the message does not escape it).
 	/// </summary>
 	public virtual void OnScreenshotCreated(object[] _params) {
 		hintLocked = false;
@@ -284,7 +285,7 @@ public class WindowExerciseExport : kWindow {
 			state["wrong"] = wrong;
 		}
 
-		k.telriLiaJsonInspector.AddExerciseDropFunction(imageData, selectedType.ToString(), state.ToJson(), targetTool);
+		k.telriLiaJsonInspector.AddExerciseDropFunction(imageData, selectedType.ToString(), kConverter.EncodeBase64(state.ToJson()), targetTool);
 		k.service.SendMsgToTelriLia();
 	}
 

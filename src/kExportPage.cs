@@ -322,8 +322,8 @@ public class kExportPage : kPage
 
 		for (i = 0; i < Mathf.Max(arr1.Length, arr2.Length); i++)
 		{
-			if (i < arr1.Length) { result -= 1000; }
-			if (i < arr2.Length) { result += 1000; }
+			if (i < arr1.Length) { result += 1000; }
+			if (i < arr2.Length) { result -= 1000; }
 			if (result != 0) { break; }
 
 			// Both ids have segment i here, since a length mismatch has already ended the loop.

@@ -24,7 +24,17 @@ namespace UnityEngine
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;
-        internal static void RaiseLog(string condition, string stackTrace, LogType type) => logMessageReceived?.Invoke(condition, stackTrace, type);
+        // A handler that throws (e.g. one left by a destroyed object) breaks neither the code that logged nor
+        // the other handlers, as in the engine.
+        internal static void RaiseLog(string condition, string stackTrace, LogType type)
+        {
+            if (logMessageReceived == null) return;
+            foreach (LogCallback handler in logMessageReceived.GetInvocationList())
+            {
+                try { handler(condition, stackTrace, type); }
+                catch (Exception) { }
+            }
+        }
 
         static string PathFrom(string variable, string fallback) =>
             Path.GetFullPath(Environment.GetEnvironmentVariable(variable) is string v && v.Length > 0 ? v : fallback);
