@@ -54,7 +54,14 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object FindObjectOfType(Type type) => Find(type, false).FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => Find(typeof(T), false).Cast<T>().ToArray();
-        public static Object[] FindObjectsOfType(Type type) => Find(type, false).ToArray();
+        // The engine answers with an array of the asked type, so callers may cast it to T[].
+        public static Object[] FindObjectsOfType(Type type)
+        {
+            var found = Find(type, false).ToList();
+            var array = (Object[])Array.CreateInstance(typeof(Object).IsAssignableFrom(type) ? type : typeof(Object), found.Count);
+            found.CopyTo(array);
+            return array;
+        }
         // Active objects only, unless includeInactive (Resources.FindObjectsOfTypeAll).
         internal static IEnumerable<Object> Find(Type type, bool includeInactive)
         {

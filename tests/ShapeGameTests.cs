@@ -1,0 +1,111 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// Shape game: the shape game logic with its game type (shapes, their right and wrong pictures) and the UI
+/// manager's four corner images, under a running service. A question shows one shape and its pictures in
+/// the corners; a click on the right picture is right, hides the others and moves on; a wrong one is wrong.
+/// </summary>
+public class ShapeGameTests : PlayerWorld
+{
+    static GameObject Child(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    static Texture2D Picture(string name)
+    {
+        return new Texture2D(4, 4) { name = name };
+    }
+
+    static ShapeGameType GameType(GameObject root, int shapes)
+    {
+        var type = new ShapeGameType { maxQuestion = shapes, variantCount = 3, textures = new Texture2D[0] };
+        type.items = Enumerable.Range(0, shapes).Select(i => new ShapeGameItem
+        {
+            gameObject = Child(root, "shape" + i),
+            images = new[] { "wrong" + i + "a", "right" + i, "wrong" + i + "b", "wrong" + i + "c" },
+            right = new[] { false, true, false, false },
+        }).ToArray();
+        type.textures = type.items.SelectMany(item => item.images).Select(Picture).ToArray();
+        return type;
+    }
+
+    [Fact]
+    public void RightCornerPictureIsRightHidesTheOthersAndTheNextShapeFollows()
+    {
+        var scene = new ServiceScene();
+        GameObject root = scene.Object("Main Template", Vector3.zero);
+        LogicControl control = Child(root, "logicControl").AddComponent<LogicControl>();
+        control.scores = new Scores();
+        ShapeGameLogic game = Child(root, "shapeGame").AddComponent<ShapeGameLogic>();
+        game.gameTypes = new[] { GameType(root, 2) };
+        control.logics = new Logic[] { game };
+        ShapeGameLogicUIManager manager = Child(root, "ui").AddComponent<ShapeGameLogicUIManager>();
+        manager.shapeGameLogic = game;
+        ShapeGameLogicUIImage[] corners = new ShapeGameLogicUIImage[4];
+        for (int i = 0; i < 4; i++)
+        {
+            GameObject corner = Child(manager.gameObject, "corner" + i);
+            RawImage image = corner.AddComponent<RawImage>();
+            corners[i] = corner.AddComponent<ShapeGameLogicUIImage>();
+            corners[i].shapeGameLogicUIManager = manager;
+            corner.AddComponent<RectTransform>();
+        }
+        manager.cornerImageTopLeft = corners[0].GetComponent<RawImage>();
+        manager.cornerImageBottomLeft = corners[1].GetComponent<RawImage>();
+        manager.cornerImageTopRight = corners[2].GetComponent<RawImage>();
+        manager.cornerImageBottomRight = corners[3].GetComponent<RawImage>();
+        scene.Start();
+        control.DoEnterLogic(0, true, false);
+        Frames(1);
+
+        GameObject shown = Assert.Single(game.gameTypes[0].items.Select(item => item.gameObject), go => go.activeSelf);
+        string index = shown.name.Substring("shape".Length);
+        Assert.Equal(3, corners.Count(c => c.rawImage.enabled));
+        ShapeGameLogicUIImage right = Assert.Single(corners, c => c.rawImage.enabled && c.rawImage.texture.name == "right" + index);
+        ShapeGameLogicUIImage wrong = corners.First(c => c.rawImage.enabled && c != right);
+        Assert.StartsWith("wrong" + index, wrong.rawImage.texture.name);
+
+        wrong.OnPointerClick(null);
+        Assert.Equal(1f, control.scores.scoreWrong);
+        right.OnPointerClick(null);
+        Assert.Equal(1f, control.scores.scoreRight);
+        wrong.OnPointerClick(null);
+        Assert.Equal(1f, control.scores.scoreWrong);
+        Frames(1);
+        Assert.Equal(new[] { right }, corners.Where(c => c.rawImage.enabled));
+
+        Frames(70);
+        Assert.False(shown.activeSelf);
+        GameObject next = Assert.Single(game.gameTypes[0].items.Select(item => item.gameObject), go => go.activeSelf);
+        Assert.NotEqual(shown, next);
+        Assert.Single(corners, c => c.rawImage.enabled && c.rawImage.texture.name == "right" + next.name.Substring("shape".Length));
+    }
+
+    [Theory]
+    [InlineData(3, 5, true, 3)]
+    [InlineData(3, 5, false, 5)]
+    [InlineData(3, 2, true, 2)]
+    public void QuestionsTakeShapesOnceWhenUniqueAndAtMostVariantsPictures(int shapes, int maxQuestion, bool unique, int questions)
+    {
+        var root = new GameObject("Main Template");
+        ShapeGameLogic game = root.AddComponent<ShapeGameLogic>();
+        ShapeGameType type = GameType(root, shapes);
+        type.maxQuestion = maxQuestion;
+        type.uniqueItems = unique;
+        game.gameTypes = new[] { type };
+
+        game.CreateQuestions();
+
+        Assert.Equal(questions, game.questions.Length);
+        Assert.All(game.questions, q => Assert.Equal("right" + q.gameObject.name.Substring("shape".Length), q.rightImage));
+        Assert.All(game.questions, q => Assert.Equal(2, q.wrongImages.Length));
+        Assert.All(game.questions, q => Assert.All(q.wrongImages, w => Assert.StartsWith("wrong", w)));
+        if (unique) Assert.Equal(questions, game.questions.Select(q => q.gameObject).Distinct().Count());
+    }
+}
