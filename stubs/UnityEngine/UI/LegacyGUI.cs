@@ -35,7 +35,9 @@ namespace UnityEngine
         public TextAlignment alignment { get; set; }
         public float lineSpacing { get; set; } = 1f;
         public Vector2 pixelOffset { get; set; }
-        public Material material { get; set; }
+        Material m_Material;
+        // with none set, the text renders with its font's material, which the engine answers
+        public Material material { get => m_Material ??= new Material((Shader)null) { name = "Font Material" }; set => m_Material = value; }
         public override Rect GetScreenRect()
         {
             Vector2 size = TextMetrics.Size(text, fontSize, fontStyle, lineSpacing, true, 0f);
