@@ -1,0 +1,134 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Draw tool: the service's draw tool (its drawing camera and its dot prefab) over a scene camera, under a
+/// running service. In draw mode a press starts a stroke, dragging extends its mesh, and every stroke and
+/// delete-all is an undo step; leaving draw mode deletes the drawing and unfreezes the camera.
+/// </summary>
+public class DrawToolTests : PlayerWorld
+{
+    kDrawTool tool;
+    kCameraControl view;
+
+    void Scene()
+    {
+        var scene = new ServiceScene();
+        GameObject main = scene.Object("main camera", new Vector3(0f, 5f, -10f));
+        main.AddComponent<Camera>();
+        view = main.AddComponent<kCameraControl>();
+        scene.cameraManager.cameras = new[] { view };
+        scene.Start();
+        // kService puts the instance of its DrawTool prefab here: a drawing camera looking down on the
+        // tool's plane, the tool, and the dot it stamps.
+        var drawTool = new GameObject("DrawTool");
+        drawTool.SetActive(false);
+        drawTool.transform.position = new Vector3(0f, -100f, 0f);
+        Camera camera = drawTool.AddComponent<Camera>();
+        camera.orthographic = true;
+        camera.orthographicSize = 5f;
+        camera.transform.position = new Vector3(0f, -90f, 0f);
+        camera.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+        tool = drawTool.AddComponent<kDrawTool>();
+        tool.colors = new[] { Color.black, Color.red };
+        var dot = new GameObject("Dot");
+        dot.transform.SetParent(drawTool.transform, false);
+        dot.AddComponent<MeshFilter>();
+        dot.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+        tool.dotPrefab = dot.transform;
+        drawTool.SetActive(true);
+        k.drawTool = tool;
+        Frames(1);
+    }
+
+    void Stroke(params Vector2[] points)
+    {
+        Input.mousePosition = points[0];
+        Input.SetMouseButton(0, true);
+        Frames(1);
+        foreach (Vector2 point in points.Skip(1))
+        {
+            Input.mousePosition = point;
+            Frames(6);
+        }
+        Input.SetMouseButton(0, false);
+        Frames(1);
+    }
+
+    GameObject[] Strokes()
+    {
+        return tool.GetComponentsInChildren<MeshFilter>(true).Where(f => f.gameObject.name == "newStroke").Select(f => f.gameObject).ToArray();
+    }
+
+    public override void Dispose()
+    {
+        Input.ResetInputAxes();
+        base.Dispose();
+    }
+
+    [Fact]
+    public void DraggedStrokeBuildsAMeshThatUndoHidesAndRedoShows()
+    {
+        Scene();
+        tool.DoSettingDrawMode(true);
+        Assert.True(tool.GetDrawMode());
+        Assert.True(view.freezed);
+        Frames(1);
+        Assert.True(tool.GetComponent<Camera>().enabled);
+
+        Stroke(new Vector2(100f, 100f), new Vector2(200f, 100f), new Vector2(300f, 150f));
+
+        GameObject stroke = Assert.Single(Strokes());
+        Assert.Equal(31, stroke.layer);
+        Mesh mesh = stroke.GetComponent<MeshFilter>().sharedMesh;
+        Assert.True(mesh.vertices.Length >= 4);
+        Assert.Equal(0, mesh.triangles.Length % 3);
+        Assert.All(mesh.vertices, v => Assert.Equal(0f, v.y));
+        Assert.Equal(Color.black, stroke.GetComponent<Renderer>().material.color);
+        Assert.True(tool.IsUndoAvailable());
+        Assert.False(tool.IsRedoAvailable());
+
+        tool.DoUndo();
+        Assert.False(stroke.activeSelf);
+        Assert.True(tool.IsRedoAvailable());
+        tool.DoRedo();
+        Assert.True(stroke.activeSelf);
+
+        tool.DoSettingDrawMode(false);
+        Assert.False(view.freezed);
+        Assert.Empty(Strokes());
+        Assert.False(tool.IsUndoAvailable());
+    }
+
+    [Fact]
+    public void DeleteAllIsOneUndoStepAndANewStrokeDropsTheRedoSteps()
+    {
+        Scene();
+        tool.DoSettingDrawMode(true);
+        Frames(1);
+        tool.SetBrushColorByColorIndex(1);
+        Stroke(new Vector2(100f, 100f), new Vector2(200f, 200f));
+        Stroke(new Vector2(100f, 300f), new Vector2(300f, 300f));
+        GameObject[] strokes = Strokes();
+        Assert.Equal(2, strokes.Length);
+        Assert.Equal(Color.red, strokes[1].GetComponent<Renderer>().material.color);
+
+        tool.DeleteAll(false);
+        Assert.All(strokes, s => Assert.False(s.activeSelf));
+        tool.DeleteAll(false);
+        tool.DoUndo();
+        Assert.All(strokes, s => Assert.True(s.activeSelf));
+        tool.DoUndo();
+        Assert.False(strokes[1].activeSelf);
+        Assert.True(strokes[0].activeSelf);
+
+        Stroke(new Vector2(400f, 100f), new Vector2(400f, 300f));
+
+        Assert.False(tool.IsRedoAvailable());
+        tool.DoUndo();
+        tool.DoUndo();
+        Assert.False(strokes[0].activeSelf);
+        Assert.False(tool.IsUndoAvailable());
+    }
+}
