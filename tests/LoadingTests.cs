@@ -24,6 +24,8 @@ public class LoadingTests : PlayerWorld
     {
         logged = (text, stack, type) => log.WriteLine(text);
         Application.logMessageReceived += logged;
+        // A project that an earlier test ran leaves its flag behind; a fresh player has none started.
+        kGlobals.sceneStarted = false;
         player = Program.CreateFirstScene(TextWriter.Null);
     }
 

@@ -1,13 +1,14 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
 /// Base of the tests. The engine stand-in keeps one world per process, so tests run one at a time, and each
-/// starts and ends with no objects in the world and no quit requested. The player's folders are one fresh
-/// temporary copy of the host's PlayerData for the whole run.
+/// starts and ends with no objects in the world, no log handlers and no quit requested. The player's folders
+/// are one fresh temporary copy of the host's PlayerData for the whole run.
 /// </summary>
 public abstract class PlayerWorld : IDisposable
 {
@@ -56,6 +57,8 @@ public abstract class PlayerWorld : IDisposable
             }
         }
         typeof(EngineLoop).GetProperty("QuitRequested").GetSetMethod(true).Invoke(null, new object[] { false });
+        // The log handlers that earlier tests' objects (and the tests) added go with them.
+        typeof(Application).GetField("logMessageReceived", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
     }
 
     /// <summary>Runs n frames of 1/60 s.</summary>

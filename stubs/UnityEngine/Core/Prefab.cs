@@ -3,7 +3,8 @@
 // the code looks up in it, as JSON: {"name": "...", "components": [...], "children": [...]}. A component
 // is its type name, or {"type": "TypeName", "fields": {"field": "path"}} where each field is set, as the
 // prefab's inspector sets it, to the object at that path below the prefab's root ("" is the root), or
-// to that object's component of the field's type.
+// to that object's component of the field's type; a renderer's entry may name its blank placeholder
+// materials: {"type": "MeshRenderer", "materials": ["name", ...]} (missing art).
 // Resources.Load answers it as an asset: a GameObject that is not in the scene (no messages, not found
 // by the Find look-ups) until Instantiate clones it.
 using System;
@@ -43,6 +44,8 @@ namespace UnityEngine
                     if (c.ValueKind == JsonValueKind.String) { Deserialized(go.AddComponentSilently(FindType(c.GetString()))); continue; }
                     var component = go.AddComponentSilently(FindType(c.GetProperty("type").GetString()));
                     Deserialized(component);
+                    if (c.TryGetProperty("materials", out var materials))
+                        ((Renderer)component).sharedMaterials = materials.EnumerateArray().Select(m => new Material((Shader)null) { name = m.GetString() }).ToArray();
                     if (c.TryGetProperty("fields", out var fields))
                         foreach (var f in fields.EnumerateObject()) references.Add((component, f.Name, f.Value.GetString()));
                 }
@@ -52,14 +55,18 @@ namespace UnityEngine
         }
 
         // As the engine's serializer leaves them: a serialized field (public or [SerializeField]) of a
-        // [Serializable] class type of the scripts holds an instance, never null.
+        // [Serializable] class type of the scripts holds an instance, and a serialized array, list or
+        // string is empty, never null.
         static void Deserialized(Component component)
         {
             foreach (var f in component.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
             {
                 Type t = f.FieldType;
-                if ((f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsNotSerialized && !f.IsInitOnly && t.IsClass && t != typeof(string)
-                    && !t.IsArray && !typeof(Object).IsAssignableFrom(t) && t.IsSerializable && !(t.Namespace ?? "").StartsWith("System") && t.GetConstructor(Type.EmptyTypes) != null && f.GetValue(component) == null)
+                if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsNotSerialized || f.IsInitOnly || f.IsLiteral || f.GetValue(component) != null) continue;
+                if (t == typeof(string)) f.SetValue(component, "");
+                else if (t.IsArray && t.GetArrayRank() == 1) f.SetValue(component, Array.CreateInstance(t.GetElementType(), 0));
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(component, Activator.CreateInstance(t));
+                else if (t.IsClass && !typeof(Object).IsAssignableFrom(t) && t.IsSerializable && !(t.Namespace ?? "").StartsWith("System") && t.GetConstructor(Type.EmptyTypes) != null)
                     f.SetValue(component, Activator.CreateInstance(t));
             }
         }
