@@ -1,6 +1,6 @@
 // Stand-in for the game engine's player loop, driven by the host: each RunFrame advances Time, sends
 // Start to scripts not yet started, then FixedUpdate (in steps of Time.fixedDeltaTime), Update, Invoke timers,
-// coroutines, LateUpdate, OnGUI (with a Repaint event), end-of-frame coroutines, and finally the
+// coroutines, the animations' curves, LateUpdate, OnGUI (with a Repaint event), end-of-frame coroutines, and finally the
 // Destroy calls and a pending scene load. It also keeps the live objects and delivers the engine's
 // messages by name through reflection (any visibility, up the class chain).
 using System;
@@ -43,6 +43,7 @@ namespace UnityEngine
             ForEachRunning("Update");
             RunInvokes();
             StepCoroutines(c => !(c.wait is WaitForEndOfFrame || c.wait is WaitForFixedUpdate));
+            Animation.SampleAll();
             ForEachRunning("LateUpdate");
             foreach (var mb in Behaviours.ToArray())
                 if (mb.enabledState && !mb.destroyed && Find(mb.GetType(), "OnGUI").Length > 0)

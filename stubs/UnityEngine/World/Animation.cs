@@ -1,6 +1,7 @@
 // Stand-in for the game engine's legacy animation (Animation, AnimationState, AnimationClip, AnimationEvent) and
 // Animator: clips keep their curves, states keep a play time that advances with Time while enabled and stop at the
-// end by their wrap mode, the Animator keeps its parameters, layer weights and IK goals. Curves are not applied.
+// end by their wrap mode, the Animator keeps its parameters, layer weights and IK goals. Once a frame, after Update, the
+// enabled states of the active Animation components write their curves (float fields or properties of a component).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -33,6 +34,7 @@ namespace UnityEngine
             if (curve == null) m_Curves.Remove((relativePath, type, propertyName)); else m_Curves[(relativePath, type, propertyName)] = curve;
         }
         public void ClearCurves() { m_Curves.Clear(); }
+        internal IEnumerable<KeyValuePair<(string path, Type type, string property), AnimationCurve>> Curves => m_Curves;
     }
 
     public sealed class AnimationState
@@ -144,8 +146,33 @@ namespace UnityEngine
         public void Stop(string name) { var s = this[name]; if (s != null) { s.enabled = false; s.time = 0f; } }
         public void Rewind() { foreach (var s in m_States) s.time = 0f; }
         public void Rewind(string name) { var s = this[name]; if (s != null) s.time = 0f; }
-        // curves are not applied to the objects, so sampling has nothing to write
-        public void Sample() { }
+        // writes each enabled state's curves at its time: the named float field or property of the component of the
+        // curve's type on the object at its path
+        public void Sample()
+        {
+            foreach (var s in m_States.ToList())
+            {
+                if (!s.enabled || s.weight <= 0f) continue;
+                float t = s.time;
+                foreach (var c in s.clip.Curves)
+                {
+                    Transform target = c.Key.path == "" ? transform : transform.Find(c.Key.path);
+                    Component component = target != null ? target.GetComponent(c.Key.type) : null;
+                    if (component == null) continue;
+                    var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+                    var field = component.GetType().GetField(c.Key.property, flags);
+                    if (field != null && field.FieldType == typeof(float)) field.SetValue(component, c.Value.Evaluate(t));
+                    else component.GetType().GetProperty(c.Key.property, flags)?.SetValue(component, c.Value.Evaluate(t));
+                }
+            }
+        }
+        internal static void SampleAll()
+        {
+            foreach (var go in EngineLoop.GameObjects.ToArray())
+                if (!go.destroyed && go.activeInHierarchy)
+                    foreach (var a in go.GetComponents<Animation>())
+                        if (a.enabled) a.Sample();
+        }
     }
 
     public struct AnimatorStateInfo

@@ -1,0 +1,208 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The GUI hierarchy that the default layout builds in a project scene (GuiScene): a project window opened
+/// and closed through its hierarchy window, the popup menu with the service's items, the side bars and
+/// their menu button, the info and help pages, a dialog answered with its button; then the element rules
+/// they rest on: the queue of actions, layout sizes scaled by the skin size, right-to-left mirroring.
+/// </summary>
+public class GuiHierarchyTests : PlayerWorld
+{
+    GuiScene gui;
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        ServiceParts.Reset();
+        kGlobals.pageId = "";
+    }
+
+    GUIHierarchyLayoutDefault Start(GuiScene scene = null)
+    {
+        gui = scene ?? new GuiScene();
+        gui.Start();
+        return gui.layout;
+    }
+
+    [Fact]
+    public void ProjectWindowOpensAndClosesThroughItsHierarchyWindow()
+    {
+        gui = new GuiScene();
+        kWindow notes = gui.Window<kWindow>("Notes");
+        notes.enabled = false;
+        notes.horizontalAlign = HorizontalAlign.Center;
+        notes.verticalAlign = VerticalAlign.Center;
+        Start(gui);
+        GUIHierarchyWindow window = notes.GetGUIHierarchyWindow();
+        Assert.Equal("virtualScreenBase_windows", window.transform.parent.name);
+        Assert.True(window.IsConcealed());
+
+        notes.Show();
+        Frames(30);
+        Assert.Equal(GUIHierarchyWindowAnimationState.Opened, window.windowAnimationState);
+        Assert.False(window.IsConcealed());
+        Assert.Equal(1f, window.visibility);
+        Assert.True(window.GetComponent<CanvasGroup>().interactable);
+
+        // The window fades out, then its hierarchy window plays the close clip.
+        notes.Hide();
+        Assert.True(FramesUntil(() => window.windowAnimationState == GUIHierarchyWindowAnimationState.Closed, 90));
+        Assert.False(window.IsWindowShown());
+        Assert.False(notes.enabled);
+        Assert.False(window.GetComponent<CanvasGroup>().interactable);
+    }
+
+    [Fact]
+    public void LongClickOpensThePopupMenuWithTheServiceItems()
+    {
+        GUIHierarchyPopupMenu menu = Start().popupMenu;
+        Assert.True(menu.IsConcealed());
+
+        k.events.DoLongClicked(new ClickPosition(400, 300));
+        Frames(20);
+
+        Assert.True(menu.IsWindowShown());
+        Assert.Equal(1f, menu.visibility);
+        Assert.Equal(new[] { "Help", "Info" }, menu.items.Select(item => item.popupMenuTextItemData.popupMenuItemStruct.id));
+    }
+
+    [Fact]
+    public void SideBarsAreRevealedAndTheRightMenuButtonDocksTheMenuRight()
+    {
+        GUIHierarchyLayoutDefault layout = Start();
+        Frames(5);
+        Assert.False(layout.sideBarLeft.IsConcealed());
+        Assert.False(layout.sideBarRight.IsConcealed());
+        Assert.NotNull(layout.sideBarLeft.contrastBar);
+        Assert.NotNull(layout.sideBarLeft.zoomBar);
+        GUIHierarchyPopupMenuButton button = layout.sideBarRight.menuButton;
+        Assert.Equal(1f, button.visibility);
+
+        button.OnPointerClick(new PointerEventData(null));
+        Frames(20);
+
+        Assert.True(layout.popupMenu.IsWindowShown());
+        Assert.Equal(HorizontalAlign.Right, layout.popupMenu.horizontalAlign);
+        Assert.Equal(VerticalAlign.Bottom, layout.popupMenu.verticalAlign);
+        // The button fades out as the menu fades in.
+        Assert.Equal(0f, button.visibility);
+    }
+
+    [Fact]
+    public void InfoPageThenHelpPageTakeTurnsAndClosingTheHelpPageClearsThePage()
+    {
+        GUIHierarchyLayoutDefault layout = Start();
+        Assert.True(layout.infoPage.IsConcealed());
+
+        k.control.SetPage("info", true);
+        Assert.True(FramesUntil(() => layout.infoPage.windowAnimationState == GUIHierarchyWindowAnimationState.Opened, 90));
+        Assert.True(layout.infoPage.IsWindowShown());
+        Assert.False(layout.infoPage.IsConcealed());
+
+        k.control.SetPage("help", true);
+        Assert.True(FramesUntil(() => layout.infoPage.windowAnimationState == GUIHierarchyWindowAnimationState.Closed, 90));
+        Assert.True(layout.helpPage.IsWindowShown());
+        Assert.False(layout.infoPage.IsWindowShown());
+
+        k.control.SetPage("help", false);
+        Frames(20);
+        Assert.False(layout.helpPage.IsWindowShown());
+        Assert.Equal("", kGlobals.pageId);
+    }
+
+    [Fact]
+    public void QuitDialogIsBuiltInTheHierarchyAndItsYesButtonQuits()
+    {
+        GUIHierarchyLayoutDefault layout = Start();
+        kData.language = new LanguageStruct { id = "hu", service = LitJson.JsonMapper.ToObject(
+            "{\"windows\":{\"quitWindow\":{\"titleMessage\":\"Kilépés\",\"dialogMessage\":\"Biztosan kilép?\",\"yesButton\":\"Igen\",\"noButton\":\"Nem\"}}}") };
+        k.windowDialogManager.ShowQuitWindowDialog();
+        Frames(30);
+        GUIHierarchyWindowDialog dialog = layout.guiHierarchyWindows.OfType<GUIHierarchyWindowDialog>().Single();
+        Assert.Equal(GUIHierarchyWindowAnimationState.Opened, dialog.windowAnimationState);
+        Assert.False(EngineLoop.QuitRequested);
+
+        dialog.yesButton.OnPointerClick(new PointerEventData(null));
+
+        Assert.True(EngineLoop.QuitRequested);
+    }
+
+    [Fact]
+    public void MenuReopenedAtAPointClosesFirstThenMovesAndOpensInTurn()
+    {
+        GUIHierarchyPopupMenu menu = Start().popupMenu;
+        menu.Show(new Vector2(100f, 100f));
+        Frames(20);
+        Assert.Equal(GUIHierarchyWindowAnimationState.Opened, menu.windowAnimationState);
+
+        menu.Hide();
+        menu.Show(new Vector2(300f, 200f));
+        Frames(3);
+        // The hide plays first; the move and the open wait until the close clip has ended.
+        Assert.Equal(GUIHierarchyWindowAnimationState.Closing, menu.windowAnimationState);
+        Assert.False(menu.IsActionQueueEnded());
+        Assert.True(FramesUntil(menu.IsActionQueueEnded, 120));
+        Assert.Equal(GUIHierarchyWindowAnimationState.Opened, menu.windowAnimationState);
+        Assert.Equal(new Vector3(300f, 200f, menu.positionAnchor.transform.position.z), menu.positionAnchor.transform.position);
+    }
+
+    [Theory]
+    [InlineData(1.5f, false, 68f)]
+    [InlineData(1.5f, true, 67.5f)]
+    [InlineData(0f, false, 45f)]
+    public void LayoutSizesAreScaledByTheSkinSize(float skinSize, bool forcePixelValue, float width)
+    {
+        var go = new GameObject("GUI");
+        var manager = go.AddComponent<GUIHierarchyManager>();
+        manager.skinSize = skinSize;
+        GUIHierarchyElement element = manager.CreateGUIHierarchyElement("Label", go.transform);
+
+        element.SetLayoutElement(new GUIHierarchyElementLayoutElementSettings { minWidth = 45, flexibleWidth = 2, forcePixelValue = forcePixelValue });
+
+        LayoutElement layoutElement = element.GetComponent<LayoutElement>();
+        Assert.Equal(width, layoutElement.minWidth);
+        Assert.Equal(-1f, layoutElement.preferredWidth);
+        Assert.Equal(2f, layoutElement.flexibleWidth);
+    }
+
+    [Theory]
+    [InlineData(false, true, 0f, 0f, 0f)]
+    [InlineData(true, true, 1f, 1f, 1f)]
+    [InlineData(true, false, 1f, 1f, 0f)]
+    public void RightToLeftMirrorsTheAnchorsAndThePivotUnlessKept(bool rtl, bool mirrorPivot, float anchorMin, float anchorMax, float pivot)
+    {
+        var go = new GameObject("GUI");
+        var manager = go.AddComponent<GUIHierarchyManager>();
+        manager.isRTL = rtl;
+        GUIHierarchyElement strip = manager.CreateGUIHierarchyElement("Strip", go.transform);
+        strip.UseRTLPivot(mirrorPivot);
+
+        strip.CreateRectTransformData(TextAnchor.MiddleLeft, new Vector2(48f, 0f));
+
+        Assert.Equal(new Vector2(anchorMin, 0f), strip.rectTransform.anchorMin);
+        Assert.Equal(new Vector2(anchorMax, 1f), strip.rectTransform.anchorMax);
+        Assert.Equal(new Vector2(pivot, 0.5f), strip.rectTransform.pivot);
+        Assert.Equal(new Vector2(48f, 0f), strip.rectTransform.sizeDelta);
+    }
+
+    [Fact]
+    public void TurningToRightToLeftReversesTheOrderedChildrenOfARow()
+    {
+        var go = new GameObject("GUI");
+        var manager = go.AddComponent<GUIHierarchyManager>();
+        GUIHierarchyElement row = manager.CreateGUIHierarchyElement("Row", go.transform);
+        row.SetHorizontalLayoutGroup(new GUIHierarchyElementLayoutGroupSettings());
+        var order = new GUIHierarchyElementRectTransformOrder();
+        foreach (string name in new[] { "A", "B", "C" }) order.AddElement(manager.CreateGUIHierarchyElement(name, row.transform));
+        row.SetRectTransformOrder(order);
+
+        manager.isRTL = true;
+        row.UpdateLayoutOrientation();
+
+        Assert.Equal(new[] { "C", "B", "A" }, Enumerable.Range(0, 3).Select(i => row.transform.GetChild(i).name));
+    }
+}
