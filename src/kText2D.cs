@@ -1013,7 +1013,7 @@ public class kText2D : kAsset
             var vectorToVisibilityPoint = visibilityObject ? visibilityObject.position - transform.position : visibilityPoint;
 
             // Get sizes, positions and depth
-            textRect = GetScreenRect();
+            textRect = guiHierarchyText2D != null ? GetScreenRect() : GetGUITextComponentScreenRect();
             // The hierarchy path returns a rect that already includes the background. Only the
             // GUIText rect gets padding here. Example with a texture: padding 8/8/8/9 adds 29 to
             // the width and 22 to the height.

@@ -4,7 +4,8 @@
 // is its type name, or {"type": "TypeName", "fields": {"field": "path"}} where each field is set, as the
 // prefab's inspector sets it, to the object at that path below the prefab's root ("" is the root), or
 // to that object's component of the field's type; a renderer's entry may name its blank placeholder
-// materials: {"type": "MeshRenderer", "materials": ["name", ...]} (missing art).
+// materials: {"type": "MeshRenderer", "materials": ["name", ...]} (missing art). An object's
+// "scale": [x, y, z] is its local scale (default 1, 1, 1).
 // Resources.Load answers it as an asset: a GameObject that is not in the scene (no messages, not found
 // by the Find look-ups) until Instantiate clones it.
 using System;
@@ -38,6 +39,7 @@ namespace UnityEngine
         {
             var go = new GameObject(e.TryGetProperty("name", out var n) ? n.GetString() : "GameObject", typeof(Transform), false);
             if (parent != null) go.transform.SetParent(parent, false);
+            if (e.TryGetProperty("scale", out var sc)) go.transform.localScale = new Vector3(sc[0].GetSingle(), sc[1].GetSingle(), sc[2].GetSingle());
             if (e.TryGetProperty("components", out var cs))
                 foreach (var c in cs.EnumerateArray())
                 {

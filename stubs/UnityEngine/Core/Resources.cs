@@ -1,9 +1,10 @@
 // Stand-in for the game engine's Resources and TextAsset: Load reads the folder named by the
 // environment variable PLAYER_RESOURCES_PATH (default ./PlayerData/Resources). A path names a file
 // without its extension; a text or .bytes file loads as a TextAsset, a .png/.jpg file as a
-// Texture2D, a .prefab placeholder as a prefab asset (see Prefab.cs). Materials, skins and fonts are
-// engine assets that are not written, so for them (and for any path with no file) Load answers null,
-// as the engine does for a missing asset.
+// Texture2D, a .prefab placeholder as a prefab asset (see Prefab.cs), a .mat placeholder file (its
+// content is not read) as a blank material of that name (missing art). Skins and fonts are engine
+// assets that are not written, so for them (and for any path with no file) Load answers null, as the
+// engine does for a missing asset.
 using System;
 using System.IO;
 using System.Linq;
@@ -30,6 +31,7 @@ namespace UnityEngine
     {
         static readonly string[] TextExtensions = { ".txt", ".bytes", ".json", ".xml", ".html", ".htm", ".csv", ".yaml", ".fnt" };
         static readonly string[] ImageExtensions = { ".png", ".jpg", ".jpeg" };
+        static readonly System.Collections.Generic.Dictionary<string, Material> Materials = new System.Collections.Generic.Dictionary<string, Material>();
         static string Root => Path.GetFullPath(Environment.GetEnvironmentVariable("PLAYER_RESOURCES_PATH") is string v && v.Length > 0 ? v : Path.Combine("PlayerData", "Resources"));
 
         public static Object Load(string path) => Load(path, typeof(Object));
@@ -45,6 +47,8 @@ namespace UnityEngine
                 var ext = Path.GetExtension(file).ToLowerInvariant();
                 if (ext == ".prefab" && systemTypeInstance.IsAssignableFrom(typeof(GameObject)))
                     return Prefab.Load(file);
+                if (ext == ".mat" && systemTypeInstance.IsAssignableFrom(typeof(Material)))
+                    return Materials.TryGetValue(file, out var m) && Object.IsAlive(m) ? m : Materials[file] = new Material((Shader)null) { name = name };
                 if (TextExtensions.Contains(ext) && systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
                     return new TextAsset(name, File.ReadAllBytes(file));
                 if (ImageExtensions.Contains(ext) && systemTypeInstance.IsAssignableFrom(typeof(Texture2D)))
