@@ -465,10 +465,14 @@ public class MobileAppTests : PlayerWorld
             catch (Exception) { return; }
             Requests.Enqueue(WebUtility.UrlDecode(context.Request.Url.PathAndQuery));
             string body = answers.FirstOrDefault(a => context.Request.Url.AbsolutePath.EndsWith(a.Key)).Value;
-            context.Response.StatusCode = body == null ? 404 : 200;
             byte[] bytes = Encoding.UTF8.GetBytes(body ?? "");
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.Close();
+            try
+            {
+                context.Response.StatusCode = body == null ? 404 : 200;
+                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                context.Response.Close();
+            }
+            catch (Exception) { } // the player or the test closed the request first
         }
 
         public void Dispose() => listener.Close();

@@ -77,17 +77,12 @@ public sealed class BundleServer : IDisposable
         requests.Enqueue(context.Request.Url.PathAndQuery);
         if (path == heldPath) release.Wait(5000);
         byte[] body;
-        if (files.TryGetValue(path, out body))
-        {
-            context.Response.StatusCode = 200;
-        }
-        else
-        {
-            context.Response.StatusCode = 404;
-            body = Encoding.UTF8.GetBytes("not found");
-        }
+        bool found = files.TryGetValue(path, out body);
+        // The test may have closed the server (or the player the request) while the answer was held.
         try
         {
+            context.Response.StatusCode = found ? 200 : 404;
+            if (!found) body = Encoding.UTF8.GetBytes("not found");
             context.Response.OutputStream.Write(body, 0, body.Length);
             context.Response.Close();
         }

@@ -35,8 +35,12 @@ public sealed class LocalServer : IDisposable
         try { context = listener.EndGetContext(result); listener.BeginGetContext(Serve, null); }
         catch (Exception) { return; }
         requests.Enqueue(context.Request.RawUrl);
-        context.Response.OutputStream.Write(body, 0, body.Length);
-        context.Response.Close();
+        try
+        {
+            context.Response.OutputStream.Write(body, 0, body.Length);
+            context.Response.Close();
+        }
+        catch (Exception) { } // the player or the test closed the request first
     }
 
     public void Dispose() { listener.Close(); }
