@@ -16,16 +16,6 @@ public class GUIHierarchySoldarelComponentQuiz : GUIHierarchyElement
 
 	protected bool buttonsVisible;
 
-	public override void Awake()
-	{
-		base.Awake();
-	}
-
-	public override void Start()
-	{
-		base.Start();
-	}
-
 	public override void Update()
 	{
 		base.Update();
@@ -40,16 +30,6 @@ public class GUIHierarchySoldarelComponentQuiz : GUIHierarchyElement
 		{
 			Initialize();
 		}
-	}
-
-	public override bool InitializationRequirementsMet()
-	{
-		return !initialized && uq != null;
-	}
-
-	public override bool ReadyToInitialize()
-	{
-		return InitializationAllowed() && InitializationRequirementsMet();
 	}
 
 	public override void Initialize()
@@ -134,16 +114,5 @@ public class GUIHierarchySoldarelComponentQuiz : GUIHierarchyElement
 
 			soldarelComponentQuiz.SetAnswer( SoldarelComponentType.Peripheral, button );
 		}
-	}
-
-	public override void SetManager( GUIHierarchyManager _manager )
-	{
-		uq = _manager;
-		SetManager();
-	}
-
-	public override void SetManager()
-	{
-		base.SetManager();
 	}
 }

@@ -53,16 +53,6 @@ public class GUIHierarchyWindowQuizDobokocka : GUIHierarchyWindow
 	protected int tableIndex = -1;
 	protected bool tableChanged = true;
 
-	public override void Awake()
-	{
-		base.Awake();
-	}
-
-	public override void Start()
-	{
-		base.Start();
-	}
-
 	public override void Update()
 	{
 		base.Update();
@@ -83,16 +73,6 @@ public class GUIHierarchyWindowQuizDobokocka : GUIHierarchyWindow
 
 			UpdateDobasButton();
 		}
-	}
-
-	public override bool InitializationRequirementsMet()
-	{
-		return !initialized && uq != null;
-	}
-
-	public override bool ReadyToInitialize()
-	{
-		return InitializationAllowed() && InitializationRequirementsMet();
 	}
 
 	public override void Initialize()
@@ -496,46 +476,5 @@ public class GUIHierarchyWindowQuizDobokocka : GUIHierarchyWindow
 		{
 			windowFeladatDobokocka.DobasButtonClick();
 		}
-	}
-
-	public override void UpdateSprite()
-	{
-		base.UpdateSprite();
-	}
-
-	public override void SetManager( GUIHierarchyManager _manager )
-	{
-		uq = _manager;
-		SetManager();
-	}
-
-	public override void SetManager()
-	{
-		base.SetManager();
-	}
-
-	public override void SetupAutoLayout()
-	{
-		base.SetupAutoLayout();
-	}
-
-	public override void UpdateAutoLayout()
-	{
-		base.UpdateAutoLayout();
-	}
-
-	public override void LateUpdateAutoLayout()
-	{
-		base.LateUpdateAutoLayout();
-	}
-
-	public override void ForceUpdateAutoLayout( GUIHierarchyLayoutChangeType changeType )
-	{
-		base.ForceUpdateAutoLayout( changeType );
-	}
-
-	public override void UpdateLayoutOrientation()
-	{
-		base.UpdateLayoutOrientation();
 	}
 }

@@ -20,16 +20,6 @@ public class GUIHierarchyWindowQuizFecskefalva : GUIHierarchyWindowQuiz
 	protected bool lastShowButton = true;
 	protected bool lastHelpButtonState = true;
 
-	public override void Awake()
-	{
-		base.Awake();
-	}
-
-	public override void Start()
-	{
-		base.Start();
-	}
-
 	/// <summary>
 	/// The button follows the source window every frame; only changes are applied.
 	/// </summary>
@@ -56,16 +46,6 @@ public class GUIHierarchyWindowQuizFecskefalva : GUIHierarchyWindowQuiz
 				helpButton.SetVisibility( lastHelpButtonState ? 1.0f : 0.5f );
 			}
 		}
-	}
-
-	public override bool InitializationRequirementsMet()
-	{
-		return !initialized;
-	}
-
-	public override bool ReadyToInitialize()
-	{
-		return InitializationAllowed() && InitializationRequirementsMet();
 	}
 
 	public override void Initialize()
@@ -171,61 +151,5 @@ public class GUIHierarchyWindowQuizFecskefalva : GUIHierarchyWindowQuiz
 		{
 			windowQuizFecskefalva.helpButtonState = !windowQuizFecskefalva.helpButtonState;
 		}
-	}
-
-	public override void UpdateSprite()
-	{
-		base.UpdateSprite();
-	}
-
-	public override void SetManager( GUIHierarchyManager _manager )
-	{
-		uq = _manager;
-		SetManager();
-	}
-
-	public override void SetManager()
-	{
-		base.SetManager();
-	}
-
-	public override void SetupAutoLayout()
-	{
-		base.SetupAutoLayout();
-	}
-
-	public override void UpdateAutoLayout()
-	{
-		base.UpdateAutoLayout();
-	}
-
-	public override void LateUpdateAutoLayout()
-	{
-		base.LateUpdateAutoLayout();
-	}
-
-	public override void ForceUpdateAutoLayout( GUIHierarchyLayoutChangeType changeType )
-	{
-		base.ForceUpdateAutoLayout( changeType );
-	}
-
-	public override void UpdateLayoutOrientation()
-	{
-		base.UpdateLayoutOrientation();
-	}
-
-	public override void StartContentChange()
-	{
-		base.StartContentChange();
-	}
-
-	public override void DoContentChange()
-	{
-		base.DoContentChange();
-	}
-
-	public override void EndContentChange()
-	{
-		base.EndContentChange();
 	}
 }

@@ -31,11 +31,6 @@ public class GUIHierarchyWindowQuizForgastestek : GUIHierarchyWindowQuiz
 		useShowQuestionsButton = false;
 	}
 
-	public override void Start()
-	{
-		base.Start();
-	}
-
 	public override void Update()
 	{
 		base.Update();
@@ -44,16 +39,6 @@ public class GUIHierarchyWindowQuizForgastestek : GUIHierarchyWindowQuiz
 		{
 			windowQuizForgastestek = customWindow.gameObject.GetComponent< WindowQuizForgastestek >();
 		}
-	}
-
-	public override bool InitializationRequirementsMet()
-	{
-		return !initialized;
-	}
-
-	public override bool ReadyToInitialize()
-	{
-		return InitializationAllowed() && InitializationRequirementsMet();
 	}
 
 	public override void Initialize()
@@ -246,61 +231,5 @@ public class GUIHierarchyWindowQuizForgastestek : GUIHierarchyWindowQuiz
 				break;
 			}
 		}
-	}
-
-	public override void UpdateSprite()
-	{
-		base.UpdateSprite();
-	}
-
-	public override void SetManager( GUIHierarchyManager _manager )
-	{
-		uq = _manager;
-		SetManager();
-	}
-
-	public override void SetManager()
-	{
-		base.SetManager();
-	}
-
-	public override void SetupAutoLayout()
-	{
-		base.SetupAutoLayout();
-	}
-
-	public override void UpdateAutoLayout()
-	{
-		base.UpdateAutoLayout();
-	}
-
-	public override void LateUpdateAutoLayout()
-	{
-		base.LateUpdateAutoLayout();
-	}
-
-	public override void ForceUpdateAutoLayout( GUIHierarchyLayoutChangeType changeType )
-	{
-		base.ForceUpdateAutoLayout( changeType );
-	}
-
-	public override void UpdateLayoutOrientation()
-	{
-		base.UpdateLayoutOrientation();
-	}
-
-	public override void StartContentChange()
-	{
-		base.StartContentChange();
-	}
-
-	public override void DoContentChange()
-	{
-		base.DoContentChange();
-	}
-
-	public override void EndContentChange()
-	{
-		base.EndContentChange();
 	}
 }
