@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -34,13 +33,7 @@ public sealed class RunningProject
     public RunningProject(RenderPlayerMode mode = RenderPlayerMode.TelriLia_Windows)
     {
         // What an earlier project left in the static registries and globals is gone with it.
-        foreach (Type holder in new[] { typeof(k), typeof(kService) })
-        {
-            foreach (FieldInfo field in holder.GetFields(BindingFlags.Public | BindingFlags.Static))
-            {
-                if (typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType)) field.SetValue(null, null);
-            }
-        }
+        ServiceParts.ClearRegistry();
         // kGlobals.Awake resets the other globals.
         kGlobals.fullScreen = kGlobals.demo = kGlobals.split = kGlobals.accessForbidden = false;
         kControlButtons.buttons = new ControlButtonStruct[0];
@@ -48,16 +41,7 @@ public sealed class RunningProject
         player = Program.CreateFirstScene(SentBack);
         Environment.SetEnvironmentVariable("PLAYER_MODE", null);
         EngineLoop.RunFrame(1f / 60f);
-        service = new GameObject("Service");
-        service.SetActive(false);
-        service.AddComponent<kControl>();
-        foreach (var (name, components) in Tree)
-        {
-            var child = new GameObject(name);
-            child.transform.SetParent(service.transform);
-            foreach (Type type in components) child.AddComponent(type);
-        }
-        service.transform.Find("Data").GetComponent<kDataSource>().accessMode = DataAccessMode.NoData;
+        service = ServiceScene.CreateService(Tree);
         // The scene's one camera.
         var view = new GameObject("Main Camera");
         view.SetActive(false);

@@ -36,13 +36,7 @@ public sealed class ServiceParts
     /// <summary>Empties the registry and puts the service's static data and switches back to their start.</summary>
     public static void Reset()
     {
-        foreach (Type holder in new[] { typeof(k), typeof(kService) })
-        {
-            foreach (FieldInfo field in holder.GetFields(BindingFlags.Public | BindingFlags.Static))
-            {
-                if (typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType)) field.SetValue(null, null);
-            }
-        }
+        ClearRegistry();
         kData.service = null;
         kData.dbinit = null;
         kData.language = new LanguageStruct();
@@ -55,6 +49,18 @@ public sealed class ServiceParts
         kGlobals.textToSpeech = false;
         kGlobals.languageId = "hu";
         kConverter.ClearRTLCache();
+    }
+
+    /// <summary>Empties the k/kService registry fields: the references of an earlier scene are gone with it.</summary>
+    public static void ClearRegistry()
+    {
+        foreach (Type holder in new[] { typeof(k), typeof(kService) })
+        {
+            foreach (FieldInfo field in holder.GetFields(BindingFlags.Public | BindingFlags.Static))
+            {
+                if (typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType)) field.SetValue(null, null);
+            }
+        }
     }
 
     /// <summary>Adds the component on the service root and makes it the registry's reference of its type.</summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -35,31 +34,34 @@ public sealed class ServiceScene
 
     public ServiceScene()
     {
-        // The references of an earlier scene are gone with it.
-        foreach (Type holder in new[] { typeof(k), typeof(kService) })
-        {
-            foreach (FieldInfo field in holder.GetFields(BindingFlags.Public | BindingFlags.Static))
-            {
-                if (typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType)) field.SetValue(null, null);
-            }
-        }
+        ServiceParts.ClearRegistry();
         // With no project data there are no control buttons, icons or tool buttons.
         kControlButtons.buttons = new ControlButtonStruct[0];
         kControlIcons.icons = new ControlIconStruct[0];
         kToolButtons.buttons = new ToolButtonStruct[0];
         Program.CreateFirstScene(TextWriter.Null);
-        service = new GameObject("Service");
+        service = CreateService(Tree);
+        service.AddComponent<kVersionInfo>();
+        cameraManager = service.transform.Find("Camera").GetComponent<kCameraManager>();
+    }
+
+    /// <summary>
+    /// The project's inactive "Service" object with its kControl, the children with their components, and a
+    /// data source with no external data.
+    /// </summary>
+    internal static GameObject CreateService((string child, Type[] components)[] tree)
+    {
+        var service = new GameObject("Service");
         service.SetActive(false);
         service.AddComponent<kControl>();
-        service.AddComponent<kVersionInfo>();
-        foreach (var (name, components) in Tree)
+        foreach (var (name, components) in tree)
         {
             var child = new GameObject(name);
             child.transform.SetParent(service.transform);
             foreach (Type type in components) child.AddComponent(type);
         }
         service.transform.Find("Data").GetComponent<kDataSource>().accessMode = DataAccessMode.NoData;
-        cameraManager = service.transform.Find("Camera").GetComponent<kCameraManager>();
+        return service;
     }
 
     /// <summary>The service's component of that type, to set up before Start as the scene has it.</summary>
