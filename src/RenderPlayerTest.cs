@@ -391,7 +391,7 @@ public partial class RenderPlayer : MonoBehaviour
                         {
                             RenderSharp.Debug.Log("MAIN BUNDLE LOAD FAILED");
                             CancelBundleLoading();
-                            app.utilities.PopToast("loading_error_general", 2);
+                            if (app.utilities) app.utilities.PopToast("loading_error_general", 2);
                         }
                     }
 

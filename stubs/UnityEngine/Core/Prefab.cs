@@ -1,11 +1,15 @@
-// Stand-in for the game engine's prefab assets. The scenes' prefabs are not written; a prefab that a job
-// needs is a blank placeholder file "<path>.prefab" in the Resources folder, holding the object tree that
-// the code looks up in it, as JSON: {"name": "...", "components": [...], "children": [...]}. A component
-// is its type name, or {"type": "TypeName", "fields": {"field": "path"}} where each field is set, as the
-// prefab's inspector sets it, to the object at that path below the prefab's root ("" is the root), or
-// to that object's component of the field's type; a renderer's entry may name its blank placeholder
-// materials: {"type": "MeshRenderer", "materials": ["name", ...]} (missing art). An object's
-// "scale": [x, y, z] is its local scale (default 1, 1, 1).
+// Stand-in for the game engine's prefab assets, and the object tree of a project bundle (AssetBundle.cs).
+// The scenes' prefabs are not written; a prefab that a job needs is a blank placeholder file "<path>.prefab"
+// in the Resources folder, holding the object tree that the code looks up in it, as JSON:
+// {"name": "...", "components": [...], "children": [...]}. A component is its type name, or
+// {"type": "TypeName", "fields": {"field": value}} where each serialized field is set as the prefab's
+// inspector sets it; the field's type decides how its value reads: a GameObject or component field takes
+// the path of an object below the prefab's root ("" is the root), the object or its component of the
+// field's type; a TextAsset takes its text; a Material the name of a blank placeholder material (missing
+// art); any other field a plain value: a number, string, boolean, an enum's name, a serializable class or
+// struct as an object of its fields, or an array or list of any of these. A renderer's entry may name
+// its blank placeholder materials: {"type": "MeshRenderer", "materials": ["name", ...]}. An object's
+// "scale": [x, y, z] is its local scale (default 1, 1, 1), "active": false makes it inactive.
 // Resources.Load answers it as an asset: a GameObject that is not in the scene (no messages, not found
 // by the Find look-ups) until Instantiate clones it.
 using System;
@@ -23,23 +27,30 @@ namespace UnityEngine
         {
             if (Loaded.TryGetValue(file, out var asset) && Object.IsAlive(asset)) return asset;
             using var doc = JsonDocument.Parse(System.IO.File.ReadAllText(file));
-            var references = new List<(Component, string, string)>();
-            asset = Build(doc.RootElement, null, references);
-            foreach (var (component, field, path) in references)
-            {
-                var f = component.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-                var target = path.Length == 0 ? asset.transform : asset.transform.Find(path);
-                f.SetValue(component, f.FieldType == typeof(GameObject) ? (object)target.gameObject : target.GetComponent(f.FieldType));
-            }
-            TakeOutOfScene(asset);
-            return Loaded[file] = asset;
+            return Loaded[file] = Build(doc.RootElement);
         }
 
-        static GameObject Build(JsonElement e, Transform parent, List<(Component, string, string)> references)
+        // The object tree as an asset out of the scene.
+        internal static GameObject Build(JsonElement root)
+        {
+            var references = new List<(string, Type, Action<object>)>();
+            var asset = Build(root, null, references);
+            foreach (var (path, type, set) in references)
+            {
+                var target = path.Length == 0 ? asset.transform : asset.transform.Find(path)
+                    ?? throw new ArgumentException("Prefab " + asset.name + ": no object at " + path);
+                set(type == typeof(GameObject) ? (object)target.gameObject : target.GetComponent(type));
+            }
+            TakeOutOfScene(asset);
+            return asset;
+        }
+
+        static GameObject Build(JsonElement e, Transform parent, List<(string, Type, Action<object>)> references)
         {
             var go = new GameObject(e.TryGetProperty("name", out var n) ? n.GetString() : "GameObject", typeof(Transform), false);
             if (parent != null) go.transform.SetParent(parent, false);
             if (e.TryGetProperty("scale", out var sc)) go.transform.localScale = new Vector3(sc[0].GetSingle(), sc[1].GetSingle(), sc[2].GetSingle());
+            if (e.TryGetProperty("active", out var active)) go.activeSelfValue = active.GetBoolean();
             if (e.TryGetProperty("components", out var cs))
                 foreach (var c in cs.EnumerateArray())
                 {
@@ -49,11 +60,55 @@ namespace UnityEngine
                     if (c.TryGetProperty("materials", out var materials))
                         ((Renderer)component).sharedMaterials = materials.EnumerateArray().Select(m => new Material((Shader)null) { name = m.GetString() }).ToArray();
                     if (c.TryGetProperty("fields", out var fields))
-                        foreach (var f in fields.EnumerateObject()) references.Add((component, f.Name, f.Value.GetString()));
+                        foreach (var f in fields.EnumerateObject())
+                        {
+                            var field = FindField(component.GetType(), f.Name);
+                            Read(f.Value, field.FieldType, v => field.SetValue(component, v), references);
+                        }
                 }
             if (e.TryGetProperty("children", out var children))
                 foreach (var child in children.EnumerateArray()) Build(child, go.transform, references);
             return go;
+        }
+
+        // Hands set the value that v gives a field of type t; a reference is set once the whole tree is built.
+        static void Read(JsonElement v, Type t, Action<object> set, List<(string, Type, Action<object>)> references)
+        {
+            if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)) references.Add((v.GetString(), t, set));
+            else if (t == typeof(TextAsset)) set(new TextAsset(v.GetString()));
+            else if (t == typeof(Material)) set(new Material((Shader)null) { name = v.GetString() });
+            else if (t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                var element = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
+                var items = v.EnumerateArray().ToArray();
+                var list = t.IsArray ? (System.Collections.IList)Array.CreateInstance(element, items.Length) : (System.Collections.IList)Activator.CreateInstance(t);
+                for (int i = 0; i < items.Length; i++)
+                {
+                    int index = i;
+                    if (!t.IsArray) list.Add(element.IsValueType ? Activator.CreateInstance(element) : null);
+                    Read(items[i], element, o => list[index] = o, references);
+                }
+                set(list);
+            }
+            else if (t.IsEnum) set(v.ValueKind == JsonValueKind.Number ? Enum.ToObject(t, v.GetInt32()) : Enum.Parse(t, v.GetString()));
+            else if (v.ValueKind == JsonValueKind.Object && t != typeof(string))
+            {
+                var o = Activator.CreateInstance(t, true);
+                foreach (var f in v.EnumerateObject())
+                {
+                    var field = FindField(t, f.Name);
+                    Read(f.Value, field.FieldType, x => field.SetValue(o, x), references);
+                }
+                set(o);
+            }
+            else set(v.Deserialize(t));
+        }
+
+        static System.Reflection.FieldInfo FindField(Type type, string name)
+        {
+            for (var t = type; t != null; t = t.BaseType)
+                if (t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly) is var f && f != null) return f;
+            throw new ArgumentException("Prefab field not found: " + type.Name + "." + name);
         }
 
         // As the engine's serializer leaves them: a serialized field (public or [SerializeField]) of a
