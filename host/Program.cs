@@ -74,6 +74,15 @@ public static class Program
         var bundleLoadFailed = new GameObject("RenderPlayerBundleLoadFailed");
         bundleLoadFailed.transform.SetParent(manager.transform);
         bundleLoadFailed.SetActive(false);
+        var commonUpdateDialog = new GameObject("RenderPlayerUpdateAvailable");
+        commonUpdateDialog.transform.SetParent(manager.transform);
+        commonUpdateDialog.SetActive(false);
+        var criticalUpdateDialog = new GameObject("RenderPlayerCriticalUpdateAvailable");
+        criticalUpdateDialog.transform.SetParent(manager.transform);
+        criticalUpdateDialog.SetActive(false);
+        RenderPlayerSelfUpdater selfUpdater = manager.AddComponent<RenderPlayerSelfUpdater>();
+        manager.AddComponent<RenderPlayerMonitorSelector>();
+        manager.AddComponent<RenderPlayerProjectFilter>();
         RenderPlayer player = manager.AddComponent<RenderPlayer>();
 
         string bundleBaseUrl = Setting("PLAYER_BUNDLE_BASE_URL", new Uri(Path.GetFullPath(Path.Combine(Application.dataPath, "bundles")) + "/").AbsoluteUri);
@@ -86,6 +95,9 @@ public static class Program
         player.keepTheseObjects = new GameObject[] { manager };
         player.externalCommunication = externalCommunication;
         player.bundleLoadFailedDisplay = bundleLoadFailed.AddComponent<RenderPlayerBundleLoadFailed>();
+        player.selfUpdater = selfUpdater;
+        selfUpdater.commonUpdateDialog = commonUpdateDialog.AddComponent<RenderPlayerUpdateAvailable>();
+        selfUpdater.criticalUpdateDialog = criticalUpdateDialog.AddComponent<RenderPlayerCriticalUpdateAvailable>();
         externalCommunication.onJsonMsgToTelriLia += json => sentBack.WriteLine("<< " + json);
 
         manager.SetActive(true);

@@ -82,7 +82,7 @@ public class SetupTests : PlayerWorld
         Application.Quit();
 
         Assert.Equal((width, height), (PlayerPrefs.GetInt(Width), PlayerPrefs.GetInt(Height)));
-        Assert.Equal(force && mode == RenderPlayerMode.GalvoDex_Windows, PlayerPrefs.HasKey(Fullscreen));
+        Assert.Equal((true, 0), (PlayerPrefs.HasKey(Fullscreen), PlayerPrefs.GetInt(Fullscreen)));
     }
 
     [Theory]
@@ -91,7 +91,6 @@ public class SetupTests : PlayerWorld
     public void LosingTheFocusOrClosingClearsTheSavedFullscreenMode(bool close)
     {
         RenderPlayer player = Program.CreateFirstScene(TextWriter.Null);
-        player.gameObject.AddComponent<RenderPlayerMonitorSelector>();
         Frames(1);
         PlayerPrefs.SetInt(Fullscreen, 1);
 
@@ -105,7 +104,7 @@ public class SetupTests : PlayerWorld
     public void TheScreenReportsABigScreenOnceTheMonitorSelectorHasFoundOne()
     {
         RenderPlayer player = Program.CreateFirstScene(TextWriter.Null);
-        RenderPlayerMonitorSelector selector = player.gameObject.AddComponent<RenderPlayerMonitorSelector>();
+        RenderPlayerMonitorSelector selector = player.GetComponent<RenderPlayerMonitorSelector>();
         kScreen screen = ScreenOfTheService(PerformanceLevel.High);
         Frames(1);
         Assert.False(screen.HasBigScreen());
@@ -145,11 +144,7 @@ public class SetupTests : PlayerWorld
         server.Add(VersionFile, "{\"GalvoDex\":{\"Android\":{\"latest_version\":" + latestVersion + ",\"critical\":" + critical.ToString().ToLower() + ",\"updater_url\":\"" + server.Url + "/get\"}}}");
         RenderPlayer player = Program.CreateFirstScene(TextWriter.Null);
         player.buildNumber = "100";
-        var dialog = new GameObject("commonUpdateDialog");
-        dialog.SetActive(false);
-        dialog.transform.SetParent(player.transform);
-        player.selfUpdater = player.gameObject.AddComponent<RenderPlayerSelfUpdater>();
-        player.selfUpdater.commonUpdateDialog = dialog.AddComponent<RenderPlayerUpdateAvailable>();
+        GameObject dialog = player.selfUpdater.commonUpdateDialog.gameObject;
         Frames(1);
 
         player.externalCommunication.OnReceiveJsonMsgFromTelriLia("{\"bundleUrl\":\"" + server.Url + "/MOZ/tool/proj\",\"globals\":{\"baseUrl\":\"" + server.Url + "\"}}");
