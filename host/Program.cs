@@ -17,7 +17,8 @@ using UnityEngine.SceneManagement;
 /// PLAYER_BUNDLE_BASE_URL (where project bundles are served, default file://PlayerData/bundles/),
 /// PLAYER_SETTLE_FRAMES (default 300), and the engine stand-in's PLAYER_*_PATH folders: PLAYER_DATA_PATH
 /// defaults to the PlayerData folder beside this program, which holds the player's service settings
-/// (service.json, the scene's serviceJson) and its Resources, and the other folders default to within it.
+/// (service.json, the scene's serviceJson), its language files (languages/ID/service.json) and its Resources,
+/// and the other folders default to within it. In the mobile app's modes the screen is a phone's.
 /// </summary>
 public static class Program
 {
@@ -50,6 +51,11 @@ public static class Program
         Environment.SetEnvironmentVariable("PLAYER_STREAMING_ASSETS_PATH", Setting("PLAYER_STREAMING_ASSETS_PATH", Path.Combine(dataPath, "StreamingAssets")));
         Environment.SetEnvironmentVariable("PLAYER_PERSISTENT_DATA_PATH", Setting("PLAYER_PERSISTENT_DATA_PATH", Path.Combine(dataPath, "persistent")));
         RenderPlayer player = CreateFirstScene(Console.Out);
+        // The mobile app's modes run on a phone held upright.
+        if (player.playerMode == RenderPlayerMode.GalvoDex_Android || player.playerMode == RenderPlayerMode.GalvoDex_Android_Chinese || player.playerMode == RenderPlayerMode.GalvoDex_Ios)
+        {
+            (Screen.width, Screen.height, Screen.dpi) = (1080, 1920, 440f);
+        }
         // Loading the first scene again (kScenes reloads the active one) builds it anew.
         SceneManager.sceneLoaded += (scene, mode) => player = CreateFirstScene(Console.Out);
         Run(() => player, incoming, SettingInt("PLAYER_SETTLE_FRAMES", 300));
@@ -83,6 +89,8 @@ public static class Program
         player.serviceJson = new TextAsset(File.ReadAllText(Path.Combine(Application.dataPath, "service.json")));
         player.internalDataService = manager.AddComponent<InternalData>();
         player.internalDataService.internalFiles.service = player.serviceJson;
+        player.internalDataService.internalFiles.languages = Array.ConvertAll(Directory.GetDirectories(Path.Combine(Application.dataPath, "languages")),
+            folder => new InternalFileLanguageStruct { id = Path.GetFileName(folder), service = new TextAsset(File.ReadAllText(Path.Combine(folder, "service.json"))) });
         player.keepTheseObjects = new GameObject[] { manager };
         player.externalCommunication = externalCommunication;
         player.bundleLoadFailedDisplay = bundleLoadFailed.AddComponent<RenderPlayerBundleLoadFailed>();

@@ -492,7 +492,7 @@ public class GalvoDexFreeViewManager : MonoBehaviour {
 
 				}
 
-				if (!app.controller.isLoginInProgress)
+				if (!app.controller.isLoginInProgress && !IsLoading("View"))
 				{
 					if (callingMainPageAtStartup)
 					{

@@ -10,12 +10,12 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The mobile app's screens: the player in the Android app mode starts the app canvas
-/// ("galvoDexFreeViewCanvas", with the parts and objects that its prefab holds and the screens look
-/// up) and its English texts. The canvas's controller and manager wake (the controller registers the
-/// app's parts in app.*) but their per-frame start-up (auto sign-in, main page, adverts) does not
-/// run: a test makes the calls that it and the screens' buttons make. The app's server list points
-/// at a local server started by the test, which refuses every sign-in and grants no access.
+/// The mobile app's screens: the player in the Android app mode, finding no project opened from
+/// outside, starts the app on its canvas (the placeholder prefab that the host ships, with the
+/// English texts among the player's own files), and the app's own start-up runs frame by frame:
+/// language, automatic sign-in, the main page with its catalogue, adverts. The canvas's server
+/// entry is pointed at a local server started by the test, which hands out a session, answers the
+/// catalogue with two scenes, refuses every sign-in and grants no access.
 /// </summary>
 public class MobileAppTests : PlayerWorld
 {
@@ -34,19 +34,25 @@ public class MobileAppTests : PlayerWorld
         DataManager.Delete();
         PlayerPrefs.DeleteKey("logintoken");
         server.Answer("/Auth/api/requestMwId", "{\"mwid\":\"m1\"}");
+        server.Answer("/EN/Media/api/list", "{\"data\":{\"number_of_pages\":1,\"number_of_items\":2,\"items\":{"
+            + "\"1234\":{\"url\":\"https://pages.example/volcano-777\",\"title\":\"Volcano\",\"description\":\"Lava\",\"isFree\":true,\"category\":\"MOZ/tool\",\"fileUrl\":\"f?PHPSESSID=s1&x=1\"},"
+            + "\"1235\":{\"url\":\"https://pages.example/glacier-778\",\"title\":\"Glacier\",\"description\":\"Ice\",\"isFree\":false,\"category\":\"MOZ/tool\",\"fileUrl\":\"f?PHPSESSID=s1&x=1\"}}}}");
         StartApp();
     }
 
+    /// <summary>
+    /// The first scene in the app mode, its canvas's server entry pointing at the local server;
+    /// returns when the start-up has shown the main page.
+    /// </summary>
     void StartApp()
     {
         string mode = Environment.GetEnvironmentVariable("PLAYER_MODE");
         Environment.SetEnvironmentVariable("PLAYER_MODE", RenderPlayerMode.GalvoDex_Android.ToString());
         player = Program.CreateFirstScene(TextWriter.Null);
         Environment.SetEnvironmentVariable("PLAYER_MODE", mode);
-        canvas = new GameObject("galvoDexFreeViewCanvas");
-        canvas.SetActive(false);
-        Parts();
-        Wake();
+        Resources.Load<GameObject>(player.galvoDexFreeViewCanvasResourcePath).GetComponent<GalvoDexAppServer>().servers[0].serverPrefix = server.Host;
+        Assert.True(FramesUntil(() => player.galvoDexFreeViewCanvas && app.manager.doneLoading && !app.manager.IsLoading()));
+        canvas = player.galvoDexFreeViewCanvas.gameObject;
     }
 
     /// <summary>The app closed and started again: only its files are left.</summary>
@@ -63,123 +69,16 @@ public class MobileAppTests : PlayerWorld
         (Screen.width, Screen.height, Screen.dpi, Screen.orientation) = screen;
     }
 
-    GameObject Child(string name, GameObject parent = null, params Type[] components)
+    string[] TileTitles() => app.manager.pageHolder.GetComponentsInChildren<GalvoDexAppProject>().Select(p => p.transform.Find("Title").GetComponent<Text>().text).ToArray();
+
+    // ---- start ----
+
+    [Fact]
+    public void AppStartsOnItsMainPageWithTheTilesOfTheServersCatalogue()
     {
-        var go = new GameObject(name);
-        go.transform.SetParent((parent ?? canvas).transform, false);
-        foreach (Type type in components) go.AddComponent(type);
-        return go;
-    }
-
-    GameObject Field(string name, GameObject parent = null) => Child(name, parent, typeof(InputField), typeof(NativeEditBox));
-
-    /// <summary>
-    /// The canvas with its parts and the objects that they look up by name or hold as references.
-    /// </summary>
-    void Parts()
-    {
-        var controller = canvas.AddComponent<GalvoDexAppController>();
-        controller.enabled = false;
-        (controller.favorites, controller.played) = ("", "");
-        controller.scriptHolder = Child("ScriptHolder");
-        Child("Offline", controller.scriptHolder, typeof(AppOffline));
-        Child("CenterDummy", null, typeof(GalvoDexAppCenterDummy));
-        GameObject adverts = Child("Adverts");
-        (controller.adv_guest, controller.adv_user, controller.adv_premium) = (Child("Guest", adverts), Child("User", adverts), Child("Premium", adverts));
-        controller.moreButton = Child("MoreButton");
-        Child("MoreBackground", controller.moreButton);
-        Child("MoreHolder", null, typeof(RectTransform));
-        Child("Language Picker Holder");
-        var manager = canvas.AddComponent<GalvoDexFreeViewManager>();
-        manager.enabled = false;
-        manager.languageId = "EN";
-        manager.defaultLanguageId = "EN";
-        manager.numberOfTilesPerPage = 12;
-        manager.pageScroll = Child("Scroll", null, typeof(RectTransform), typeof(ScrollRect), typeof(GalvoDexAppScrollExtensions), typeof(CanvasGroup));
-        manager.pageHolder = Child("PageHolder", manager.pageScroll, typeof(RectTransform));
-        manager.pageScroll.GetComponent<ScrollRect>().content = manager.pageHolder.GetComponent<RectTransform>();
-        manager.pageState = Child("PageState", null, typeof(CanvasGroup));
-        manager.galvodexProfileInfo = new GalvodexProfileInfo("", "", "", "");
-        var appServer = canvas.AddComponent<GalvoDexAppServer>();
-        appServer.servers = new[] { new Server { id = "eu", coreID = "eu", serverPrefix = server.Host, serverPostfix = "app", useWWW = false } };
-        appServer.forcedCoreID = "eu";
-        appServer.internet.online = true;
-        canvas.AddComponent<ValdatroPrefs>();
-        canvas.AddComponent<GalvoDexAppLang>();
-        canvas.AddComponent<GalvoDexAppCategory>();
-        var search = canvas.AddComponent<GalvoDexAppSearch>();
-        search.searchInputField = Field("SearchInputField").GetComponent<InputField>();
-        search.cancelSearchButton = Child("CancelSearch");
-        search.searchButton = Child("SearchButton");
-        Child("HSearchImage", null, typeof(Image));
-        var loading = canvas.AddComponent<GalvoDexAppLoading>();
-        loading.loadingPanel = Child("LoadingPanel", null, typeof(Image), typeof(CanvasGroup));
-        loading.loadingCircle = Child("LoadingCircle", loading.loadingPanel);
-        loading.loadingError = Child("LoadingError", loading.loadingPanel);
-        Child("EventSystem", null, typeof(UnityEngine.EventSystems.EventSystem));
-        var views = canvas.AddComponent<GalvoDexAppViews>();
-        views.appBackgroundObject = Child("AppBackground", null, typeof(Image));
-        views.views = new[] { new View { name = "big", type = ViewType.big, holder = manager.pageHolder, containerName = "projectContainer_big" } };
-        views.activeView = views.views[0];
-        canvas.AddComponent<GalvoDexAppState>();
-        var version = Child("AboutVersion", null, typeof(Text), typeof(GalvoDexAppTextItem));
-        version.GetComponent<GalvoDexAppTextItem>().element = new GalvoDexAppTextElement(TextGroup.None, version.GetComponent<Text>(), "");
-        canvas.AddComponent<GalvoDexAndroidUtilities>().about_version = version.GetComponent<Text>();
-        canvas.AddComponent<GalvoDexAppOptions>().options = new Option[0];
-        canvas.AddComponent<GalvoDexAppBackButton>().statusHistoryStack = new AppStatus[0];
-        var header = canvas.AddComponent<GalvoDexAppHeader>();
-        header.header = Child("Header", null, typeof(RectTransform), typeof(CanvasGroup)).GetComponent<RectTransform>();
-        header.scroll = manager.pageScroll.GetComponent<ScrollRect>();
-        canvas.AddComponent<GalvoDexAppModel>();
-        canvas.AddComponent<GalvoDexAppObjectManager>();
-        canvas.AddComponent<GalvoDexAppText>();
-        canvas.AddComponent<GalvoDexAppAccess>();
-        var panels = canvas.AddComponent<GalvoDexAppPanels>();
-        panels.storedPanels = new[] { "Login", "QRMain", "DetailsSheet" }.Select(name => new _Panel(Child(name, null, typeof(RectTransform), typeof(CanvasGroup)), AnimType.Fade, AnimDirection.None, 0f, false, false, 0)).ToArray();
-        foreach (_Panel panel in panels.storedPanels) panel._obj.GetComponent<CanvasGroup>().alpha = 0f;
-        canvas.AddComponent<GalvoDexAppWebView>();
-        canvas.AddComponent<GalvoDexAppWebViewController>().whiteBar = Child("WhiteBar");
-        canvas.AddComponent<GalvoDexAppQR>().backgroundImage = Child("QRBackground", null, typeof(RawImage)).GetComponent<RawImage>();
-        canvas.AddComponent<GalvoDexAppCountry>().countryList = new[] { new CountryInfo("HU", "Magyarország") };
-        canvas.AddComponent<GalvoDexAppRegistration>().notificationPanel = Child("Notification", null, typeof(Image));
-        GameObject registerErrors = Child("RegisterErrors");
-        Child("register_error", registerErrors, typeof(Text));
-        Child("register_online", registerErrors, typeof(Text), typeof(Button));
-        foreach (string field in new[] { "REmail", "RPassword", "RConfirmPassword", "RName" }) Field(field);
-        Child("RCountryInput", null, typeof(Text)).GetComponent<Text>().text = "Magyarország";
-        var login = canvas.AddComponent<GalvoDexAppLogin>();
-        Field("LLogin");
-        Field("LPassword");
-        login.loginErrorText = Child("LoginError", Child("LoginErrorPanel"), typeof(Text));
-        (login.loginButton, login.profileButton) = (Child("LoginButton"), Child("ProfileButton"));
-        var details = canvas.AddComponent<GalvoDexAppDetails>();
-        (details.title, details.description) = (Child("DetailsTitle", null, typeof(Text)), Child("DetailsDescription", null, typeof(Text)));
-        (details.play, details.played) = (Child("DetailsPlay"), Child("DetailsPlayed"));
-        foreach (string scroll in new[] { "Corusel", "ExtrasScroll", "RelatedsScroll" }) Child(scroll, null, typeof(ScrollRect));
-        foreach (string holder in new[] { "KeywordsHolder", "CoruselHolder", "RelatedsHolder", "FunctionsHolder" }) Child(holder);
-        Child("FavoriteImage", null, typeof(Image));
-        Child("MainImage", null, typeof(Image));
-        Child("OfflineSaveButtonDownload", null, typeof(GalvoDexAppSandwichMenuButton));
-        Child("OfflineSaveButtonDelete", null, typeof(GalvoDexAppSandwichMenuButton));
-        GameObject extras = Child("ExtrasNewContent", null, typeof(RectTransform));
-        foreach (string extra in new[] { "Free", "VR", "Animation", "Walk", "Exercises", "Game" }) Child("Icon", Child("Details Extras " + extra, extras), typeof(Image));
-    }
-
-    const string EnglishTexts = "{\"valdatroApp\":{"
-        + "\"register_failure\":\"Registration failed.\",\"register_online\":\"Register online\","
-        + "\"register_password_confirm_doesnt_match\":\"The passwords differ.\",\"registration_form_error_fullname\":\"Give your full name.\","
-        + "\"feedback_error_email_format\":\"Not an e-mail address.\",\"register_username_invalid\":\"Letters only.\","
-        + "\"login_no_fill\":\"Fill in your name and password.\"}}";
-
-    /// <summary>
-    /// The player, finding no project opened from outside, starts the app on its canvas (with the
-    /// English texts among the player's own files); returns when the start has finished loading.
-    /// </summary>
-    void Wake()
-    {
-        player.internalDataService.internalFiles.languages = new[] { new InternalFileLanguageStruct { id = "EN", service = new TextAsset(EnglishTexts) } };
-        player.galvoDexFreeViewCanvas = canvas.GetComponent<GalvoDexFreeViewManager>();
-        Assert.True(FramesUntil(() => canvas.activeSelf && app.manager.initialized && !app.manager.IsLoading()));
+        Assert.Contains(server.Requests, r => r.StartsWith("/galvodex.app/EN/Media/api/list?") && r.Contains("page=1"));
+        Assert.Equal(new[] { "Volcano", "Glacier" }, TileTitles());
+        Assert.Equal(AdvertisementType.guest, app.controller.GetAdvertisementType());
     }
 
     // ---- cache settings ----
@@ -252,8 +151,7 @@ public class MobileAppTests : PlayerWorld
         server.Answer("/Mobile/api/auth", "{\"error\":\"login_failed\"}");
         app.prefs.SetData(new UserData("Anna", "secret", true, "eu", "EN"));
 
-        app.login.StartCoroutine(app.login.Init());
-        Assert.True(FramesUntil(() => !app.manager.IsLoading("AutoLogin")));
+        Restart();
 
         Assert.Contains(server.Requests, r => r.Contains("/Mobile/api/auth?") && r.Contains("loginname=Anna"));
         Assert.False(app.login.IsLoggedIn());
@@ -421,16 +319,12 @@ public class MobileAppTests : PlayerWorld
     [Fact]
     public void CategoryPageListsTheScenesOfTheServiceAsTiles()
     {
-        server.Answer("/EN/Media/api/list", "{\"data\":{\"number_of_pages\":1,\"number_of_items\":2,\"items\":{"
-            + "\"1234\":{\"url\":\"https://pages.example/volcano-777\",\"title\":\"Volcano\",\"description\":\"Lava\",\"isFree\":true,\"category\":\"MOZ/tool\",\"fileUrl\":\"f?PHPSESSID=s1&x=1\"},"
-            + "\"1235\":{\"url\":\"https://pages.example/glacier-778\",\"title\":\"Glacier\",\"description\":\"Ice\",\"isFree\":false,\"category\":\"MOZ/tool\",\"fileUrl\":\"f?PHPSESSID=s1&x=1\"}}}}");
-
         app.manager.SetCategoryFilter(CatType.MOZ);
         Assert.True(FramesUntil(() => !app.manager.IsLoading("MainPage")));
 
         Assert.Contains(server.Requests, r => r.Contains("/EN/Media/api/list?") && r.Contains("subject_id=MOZ") && r.Contains("page=1"));
         Assert.Equal(new[] { "1234", "1235" }, app.manager.containers.Select(c => c.sceneId));
-        Assert.Equal(new[] { "Volcano", "Glacier" }, app.manager.pageHolder.GetComponentsInChildren<GalvoDexAppProject>().Select(p => p.transform.Find("Title").GetComponent<Text>().text));
+        Assert.Equal(new[] { "Volcano", "Glacier" }, TileTitles());
     }
 
     /// <summary>

@@ -173,12 +173,18 @@ namespace UnityEngine
             if (depth < 0) return CopyCollection(v);
             var type = v.GetType();
             if (depth > 10 || type.IsPrimitive || type.IsEnum || type.Assembly == typeof(Object).Assembly || !CanSerialize(type)) return v;
-            var copy = type.IsValueType ? v : Activator.CreateInstance(type, true);
+            var copy = type.IsValueType ? v : CreateSerialized(type);
             for (var t = type; t != null && t != typeof(object); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if (IsSerialized(f)) f.SetValue(copy, Remap(f.GetValue(v), map, depth + 1));
             return copy;
         }
+
+        // A new instance of a serialized class or struct, as the engine's serializer makes it: by its
+        // parameterless constructor, or without a constructor where it has none.
+        internal static object CreateSerialized(Type type) =>
+            type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
 
         // A copy of an array, List or Dictionary (the elements themselves are shared).
         static object CopyCollection(object v) => v switch

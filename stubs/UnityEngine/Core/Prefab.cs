@@ -2,12 +2,13 @@
 // The scenes' prefabs are not written; a prefab that a job needs is a blank placeholder file "<path>.prefab"
 // in the Resources folder, holding the object tree that the code looks up in it, as JSON:
 // {"name": "...", "components": [...], "children": [...]}. A component is its type name, or
-// {"type": "TypeName", "fields": {"field": value}} where each serialized field is set as the prefab's
-// inspector sets it; the field's type decides how its value reads: a GameObject or component field takes
-// the path of an object below the prefab's root ("" is the root), the object or its component of the
-// field's type; a TextAsset takes its text; a Material the name of a blank placeholder material (missing
-// art); any other field a plain value: a number, string, boolean, an enum's name, a serializable class or
-// struct as an object of its fields, or an array or list of any of these. A renderer's entry may name
+// {"type": "TypeName", "fields": {"field": value}} where each serialized field (of an engine component, its
+// property) is set as the prefab's inspector sets it; the field's type decides how its value reads: a
+// GameObject or component field takes the path of an object below the prefab's root ("" is the root), the
+// object or its component of the field's type; a TextAsset takes its text; a Material the name of a blank
+// placeholder material (missing art); any other field a plain value: a number, string, boolean, an enum's
+// name, a serializable class or struct as an object of its fields (a class without a parameterless
+// constructor is made without calling one), or an array or list of any of these. A renderer's entry may name
 // its blank placeholder materials: {"type": "MeshRenderer", "materials": ["name", ...]}. An object's
 // "scale": [x, y, z] is its local scale (default 1, 1, 1), "active": false makes it inactive.
 // Resources.Load answers it as an asset: a GameObject that is not in the scene (no messages, not found
@@ -62,8 +63,8 @@ namespace UnityEngine
                     if (c.TryGetProperty("fields", out var fields))
                         foreach (var f in fields.EnumerateObject())
                         {
-                            var field = FindField(component.GetType(), f.Name);
-                            Read(f.Value, field.FieldType, v => field.SetValue(component, v), references);
+                            var (type, setField) = FindField(component.GetType(), f.Name);
+                            Read(f.Value, type, v => setField(component, v), references);
                         }
                 }
             if (e.TryGetProperty("children", out var children))
@@ -93,21 +94,23 @@ namespace UnityEngine
             else if (t.IsEnum) set(v.ValueKind == JsonValueKind.Number ? Enum.ToObject(t, v.GetInt32()) : Enum.Parse(t, v.GetString()));
             else if (v.ValueKind == JsonValueKind.Object && t != typeof(string))
             {
-                var o = Activator.CreateInstance(t, true);
+                var o = Object.CreateSerialized(t);
                 foreach (var f in v.EnumerateObject())
                 {
-                    var field = FindField(t, f.Name);
-                    Read(f.Value, field.FieldType, x => field.SetValue(o, x), references);
+                    var (type, setField) = FindField(t, f.Name);
+                    Read(f.Value, type, x => setField(o, x), references);
                 }
                 set(o);
             }
             else set(v.Deserialize(t));
         }
 
-        static System.Reflection.FieldInfo FindField(Type type, string name)
+        // A field, or an engine component's property (its serialized state stands behind properties here).
+        static (Type, Action<object, object>) FindField(Type type, string name)
         {
             for (var t = type; t != null; t = t.BaseType)
-                if (t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly) is var f && f != null) return f;
+                if (t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly) is var f && f != null) return (f.FieldType, f.SetValue);
+            if (type.Assembly == typeof(Object).Assembly && type.GetProperty(name) is var p && p != null && p.CanWrite) return (p.PropertyType, p.SetValue);
             throw new ArgumentException("Prefab field not found: " + type.Name + "." + name);
         }
 
