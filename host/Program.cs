@@ -56,8 +56,9 @@ public static class Program
         {
             (Screen.width, Screen.height, Screen.dpi) = (1080, 1920, 440f);
         }
-        // Loading the first scene again (kScenes reloads the active one) builds it anew.
-        SceneManager.sceneLoaded += (scene, mode) => player = CreateFirstScene(Console.Out);
+        // Loading the first scene again (kScenes reloads the active one) builds it anew; another scene
+        // (BlankAssetScene) is empty.
+        SceneManager.sceneLoaded += (scene, mode) => { if (scene.buildIndex == 0) player = CreateFirstScene(Console.Out); };
         Run(() => player, incoming, SettingInt("PLAYER_SETTLE_FRAMES", 300));
         return 0;
     }
@@ -101,6 +102,8 @@ public static class Program
         player.internalDataService.internalFiles.languages = Array.ConvertAll(Directory.GetDirectories(Path.Combine(Application.dataPath, "languages")),
             folder => new InternalFileLanguageStruct { id = Path.GetFileName(folder), service = new TextAsset(File.ReadAllText(Path.Combine(folder, "service.json"))) });
         player.keepTheseObjects = new GameObject[] { manager };
+        // The player outlives the scene loads of its own code (the load-failed display's BlankAssetScene).
+        UnityEngine.Object.DontDestroyOnLoad(manager);
         player.externalCommunication = externalCommunication;
         player.bundleLoadFailedDisplay = bundleLoadFailed.AddComponent<RenderPlayerBundleLoadFailed>();
         player.selfUpdater = selfUpdater;

@@ -14,8 +14,8 @@ using Debug = RenderSharp.Debug;
 /// - an open message (a dbinit JSON with "bundleUrl") is passed to RenderPlayer.RunAsValdatroApp,
 ///   and waits while a bundle is loading;
 /// - any other message is a request ({"OnRequestForFullScreen":{...}}, ...) for
-///   RenderPlayer.ExecuteTelriLiaRequest, and waits until a bundle runs, since the requests act on
-///   the running project's service.
+///   RenderPlayer.ExecuteTelriLiaRequest, and waits until a bundle runs and its project has started,
+///   since the requests act on the running project's service.
 /// </summary>
 [System.Serializable]
 public class RenderPlayerExternalCommunication : MonoBehaviour
@@ -135,7 +135,7 @@ public class RenderPlayerExternalCommunication : MonoBehaviour
         }
         else
         {
-            if (!bundleRun)
+            if (!bundleRun || !kGlobals.sceneStarted)
             {
                 return false;
             }

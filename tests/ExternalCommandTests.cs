@@ -47,7 +47,6 @@ public class ExternalCommandTests : PlayerWorld
         Receive("{\"OnRequestForUpdateState\":{}}");
         Assert.False(kGlobals.fullScreen);
 
-        project.Add<kSkinManager>("GUI");
         project.Start("{\"settings\":{\"allowedLanguages\":[\"en\",\"hu\"]}}");
         Frames(2);
 
@@ -105,6 +104,8 @@ public class ExternalCommandTests : PlayerWorld
     {
         Open();
         project.Start();
+        // What the project's start logged is not part of its messages.
+        log.GetStringBuilder().Clear();
         k.service.telriLiaCommunicationMode = mode;
         k.service.SendJsonMsgToTelriLia(json);
 
@@ -119,13 +120,13 @@ public class ExternalCommandTests : PlayerWorld
     {
         Open(mode);
         string related = new Uri(Path.Combine(DataPath, "related")).AbsoluteUri;
-        project.Add<kSkinManager>("GUI");
         project.Start("{\"settings\":{\"relatedImgAddress\":\"" + related + "\"}}");
 
         k.events.DoExecuteMenu3D();
 
+        // The project's loader fades in first.
         expected = string.Format(expected, related, RenderPlayer.devGUI.developmentBundleBaseUrl);
-        Assert.True(FramesUntil(() => log.ToString().Contains(expected), 30), expected + "\n" + log);
+        Assert.True(FramesUntil(() => log.ToString().Contains(expected), 120), expected + "\n" + log);
     }
 
     [Theory]
@@ -138,8 +139,6 @@ public class ExternalCommandTests : PlayerWorld
     public void AQuitRequestQuitsAsksOrHandsTheQuitToThePlayer(RenderPlayerMode mode, ServiceQuitAction action, ApplicationQuitEvent quitEvent, string outcome)
     {
         Open(mode);
-        // Its frame work (the virtual screen between the bars) is not part of quitting.
-        project.Add<kScreen>("System").enabled = false;
         project.Start();
         k.service.quitAction = action;
 

@@ -7,7 +7,8 @@ using Xunit;
 /// <summary>
 /// Loading a project: the embedding application's open message makes the player download the project's
 /// dbinit and bundles (from a server on 127.0.0.1 or a file:// folder), keep them in the bundle cache and
-/// the offline bundle list, show the loader's progress, and show the load-failed display when it fails.
+/// the offline bundle list, show the loader's progress, start the project, and show the load-failed
+/// display when it fails.
 /// </summary>
 public class LoadingTests : PlayerWorld
 {
@@ -24,8 +25,8 @@ public class LoadingTests : PlayerWorld
     {
         logged = (text, stack, type) => log.WriteLine(text);
         Application.logMessageReceived += logged;
-        // A project that an earlier test ran leaves its flag behind; a fresh player has none started.
-        kGlobals.sceneStarted = false;
+        // A project that an earlier test ran leaves its flags behind; a fresh player has none started.
+        kGlobals.sceneStarted = kGlobals.fullScreen = false;
         player = Program.CreateFirstScene(TextWriter.Null);
     }
 
@@ -100,6 +101,27 @@ public class LoadingTests : PlayerWorld
         {
             Directory.Delete(Path.GetDirectoryName(folder), true);
         }
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void AProjectFolderOpensStartsAndCarriesOutTheApplicationsRequestsAndQuit(bool hasDbinit)
+    {
+        var sent = new StringWriter();
+        player.externalCommunication.onJsonMsgToTelriLia += json => sent.WriteLine(json);
+        RunningProject.Write(hasDbinit);
+
+        Open("{\"bundleUrl\":\"" + RunningProject.Url + "\"}");
+
+        Assert.True(FramesUntil(() => kGlobals.sceneStarted));
+        Assert.Equal(hasDbinit, player.IsExternalDataMode());
+        Assert.Contains("\"OnReady\"", sent.ToString());
+        player.externalCommunication.OnReceiveJsonMsgFromTelriLia("{\"OnRequestForFullScreen\":{\"fullScreen\":1}}");
+        Frames(2);
+        Assert.True(kGlobals.fullScreen);
+        Application.Quit();
+        Assert.Contains("{\"OnUnityExit\":{}}", sent.ToString());
     }
 
     [Fact]

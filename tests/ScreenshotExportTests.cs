@@ -46,7 +46,6 @@ public class ScreenshotExportTests : PlayerWorld
     [Fact]
     public void AScreenshotOfTheViewIsSentToTheEmbeddingApplicationWithTheViewsTitle()
     {
-        project.Add<kControlBar>("GUI");
         project.Start();
         ShowView();
 
@@ -62,9 +61,6 @@ public class ScreenshotExportTests : PlayerWorld
     [Fact]
     public void AnExerciseIsCapturedFullScreenInTheExerciseFrameAndSentWithItsTypeAndState()
     {
-        project.Add<kControlBar>("GUI");
-        project.Add<kMenuButtonBar>("GUI");
-        project.Add<kTextManager>("System");
         project.Start();
         ShowView();
         WindowExerciseExport window = k.windowExerciseExport;
@@ -99,11 +95,9 @@ public class ScreenshotExportTests : PlayerWorld
     [Fact]
     public void TheExportPageListsTheViewAndCopiesTheClickedItemForTranslation()
     {
-        DrawnExportPage page = project.Add<DrawnExportPage>("GUI");
-        project.Add<kControlBar>("GUI");
-        project.Add<kInfoPage>("GUI");
-        project.Add<kTextManager>("System");
+        project.Use<DrawnExportPage>();
         project.Start();
+        var page = (DrawnExportPage)k.exportPage;
         ShowView();
         // As kControl gathers it on each view change.
         k.control.StartCoroutine(k.exportPage.GetDatas());
@@ -147,8 +141,6 @@ public class ScreenshotExportTests : PlayerWorld
     [InlineData(GUIHierarchyWindowExerciseExportMenuItemType.ControlButton, true, true, true, ExerciseExportType.Choice, true)]
     public void TheExerciseMenuPicksTheTypeOrInItsSubmenuTheViewOfTheOpeningType(GUIHierarchyWindowExerciseExportMenuItemType type, bool state, bool inSubmenu, bool labelsShown, ExerciseExportType picked, bool ready)
     {
-        project.Add<kControlBar>("GUI");
-        project.Add<kTextManager>("System");
         project.Start();
         ShowView();
         // Labels shown or hidden, as kControl.SetTexts records it.
@@ -183,7 +175,6 @@ public class ScreenshotExportTests : PlayerWorld
     [Fact]
     public void DragAndDropModeShowsTheDragsOutlinedOverAGhostedSceneAndBack()
     {
-        project.Add<kAnaglyph>("Camera");
         project.Start();
         // The scene: a model, a drag (hidden outside the drag and drop mode) and the export manager.
         MeshRenderer table = Model("Table", null, "Standard");

@@ -77,7 +77,6 @@ public class TestModeTests : PlayerWorld
     [Fact]
     public void TheTestModeConsoleCollectsTheLogAndCopiesIt()
     {
-        project.Add<kFps>("Utils");
         project.Start();
         Touch(TouchPhase.Began, Corners);
 
@@ -123,10 +122,6 @@ public class TestModeTests : PlayerWorld
     [Fact]
     public void AfterTheIdleTimeTheDemoRunsFullScreenUntilTheMouseMoves()
     {
-        project.Add<kPageManager>("GUI");
-        project.Add<kPopupMenu>("GUI");
-        project.Add<kSettingsPage>("GUI");
-        project.Add<kToolButtons>("GUI");
         project.Start();
         // The scene's template events: the demo's first event and the one it starts 5 s later.
         var events = new GameObject("Template Events");

@@ -1,33 +1,31 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 
 /// <summary>
 /// A project running in the player, for the tests: the host's first scene (RENDERPLAYER_MANAGER, whose
-/// messages to the embedding application are kept in SentBack) and the project's "Service" object with the
-/// children and components that kService.CreateScriptReferences looks up, plus the test's own (a bundle
-/// cannot hold the scene here). Start wakes the service (it registers its parts in k and kService and, with
-/// no external data to load, gets ready at once) and joins it to the player as
-/// RenderPlayer.EndSuccessfullBundleLoadProcess joins a loaded project.
+/// messages to the embedding application are kept in SentBack) opens the project by an open message, as
+/// the embedding application opens one. Start writes the project into a folder of the player's data (Write:
+/// its main bundle in the stand-in's object-tree format, with the "Service" object that
+/// kService.CreateScriptReferences looks up, the project's service settings, dbinit and English texts, a
+/// camera, and the project's skin as blank placeholders) and runs frames until the player has loaded it,
+/// joined it (RenderPlayer.EndSuccessfullBundleLoadProcess) and the project has started.
 /// </summary>
 public sealed class RunningProject
 {
-    static readonly (string child, Type[] components)[] Tree =
-    {
-        ("Camera", new[] { typeof(kCameraManager) }),
-        ("Data", new[] { typeof(kData), typeof(kDataSource) }),
-        ("GUI", new[] { typeof(kControlButtons), typeof(kWindowManager) }),
-        ("Log", new[] { typeof(kLog) }),
-        ("Objects", new[] { typeof(kFpsClickArrow), typeof(kTemporary), typeof(kVirtualJoystick) }),
-        ("Static", new[] { typeof(kConstants), typeof(kGlobals), typeof(kLogMessages) }),
-        ("System", new[] { typeof(kAudioListener), typeof(kEvents), typeof(kInput) }),
-        ("Utils", new[] { typeof(kTestMode), typeof(kUtils) }),
-    };
+    const string Service = "{\"settings\":{},\"links\":{},\"popupMenu\":{\"Help\":{\"type\":\"common\",\"order\":0,\"visible\":true}}," +
+        "\"supportedLanguages\":{\"en\":{\"caption\":\"English\",\"captionHu\":\"angol\",\"latin\":true,\"arNum\":false,\"order\":0,\"textDir\":\"ltr\"}}}";
+    const string Dbinit = "{\"id\":\"proj\",\"settings\":{\"languages\":[\"en\"]},\"controls\":{}," +
+        "\"controlButtons\":{\"start\":{\"type\":\"button\",\"style\":\"\",\"toggle\":false,\"order\":0,\"visible\":true}}}";
 
     public readonly StringWriter SentBack = new StringWriter();
     public readonly RenderPlayer player;
-    public readonly GameObject service;
-    public readonly kCameraControl camera;
+    public GameObject service;
+    public kCameraControl camera;
+    readonly List<Type> own = new List<Type>();
 
     /// <summary>The player starts in the mode that the host's PLAYER_MODE setting names.</summary>
     public RunningProject(RenderPlayerMode mode = RenderPlayerMode.TelriLia_Windows)
@@ -35,46 +33,85 @@ public sealed class RunningProject
         // What an earlier project left in the static registries and globals is gone with it.
         ServiceParts.ClearRegistry();
         // kGlobals.Awake resets the other globals.
-        kGlobals.fullScreen = kGlobals.demo = kGlobals.split = kGlobals.accessForbidden = false;
+        kGlobals.fullScreen = kGlobals.demo = kGlobals.split = kGlobals.accessForbidden = kGlobals.sceneStarted = false;
         kControlButtons.buttons = new ControlButtonStruct[0];
         Environment.SetEnvironmentVariable("PLAYER_MODE", mode.ToString());
         player = Program.CreateFirstScene(SentBack);
         Environment.SetEnvironmentVariable("PLAYER_MODE", null);
         EngineLoop.RunFrame(1f / 60f);
-        service = ServiceScene.CreateService(Tree);
-        // The scene's one camera.
-        var view = new GameObject("Main Camera");
-        view.SetActive(false);
-        view.AddComponent<Camera>();
-        camera = view.AddComponent<kCameraControl>();
-        service.transform.Find("Camera").GetComponent<kCameraManager>().cameras = new[] { camera };
     }
 
-    /// <summary>A component of the project, on the named child of the service object.</summary>
-    public T Add<T>(string child) where T : Component => service.transform.Find(child).gameObject.AddComponent<T>();
+    /// <summary>The project holds the test's own kind of one of its components (T) in place of it.</summary>
+    public void Use<T>() where T : Component => own.Add(typeof(T));
 
     /// <summary>
-    /// Wakes the service, gives it the player's service settings and the project's dbinit (parsed by kData, as
-    /// its data source would load them), joins it to the player as EndSuccessfullBundleLoadProcess does and
-    /// runs frames until the project has started.
+    /// Writes the project (with the settings of the given dbinit added to its own) and opens it by message,
+    /// then runs frames until it has started.
     /// </summary>
     public void Start(string dbinit = "{\"settings\":{}}")
     {
-        service.AddComponent<kService>();
-        camera.gameObject.SetActive(true);
-        service.SetActive(true);
-        k.data.ParseService(player.internalDataService.internalFiles.service.text);
-        k.data.ParseDbinit(dbinit);
-        player.SetBundleRun(true);
-        k.service.startAction = player.startAction;
-        k.service.quitAction = player.quitAction;
-        k.service.telriLiaCommunicationMode = player.telriLiaCommunicationMode;
-        k.events.AddToReceivers(player.gameObject, MessageSendingMethod.Broadcast, false);
-        k.service.Initialize();
-        for (int i = 0; i < 10 && !kGlobals.sceneStarted; i++) EngineLoop.RunFrame(1f / 60f);
+        JsonNode merged = JsonNode.Parse(Dbinit);
+        foreach (var setting in JsonNode.Parse(dbinit)["settings"].AsObject().ToList()) merged["settings"][setting.Key] = setting.Value?.DeepClone();
+        Write(false, merged.ToJsonString(), own);
+        player.externalCommunication.OnReceiveJsonMsgFromTelriLia("{\"bundleUrl\":\"" + Url + "\"}");
+        for (int i = 0; i < 600 && !kGlobals.sceneStarted; i++) EngineLoop.RunFrame(1f / 60f);
         if (!kGlobals.sceneStarted) throw new InvalidOperationException("The project did not start.");
-        // The click arrow and the draw tool are blank placeholders (no material, no brush colours): their frame work is off.
-        k.fpsClickArrow.enabled = false;
-        k.drawTool.enabled = false;
+        service = kService.service;
+        camera = k.cameraManager.cameras[0];
+    }
+
+    static string Folder => Path.Combine(Application.dataPath, "projects", "proj");
+
+    /// <summary>The project folder's url, for an open message.</summary>
+    public static string Url => new Uri(Folder).AbsoluteUri;
+
+    /// <summary>
+    /// Writes the project "proj" into its folder (Url), with its dbinit.txt, its language text bundle and
+    /// its English dbinit_lang.txt and data.xml beside it when withDbinit, else with its dbinit inside its
+    /// main bundle.
+    /// </summary>
+    public static void Write(bool withDbinit, string dbinit = Dbinit, IEnumerable<Type> own = null)
+    {
+        string folder = Folder;
+        if (Directory.Exists(folder)) Directory.Delete(folder, true);
+        var fields = new Dictionary<Type, JsonObject>
+        {
+            [typeof(kCameraManager)] = new JsonObject { ["cameras"] = new JsonArray("Main Camera") },
+            [typeof(kDataSource)] = new JsonObject { ["internalFiles"] = new JsonObject { ["service"] = Service, ["dbinit"] = dbinit,
+                ["languages"] = new JsonArray(new JsonObject { ["id"] = "en", ["service"] = "{}", ["dbinit"] = "{}", ["dataXML"] = "<data/>" }) } },
+        };
+        var children = new JsonArray();
+        foreach (var (name, types) in ServiceScene.Tree)
+        {
+            var components = new JsonArray();
+            foreach (Type type in types)
+            {
+                string typeName = (own?.FirstOrDefault(t => t.IsSubclassOf(type)) ?? type).FullName;
+                components.Add(fields.ContainsKey(type) ? new JsonObject { ["type"] = typeName, ["fields"] = fields[type] } : typeName);
+            }
+            children.Add(new JsonObject { ["name"] = name, ["components"] = components });
+        }
+        var skin = new JsonObject { ["skinId"] = "Default", ["skinLTR"] = "Skin LTR", ["skinRTL"] = "Skin RTL", ["fontRegular"] = "Font Regular", ["fontBold"] = "Font Bold", ["settingsDataString"] = "{}" };
+        var root = new JsonObject
+        {
+            ["name"] = "proj",
+            ["children"] = new JsonArray(
+                new JsonObject { ["name"] = "Service", ["components"] = new JsonArray("kControl", "kService", "kVersionInfo"), ["children"] = children },
+                new JsonObject { ["name"] = "Main Camera", ["components"] = new JsonArray("Camera", "kCameraControl") },
+                new JsonObject { ["name"] = "Skins", ["components"] = new JsonArray(new JsonObject { ["type"] = "InternalSkinManager", ["fields"] = new JsonObject { ["skins"] = new JsonArray(skin) } }) }),
+        };
+        WriteFile(folder, "bundle_s/android/MainBundle/proj.a3d", root.ToJsonString());
+        if (!withDbinit) return;
+        WriteFile(folder, "dbinit.txt", dbinit);
+        WriteFile(folder, "bundle_s/android/LanguageText/proj_LangText.a3d", "{\"name\":\"proj_LangText\"}");
+        WriteFile(folder, "languages/en/dbinit_lang.txt", "{}");
+        WriteFile(folder, "languages/en/data/data.xml", "<data/>");
+    }
+
+    static void WriteFile(string folder, string path, string text)
+    {
+        string file = Path.Combine(folder, path);
+        Directory.CreateDirectory(Path.GetDirectoryName(file));
+        File.WriteAllText(file, text);
     }
 }

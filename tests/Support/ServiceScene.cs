@@ -14,7 +14,7 @@ using UnityEngine;
 /// </summary>
 public sealed class ServiceScene
 {
-    static readonly (string child, Type[] components)[] Tree =
+    internal static readonly (string child, Type[] components)[] Tree =
     {
         ("Camera", new[] { typeof(kAnaglyph), typeof(kCameraManager), typeof(kContrast), typeof(kMenuButton), typeof(kZoom), typeof(kVR), typeof(CameraSensorInterface) }),
         ("Data", new[] { typeof(kData), typeof(kDataSource), typeof(ServiceData), typeof(DbInitData), typeof(XMLData), typeof(ConfigData), typeof(LanguageData), typeof(GUITextDataManager) }),

@@ -1,6 +1,6 @@
 // Stand-in for the game engine's player loop, driven by the host: each RunFrame advances Time, sends
 // Start to scripts not yet started, then FixedUpdate (in steps of Time.fixedDeltaTime), Update, Invoke timers,
-// coroutines, the animations' curves, LateUpdate, OnGUI (with a Repaint event), end-of-frame coroutines, and finally the
+// coroutines, the animations' curves, LateUpdate, OnGUI (with a Repaint event and the identity GUI matrix), end-of-frame coroutines, and finally the
 // Destroy calls and a pending scene load. It also keeps the live objects and delivers the engine's
 // messages by name through reflection (any visibility, up the class chain).
 using System;
@@ -50,6 +50,8 @@ namespace UnityEngine
                 {
                     Event.current = new Event { type = EventType.Repaint };
                     SendMessageTo(mb, "OnGUI", null);
+                    // As in the engine, the GUI matrix that a script sets holds for its own OnGUI only.
+                    GUI.matrix = Matrix4x4.identity;
                 }
             StepCoroutines(c => c.wait is WaitForEndOfFrame);
             foreach (var d in destroyQueue.ToArray())

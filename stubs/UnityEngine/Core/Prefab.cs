@@ -5,9 +5,9 @@
 // {"type": "TypeName", "fields": {"field": value}} where each serialized field (of an engine component, its
 // property) is set as the prefab's inspector sets it; the field's type decides how its value reads: a
 // GameObject or component field takes the path of an object below the prefab's root ("" is the root), the
-// object or its component of the field's type; a TextAsset takes its text; a Material the name of a blank
-// placeholder material (missing art); any other field a plain value: a number, string, boolean, an enum's
-// name, a serializable class or struct as an object of its fields (a class without a parameterless
+// object or its component of the field's type; a TextAsset takes its text; a Material, GUISkin or Font the
+// name of a blank placeholder of that kind (missing art); any other field a plain value: a number, string,
+// boolean, an enum's name, a serializable class or struct as an object of its fields (a class without a parameterless
 // constructor is made without calling one), or an array or list of any of these. A renderer's entry may name
 // its blank placeholder materials: {"type": "MeshRenderer", "materials": ["name", ...]}. An object's
 // "scale": [x, y, z] is its local scale (default 1, 1, 1), "active": false makes it inactive.
@@ -78,6 +78,8 @@ namespace UnityEngine
             if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)) references.Add((v.GetString(), t, set));
             else if (t == typeof(TextAsset)) set(new TextAsset(v.GetString()));
             else if (t == typeof(Material)) set(new Material((Shader)null) { name = v.GetString() });
+            else if (t == typeof(GUISkin)) set(new GUISkin { name = v.GetString() });
+            else if (t == typeof(Font)) set(new Font { name = v.GetString() });
             else if (t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
             {
                 var element = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];

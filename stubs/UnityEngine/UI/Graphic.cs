@@ -1,5 +1,6 @@
 // Stand-in for the game engine's UI graphics: UIBehaviour, Graphic, MaskableGraphic, Image, RawImage. They keep the
-// state set on them and draw nothing; a Graphic finds its RectTransform on its object.
+// state set on them and draw nothing; a Graphic finds its RectTransform on its object, and with no material set
+// answers the engine's default UI material.
 namespace UnityEngine.EventSystems
 {
     public abstract class UIBehaviour : MonoBehaviour { }
@@ -14,7 +15,10 @@ namespace UnityEngine.UI
     {
         public virtual Color color { get; set; } = Color.white;
         public virtual bool raycastTarget { get; set; } = true;
-        public virtual Material material { get; set; }
+        static Material defaultMaterial;
+        Material m_Material;
+        // With none set, a graphic renders with the engine's default UI material, one shared by all.
+        public virtual Material material { get => m_Material ?? (defaultMaterial ??= new Material((Shader)null) { name = "Default UI Material" }); set => m_Material = value; }
         public RectTransform rectTransform => transform as RectTransform ?? GetComponent<RectTransform>();
     }
 
