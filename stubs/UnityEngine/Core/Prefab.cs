@@ -8,8 +8,8 @@
 // object or its component of the field's type; a TextAsset takes its text; a Material, GUISkin or Font the
 // name of a blank placeholder of that kind (missing art); any other field a plain value: a number, string,
 // boolean, an enum's name, a serializable class or struct as an object of its fields (a class without a parameterless
-// constructor is made without calling one), or an array or list of any of these. A renderer's entry may name
-// its blank placeholder materials: {"type": "MeshRenderer", "materials": ["name", ...]}. An object's
+// constructor is made without calling one), or an array or list of any of these (a renderer's blank
+// placeholder materials: {"type": "MeshRenderer", "fields": {"sharedMaterials": ["name", ...]}}). An object's
 // "scale": [x, y, z] is its local scale (default 1, 1, 1), "active": false makes it inactive.
 // Resources.Load answers it as an asset: a GameObject that is not in the scene (no messages, not found
 // by the Find look-ups) until Instantiate clones it.
@@ -58,8 +58,6 @@ namespace UnityEngine
                     if (c.ValueKind == JsonValueKind.String) { Deserialized(go.AddComponentSilently(FindType(c.GetString()))); continue; }
                     var component = go.AddComponentSilently(FindType(c.GetProperty("type").GetString()));
                     Deserialized(component);
-                    if (c.TryGetProperty("materials", out var materials))
-                        ((Renderer)component).sharedMaterials = materials.EnumerateArray().Select(m => new Material((Shader)null) { name = m.GetString() }).ToArray();
                     if (c.TryGetProperty("fields", out var fields))
                         foreach (var f in fields.EnumerateObject())
                         {
