@@ -54,7 +54,13 @@ public sealed class RunningProject
         foreach (var setting in JsonNode.Parse(dbinit)["settings"].AsObject().ToList()) merged["settings"][setting.Key] = setting.Value?.DeepClone();
         Write(false, merged.ToJsonString(), own);
         player.externalCommunication.OnReceiveJsonMsgFromTelriLia("{\"bundleUrl\":\"" + Url + "\"}");
-        for (int i = 0; i < 600 && !kGlobals.sceneStarted; i++) EngineLoop.RunFrame(1f / 60f);
+        // The player reads the project's files in the background: frames go on with real time between them.
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!kGlobals.sceneStarted && clock.ElapsedMilliseconds < 20000)
+        {
+            EngineLoop.RunFrame(1f / 60f);
+            System.Threading.Thread.Sleep(1);
+        }
         if (!kGlobals.sceneStarted) throw new InvalidOperationException("The project did not start.");
         service = kService.service;
         camera = k.cameraManager.cameras[0];
