@@ -71,7 +71,7 @@ public abstract class PlayerWorld : IDisposable
     }
 
     /// <summary>Runs frames (giving background downloads real time) until the condition holds; false if it never does.</summary>
-    protected static bool FramesUntil(Func<bool> condition, int maxFrames = 600)
+    public static bool FramesUntil(Func<bool> condition, int maxFrames = 600)
     {
         for (int i = 0; i < maxFrames; i++)
         {

@@ -54,14 +54,8 @@ public sealed class RunningProject
         foreach (var setting in JsonNode.Parse(dbinit)["settings"].AsObject().ToList()) merged["settings"][setting.Key] = setting.Value?.DeepClone();
         Write(false, merged.ToJsonString(), own);
         player.externalCommunication.OnReceiveJsonMsgFromTelriLia("{\"bundleUrl\":\"" + Url + "\"}");
-        // The player reads the project's files in the background: frames go on with real time between them.
-        var clock = System.Diagnostics.Stopwatch.StartNew();
-        while (!kGlobals.sceneStarted && clock.ElapsedMilliseconds < 20000)
-        {
-            EngineLoop.RunFrame(1f / 60f);
-            System.Threading.Thread.Sleep(1);
-        }
-        if (!kGlobals.sceneStarted) throw new InvalidOperationException("The project did not start.");
+        // The player reads the project's files in the background: at least 12 s of real time between the frames.
+        if (!PlayerWorld.FramesUntil(() => kGlobals.sceneStarted, 12000)) throw new InvalidOperationException("The project did not start.");
         service = kService.service;
         camera = k.cameraManager.cameras[0];
     }
