@@ -148,6 +148,8 @@ public class ShadowPuzzleLogic : Logic
 		// interactive.
 		if (Application.isPlaying)
 		{
+			clickHandler.commonClickHandler = new CommonClickHandler(10.0f, 0.025f);
+
 			if (gameCamera)
 			{
 				desiredGameCameraFOV = gameCamera.fieldOfView;

@@ -2,10 +2,10 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Shadow puzzle: the in-place check that the shadow puzzle logic runs after a piece is dropped or snapped.
-/// The pieces of the game pool must each lie on an element of the current layout with the piece's name
-/// (within the stick distance), as laid out or, with a rotation origin, turned by a quarter turns about it;
-/// then the game stops and, a second later, the quiz window reports the puzzle solved.
+/// Shadow puzzle: the pieces, laid out in the tray, are dragged with the mouse onto the board, and the in-place check
+/// runs when one is let go. The pieces of the game pool must each lie on an element of the current layout with the
+/// piece's name (within the stick distance), as laid out or, with a rotation origin, turned by a quarter turns about
+/// it; then the game stops and, a second later, the quiz window reports the puzzle solved.
 /// </summary>
 public class ShadowPuzzleTests : PlayerWorld
 {
@@ -60,16 +60,110 @@ public class ShadowPuzzleTests : PlayerWorld
         puzzle.gamePoolItems[1].transform.position = cube;
     }
 
-    [Fact]
-    public void PiecesOnTheirLayoutPlacesSolveThePuzzleAndTheQuizReportsIt()
+    /// <summary>
+    /// The puzzle in a scene, as a player plays it: an orbit camera above the board; the layout's places of the unit
+    /// cubes "bar" at (1, 0, 1) and "cube" at (2, 0, 1), each standing on its lower surface with its upper surface on
+    /// top; the board's grid, the tray with a slot for each piece, the hit plane and the reference bodies. The game is
+    /// entered and its pieces laid out in the tray; the camera is returned.
+    /// </summary>
+    Camera Played()
     {
-        Puzzle(false);
-        Place(new Vector3(1f, 0f, 0.05f), new Vector3(0f, 0f, 2f));
+        var scene = new ServiceScene();
+        GameObject root = scene.Object("shadow puzzle", Vector3.zero);
+        kCameraOrbit orbit = scene.Camera<kCameraOrbit>("game camera", new Vector3(1.5f, 10f, 0f), Child(root, "target", new Vector3(1.5f, 0f, 2f)).transform);
+        var corners = new Vector3[8];
+        for (int i = 0; i < 8; i++) corners[i] = new Vector3((i & 1) - 0.5f, (i >> 1) & 1, (i >> 2) - 0.5f);
+        var mesh = new Mesh { vertices = corners, triangles = new[] { 2, 6, 3, 3, 6, 7, 0, 1, 4, 1, 5, 4, 0, 2, 1, 1, 2, 3, 4, 5, 6, 5, 7, 6, 0, 4, 2, 2, 4, 6, 1, 3, 5, 3, 7, 5 } };
+        data = Child(root, "data", Vector3.zero);
+        PuzzlePiecesData pieces = data.AddComponent<PuzzlePiecesData>();
+        GameObject layout = Child(data, "layout", Vector3.zero);
+        PuzzleLayoutData layoutData = layout.AddComponent<PuzzleLayoutData>();
+        foreach (var (name, x) in new[] { ("bar", 1f), ("cube", 2f) })
+        {
+            GameObject piece = Child(layout, name, new Vector3(x, 0f, 1f));
+            piece.AddComponent<MeshFilter>().sharedMesh = mesh;
+            piece.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+            piece.AddComponent<PuzzleElement>().surfaces = new ShadowPuzzleElementSurface { lower = new[] { Vector3.zero }, upper = new[] { Vector3.up } };
+        }
+        pieces.layoutParents = new[] { layoutData };
+        PuzzleFieldData field = Child(root, "field", Vector3.zero).AddComponent<PuzzleFieldData>();
+        field.gridPuzzleElement = Child(field.gameObject, "grid", Vector3.zero).AddComponent<PuzzleElement>();
+        field.trayLayoutParent = Child(root, "tray", Vector3.zero);
+        Child(field.trayLayoutParent, "bar", new Vector3(1f, 0f, 3f));
+        Child(field.trayLayoutParent, "cube", new Vector3(2f, 0f, 3f));
+        puzzle = Child(root, "logic", Vector3.zero).AddComponent<ShadowPuzzleLogic>();
+        puzzle.gameCamera = orbit.GetComponent<Camera>();
+        puzzle.pieces = pieces;
+        puzzle.field = field;
+        puzzle.gamePoolsParent = Child(root, "game pools", Vector3.zero);
+        puzzle.editor.puzzleElementStickDistance = 0.1f;
+        puzzle.selectionSettings.selectCurve = AnimationCurve.Linear(0f, 0f, 0.25f, 1f);
+        puzzle.selectionSettings.deselectCurve = AnimationCurve.Linear(0f, 1f, 0.25f, 0f);
+        GameObject hitPlane = Child(root, "hit plane", new Vector3(0f, -10f, 0f));
+        hitPlane.transform.localScale = new Vector3(1f, 0.01f, 1f);
+        puzzle.surfaceCollider = hitPlane.AddComponent<BoxCollider>();
+        Rigidbody Body(string name) => Child(root, name, new Vector3(0f, -20f, 0f)).AddComponent<Rigidbody>();
+        puzzle.referenceKinematicRigidBody = Body("kinematic");
+        puzzle.referenceDynamicRigidBody = Body("dynamic");
+        puzzle.referenceFreeRigidBody = Body("free");
+        LogicControl control = Child(root, "logicControl", Vector3.zero).AddComponent<LogicControl>();
+        control.scores = new Scores();
+        control.logics = new Logic[] { puzzle };
+        control.windowQuiz = Child(root, "windowQuiz", Vector3.zero).AddComponent<WindowQuiz>();
+        scene.Start();
+        control.DoEnterLogic(0, true, false);
+        Frames(60);
+        return puzzle.gameCamera;
+    }
 
-        puzzle.CheckInPlace();
+    /// <summary>
+    /// Presses the mouse on a piece's top a little off its centre, drags it in short steps and lets it go with the
+    /// pointer on the board over the place given.
+    /// </summary>
+    static void Drag(Camera camera, PuzzleElement piece, Vector3 place)
+    {
+        Vector3 grab = new Vector3(0.2f, 0f, 0.2f), from = camera.WorldToScreenPoint(piece.transform.position + Vector3.up + grab);
+        Input.mousePosition = from;
+        Input.SetMouseButton(0, true);
+        Frames(1);
+        for (int i = 1; i <= 10; i++)
+        {
+            Input.mousePosition = Vector3.Lerp(from + new Vector3(3f, 0f, 0f), camera.WorldToScreenPoint(place + grab), (i - 1) / 9f);
+            Frames(2);
+        }
+        Frames(5);
+        Input.SetMouseButton(0, false);
+        Frames(2);
+    }
 
+    public override void Dispose()
+    {
+        Input.ResetInputAxes();
+        base.Dispose();
+    }
+
+    [Fact]
+    public void PiecesDraggedOntoTheirLayoutPlacesSolveThePuzzleAndTheQuizReportsIt()
+    {
+        Camera camera = Played();
+        PuzzleElement Piece(string name) => System.Array.Find(puzzle.gamePoolItems, p => p.name == name);
+        PuzzleElement bar = Piece("bar"), cube = Piece("cube");
+        Assert.Equal(new Vector3(1f, 0f, 3f), bar.transform.position);
+
+        Drag(camera, bar, new Vector3(2f, 0f, 1f));
+        Frames(30);
+        Assert.Equal(2f, bar.transform.position.x, 3);
+        Assert.Equal(1f, bar.transform.position.z, 3);
+        Assert.False(bar.inPlace);
+        Assert.True(puzzle.control.isPlaying);
+
+        Drag(camera, bar, new Vector3(1f, 0f, 1f));
+        Assert.True(bar.inPlace);
+        Assert.True(puzzle.control.isPlaying);
+        Drag(camera, cube, new Vector3(2f, 0f, 1f));
+
+        Assert.True(bar.inPlace && cube.inPlace);
         Assert.False(puzzle.control.isPlaying);
-        Assert.True(puzzle.gamePoolItems[0].inPlace && puzzle.gamePoolItems[1].inPlace);
         Assert.NotEqual(QuizButtonState.Evaluate, puzzle.logicControl.windowQuiz.GetButtonState());
         Frames(70);
         Assert.Equal(QuizButtonState.Evaluate, puzzle.logicControl.windowQuiz.GetButtonState());

@@ -1,8 +1,9 @@
 // Stand-in for the game engine's GameObject: a named node that holds components (always a Transform
-// first), tag, layer and the active flag. AddComponent adds what the type's RequireComponent names
-// and calls Awake and OnEnable when the object is active in the hierarchy; SetActive sends
-// OnEnable/OnDisable down the hierarchy; Find and the SendMessage family work over the live objects
-// (EngineLoop keeps the list). No scene sets tags here, so every object's tag stays "Untagged".
+// first), tag, layer and the active flag. AddComponent adds what the type's RequireComponent names,
+// gives a MeshCollider the mesh of the object's MeshFilter, and calls Awake and OnEnable when the
+// object is active in the hierarchy; SetActive sends OnEnable/OnDisable down the hierarchy; Find and
+// the SendMessage family work over the live objects (EngineLoop keeps the list). No scene sets tags
+// here, so every object's tag stays "Untagged".
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -82,6 +83,7 @@ namespace UnityEngine
         public Component AddComponent(Type componentType)
         {
             var c = AddComponentSilently(componentType);
+            if (c is MeshCollider mc && mc.sharedMesh == null) mc.sharedMesh = GetComponent<MeshFilter>()?.sharedMesh;
             foreach (var b in components.OfType<Behaviour>().ToArray()) b.Refresh();
             return c;
         }
