@@ -51,6 +51,7 @@ public class ColouringTests : PlayerWorld
         GameObject sheet = scene.Object("sheet", Vector3.zero);
         GameObject flower = Child(sheet, "flower");
         flower.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null) { color = Color.white };
+        flower.AddComponent<BoxCollider>().size = new Vector3(100f, 100f, 1f);
         part = flower.AddComponent<ClickHandlerKifesto>();
         logic.sheetParent = sheet;
         logic.mainMenuCamera = scene.cameraManager.cameras[0];
@@ -67,6 +68,16 @@ public class ColouringTests : PlayerWorld
         palette.OnGUI();
     }
 
+    /// <summary>A left click at the screen point, pressed for a few frames; the part fills the view.</summary>
+    static void ClickPart(Vector3 screenPoint)
+    {
+        Input.mousePosition = screenPoint;
+        Input.SetMouseButton(0, true);
+        Frames(3);
+        Input.SetMouseButton(0, false);
+        Frames(1);
+    }
+
     [Fact]
     public void PartOfTheChosenSheetFadesToTheColourPickedOnThePalette()
     {
@@ -76,9 +87,8 @@ public class ColouringTests : PlayerWorld
         Assert.True(part.occlusion);
 
         ClickPalette(new Vector2(3f, 5f));
-        Input.mousePosition = new Vector3(500f, 300f, 0f);
-        part.DoClick();
-        Frames(3);
+        ClickPart(new Vector3(500f, 300f, 0f));
+        Frames(2);
         Color halfway = part.GetComponent<Renderer>().material.color;
         Assert.True(halfway.g < 1f && halfway.g > 0f);
         Frames(15);
@@ -91,21 +101,19 @@ public class ColouringTests : PlayerWorld
     {
         Scene();
         ClickPalette(new Vector2(3f, 5f));
-        Input.mousePosition = new Vector3(500f, 300f, 0f);
-        part.DoClick();
+        ClickPart(new Vector3(500f, 300f, 0f));
         Frames(20);
         Assert.Equal(Color.white, part.GetComponent<Renderer>().material.color);
 
         logic.MenuClick(0);
         Frames(20);
         ClickPalette(new Vector2(15f, 5f));
-        part.DoClick();
+        ClickPart(new Vector3(500f, 300f, 0f));
         Frames(20);
         Assert.Equal(Color.white, part.GetComponent<Renderer>().material.color);
 
         ClickPalette(new Vector2(3f, 5f));
-        Input.mousePosition = new Vector3(3f, Screen.height - 5f, 0f);
-        part.DoClick();
+        ClickPart(new Vector3(3f, Screen.height - 5f, 0f));
         Frames(20);
         Assert.Equal(Color.white, part.GetComponent<Renderer>().material.color);
     }

@@ -5,8 +5,8 @@ using Xunit;
 /// <summary>
 /// Dice: the dice logic, its task window and the dice faces (one object a face under "dobas") under a running
 /// service. A roll shows one face of each die of the game type; when the roll animation is over the throw is
-/// written into the window's table (a face or the sum) and the faces are tallied; after ten throws the table
-/// starts over.
+/// written into the window's table (a face or the sum) and the faces are tallied, and the throw button comes back
+/// after its wait; after ten throws the table starts over.
 /// </summary>
 public class DiceTests : PlayerWorld
 {
@@ -71,7 +71,7 @@ public class DiceTests : PlayerWorld
     }
 
     [Fact]
-    public void RollShowsTwoFacesAndTheWindowGetsTheirSumAndTallyAfterTheRoll()
+    public void RollShowsTwoFacesAndTheWindowGetsTheirSumAndTallyAfterTheRollAndTheThrowButtonComesBack()
     {
         Scene(LogicDiceGameType.Game2);
         Frames(10);
@@ -93,6 +93,8 @@ public class DiceTests : PlayerWorld
 
         Assert.Equal(Shown(Blue1) + Shown(Blue2), Table<int[]>("CUBE_1")[1]);
         Assert.Equal(4, Table<int[]>("RESULT").Sum());
+        Frames(55);
+        Assert.True(window.IsNextButtonVisible());
     }
 
     [Theory]

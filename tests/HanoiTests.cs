@@ -76,21 +76,40 @@ public class HanoiTests : PlayerWorld
         Assert.All(disks, d => Assert.Same(handler.rodTo.rod, d.transform.parent));
     }
 
+    /// <summary>A left click (pressed for a few frames) in the middle of the screen.</summary>
+    static void Click()
+    {
+        Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+        Input.SetMouseButton(0, true);
+        Frames(3);
+        Input.SetMouseButton(0, false);
+        Frames(1);
+    }
+
     [Fact]
     public void PanelButtonMakesTheArmCarryTheTopDiskAndRefusesAMoveOntoASmallerDisk()
     {
+        var scene = new ServiceScene();
+        scene.Object("camera", new Vector3(0f, 0f, -10f)).AddComponent<Camera>();
         GameObject arm = Build();
         HanoiRobotArmControlPanelHandler panel = Child(arm, "panel").AddComponent<HanoiRobotArmControlPanelHandler>();
         panel.handler = handler;
+        GameObject button = Child(arm, "AC");
+        button.AddComponent<BoxCollider>();
+        button.AddComponent<ColliderClickHandler>().onClickEvents = new[]
+        {
+            new ColliderClickHandlerMessageData { gameObject = panel.gameObject, functionName = "ButtonPush", gameObjectParameters = new[] { button } },
+        };
         var move = new HanoiRobotArmControlPanelHandlerFunctionStruct
         {
-            button = Child(arm, "AC").AddComponent<MeshRenderer>(),
+            button = button.AddComponent<MeshRenderer>(),
             rodFrom = handler.rodFrom,
             rodTo = handler.rodTo,
             rightButton = new Material((Shader)null),
             wrongButton = new Material((Shader)null),
         };
         panel.functions = new[] { move };
+        scene.Start();
         arm.SetActive(true);
         handler.generateMovesCount = 3;
         handler.generateMoves = true;
@@ -100,7 +119,7 @@ public class HanoiTests : PlayerWorld
         Assert.Equal(new[] { 3, 2, 1 }, Sizes(handler.rodFrom));
         Assert.Equal(1f, handler.animationControl.GetArmReady());
 
-        panel.ButtonPush(move);
+        Click();
         Assert.Same(move.rightButton, move.button.sharedMaterial);
         Frames(90);
 
@@ -110,7 +129,7 @@ public class HanoiTests : PlayerWorld
         Assert.Equal(1, handler.stepCount);
         Assert.False(move.active);
 
-        panel.ButtonPush(move);
+        Click();
         Assert.Same(move.wrongButton, move.button.sharedMaterial);
         Frames(90);
 

@@ -1,8 +1,11 @@
 // Stand-in for the game engine's player loop, driven by the host: each RunFrame advances Time, sends
-// Start to scripts not yet started, then FixedUpdate (in steps of Time.fixedDeltaTime), Update, Invoke timers,
-// coroutines, the animations' curves, LateUpdate, OnGUI (with a Repaint event and the identity GUI matrix), end-of-frame coroutines, and finally the
+// Start to scripts not yet started, then FixedUpdate (in steps of Time.fixedDeltaTime), the mouse messages
+// (OnMouseEnter/Over/Exit/Down/Drag/Up/UpAsButton, from Input.mousePosition and the left button, to the GUI
+// element and to the collider under the mouse, see SendMouseEvents), Update, Invoke timers,
+// coroutines, the animations' curves, LateUpdate, OnGUI (with a Repaint event, the identity GUI matrix and no open group), end-of-frame coroutines, and finally the
 // Destroy calls and a pending scene load. It also keeps the live objects and delivers the engine's
-// messages by name through reflection (any visibility, up the class chain).
+// messages by name through reflection (any visibility, up the class chain; a value goes to a one-parameter method when
+// reflection's call takes it: of the parameter's type, or a number that widens to it, as an int to a float).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -39,6 +42,7 @@ namespace UnityEngine
                 ForEachRunning("FixedUpdate");
                 StepCoroutines(c => c.wait is WaitForFixedUpdate);
             }
+            SendMouseEvents();
             RunStarts();
             ForEachRunning("Update");
             RunInvokes();
@@ -50,8 +54,9 @@ namespace UnityEngine
                 {
                     Event.current = new Event { type = EventType.Repaint };
                     SendMessageTo(mb, "OnGUI", null);
-                    // As in the engine, the GUI matrix that a script sets holds for its own OnGUI only.
+                    // As in the engine, the GUI matrix that a script sets, and a group that it leaves open, hold for its own OnGUI only.
                     GUI.matrix = Matrix4x4.identity;
+                    GUI.ClearOrigins();
                 }
             StepCoroutines(c => c.wait is WaitForEndOfFrame);
             foreach (var d in destroyQueue.ToArray())
@@ -87,6 +92,48 @@ namespace UnityEngine
             }
         }
 
+        // ---- mouse messages, as the engine's SendMouseEvents ----
+        // The object under the mouse, one for GUI elements [0] and one for colliders [1]: through the enabled
+        // cameras on screen, by depth, whose pixel rect holds the mouse: a camera's GUILayer element, and the nearest
+        // collider on the camera's ray in its culling mask (not the Ignore Raycast layer), the object of its
+        // rigidbody if it has one; a camera that clears the screen and hits nothing hides what one below it hit.
+        static readonly GameObject[] lastHit = new GameObject[2], downHit = new GameObject[2];
+        static void SendMouseEvents()
+        {
+            var hit = new GameObject[2];
+            Vector3 mouse = Input.mousePosition;
+            foreach (var cam in Object.FindObjectsOfType<Camera>().Where(c => c.enabled && c.targetTexture == null).OrderBy(c => c.depth))
+            {
+                if (!cam.pixelRect.Contains(mouse)) continue;
+                var layer = cam.GetComponent<GUILayer>();
+                if (layer != null && layer.enabled) hit[0] = layer.HitTest(mouse)?.gameObject;
+                Ray ray = cam.ScreenPointToRay(mouse);
+                float far = Mathf.Approximately(0f, ray.direction.z) ? Mathf.Infinity : Mathf.Abs((cam.farClipPlane - cam.nearClipPlane) / ray.direction.z);
+                if (Physics.Raycast(ray, out RaycastHit h, far, cam.cullingMask & Physics.DefaultRaycastLayers))
+                    hit[1] = h.rigidbody != null ? h.rigidbody.gameObject : h.collider.gameObject;
+                else if (cam.clearFlags == CameraClearFlags.Skybox || cam.clearFlags == CameraClearFlags.SolidColor) hit[1] = null;
+            }
+            for (int i = 0; i < 2; i++)
+            {
+                GameObject now = hit[i];
+                if (Input.GetMouseButtonDown(0)) { if (now) { downHit[i] = now; MouseMessage(now, "OnMouseDown"); } }
+                else if (!Input.GetMouseButton(0))
+                {
+                    if (downHit[i]) { if (now == downHit[i]) MouseMessage(now, "OnMouseUpAsButton"); MouseMessage(downHit[i], "OnMouseUp"); }
+                    downHit[i] = null;
+                }
+                else if (downHit[i]) MouseMessage(downHit[i], "OnMouseDrag");
+                if (now == lastHit[i]) { if (now) MouseMessage(now, "OnMouseOver"); }
+                else
+                {
+                    if (lastHit[i]) MouseMessage(lastHit[i], "OnMouseExit");
+                    if (now) { MouseMessage(now, "OnMouseEnter"); MouseMessage(now, "OnMouseOver"); }
+                }
+                lastHit[i] = now;
+            }
+        }
+        static void MouseMessage(GameObject go, string name) => go.SendMessage(name, null, SendMessageOptions.DontRequireReceiver);
+
         internal static void QueueDestroy(Object obj, float t)
         {
             if (!destroyQueue.Any(d => ReferenceEquals(d.obj, obj))) destroyQueue.Add((obj, Time.time + t));
@@ -114,6 +161,10 @@ namespace UnityEngine
             return methodCache[(type, name)] = list.ToArray();
         }
 
+        // The value fits the parameter as reflection's call takes it: of its type, or a number that widens to it (an int to a float).
+        static bool Fits(MethodInfo m, object value) =>
+            Type.DefaultBinder.SelectMethod(BindingFlags.Default, new MethodBase[] { m }, new[] { value.GetType() }, null) != null;
+
         // Calls the method (the one-argument form when a value is given and fits, else the
         // parameterless one); an IEnumerator it returns is started as a coroutine. Exceptions are
         // logged and the loop goes on, as the engine does.
@@ -131,7 +182,7 @@ namespace UnityEngine
             bool withArg = false;
             foreach (var (m, param) in Find(mb.GetType(), name))
             {
-                if (param != null && value != null && param.IsInstanceOfType(value)) { pick = m; withArg = true; break; }
+                if (param != null && value != null && Fits(m, value)) { pick = m; withArg = true; break; }
                 if (param == null && (pick == null || withArg)) { pick = m; withArg = false; }
                 else if (param != null && value == null && !param.IsValueType && pick == null) { pick = m; withArg = true; }
             }

@@ -1,5 +1,7 @@
 // Stand-in for the game engine's IMGUI input event (Event, EventType): plain settable state. Whoever drives
-// OnGUI (the host or a test) sets Event.current; the IMGUI controls in GUI.cs answer from it.
+// OnGUI (the host or a test) sets Event.current, its mousePosition in screen GUI coordinates; read inside a GUI group,
+// area, scroll view or window, or under a GUI.matrix, the current event's mousePosition is local to them, as in the
+// engine. The IMGUI controls in GUI.cs answer from it.
 namespace UnityEngine
 {
     public enum EventType { MouseDown = 0, MouseUp = 1, MouseDrag = 3, KeyDown = 4, ScrollWheel = 6, Repaint = 7, Layout = 8, Used = 12 }
@@ -9,7 +11,13 @@ namespace UnityEngine
         public static Event current { get; set; }
         public Event() { }
         public EventType type { get; set; }
-        public Vector2 mousePosition { get; set; }
+        Vector2 m_MousePosition;   // on the screen (GUI coordinates, y down)
+        // the current event's position is local to the GUI groups and matrix being run, as in the engine (see GUI.cs)
+        public Vector2 mousePosition
+        {
+            get => this == current ? GUI.ToLocal(m_MousePosition) : m_MousePosition;
+            set => m_MousePosition = this == current ? GUI.ToScreen(value) : value;
+        }
         public Vector2 delta { get; set; }
         public int button { get; set; }
         public KeyCode keyCode { get; set; }

@@ -1,6 +1,6 @@
 // Stand-in for the game engine's immediate-mode GUI (GUI, GUILayout, GUILayoutOption, GUILayoutUtility, GUIUtility,
-// ScaleMode). Nothing is drawn. The controls answer from Event.current, in the coordinates of the current
-// groups/areas/scroll views and GUI.matrix: a Button is pressed by a MouseUp inside its rect (the MouseDown
+// ScaleMode). Nothing is drawn. The controls answer from Event.current, whose mousePosition is, as in the engine, in the
+// coordinates of the current groups/areas/scroll views/windows and GUI.matrix: a Button is pressed by a MouseUp inside its rect (the MouseDown
 // inside it is used up, as the engine does), a Toggle flips on a MouseUp inside, a slider follows a
 // MouseDown/MouseDrag inside, a TextField takes keyboard focus on a MouseDown inside and then takes KeyDown
 // characters (the character '\b' deletes), a Toolbar answers the clicked cell, a window moves by a MouseDrag inside
@@ -31,12 +31,19 @@ namespace UnityEngine
         static Vector2 Origin => s_Origins.Count > 0 ? s_Origins.Peek() : Vector2.zero;
         internal static void PushOrigin(Vector2 local) => s_Origins.Push(Origin + local);
         internal static void PopOrigin() { if (s_Origins.Count > 0) s_Origins.Pop(); }
-        internal static Vector2 LocalMouse()
+        internal static void ClearOrigins() => s_Origins.Clear();
+        // A screen point in the coordinates of the GUI matrix and the groups being run, and back (Event.current's mousePosition).
+        internal static Vector2 ToLocal(Vector2 p)
         {
-            Vector2 p = Event.current.mousePosition;
             if (matrix != Matrix4x4.identity) p = matrix.inverse.MultiplyPoint3x4(p);
             return p - Origin;
         }
+        internal static Vector2 ToScreen(Vector2 p)
+        {
+            p += Origin;
+            return matrix != Matrix4x4.identity ? matrix.MultiplyPoint3x4(p) : p;
+        }
+        internal static Vector2 LocalMouse() => Event.current.mousePosition;
         internal static bool Is(EventType t) => Event.current != null && Event.current.type == t;
         internal static bool Hit(Rect r, EventType t) => Is(t) && r.Contains(LocalMouse());
 
