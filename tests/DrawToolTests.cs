@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Draw tool: the service's draw tool (its drawing camera and its dot prefab) over a scene camera, under a
+/// Draw tool: the service's draw tool (from its prefab, with its drawing camera and its dot) over a scene camera, under a
 /// running service. In draw mode a press starts a stroke, dragging extends its mesh, and every stroke and
 /// delete-all is an undo step; leaving draw mode deletes the drawing and unfreezes the camera.
 /// </summary>
@@ -20,25 +20,9 @@ public class DrawToolTests : PlayerWorld
         view = main.AddComponent<kCameraControl>();
         scene.cameraManager.cameras = new[] { view };
         scene.Start();
-        // kService puts the instance of its DrawTool prefab here: a drawing camera looking down on the
-        // tool's plane, the tool, and the dot it stamps.
-        var drawTool = new GameObject("DrawTool");
-        drawTool.SetActive(false);
-        drawTool.transform.position = new Vector3(0f, -100f, 0f);
-        Camera camera = drawTool.AddComponent<Camera>();
-        camera.orthographic = true;
-        camera.orthographicSize = 5f;
-        camera.transform.position = new Vector3(0f, -90f, 0f);
-        camera.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
-        tool = drawTool.AddComponent<kDrawTool>();
-        tool.colors = new[] { Color.black, Color.red };
-        var dot = new GameObject("Dot");
-        dot.transform.SetParent(drawTool.transform, false);
-        dot.AddComponent<MeshFilter>();
-        dot.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
-        tool.dotPrefab = dot.transform;
-        drawTool.SetActive(true);
-        k.drawTool = tool;
+        // kService made its draw tool from the player's DrawTool prefab: a drawing camera looking down on
+        // the tool's plane, the tool with its colours, and the dot it stamps.
+        tool = k.drawTool;
         Frames(1);
     }
 
@@ -85,7 +69,8 @@ public class DrawToolTests : PlayerWorld
         Assert.True(mesh.vertices.Length >= 4);
         Assert.Equal(0, mesh.triangles.Length % 3);
         Assert.All(mesh.vertices, v => Assert.Equal(0f, v.y));
-        Assert.Equal(Color.black, stroke.GetComponent<Renderer>().material.color);
+        // The service sets the brush red once it has made the tool.
+        Assert.Equal(Color.red, stroke.GetComponent<Renderer>().material.color);
         Assert.True(tool.IsUndoAvailable());
         Assert.False(tool.IsRedoAvailable());
 
@@ -107,12 +92,12 @@ public class DrawToolTests : PlayerWorld
         Scene();
         tool.DoSettingDrawMode(true);
         Frames(1);
-        tool.SetBrushColorByColorIndex(1);
+        tool.SetBrushColorByColorIndex(0);
         Stroke(new Vector2(100f, 100f), new Vector2(200f, 200f));
         Stroke(new Vector2(100f, 300f), new Vector2(300f, 300f));
         GameObject[] strokes = Strokes();
         Assert.Equal(2, strokes.Length);
-        Assert.Equal(Color.red, strokes[1].GetComponent<Renderer>().material.color);
+        Assert.Equal(Color.black, strokes[1].GetComponent<Renderer>().material.color);
 
         tool.DeleteAll(false);
         Assert.All(strokes, s => Assert.False(s.activeSelf));

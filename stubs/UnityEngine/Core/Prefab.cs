@@ -6,11 +6,18 @@
 // property) is set as the prefab's inspector sets it; the field's type decides how its value reads: a
 // GameObject or component field takes the path of an object below the prefab's root ("" is the root), the
 // object or its component of the field's type; a TextAsset takes its text; a Material, GUISkin or Font the
-// name of a blank placeholder of that kind (missing art); any other field a plain value: a number, string,
-// boolean, an enum's name, a serializable class or struct as an object of its fields (a class without a parameterless
-// constructor is made without calling one), or an array or list of any of these (a renderer's blank
-// placeholder materials: {"type": "MeshRenderer", "fields": {"sharedMaterials": ["name", ...]}}). An object's
-// "scale": [x, y, z] is its local scale (default 1, 1, 1), "active": false makes it inactive.
+// name of a blank placeholder of that kind (missing art), a GUISkin also the skin as an object of its fields
+// ({"name": "Skin LTR", "customStyles": [{"name": "Popup Menu Item", "fixedHeight": 30, "padding": {"top": 5}}]});
+// a Texture2D [width, height], a blank placeholder of that size; any other field a plain value: a number, string,
+// boolean, an enum's name, a serializable class or struct as an object of its fields (a Vector3 {"x": 0, "y": 1,
+// "z": 0}, a Color {"r": 1, "g": 0, "b": 0, "a": 1}, an AnimationClip {"name": "open", "length": 2}; a class without
+// a parameterless constructor is made without calling one), or an array or list of any of these (a renderer's blank
+// placeholder materials: {"type": "MeshRenderer", "fields": {"sharedMaterials": ["name", ...]}}; an Animation's
+// default clip and its clips, each with its state from the start: {"type": "Animation", "fields": {"clip": {...},
+// "clips": [{...}, ...]}}). "enabled": false beside a component's "type" makes it start disabled. An object's
+// position and rotation are its Transform's fields ({"type": "Transform", "fields": {"localPosition": {"x": 0,
+// "y": 1, "z": -10}, "localEulerAngles": {"x": 90, "y": 0, "z": 0}}}), its "scale": [x, y, z] its local scale
+// (default 1, 1, 1), "layer": n its layer; "active": false makes it inactive.
 // Resources.Load answers it as an asset: a GameObject that is not in the scene (no messages, not found
 // by the Find look-ups) until Instantiate clones it.
 using System;
@@ -52,12 +59,14 @@ namespace UnityEngine
             if (parent != null) go.transform.SetParent(parent, false);
             if (e.TryGetProperty("scale", out var sc)) go.transform.localScale = new Vector3(sc[0].GetSingle(), sc[1].GetSingle(), sc[2].GetSingle());
             if (e.TryGetProperty("active", out var active)) go.activeSelfValue = active.GetBoolean();
+            if (e.TryGetProperty("layer", out var layer)) go.layer = layer.GetInt32();
             if (e.TryGetProperty("components", out var cs))
                 foreach (var c in cs.EnumerateArray())
                 {
                     if (c.ValueKind == JsonValueKind.String) { Deserialized(go.AddComponentSilently(FindType(c.GetString()))); continue; }
                     var component = go.AddComponentSilently(FindType(c.GetProperty("type").GetString()));
                     Deserialized(component);
+                    if (c.TryGetProperty("enabled", out var enabled)) ((Behaviour)component).enabledValue = enabled.GetBoolean();
                     if (c.TryGetProperty("fields", out var fields))
                         foreach (var f in fields.EnumerateObject())
                         {
@@ -76,7 +85,8 @@ namespace UnityEngine
             if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)) references.Add((v.GetString(), t, set));
             else if (t == typeof(TextAsset)) set(new TextAsset(v.GetString()));
             else if (t == typeof(Material)) set(new Material((Shader)null) { name = v.GetString() });
-            else if (t == typeof(GUISkin)) set(new GUISkin { name = v.GetString() });
+            else if (t == typeof(GUISkin) && v.ValueKind == JsonValueKind.String) set(new GUISkin { name = v.GetString() });
+            else if (t == typeof(Texture2D) || t == typeof(Texture)) set(new Texture2D(v[0].GetInt32(), v[1].GetInt32()));
             else if (t == typeof(Font)) set(new Font { name = v.GetString() });
             else if (t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
             {

@@ -1,5 +1,6 @@
 // Stand-in for the game engine's legacy animation (Animation, AnimationState, AnimationClip, AnimationEvent) and
-// Animator: clips keep their curves, states keep a play time that advances with Time while enabled and stop at the
+// Animator: clips keep their curves, an Animation has a state for each of its clips (its default clip, the clips
+// its scene gives it and those added), states keep a play time that advances with Time while enabled and stop at the
 // end by their wrap mode, the Animator keeps its parameters, layer weights and IK goals. Once a frame, after Update, the
 // enabled states of the active Animation components write their curves (float fields or properties of a component).
 using System;
@@ -91,8 +92,11 @@ namespace UnityEngine
         public WrapMode wrapMode { get; set; } = WrapMode.Default;
         public AnimationCullingType cullingType { get; set; }
 
-        public AnimationState this[string name] => m_States.FirstOrDefault(s => s.name == name);
-        public IEnumerator GetEnumerator() => m_States.ToList().GetEnumerator();
+        // the component's clips as its scene holds them (a bundle's "clips" field; "clip" is its default clip)
+        AnimationClip[] clips = new AnimationClip[0];
+
+        public AnimationState this[string name] => StateOf(name);
+        public IEnumerator GetEnumerator() { foreach (var c in clips.Append(clip)) if (c != null) StateOf(c.name); return m_States.ToList().GetEnumerator(); }
 
         public void AddClip(AnimationClip clip, string newName)
         {
@@ -106,10 +110,12 @@ namespace UnityEngine
             AddClip(part, newName);
         }
 
+        // each of the component's clips has its state from the start (made here when first asked for)
         AnimationState StateOf(string name)
         {
-            var s = this[name];
-            if (s == null && clip != null && clip.name == name) { AddClip(clip, name); s = this[name]; }
+            var s = m_States.FirstOrDefault(x => x.name == name);
+            var c = s == null ? clips.Append(clip).FirstOrDefault(x => x != null && x.name == name) : null;
+            if (c != null) { AddClip(c, name); s = m_States[m_States.Count - 1]; }
             return s;
         }
 
