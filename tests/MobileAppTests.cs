@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -15,7 +17,8 @@ using Xunit;
 /// English texts among the player's own files), and the app's own start-up runs frame by frame:
 /// language, automatic sign-in, the main page with its catalogue, adverts. The canvas's server
 /// entry is pointed at a local server started by the test, which hands out a session, answers the
-/// catalogue with two scenes, refuses every sign-in and grants no access.
+/// catalogue with two scenes, refuses every sign-in and grants no access. The user's taps reach the
+/// app's buttons through the event system, as a finger's do.
 /// </summary>
 public class MobileAppTests : PlayerWorld
 {
@@ -69,6 +72,30 @@ public class MobileAppTests : PlayerWorld
         (Screen.width, Screen.height, Screen.dpi, Screen.orientation) = screen;
     }
 
+    /// <summary>
+    /// A tap on a UI object: once it is what the canvas's raycaster finds under its centre (the
+    /// screens and the loading panel before it gone), the pointer goes down and up there.
+    /// </summary>
+    void Tap(string name) => Tap(m3DStatic.FindObject(canvas, name));
+
+    void Tap(GameObject target)
+    {
+        var corners = new Vector3[4];
+        target.GetComponent<RectTransform>().GetWorldCorners(corners);
+        Input.mousePosition = (corners[0] + corners[2]) / 2;
+        var hits = new List<RaycastResult>();
+        Assert.True(FramesUntil(() =>
+        {
+            hits.Clear();
+            canvas.GetComponent<GraphicRaycaster>().Raycast(new PointerEventData(EventSystem.current) { position = Input.mousePosition }, hits);
+            return hits.Count > 0 && target.GetComponentsInChildren<Transform>().Contains(hits[0].gameObject.transform);
+        }), target.name + " is not there to tap");
+        Input.SetMouseButton(0, true);
+        Frames(1);
+        Input.SetMouseButton(0, false);
+        Frames(1);
+    }
+
     string[] TileTitles() => app.manager.pageHolder.GetComponentsInChildren<GalvoDexAppProject>().Select(p => p.transform.Find("Title").GetComponent<Text>().text).ToArray();
 
     // ---- start ----
@@ -86,12 +113,13 @@ public class MobileAppTests : PlayerWorld
     [Fact]
     public void CacheSliderDialogStoresTheChosenSizeForTheUserAndThePlayer()
     {
-        app.options.CacheSizeSlider();
+        Tap("MenuButton");
+        Tap("CacheSize");
         var slider = canvas.GetComponentInChildren<GalvoDexAppCacheSlider>();
         slider.GetComponent<Slider>().maxValue = 1000;
         slider.GetComponent<Slider>().value = 300;
         slider.Set();
-        m3DStatic.FindObject(canvas, "Ok").GetComponent<GalvoDexAppDialogEntityButton>().OnButtonClicked();
+        Tap("Ok");
         Frames(30);
 
         Assert.Equal(300, player.bundleCacheSizeInMB);
@@ -106,7 +134,8 @@ public class MobileAppTests : PlayerWorld
     [InlineData(600, 0x14, 0xdf)]
     public void CacheSizeLabelTurnsFromGreenToOrangeToRedAsTheSizeShrinks(int size, byte red, byte green)
     {
-        app.options.CacheSizeSlider();
+        Tap("MenuButton");
+        Tap("CacheSize");
         var slider = canvas.GetComponentInChildren<GalvoDexAppCacheSlider>();
         slider.GetComponent<Slider>().maxValue = 1000;
         slider.GetComponent<Slider>().value = size;
@@ -117,11 +146,14 @@ public class MobileAppTests : PlayerWorld
     }
 
     [Theory]
-    [InlineData("isSaveEnergy", 1)]
-    [InlineData("isStayLoggedIn", 0)]
-    public void OptionSwitchIsKeptInTheUsersRecord(string option, int value)
+    [InlineData("SaveEnergy", 1)]
+    [InlineData("StayLoggedIn", 0)]
+    public void OptionSwitchIsKeptInTheUsersRecord(string toggle, int value)
     {
-        app.options.SetOption(option, value);
+        string option = "is" + toggle;
+        Tap("MenuButton");
+        Tap(toggle);
+        Assert.True(FramesUntil(() => app.options.GetOptionValue(option) == (value == 1)));
 
         UserData saved = DataManager.Load().dataSet.Single(u => u.username == "guest");
         Assert.Equal(value == 1, app.options.GetOptionValue(option));
@@ -159,15 +191,26 @@ public class MobileAppTests : PlayerWorld
     }
 
     [Fact]
-    public void EmptySignInFormIsRefusedWithoutAskingTheServer()
+    public void SignInFormRefusesAnEmptyFormWithoutAskingTheServerAndAWrongPasswordOnceTheServerRefusesIt()
     {
-        app.login.LoginFromButton();
+        server.Answer("/Mobile/api/auth", "{\"error\":\"login_failed\"}");
+        Tap("LoginButton");
+        Tap("LoginSubmit");
         Frames(2);
 
         Assert.True(app.login.loginErrorText.transform.parent.gameObject.activeSelf);
         Assert.Equal("Fill in your name and password.", app.login.loginErrorText.GetComponent<Text>().text);
         Assert.DoesNotContain(server.Requests, r => r.Contains("/Mobile/api/auth"));
         Assert.False(app.manager.IsLoading("Login"));
+
+        Type("LLogin", "Anna");
+        Type("LPassword", "wrong");
+        Tap("LoginSubmit");
+        Assert.True(FramesUntil(() => !app.manager.IsLoading("Login")));
+
+        Assert.Equal("Wrong name or password.", app.login.loginErrorText.GetComponent<Text>().text);
+        Assert.Single(server.Requests, r => r.Contains("/Mobile/api/auth?") && r.Contains("loginname=Anna&password=wrong"));
+        Assert.False(app.login.IsLoggedIn());
     }
 
     // ---- offline ----
@@ -190,18 +233,27 @@ public class MobileAppTests : PlayerWorld
 
     static string Shown(string name) => GameObject.Find(name)?.GetComponent<Text>().text;
 
+    /// <summary>From the header's sign-in button to the registration form, past the age question.</summary>
+    void OpenRegistration()
+    {
+        Tap("LoginButton");
+        Tap("LoginRegister");
+        Tap("Over16");
+    }
+
     // ---- registration ----
 
     [Fact]
     public void RegistrationFormGoesToTheRegisterServiceAndItsRefusalIsShown()
     {
         server.Answer("/Mobile/api/register", "{\"success\":false}");
+        OpenRegistration();
         Type("REmail", "anna@example.org");
         Type("RPassword", "secret123");
         Type("RConfirmPassword", "secret123");
         Type("RName", "Anna Kovacs");
 
-        app.register.RegisterWrapper();
+        Tap("RegisterSubmit");
         Assert.True(FramesUntil(() => Shown("register_error") == "Registration failed."));
 
         Assert.Contains(server.Requests, r => r.StartsWith("/galvodex.app/en/Mobile/api/register?reg_email=anna@example.org&reg_name=Anna Kovacs&reg_password=secret123") && r.EndsWith("&reg_country_id=HU"));
@@ -216,12 +268,13 @@ public class MobileAppTests : PlayerWorld
     [InlineData("anna@example.org", "secret123", "secret123", "Anna K0vacs", "Letters only.")]
     public void InvalidRegistrationFormIsRefusedWithoutAskingTheServer(string email, string password, string confirm, string name, string shown)
     {
+        OpenRegistration();
         Type("REmail", email);
         Type("RPassword", password);
         Type("RConfirmPassword", confirm);
         Type("RName", name);
 
-        app.register.RegisterWrapper();
+        Tap("RegisterSubmit");
         Frames(2);
 
         Assert.Equal(shown, Shown("register_online"));
@@ -294,22 +347,23 @@ public class MobileAppTests : PlayerWorld
     // ---- details ----
 
     [Fact]
-    public void DetailsSheetShowsTheSceneTextsAndTheFeaturesItsProjectHas()
+    public void TappedTileOpensItsDetailsSheetWithTheSceneTextsTheFeaturesItsProjectHasAndItsRelatedScenes()
     {
-        server.Answer("/elnono3D/MOZ/tool/777/dbinit.txt", "{\"narranim\":1,\"walking\":1}");
-        var scene = new GalvoDex3DContainer("volcano-777", "Volcano", "Lava and ash", false, "1234", "777", "MOZ/tool");
+        server.Answer("/elnono3D/MOZ/tool/1235/dbinit.txt", "{\"narranim\":1,\"walking\":1,\"controlButtons\":{\"start\":{\"visible\":true}}}");
+        server.Answer("/lexikon.php", "{\"1234\":{\"url\":\"https://pages.example/volcano-777\",\"title\":\"Volcano\",\"description\":\"Lava\",\"isFree\":true,\"category\":\"MOZ/tool\"}}");
 
-        app.details.CallDetailsLoading(scene);
-        Assert.True(FramesUntil(() => server.Requests.Any(r => r.Contains("/lexikon.php?acmd=related_json&azon=777&lang_id=EN"))));
-        Frames(2);
+        Tap(app.manager.pageHolder.GetComponentsInChildren<GalvoDexAppProject>().Single(p => p.container.title == "Glacier").gameObject);
+        Assert.True(FramesUntil(() => app.panels.IsPanelActive("DetailsSheet") && !app.manager.IsLoading()));
 
-        Assert.Equal("Volcano", app.details.title.GetComponent<Text>().text);
-        Assert.Equal("Lava and ash", app.details.description.GetComponent<Text>().text);
+        Assert.Contains(server.Requests, r => r.Contains("/lexikon.php?acmd=related_json&azon=1235&lang_id=EN"));
+        Assert.Equal("Glacier", app.details.title.GetComponent<Text>().text);
+        Assert.Equal("Ice", app.details.description.GetComponent<Text>().text);
         Color32 on = new Color32(45, 209, 252, 255), off = new Color32(164, 164, 164, 255);
         Assert.Equal(on, (Color32)IconColor("Animation"));
         Assert.Equal(on, (Color32)IconColor("Walk"));
         Assert.Equal(off, (Color32)IconColor("Game"));
         Assert.False(GameObject.Find("Details Extras Free"));
+        Assert.Equal(new[] { "Volcano" }, m3DStatic.FindObject(canvas, "RelatedsHolder").GetComponentsInChildren<GalvoDexAppProject>().Select(p => p.title.text));
     }
 
     static Color IconColor(string extra) => GameObject.Find("Details Extras " + extra).GetComponentInChildren<Image>().color;

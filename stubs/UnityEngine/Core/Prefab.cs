@@ -9,8 +9,11 @@
 // name of a blank placeholder of that kind (missing art); any other field a plain value: a number, string,
 // boolean, an enum's name, a serializable class or struct as an object of its fields (a class without a parameterless
 // constructor is made without calling one), or an array or list of any of these (a renderer's blank
-// placeholder materials: {"type": "MeshRenderer", "fields": {"sharedMaterials": ["name", ...]}}). An object's
-// "scale": [x, y, z] is its local scale (default 1, 1, 1), "active": false makes it inactive.
+// placeholder materials: {"type": "MeshRenderer", "fields": {"sharedMaterials": ["name", ...]}}). A UnityEvent
+// (a Button's "onClick") takes its persistent listeners, as the inspector wires them: [{"target": path, "component":
+// "TypeName" (left out for the GameObject itself), "method": "Name", "argument": value (where the method takes one,
+// read as a field of the parameter's type)}].
+// An object's "scale": [x, y, z] is its local scale (default 1, 1, 1), "active": false makes it inactive.
 // Resources.Load answers it as an asset: a GameObject that is not in the scene (no messages, not found
 // by the Find look-ups) until Instantiate clones it.
 using System;
@@ -90,6 +93,20 @@ namespace UnityEngine
                     Read(items[i], element, o => list[index] = o, references);
                 }
                 set(list);
+            }
+            else if (typeof(Events.UnityEvent).IsAssignableFrom(t))
+            {
+                var e = (Events.UnityEvent)Activator.CreateInstance(t);
+                foreach (var l in v.EnumerateArray())
+                {
+                    Type target = l.TryGetProperty("component", out var c) ? FindType(c.GetString()) : typeof(GameObject);
+                    bool argument = l.TryGetProperty("argument", out var a);
+                    var call = new Events.UnityEvent.PersistentCall { method = target.GetMethods().Single(m => m.Name == l.GetProperty("method").GetString() && m.GetParameters().Length == (argument ? 1 : 0)) };
+                    e.persistentCalls.Add(call);
+                    references.Add((l.GetProperty("target").GetString(), target, o => call.target = (Object)o));
+                    if (argument) Read(a, call.method.GetParameters()[0].ParameterType, o => call.argument = o, references);
+                }
+                set(e);
             }
             else if (t.IsEnum) set(v.ValueKind == JsonValueKind.Number ? Enum.ToObject(t, v.GetInt32()) : Enum.Parse(t, v.GetString()));
             else if (v.ValueKind == JsonValueKind.Object && t != typeof(string))
