@@ -8,7 +8,10 @@
 // object or its component of the field's type; a TextAsset takes its text; a Material, GUISkin or Font the
 // name of a blank placeholder of that kind (missing art), a GUISkin also the skin as an object of its fields
 // ({"name": "Skin LTR", "customStyles": [{"name": "Popup Menu Item", "fixedHeight": 30, "padding": {"top": 5}}]});
-// a Texture2D [width, height], a blank placeholder of that size; any other field a plain value: a number, string,
+// a Texture2D [width, height], a blank placeholder of that size; a UnityEvent (a Button's "onClick") its persistent
+// listeners, as the inspector wires them: [{"target": path, "component": "TypeName" (left out for the GameObject
+// itself), "method": "Name", "argument": value (where the method takes one, read as a field of the parameter's
+// type)}]; any other field a plain value: a number, string,
 // boolean, an enum's name, a serializable class or struct as an object of its fields (a Vector3 {"x": 0, "y": 1,
 // "z": 0}, a Color {"r": 1, "g": 0, "b": 0, "a": 1}, an AnimationClip {"name": "open", "length": 2}; a class without
 // a parameterless constructor is made without calling one), or an array or list of any of these (a renderer's blank
@@ -100,6 +103,20 @@ namespace UnityEngine
                     Read(items[i], element, o => list[index] = o, references);
                 }
                 set(list);
+            }
+            else if (typeof(Events.UnityEvent).IsAssignableFrom(t))
+            {
+                var e = (Events.UnityEvent)Activator.CreateInstance(t);
+                foreach (var l in v.EnumerateArray())
+                {
+                    Type target = l.TryGetProperty("component", out var c) ? FindType(c.GetString()) : typeof(GameObject);
+                    bool argument = l.TryGetProperty("argument", out var a);
+                    var call = new Events.UnityEvent.PersistentCall { method = target.GetMethods().Single(m => m.Name == l.GetProperty("method").GetString() && m.GetParameters().Length == (argument ? 1 : 0)) };
+                    e.persistentCalls.Add(call);
+                    references.Add((l.GetProperty("target").GetString(), target, o => call.target = (Object)o));
+                    if (argument) Read(a, call.method.GetParameters()[0].ParameterType, o => call.argument = o, references);
+                }
+                set(e);
             }
             else if (t.IsEnum) set(v.ValueKind == JsonValueKind.Number ? Enum.ToObject(t, v.GetInt32()) : Enum.Parse(t, v.GetString()));
             else if (v.ValueKind == JsonValueKind.Object && t != typeof(string))
