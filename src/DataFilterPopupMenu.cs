@@ -121,6 +121,11 @@ public class DataFilterPopupMenu : kGUIBase
 
 		if (this.initialized)
 		{
+			for (int i = 0; i < this.items.Length; i++)
+			{
+				this.items[i].Update();
+			}
+
 			// store old axes on the beginning of every update
 			this.StoreOldAxes();
 

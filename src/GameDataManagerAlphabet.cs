@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Holds the alphabet game data of every language and picks the one of the current language
-/// (gameDataIndex); index 0 is the default, used when no data matches the language.
+/// (gameDataIndex) when the game takes it, as the project's language is set after Awake without a
+/// change event; index 0 is the default, used when no data matches the language.
 /// </summary>
 [Serializable]
 public class GameDataManagerAlphabet : MonoBehaviour
@@ -40,6 +41,7 @@ public class GameDataManagerAlphabet : MonoBehaviour
 
 	public virtual GameDataAlphabet GetCurrentGameData()
 	{
+		UpdateGameDataIndex();
 		return gameData[gameDataIndex];
 	}
 }

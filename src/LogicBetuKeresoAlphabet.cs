@@ -169,6 +169,11 @@ public class LogicBetuKeresoAlphabet : Logic
 
 	public override void DoEnterLogic(bool needReset)
 	{
+		// The letters were set up in Awake, before the project's language was set.
+		if (gameData != gameDataManager.GetCurrentGameData())
+		{
+			SettingUp();
+		}
 		windowQuizBetuKereso.AwakeEditor();
 		windowQuizBetuKereso.Hide();
 		// The first cube's colour is taken as the neutral colour for every cube, before any

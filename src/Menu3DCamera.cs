@@ -460,6 +460,22 @@ public class Menu3DCamera : kCameraControl
 				commonClickHandler.Update();
 				if (IsInputFree())
 				{
+					// A click on the hit plane of a project's tile brings the image scene over to it, and
+					// a click on the image scene's start button starts its project.
+					RaycastHit clickHit;
+					Menu3DImage imageScene = menu3DManager.data.settings.imageScenePrototype;
+					if (commonClickHandler.leftButton.click && imageScene && Physics.Raycast(GetComponent<Camera>().ScreenPointToRay(Input.mousePosition), out clickHit, Mathf.Infinity, GetComponent<Camera>().cullingMask))
+					{
+						Menu3DImagePreview preview = clickHit.collider.GetComponentInParent<Menu3DImagePreview>();
+						if (preview && clickHit.collider == preview.hitPlane && preview.data is RenderPlayerMenuProjectData)
+						{
+							imageScene.StartTravel(preview);
+						}
+						else if (clickHit.collider.gameObject == imageScene.startButton)
+						{
+							menu3DManager.StartScene(imageScene.data as RenderPlayerMenuProjectData);
+						}
+					}
 					// On the first frame of a press, both the anchor and the pointer reset to the
 					// cursor so no stale delta is applied.
 					if (commonClickHandler.leftButton.buttonDown)

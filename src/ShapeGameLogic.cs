@@ -154,9 +154,10 @@ public class ShapeGameLogic : Logic
 			shapeGameLogicUIManager.SetRandomOrder();
 			shapeGameLogicUIManager.ShowImages();
 			shapeGameLogicUIManager.SetImageTexture(0, GetTexture(question.rightImage));
-			for (int i = 0; i < question.wrongImages.Length; i++)
+			// The other three corners take the wrong pictures, and are emptied where there are fewer.
+			for (int i = 0; i < 3; i++)
 			{
-				shapeGameLogicUIManager.SetImageTexture(i + 1, GetTexture(question.wrongImages[i]));
+				shapeGameLogicUIManager.SetImageTexture(i + 1, i < question.wrongImages.Length ? GetTexture(question.wrongImages[i]) : null);
 			}
 		}
 	}

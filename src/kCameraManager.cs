@@ -2046,7 +2046,7 @@ public class kCameraManager : kAsset
         CameraFader tempFader = null;
 
         // Always fading for some structure
-        if (fadingStruct != null && fadingStruct.method != FadingMethod.Disable)
+        if (fadingStruct != null && fadingStruct.method != FadingMethod.Disable && fadingStruct.method != FadingMethod.None)
         {
             // Setup fading
             tempFader = CreateCameraFader();

@@ -358,7 +358,7 @@ public class kText2D : kAsset
 
         if (guiTextComponent)
         {
-            guiTextComponent.text = tempText;
+            guiTextComponent.text = _text;
         }
 
         SetVisible(visible);

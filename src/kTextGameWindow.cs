@@ -897,7 +897,7 @@ public class kTextGameWindow : kWindow
 						button.rect = new Rect(0, 0, rect.width, button.height);
 						// Converts to screen space with y measured from the bottom, which is how
 						// Input.mousePosition is measured, so Contains can be tested directly.
-						buttonBounds = new Rect(windowRect.x + button.rect.x, Screen.height - ((windowRect.y + headerRect.y + headerRect.height + contentRect.y) + button.rect.y), button.rect.width, button.rect.height);
+						buttonBounds = new Rect(windowRect.x + button.rect.x, Screen.height - ((windowRect.y + headerRect.y + headerRect.height + contentRect.y) + button.rect.y + button.rect.height), button.rect.width, button.rect.height);
 						if (buttonBounds.Contains(Input.mousePosition))
 						{
 							if ((Event.current.type == EventType.MouseDown) && !button.dragged)
@@ -941,7 +941,7 @@ public class kTextGameWindow : kWindow
 					{
 						button = buttons[i];
 						button.rect = new Rect(0, posY, rect.width, button.height);
-						buttonBounds = new Rect(windowRect.x + button.rect.x, Screen.height - ((windowRect.y + headerRect.y + headerRect.height + contentRect.y) + button.rect.y), button.rect.width, button.rect.height);
+						buttonBounds = new Rect(windowRect.x + button.rect.x, Screen.height - ((windowRect.y + headerRect.y + headerRect.height + contentRect.y) + button.rect.y + button.rect.height), button.rect.width, button.rect.height);
 						if (buttonBounds.Contains(Input.mousePosition))
 						{
 							if ((Event.current.type == EventType.MouseDown) && !button.dragged)

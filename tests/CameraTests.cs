@@ -350,7 +350,8 @@ public class CameraTests : PlayerWorld
     [InlineData(CameraLinkManagerSwitchType.SolidColorFade, TransitionType.Switch, FadingMethod.SolidColor)]
     [InlineData(CameraLinkManagerSwitchType.ViewFade, TransitionType.Switch, FadingMethod.CameraView)]
     [InlineData(CameraLinkManagerSwitchType.TextureFade, TransitionType.Switch, FadingMethod.Texture)]
-    public void TheCameraLinkChoosesHowToGoToTheOtherView(CameraLinkManagerSwitchType link, TransitionType transition, FadingMethod? fade)
+    [InlineData(null, null, null)]
+    public void TheCameraLinkChoosesHowToGoToTheOtherView(CameraLinkManagerSwitchType? link, TransitionType? transition, FadingMethod? fade)
     {
         NewScene();
         kCameraOrbit a = Orbit("A", new Vector3(0, 0, -10));
@@ -359,15 +360,16 @@ public class CameraTests : PlayerWorld
         template.AddComponent<CameraMovementManager>();
         CameraLinkManager links = template.AddComponent<CameraLinkManager>();
         var fromA = new CameraLinkManagerData { camera = a.GetComponent<Camera>() };
-        fromA.AddLink(b.GetComponent<Camera>(), link);
+        // Without a link the camera is switched to at once.
+        if (link != null) fromA.AddLink(b.GetComponent<Camera>(), link.Value);
         links.data = new[] { fromA, new CameraLinkManagerData { camera = b.GetComponent<Camera>() } };
         scene.Start();
 
         links.SwitchCamera("B");
-        Assert.True(ServiceScene.Until(() => k.cameraManager.GetCurrentTransition() != null));
+        Assert.True(ServiceScene.Until(() => k.cameraManager.GetCurrentTransition() != null || k.cameraManager.GetCurrentCamera() == b));
         TransitionStruct current = k.cameraManager.GetCurrentTransition();
-        Assert.Equal(transition, current.transitionType);
-        Assert.Equal(fade, current.fader ? current.fader.method : (FadingMethod?)null);
+        Assert.Equal(transition, current?.transitionType);
+        Assert.Equal(fade, current != null && current.fader ? current.fader.method : (FadingMethod?)null);
         Assert.True(ServiceScene.Until(() => k.cameraManager.GetCurrentTransition() == null));
 
         Assert.Same(b, k.cameraManager.GetCurrentCamera());

@@ -4,8 +4,9 @@ using Xunit;
 
 /// <summary>
 /// The 3D menu, as the scene of its project ("3dmenu") holds it: the catalogue (a data manager with main and
-/// sub categories, synthetic categories and projects), the walls that lay a category's projects out, the
-/// search with its stored word lists, and the data filter of the filter popup menu.
+/// sub categories, synthetic categories and projects), the walls that lay a category's projects out, a tile
+/// picked on a wall that opens its project, the search with its stored word lists, and the data filter of the
+/// filter popup menu.
 /// </summary>
 public class Menu3DTests : PlayerWorld
 {
@@ -19,6 +20,13 @@ public class Menu3DTests : PlayerWorld
         dataManager = catalogue.AddComponent<RenderPlayerMenuDataManager>();
         dataManager.source.languageIdReplacements = new RenderPlayerMenuLanguageIdReplacement[0];
         dataManager.source.languages = new string[0];
+    }
+
+    public override void Dispose()
+    {
+        kSkinManager.skin = new SkinStruct();
+        base.Dispose();
+        ServiceParts.Reset();
     }
 
     RenderPlayerMenuProjectData Project(string id, float priority = 0f, string[] icons = null, string[] languages = null)
@@ -191,6 +199,66 @@ public class Menu3DTests : PlayerWorld
         Assert.Equal(p2Available, sub.projects[1].IsVisible());
     }
 
+    // ---- picking a project ----
+
+    [Fact]
+    public void ATileClickedOnTheWallOpensItsProject()
+    {
+        // The 3D menu is a running project; it opens a picked project from the folder its settings name (<folder>/<main>/<sub>/<id>).
+        var player = new RunningProject();
+        player.Start("{\"settings\":{\"relatedImgAddress\":\"" + RunningProject.Url.Substring(0, RunningProject.Url.Length - "/proj".Length) + "\"}}");
+        RenderPlayerMenuProjectData project = Project("proj");
+        catalogue.SetActive(true);
+        GameObject Part(string name, Transform parent, Vector3 position, Vector3 colliderSize)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            go.transform.localPosition = position;
+            if (colliderSize != Vector3.zero) go.AddComponent<BoxCollider>().size = colliderSize;
+            return go;
+        }
+        // The menu with its image scene (a start button and a title), a project's tile on the wall, and the wall's camera on its rail.
+        var menu = new GameObject("Menu3DManager").AddComponent<Menu3DManager>();
+        Menu3DImage image = Part("imageScene", null, new Vector3(0f, 0f, 5f), Vector3.zero).AddComponent<Menu3DImage>();
+        image.startButton = Part("start", image.transform, new Vector3(0f, -0.3f, -0.1f), new Vector3(0.4f, 0.2f, 0.05f));
+        image.text3D = Part("title", image.transform, new Vector3(0f, 0.4f, 0f), Vector3.zero).AddComponent<kText3D>();
+        menu.data.settings.imageScenePrototype = image;
+        Menu3DImagePreview tile = Part("proj_preview", null, Vector3.zero, Vector3.zero).AddComponent<Menu3DImagePreview>();
+        (tile.manager, tile.data) = (menu, project);
+        tile.hitPlane = Part("hit", tile.transform, Vector3.zero, new Vector3(2f, 1f, 0.1f)).GetComponent<Collider>();
+        var rail = new GameObject("rail").AddComponent<PathCurve>();
+        rail.data.curveSegmentPoints = new[] { new Vector3(-10f, 0f, 0f), Vector3.zero, new Vector3(10f, 0f, 0f) };
+        rail.data.curveSegmentNormals = new[] { Vector3.forward, Vector3.forward, Vector3.forward };
+        GameObject cameraObject = Part("Menu3D Camera", null, new Vector3(0f, 0f, -10f), Vector3.zero);
+        cameraObject.SetActive(false);
+        cameraObject.AddComponent<Camera>();
+        var camera = cameraObject.AddComponent<Menu3DCamera>();
+        (camera.target, camera.railCurve, camera.railSegmentIndex, camera.targetDistance) = (Part("look", null, Vector3.zero, Vector3.zero).transform, rail, 1f, 10f);
+        camera.imageSceneTravelDummy = Part("travel", cameraObject.transform, new Vector3(0f, 0f, 3f), Vector3.zero).transform;
+        cameraObject.SetActive(true);
+        k.cameraManager.cameras = k.cameraManager.cameras.Append(camera).ToArray();
+        k.cameraManager.Switch(1, FadingMethod.Disable);
+        Frames(2);
+        Camera view = cameraObject.GetComponent<Camera>();
+        void Click(Vector3 at)
+        {
+            Input.mousePosition = view.WorldToScreenPoint(at);
+            Input.SetMouseButton(0, true);
+            Frames(3);
+            Input.SetMouseButton(0, false);
+            Frames(2);
+        }
+        int Opened() => player.SentBack.ToString().Split("\"OnOpen3D\"").Length - 1;
+        int opened = Opened();
+
+        Click(tile.hitPlane.transform.position);
+        Assert.True(FramesUntil(() => image.travelState == Menu3DImageTravelState.Staying, 300));
+        Assert.Same(project, image.data);
+        Click(image.startButton.transform.position);
+
+        Assert.True(FramesUntil(() => Opened() > opened, 12000));
+    }
+
     // ---- search ----
 
     [Fact]
@@ -269,23 +337,39 @@ public class Menu3DTests : PlayerWorld
     // ---- filter ----
 
     [Fact]
-    public void SwitchingOnAFilterItemDeniesTheProjectsWithoutIt()
+    public void AFilterItemClickedOnDeniesTheProjectsWithoutItAndClickedAgainLetsThemBack()
     {
         var withIcon = Project("quiz", icons: new[] { "3" });
         var without = Project("plain", icons: new[] { "5" });
-        var menu = new GameObject("DataFilterPopupMenu");
+        var scene = new ServiceScene();
+        GameObject menu = scene.Object("DataFilterPopupMenu", Vector3.zero);
         var filterManager = menu.AddComponent<Menu3DFilterManager>();
         var popupMenu = menu.AddComponent<DataFilterPopupMenu>();
         popupMenu.filterManager = filterManager;
-        popupMenu.items = new[] { new PopupMenuItemStruct { id = "3", visible = true } };
         catalogue.SetActive(true);
+        scene.Start();
+        // The menu's items come from the project's dbinit once the settings page is set up, as the service's start does.
+        k.data.ParseDbinit("{\"settings\":{},\"controls\":{},\"dataFilterPopupMenu\":{\"3\":{\"type\":\"common\",\"order\":1,\"visible\":true}}}");
+        k.settingsPage.Initialize();
+        Assert.True(FramesUntil(k.settingsPage.IsInitialized, 10));
+        // The menu measures its items with the skin's styles; the skin (art) is a blank one here.
+        kSkinManager.skin.skinLTR = (GUISkin)ScriptableObject.CreateInstance(typeof(GUISkin));
+        popupMenu.Show();
         Frames(1);
+        PopupMenuItemStruct item = popupMenu.GetItem("3");
 
-        popupMenu.ClickItem(popupMenu.GetItem("3"));
-
+        popupMenu.ClickItem(item);
+        Frames(1);
+        Assert.True(item.GetState());
         Assert.True(withIcon.IsVisible());
         Assert.False(without.IsVisible());
         Assert.True(filterManager.HasFilterOn());
+
+        popupMenu.ClickItem(item);
+        Frames(1);
+        Assert.False(item.GetState());
+        Assert.True(without.IsVisible());
+        Assert.False(filterManager.HasFilterOn());
     }
 
     [Fact]

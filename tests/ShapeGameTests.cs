@@ -35,19 +35,17 @@ public class ShapeGameTests : PlayerWorld
         return type;
     }
 
-    [Fact]
-    public void RightCornerPictureIsRightHidesTheOthersAndTheNextShapeFollows()
+    /// <summary>The game of the given shapes with its logic control and the four corner images, entered under a running service.</summary>
+    static ShapeGameLogic Game(ServiceScene scene, GameObject root, ShapeGameType type, out LogicControl control, out ShapeGameLogicUIImage[] corners)
     {
-        var scene = new ServiceScene();
-        GameObject root = scene.Object("Main Template", Vector3.zero);
-        LogicControl control = Child(root, "logicControl").AddComponent<LogicControl>();
+        control = Child(root, "logicControl").AddComponent<LogicControl>();
         control.scores = new Scores();
         ShapeGameLogic game = Child(root, "shapeGame").AddComponent<ShapeGameLogic>();
-        game.gameTypes = new[] { GameType(root, 2) };
+        game.gameTypes = new[] { type };
         control.logics = new Logic[] { game };
         ShapeGameLogicUIManager manager = Child(root, "ui").AddComponent<ShapeGameLogicUIManager>();
         manager.shapeGameLogic = game;
-        ShapeGameLogicUIImage[] corners = new ShapeGameLogicUIImage[4];
+        corners = new ShapeGameLogicUIImage[4];
         for (int i = 0; i < 4; i++)
         {
             GameObject corner = Child(manager.gameObject, "corner" + i);
@@ -63,6 +61,15 @@ public class ShapeGameTests : PlayerWorld
         scene.Start();
         control.DoEnterLogic(0, true, false);
         Frames(1);
+        return game;
+    }
+
+    [Fact]
+    public void RightCornerPictureIsRightHidesTheOthersAndTheNextShapeFollows()
+    {
+        var scene = new ServiceScene();
+        GameObject root = scene.Object("Main Template", Vector3.zero);
+        ShapeGameLogic game = Game(scene, root, GameType(root, 2), out LogicControl control, out ShapeGameLogicUIImage[] corners);
 
         GameObject shown = Assert.Single(game.gameTypes[0].items.Select(item => item.gameObject), go => go.activeSelf);
         string index = shown.name.Substring("shape".Length);
@@ -85,6 +92,26 @@ public class ShapeGameTests : PlayerWorld
         GameObject next = Assert.Single(game.gameTypes[0].items.Select(item => item.gameObject), go => go.activeSelf);
         Assert.NotEqual(shown, next);
         Assert.Single(corners, c => c.rawImage.enabled && c.rawImage.texture.name == "right" + next.name.Substring("shape".Length));
+    }
+
+    [Fact]
+    public void AQuestionOfFewerPicturesShowsOnlyItsOwn()
+    {
+        var scene = new ServiceScene();
+        GameObject root = scene.Object("Main Template", Vector3.zero);
+        // Shape 0 has four pictures, shape 1 two; three questions take them in turns, so one follows the other.
+        ShapeGameType type = GameType(root, 2);
+        (type.variantCount, type.maxQuestion, type.uniqueItems) = (4, 3, false);
+        (type.items[1].images, type.items[1].right) = (new[] { "right1", "wrong1a" }, new[] { true, false });
+        ShapeGameLogic game = Game(scene, root, type, out _, out ShapeGameLogicUIImage[] corners);
+
+        for (int q = 0; q < 3; q++)
+        {
+            ShapeGameItem shown = Assert.Single(type.items, item => item.gameObject.activeSelf);
+            Assert.Equal(shown.images.OrderBy(name => name), corners.Where(c => c.rawImage.enabled).Select(c => c.rawImage.texture.name).OrderBy(name => name));
+            corners.First(c => c.rawImage.enabled && c.rawImage.texture.name.StartsWith("right")).OnPointerClick(null);
+            Frames(70);
+        }
     }
 
     [Theory]

@@ -13,6 +13,7 @@ public class TextObjectTests : PlayerWorld
 {
     const string Hungarian = "<texts><text text=\"Tüdő\" hint=\"A tüdő lélegzik\"/><text text=\"Szív\" hint=\"A szív ver\" translation_id=\"heart\"/><text text=\"Máj\"/></texts>";
     const string English = "<texts><text text=\"Lung\"/><text text=\"Heart\" hint=\"The heart beats\"/><text text=\"Liver\"/></texts>";
+    const string Arabic = "<texts><text text=\"رئة\"/><text text=\"قلب\"/><text text=\"كبد\"/></texts>";
     const string TextGameTexts = "{\"windows\":{\"textGame\":{\"title\":\"Játék\",\"restartButton\":\"Újra\",\"evaluation_1\":\"Gyenge\",\"evaluation_2\":\"Elégséges\",\"evaluation_3\":\"Közepes\",\"evaluation_4\":\"Jó\",\"evaluation_5\":\"Kiváló\"}}}";
 
     ServiceScene scene;
@@ -69,7 +70,7 @@ public class TextObjectTests : PlayerWorld
     };
 
     /// <summary>
-    /// Starts the scene, loads the project's Hungarian and English files as the language data does and
+    /// Starts the scene, loads the project's Hungarian, English and Arabic files as the language data does and
     /// sets Hungarian, which loads the texts; once the texts' starting fade-outs are over, texts are
     /// switched on as the scene's start does.
     /// </summary>
@@ -77,12 +78,13 @@ public class TextObjectTests : PlayerWorld
     {
         scene.Start();
         k.dataSource.accessMode = DataAccessMode.Internal;
-        k.dataSource.internalFiles.languages = new[] { Language("HU", Hungarian, hungarianDbinit), Language("EN", English) };
+        k.dataSource.internalFiles.languages = new[] { Language("HU", Hungarian, hungarianDbinit), Language("EN", English), Language("AR", Arabic) };
         k.data.ParseService("{\"supportedLanguages\":{"
             + "\"hu\":{\"caption\":\"Magyar\",\"captionHu\":\"Magyar\",\"latin\":true,\"arNum\":false,\"order\":0,\"textDir\":\"ltr\"},"
-            + "\"en\":{\"caption\":\"English\",\"captionHu\":\"Angol\",\"latin\":true,\"arNum\":false,\"order\":1,\"textDir\":\"ltr\"}}}");
+            + "\"en\":{\"caption\":\"English\",\"captionHu\":\"Angol\",\"latin\":true,\"arNum\":false,\"order\":1,\"textDir\":\"ltr\"},"
+            + "\"ar\":{\"caption\":\"Arab\",\"captionHu\":\"Arab\",\"latin\":false,\"arNum\":true,\"order\":2,\"textDir\":\"rtl\"}}}");
         k.data.SetupSupportedLanguages();
-        k.data.ParseDbinit("{\"settings\":{\"languages\":[\"hu\",\"en\"],\"language\":\"hu\"}}");
+        k.data.ParseDbinit("{\"settings\":{\"languages\":[\"hu\",\"en\",\"ar\"],\"language\":\"hu\"}}");
         k.data.SetupDefaultLanguage();
         k.languageData.Initialize();
         Assert.True(FramesUntil(() => k.languageData.IsInitialized(), 10));
@@ -144,6 +146,11 @@ public class TextObjectTests : PlayerWorld
         // The English dbinit has no texts: the 3D text shows the placeholder of a missing text.
         Assert.Equal("...", lung.GetText());
         Assert.Equal("Az ember", title.GetGUITextComponent().text);
+
+        // A right-to-left language's text is shown converted.
+        k.data.SetLanguage("ar");
+        Assert.True(FramesUntil(() => kData.language.id == "ar", 10));
+        Assert.Equal("بلق", heart.GetGUITextComponent().text);
     }
 
     [Fact]
@@ -402,6 +409,8 @@ public class TextObjectTests : PlayerWorld
         kText2D liver = Text2D("Liver", new Vector3(2f, 0f, 0f), 2);
         liver.excludedFrom = TextModeExclusion.GameOnly;
         Start();
+        // The windows are set up as the service's start does.
+        k.windowManager.Initialize();
 
         k.textManager.SetTextMode(TextMode.Game);
         Frames(2);
@@ -414,7 +423,15 @@ public class TextObjectTests : PlayerWorld
         // The answer buttons are clicked in the game's window, the texts as the screen passes their clicks on.
         TextGameItem heartItem = System.Array.Find(k.textGame.GetAvailableItems(), item => item.textComponent == heart);
         TextGameItem lungItem = System.Array.Find(k.textGame.GetAvailableItems(), item => item.textComponent == lung);
-        k.textGameWindow.DoButtonClick(heartItem);
+        // A press on the middle of the heart's button as the window draws it (in its content area).
+        var buttons = (TextGameButton[])typeof(kTextGameWindow).GetField("buttons", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(k.textGameWindow);
+        TextGameButton heartButton = System.Array.Find(buttons, button => button.textGameItem == heartItem);
+        var content = (Rect)typeof(kWindow).GetField("contentRect", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(k.textGameWindow);
+        Vector2 at = k.textGameWindow.GetWindowRect().position + content.position + heartButton.rect.center;
+        Input.mousePosition = new Vector3(at.x, Screen.height - at.y, 0f);
+        Event.current = new Event { type = EventType.MouseDown, mousePosition = at };
+        k.textGameWindow.OnGUI();
+        Assert.Same(heartButton, k.textGameWindow.GetSelectedButton());
         k.textManager.DoText2DClick(new TextClickStruct { text2D = lung, region = TextRegion.Text });
         Assert.Equal(TextSelectedState.Wrong, lung.GetSelectedState());
         k.textManager.DoText2DClick(new TextClickStruct { text2D = heart, region = TextRegion.Text });

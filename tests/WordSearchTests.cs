@@ -10,6 +10,12 @@ using Xunit;
 /// </summary>
 public class WordSearchTests : PlayerWorld
 {
+    public override void Dispose()
+    {
+        base.Dispose();
+        ServiceParts.Reset();
+    }
+
     static GameObject Child(GameObject parent, string name, Vector3 position)
     {
         var go = new GameObject(name);
@@ -18,8 +24,11 @@ public class WordSearchTests : PlayerWorld
         return go;
     }
 
-    [Fact]
-    public void ClickOnTheCubeOfThePlayedLetterTakesItOutAndTheNextLetterFollows()
+    /// <summary>
+    /// The letter search of an alphabet scene, started under a running service: its menu and letters cameras, and
+    /// for each language (the first the default) its letter cubes and their sounds with its game data's order.
+    /// </summary>
+    static LogicBetuKeresoAlphabet LetterSearch(out LogicControl control, params (string language, string[] order)[] sets)
     {
         var scene = new ServiceScene();
         kCameraControl View(string name)
@@ -32,24 +41,28 @@ public class WordSearchTests : PlayerWorld
         kCameraControl menu = View("menu camera"), game = View("letters camera");
         scene.cameraManager.cameras = new[] { menu, game };
         GameObject root = scene.Object("Main Template", Vector3.zero);
-        GameObject cubes = Child(root, "cubes", Vector3.zero), sounds = Child(root, "sounds", Vector3.zero);
-        string[] letters = { "a", "b", "c" };
-        for (int i = 0; i < letters.Length; i++)
-        {
-            GameObject cube = Child(cubes, letters[i], new Vector3(2 * i, 0f, 0f));
-            cube.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null) { color = Color.gray };
-            cube.AddComponent<BoxCollider>();
-            Child(sounds, letters[i], Vector3.zero).AddComponent<AudioSource>().clip = AudioClip.Create(letters[i], 44100 * 5, 1, 44100, false);
-        }
         GameDataManagerAlphabet data = Child(root, "gameData", Vector3.zero).AddComponent<GameDataManagerAlphabet>();
-        data.gameData = new[] { new GameDataAlphabet { order = new[] { "c", "a", "b" }.Select(l => cubes.transform.Find(l).gameObject).ToArray() } };
-        LogicControl control = Child(root, "logicControl", Vector3.zero).AddComponent<LogicControl>();
+        control = Child(root, "logicControl", Vector3.zero).AddComponent<LogicControl>();
         control.scores = new Scores();
         WindowQuizBetuKereso window = Child(root, "windowQuizBetuKereso", Vector3.zero).AddComponent<WindowQuizBetuKereso>();
         LogicBetuKeresoAlphabet search = Child(root, "logicBetuKereso", Vector3.zero).AddComponent<LogicBetuKeresoAlphabet>();
+        search.cubeObjectsParent = search.soundObjectsParent = new GameObject[0];
+        foreach (var (language, order) in sets)
+        {
+            GameObject cubes = Child(root, "cubes " + language, Vector3.zero), sounds = Child(root, "sounds " + language, Vector3.zero);
+            string[] letters = order.OrderBy(l => l).ToArray();
+            for (int i = 0; i < letters.Length; i++)
+            {
+                GameObject cube = Child(cubes, letters[i], new Vector3(2 * i, 0f, 0f));
+                cube.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null) { color = Color.gray };
+                cube.AddComponent<BoxCollider>();
+                Child(sounds, letters[i], Vector3.zero).AddComponent<AudioSource>().clip = AudioClip.Create(letters[i], 44100 * 5, 1, 44100, false);
+            }
+            data.gameData = data.gameData.Append(new GameDataAlphabet { languageId = language, order = order.Select(l => cubes.transform.Find(l).gameObject).ToArray() }).ToArray();
+            search.cubeObjectsParent = search.cubeObjectsParent.Append(cubes).ToArray();
+            search.soundObjectsParent = search.soundObjectsParent.Append(sounds).ToArray();
+        }
         search.gameDataManager = data;
-        search.cubeObjectsParent = new[] { cubes };
-        search.soundObjectsParent = new[] { sounds };
         search.windowQuizBetuKereso = window;
         search.menuGameCamera = menu.GetComponent<Camera>();
         search.betukFeladatGameCamera = game.GetComponent<Camera>();
@@ -58,6 +71,16 @@ public class WordSearchTests : PlayerWorld
         window.gameDataManager = data;
         control.logics = new Logic[] { search };
         scene.Start();
+        return search;
+    }
+
+    [Fact]
+    public void ClickOnTheCubeOfThePlayedLetterTakesItOutAndTheNextLetterFollows()
+    {
+        LogicBetuKeresoAlphabet search = LetterSearch(out LogicControl control, ("hu", new[] { "c", "a", "b" }));
+        GameObject cubes = search.cubeObjectsParent[0], sounds = search.soundObjectsParent[0];
+        WindowQuizBetuKereso window = search.windowQuizBetuKereso;
+        Camera game = search.betukFeladatGameCamera;
 
         Assert.Equal(new[] { "c", "a", "b" }, search.letterStruct.Select(l => l.name));
         Assert.All(search.letterStruct, l => Assert.Same(sounds.transform.Find(l.name).gameObject, l.sound));
@@ -72,7 +95,7 @@ public class WordSearchTests : PlayerWorld
         Assert.True(sounds.transform.Find(played).GetComponent<AudioSource>().isPlaying);
         void Click(string letter)
         {
-            Input.mousePosition = game.GetComponent<Camera>().WorldToScreenPoint(cubes.transform.Find(letter).position);
+            Input.mousePosition = game.WorldToScreenPoint(cubes.transform.Find(letter).position);
             Input.SetMouseButton(0, true);
             Frames(3);
             Input.SetMouseButton(0, false);
@@ -94,6 +117,24 @@ public class WordSearchTests : PlayerWorld
         Assert.False(sounds.transform.Find(played).gameObject.activeSelf);
         Assert.Equal(1, search.questionIndex);
         Assert.True(sounds.transform.Find(other).GetComponent<AudioSource>().isPlaying);
+    }
+
+    [Fact]
+    public void AnEnglishProjectPlaysTheEnglishLetters()
+    {
+        LogicBetuKeresoAlphabet search = LetterSearch(out LogicControl control, ("hu", new[] { "a", "b" }), ("en", new[] { "y", "x" }));
+        // The project's language is set while the project loads, after its objects have woken, with no change event.
+        k.control.SetLanguage("en", SenderType.Value);
+
+        control.DoEnterLogic(0, true, false);
+        Frames(70);
+
+        Assert.Equal(new[] { "y", "x" }, search.letterStruct.Select(l => l.name));
+        Assert.False(search.cubeObjectsParent[0].activeSelf);
+        Assert.True(search.cubeObjectsParent[1].activeSelf);
+        GameObject played = search.windowQuizBetuKereso.randomCharacterSounds[0];
+        Assert.Same(search.soundObjectsParent[1].transform, played.transform.parent);
+        Assert.True(played.GetComponent<AudioSource>().isPlaying);
     }
 
     [Fact]
