@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -8,7 +9,8 @@ using UnityEngine.SceneManagement;
 /// <summary>
 /// The start. In the engine the player starts from its first scene, whose RENDERPLAYER_MANAGER object
 /// holds the player's components; scenes are not written here, so this program creates that object with
-/// the project's own classes, sets what the scene sets on them, and runs the engine stand-in's frame loop.
+/// the project's own classes, sets what the scene sets on them (the player's UI prefab, the GUI hierarchy, among
+/// them), and runs the engine stand-in's frame loop.
 /// It also stands in for the application that embeds the player: each JSON message it is given (as
 /// arguments, else one a line on standard input) is handed to the player's external communication, and
 /// each message that the player sends back is printed as a line "&lt;&lt; {json}". When the input ends and the
@@ -109,10 +111,94 @@ public static class Program
         player.selfUpdater = selfUpdater;
         selfUpdater.commonUpdateDialog = commonUpdateDialog.AddComponent<RenderPlayerUpdateAvailable>();
         selfUpdater.criticalUpdateDialog = criticalUpdateDialog.AddComponent<RenderPlayerCriticalUpdateAvailable>();
+        player.uiPrefab = CreateUIPrefab();
         externalCommunication.onJsonMsgToTelriLia += json => sentBack.WriteLine("<< " + json);
 
         manager.SetActive(true);
         return player;
+    }
+
+    /// <summary>Image ids that the layout and its windows, bars and pages read sizes from.</summary>
+    static readonly string[] ImageIds = (
+        "GUI Button|GUI Control Bar Flexible Space Without Line|GUI Control Bar Flexible Space|GUI Control Bar Logo" +
+        "|GUI Control Bar Scroll Space Left|GUI Control Bar Scroll Space Right|GUI Control Bar Shadow Left" +
+        "|GUI Control Bar Shadow Right|GUI Control Button Expand|GUI Control Button|GUI Draw Close|GUI Draw Color" +
+        "|GUI Draw Delete|GUI Draw Line Width 25|GUI Draw Line Width Panel 100|GUI Draw Line Width Panel 15" +
+        "|GUI Draw Line Width Panel 25|GUI Draw Line Width Panel 50|GUI Draw Line Width Panel 75" +
+        "|GUI Draw Palette Color|GUI Draw Pencil|GUI Draw Redo|GUI Draw Screenshot|GUI Draw Separator|GUI Draw Undo" +
+        "|GUI Help Link|GUI Help Separator|GUI Hint|GUI Horizontal ScrollBar|GUI Input Field|GUI Menu Button" +
+        "|GUI Panel Window Submenu Icon|GUI Popup Menu Icon TextModeCommon|GUI Popup Menu Icon Zoom" +
+        "|GUI Popup Menu Separator|GUI Popup Menu Submenu Icon|GUI Related Image|GUI Related Separator" +
+        "|GUI Related Type 3D|GUI Related Type Background|GUI Related Type Clip|GUI Related Type Image" +
+        "|GUI Related Type Microcurriculum|GUI Related Type Sound|GUI Related Type Tool|GUI Related Type Video" +
+        "|GUI Settings Group Separator|GUI Settings Toggle Icon|GUI Submenu Body|GUI Submenu Bottom" +
+        "|GUI Submenu Icon Default Narrated|GUI Submenu Icon Default|GUI Submenu Top|GUI Thumbnail|GUI Title Icon" +
+        "|GUI Tool Bar Button Back|GUI Tool Bar Button Forward|GUI Tool Bar Shadow|GUI Tool Bar Slider Thumb" +
+        "|GUI Tool Bar Slider|GUI Tool Bar|GUI Tool Button Icon Help|GUI Tool Button Icon Info" +
+        "|GUI Tool Button Icon Related|GUI Tool Button Icon Settings|GUI Tool Button Icon Texts|GUI Tool Button" +
+        "|GUI Vertical ScrollBar Thumb|GUI Vertical ScrollBar|GUI Window Body Bottom|GUI Window Body" +
+        "|GUI Window Button Highlight|GUI Window Close Button|GUI Window Footer|GUI Window Header" +
+        "|GUI Window Panel Top|GUI Window Popup Menu Body|GUI Window Popup Menu Bottom" +
+        "|GUI Window Popup Menu Top|GUI Window Shade Bottom Rounded|GUI Window Shade Bottom" +
+        "|GUI Window Shade Top Rounded|GUI Window Shade Top|GUI Window Page Dark Body|GUI Window Page Dark Footer" +
+        "|GUI Window Page Dark Header|GUI Window Page Light Body|GUI Window Page Light Footer|GUI Window Page Light Header").Split('|');
+
+    /// <summary>
+    /// The first scene's UI prefab (RenderPlayer.uiPrefab), kept out of the scene until the player instantiates it:
+    /// the GUI hierarchy that the code's builder makes (GUIHierarchyBuilderObjectData.Build, as the editor builds
+    /// the prefab) with one skin, "Default": the manager with its asset database, the skin's font database and
+    /// image data manager, the universal image data manager, the default canvas with the default layout, and the
+    /// event system. Its art is blank: the skin's images are 1x1 sprites (for the ids that the layout and its windows,
+    /// bars and pages read sizes from, and the icons of each control icon, control button and window icon style), the
+    /// clips of the windows, pages and bars are short clips of the properties they show them by.
+    /// </summary>
+    public static GameObject CreateUIPrefab()
+    {
+        var prefab = new GameObject("GUIHierarchy");
+        var objects = new GUIHierarchyBuilderObjectData();
+        var skin = new GUIHierarchyBuilderSerializedData
+        {
+            name = "Default",
+            serializableGUIFontDatabase = new SerializableGUIFontDatabase(),
+            serializableGUIHierarchyImageDataManager = new SerializableGUIHierarchyImageDataManager { id = "Default" },
+        };
+        objects.Build(prefab.transform, new[] { skin }, new SerializableGUIHierarchyImageDataManager());
+        var blank = new Texture2D(1, 1);
+        var styles = Enum.GetNames(typeof(ControlIconStyle)).Select(style => "GUI Control Icon " + style)
+            .Concat(Enum.GetNames(typeof(ControlButtonStyle)).Select(style => "GUI Control Button Icon " + style))
+            .Concat(Enum.GetNames(typeof(WindowIconType)).Select(style => "GUI Window Icon " + style));
+        foreach (string id in ImageIds.Concat(styles))
+        {
+            objects.guiHierarchyManager.skinData[0].imageDataManager.AddNewSprite(id, Sprite.Create(blank, new Rect(0, 0, 1, 1), Vector2.zero));
+        }
+        GUIHierarchyManagerAnimationClipDatabase clips = objects.guiHierarchyManagerAssetDatabase.animationClips;
+        var window = (typeof(GUIHierarchyWindow), "visibility");
+        var content = (typeof(GUIHierarchyWindow), "contentVisibility");
+        var pagePivot = (typeof(GUIHierarchyPage), "animatedPivot.x");
+        var barPivot = (typeof(RectTransform), "m_Pivot.y");
+        clips.windowOpen = Clip("windowOpen", 0f, 1f, window);
+        clips.windowClose = Clip("windowClose", 1f, 0f, window);
+        clips.pageOpen = Clip("pageOpen", 0f, 1f, window, pagePivot);
+        clips.pageClose = Clip("pageClose", 1f, 0f, window, pagePivot);
+        clips.windowContentFadeIn = clips.pageContentFadeIn = Clip("contentFadeIn", 0f, 1f, content);
+        clips.windowContentFadeOut = clips.pageContentFadeOut = Clip("contentFadeOut", 1f, 0f, content);
+        clips.toolBarOpen = clips.controlBarClose = Clip("barPivotUp", 0f, 1f, barPivot);
+        clips.toolBarClose = clips.controlBarOpen = Clip("barPivotDown", 1f, 0f, barPivot);
+        return Prefab.Save(prefab);
+    }
+
+    /// <summary>
+    /// A clip of 0.25 s that takes properties of the element's components from one value to the other in 0.2 s: a
+    /// window's visibility, a page's or a bar's pivot (which slides it onto the screen or off it).
+    /// </summary>
+    static AnimationClip Clip(string name, float from, float to, params (Type type, string property)[] curves)
+    {
+        var clip = new AnimationClip { name = name, legacy = true };
+        foreach (var (type, property) in curves)
+        {
+            clip.SetCurve("", type, property, new AnimationCurve(new Keyframe(0f, from), new Keyframe(0.2f, to), new Keyframe(0.25f, to)));
+        }
+        return clip;
     }
 
     /// <summary>

@@ -59,7 +59,7 @@ public class ScreenshotExportTests : PlayerWorld
     }
 
     [Fact]
-    public void AnExerciseIsCapturedFullScreenInTheExerciseFrameAndSentWithItsTypeAndState()
+    public void AnExerciseIsCapturedInTheExerciseFrameAndSentWithItsTypeAndState()
     {
         project.Start();
         ShowView();
@@ -68,7 +68,6 @@ public class ScreenshotExportTests : PlayerWorld
         window.ProcessPanelItemPress(ExerciseExportType.Quiz, kControlButtons.buttons[0]);
         Assert.True(window.IsExportReady());
         window.ProcessGenerateButtonPress();
-        Assert.True(FramesUntil(() => kGlobals.fullScreen, 10));
         Assert.True(FramesUntil(() => project.SentBack.ToString().Contains("OnExerciseDrop"), 120));
 
         JsonData drop = LastSent()["OnExerciseDrop"];
@@ -77,7 +76,8 @@ public class ScreenshotExportTests : PlayerWorld
         JsonData state = JsonMapper.ToObject(Encoding.UTF8.GetString(Convert.FromBase64String((string)drop["stateData"])));
         Assert.Equal("Quiz", (string)state["type"]);
         Assert.Equal("heart", (string)state["controlButton"]);
-        Assert.True(FramesUntil(() => !kGlobals.fullScreen, 10));
+        // The view is captured as it stands: the player goes full screen for it only when its GUI draws through OnGUI.
+        Assert.False(kGlobals.fullScreen);
     }
 
     /// <summary>The export page, whose content is drawn as its OnGUI draws it inside the page frame (which needs a loaded skin).</summary>

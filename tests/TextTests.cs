@@ -31,7 +31,8 @@ public class TextTests : PlayerWorld
     /// <summary>The service parts that load and switch languages, with the languages' own files built in.</summary>
     static ServiceParts Languages(params InternalFileLanguageStruct[] files)
     {
-        Program.CreateFirstScene(TextWriter.Null);
+        // The service's GUI hierarchy is not initialized here: its GUI draws through OnGUI, as the GUI prefab's manager lets it.
+        Program.CreateFirstScene(TextWriter.Null).uiPrefab.GetComponentInChildren<GUIHierarchyManager>().usingOnGUI = true;
         var parts = new ServiceParts();
         parts.Add<kEvents>();
         kDataSource dataSource = parts.Add<kDataSource>();

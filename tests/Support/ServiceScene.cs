@@ -32,14 +32,17 @@ public sealed class ServiceScene
     readonly List<GameObject> sceneObjects = new List<GameObject>();
     readonly List<GameObject> early = new List<GameObject>();
 
-    public ServiceScene()
+    public ServiceScene(bool guiHierarchy = false)
     {
         ServiceParts.ClearRegistry();
         // With no project data there are no control buttons, icons or tool buttons.
         kControlButtons.buttons = new ControlButtonStruct[0];
         kControlIcons.icons = new ControlIconStruct[0];
         kToolButtons.buttons = new ToolButtonStruct[0];
-        Program.CreateFirstScene(TextWriter.Null);
+        RenderPlayer player = Program.CreateFirstScene(TextWriter.Null);
+        // Without project data the service does not initialize the GUI hierarchy (GuiScene runs those steps), so
+        // the scene's GUI draws through OnGUI, as the manager of the first scene's GUI prefab lets it.
+        player.uiPrefab.GetComponentInChildren<GUIHierarchyManager>().usingOnGUI = !guiHierarchy;
         service = CreateService(Tree);
         service.AddComponent<kVersionInfo>();
         cameraManager = service.transform.Find("Camera").GetComponent<kCameraManager>();

@@ -12,11 +12,14 @@
 // placeholder materials: {"type": "MeshRenderer", "fields": {"sharedMaterials": ["name", ...]}}). An object's
 // "scale": [x, y, z] is its local scale (default 1, 1, 1), "active": false makes it inactive.
 // Resources.Load answers it as an asset: a GameObject that is not in the scene (no messages, not found
-// by the Find look-ups) until Instantiate clones it.
+// by the Find look-ups) until Instantiate clones it. The host (the first scene's part) also saves an object
+// that it has built in the scene as such an asset (Save).
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
+
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Host")]
 
 namespace UnityEngine
 {
@@ -129,6 +132,17 @@ namespace UnityEngine
                 else if (t.IsClass && !typeof(Object).IsAssignableFrom(t) && t.IsSerializable && !(t.Namespace ?? "").StartsWith("System") && t.GetConstructor(Type.EmptyTypes) != null)
                     f.SetValue(component, Activator.CreateInstance(t));
             }
+        }
+
+        // An object built in the scene made an asset, as the editor saves a prefab: its scripts are disabled,
+        // then it leaves the scene, active as it was.
+        internal static GameObject Save(GameObject go)
+        {
+            bool active = go.activeSelf;
+            go.SetActive(false);
+            TakeOutOfScene(go);
+            go.activeSelfValue = active;
+            return go;
         }
 
         static void TakeOutOfScene(GameObject go)

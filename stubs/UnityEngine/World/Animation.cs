@@ -1,7 +1,8 @@
 // Stand-in for the game engine's legacy animation (Animation, AnimationState, AnimationClip, AnimationEvent) and
 // Animator: clips keep their curves, states keep a play time that advances with Time while enabled and stop at the
 // end by their wrap mode, the Animator keeps its parameters, layer weights and IK goals. Once a frame, after Update, the
-// enabled states of the active Animation components write their curves (float fields or properties of a component).
+// enabled states of the active Animation components write their curves (float fields or properties of a component, or
+// one axis of a vector one: "animatedPivot.x", or by an engine component's serialized name "m_Pivot.y").
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -146,8 +147,8 @@ namespace UnityEngine
         public void Stop(string name) { var s = this[name]; if (s != null) { s.enabled = false; s.time = 0f; } }
         public void Rewind() { foreach (var s in m_States) s.time = 0f; }
         public void Rewind(string name) { var s = this[name]; if (s != null) s.time = 0f; }
-        // writes each enabled state's curves at its time: the named float field or property of the component of the
-        // curve's type on the object at its path
+        // writes each enabled state's curves at its time: the named float field or property (or vector axis) of the
+        // component of the curve's type on the object at its path
         public void Sample()
         {
             foreach (var s in m_States.ToList())
@@ -161,7 +162,20 @@ namespace UnityEngine
                     if (component == null) continue;
                     var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
                     var field = component.GetType().GetField(c.Key.property, flags);
+                    int dot = c.Key.property.IndexOf('.');
                     if (field != null && field.FieldType == typeof(float)) field.SetValue(component, c.Value.Evaluate(t));
+                    else if (dot > 0)
+                    {
+                        // one axis of a vector field or property; an engine component's by its serialized name ("m_Pivot" is pivot)
+                        string vector = c.Key.property.Substring(0, dot);
+                        if (vector.StartsWith("m_")) vector = char.ToLowerInvariant(vector[2]) + vector.Substring(3);
+                        var vectorField = component.GetType().GetField(vector, flags);
+                        var vectorProperty = vectorField == null ? component.GetType().GetProperty(vector, flags) : null;
+                        object v = vectorField != null ? vectorField.GetValue(component) : vectorProperty?.GetValue(component);
+                        if (v == null) continue;
+                        v.GetType().GetField(c.Key.property.Substring(dot + 1))?.SetValue(v, c.Value.Evaluate(t));
+                        if (vectorField != null) vectorField.SetValue(component, v); else vectorProperty.SetValue(component, v);
+                    }
                     else component.GetType().GetProperty(c.Key.property, flags)?.SetValue(component, c.Value.Evaluate(t));
                 }
             }
