@@ -13,7 +13,8 @@ using UnityEngine.SceneManagement;
 /// them), and runs the engine stand-in's frame loop.
 /// It also stands in for the application that embeds the player: each JSON message it is given (as
 /// arguments, else one a line on standard input) is handed to the player's external communication, and
-/// each message that the player sends back is printed as a line "&lt;&lt; {json}". When the input ends and the
+/// each message that the player sends back is printed as a line "&lt;&lt; {json}". It stands in for the engine's
+/// window too: a line that does not start with '{' is the user's input (see TakeInput). When the input ends and the
 /// player has had PLAYER_SETTLE_FRAMES frames to carry it out, the application closes the player.
 /// Settings (environment): PLAYER_MODE (a RenderPlayerMode name, default TelriLia_Windows),
 /// PLAYER_BUNDLE_BASE_URL (where project bundles are served, default file://PlayerData/bundles/),
@@ -208,13 +209,15 @@ public static class Program
     public static void Run(Func<RenderPlayer> player, BlockingCollection<string> incoming, int settleFrames)
     {
         int framesSinceInput = 0;
+        Action frame = () => { if (!EngineLoop.QuitRequested) { EngineLoop.RunFrame(FrameTime); Thread.Sleep(1); } };
         while (!EngineLoop.QuitRequested)
         {
             string message;
             while (incoming.TryTake(out message))
             {
-                player().externalCommunication.OnReceiveJsonMsgFromTelriLia(message);
                 framesSinceInput = 0;
+                if (!message.TrimStart().StartsWith("{")) { TakeInput(message, frame); break; }
+                player().externalCommunication.OnReceiveJsonMsgFromTelriLia(message);
             }
             EngineLoop.RunFrame(FrameTime);
             if (incoming.IsCompleted && ++framesSinceInput >= settleFrames)
@@ -222,6 +225,27 @@ public static class Program
                 Application.Quit();
             }
             Thread.Sleep(1);
+        }
+    }
+
+    /// <summary>
+    /// A line of the user's input, as the engine's window takes it, set on Input; the frames between its steps run
+    /// here and the frame loop runs its last: "mouse X Y" moves the mouse to the screen pixel X,Y (from the bottom
+    /// left, as Input.mousePosition), "down [button]" / "up [button]" presses / releases a mouse button (default 0, the
+    /// left), "click X Y" moves, presses and releases in three frames, "key NAME" presses a key by its KeyCode name and
+    /// releases it the next frame, "wait N" lets N frames pass.
+    /// </summary>
+    static void TakeInput(string line, Action frame)
+    {
+        string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        switch (w[0])
+        {
+            case "mouse": Input.mousePosition = new Vector3(int.Parse(w[1]), int.Parse(w[2]), 0f); break;
+            case "down": case "up": Input.SetMouseButton(w.Length > 1 ? int.Parse(w[1]) : 0, w[0] == "down"); break;
+            case "click": TakeInput("mouse " + w[1] + " " + w[2], frame); frame(); TakeInput("down", frame); frame(); TakeInput("up", frame); break;
+            case "key": KeyCode key = Enum.Parse<KeyCode>(w[1]); Input.SetKey(key, true); frame(); Input.SetKey(key, false); break;
+            case "wait": for (int i = 1; i < int.Parse(w[1]); i++) frame(); break;
+            default: Debug.LogWarning("Not an input line: " + line); break;
         }
     }
 

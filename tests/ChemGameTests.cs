@@ -24,9 +24,12 @@ public class ChemGameTests : PlayerWorld
         return go;
     }
 
+    /// <summary>A GUI texture whose object has no scale, as the engine's: its screen rect is its pixel inset.</summary>
     static GUITexture Panel(GameObject parent, string name)
     {
-        return Child(parent, name, Vector3.zero).AddComponent<GUITexture>();
+        GameObject go = Child(parent, name, Vector3.zero);
+        go.transform.localScale = Vector3.zero;
+        return go.AddComponent<GUITexture>();
     }
 
     public override void Dispose()
@@ -77,8 +80,7 @@ public class ChemGameTests : PlayerWorld
         game.menuHandler.items = new IconHandler[2];
         for (int i = 0; i < 2; i++)
         {
-            GameObject icon = Child(menu, "icon" + i, Vector3.zero);
-            icon.AddComponent<GUITexture>();
+            GameObject icon = Panel(menu, "icon" + i).gameObject;
             icon.AddComponent<GUIText>();
             game.menuHandler.items[i] = icon.AddComponent<IconHandler>();
             game.menuHandler.items[i].atomContainerTypeID = i;
@@ -87,9 +89,10 @@ public class ChemGameTests : PlayerWorld
         chem.SetActive(true);
         scene.WakeBeforeService(root);
         scene.Start();
-        void Click(AtomContainerClass atom)
+        void Click(AtomContainerClass atom) => ClickAt(camera.WorldToScreenPoint(atom.atomObj.transform.position));
+        void ClickAt(Vector3 screenPoint)
         {
-            Input.mousePosition = camera.WorldToScreenPoint(atom.atomObj.transform.position);
+            Input.mousePosition = screenPoint;
             Frames(1);
             Input.SetMouseButton(0, true);
             Frames(3);
@@ -112,8 +115,7 @@ public class ChemGameTests : PlayerWorld
         Assert.Equal(Color.white, hydrogen.atomObj.GetComponent<Renderer>().material.color);
 
         Rect oxygenIcon = game.menuHandler.items[1].GetComponent<GUITexture>().GetScreenRect();
-        Event.current = new Event { type = EventType.MouseDown, mousePosition = new Vector2(oxygenIcon.center.x, Screen.height - oxygenIcon.center.y) };
-        game.menuHandler.items[1].OnGUI();
+        ClickAt(oxygenIcon.center);
         Assert.Equal(1, game.selectedTypeID);
         Click(oxygen);
 

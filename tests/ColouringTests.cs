@@ -62,11 +62,8 @@ public class ColouringTests : PlayerWorld
         Frames(1);
     }
 
-    void ClickPalette(Vector2 guiPoint)
-    {
-        Event.current = new Event { type = EventType.MouseDown, mousePosition = guiPoint };
-        palette.OnGUI();
-    }
+    /// <summary>A left click on the palette at the GUI point (y from the top).</summary>
+    static void ClickPalette(Vector2 guiPoint) => ClickPart(new Vector3(guiPoint.x, Screen.height - guiPoint.y, 0f));
 
     /// <summary>A left click at the screen point, pressed for a few frames; the part fills the view.</summary>
     static void ClickPart(Vector3 screenPoint)

@@ -2,10 +2,15 @@
 // Start to scripts not yet started, then FixedUpdate (in steps of Time.fixedDeltaTime), the mouse messages
 // (OnMouseEnter/Over/Exit/Down/Drag/Up/UpAsButton, from Input.mousePosition and the left button, to the GUI
 // element and to the collider under the mouse, see SendMouseEvents), Update, Invoke timers,
-// coroutines, the animations' curves, LateUpdate, OnGUI (with a Repaint event, the identity GUI matrix and no open group), end-of-frame coroutines, and finally the
+// coroutines, the animations' curves, LateUpdate, OnGUI, end-of-frame coroutines, and finally the
 // Destroy calls and a pending scene load. It also keeps the live objects and delivers the engine's
 // messages by name through reflection (any visibility, up the class chain; a value goes to a one-parameter method when
 // reflection's call takes it: of the parameter's type, or a number that widens to it, as an int to a float).
+// OnGUI is called as the engine calls it, each time with GUI.changed false, the identity GUI matrix and no open group: once for each input
+// event of the frame, made from Input (MouseDown/MouseDrag/MouseUp of each mouse button, KeyDown of each key pressed
+// with its keyCode and character; mousePosition the mouse in GUI coordinates, y from the top), then for the Repaint,
+// each call preceded by a Layout event; an event that a script uses (type Used) goes to no script after it. The
+// scripts take the events in the order they were created (the engine orders them by GUI.depth, front first).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -49,21 +54,49 @@ namespace UnityEngine
             StepCoroutines(c => !(c.wait is WaitForEndOfFrame || c.wait is WaitForFixedUpdate));
             Animation.SampleAll();
             ForEachRunning("LateUpdate");
-            foreach (var mb in Behaviours.ToArray())
-                if (mb.enabledState && !mb.destroyed && Find(mb.GetType(), "OnGUI").Length > 0)
-                {
-                    Event.current = new Event { type = EventType.Repaint };
-                    SendMessageTo(mb, "OnGUI", null);
-                    // As in the engine, the GUI matrix that a script sets, and a group that it leaves open, hold for its own OnGUI only.
-                    GUI.matrix = Matrix4x4.identity;
-                    GUI.ClearOrigins();
-                }
+            foreach (var e in GUIEvents())
+                foreach (var mb in Behaviours.ToArray())
+                    if (e.type != EventType.Used && mb.enabledState && !mb.destroyed && Find(mb.GetType(), "OnGUI").Length > 0)
+                        foreach (var ev in new[] { GUIEvent(EventType.Layout), e })
+                        {
+                            Event.current = ev;
+                            GUI.changed = false;
+                            SendMessageTo(mb, "OnGUI", null);
+                            // As in the engine, GUI.changed, the GUI matrix that a script sets, and a group that it leaves open, hold for its own OnGUI only.
+                            GUI.matrix = Matrix4x4.identity;
+                            GUI.ClearOrigins();
+                        }
             StepCoroutines(c => c.wait is WaitForEndOfFrame);
             foreach (var d in destroyQueue.ToArray())
                 if (d.due <= Time.time) { destroyQueue.Remove(d); Object.DestroyImmediate(d.obj); }
             SceneManagement.SceneManager.FinishLoad();
             Input.EndFrame();
         }
+
+        // The IMGUI events of the frame, from the Input state: per mouse button a MouseDown, a MouseDrag (held, the mouse
+        // moved) and a MouseUp, a KeyDown per key pressed (with a letter or digit key's character), then the Repaint.
+        static Event[] GUIEvents()
+        {
+            var events = new List<Event>();
+            bool moved = Input.GetAxis("Mouse X") != 0f || Input.GetAxis("Mouse Y") != 0f;
+            for (int b = 0; b < 3; b++)
+            {
+                if (Input.GetMouseButtonDown(b)) events.Add(GUIEvent(EventType.MouseDown, b));
+                else if (Input.GetMouseButton(b) && moved) events.Add(GUIEvent(EventType.MouseDrag, b));
+                if (Input.GetMouseButtonUp(b)) events.Add(GUIEvent(EventType.MouseUp, b));
+            }
+            foreach (KeyCode k in Enum.GetValues(typeof(KeyCode)))
+                if (k != KeyCode.None && Input.GetKeyDown(k) && Input.Name(k).Trim('[', ']') is var name)
+                    events.Add(GUIEvent(EventType.KeyDown, 0, k, name.Length == 1 ? name[0] : '\0'));
+            events.Add(GUIEvent(EventType.Repaint));
+            return events.ToArray();
+        }
+        // An event at the mouse in GUI coordinates (y from the top), with the control key's state.
+        static Event GUIEvent(EventType type, int button = 0, KeyCode key = KeyCode.None, char character = '\0') => new Event
+        {
+            type = type, button = button, keyCode = key, character = character, control = Input.GetKey(KeyCode.LeftControl),
+            mousePosition = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y),
+        };
 
         static void RunStarts()
         {

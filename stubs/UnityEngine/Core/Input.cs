@@ -49,7 +49,7 @@ namespace UnityEngine
         public static void SetMouseButton(int button, bool pressed) => SetKey("mouse " + button, pressed);
 
         // The engine's key names: "a", "0", "[0]" (keypad), "escape", "left shift" ...
-        static string Name(KeyCode k)
+        internal static string Name(KeyCode k)
         {
             var s = k.ToString();
             if (s.StartsWith("Alpha")) return s.Substring(5);

@@ -1,5 +1,6 @@
-// Stand-in for the game engine's IMGUI input event (Event, EventType): plain settable state. Whoever drives
-// OnGUI (the host or a test) sets Event.current, its mousePosition in screen GUI coordinates; read inside a GUI group,
+// Stand-in for the game engine's IMGUI input event (Event, EventType): plain settable state. The frame loop sets
+// Event.current for each OnGUI call, from the frame's Input (see EngineLoop); a test may set it and call OnGUI itself.
+// Its mousePosition is set in screen GUI coordinates (y from the top); read inside a GUI group,
 // area, scroll view or window, or under a GUI.matrix, the current event's mousePosition is local to them, as in the
 // engine. The IMGUI controls in GUI.cs answer from it.
 namespace UnityEngine

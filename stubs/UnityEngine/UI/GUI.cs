@@ -31,7 +31,7 @@ namespace UnityEngine
         static Vector2 Origin => s_Origins.Count > 0 ? s_Origins.Peek() : Vector2.zero;
         internal static void PushOrigin(Vector2 local) => s_Origins.Push(Origin + local);
         internal static void PopOrigin() { if (s_Origins.Count > 0) s_Origins.Pop(); }
-        internal static void ClearOrigins() => s_Origins.Clear();
+        internal static void ClearOrigins() { s_Origins.Clear(); GUILayoutUtility.s_Groups.Clear(); }
         // A screen point in the coordinates of the GUI matrix and the groups being run, and back (Event.current's mousePosition).
         internal static Vector2 ToLocal(Vector2 p)
         {
@@ -189,11 +189,11 @@ namespace UnityEngine
             public Rect rect; public bool horizontal; public Vector2 cursor; public float extent; public bool origin;
             public float Available => horizontal ? rect.xMax - cursor.x : rect.width;
         }
-        static readonly Stack<Group> s_Groups = new Stack<Group>();
+        internal static readonly Stack<Group> s_Groups = new Stack<Group>();
         static Event s_Pass;
         internal static Rect s_Last;
 
-        // Each new Event.current starts a new pass over the whole screen.
+        // Each new Event.current, and each script's OnGUI (GUI.ClearOrigins), starts a new pass over the whole screen.
         internal static Group Top
         {
             get
