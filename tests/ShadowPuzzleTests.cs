@@ -117,13 +117,14 @@ public class ShadowPuzzleTests : PlayerWorld
     }
 
     /// <summary>
-    /// Presses the mouse on a piece's top a little off its centre, drags it in short steps and lets it go with the
-    /// pointer on the board over the place given.
+    /// Moves the mouse onto a piece's top a little off its centre, presses it there, drags it in short steps and lets it
+    /// go with the pointer on the board over the place given.
     /// </summary>
     static void Drag(Camera camera, PuzzleElement piece, Vector3 place)
     {
         Vector3 grab = new Vector3(0.2f, 0f, 0.2f), from = camera.WorldToScreenPoint(piece.transform.position + Vector3.up + grab);
         Input.mousePosition = from;
+        Frames(1);
         Input.SetMouseButton(0, true);
         Frames(1);
         for (int i = 1; i <= 10; i++)
