@@ -7,8 +7,8 @@ using UnityEngine;
 
 /// <summary>
 /// Base of the tests. The engine stand-in keeps one world per process, so tests run one at a time, and each
-/// starts and ends with no objects in the world, no log handlers and no quit requested. The player's folders
-/// are one fresh temporary copy of the host's PlayerData for the whole run.
+/// starts and ends with no objects in the world, no log handlers, no quit requested and the game time at 0. The
+/// player's folders are one fresh temporary copy of the host's PlayerData for the whole run.
 /// </summary>
 public abstract class PlayerWorld : IDisposable
 {
@@ -59,6 +59,10 @@ public abstract class PlayerWorld : IDisposable
         typeof(EngineLoop).GetProperty("QuitRequested").GetSetMethod(true).Invoke(null, new object[] { false });
         // The log handlers that earlier tests' objects (and the tests) added go with them.
         typeof(Application).GetField("logMessageReceived", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        // The game clock and the physics steps' clock start at 0, as in a run of its own: which frames get a
+        // FixedUpdate does not depend on how many frames earlier tests ran.
+        typeof(Time).GetProperty("time").GetSetMethod(true).Invoke(null, new object[] { 0f });
+        typeof(EngineLoop).GetField("fixedClock", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0f);
     }
 
     /// <summary>Runs n frames of 1/60 s.</summary>
