@@ -145,11 +145,31 @@ public static class Program
         "|GUI Window Page Dark Header|GUI Window Page Light Body|GUI Window Page Light Footer|GUI Window Page Light Header").Split('|');
 
     /// <summary>
+    /// Text style ids that the hierarchy's labels ask the skin's font database for (GetFontData): those whose text
+    /// wraps (body texts, and the labels that the code gives a maximum width to wrap at), then those that stay on
+    /// one line (titles, buttons, counters).
+    /// </summary>
+    static readonly string[] WrappedFontIds = (
+        "label|Label Bold|Hint|HTML p|HTML p lex-kep|HTML h1|HTML h2|HTML h3|HTML h4|HTML h5|HTML h6|Help Label" +
+        "|Help Label Center|Help Link|Help Title Label|Help Subtitle Label|Quiz Game Question Label" +
+        "|Quiz Game Answer Label Normal|Quiz Game Answer Label Correct|Quiz Game Answer Label Wrong" +
+        "|Text Game Button Normal|Text Game Button Selected|Text Game Button Wrong|Related Label" +
+        "|Related Label Description|Settings Toggle Label|Window Dialog Label").Split('|');
+    static readonly string[] LineFontIds = (
+        "Window Title Label|Tool Bar Title Label|Control Button Label|Popup Menu Item Label|Settings Group Title" +
+        "|Window Dialog Button|Evaluate Button Restart|Text Game Restart Button|Text Game Evaluation Label|EventGUI Button" +
+        "|Battle Title Label|Player Label Time|Player Label Slash|Player Label Length|Quiz Game Letter Normal" +
+        "|Quiz Game Score Label|InputField|Exercise Export Item Active|Label Black|Label Green|Label Red" +
+        "|Label Green Bold|Label Red Bold").Split('|');
+
+    /// <summary>
     /// The first scene's UI prefab (RenderPlayer.uiPrefab), kept out of the scene until the player instantiates it:
     /// the GUI hierarchy that the code's builder makes (GUIHierarchyBuilderObjectData.Build, as the editor builds
     /// the prefab) with one skin, "Default": the manager with its asset database, the skin's font database and
     /// image data manager, the universal image data manager, the default canvas with the default layout, and the
-    /// event system. Its art is blank: the skin's images are 1x1 sprites (for the ids that the layout and its windows,
+    /// event system. Its art is blank: the skin's font database holds a blank font for the normal and the bold style
+    /// and the text styles that the labels ask for (size 14, bold where the id says so, wrapping or on one line,
+    /// WrappedFontIds and LineFontIds); the skin's images are 1x1 sprites (for the ids that the layout and its windows,
     /// bars and pages read sizes from, and the icons of each control icon, control button and window icon style), the
     /// clips of the windows, pages and bars are short clips of the properties they show them by.
     /// </summary>
@@ -164,6 +184,10 @@ public static class Program
             serializableGUIHierarchyImageDataManager = new SerializableGUIHierarchyImageDataManager { id = "Default" },
         };
         objects.Build(prefab.transform, new[] { skin }, new SerializableGUIHierarchyImageDataManager());
+        GUIFontDatabase fonts = objects.guiHierarchyManager.guiFontDatabase;
+        fonts.fonts = new[] { FontStyle.Normal, FontStyle.Bold }.Select(style => new GUIFontDatabaseFont { fontStyle = style, font = new Font { name = "Font " + style } }).ToArray();
+        fonts.items = WrappedFontIds.Concat(LineFontIds).Select(id => new GUIFontDatabaseItem { id = id, fontStyle = id.Contains("Bold") ? FontStyle.Bold : FontStyle.Normal,
+            horizontalOverflow = LineFontIds.Contains(id) ? HorizontalWrapMode.Overflow : HorizontalWrapMode.Wrap }).ToArray();
         var blank = new Texture2D(1, 1);
         var styles = Enum.GetNames(typeof(ControlIconStyle)).Select(style => "GUI Control Icon " + style)
             .Concat(Enum.GetNames(typeof(ControlButtonStyle)).Select(style => "GUI Control Button Icon " + style))

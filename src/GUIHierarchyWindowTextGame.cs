@@ -29,7 +29,7 @@ public class GUIHierarchyWindowTextGame:GUIHierarchyWindowQuizBase
 	protected int updateContentCountDownStart = 2;
 	
 	//--[arrays]-------------------------
-	protected TextGameButton[] newButtons;
+	protected TextGameButton[] newButtons = new TextGameButton[0];
 	protected string[] newAnswers;
 	
 	//--[references]---------------------------

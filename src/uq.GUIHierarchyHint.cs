@@ -164,7 +164,7 @@ public class GUIHierarchyHint : GUIHierarchyGraphic, IPointerClickHandler, IPoin
             layoutElement = gameObject.AddComponent<LayoutElement>();
         }
         // The width is the label's preferred width plus a fixed 21.
-        layoutElement.minWidth = label.layoutElement.preferredWidth + 21f;
+        layoutElement.minWidth = label.labelLayoutElement.preferredWidth + 21f;
         // If the placed rect is shorter than the label, the minimum height is clamped to the rect.
         // Otherwise it is the label height plus 10 per skin size unit.
         if (rect.height < height)

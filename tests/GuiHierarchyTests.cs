@@ -7,8 +7,9 @@ using Xunit;
 /// <summary>
 /// The GUI hierarchy that the default layout builds in a project scene (GuiScene): a project window opened
 /// and closed through its hierarchy window, the popup menu with the service's items, the side bars and
-/// their menu button, the info and help pages, a dialog answered with its button; then the element rules
-/// they rest on: the queue of actions, layout sizes scaled by the skin size, right-to-left mirroring.
+/// their menu button, the info and help pages, a dialog answered with its button, the layout run without an
+/// exception (its hint's panel as wide as its label); then the element rules they rest on: the queue of
+/// actions, layout sizes scaled by the skin size, right-to-left mirroring.
 /// </summary>
 public class GuiHierarchyTests : PlayerWorld
 {
@@ -26,6 +27,25 @@ public class GuiHierarchyTests : PlayerWorld
         gui = scene ?? new GuiScene();
         gui.Start();
         return gui.layout;
+    }
+
+    [Fact]
+    public void LayoutIsBuiltAndRunsWithoutAnExceptionItsHintFollowingItsLabelsWidth()
+    {
+        var exceptions = new System.Collections.Generic.List<string>();
+        Application.LogCallback logged = (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text + stack); };
+        Application.logMessageReceived += logged;
+        try
+        {
+            GUIHierarchyHint hint = Start().guiHierarchyHint;
+            Frames(10);
+            Assert.Empty(exceptions);
+            Assert.Equal(hint.label.labelLayoutElement.preferredWidth + 21f, hint.layoutElement.minWidth);
+        }
+        finally
+        {
+            Application.logMessageReceived -= logged;
+        }
     }
 
     [Fact]

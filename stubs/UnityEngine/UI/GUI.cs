@@ -6,7 +6,8 @@
 // characters (the character '\b' deletes), a Toolbar answers the clicked cell, a window moves by a MouseDrag inside
 // its DragWindow rect, a scroll view scrolls on a ScrollWheel inside. GUILayout places controls one after
 // another from the group's top-left corner (vertical or horizontal), sized by GUIStyle.CalcSize or the
-// Width/Height/Min/Max options; FlexibleSpace takes no room. That is a plain estimate of the engine's layout.
+// Width/Height/Min/Max options, a nested group by its content; FlexibleSpace takes no room. That is a plain
+// estimate of the engine's layout.
 using System;
 using System.Collections.Generic;
 
@@ -255,7 +256,7 @@ namespace UnityEngine
             if (g.origin) { GUI.PopOrigin(); return; }   // an area takes no room; a scroll view took its room when it began
             var parent = s_Groups.Peek();
             var used = g.horizontal ? new Vector2(g.cursor.x - g.rect.x, g.extent) : new Vector2(g.extent, g.cursor.y - g.rect.y);
-            Advance(parent, parent.horizontal ? used.x : g.rect.width, used.y);
+            Advance(parent, used.x, used.y);
             s_Last = new Rect(g.rect.x, g.rect.y, used.x, used.y);
         }
         // BeginArea / scroll views: a vertical group whose inside has its own origin.
