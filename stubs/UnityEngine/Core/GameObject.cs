@@ -138,7 +138,7 @@ namespace UnityEngine
         public static GameObject CreatePrimitive(PrimitiveType type)
         {
             var go = new GameObject(type.ToString());
-            go.AddComponent<MeshFilter>();
+            go.AddComponent<MeshFilter>().sharedMesh = Mesh.CreatePrimitive(type);
             go.AddComponent<MeshRenderer>();
             switch (type)
             {
