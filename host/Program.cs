@@ -129,7 +129,10 @@ public static class Program
         "|GUI Draw Palette Color|GUI Draw Pencil|GUI Draw Redo|GUI Draw Screenshot|GUI Draw Separator|GUI Draw Undo" +
         "|GUI Help Link|GUI Help Separator|GUI Hint|GUI Horizontal ScrollBar|GUI Input Field|GUI Menu Button" +
         "|GUI Panel Window Submenu Icon|GUI Popup Menu Icon TextModeCommon|GUI Popup Menu Icon Zoom" +
-        "|GUI Popup Menu Separator|GUI Popup Menu Submenu Icon|GUI Related Image|GUI Related Separator" +
+        "|GUI Popup Menu Separator|GUI Popup Menu Submenu Icon|GUI Quiz Game Button Separator|GUI Quiz Game Letter" +
+        "|GUI Quiz Game Letter Correct|GUI Quiz Game Letter Wrong|GUI Quiz Game Score Icon All|GUI Quiz Game Score Icon Correct" +
+        "|GUI Quiz Game Score Icon Wrong|GUI Quiz State Button Correct|GUI Quiz State Button Next|GUI Quiz State Button Restart" +
+        "|GUI Quiz State Button Separator|GUI Quiz State Button Waiting|GUI Quiz State Button Wrong|GUI Related Image|GUI Related Separator" +
         "|GUI Related Type 3D|GUI Related Type Background|GUI Related Type Clip|GUI Related Type Image" +
         "|GUI Related Type Microcurriculum|GUI Related Type Sound|GUI Related Type Tool|GUI Related Type Video" +
         "|GUI Settings Group Separator|GUI Settings Toggle Icon|GUI Submenu Body|GUI Submenu Bottom" +
@@ -138,7 +141,7 @@ public static class Program
         "|GUI Tool Bar Slider|GUI Tool Bar|GUI Tool Button Icon Help|GUI Tool Button Icon Info" +
         "|GUI Tool Button Icon Related|GUI Tool Button Icon Settings|GUI Tool Button Icon Texts|GUI Tool Button" +
         "|GUI Vertical ScrollBar Thumb|GUI Vertical ScrollBar|GUI Window Body Bottom|GUI Window Body" +
-        "|GUI Window Button Highlight|GUI Window Close Button|GUI Window Footer|GUI Window Header" +
+        "|GUI Window Button Highlight|GUI Window Close Button|GUI Window Footer|GUI Window Footer Quiz|GUI Window Header" +
         "|GUI Window Panel Top|GUI Window Popup Menu Body|GUI Window Popup Menu Bottom" +
         "|GUI Window Popup Menu Top|GUI Window Shade Bottom Rounded|GUI Window Shade Bottom" +
         "|GUI Window Shade Top Rounded|GUI Window Shade Top|GUI Window Page Dark Body|GUI Window Page Dark Footer" +

@@ -87,7 +87,9 @@ public sealed class RunningProject
             foreach (Type type in types)
             {
                 string typeName = (own?.FirstOrDefault(t => t.IsSubclassOf(type)) ?? type).FullName;
-                components.Add(fields.ContainsKey(type) ? new JsonObject { ["type"] = typeName, ["fields"] = fields[type] } : typeName);
+                // A window starts hidden (disabled), as the scene holds it, until its job shows it.
+                components.Add(fields.ContainsKey(type) ? new JsonObject { ["type"] = typeName, ["fields"] = fields[type] }
+                    : type.IsSubclassOf(typeof(kWindow)) ? new JsonObject { ["type"] = typeName, ["enabled"] = false } : typeName);
             }
             children.Add(new JsonObject { ["name"] = name, ["components"] = components });
         }
