@@ -90,15 +90,6 @@ public class ChemGameTests : PlayerWorld
         scene.WakeBeforeService(root);
         scene.Start();
         void Click(AtomContainerClass atom) => ClickAt(camera.WorldToScreenPoint(atom.atomObj.transform.position));
-        void ClickAt(Vector3 screenPoint)
-        {
-            Input.mousePosition = screenPoint;
-            Frames(1);
-            Input.SetMouseButton(0, true);
-            Frames(3);
-            Input.SetMouseButton(0, false);
-            Frames(2);
-        }
 
         game.controls.play = true;
         Frames(150);

@@ -89,14 +89,7 @@ public class ChessTests : PlayerWorld
         return string.Join(" ", names);
     }
 
-    static void Click(Vector3 point)
-    {
-        Input.mousePosition = k.cameraManager.GetCurrentCamera().GetComponent<Camera>().WorldToScreenPoint(point);
-        Input.SetMouseButton(0, true);
-        Frames(3);
-        Input.SetMouseButton(0, false);
-        Frames(2);
-    }
+    static void Click(Vector3 point) => ClickAt(k.cameraManager.GetCurrentCamera().GetComponent<Camera>().WorldToScreenPoint(point));
 
     public override void Dispose()
     {

@@ -63,17 +63,7 @@ public class ColouringTests : PlayerWorld
     }
 
     /// <summary>A left click on the palette at the GUI point (y from the top).</summary>
-    static void ClickPalette(Vector2 guiPoint) => ClickPart(new Vector3(guiPoint.x, Screen.height - guiPoint.y, 0f));
-
-    /// <summary>A left click at the screen point, pressed for a few frames; the part fills the view.</summary>
-    static void ClickPart(Vector3 screenPoint)
-    {
-        Input.mousePosition = screenPoint;
-        Input.SetMouseButton(0, true);
-        Frames(3);
-        Input.SetMouseButton(0, false);
-        Frames(1);
-    }
+    static void ClickPalette(Vector2 guiPoint) => ClickAt(new Vector3(guiPoint.x, Screen.height - guiPoint.y, 0f));
 
     [Fact]
     public void PartOfTheChosenSheetFadesToTheColourPickedOnThePalette()
@@ -84,7 +74,7 @@ public class ColouringTests : PlayerWorld
         Assert.True(part.occlusion);
 
         ClickPalette(new Vector2(3f, 5f));
-        ClickPart(new Vector3(500f, 300f, 0f));
+        ClickAt(new Vector3(500f, 300f, 0f));
         Frames(2);
         Color halfway = part.GetComponent<Renderer>().material.color;
         Assert.True(halfway.g < 1f && halfway.g > 0f);
@@ -98,19 +88,19 @@ public class ColouringTests : PlayerWorld
     {
         Scene();
         ClickPalette(new Vector2(3f, 5f));
-        ClickPart(new Vector3(500f, 300f, 0f));
+        ClickAt(new Vector3(500f, 300f, 0f));
         Frames(20);
         Assert.Equal(Color.white, part.GetComponent<Renderer>().material.color);
 
         logic.MenuClick(0);
         Frames(20);
         ClickPalette(new Vector2(15f, 5f));
-        ClickPart(new Vector3(500f, 300f, 0f));
+        ClickAt(new Vector3(500f, 300f, 0f));
         Frames(20);
         Assert.Equal(Color.white, part.GetComponent<Renderer>().material.color);
 
         ClickPalette(new Vector2(3f, 5f));
-        ClickPart(new Vector3(3f, Screen.height - 5f, 0f));
+        ClickAt(new Vector3(3f, Screen.height - 5f, 0f));
         Frames(20);
         Assert.Equal(Color.white, part.GetComponent<Renderer>().material.color);
     }

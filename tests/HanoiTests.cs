@@ -77,14 +77,7 @@ public class HanoiTests : PlayerWorld
     }
 
     /// <summary>A left click (pressed for a few frames) in the middle of the screen.</summary>
-    static void Click()
-    {
-        Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
-        Input.SetMouseButton(0, true);
-        Frames(3);
-        Input.SetMouseButton(0, false);
-        Frames(1);
-    }
+    static void Click() => ClickAt(new Vector3(Screen.width / 2f, Screen.height / 2f, 0f));
 
     [Fact]
     public void PanelButtonMakesTheArmCarryTheTopDiskAndRefusesAMoveOntoASmallerDisk()

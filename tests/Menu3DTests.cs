@@ -240,14 +240,7 @@ public class Menu3DTests : PlayerWorld
         k.cameraManager.Switch(1, FadingMethod.Disable);
         Frames(2);
         Camera view = cameraObject.GetComponent<Camera>();
-        void Click(Vector3 at)
-        {
-            Input.mousePosition = view.WorldToScreenPoint(at);
-            Input.SetMouseButton(0, true);
-            Frames(3);
-            Input.SetMouseButton(0, false);
-            Frames(2);
-        }
+        void Click(Vector3 at) => ClickAt(view.WorldToScreenPoint(at));
         int Opened() => player.SentBack.ToString().Split("\"OnOpen3D\"").Length - 1;
         int opened = Opened();
 

@@ -82,14 +82,7 @@ public class SomaTests : PlayerWorld
         scene.Start();
         control.DoEnterLogic(0, true, false);
         Transform two = soma.pieces[1].transform;
-        void Click(string name)
-        {
-            Input.mousePosition = camera.WorldToScreenPoint(root.transform.Find(name).position);
-            Input.SetMouseButton(0, true);
-            Frames(3);
-            Input.SetMouseButton(0, false);
-            Frames(2);
-        }
+        void Click(string name) => ClickAt(camera.WorldToScreenPoint(root.transform.Find(name).position));
 
         Click("two/two0");
         Assert.Equal(1, soma.selectedPiece);

@@ -85,11 +85,7 @@ public class TangramTests : PlayerWorld
         Assert.Same(editor.shotTexture, window.image);
         Assert.Equal(0, editor.cells[0].GetCombinationNumber());
 
-        Input.mousePosition = top.GetComponent<Camera>().WorldToScreenPoint(editor.cells[0].transform.position);
-        Input.SetMouseButton(0, true);
-        Frames(3);
-        Input.SetMouseButton(0, false);
-        Frames(2);
+        ClickAt(top.GetComponent<Camera>().WorldToScreenPoint(editor.cells[0].transform.position));
         Assert.Equal("500000000", editor.GetCurrentCombination());
         Assert.Equal(0f, control.scores.scoreRight);
         Frames(65);

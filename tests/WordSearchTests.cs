@@ -93,14 +93,7 @@ public class WordSearchTests : PlayerWorld
         Assert.Equal(2, window.randomCharacterSounds.Length);
         string played = window.randomCharacterSounds[0].name, other = played == "c" ? "a" : "c";
         Assert.True(sounds.transform.Find(played).GetComponent<AudioSource>().isPlaying);
-        void Click(string letter)
-        {
-            Input.mousePosition = game.WorldToScreenPoint(cubes.transform.Find(letter).position);
-            Input.SetMouseButton(0, true);
-            Frames(3);
-            Input.SetMouseButton(0, false);
-            Frames(2);
-        }
+        void Click(string letter) => ClickAt(game.WorldToScreenPoint(cubes.transform.Find(letter).position));
 
         Click(other);
         Assert.Equal(search.selectionColor, cubes.transform.Find(other).GetComponent<Renderer>().material.color);

@@ -65,6 +65,20 @@ public abstract class PlayerWorld : IDisposable
         typeof(EngineLoop).GetField("fixedClock", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0f);
     }
 
+    /// <summary>
+    /// A user's left click at the screen point: the mouse moves there, then the button is pressed for three frames
+    /// and released, and two frames follow.
+    /// </summary>
+    protected static void ClickAt(Vector3 screenPoint)
+    {
+        Input.mousePosition = screenPoint;
+        Frames(1);
+        Input.SetMouseButton(0, true);
+        Frames(3);
+        Input.SetMouseButton(0, false);
+        Frames(2);
+    }
+
     /// <summary>Runs n frames of 1/60 s.</summary>
     protected static void Frames(int n)
     {
