@@ -246,12 +246,11 @@ public static class Program
                 if (!message.TrimStart().StartsWith("{")) { TakeInput(message, frame); break; }
                 player().externalCommunication.OnReceiveJsonMsgFromTelriLia(message);
             }
-            EngineLoop.RunFrame(FrameTime);
+            frame();
             if (incoming.IsCompleted && ++framesSinceInput >= settleFrames)
             {
                 Application.Quit();
             }
-            Thread.Sleep(1);
         }
     }
 
