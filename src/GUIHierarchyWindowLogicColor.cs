@@ -109,13 +109,15 @@ public class GUIHierarchyWindowLogicColor : GUIHierarchyWindowQuiz {
 	*/
 	public virtual void SetContents( WindowLogicColorContentData[] _contents ){
 		contents = _contents;
-		StartContentChange();
 
 		if( initialized ){
 			if( dataItems.Length == 0 ){
 				CreateContentItems();
+				SetContentIndex( windowLogicColor.contentIndex );
 			}
 		}
+
+		StartContentChange();
 	}
 	
 	/*

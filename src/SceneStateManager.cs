@@ -158,7 +158,7 @@ public class SceneStateManager : MonoBehaviour
 	public virtual void SetJson(string _json)
 	{
         json            			= _json;
-		SetJson(JsonMapper.ToObject<JsonData>(kJson.CleanJsonDataString(json)));
+		SetJson(JsonMapper.ToObject(kJson.CleanJsonDataString(json)));
 	}
 	
 	public virtual void SetJson(JsonData _jsonData)

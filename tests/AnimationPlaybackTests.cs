@@ -1,9 +1,11 @@
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
 /// Animation playback: the animation player window, the control bar's buttons starting the template events of the
-/// scene (camera changes, animations, linked and delayed events), and scene states that bring a view back.
+/// scene (camera changes, animations, linked and delayed events), and scene states that bring a view back, also to a
+/// project opened again with its saved state.
 /// </summary>
 public class AnimationPlaybackTests : PlayerWorld
 {
@@ -265,6 +267,32 @@ public class AnimationPlaybackTests : PlayerWorld
 
         Assert.Same(a, k.cameraManager.GetCurrentCamera());
         Assert.Equal(0f, Vector3.Distance(view, a.transform.position), 2);
+    }
+
+    [Fact]
+    public void AProjectOpenedAgainWithASavedStateThatHasNoToolButtonsOrIconsStartsInIt()
+    {
+        // The author sets the view and saves the state (the state manager's getJson, as in the inspector); the
+        // project has no tool buttons or control icons, so the state holds those parts empty.
+        var project = new RunningProject();
+        project.Start();
+        var view = new Vector3(1f, 2f, -10f);
+        project.camera.transform.position = view;
+        project.player.sceneStateManager.getJson = true;
+        Frames(1);
+        string saved = project.player.sceneStateManager.json;
+        Assert.Matches("\"toolButtons\" : \\{\\s*\\}", saved);
+        Assert.Matches("\"controlIcons\" : \\{\\s*\\}", saved);
+        Clear();
+
+        // The project keeps it in its scene states; the application opens it with its start button and that state.
+        project = new RunningProject();
+        project.objects.Add(new JsonObject { ["name"] = "Scene States", ["components"] = new JsonArray(new JsonObject { ["type"] = "SceneStateContainer",
+            ["fields"] = new JsonObject { ["serializedData"] = new JsonObject { ["data"] = new JsonArray(new JsonObject { ["id"] = "saved", ["text"] = saved }) } } }) });
+        project.Start(locals: "{\"initButton\":\"start;saved\"}");
+
+        Assert.True(FramesUntil(() => Vector3.Distance(view, project.camera.transform.position) < 0.01f, 300));
+        Assert.Equal("start", k.controlButtons.GetCurrentButton().id);
     }
 
     [Theory]

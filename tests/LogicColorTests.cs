@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -5,7 +7,8 @@ using Xunit;
 /// Logic colour: the colour window's pages of toggle groups, built from the language data, and the template
 /// events it starts when a group's states match an event's pattern. A click in a preserved group switches
 /// only the clicked item on (as radio buttons); a deselectable group flips the item; script calls set a
-/// group's states through the same clicks.
+/// group's states through the same clicks. From the start, the window's items take the mouse through the GUI
+/// hierarchy.
 /// </summary>
 public class LogicColorTests : PlayerWorld
 {
@@ -75,5 +78,31 @@ public class LogicColorTests : PlayerWorld
         window.ButtonClick(page, colour, colour.items[0]);
         Assert.False(window.GetItemState("piros"));
         Assert.True(dark.IsActive());
+    }
+
+    [Fact]
+    public void FromTheStartTheItemsTakeTheMouseThroughTheGuiHierarchyAndSetTheGlobalStatesTheySay()
+    {
+        // Two preserved groups; each item's event sets one of the template's global states.
+        JsonObject SetState(string id, int index, int value) => new JsonObject { ["name"] = id, ["components"] = new JsonArray(new JsonObject { ["type"] = "TemplateEventSetGlobalState",
+            ["fields"] = new JsonObject { ["id"] = id, ["templateManagerGlobalState"] = new JsonObject { ["index"] = index, ["value"] = value } } }) };
+        JsonObject On(string item, string id) => new JsonObject { ["templateEvent"] = "Template/" + id, ["buttonIds"] = new JsonArray(item), ["buttonStates"] = new JsonArray(true) };
+        var project = new RunningProject { dataXML = Data.Replace("deselectable", "preserved") };
+        project.objects.Add(new JsonObject { ["name"] = "Template", ["components"] = new JsonArray(new JsonObject { ["type"] = "TemplateEventManager", ["fields"] = new JsonObject { ["globalStates"] = new JsonArray(0, 0) } }),
+            ["children"] = new JsonArray(SetState("low", 0, 1), SetState("high", 0, 2), SetState("red", 1, 1), SetState("green", 1, 2)) });
+        project.objects.Add(new JsonObject { ["name"] = "Logic Color", ["components"] = new JsonArray(new JsonObject { ["type"] = "WindowLogicColor",
+            ["fields"] = new JsonObject { ["events"] = new JsonArray(On("alacsony", "low"), On("magas", "high"), On("piros", "red"), On("zold", "green")) } }) });
+        project.Start();
+        GUIHierarchyWindow shown = Object.FindObjectOfType<WindowLogicColor>().GetGUIHierarchyWindow();
+        Assert.True(FramesUntil(() => shown.windowAnimationState == GUIHierarchyWindowAnimationState.Opened, 120));
+        int[] states = Object.FindObjectOfType<TemplateEventManager>().globalStates;
+
+        foreach (var (label, light, colour) in new[] { ("Low", 1, 2), ("Red", 1, 1), ("High", 2, 1), ("Green", 2, 2) })
+        {
+            var corners = new Vector3[4];
+            Object.FindObjectsOfType<GUIHierarchyWindowLogicColorItem>().Single(item => item.itemData.label == label).itemButton.rectTransform.GetWorldCorners(corners);
+            ClickAt((corners[0] + corners[2]) / 2f);
+            Assert.Equal(new[] { light, colour }, states);
+        }
     }
 }

@@ -25,6 +25,9 @@ public sealed class RunningProject
     public readonly RenderPlayer player;
     public GameObject service;
     public kCameraControl camera;
+    /// <summary>The project's English data (its data.xml) and its scene objects beside the service and the camera, as Write writes them.</summary>
+    public string dataXML = "<data/>";
+    public readonly JsonArray objects = new JsonArray();
     readonly List<Type> own = new List<Type>();
 
     /// <summary>The player starts in the mode that the host's PLAYER_MODE setting names.</summary>
@@ -45,15 +48,15 @@ public sealed class RunningProject
     public void Use<T>() where T : Component => own.Add(typeof(T));
 
     /// <summary>
-    /// Writes the project (with the settings of the given dbinit added to its own) and opens it by message,
-    /// then runs frames until it has started.
+    /// Writes the project (with the settings of the given dbinit added to its own) and opens it by message (with
+    /// the given locals), then runs frames until it has started.
     /// </summary>
-    public void Start(string dbinit = "{\"settings\":{}}")
+    public void Start(string dbinit = "{\"settings\":{}}", string locals = null)
     {
         JsonNode merged = JsonNode.Parse(Dbinit);
         foreach (var setting in JsonNode.Parse(dbinit)["settings"].AsObject().ToList()) merged["settings"][setting.Key] = setting.Value?.DeepClone();
-        Write(false, merged.ToJsonString(), own);
-        player.externalCommunication.OnReceiveJsonMsgFromTelriLia("{\"bundleUrl\":\"" + Url + "\"}");
+        Write(false, merged.ToJsonString(), own, dataXML, objects);
+        player.externalCommunication.OnReceiveJsonMsgFromTelriLia("{\"bundleUrl\":\"" + Url + "\"" + (locals == null ? "" : ",\"locals\":" + locals) + "}");
         // The player reads the project's files in the background: at least 12 s of real time between the frames.
         if (!PlayerWorld.FramesUntil(() => kGlobals.sceneStarted, 12000)) throw new InvalidOperationException("The project did not start.");
         service = kService.service;
@@ -70,7 +73,7 @@ public sealed class RunningProject
     /// its English dbinit_lang.txt and data.xml beside it when withDbinit, else with its dbinit inside its
     /// main bundle.
     /// </summary>
-    public static void Write(bool withDbinit, string dbinit = Dbinit, IEnumerable<Type> own = null)
+    public static void Write(bool withDbinit, string dbinit = Dbinit, IEnumerable<Type> own = null, string dataXML = "<data/>", JsonArray objects = null)
     {
         string folder = Folder;
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
@@ -78,7 +81,7 @@ public sealed class RunningProject
         {
             [typeof(kCameraManager)] = new JsonObject { ["cameras"] = new JsonArray("Main Camera") },
             [typeof(kDataSource)] = new JsonObject { ["internalFiles"] = new JsonObject { ["service"] = Service, ["dbinit"] = dbinit,
-                ["languages"] = new JsonArray(new JsonObject { ["id"] = "en", ["service"] = "{}", ["dbinit"] = "{}", ["dataXML"] = "<data/>" }) } },
+                ["languages"] = new JsonArray(new JsonObject { ["id"] = "en", ["service"] = "{}", ["dbinit"] = "{}", ["dataXML"] = dataXML }) } },
         };
         var children = new JsonArray();
         foreach (var (name, types) in ServiceScene.Tree)
@@ -102,12 +105,13 @@ public sealed class RunningProject
                 new JsonObject { ["name"] = "Main Camera", ["components"] = new JsonArray("Camera", "kCameraControl") },
                 new JsonObject { ["name"] = "Skins", ["components"] = new JsonArray(new JsonObject { ["type"] = "InternalSkinManager", ["fields"] = new JsonObject { ["skins"] = new JsonArray(skin) } }) }),
         };
+        foreach (JsonNode o in objects ?? new JsonArray()) root["children"].AsArray().Add(o.DeepClone());
         WriteFile(folder, "bundle_s/android/MainBundle/proj.a3d", root.ToJsonString());
         if (!withDbinit) return;
         WriteFile(folder, "dbinit.txt", dbinit);
         WriteFile(folder, "bundle_s/android/LanguageText/proj_LangText.a3d", "{\"name\":\"proj_LangText\"}");
         WriteFile(folder, "languages/en/dbinit_lang.txt", "{}");
-        WriteFile(folder, "languages/en/data/data.xml", "<data/>");
+        WriteFile(folder, "languages/en/data/data.xml", dataXML);
     }
 
     static void WriteFile(string folder, string path, string text)
