@@ -1383,11 +1383,25 @@ public class GUIHierarchyElement : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Steps the progress of the clips, which runs their start and end actions.
+	/// Steps the progress of the clips, which runs their start and end actions. The clips run on the
+	/// manager's animation time: while the game is paused the engine moves none, so the playing
+	/// ones are moved here by it.
 	/// </summary>
 	public virtual void UpdateAnimationStates()
 	{
 		int i = 0;
+
+		if( Time.timeScale == 0.0f
+			&& elementAnimation != null )
+		{
+			foreach( AnimationState animationState in elementAnimation )
+			{
+				if( animationState.enabled )
+				{
+					animationState.time += uq.GetAnimationDeltaTime() * animationState.speed;
+				}
+			}
+		}
 
 		for( i = 0; i < animationStateData.Length; i ++ )
 		{

@@ -61,16 +61,6 @@ public class InputInterface : MonoBehaviour {
         touchOverContrastBar = touchOverContrastBar && Input.touchCount > 0;
         touchOverZoomBar = touchOverZoomBar && Input.touchCount > 0;
         touchOverMenuButton = touchOverMenuButton && Input.touchCount > 0;
-        
-        // Mouse flags are overwritten by the touch flags, so a mouse flag set by a setter also
-        // lasts only while a touch is active.
-        mouseOverGUI = touchOverGUI;
-        mouseOverText2D = touchOverText2D;
-        mouseOverHint = touchOverHint;
-        mouseOverJoystick = touchOverJoystick;
-        mouseOverContrastBar = touchOverContrastBar;
-        mouseOverZoomBar = touchOverZoomBar;
-        mouseOverMenuButton = touchOverMenuButton;
     }
 
     public virtual void OnGUI() {

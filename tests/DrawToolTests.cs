@@ -5,7 +5,8 @@ using Xunit;
 /// <summary>
 /// Draw tool: the service's draw tool (from its prefab, with its drawing camera and its dot) over a scene camera, under a
 /// running service. In draw mode a press starts a stroke, dragging extends its mesh, and every stroke and
-/// delete-all is an undo step; leaving draw mode deletes the drawing and unfreezes the camera.
+/// delete-all is an undo step; leaving draw mode deletes the drawing and unfreezes the camera. In a project run from the
+/// start, the GUI hierarchy's draw tool bar and its colour and width panels work by mouse while drawing stops time.
 /// </summary>
 public class DrawToolTests : PlayerWorld
 {
@@ -48,8 +49,21 @@ public class DrawToolTests : PlayerWorld
     public override void Dispose()
     {
         Input.ResetInputAxes();
+        // Drawing stopped time; the next test's world starts with it running.
+        Time.timeScale = 1f;
         base.Dispose();
     }
+
+    /// <summary>A user's click on the middle of a GUI hierarchy element.</summary>
+    static void Click(Component element)
+    {
+        var corners = new Vector3[4];
+        element.GetComponent<RectTransform>().GetWorldCorners(corners);
+        ClickAt((corners[0] + corners[2]) / 2);
+        Frames(30);
+    }
+
+    static float Width(GameObject stroke) => stroke.GetComponent<MeshFilter>().sharedMesh.bounds.size.z;
 
     [Fact]
     public void DraggedStrokeBuildsAMeshThatUndoHidesAndRedoShows()
@@ -115,5 +129,41 @@ public class DrawToolTests : PlayerWorld
         tool.DoUndo();
         Assert.False(strokes[0].activeSelf);
         Assert.False(tool.IsUndoAvailable());
+    }
+
+    [Fact]
+    public void DrawingFromThePopupMenuTakesThePanelsColourAndWidthWhileTimeStandsAndTheBarUndoesIt()
+    {
+        var project = new RunningProject();
+        // In full screen the popup menu's Drawing turns draw mode on at once.
+        project.Start("{\"settings\":{\"fullScreen\":true}}");
+        var layout = Object.FindObjectOfType<GUIHierarchyLayoutDefault>();
+        Click(layout.sideBarRight.menuButton);
+        Click(layout.popupMenu.items.First(item => item.popupMenuTextItemData.popupMenuItemStruct.id == "Drawing"));
+        tool = k.drawTool;
+        Assert.True(tool.GetDrawMode());
+        Assert.Equal(0f, Time.timeScale);
+        GUIHierarchyWindowDrawTool bar = layout.drawTool;
+
+        Stroke(new Vector2(300f, 400f), new Vector2(500f, 400f), new Vector2(700f, 400f));
+        Click(bar.colorButton);
+        Assert.Equal(1f, bar.colorPanel.visibility);
+        Click(bar.colorPanel.buttons[1]);
+        Click(bar.lineButton);
+        Assert.Equal(1f, bar.linePanel.visibility);
+        Click(bar.linePanel.buttons[3]);
+        Stroke(new Vector2(300f, 300f), new Vector2(500f, 300f), new Vector2(700f, 300f));
+
+        // The presses on the bar and in its panels started no stroke.
+        GameObject[] strokes = Strokes();
+        Assert.Equal(2, strokes.Length);
+        Assert.Equal(tool.colors[0], strokes[0].GetComponent<Renderer>().material.color);
+        Assert.Equal(tool.colors[1], strokes[1].GetComponent<Renderer>().material.color);
+        Assert.True(Width(strokes[1]) > Width(strokes[0]));
+        Click(bar.undoButton);
+        Assert.False(strokes[1].activeSelf);
+        Assert.True(strokes[0].activeSelf);
+        Click(bar.redoButton);
+        Assert.True(strokes[1].activeSelf);
     }
 }

@@ -16,7 +16,7 @@ using UnityEngine;
 /// </summary>
 public sealed class RunningProject
 {
-    const string Service = "{\"settings\":{},\"links\":{},\"popupMenu\":{\"Help\":{\"type\":\"common\",\"order\":0,\"visible\":true}}," +
+    const string Service = "{\"settings\":{},\"links\":{},\"popupMenu\":{\"Help\":{\"type\":\"common\",\"order\":0,\"visible\":true},\"Drawing\":{\"type\":\"common\",\"order\":1,\"visible\":true}}," +
         "\"supportedLanguages\":{\"en\":{\"caption\":\"English\",\"captionHu\":\"angol\",\"latin\":true,\"arNum\":false,\"order\":0,\"textDir\":\"ltr\"}}}";
     const string Dbinit = "{\"id\":\"proj\",\"settings\":{\"languages\":[\"en\"]},\"controls\":{}," +
         "\"controlButtons\":{\"start\":{\"type\":\"button\",\"style\":\"\",\"toggle\":false,\"order\":0,\"visible\":true}}}";

@@ -1,9 +1,9 @@
 // Stand-in for the game engine's UI event system (UnityEngine.EventSystems): EventSystem, StandaloneInputModule,
 // BaseEventData, PointerEventData, RaycastResult, ExecuteEvents and the handler interfaces. Nothing is drawn;
 // events are real: the StandaloneInputModule reads the mouse from Input each frame (left button), raycasts the
-// canvases' GraphicRaycasters and sends enter/exit, down/up/click, potential-drag/begin-drag/drag/end-drag to the
-// handler components found on the hit object or its parents, through ExecuteEvents. Scroll-wheel input is not
-// read (Input has no wheel here).
+// canvases' GraphicRaycasters and sends enter/exit to each object from the hit one up to the common root with the one
+// left, down/up/click, potential-drag/begin-drag/drag/end-drag to the handler components found on the hit object or
+// its parents, through ExecuteEvents. Scroll-wheel input is not read (Input has no wheel here).
 using System;
 using System.Collections.Generic;
 using UnityEngine.UI;
@@ -40,6 +40,7 @@ namespace UnityEngine.EventSystems
         public int clickCount { get; set; }
         public bool dragging { get; set; }
         internal GameObject pointerEnter, pointerPress, pointerDrag;
+        internal readonly List<GameObject> hovered = new List<GameObject>();
         internal float clickTime;
         public override string ToString() => $"Position: {position}\nButton: {button}\nDelta: {delta}\nDragging: {dragging}";
     }
@@ -141,13 +142,7 @@ namespace UnityEngine.EventSystems
             GameObject hit = m_Hits.Count > 0 ? m_Hits[0].gameObject : null;
             es.hovered = hit;
 
-            // enter / exit
-            if (p.pointerEnter != hit)
-            {
-                if (p.pointerEnter != null) ExecuteEvents.ExecuteHierarchy(p.pointerEnter, p, ExecuteEvents.pointerExitHandler);
-                p.pointerEnter = hit;
-                if (hit != null) ExecuteEvents.ExecuteHierarchy(hit, p, ExecuteEvents.pointerEnterHandler);
-            }
+            HandlePointerExitAndEnter(p, hit);
 
             if (Input.GetMouseButtonDown(0))
             {
@@ -181,6 +176,34 @@ namespace UnityEngine.EventSystems
                 p.dragging = false;
                 p.pointerDrag = null;
                 p.pointerPress = null;
+            }
+        }
+
+        // enter / exit as the engine sends them: exit to each object from the one left up to the common root with the
+        // one entered, enter to each from the one entered up to it; all the hovered ones get exit when the pointer leaves
+        // every object or the one it was over is gone
+        static void HandlePointerExitAndEnter(PointerEventData p, GameObject hit)
+        {
+            if (hit == null || p.pointerEnter == null)
+            {
+                foreach (var h in p.hovered) ExecuteEvents.Execute(h, p, ExecuteEvents.pointerExitHandler);
+                p.hovered.Clear();
+                if (hit == null) { p.pointerEnter = null; return; }
+            }
+            if (p.pointerEnter == hit) return;
+            Transform root = null;
+            for (Transform a = p.pointerEnter != null ? p.pointerEnter.transform : null; a != null && root == null; a = a.parent)
+                for (Transform b = hit.transform; b != null && root == null; b = b.parent) if (a == b) root = a;
+            for (Transform t = p.pointerEnter != null ? p.pointerEnter.transform : null; t != null && t != root; t = t.parent)
+            {
+                ExecuteEvents.Execute(t.gameObject, p, ExecuteEvents.pointerExitHandler);
+                p.hovered.Remove(t.gameObject);
+            }
+            p.pointerEnter = hit;
+            for (Transform t = hit.transform; t != null && t != root; t = t.parent)
+            {
+                ExecuteEvents.Execute(t.gameObject, p, ExecuteEvents.pointerEnterHandler);
+                p.hovered.Add(t.gameObject);
             }
         }
     }
