@@ -16,9 +16,10 @@ using Xunit;
 /// outside, starts the app on its canvas (the placeholder prefab that the host ships, with the
 /// English texts among the player's own files), and the app's own start-up runs frame by frame:
 /// language, automatic sign-in, the main page with its catalogue, adverts. The canvas's server
-/// entry is pointed at a local server started by the test, which hands out a session, answers the
-/// catalogue with two scenes, refuses every sign-in and grants no access. The user's taps reach the
-/// app's buttons through the event system, as a finger's do.
+/// entry is pointed at a local server started by the test, which hands out a session and answers the
+/// catalogue with three scenes of three subjects; it refuses a sign-in and grants no access unless a
+/// test gives it the answer. The user's taps reach the app's buttons (and its fields) through the
+/// event system, as a finger's do.
 /// </summary>
 public class MobileAppTests : PlayerWorld
 {
@@ -37,9 +38,10 @@ public class MobileAppTests : PlayerWorld
         DataManager.Delete();
         PlayerPrefs.DeleteKey("logintoken");
         server.Answer("/Auth/api/requestMwId", "{\"mwid\":\"m1\"}");
-        server.Answer("/EN/Media/api/list", "{\"data\":{\"number_of_pages\":1,\"number_of_items\":2,\"items\":{"
-            + "\"1234\":{\"url\":\"https://pages.example/volcano-777\",\"title\":\"Volcano\",\"description\":\"Lava\",\"isFree\":true,\"category\":\"MOZ/tool\",\"fileUrl\":\"f?PHPSESSID=s1&x=1\"},"
-            + "\"1235\":{\"url\":\"https://pages.example/glacier-778\",\"title\":\"Glacier\",\"description\":\"Ice\",\"isFree\":false,\"category\":\"MOZ/tool\",\"fileUrl\":\"f?PHPSESSID=s1&x=1\"}}}}");
+        server.Answer("/EN/Media/api/list", "{\"data\":{\"number_of_pages\":1,\"number_of_items\":3,\"items\":{"
+            + "\"1234\":{\"url\":\"https://pages.example/volcano-777\",\"title\":\"Volcano\",\"description\":\"Lava\",\"isFree\":true,\"category\":\"FOL/termeszet\",\"fileUrl\":\"f?PHPSESSID=s1&x=1\"},"
+            + "\"1235\":{\"url\":\"https://pages.example/glacier-778\",\"title\":\"Glacier\",\"description\":\"Ice\",\"isFree\":false,\"category\":\"FIZ/termo\",\"fileUrl\":\"f?PHPSESSID=s1&x=1\"},"
+            + "\"1236\":{\"url\":\"https://pages.example/compass-779\",\"title\":\"Compass\",\"description\":\"North\",\"isFree\":true,\"category\":\"MOZ/tool\",\"fileUrl\":\"f?PHPSESSID=s1&x=1\"}}}}");
         StartApp();
     }
 
@@ -104,7 +106,7 @@ public class MobileAppTests : PlayerWorld
     public void AppStartsOnItsMainPageWithTheTilesOfTheServersCatalogue()
     {
         Assert.Contains(server.Requests, r => r.StartsWith("/galvodex.app/EN/Media/api/list?") && r.Contains("page=1"));
-        Assert.Equal(new[] { "Volcano", "Glacier" }, TileTitles());
+        Assert.Equal(new[] { "Volcano", "Glacier", "Compass" }, TileTitles());
         Assert.Equal(AdvertisementType.guest, app.controller.GetAdvertisementType());
     }
 
@@ -213,6 +215,27 @@ public class MobileAppTests : PlayerWorld
         Assert.False(app.login.IsLoggedIn());
     }
 
+    [Fact]
+    public void SignedInUserLogsOutBackToTheMainPage()
+    {
+        server.Answer("/Mobile/api/auth", "{\"login_token\":\"t1\",\"premium\":\"0\",\"loginname\":\"Anna\",\"userNev\":\"Anna Kovacs\",\"userEmail\":\"anna@example.org\",\"country_code\":\"HU\",\"mwid\":\"m2\",\"legal_notice_status\":\"1\",\"avatar\":\"\"}");
+        server.Answer("/Mobile/api/logout", "{\"success\":true}");
+        Tap("LoginButton");
+        Type("LLogin", "Anna");
+        Type("LPassword", "secret");
+        Tap("LoginSubmit");
+        Assert.True(FramesUntil(() => app.login.IsLoggedIn() && !app.manager.IsLoading()));
+
+        Tap("ProfileButton");
+        Tap("Logout");
+        Assert.True(FramesUntil(() => !app.manager.IsLoading()));
+
+        Assert.Contains(server.Requests, r => r.Contains("/Mobile/api/logout?login_token=t1"));
+        Assert.False(app.login.IsLoggedIn());
+        Assert.True(app.login.loginButton.activeSelf);
+        Assert.Equal(new[] { "Volcano", "Glacier", "Compass" }, TileTitles());
+    }
+
     // ---- offline ----
 
     [Fact]
@@ -229,7 +252,12 @@ public class MobileAppTests : PlayerWorld
         Assert.True(FramesUntil(() => app.panels.IsPanelActive("Login")));
     }
 
-    static void Type(string field, string text) => m3DStatic.FindObject(GameObject.Find("galvoDexFreeViewCanvas"), field).GetComponent<InputField>().text = text;
+    /// <summary>A tap on the field, then its text is set (typing into a tapped field is the engine stand-in's part).</summary>
+    void Type(string field, string text)
+    {
+        Tap(field);
+        m3DStatic.FindObject(canvas, field).GetComponent<InputField>().text = text;
+    }
 
     static string Shown(string name) => GameObject.Find(name)?.GetComponent<Text>().text;
 
@@ -349,8 +377,8 @@ public class MobileAppTests : PlayerWorld
     [Fact]
     public void TappedTileOpensItsDetailsSheetWithTheSceneTextsTheFeaturesItsProjectHasAndItsRelatedScenes()
     {
-        server.Answer("/elnono3D/MOZ/tool/1235/dbinit.txt", "{\"narranim\":1,\"walking\":1,\"controlButtons\":{\"start\":{\"visible\":true}}}");
-        server.Answer("/lexikon.php", "{\"1234\":{\"url\":\"https://pages.example/volcano-777\",\"title\":\"Volcano\",\"description\":\"Lava\",\"isFree\":true,\"category\":\"MOZ/tool\"}}");
+        server.Answer("/elnono3D/FIZ/termo/1235/dbinit.txt", "{\"narranim\":1,\"walking\":1,\"controlButtons\":{\"start\":{\"visible\":true}}}");
+        server.Answer("/lexikon.php", "{\"1234\":{\"url\":\"https://pages.example/volcano-777\",\"title\":\"Volcano\",\"description\":\"Lava\",\"isFree\":true,\"category\":\"FOL/termeszet\"}}");
 
         Tap(app.manager.pageHolder.GetComponentsInChildren<GalvoDexAppProject>().Single(p => p.container.title == "Glacier").gameObject);
         Assert.True(FramesUntil(() => app.panels.IsPanelActive("DetailsSheet") && !app.manager.IsLoading()));
@@ -366,6 +394,23 @@ public class MobileAppTests : PlayerWorld
         Assert.Equal(new[] { "Volcano" }, m3DStatic.FindObject(canvas, "RelatedsHolder").GetComponentsInChildren<GalvoDexAppProject>().Select(p => p.title.text));
     }
 
+    [Fact]
+    public void DetailsStarKeepsTheSceneAsAFavouriteAndItsPlayButtonOpensTheScene()
+    {
+        server.Answer("/elnono3D/FOL/termeszet/1234/dbinit.txt", "{\"controlButtons\":{\"start\":{\"visible\":true}}}");
+        server.Answer("/lexikon.php", "{\"1236\":{\"url\":\"https://pages.example/compass-779\",\"title\":\"Compass\",\"description\":\"North\",\"isFree\":true,\"category\":\"MOZ/tool\"}}");
+        server.Answer("/Lexikon/api/open3D", "{\"valid\":true,\"access\":{\"reason\":\"free\"}}");
+        Tap(app.manager.pageHolder.GetComponentsInChildren<GalvoDexAppProject>().Single(p => p.container.title == "Volcano").gameObject);
+        Assert.True(FramesUntil(() => app.panels.IsPanelActive("DetailsSheet") && !app.manager.IsLoading()));
+
+        Tap("FavoriteImage");
+        Assert.Equal("1234#777", DataManager.Load().dataSet.Single(u => u.username == "guest").favorites);
+
+        Tap("DetailsPlay");
+        Assert.True(FramesUntil(() => server.Requests.Any(r => r.StartsWith("/galvodex.app/elnono3D/FOL/termeszet/1234/bundle_s/android/"))));
+        Assert.False(canvas.activeSelf);
+    }
+
     static Color IconColor(string extra) => GameObject.Find("Details Extras " + extra).GetComponentInChildren<Image>().color;
 
     // ---- catalogue ----
@@ -377,8 +422,8 @@ public class MobileAppTests : PlayerWorld
         Assert.True(FramesUntil(() => !app.manager.IsLoading("MainPage")));
 
         Assert.Contains(server.Requests, r => r.Contains("/EN/Media/api/list?") && r.Contains("subject_id=MOZ") && r.Contains("page=1"));
-        Assert.Equal(new[] { "1234", "1235" }, app.manager.containers.Select(c => c.sceneId));
-        Assert.Equal(new[] { "Volcano", "Glacier" }, TileTitles());
+        Assert.Equal(new[] { "1234", "1235", "1236" }, app.manager.containers.Select(c => c.sceneId));
+        Assert.Equal(new[] { "Volcano", "Glacier", "Compass" }, TileTitles());
     }
 
     /// <summary>
