@@ -119,7 +119,7 @@ public static class Program
         return player;
     }
 
-    /// <summary>Image ids that the layout and its windows, bars and pages read sizes from.</summary>
+    /// <summary>Image ids that the layout and its windows, bars and pages read sizes from or show.</summary>
     static readonly string[] ImageIds = (
         "GUI Button|GUI Control Bar Flexible Space Without Line|GUI Control Bar Flexible Space|GUI Control Bar Logo" +
         "|GUI Control Bar Scroll Space Left|GUI Control Bar Scroll Space Right|GUI Control Bar Shadow Left" +
@@ -138,14 +138,31 @@ public static class Program
         "|GUI Settings Group Separator|GUI Settings Toggle Icon|GUI Submenu Body|GUI Submenu Bottom" +
         "|GUI Submenu Icon Default Narrated|GUI Submenu Icon Default|GUI Submenu Top|GUI Thumbnail|GUI Title Icon" +
         "|GUI Tool Bar Button Back|GUI Tool Bar Button Forward|GUI Tool Bar Shadow|GUI Tool Bar Slider Thumb" +
-        "|GUI Tool Bar Slider|GUI Tool Bar|GUI Tool Button Icon Help|GUI Tool Button Icon Info" +
-        "|GUI Tool Button Icon Related|GUI Tool Button Icon Settings|GUI Tool Button Icon Texts|GUI Tool Button" +
+        "|GUI Tool Bar Slider|GUI Tool Bar|GUI Tool Button" +
         "|GUI Vertical ScrollBar Thumb|GUI Vertical ScrollBar|GUI Window Body Bottom|GUI Window Body" +
         "|GUI Window Button Highlight|GUI Window Close Button|GUI Window Footer|GUI Window Footer Quiz|GUI Window Header" +
         "|GUI Window Panel Top|GUI Window Popup Menu Body|GUI Window Popup Menu Bottom" +
         "|GUI Window Popup Menu Top|GUI Window Shade Bottom Rounded|GUI Window Shade Bottom" +
         "|GUI Window Shade Top Rounded|GUI Window Shade Top|GUI Window Page Dark Body|GUI Window Page Dark Footer" +
-        "|GUI Window Page Dark Header|GUI Window Page Light Body|GUI Window Page Light Footer|GUI Window Page Light Header").Split('|');
+        "|GUI Window Page Dark Header|GUI Window Page Light Body|GUI Window Page Light Footer|GUI Window Page Light Header" +
+        "|GUI Draw Line Width 15|GUI Draw Line Width 50|GUI Draw Line Width 75|GUI Draw Line Width 100" +
+        "|GUI Player Button Play|GUI Player Button Pause|GUI Player Button Download|GUI Settings Toggle Icon Narrated" +
+        "|GUI Submenu Icon TextModeCommon Left|GUI Submenu Icon TextModeCommon Right|GUI Submenu Icon TextModeExtra Left" +
+        "|GUI Submenu Icon TextModeExtra Right|GUI Text Game Help Button Enabled|GUI Text Game Help Button Disabled" +
+        "|GUI Text Game Window Button Compact|GUI Text Game Window Button Full|GUI Text Game Button Separator" +
+        "|Text2D Bg Grey|Text2D Bg Colored|Text2D Bg Selected Normal|Text2D Bg Selected Wrong|Text2D Hint|Text2D Link" +
+        "|Virtual Joystick Background|Virtual Joystick Stick|GUI Map Border|GUI Map Pointer|GUI Map Zoom Slider" +
+        "|GUI Map Zoom Slider Thumb|GUI Table Background|GUI Table Grid|GUI Table Strong Grid|GUI Chem Game Brush" +
+        "|GUI Chem Game Brush Color|GUI Window Exercise Export Button Generate|GUI Window Exercise Export Item" +
+        "|GUI Window Exercise Export Submenu Icon|Icon flag_hu").Split('|');
+
+    /// <summary>
+    /// The ids of the tool buttons (GUI Tool Button Icon id) and popup menu items (GUI Popup Menu Icon id) that the
+    /// code knows: kConstants' TB_ID_ and PMI_ID_ ids, which kControl's OnToolButton…Click and OnPopupMenuItem…Click
+    /// handle, and Zoom and Reset, which kEvents' comments name.
+    /// </summary>
+    static readonly string[] ToolButtonIds = "DragDrop|Help|Info|Menu3D|Music|Panning|Related|Rotating|Screenshot|Settings|Texts|Volume|WebMenu|Zoom".Split('|');
+    static readonly string[] PopupMenuItemIds = "Drawing|Help|Info|Languages|Menu3D|Panning|Related|Reset|Rotating|Settings|TextGame|TextMode|TextToSpeech|Texts|Volume".Split('|');
 
     /// <summary>
     /// Text style ids that the hierarchy's labels ask the skin's font database for (GetFontData): those whose text
@@ -173,8 +190,10 @@ public static class Program
     /// event system. Its art is blank: the skin's font database holds a blank font for the normal and the bold style
     /// and the text styles that the labels ask for (size 14, bold where the id says so, wrapping or on one line,
     /// WrappedFontIds and LineFontIds); the skin's images are 1x1 sprites (for the ids that the layout and its windows,
-    /// bars and pages read sizes from, and the icons of each control icon, control button and window icon style), the
-    /// clips of the windows, pages and bars are short clips of the properties they show them by.
+    /// bars and pages read sizes from or show, the icons of each control icon, control button and window icon style,
+    /// tool button, popup menu item and exercise export item type, and the flag of each of the player's languages, from
+    /// which the image data manager makes the language submenu's icons), the clips of the windows, pages and bars are
+    /// short clips of the properties they show them by.
     /// </summary>
     public static GameObject CreateUIPrefab()
     {
@@ -194,10 +213,14 @@ public static class Program
         var blank = new Texture2D(1, 1);
         var styles = Enum.GetNames(typeof(ControlIconStyle)).Select(style => "GUI Control Icon " + style)
             .Concat(Enum.GetNames(typeof(ControlButtonStyle)).Select(style => "GUI Control Button Icon " + style))
-            .Concat(Enum.GetNames(typeof(WindowIconType)).Select(style => "GUI Window Icon " + style));
+            .Concat(Enum.GetNames(typeof(WindowIconType)).Select(style => "GUI Window Icon " + style))
+            .Concat(ToolButtonIds.Select(id => "GUI Tool Button Icon " + id)).Concat(PopupMenuItemIds.Select(id => "GUI Popup Menu Icon " + id))
+            .Concat(Directory.GetDirectories(Path.Combine(Application.dataPath, "languages")).Select(folder => "Icon flag_" + Path.GetFileName(folder).ToLower()))
+            .Concat(Enum.GetNames(typeof(GUIHierarchyWindowExerciseExportMenuItemType)).Except(new[] { "Generate", "ControlButton" }).Select(type => "GUI Window Exercise Export Item Icon " + type));
         foreach (string id in ImageIds.Concat(styles))
         {
-            objects.guiHierarchyManager.skinData[0].imageDataManager.AddNewSprite(id, Sprite.Create(blank, new Rect(0, 0, 1, 1), Vector2.zero));
+            // The id as the code asks for it: AddNewSprite takes " Disabled" off an id, as it does off a sprite's name.
+            objects.guiHierarchyManager.skinData[0].imageDataManager.AddNewSprite(id, Sprite.Create(blank, new Rect(0, 0, 1, 1), Vector2.zero)).id = id;
         }
         GUIHierarchyManagerAnimationClipDatabase clips = objects.guiHierarchyManagerAssetDatabase.animationClips;
         var window = (typeof(GUIHierarchyWindow), "visibility");

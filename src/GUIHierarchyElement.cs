@@ -166,6 +166,8 @@ public class GUIHierarchyElement : MonoBehaviour
 
 			UpdatePendingActions();
 
+			UpdateVisualParentRect();
+
 			if( updateAutoLayout )
 			{
 				updateAutoLayout = false;
@@ -1076,6 +1078,40 @@ public class GUIHierarchyElement : MonoBehaviour
 		visualParent = _visualParent;
 
 		transform.SetParent( visualParent != null ? visualParent : defaultParent, false );
+	}
+
+	/// <summary>
+	/// An element drawn in another parent than the one it belongs to keeps its place in the one it
+	/// belongs to: it covers that parent's rect, whatever its anchors in the parent it is drawn in.
+	/// </summary>
+	public virtual void UpdateVisualParentRect()
+	{
+		RectTransform drawnIn = transform.parent as RectTransform;
+
+		if( visualParent == null
+			|| defaultParent == null
+			|| visualParent == defaultParent
+			|| drawnIn == null )
+		{
+			return;
+		}
+
+		defaultParent.GetWorldCorners( worldCorners );
+
+		Rect parentRect = drawnIn.rect;
+		Vector2 offsetMin = ( Vector2 )drawnIn.InverseTransformPoint( worldCorners[ 0 ] ) - ( parentRect.min + Vector2.Scale( rectTransform.anchorMin, parentRect.size ) );
+		Vector2 offsetMax = ( Vector2 )drawnIn.InverseTransformPoint( worldCorners[ 2 ] ) - ( parentRect.min + Vector2.Scale( rectTransform.anchorMax, parentRect.size ) );
+
+		// Set only when they differ: each set lays the children out again.
+		if( rectTransform.offsetMin != offsetMin )
+		{
+			rectTransform.offsetMin = offsetMin;
+		}
+
+		if( rectTransform.offsetMax != offsetMax )
+		{
+			rectTransform.offsetMax = offsetMax;
+		}
 	}
 
 	/// <summary>

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -8,8 +9,9 @@ using Xunit;
 /// The GUI hierarchy that the default layout builds in a project scene (GuiScene): a project window opened
 /// and closed through its hierarchy window, the popup menu with the service's items, the side bars and
 /// their menu button, the info and help pages, a dialog answered with its button, the layout run without an
-/// exception (its hint's panel as wide as its label); then the element rules they rest on: the queue of
-/// actions, layout sizes scaled by the skin size, right-to-left mirroring.
+/// exception (its hint's panel as wide as its label); a project opened from the start used with the mouse (its
+/// animation player's button, the tool bar's volume slider, its help page); then the element rules they rest on:
+/// the queue of actions, layout sizes scaled by the skin size, right-to-left mirroring.
 /// </summary>
 public class GuiHierarchyTests : PlayerWorld
 {
@@ -46,6 +48,49 @@ public class GuiHierarchyTests : PlayerWorld
         {
             Application.logMessageReceived -= logged;
         }
+    }
+
+    [Fact]
+    public void ProjectFromTheStartTakesTheMouseOnItsAnimationPlayerVolumeSliderAndHelpPage()
+    {
+        var exceptions = new System.Collections.Generic.List<string>();
+        var project = new RunningProject();
+        Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text + stack); };
+        project.Start(serviceJson: "{\"toolButtons\":{\"Volume\":{\"type\":\"slider\",\"order\":0,\"visible\":true,\"sliderMin\":0,\"sliderMax\":1,\"sliderValue\":1}," +
+            "\"Screenshot\":{\"type\":\"button\",\"order\":1,\"visible\":true},\"Help\":{\"type\":\"button\",\"order\":2,\"visible\":true}}}",
+            objects: new[] { (JsonObject)JsonNode.Parse("{\"name\":\"Door\",\"components\":[{\"type\":\"Animation\",\"fields\":{\"clip\":{\"name\":\"open\",\"length\":20}}}]}"),
+                (JsonObject)JsonNode.Parse("{\"name\":\"Animation Player\",\"components\":[{\"type\":\"kAnimationPlayer\",\"fields\":{\"animationList\":[{\"animations\":[\"Door\"]}]}}]}") });
+
+        // The player's bar comes back under the mouse; a click on its button pauses the animation.
+        var player = Object.FindObjectOfType<kAnimationPlayer>();
+        GUIHierarchyButton playButton = Object.FindObjectOfType<GUIHierarchyWindowPlayer>().playButton;
+        Input.mousePosition = playButton.GetRect().center;
+        Frames(30);
+        Assert.Equal(PlayerState.Playing, player.GetState());
+        ClickAt(playButton.GetRect().center);
+        Assert.Equal(PlayerState.Paused, player.GetState());
+
+        // A drag along the tool bar's volume slider sets the volume.
+        GUIHierarchyToolButton[] toolButtons = Object.FindObjectsOfType<GUIHierarchyToolButton>();
+        Rect volume = toolButtons.Single(button => button.toolButtonStruct.id == "Volume").slider.GetRect();
+        Input.mousePosition = new Vector2(volume.x + volume.width * 0.25f, volume.center.y);
+        Frames(1);
+        Input.SetMouseButton(0, true);
+        Frames(1);
+        Input.mousePosition = new Vector2(volume.x + volume.width * 0.75f, volume.center.y);
+        Frames(1);
+        Input.SetMouseButton(0, false);
+        Frames(2);
+        Assert.Equal(0.75f, kGlobals.volume, 2);
+
+        // The help page opens from its tool button as wide as a page is, and closes from its close button.
+        ClickAt(toolButtons.Single(button => button.toolButtonStruct.id == "Help").GetRect().center);
+        GUIHierarchyHelpPage page = Object.FindObjectOfType<GUIHierarchyHelpPage>();
+        Assert.True(FramesUntil(() => page.windowAnimationState == GUIHierarchyWindowAnimationState.Opened, 90));
+        Assert.Equal(page.pageWidth, page.GetRect().width);
+        ClickAt(page.closeButton.GetRect().center);
+        Assert.True(FramesUntil(() => page.windowAnimationState == GUIHierarchyWindowAnimationState.Closed, 90));
+        Assert.Empty(exceptions);
     }
 
     [Fact]

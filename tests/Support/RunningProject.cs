@@ -45,14 +45,17 @@ public sealed class RunningProject
     public void Use<T>() where T : Component => own.Add(typeof(T));
 
     /// <summary>
-    /// Writes the project (with the settings of the given dbinit added to its own) and opens it by message,
-    /// then runs frames until it has started.
+    /// Writes the project (with the settings of the given dbinit added to its own, the parts of the given service
+    /// settings in place of its own, and the given scene objects beside its own) and opens it by message, then
+    /// runs frames until it has started.
     /// </summary>
-    public void Start(string dbinit = "{\"settings\":{}}")
+    public void Start(string dbinit = "{\"settings\":{}}", string serviceJson = "{}", params JsonObject[] objects)
     {
         JsonNode merged = JsonNode.Parse(Dbinit);
         foreach (var setting in JsonNode.Parse(dbinit)["settings"].AsObject().ToList()) merged["settings"][setting.Key] = setting.Value?.DeepClone();
-        Write(false, merged.ToJsonString(), own);
+        JsonNode settings = JsonNode.Parse(Service);
+        foreach (var part in JsonNode.Parse(serviceJson).AsObject().ToList()) settings[part.Key] = part.Value?.DeepClone();
+        Write(false, merged.ToJsonString(), own, settings.ToJsonString(), objects);
         player.externalCommunication.OnReceiveJsonMsgFromTelriLia("{\"bundleUrl\":\"" + Url + "\"}");
         // The player reads the project's files in the background: at least 12 s of real time between the frames.
         if (!PlayerWorld.FramesUntil(() => kGlobals.sceneStarted, 12000)) throw new InvalidOperationException("The project did not start.");
@@ -68,16 +71,16 @@ public sealed class RunningProject
     /// <summary>
     /// Writes the project "proj" into its folder (Url), with its dbinit.txt, its language text bundle and
     /// its English dbinit_lang.txt and data.xml beside it when withDbinit, else with its dbinit inside its
-    /// main bundle.
+    /// main bundle; its scene holds the given objects too (object trees in the prefab format).
     /// </summary>
-    public static void Write(bool withDbinit, string dbinit = Dbinit, IEnumerable<Type> own = null)
+    public static void Write(bool withDbinit, string dbinit = Dbinit, IEnumerable<Type> own = null, string service = Service, JsonObject[] objects = null)
     {
         string folder = Folder;
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
         var fields = new Dictionary<Type, JsonObject>
         {
             [typeof(kCameraManager)] = new JsonObject { ["cameras"] = new JsonArray("Main Camera") },
-            [typeof(kDataSource)] = new JsonObject { ["internalFiles"] = new JsonObject { ["service"] = Service, ["dbinit"] = dbinit,
+            [typeof(kDataSource)] = new JsonObject { ["internalFiles"] = new JsonObject { ["service"] = service, ["dbinit"] = dbinit,
                 ["languages"] = new JsonArray(new JsonObject { ["id"] = "en", ["service"] = "{}", ["dbinit"] = "{}", ["dataXML"] = "<data/>" }) } },
         };
         var children = new JsonArray();
@@ -102,6 +105,7 @@ public sealed class RunningProject
                 new JsonObject { ["name"] = "Main Camera", ["components"] = new JsonArray("Camera", "kCameraControl") },
                 new JsonObject { ["name"] = "Skins", ["components"] = new JsonArray(new JsonObject { ["type"] = "InternalSkinManager", ["fields"] = new JsonObject { ["skins"] = new JsonArray(skin) } }) }),
         };
+        foreach (JsonObject sceneObject in objects ?? new JsonObject[0]) root["children"].AsArray().Add(sceneObject);
         WriteFile(folder, "bundle_s/android/MainBundle/proj.a3d", root.ToJsonString());
         if (!withDbinit) return;
         WriteFile(folder, "dbinit.txt", dbinit);

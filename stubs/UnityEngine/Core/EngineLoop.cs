@@ -1,9 +1,10 @@
 // Stand-in for the game engine's player loop, driven by the host: each RunFrame advances Time, sends
 // Start to scripts not yet started, then FixedUpdate (in steps of Time.fixedDeltaTime), the mouse messages
 // (OnMouseEnter/Over/Exit/Down/Drag/Up/UpAsButton, from Input.mousePosition and the left button, to the GUI
-// element and to the collider under the mouse, see SendMouseEvents), Update, Invoke timers,
+// element and to the collider under the mouse, see SendMouseEvents), Update, then (as the engine's delayed calls
+// after Update) Start to the scripts added during it and the Destroy calls made so far, Invoke timers,
 // coroutines, the animations' curves, LateUpdate, OnGUI, end-of-frame coroutines, and finally the
-// Destroy calls and a pending scene load. It also keeps the live objects and delivers the engine's
+// Destroy calls made since and a pending scene load. It also keeps the live objects and delivers the engine's
 // messages by name through reflection (any visibility, up the class chain; a value goes to a one-parameter method when
 // reflection's call takes it: of the parameter's type, or a number that widens to it, as an int to a float).
 // OnGUI is called as the engine calls it, each time with GUI.changed false, the identity GUI matrix and no open group: once for each input
@@ -50,6 +51,8 @@ namespace UnityEngine
             SendMouseEvents();
             RunStarts();
             ForEachRunning("Update");
+            RunStarts();
+            DestroyDue();
             RunInvokes();
             StepCoroutines(c => !(c.wait is WaitForEndOfFrame || c.wait is WaitForFixedUpdate));
             Animation.SampleAll();
@@ -67,8 +70,7 @@ namespace UnityEngine
                             GUI.ClearOrigins();
                         }
             StepCoroutines(c => c.wait is WaitForEndOfFrame);
-            foreach (var d in destroyQueue.ToArray())
-                if (d.due <= Time.time) { destroyQueue.Remove(d); Object.DestroyImmediate(d.obj); }
+            DestroyDue();
             SceneManagement.SceneManager.FinishLoad();
             Input.EndFrame();
         }
@@ -97,6 +99,12 @@ namespace UnityEngine
             type = type, button = button, keyCode = key, character = character, control = Input.GetKey(KeyCode.LeftControl),
             mousePosition = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y),
         };
+
+        static void DestroyDue()
+        {
+            foreach (var d in destroyQueue.ToArray())
+                if (d.due <= Time.time) { destroyQueue.Remove(d); Object.DestroyImmediate(d.obj); }
+        }
 
         static void RunStarts()
         {
