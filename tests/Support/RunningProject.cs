@@ -48,14 +48,17 @@ public sealed class RunningProject
     public void Use<T>() where T : Component => own.Add(typeof(T));
 
     /// <summary>
-    /// Writes the project (with the settings of the given dbinit added to its own) and opens it by message (with
-    /// the given locals), then runs frames until it has started.
+    /// Writes the project (with the settings of the given dbinit added to its own and the parts of the given
+    /// service settings in place of its own) and opens it by message (with the given locals), then runs frames
+    /// until it has started.
     /// </summary>
-    public void Start(string dbinit = "{\"settings\":{}}", string locals = null)
+    public void Start(string dbinit = "{\"settings\":{}}", string locals = null, string serviceJson = "{}")
     {
         JsonNode merged = JsonNode.Parse(Dbinit);
         foreach (var setting in JsonNode.Parse(dbinit)["settings"].AsObject().ToList()) merged["settings"][setting.Key] = setting.Value?.DeepClone();
-        Write(false, merged.ToJsonString(), own, dataXML, objects);
+        JsonNode settings = JsonNode.Parse(Service);
+        foreach (var part in JsonNode.Parse(serviceJson).AsObject().ToList()) settings[part.Key] = part.Value?.DeepClone();
+        Write(false, merged.ToJsonString(), own, dataXML, objects, settings.ToJsonString());
         player.externalCommunication.OnReceiveJsonMsgFromTelriLia("{\"bundleUrl\":\"" + Url + "\"" + (locals == null ? "" : ",\"locals\":" + locals) + "}");
         // The player reads the project's files in the background: at least 12 s of real time between the frames.
         if (!PlayerWorld.FramesUntil(() => kGlobals.sceneStarted, 12000)) throw new InvalidOperationException("The project did not start.");
@@ -71,16 +74,16 @@ public sealed class RunningProject
     /// <summary>
     /// Writes the project "proj" into its folder (Url), with its dbinit.txt, its language text bundle and
     /// its English dbinit_lang.txt and data.xml beside it when withDbinit, else with its dbinit inside its
-    /// main bundle.
+    /// main bundle; its scene holds the given objects too (object trees in the prefab format).
     /// </summary>
-    public static void Write(bool withDbinit, string dbinit = Dbinit, IEnumerable<Type> own = null, string dataXML = "<data/>", JsonArray objects = null)
+    public static void Write(bool withDbinit, string dbinit = Dbinit, IEnumerable<Type> own = null, string dataXML = "<data/>", JsonArray objects = null, string service = Service)
     {
         string folder = Folder;
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
         var fields = new Dictionary<Type, JsonObject>
         {
             [typeof(kCameraManager)] = new JsonObject { ["cameras"] = new JsonArray("Main Camera") },
-            [typeof(kDataSource)] = new JsonObject { ["internalFiles"] = new JsonObject { ["service"] = Service, ["dbinit"] = dbinit,
+            [typeof(kDataSource)] = new JsonObject { ["internalFiles"] = new JsonObject { ["service"] = service, ["dbinit"] = dbinit,
                 ["languages"] = new JsonArray(new JsonObject { ["id"] = "en", ["service"] = "{}", ["dbinit"] = "{}", ["dataXML"] = dataXML }) } },
         };
         var children = new JsonArray();
