@@ -1,5 +1,6 @@
 // Stand-in for the game engine's player loop, driven by the host: each RunFrame advances Time, sends
-// Start to scripts not yet started, then FixedUpdate (in steps of Time.fixedDeltaTime), the mouse messages
+// Start to scripts not yet started, then FixedUpdate (in steps of Time.fixedDeltaTime, each followed by the trigger
+// messages, Physics.SendTriggerMessages), the mouse messages
 // (OnMouseEnter/Over/Exit/Down/Drag/Up/UpAsButton, from Input.mousePosition and the left button, to the GUI
 // element and to the collider under the mouse, see SendMouseEvents), Update, Invoke timers,
 // coroutines, the animations' curves, LateUpdate, OnGUI, end-of-frame coroutines, and finally the
@@ -8,7 +9,7 @@
 // reflection's call takes it: of the parameter's type, or a number that widens to it, as an int to a float).
 // OnGUI is called as the engine calls it, each time with GUI.changed false, the identity GUI matrix and no open group: once for each input
 // event of the frame, made from Input (MouseDown/MouseDrag/MouseUp of each mouse button, KeyDown of each key pressed
-// with its keyCode and character; mousePosition the mouse in GUI coordinates, y from the top), then for the Repaint,
+// with its keyCode and the character it types; mousePosition the mouse in GUI coordinates, y from the top), then for the Repaint,
 // each call preceded by a Layout event; an event that a script uses (type Used) goes to no script after it. The
 // scripts take the events in the order they were created (the engine orders them by GUI.depth, front first).
 using System;
@@ -45,6 +46,7 @@ namespace UnityEngine
             {
                 fixedClock += Time.fixedDeltaTime;
                 ForEachRunning("FixedUpdate");
+                Physics.SendTriggerMessages();
                 StepCoroutines(c => c.wait is WaitForFixedUpdate);
             }
             SendMouseEvents();
@@ -74,7 +76,7 @@ namespace UnityEngine
         }
 
         // The IMGUI events of the frame, from the Input state: per mouse button a MouseDown, a MouseDrag (held, the mouse
-        // moved) and a MouseUp, a KeyDown per key pressed (with a letter or digit key's character), then the Repaint.
+        // moved) and a MouseUp, a KeyDown per key pressed (with the character it types, Input.Character), then the Repaint.
         static Event[] GUIEvents()
         {
             var events = new List<Event>();
@@ -86,8 +88,8 @@ namespace UnityEngine
                 if (Input.GetMouseButtonUp(b)) events.Add(GUIEvent(EventType.MouseUp, b));
             }
             foreach (KeyCode k in Enum.GetValues(typeof(KeyCode)))
-                if (k != KeyCode.None && Input.GetKeyDown(k) && Input.Name(k).Trim('[', ']') is var name)
-                    events.Add(GUIEvent(EventType.KeyDown, 0, k, name.Length == 1 ? name[0] : '\0'));
+                if (k != KeyCode.None && Input.GetKeyDown(k))
+                    events.Add(GUIEvent(EventType.KeyDown, 0, k, Input.Character(k)));
             events.Add(GUIEvent(EventType.Repaint));
             return events.ToArray();
         }

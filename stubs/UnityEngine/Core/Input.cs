@@ -1,7 +1,7 @@
 // Stand-in for the game engine's Input: plain state that the host (or a test) sets: mouse position,
 // touches, acceleration, and keys and mouse buttons pressed or released through SetKey /
-// SetMouseButton. "Down" and "Up" last for the frame in which the change was set (EngineLoop ends
-// the frame). Buttons and axes follow the engine's default input settings: Fire1/2/3 are mouse
+// SetMouseButton, and the character a key types (Character). "Down" and "Up" last for the frame in
+// which the change was set (EngineLoop ends the frame). Buttons and axes follow the engine's default input settings: Fire1/2/3 are mouse
 // buttons 0/1/2 or left ctrl/alt/shift; "Mouse X"/"Mouse Y" are the mouse movement of the frame
 // times 0.1.
 using System.Collections.Generic;
@@ -24,7 +24,8 @@ namespace UnityEngine
         None, Escape, LeftShift, RightShift, LeftControl,
         Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
         Keypad0, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9,
-        C, D, E, F, G, I, M, O, Q,
+        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Backspace, Tab, Return, Space, Comma, Minus, Period, Slash,
     }
 
     public static class Input
@@ -48,7 +49,7 @@ namespace UnityEngine
         public static void SetKey(KeyCode key, bool pressed) => SetKey(Name(key), pressed);
         public static void SetMouseButton(int button, bool pressed) => SetKey("mouse " + button, pressed);
 
-        // The engine's key names: "a", "0", "[0]" (keypad), "escape", "left shift" ...
+        // The engine's key names: "a", "0", "[0]" (keypad), "escape", "left shift", "space", "." ...
         internal static string Name(KeyCode k)
         {
             var s = k.ToString();
@@ -57,8 +58,19 @@ namespace UnityEngine
             return k switch
             {
                 KeyCode.LeftShift => "left shift", KeyCode.RightShift => "right shift", KeyCode.LeftControl => "left ctrl",
+                KeyCode.Comma => ",", KeyCode.Minus => "-", KeyCode.Period => ".", KeyCode.Slash => "/",
                 _ => s.ToLowerInvariant(),
             };
+        }
+        // The character that the key types ('\0' for none): a letter (a capital with shift held), a digit (with shift
+        // the symbol above it), a sign, a space, '\b' for Backspace, '\t' for Tab and '\n' for Return.
+        internal static char Character(KeyCode k)
+        {
+            bool shift = GetKey(KeyCode.LeftShift) || GetKey(KeyCode.RightShift);
+            string name = k == KeyCode.Space ? " " : k == KeyCode.Backspace ? "\b" : k == KeyCode.Tab ? "\t" : k == KeyCode.Return ? "\n" : Name(k).Trim('[', ']');
+            if (name.Length != 1) return '\0';
+            if (shift && k >= KeyCode.Alpha0 && k <= KeyCode.Alpha9) return ")!@#$%^&*("[k - KeyCode.Alpha0];
+            return shift ? char.ToUpperInvariant(name[0]) : name[0];
         }
 
         public static bool GetKey(string name) => held.Contains(name);

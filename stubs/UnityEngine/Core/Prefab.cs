@@ -8,12 +8,14 @@
 // object or its component of the field's type; a TextAsset takes its text; a Material, GUISkin or Font the
 // name of a blank placeholder of that kind (missing art), a GUISkin also the skin as an object of its fields
 // ({"name": "Skin LTR", "customStyles": [{"name": "Popup Menu Item", "fixedHeight": 30, "padding": {"top": 5}}]});
-// a Texture2D [width, height], a blank placeholder of that size; a UnityEvent (a Button's "onClick") its persistent
+// a Texture2D [width, height] (or [width, height, "name"], named as its asset), a blank placeholder of that size; a UnityEvent (a Button's "onClick") its persistent
 // listeners, as the inspector wires them: [{"target": path, "component": "TypeName" (left out for the GameObject
 // itself), "method": "Name", "argument": value (where the method takes one, read as a field of the parameter's
 // type)}]; any other field a plain value: a number, string,
 // boolean, an enum's name, a serializable class or struct as an object of its fields (a Vector3 {"x": 0, "y": 1,
-// "z": 0}, a Color {"r": 1, "g": 0, "b": 0, "a": 1}, an AnimationClip {"name": "open", "length": 2}; a class without
+// "z": 0}, a Color {"r": 1, "g": 0, "b": 0, "a": 1}, an AnimationClip {"name": "open", "length": 2}, its "curves" as
+// SetCurve sets them, [{"path": "", "type": "Transform", "property": "localPosition.x", "keys": [{"time": 0, "value": 0,
+// "inTangent": 0, "outTangent": 1}, ...]}] (without "length" it lasts to its last key); a class without
 // a parameterless constructor is made without calling one), or an array or list of any of these (a renderer's blank
 // placeholder materials: {"type": "MeshRenderer", "fields": {"sharedMaterials": ["name", ...]}}; an Animation's
 // default clip and its clips, each with its state from the start: {"type": "Animation", "fields": {"clip": {...},
@@ -92,7 +94,7 @@ namespace UnityEngine
             else if (t == typeof(TextAsset)) set(new TextAsset(v.GetString()));
             else if (t == typeof(Material)) set(new Material((Shader)null) { name = v.GetString() });
             else if (t == typeof(GUISkin) && v.ValueKind == JsonValueKind.String) set(new GUISkin { name = v.GetString() });
-            else if (t == typeof(Texture2D) || t == typeof(Texture)) set(new Texture2D(v[0].GetInt32(), v[1].GetInt32()));
+            else if (t == typeof(Texture2D) || t == typeof(Texture)) set(new Texture2D(v[0].GetInt32(), v[1].GetInt32()) { name = v.GetArrayLength() > 2 ? v[2].GetString() : "" });
             else if (t == typeof(Font)) set(new Font { name = v.GetString() });
             else if (t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
             {
@@ -127,6 +129,14 @@ namespace UnityEngine
                 var o = Object.CreateSerialized(t);
                 foreach (var f in v.EnumerateObject())
                 {
+                    // a clip's curves, each set as SetCurve sets it: {"path", "type", "property", "keys"}
+                    if (o is AnimationClip clip && f.Name == "curves")
+                    {
+                        foreach (var c in f.Value.EnumerateArray())
+                            Read(c.GetProperty("keys"), typeof(Keyframe[]), keys => clip.SetCurve(c.TryGetProperty("path", out var path) ? path.GetString() : "",
+                                FindType(c.GetProperty("type").GetString()), c.GetProperty("property").GetString(), new AnimationCurve((Keyframe[])keys)), references);
+                        continue;
+                    }
                     var (type, setField) = FindField(t, f.Name);
                     Read(f.Value, type, x => setField(o, x), references);
                 }

@@ -1,7 +1,8 @@
 // Stand-in for the game engine's canvas components: Canvas, RenderMode, CanvasGroup, CanvasScaler, GraphicRaycaster.
 // They keep the state set on them and draw nothing. A root canvas that is not in world space has the screen's
 // size divided by the CanvasScaler's scaleFactor (every scale mode is taken as a constant pixel size). The
-// GraphicRaycaster really tests the pointer against the screen rectangles of the Graphics under its canvas.
+// GraphicRaycaster really tests the pointer against the screen rectangles of the Graphics under its canvas, clipped by
+// their Masks.
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
@@ -55,7 +56,8 @@ namespace UnityEngine.UI
         public BlockingObjects blockingObjects { get; set; }
 
         // Every active Graphic under this canvas that is a raycast target and whose screen rectangle holds the
-        // pointer, topmost (last drawn) first; CanvasGroups with blocksRaycasts off hide their children.
+        // pointer, topmost (last drawn) first; CanvasGroups with blocksRaycasts off hide their children, an enabled Mask
+        // what lies outside its rect.
         public void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
         {
             var canvas = GetComponent<Canvas>();
@@ -66,7 +68,7 @@ namespace UnityEngine.UI
             for (int i = 0; i < graphics.Length; i++)
             {
                 var g = graphics[i];
-                if (!g.isActiveAndEnabled || !g.raycastTarget || !Reachable(g.transform)) continue;
+                if (!g.isActiveAndEnabled || !g.raycastTarget || !Reachable(g.transform, eventData.position, cam)) continue;
                 var rt = g.rectTransform;
                 if (rt == null || !rt.ContainsScreenPoint(eventData.position, cam)) continue;
                 hits.Add(new RaycastResult { gameObject = g.gameObject, depth = i });
@@ -74,12 +76,14 @@ namespace UnityEngine.UI
             hits.Sort((a, b) => b.depth.CompareTo(a.depth));
             resultAppendList.AddRange(hits);
         }
-        static bool Reachable(Transform t)
+        static bool Reachable(Transform t, Vector2 point, Camera cam)
         {
             for (; t != null; t = t.parent)
             {
                 var group = t.GetComponent<CanvasGroup>();
                 if (group != null && group.enabled && !group.blocksRaycasts) return false;
+                var mask = t.GetComponent<Mask>();
+                if (mask != null && mask.isActiveAndEnabled && t is RectTransform rect && !rect.ContainsScreenPoint(point, cam)) return false;
             }
             return true;
         }

@@ -1,6 +1,7 @@
 // Stand-in for the game engine's UI event system (UnityEngine.EventSystems): EventSystem, StandaloneInputModule,
 // BaseEventData, PointerEventData, RaycastResult, ExecuteEvents and the handler interfaces. Nothing is drawn;
-// events are real: the StandaloneInputModule reads the mouse from Input each frame (left button), raycasts the
+// events are real: the StandaloneInputModule of the current event system (EventSystem.current, the first enabled
+// one; the others' modules stay idle) reads the mouse from Input each frame (left button), raycasts the
 // canvases' GraphicRaycasters and sends enter/exit, down/up/click, potential-drag/begin-drag/drag/end-drag to the
 // handler components found on the hit object or its parents, through ExecuteEvents. Scroll-wheel input is not
 // read (Input has no wheel here).
@@ -130,7 +131,7 @@ namespace UnityEngine.EventSystems
         void Update()
         {
             var es = GetComponent<EventSystem>();
-            if (es == null || !es.isActiveAndEnabled) return;
+            if (es == null || !es.isActiveAndEnabled || es != EventSystem.current) return;
             m_Pointer ??= new PointerEventData(es) { pointerId = -1, button = PointerEventData.InputButton.Left };
             var p = m_Pointer;
             Vector2 pos = Input.mousePosition;

@@ -1,6 +1,6 @@
 // Stand-in for the game engine's UI auto layout: LayoutElement, LayoutGroup, HorizontalLayoutGroup,
-// VerticalLayoutGroup, GridLayoutGroup, ContentSizeFitter, AspectRatioFitter, plus Mask and Shadow (state only,
-// nothing drawn). The layout pass does the engine's arithmetic: per axis, the min/preferred/flexible sizes are
+// VerticalLayoutGroup, GridLayoutGroup, ContentSizeFitter, AspectRatioFitter, plus Mask (which the raycaster clips by,
+// Canvas.cs) and Shadow (state only, nothing drawn). The layout pass does the engine's arithmetic: per axis, the min/preferred/flexible sizes are
 // gathered bottom-up (a Text's preferred size from its text estimate, an Image's from its sprite's texture, a
 // LayoutElement's own values overriding), then sizes and positions are set top-down (fitters on their own rect,
 // groups on their children, distributing the space between min, preferred and flexible sizes and placing by

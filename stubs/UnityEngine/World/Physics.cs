@@ -1,6 +1,8 @@
 // Stand-in for the game engine's physics: colliders keep their shape and answer ray tests against the scene
 // (boxes and spheres exactly, meshes by their triangles, capsules by their bounds), honouring layer masks;
-// Rigidbody keeps its state, CharacterController moves its transform and stops on colliders. Nothing is simulated.
+// Rigidbody keeps its state, CharacterController moves its transform and stops on colliders. Nothing is simulated;
+// after each physics step the trigger messages are sent (OnTriggerEnter/Stay/Exit, see SendTriggerMessages), the
+// colliders' overlap taken by their bounds.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -283,6 +285,43 @@ namespace UnityEngine
         public static RaycastHit[] RaycastAll(Ray ray) => RaycastAll(ray.origin, ray.direction);
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) => RaycastAll(ray.origin, ray.direction, maxDistance, DefaultRaycastLayers);
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask) => RaycastAll(ray.origin, ray.direction, maxDistance, layerMask);
+
+        // As the engine after each physics step: a trigger collider and another collider of an active object, one of the
+        // two on a Rigidbody (kinematic too) or a CharacterController and not both on the same one, their layers and the
+        // pair not ignored, that start to overlap get OnTriggerEnter, go on overlapping OnTriggerStay, stop OnTriggerExit
+        // (none for a collider disabled or destroyed meanwhile); each message goes to the objects of both colliders (and
+        // of a rigidbody above one), with the other collider.
+        static HashSet<(Collider, Collider)> s_Overlapping = new HashSet<(Collider, Collider)>();
+        internal static void SendTriggerMessages()
+        {
+            var colliders = Object.FindObjectsOfType<Collider>().Where(c => c.enabled && c.gameObject.activeInHierarchy).OrderBy(c => c.GetInstanceID()).ToArray();
+            var now = new HashSet<(Collider, Collider)>();
+            for (int i = 0; i < colliders.Length; i++)
+                for (int j = i + 1; j < colliders.Length; j++)
+                {
+                    Collider a = colliders[i], b = colliders[j];
+                    Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+                    if (!a.isTrigger && !b.isTrigger || ra == null && rb == null && !(a is CharacterController) && !(b is CharacterController) || ra != null && ra == rb
+                        || s_IgnoredPairs.Contains((a, b)) || s_IgnoredLayers[a.gameObject.layer, b.gameObject.layer]) continue;
+                    Bounds ba = a.bounds, bb = b.bounds;
+                    if (ba.min.x <= bb.max.x && bb.min.x <= ba.max.x && ba.min.y <= bb.max.y && bb.min.y <= ba.max.y && ba.min.z <= bb.max.z && bb.min.z <= ba.max.z) now.Add((a, b));
+                }
+            var before = s_Overlapping;
+            s_Overlapping = now;
+            foreach (var p in now) TriggerMessage(p, before.Contains(p) ? "OnTriggerStay" : "OnTriggerEnter");
+            foreach (var p in before)
+                if (!now.Contains(p) && p.Item1 && p.Item2 && p.Item1.enabled && p.Item2.enabled && p.Item1.gameObject.activeInHierarchy && p.Item2.gameObject.activeInHierarchy) TriggerMessage(p, "OnTriggerExit");
+        }
+        static void TriggerMessage((Collider a, Collider b) p, string message)
+        {
+            foreach (var (self, other) in new[] { (p.a, p.b), (p.b, p.a) })
+            {
+                if (!self || !other) continue;
+                self.gameObject.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
+                Rigidbody body = self.attachedRigidbody;
+                if (body != null && body.gameObject != self.gameObject) body.gameObject.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
+            }
+        }
 
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask) => Raycast(start, end - start, out hitInfo, (end - start).magnitude, layerMask);
     }
