@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -7,7 +9,8 @@ using Xunit;
 /// the cart, horse and whip animations, the horses), the start sign, the finish-line laps and the menu and
 /// cart cameras, under a running service. A click on a cart in the menu picks it; after the camera flight
 /// and the sign's three-second countdown the carts start; a click on a flashing horse whips it for a speed
-/// boost; at the last finish line the cart furthest along wins.
+/// boost; at the last finish line the cart furthest along wins. A project's race, from its bundle: a click on a
+/// cart picks it, the carts run their clips round the track, and the finish line's trigger counts the laps to a win.
 /// </summary>
 public class RaceTests : PlayerWorld
 {
@@ -121,6 +124,123 @@ public class RaceTests : PlayerWorld
         Assert.Same(race.carts[1].camera.transform, race.animatedSign.transform.parent);
         for (int i = 0; i < 600 && !race.carts.All(c => c.running); i++) Frames(1);
         Assert.True(race.carts.All(c => c.running));
+    }
+
+    // ---- the race as its project's bundle holds it ----
+
+    static JsonObject Obj(string name, JsonArray components, params JsonNode[] children) =>
+        new JsonObject { ["name"] = name, ["components"] = components ?? new JsonArray(), ["children"] = new JsonArray(children) };
+
+    static JsonObject Fields(string type, JsonObject fields) => new JsonObject { ["type"] = type, ["fields"] = fields };
+
+    static JsonObject Vector(float x, float y, float z) => new JsonObject { ["x"] = x, ["y"] = y, ["z"] = z };
+
+    static JsonObject Key(float time, float value, float tangent) => new JsonObject { ["time"] = time, ["value"] = value, ["inTangent"] = tangent, ["outTangent"] = tangent };
+
+    /// <summary>A clip as the Clip helper makes it, in the bundle: its object's x from 0 to 1 over its length.</summary>
+    static JsonObject ClipJson(string name, float length) => length > 0f
+        ? new JsonObject { ["name"] = name, ["curves"] = new JsonArray(new JsonObject { ["type"] = "Transform", ["property"] = "localPosition.x",
+            ["keys"] = new JsonArray(Key(0f, 0f, 1f / length), Key(length, 1f, 1f / length)) }) }
+        : new JsonObject { ["name"] = name };
+
+    static JsonObject AnimatedJson(params JsonObject[] clips) =>
+        Fields("Animation", new JsonObject { ["clip"] = clips[0].DeepClone(), ["clips"] = new JsonArray(clips.Select(c => c.DeepClone()).ToArray()) });
+
+    /// <summary>
+    /// The cart's run: 3.5 laps in 10 s round a circle of the radius about (0, -50, 0), from just past the finish
+    /// line (angle 0) on, its keys every 16th of a lap with the circle's tangents.
+    /// </summary>
+    static JsonObject Run(float radius)
+    {
+        const float length = 10f, start = 0.2f;
+        float speed = 3.5f * 2f * Mathf.PI / length;
+        var x = new JsonArray();
+        var z = new JsonArray();
+        for (int i = 0; i <= 56; i++)
+        {
+            float t = i * length / 56f, angle = start + speed * t;
+            x.Add(Key(t, radius * (float)System.Math.Cos(angle), -radius * (float)System.Math.Sin(angle) * speed));
+            z.Add(Key(t, radius * (float)System.Math.Sin(angle), radius * (float)System.Math.Cos(angle) * speed));
+        }
+        return new JsonObject { ["name"] = "run", ["curves"] = new JsonArray(
+            new JsonObject { ["type"] = "Transform", ["property"] = "localPosition.x", ["keys"] = x },
+            new JsonObject { ["type"] = "Transform", ["property"] = "localPosition.z", ["keys"] = z }) };
+    }
+
+    /// <summary>
+    /// The race of two carts in a project: its logic with the clips of its carts, signs and finish-line counter,
+    /// each cart's run round its lane (radius 10 and 12), a hull on a kinematic rigidbody riding it, four horses, a
+    /// click box in front of the main (menu) camera that tells the logic it was clicked, the cart's camera; the
+    /// finish line a trigger across both lanes at angle 0. Cart 0 starts slow (it speeds up as it goes).
+    /// </summary>
+    static JsonObject RaceProject(RunningProject project)
+    {
+        JsonObject[] csapas = Enumerable.Range(0, 4).Select(i => ClipJson("csapas" + i, 0.5f)).ToArray();
+        JsonObject[] laps = { ClipJson("lap1", 1f), ClipJson("lap2", 1f), ClipJson("lap3", 1f) };
+        JsonObject[] sign = { ClipJson("signStart", 4f), ClipJson("signWin", 1f), ClipJson("signLoose", 1f) };
+        JsonObject kocsiStop = ClipJson("kocsiStop", 0f), kocsiStart = ClipJson("kocsiStart", 0f), loStop = ClipJson("loStop", 0f), loStart = ClipJson("loStart", 0f);
+        JsonObject ostorStop = ClipJson("ostorStop", 0f), ostorStart = ClipJson("ostorStart", 0f);
+        var carts = new JsonArray();
+        var children = new List<JsonNode>();
+        for (int i = 0; i < 2; i++)
+        {
+            string cart = "race/cart" + i;
+            project.Cameras.Add("race/cart camera " + i);
+            children.Add(Obj("cart camera " + i, new JsonArray(Fields("Transform", new JsonObject { ["localPosition"] = Vector(i, 2f, -5f) }), new JsonObject { ["type"] = "Camera", ["enabled"] = false }, "kCameraOrbit")));
+            children.Add(Obj("cart" + i, new JsonArray("AudioSource"),
+                Obj("track", new JsonArray(Fields("Transform", new JsonObject { ["localPosition"] = Vector(0f, -50f, 0f) }), AnimatedJson(Run(10f + 2f * i))), Obj("dust", new JsonArray("ParticleSystem")),
+                    Obj("body", new JsonArray(Fields("Rigidbody", new JsonObject { ["isKinematic"] = true })), Obj("hull", new JsonArray("BoxCollider")))),
+                Obj("horses", new JsonArray(AnimatedJson(loStop, loStart, ClipJson("vagta", 1f), ClipJson("stop", 1f))),
+                    Enumerable.Range(0, 4).Select(h => (JsonNode)Obj("horse_mesh" + h, new JsonArray(Fields("SkinnedMeshRenderer", new JsonObject { ["sharedMaterials"] = new JsonArray("horse") })))).ToArray()),
+                Obj("kocsi", new JsonArray(AnimatedJson(kocsiStop, kocsiStart))),
+                Obj("ostor", new JsonArray(AnimatedJson(new[] { ostorStop, ostorStart }.Concat(csapas).ToArray()))),
+                Obj("pick", new JsonArray(Fields("Transform", new JsonObject { ["localPosition"] = Vector(4f * i - 2f, 0f, 10f) }), "MeshRenderer", "BoxCollider",
+                    Fields("ColliderClickHandler", new JsonObject { ["onClickEvents"] = new JsonArray(new JsonObject { ["gameObject"] = "race/logicRace", ["functionName"] = "DoClick", ["gameObjectParameters"] = new JsonArray(cart + "/pick") }) })))));
+            carts.Add(new JsonObject
+            {
+                ["animation"] = cart + "/track", ["animKocsi"] = cart + "/kocsi", ["animLo"] = cart + "/horses", ["animOstor"] = cart + "/ostor",
+                ["sound"] = cart, ["menuClickObject"] = cart + "/pick", ["camera"] = "race/cart camera " + i, ["desiredSpeed"] = i == 0 ? 0.2f : 1f,
+            });
+        }
+        children.Add(Obj("logicRace", new JsonArray(Fields("RaceLogicCircusMaximus", new JsonObject
+        {
+            ["menuCamera"] = "Main Camera", ["infoWindow"] = "race/raceInfoWindow", ["animDelfin"] = "race/delfin", ["animDelfinClips"] = new JsonArray(laps.Select(c => c.DeepClone()).ToArray()),
+            ["kocsiStop"] = kocsiStop.DeepClone(), ["kocsiStart"] = kocsiStart.DeepClone(), ["loStop"] = loStop.DeepClone(), ["loStart"] = loStart.DeepClone(),
+            ["animOstorStop"] = ostorStop.DeepClone(), ["animOstorStart"] = ostorStart.DeepClone(), ["animOstorCsapas"] = new JsonArray(csapas.Select(c => c.DeepClone()).ToArray()),
+            ["animatedSign"] = "race/sign", ["animatedSignStart"] = sign[0].DeepClone(), ["animatedSignWin"] = sign[1].DeepClone(), ["animatedSignLoose"] = sign[2].DeepClone(),
+            ["animatedSignWinSounds"] = new JsonArray("race/cheer"), ["animatedSignLooseSounds"] = new JsonArray("race/boo"), ["ostorSound"] = "race/whip",
+            ["horseCollider"] = "race/horse collider", ["carts"] = carts,
+        }))));
+        children.Add(Obj("raceInfoWindow", new JsonArray("RaceInfoWindowCircusMaximus")));
+        children.Add(Obj("delfin", new JsonArray(AnimatedJson(laps))));
+        children.Add(Obj("sign", null, Obj("board", new JsonArray(AnimatedJson(sign)))));
+        foreach (string sound in new[] { "cheer", "boo", "whip" }) children.Add(Obj(sound, new JsonArray("AudioSource")));
+        children.Add(Obj("horse collider", new JsonArray(Fields("Transform", new JsonObject { ["localPosition"] = Vector(0f, -100f, 0f) })), Obj("hit", new JsonArray("BoxCollider"))));
+        children.Add(Obj("finish", new JsonArray(Fields("Transform", new JsonObject { ["localPosition"] = Vector(11f, -50f, 0f) }),
+            Fields("BoxCollider", new JsonObject { ["isTrigger"] = true, ["size"] = Vector(6f, 2f, 1f) }), "RaceEndLineTriggerCircusMaximus")));
+        return RunningProject.Game("race", new JsonArray("race/logicRace"), children.ToArray());
+    }
+
+    [Fact]
+    public void ProjectsCartPickedByClickRunsItsClipRoundTheTrackAndTheFinishLineCountsItsLapsToAWin()
+    {
+        var project = new RunningProject();
+        project.Scene.Add(RaceProject(project));
+        project.Start();
+        race = Object.FindObjectOfType<RaceLogicCircusMaximus>();
+        Assert.True(FramesUntil(() => race.infoWindow.enabled, 60));
+
+        Camera menu = race.menuCamera;
+        ClickAt(menu.WorldToScreenPoint(race.carts[1].menuClickObject.transform.position));
+        Assert.Equal(1, race.playerIndex);
+        Transform cart = race.carts[1].animation.transform;
+        Assert.True(FramesUntil(() => race.endLineReach == 1, 900));
+        Assert.Equal(12f, new Vector2(cart.localPosition.x, cart.localPosition.z).magnitude, 1);
+        Assert.True(FramesUntil(() => race.animateWin || race.animateLoose, 900));
+
+        Assert.Equal(3, race.endLineReach);
+        Assert.True(race.animateWin);
+        Assert.Same(race.animatedSignWin, race.animatedSign.GetComponentInChildren<Animation>().clip);
     }
 
     [Fact]

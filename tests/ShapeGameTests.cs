@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -6,7 +7,9 @@ using Xunit;
 /// <summary>
 /// Shape game: the shape game logic with its game type (shapes, their right and wrong pictures) and the UI
 /// manager's four corner images, under a running service. A question shows one shape and its pictures in
-/// the corners; a click on the right picture is right, hides the others and moves on; a wrong one is wrong.
+/// the corners; a click on the right picture is right, hides the others and moves on; a wrong one is wrong. A
+/// project's game, from its bundle, shows its pictures by their names, and a click through its own event system
+/// beside the GUI hierarchy's counts once.
 /// </summary>
 public class ShapeGameTests : PlayerWorld
 {
@@ -112,6 +115,58 @@ public class ShapeGameTests : PlayerWorld
             corners.First(c => c.rawImage.enabled && c.rawImage.texture.name.StartsWith("right")).OnPointerClick(null);
             Frames(70);
         }
+    }
+
+    /// <summary>A corner picture of the project's canvas: a raw image in a 200 px square at the anchor's corner.</summary>
+    static JsonObject Corner(string name, float x, float y) => new JsonObject
+    {
+        ["name"] = name,
+        ["components"] = new JsonArray(
+            new JsonObject { ["type"] = "RectTransform", ["fields"] = new JsonObject { ["anchorMin"] = new JsonObject { ["x"] = x, ["y"] = y }, ["anchorMax"] = new JsonObject { ["x"] = x, ["y"] = y },
+                ["pivot"] = new JsonObject { ["x"] = x, ["y"] = y }, ["sizeDelta"] = new JsonObject { ["x"] = 200, ["y"] = 200 } } },
+            "UnityEngine.UI.RawImage",
+            new JsonObject { ["type"] = "ShapeGameLogicUIImage", ["fields"] = new JsonObject { ["shapeGameLogicUIManager"] = "game/canvas" } }),
+    };
+
+    [Fact]
+    public void ProjectShowsItsNamedPicturesAndOneClickWithItsOwnEventSystemCountsOnce()
+    {
+        // The project's bundle: the game's shapes and named pictures, its canvas of four corners, and its own event system
+        // beside the GUI hierarchy's.
+        var pictures = new JsonArray();
+        var items = new JsonArray();
+        for (int i = 0; i < 2; i++)
+        {
+            var images = new JsonArray("right" + i, "wrong" + i + "a", "wrong" + i + "b");
+            foreach (JsonNode name in images) pictures.Add(new JsonArray(4, 4, name.GetValue<string>()));
+            items.Add(new JsonObject { ["gameObject"] = "game/shape" + i, ["images"] = images, ["right"] = new JsonArray(true, false, false) });
+        }
+        var project = new RunningProject();
+        project.Scene.Add(RunningProject.Game("game", new JsonArray("game/shapeGame"),
+            new JsonObject { ["name"] = "shapeGame", ["components"] = new JsonArray(new JsonObject { ["type"] = "ShapeGameLogic", ["fields"] = new JsonObject { ["gameTypes"] = new JsonArray(new JsonObject {
+                ["maxQuestion"] = 2, ["variantCount"] = 3, ["items"] = items, ["textures"] = pictures }) } }) },
+            new JsonObject { ["name"] = "shape0" }, new JsonObject { ["name"] = "shape1" },
+            new JsonObject
+            {
+                ["name"] = "canvas",
+                ["components"] = new JsonArray("RectTransform", new JsonObject { ["type"] = "Canvas", ["fields"] = new JsonObject { ["sortingOrder"] = 10 } }, "UnityEngine.UI.GraphicRaycaster",
+                    new JsonObject { ["type"] = "ShapeGameLogicUIManager", ["fields"] = new JsonObject { ["shapeGameLogic"] = "game/shapeGame",
+                        ["cornerImageTopLeft"] = "game/canvas/topLeft", ["cornerImageBottomLeft"] = "game/canvas/bottomLeft", ["cornerImageTopRight"] = "game/canvas/topRight", ["cornerImageBottomRight"] = "game/canvas/bottomRight" } }),
+                ["children"] = new JsonArray(Corner("topLeft", 0, 1), Corner("bottomLeft", 0, 0), Corner("topRight", 1, 1), Corner("bottomRight", 1, 0)),
+            },
+            new JsonObject { ["name"] = "EventSystem", ["components"] = new JsonArray("UnityEngine.EventSystems.EventSystem", "UnityEngine.EventSystems.StandaloneInputModule") }));
+        project.Start();
+        Assert.True(Object.FindObjectsOfType<UnityEngine.EventSystems.EventSystem>().Length > 1);
+
+        ShapeGameLogicUIImage[] corners = Object.FindObjectsOfType<ShapeGameLogicUIImage>();
+        Assert.True(FramesUntil(() => corners.Count(c => c.rawImage.enabled) == 3, 10));
+        ShapeGameLogicUIImage[] shown = corners.Where(c => c.rawImage.enabled).ToArray();
+        ShapeGameLogicUIImage wrong = Assert.Single(shown, c => c.rawImage.texture.name.EndsWith("a"));
+        LogicControl control = Object.FindObjectOfType<LogicControl>();
+        Vector3[] at = new Vector3[4];
+        wrong.rectTransform.GetWorldCorners(at);
+        ClickAt((at[0] + at[2]) / 2f);
+        Assert.Equal(1f, control.scores.scoreWrong);
     }
 
     [Theory]

@@ -26,6 +26,10 @@ public sealed class RunningProject
     public GameObject service;
     public kCameraControl camera;
     readonly List<Type> own = new List<Type>();
+    /// <summary>The project's own objects, written beside the Service object at the bundle's root (their references are paths from that root).</summary>
+    public readonly JsonArray Scene = new JsonArray();
+    /// <summary>The cameras of the project's camera manager, by their paths; the first is the one it starts with.</summary>
+    public readonly JsonArray Cameras = new JsonArray("Main Camera");
 
     /// <summary>The player starts in the mode that the host's PLAYER_MODE setting names.</summary>
     public RunningProject(RenderPlayerMode mode = RenderPlayerMode.TelriLia_Windows)
@@ -52,12 +56,31 @@ public sealed class RunningProject
     {
         JsonNode merged = JsonNode.Parse(Dbinit);
         foreach (var setting in JsonNode.Parse(dbinit)["settings"].AsObject().ToList()) merged["settings"][setting.Key] = setting.Value?.DeepClone();
-        Write(false, merged.ToJsonString(), own);
+        Write(false, merged.ToJsonString(), own, Scene, Cameras);
         player.externalCommunication.OnReceiveJsonMsgFromTelriLia("{\"bundleUrl\":\"" + Url + "\"}");
         // The player reads the project's files in the background: at least 12 s of real time between the frames.
         if (!PlayerWorld.FramesUntil(() => kGlobals.sceneStarted, 12000)) throw new InvalidOperationException("The project did not start.");
         service = kService.service;
         camera = k.cameraManager.cameras[0];
+    }
+
+    /// <summary>
+    /// A game of the project, as its template holds it: the root object (name) with its template event manager, whose
+    /// event "start", on the project's OnReady, starts the first logic of its "logicControl" (logics: their paths),
+    /// and the game's own objects (children).
+    /// </summary>
+    public static JsonObject Game(string name, JsonArray logics, params JsonNode[] children)
+    {
+        var all = new JsonArray(
+            new JsonObject { ["name"] = "start", ["components"] = new JsonArray(new JsonObject { ["type"] = "TemplateEventLogicControl", ["fields"] = new JsonObject { ["actionType"] = "StartLogicByIndex" } }) },
+            new JsonObject { ["name"] = "logicControl", ["components"] = new JsonArray(new JsonObject { ["type"] = "LogicControl", ["fields"] = new JsonObject { ["logics"] = logics } }) });
+        foreach (JsonNode child in children) all.Add(child);
+        return new JsonObject
+        {
+            ["name"] = name,
+            ["components"] = new JsonArray(new JsonObject { ["type"] = "TemplateEventManager", ["fields"] = new JsonObject { ["autoStart"] = new JsonArray(new JsonObject { ["templateEvent"] = name + "/start" }) } }),
+            ["children"] = all,
+        };
     }
 
     static string Folder => Path.Combine(Application.dataPath, "projects", "proj");
@@ -70,13 +93,13 @@ public sealed class RunningProject
     /// its English dbinit_lang.txt and data.xml beside it when withDbinit, else with its dbinit inside its
     /// main bundle.
     /// </summary>
-    public static void Write(bool withDbinit, string dbinit = Dbinit, IEnumerable<Type> own = null)
+    public static void Write(bool withDbinit, string dbinit = Dbinit, IEnumerable<Type> own = null, JsonArray scene = null, JsonArray cameras = null)
     {
         string folder = Folder;
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
         var fields = new Dictionary<Type, JsonObject>
         {
-            [typeof(kCameraManager)] = new JsonObject { ["cameras"] = new JsonArray("Main Camera") },
+            [typeof(kCameraManager)] = new JsonObject { ["cameras"] = cameras?.DeepClone() ?? new JsonArray("Main Camera") },
             [typeof(kDataSource)] = new JsonObject { ["internalFiles"] = new JsonObject { ["service"] = Service, ["dbinit"] = dbinit,
                 ["languages"] = new JsonArray(new JsonObject { ["id"] = "en", ["service"] = "{}", ["dbinit"] = "{}", ["dataXML"] = "<data/>" }) } },
         };
@@ -102,6 +125,7 @@ public sealed class RunningProject
                 new JsonObject { ["name"] = "Main Camera", ["components"] = new JsonArray("Camera", "kCameraControl") },
                 new JsonObject { ["name"] = "Skins", ["components"] = new JsonArray(new JsonObject { ["type"] = "InternalSkinManager", ["fields"] = new JsonObject { ["skins"] = new JsonArray(skin) } }) }),
         };
+        foreach (JsonNode o in scene ?? new JsonArray()) root["children"].AsArray().Add(o.DeepClone());
         WriteFile(folder, "bundle_s/android/MainBundle/proj.a3d", root.ToJsonString());
         if (!withDbinit) return;
         WriteFile(folder, "dbinit.txt", dbinit);
