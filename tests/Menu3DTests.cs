@@ -1,12 +1,13 @@
 using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
 /// The 3D menu, as the scene of its project ("3dmenu") holds it: the catalogue (a data manager with main and
 /// sub categories, synthetic categories and projects), the walls that lay a category's projects out, a tile
-/// picked on a wall that opens its project, the search with its stored word lists, and the data filter of the
-/// filter popup menu.
+/// picked on a wall that opens its project, the search with its stored word lists (its keyword typed into the
+/// clicked field of the search page), and the data filter of the filter popup menu.
 /// </summary>
 public class Menu3DTests : PlayerWorld
 {
@@ -268,6 +269,37 @@ public class Menu3DTests : PlayerWorld
         Frames(1);
 
         Assert.Equal(new[] { "river", "lake" }, search.searchResults.Select(p => p.id));
+    }
+
+    [Fact]
+    public void WordTypedIntoTheClickedSearchFieldOfTheMenusProjectIsTheKeyword()
+    {
+        // The menu's catalogue, its search, its search page (drawn through the GUI hierarchy: its InputField) and the search
+        // icon in front of the camera, whose click opens the page.
+        var player = new RunningProject();
+        player.Scene.Add(new JsonObject
+        {
+            ["name"] = "menu",
+            ["components"] = new JsonArray(new JsonObject { ["type"] = "RenderPlayerMenuDataManager", ["fields"] = new JsonObject { ["source"] = new JsonObject { ["languageIdReplacements"] = new JsonArray(), ["languages"] = new JsonArray() } } }),
+            ["children"] = new JsonArray(
+                new JsonObject { ["name"] = "search", ["components"] = new JsonArray("RenderPlayerMenuSearch") },
+                new JsonObject { ["name"] = "searchPage", ["components"] = new JsonArray("Menu3DSearchPage") },
+                new JsonObject { ["name"] = "searchIcon", ["components"] = new JsonArray(
+                    new JsonObject { ["type"] = "Transform", ["fields"] = new JsonObject { ["localPosition"] = new JsonObject { ["x"] = 0, ["y"] = 0, ["z"] = 5 } } }, "BoxCollider",
+                    new JsonObject { ["type"] = "ColliderClickHandler", ["fields"] = new JsonObject { ["onClickEvents"] = new JsonArray(new JsonObject { ["gameObject"] = "menu/searchPage", ["functionName"] = "CallShow" }) } }) }),
+        });
+        player.Start();
+        RenderPlayerMenuSearch search = Object.FindObjectOfType<RenderPlayerMenuSearch>();
+        ClickAt(new Vector3(Screen.width / 2, Screen.height / 2));
+        Assert.True(FramesUntil(() => k.pageManager.GetCurrentPage() is Menu3DSearchPage, 60));
+        Frames(30);
+        Vector3[] at = new Vector3[4];
+        Object.FindObjectOfType<GUIHierarchyMenu3DSearchPage>().inputField.inputField.GetComponent<RectTransform>().GetWorldCorners(at);
+        ClickAt((at[0] + at[2]) / 2f);
+
+        Type(KeyCode.V, KeyCode.I, KeyCode.Z, KeyCode.X, KeyCode.Backspace, KeyCode.Return, KeyCode.A);
+
+        Assert.Equal("viz", search.keyword);
     }
 
     [Theory]

@@ -1,12 +1,14 @@
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
 /// Quizzes and their evaluation: the quiz logic of a template asks the questions of its queue in the quiz
 /// window, counts the right and wrong answers and ends with the evaluation; the questions it takes from
-/// the data, the shuffled answers and the pictures the score earns.
+/// the data, the shuffled answers and the pictures the score earns. A project's quiz, from its bundle and data, takes
+/// a click in the middle of an answer where the hidden hint's label lies masked out.
 /// </summary>
 public class QuizTests : PlayerWorld
 {
@@ -97,6 +99,32 @@ public class QuizTests : PlayerWorld
         Assert.True(window.enabled);
         // Two of three is 67 %, the verdict for 60-79 %.
         Assert.Equal("Jó", window.GetEvaluationText(67));
+    }
+
+    [Fact]
+    public void ProjectsQuizTakesAClickInTheMiddleOfAnAnswerWhereTheHiddenHintsLabelLies()
+    {
+        var project = new RunningProject { Data = Questions(5) };
+        project.Scene.Add(RunningProject.Game("quiz", new JsonArray("quiz/logic"),
+            new JsonObject { ["name"] = "window", ["components"] = new JsonArray(new JsonObject { ["type"] = "WindowQuiz", ["enabled"] = false, ["fields"] = new JsonObject { ["horizontalAlign"] = "Center", ["verticalAlign"] = "Center" } }) },
+            new JsonObject { ["name"] = "logic", ["components"] = new JsonArray(new JsonObject { ["type"] = "LogicQuiz", ["fields"] = new JsonObject { ["windowQuiz"] = "quiz/window" } }) }));
+        project.Start();
+        WindowQuiz window = Object.FindObjectOfType<WindowQuiz>();
+        Assert.True(FramesUntil(() => window.enabled && window.GetAnswersCount() == 2, 120));
+        Frames(60);
+
+        // The answer across the screen's middle, where the hidden hint's label (339 to 355 px up) lies outside its 0 px high mask.
+        Vector3[] at = new Vector3[4];
+        foreach (GUIHierarchyWindowQuizButton answer in Object.FindObjectOfType<GUIHierarchyWindowQuiz>().buttons)
+        {
+            answer.rectTransform.GetWorldCorners(at);
+            if (at[0].y < 347f && at[2].y > 347f) break;
+        }
+        Assert.InRange(347f, at[0].y, at[2].y);
+        ClickAt((at[0] + at[2]) / 2f);
+
+        Scores scores = Object.FindObjectOfType<LogicControl>().scores;
+        Assert.Equal(1f, scores.scoreRight + scores.scoreWrong);
     }
 
     [Theory]

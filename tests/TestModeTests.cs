@@ -1,12 +1,14 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
 /// The test mode of a running project (switched by four fingers in the screen's corners, with its
-/// console), the automatic switching through a list of scenes, and the scene's idle demo.
+/// console, the name of a scene state typed into its field), the automatic switching through a list of scenes, and
+/// the scene's idle demo.
 /// </summary>
 public class TestModeTests : PlayerWorld
 {
@@ -86,6 +88,20 @@ public class TestModeTests : PlayerWorld
         ClickRow(k.testMode, 5);
 
         Assert.Contains(": Scene state saved\n", (string)typeof(TextEditor).GetField("s_CopyBuffer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null));
+    }
+
+    [Fact]
+    public void ASceneStatesNameIsTypedIntoTheClickedFieldOfTheTestMode()
+    {
+        // A scene with saved states gets the field of a state's name, 450 px left of the virtual screen's right edge, 70 px below its top.
+        project.Scene.Add(new JsonObject { ["name"] = "Scene States", ["components"] = new JsonArray("SceneStateContainer") });
+        project.Start();
+        Touch(TouchPhase.Began, Corners);
+
+        ClickAt(new Vector3(kScreen.rect.right - 380, Screen.height - (kScreen.rect.top + 82)));
+        Type(KeyCode.S, KeyCode.T, KeyCode.A, KeyCode.R, KeyCode.T, KeyCode.X, KeyCode.Backspace, KeyCode.Alpha2);
+
+        Assert.Equal("start2", typeof(kTestMode).GetField("sceneStateName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(k.testMode));
     }
 
     [Fact]

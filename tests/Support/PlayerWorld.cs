@@ -79,6 +79,18 @@ public abstract class PlayerWorld : IDisposable
         Frames(2);
     }
 
+    /// <summary>A user's typing: each key is pressed for a frame and released in the next.</summary>
+    protected static void Type(params KeyCode[] keys)
+    {
+        foreach (KeyCode key in keys)
+        {
+            Input.SetKey(key, true);
+            Frames(1);
+            Input.SetKey(key, false);
+            Frames(1);
+        }
+    }
+
     /// <summary>Runs n frames of 1/60 s.</summary>
     protected static void Frames(int n)
     {

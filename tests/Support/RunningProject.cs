@@ -30,6 +30,8 @@ public sealed class RunningProject
     public readonly JsonArray Scene = new JsonArray();
     /// <summary>The cameras of the project's camera manager, by their paths; the first is the one it starts with.</summary>
     public readonly JsonArray Cameras = new JsonArray("Main Camera");
+    /// <summary>The project's English data (its data.xml): the texts and questions of its games.</summary>
+    public string Data = "<data/>";
 
     /// <summary>The player starts in the mode that the host's PLAYER_MODE setting names.</summary>
     public RunningProject(RenderPlayerMode mode = RenderPlayerMode.TelriLia_Windows)
@@ -56,7 +58,7 @@ public sealed class RunningProject
     {
         JsonNode merged = JsonNode.Parse(Dbinit);
         foreach (var setting in JsonNode.Parse(dbinit)["settings"].AsObject().ToList()) merged["settings"][setting.Key] = setting.Value?.DeepClone();
-        Write(false, merged.ToJsonString(), own, Scene, Cameras);
+        Write(false, merged.ToJsonString(), own, Scene, Cameras, Data);
         player.externalCommunication.OnReceiveJsonMsgFromTelriLia("{\"bundleUrl\":\"" + Url + "\"}");
         // The player reads the project's files in the background: at least 12 s of real time between the frames.
         if (!PlayerWorld.FramesUntil(() => kGlobals.sceneStarted, 12000)) throw new InvalidOperationException("The project did not start.");
@@ -93,7 +95,7 @@ public sealed class RunningProject
     /// its English dbinit_lang.txt and data.xml beside it when withDbinit, else with its dbinit inside its
     /// main bundle.
     /// </summary>
-    public static void Write(bool withDbinit, string dbinit = Dbinit, IEnumerable<Type> own = null, JsonArray scene = null, JsonArray cameras = null)
+    public static void Write(bool withDbinit, string dbinit = Dbinit, IEnumerable<Type> own = null, JsonArray scene = null, JsonArray cameras = null, string data = "<data/>")
     {
         string folder = Folder;
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
@@ -101,7 +103,7 @@ public sealed class RunningProject
         {
             [typeof(kCameraManager)] = new JsonObject { ["cameras"] = cameras?.DeepClone() ?? new JsonArray("Main Camera") },
             [typeof(kDataSource)] = new JsonObject { ["internalFiles"] = new JsonObject { ["service"] = Service, ["dbinit"] = dbinit,
-                ["languages"] = new JsonArray(new JsonObject { ["id"] = "en", ["service"] = "{}", ["dbinit"] = "{}", ["dataXML"] = "<data/>" }) } },
+                ["languages"] = new JsonArray(new JsonObject { ["id"] = "en", ["service"] = "{}", ["dbinit"] = "{}", ["dataXML"] = data }) } },
         };
         var children = new JsonArray();
         foreach (var (name, types) in ServiceScene.Tree)
@@ -131,7 +133,7 @@ public sealed class RunningProject
         WriteFile(folder, "dbinit.txt", dbinit);
         WriteFile(folder, "bundle_s/android/LanguageText/proj_LangText.a3d", "{\"name\":\"proj_LangText\"}");
         WriteFile(folder, "languages/en/dbinit_lang.txt", "{}");
-        WriteFile(folder, "languages/en/data/data.xml", "<data/>");
+        WriteFile(folder, "languages/en/data/data.xml", data);
     }
 
     static void WriteFile(string folder, string path, string text)
