@@ -1,9 +1,9 @@
 // Stand-in for the game engine's Input: plain state that the host (or a test) sets: mouse position,
 // touches, acceleration, and keys and mouse buttons pressed or released through SetKey /
 // SetMouseButton, and the character a key types (Character). "Down" and "Up" last for the frame in
-// which the change was set (EngineLoop ends the frame). Buttons and axes follow the engine's default input settings: Fire1/2/3 are mouse
-// buttons 0/1/2 or left ctrl/alt/shift; "Mouse X"/"Mouse Y" are the mouse movement of the frame
-// times 0.1.
+// which the change was set (EngineLoop ends the frame). Buttons and axes follow the engine's default
+// input settings: Fire1/2/3 are mouse buttons 0/1/2 or left ctrl/alt/shift; "Mouse X"/"Mouse Y" are
+// the mouse movement of the frame times 0.1.
 using System.Collections.Generic;
 
 namespace UnityEngine
