@@ -1082,7 +1082,9 @@ public class GUIHierarchyElement : MonoBehaviour
 
 	/// <summary>
 	/// An element drawn in another parent than the one it belongs to keeps its place in the one it
-	/// belongs to: it covers that parent's rect, whatever its anchors in the parent it is drawn in.
+	/// belongs to: on an axis where it stretches it covers that parent's rect, whatever its anchors
+	/// in the parent it is drawn in (a page's scroll panel lies over the body, not over the header);
+	/// on a fixed axis its own size and position stay (the 3D menu's search page sizes its panel).
 	/// </summary>
 	public virtual void UpdateVisualParentRect()
 	{
@@ -1101,6 +1103,18 @@ public class GUIHierarchyElement : MonoBehaviour
 		Rect parentRect = drawnIn.rect;
 		Vector2 offsetMin = ( Vector2 )drawnIn.InverseTransformPoint( worldCorners[ 0 ] ) - ( parentRect.min + Vector2.Scale( rectTransform.anchorMin, parentRect.size ) );
 		Vector2 offsetMax = ( Vector2 )drawnIn.InverseTransformPoint( worldCorners[ 2 ] ) - ( parentRect.min + Vector2.Scale( rectTransform.anchorMax, parentRect.size ) );
+
+		if( rectTransform.anchorMin.x == rectTransform.anchorMax.x )
+		{
+			offsetMin.x = rectTransform.offsetMin.x;
+			offsetMax.x = rectTransform.offsetMax.x;
+		}
+
+		if( rectTransform.anchorMin.y == rectTransform.anchorMax.y )
+		{
+			offsetMin.y = rectTransform.offsetMin.y;
+			offsetMax.y = rectTransform.offsetMax.y;
+		}
 
 		// Set only when they differ: each set lays the children out again.
 		if( rectTransform.offsetMin != offsetMin )

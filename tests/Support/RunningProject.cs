@@ -25,9 +25,11 @@ public sealed class RunningProject
     public readonly RenderPlayer player;
     public GameObject service;
     public kCameraControl camera;
-    /// <summary>The project's English data (its data.xml) and its scene objects beside the service and the camera, as Write writes them.</summary>
+    /// <summary>The project's English data (its data.xml) and its own objects beside the service and the camera, as Write writes them (their references are paths from the bundle's root).</summary>
     public string dataXML = "<data/>";
     public readonly JsonArray objects = new JsonArray();
+    /// <summary>The cameras of the project's camera manager, by their paths; the first is the one it starts with.</summary>
+    public readonly JsonArray Cameras = new JsonArray("Main Camera");
     readonly List<Type> own = new List<Type>();
 
     /// <summary>The player starts in the mode that the host's PLAYER_MODE setting names.</summary>
@@ -58,12 +60,31 @@ public sealed class RunningProject
         foreach (var setting in JsonNode.Parse(dbinit)["settings"].AsObject().ToList()) merged["settings"][setting.Key] = setting.Value?.DeepClone();
         JsonNode settings = JsonNode.Parse(Service);
         foreach (var part in JsonNode.Parse(serviceJson).AsObject().ToList()) settings[part.Key] = part.Value?.DeepClone();
-        Write(false, merged.ToJsonString(), own, dataXML, objects, settings.ToJsonString());
+        Write(false, merged.ToJsonString(), own, dataXML, objects, settings.ToJsonString(), Cameras);
         player.externalCommunication.OnReceiveJsonMsgFromTelriLia("{\"bundleUrl\":\"" + Url + "\"" + (locals == null ? "" : ",\"locals\":" + locals) + "}");
         // The player reads the project's files in the background: at least 12 s of real time between the frames.
         if (!PlayerWorld.FramesUntil(() => kGlobals.sceneStarted, 12000)) throw new InvalidOperationException("The project did not start.");
         service = kService.service;
         camera = k.cameraManager.cameras[0];
+    }
+
+    /// <summary>
+    /// A game of the project, as its template holds it: the root object (name) with its template event manager, whose
+    /// event "start", on the project's OnReady, starts the first logic of its "logicControl" (logics: their paths),
+    /// and the game's own objects (children).
+    /// </summary>
+    public static JsonObject Game(string name, JsonArray logics, params JsonNode[] children)
+    {
+        var all = new JsonArray(
+            new JsonObject { ["name"] = "start", ["components"] = new JsonArray(new JsonObject { ["type"] = "TemplateEventLogicControl", ["fields"] = new JsonObject { ["actionType"] = "StartLogicByIndex" } }) },
+            new JsonObject { ["name"] = "logicControl", ["components"] = new JsonArray(new JsonObject { ["type"] = "LogicControl", ["fields"] = new JsonObject { ["logics"] = logics } }) });
+        foreach (JsonNode child in children) all.Add(child);
+        return new JsonObject
+        {
+            ["name"] = name,
+            ["components"] = new JsonArray(new JsonObject { ["type"] = "TemplateEventManager", ["fields"] = new JsonObject { ["autoStart"] = new JsonArray(new JsonObject { ["templateEvent"] = name + "/start" }) } }),
+            ["children"] = all,
+        };
     }
 
     static string Folder => Path.Combine(Application.dataPath, "projects", "proj");
@@ -76,13 +97,13 @@ public sealed class RunningProject
     /// its English dbinit_lang.txt and data.xml beside it when withDbinit, else with its dbinit inside its
     /// main bundle; its scene holds the given objects too (object trees in the prefab format).
     /// </summary>
-    public static void Write(bool withDbinit, string dbinit = Dbinit, IEnumerable<Type> own = null, string dataXML = "<data/>", JsonArray objects = null, string service = Service)
+    public static void Write(bool withDbinit, string dbinit = Dbinit, IEnumerable<Type> own = null, string dataXML = "<data/>", JsonArray objects = null, string service = Service, JsonArray cameras = null)
     {
         string folder = Folder;
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
         var fields = new Dictionary<Type, JsonObject>
         {
-            [typeof(kCameraManager)] = new JsonObject { ["cameras"] = new JsonArray("Main Camera") },
+            [typeof(kCameraManager)] = new JsonObject { ["cameras"] = cameras?.DeepClone() ?? new JsonArray("Main Camera") },
             [typeof(kDataSource)] = new JsonObject { ["internalFiles"] = new JsonObject { ["service"] = service, ["dbinit"] = dbinit,
                 ["languages"] = new JsonArray(new JsonObject { ["id"] = "en", ["service"] = "{}", ["dbinit"] = "{}", ["dataXML"] = dataXML }) } },
         };
