@@ -18,8 +18,8 @@ using Xunit;
 /// language, automatic sign-in, the main page with its catalogue, adverts. The canvas's server
 /// entry is pointed at a local server started by the test, which hands out a session and answers the
 /// catalogue with three scenes of three subjects; it refuses a sign-in and grants no access unless a
-/// test gives it the answer. The user's taps reach the app's buttons (and its fields) through the
-/// event system, as a finger's do.
+/// test gives it the answer. The user's taps reach the app's buttons and fields through the
+/// event system, as a finger's do, and the keys it presses type into the tapped field.
 /// </summary>
 public class MobileAppTests : PlayerWorld
 {
@@ -252,11 +252,19 @@ public class MobileAppTests : PlayerWorld
         Assert.True(FramesUntil(() => app.panels.IsPanelActive("Login")));
     }
 
-    /// <summary>A tap on the field, then its text is set (typing into a tapped field is the engine stand-in's part).</summary>
+    /// <summary>A tap on the field, then the text typed key by key (shift held for a capital and the '@' of its 2).</summary>
     void Type(string field, string text)
     {
         Tap(field);
-        m3DStatic.FindObject(canvas, field).GetComponent<InputField>().text = text;
+        foreach (char c in text)
+        {
+            bool shift = char.IsUpper(c) || c == '@';
+            KeyCode key = c == '@' ? KeyCode.Alpha2 : c == ' ' ? KeyCode.Space : c == '.' ? KeyCode.Period
+                : char.IsDigit(c) ? KeyCode.Alpha0 + (c - '0') : Enum.Parse<KeyCode>(char.ToUpperInvariant(c).ToString());
+            Input.SetKey(KeyCode.LeftShift, shift);
+            Type(key);
+            Input.SetKey(KeyCode.LeftShift, false);
+        }
     }
 
     static string Shown(string name) => GameObject.Find(name)?.GetComponent<Text>().text;
