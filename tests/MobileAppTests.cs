@@ -434,6 +434,21 @@ public class MobileAppTests : PlayerWorld
         Assert.Equal(new[] { "Volcano", "Glacier", "Compass" }, TileTitles());
     }
 
+    // ---- search ----
+
+    [Fact]
+    public void WordTypedInTheFinderIsSearchedAndItsScenesListed()
+    {
+        Tap("HSearchImage");
+        Type("SearchInputField", "lava");
+        Tap("SearchButton");
+        Assert.True(FramesUntil(() => server.Requests.Any(r => r.Contains("search=lava")) && !app.manager.IsLoading()));
+
+        Assert.False(app.panels.IsPanelActive("Finder"));
+        Assert.True(app.controller.isSearchActive);
+        Assert.Equal(new[] { "Volcano", "Glacier", "Compass" }, TileTitles());
+    }
+
     /// <summary>
     /// A server on 127.0.0.1 standing in for the app's web service: it answers the paths it is given
     /// (by their end) and 404 to anything else, and keeps every request's path and query.
