@@ -638,7 +638,7 @@ public class GUIHierarchyPopupMenu:GUIHierarchyWindow, IDragHandler
 					}
 				}
 				
-				if(itemHeight == 0f && items[i].iconLeftButton != null)
+				if(itemHeight <= 0f && items[i].iconLeftButton != null)
 				{
 					layoutElementSettings=items[i].iconLeftButton.GetBaseLayoutElement();
 				

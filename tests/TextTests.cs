@@ -1,4 +1,6 @@
 using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -116,6 +118,34 @@ public class TextTests : PlayerWorld
         Assert.Equal(region == SubmenuItemRegion.Label, arabic.state);
         Assert.Equal(region == SubmenuItemRegion.Label, !k.submenu.GetItem(menu.id, "Languages_hu").state);
         Assert.Equal(region == SubmenuItemRegion.Label ? "ar" : "", PlayerPrefs.GetString("user_selected_lang"));
+    }
+
+    [Fact]
+    public void ALanguagePickedWithTheMouseFromThePopupMenusListSwitchesTheScenesTexts()
+    {
+        // An English and Hungarian project with a 3D text from its data; its skin gives the language list its rows' heights.
+        var project = new RunningProject();
+        project.dataXML = "<texts><text text=\"Lung\"/></texts>";
+        project.otherLanguages["hu"] = "<texts><text text=\"Tüdő\"/></texts>";
+        project.skinLTR = JsonNode.Parse("{\"name\":\"Skin LTR\",\"customStyles\":[{\"name\":\"Submenu\",\"padding\":{\"top\":5,\"bottom\":5}},{\"name\":\"Submenu Item\",\"fixedHeight\":30},{\"name\":\"Submenu Separator\",\"fixedHeight\":2}]}");
+        project.objects.Add(JsonNode.Parse("{\"name\":\"Lung\",\"components\":[\"TextMesh\",\"MeshRenderer\",\"kText3D\"]}"));
+        project.Start("{\"settings\":{\"languages\":[\"en\",\"hu\"],\"texts\":true,\"startButton\":\"start\"}}", serviceJson: "{\"popupMenu\":{\"Languages\":{\"type\":\"common\",\"order\":0,\"visible\":true}},\"supportedLanguages\":{"
+            + "\"en\":{\"caption\":\"English\",\"captionHu\":\"angol\",\"latin\":true,\"arNum\":false,\"order\":0,\"textDir\":\"ltr\"},"
+            + "\"hu\":{\"caption\":\"Magyar\",\"captionHu\":\"magyar\",\"latin\":true,\"arNum\":false,\"order\":1,\"textDir\":\"ltr\"}}}");
+        kText3D lung = Object.FindObjectOfType<kText3D>();
+        Assert.Equal("Lung", lung.GetText());
+
+        // The side bar's menu button, the menu's Languages, then Hungarian in its list (its second row).
+        var layout = Object.FindObjectOfType<GUIHierarchyLayoutDefault>();
+        ClickAt(layout.sideBarRight.menuButton.GetRect().center);
+        Frames(30);
+        ClickAt(layout.popupMenu.items.Single(item => item.popupMenuTextItemData.popupMenuItemStruct.id == "Languages").GetRect().center);
+        Frames(30);
+        GUIHierarchyPopupMenuItem hungarian = Object.FindObjectsOfType<GUIHierarchyPopupMenuItem>().Single(item => item.popupMenuTextSubMenuItemData?.submenuItemStruct.id == "Languages_hu");
+        ClickAt(hungarian.labelButton.GetRect().center);
+
+        Assert.True(FramesUntil(() => kData.language.id == "hu", 60));
+        Assert.Equal("Tüdő", lung.GetText());
     }
 
     [Theory]

@@ -27,6 +27,9 @@ public sealed class RunningProject
     public kCameraControl camera;
     /// <summary>The project's English data (its data.xml) and its own objects beside the service and the camera, as Write writes them (their references are paths from the bundle's root).</summary>
     public string dataXML = "<data/>";
+    /// <summary>The project's other languages (their ids and data.xml) and its skin's left-to-right GUI skin (a blank one's name, or the skin with its styles).</summary>
+    public readonly JsonObject otherLanguages = new JsonObject();
+    public JsonNode skinLTR = "Skin LTR";
     public readonly JsonArray objects = new JsonArray();
     /// <summary>The cameras of the project's camera manager, by their paths; the first is the one it starts with.</summary>
     public readonly JsonArray Cameras = new JsonArray("Main Camera");
@@ -60,7 +63,7 @@ public sealed class RunningProject
         foreach (var setting in JsonNode.Parse(dbinit)["settings"].AsObject().ToList()) merged["settings"][setting.Key] = setting.Value?.DeepClone();
         JsonNode settings = JsonNode.Parse(Service);
         foreach (var part in JsonNode.Parse(serviceJson).AsObject().ToList()) settings[part.Key] = part.Value?.DeepClone();
-        Write(false, merged.ToJsonString(), own, dataXML, objects, settings.ToJsonString(), Cameras);
+        Write(false, merged.ToJsonString(), own, dataXML, objects, settings.ToJsonString(), Cameras, otherLanguages, skinLTR);
         player.externalCommunication.OnReceiveJsonMsgFromTelriLia("{\"bundleUrl\":\"" + Url + "\"" + (locals == null ? "" : ",\"locals\":" + locals) + "}");
         // The player reads the project's files in the background: at least 12 s of real time between the frames.
         if (!PlayerWorld.FramesUntil(() => kGlobals.sceneStarted, 12000)) throw new InvalidOperationException("The project did not start.");
@@ -97,15 +100,16 @@ public sealed class RunningProject
     /// its English dbinit_lang.txt and data.xml beside it when withDbinit, else with its dbinit inside its
     /// main bundle; its scene holds the given objects too (object trees in the prefab format).
     /// </summary>
-    public static void Write(bool withDbinit, string dbinit = Dbinit, IEnumerable<Type> own = null, string dataXML = "<data/>", JsonArray objects = null, string service = Service, JsonArray cameras = null)
+    public static void Write(bool withDbinit, string dbinit = Dbinit, IEnumerable<Type> own = null, string dataXML = "<data/>", JsonArray objects = null, string service = Service, JsonArray cameras = null, JsonObject otherLanguages = null, JsonNode skinLTR = null)
     {
         string folder = Folder;
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
+        var languages = new JsonArray(new JsonObject { ["id"] = "en", ["service"] = "{}", ["dbinit"] = "{}", ["dataXML"] = dataXML });
+        foreach (var language in otherLanguages ?? new JsonObject()) languages.Add(new JsonObject { ["id"] = language.Key, ["service"] = "{}", ["dbinit"] = "{}", ["dataXML"] = language.Value.DeepClone() });
         var fields = new Dictionary<Type, JsonObject>
         {
             [typeof(kCameraManager)] = new JsonObject { ["cameras"] = cameras?.DeepClone() ?? new JsonArray("Main Camera") },
-            [typeof(kDataSource)] = new JsonObject { ["internalFiles"] = new JsonObject { ["service"] = service, ["dbinit"] = dbinit,
-                ["languages"] = new JsonArray(new JsonObject { ["id"] = "en", ["service"] = "{}", ["dbinit"] = "{}", ["dataXML"] = dataXML }) } },
+            [typeof(kDataSource)] = new JsonObject { ["internalFiles"] = new JsonObject { ["service"] = service, ["dbinit"] = dbinit, ["languages"] = languages } },
         };
         var children = new JsonArray();
         foreach (var (name, types) in ServiceScene.Tree)
@@ -120,7 +124,7 @@ public sealed class RunningProject
             }
             children.Add(new JsonObject { ["name"] = name, ["components"] = components });
         }
-        var skin = new JsonObject { ["skinId"] = "Default", ["skinLTR"] = "Skin LTR", ["skinRTL"] = "Skin RTL", ["fontRegular"] = "Font Regular", ["fontBold"] = "Font Bold", ["settingsDataString"] = "{}" };
+        var skin = new JsonObject { ["skinId"] = "Default", ["skinLTR"] = skinLTR?.DeepClone() ?? "Skin LTR", ["skinRTL"] = "Skin RTL", ["fontRegular"] = "Font Regular", ["fontBold"] = "Font Bold", ["settingsDataString"] = "{}" };
         var root = new JsonObject
         {
             ["name"] = "proj",
