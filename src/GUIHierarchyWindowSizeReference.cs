@@ -1,5 +1,5 @@
 public enum GUIHierarchyWindowSizeReference
 {
-    Window = 0,
-    Content = 1,
+    Content = 0,
+    Window = 1,
 }
