@@ -1156,11 +1156,11 @@ public class GUIHierarchyElement : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Puts the element's pivot at a world position.
+	/// Puts the element's pivot at a position in its parent's units (its anchored position).
 	/// </summary>
 	public virtual void SetElementPosition( Vector2 position )
 	{
-		transform.position = new Vector3( position.x, position.y, transform.position.z );
+		rectTransform.anchoredPosition = position;
 	}
 
 	public virtual Vector3 GetLocalPosition( Vector2 position, RectTransform parent )

@@ -212,7 +212,7 @@ public class GuiHierarchyTests : PlayerWorld
         Assert.False(menu.IsActionQueueEnded());
         Assert.True(FramesUntil(menu.IsActionQueueEnded, 120));
         Assert.Equal(GUIHierarchyWindowAnimationState.Opened, menu.windowAnimationState);
-        Assert.Equal(new Vector3(300f, 200f, menu.positionAnchor.transform.position.z), menu.positionAnchor.transform.position);
+        Assert.Equal(new Vector2(300f, 200f), menu.positionAnchor.rectTransform.anchoredPosition);
     }
 
     [Theory]

@@ -7,8 +7,8 @@ using Xunit;
 /// <summary>
 /// Texts and languages: the service's languages load from the project's language files, switching the
 /// language tells the service, which turns the texts of the new language right to left where it is
-/// written so; a language picked in the popup menu's language list; the right-to-left conversion itself;
-/// and the choice of the start language.
+/// written so; a language picked in the popup menu's language list, and a text mode in its text mode list;
+/// the right-to-left conversion itself; and the choice of the start language.
 /// </summary>
 public class TextTests : PlayerWorld
 {
@@ -139,13 +139,45 @@ public class TextTests : PlayerWorld
         var layout = Object.FindObjectOfType<GUIHierarchyLayoutDefault>();
         ClickAt(layout.sideBarRight.menuButton.GetRect().center);
         Frames(30);
-        ClickAt(layout.popupMenu.items.Single(item => item.popupMenuTextItemData.popupMenuItemStruct.id == "Languages").GetRect().center);
+        Rect languages = layout.popupMenu.items.Single(item => item.popupMenuTextItemData.popupMenuItemStruct.id == "Languages").GetRect();
+        ClickAt(languages.center);
         Frames(30);
         GUIHierarchyPopupMenuItem hungarian = Object.FindObjectsOfType<GUIHierarchyPopupMenuItem>().Single(item => item.popupMenuTextSubMenuItemData?.submenuItemStruct.id == "Languages_hu");
+        // The list opens beside the menu's Languages (on its left, the menu being at the screen's right edge).
+        Assert.InRange(languages.xMin - hungarian.GetRect().xMax, 0f, 20f);
+        Assert.True(hungarian.GetRect().yMin < languages.yMax && hungarian.GetRect().yMax > languages.yMin);
         ClickAt(hungarian.labelButton.GetRect().center);
 
         Assert.True(FramesUntil(() => kData.language.id == "hu", 60));
         Assert.Equal("Tüdő", lung.GetText());
+    }
+
+    [Fact]
+    public void TheExtraTextModePickedWithTheMouseFromThePopupMenusListHidesTheTexts()
+    {
+        // A project with a 3D text whose dbinit shows the texts and their modes; its skin gives the menu and the list their rows' heights.
+        var project = new RunningProject();
+        project.dataXML = "<texts><text text=\"Lung\"/></texts>";
+        project.skinLTR = JsonNode.Parse("{\"name\":\"Skin LTR\",\"customStyles\":[{\"name\":\"Popup Menu\",\"padding\":{\"top\":5,\"bottom\":5}},{\"name\":\"Popup Menu Item\",\"fixedHeight\":30},{\"name\":\"Popup Menu Separator\",\"fixedHeight\":2},"
+            + "{\"name\":\"Submenu\",\"padding\":{\"top\":5,\"bottom\":5}},{\"name\":\"Submenu Item\",\"fixedHeight\":30},{\"name\":\"Submenu Separator\",\"fixedHeight\":2}]}");
+        project.objects.Add(JsonNode.Parse("{\"name\":\"Lung\",\"components\":[\"TextMesh\",\"MeshRenderer\",\"kText3D\"]}"));
+        project.Start("{\"settings\":{\"texts\":true,\"startButton\":\"start\"},\"controls\":{\"texts\":true,\"textModes\":true}}", serviceJson: "{\"popupMenu\":{\"TextMode\":{\"type\":\"common\",\"order\":0,\"visible\":true,\"submenu\":{"
+            + "\"TextModeCommon\":{\"type\":\"common\",\"order\":0,\"visible\":true},\"TextModeExtra\":{\"type\":\"doubleicon\",\"order\":1,\"visible\":true}}}}}");
+        kText3D lung = Object.FindObjectOfType<kText3D>();
+        Assert.True(lung.GetComponent<Renderer>().enabled);
+
+        // The side bar's menu button, the menu's Text mode, then the left icon of its list's bottom row (extra, hidden).
+        var layout = Object.FindObjectOfType<GUIHierarchyLayoutDefault>();
+        ClickAt(layout.sideBarRight.menuButton.GetRect().center);
+        Frames(30);
+        ClickAt(layout.popupMenu.items.Single(item => item.popupMenuTextItemData.popupMenuItemStruct.id == "TextMode").GetRect().center);
+        Frames(30);
+        GUIHierarchyPopupMenuItem extra = Object.FindObjectsOfType<GUIHierarchyPopupMenuItem>().Single(item => item.popupMenuTextSubMenuItemData?.submenuItemStruct.id == "TextModeExtra");
+        ClickAt(extra.iconLeftButton.GetRect().center);
+
+        Assert.True(FramesUntil(() => kGlobals.textMode == TextMode.ExtraHidden, 10));
+        Frames(1);
+        Assert.False(lung.GetComponent<Renderer>().enabled);
     }
 
     [Theory]

@@ -53,14 +53,15 @@ public sealed class RunningProject
     public void Use<T>() where T : Component => own.Add(typeof(T));
 
     /// <summary>
-    /// Writes the project (with the settings of the given dbinit added to its own and the parts of the given
+    /// Writes the project (with the settings and controls of the given dbinit added to its own and the parts of the given
     /// service settings in place of its own) and opens it by message (with the given locals), then runs frames
     /// until it has started.
     /// </summary>
     public void Start(string dbinit = "{\"settings\":{}}", string locals = null, string serviceJson = "{}")
     {
         JsonNode merged = JsonNode.Parse(Dbinit);
-        foreach (var setting in JsonNode.Parse(dbinit)["settings"].AsObject().ToList()) merged["settings"][setting.Key] = setting.Value?.DeepClone();
+        foreach (string part in new[] { "settings", "controls" })
+            foreach (var setting in JsonNode.Parse(dbinit)[part]?.AsObject().ToList() ?? new()) merged[part][setting.Key] = setting.Value?.DeepClone();
         JsonNode settings = JsonNode.Parse(Service);
         foreach (var part in JsonNode.Parse(serviceJson).AsObject().ToList()) settings[part.Key] = part.Value?.DeepClone();
         Write(false, merged.ToJsonString(), own, dataXML, objects, settings.ToJsonString(), Cameras, otherLanguages, skinLTR);

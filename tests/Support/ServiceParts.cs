@@ -45,6 +45,7 @@ public sealed class ServiceParts
         kData.supportedLanguages = new SupportedLanguageStruct[0];
         kData.config = new ConfigStruct();
         kData.defaultLanguage = "";
+        kPopupMenu.items = new PopupMenuItemStruct[0];
         kGlobals.sceneStarted = false;
         kGlobals.textToSpeech = false;
         kGlobals.languageId = "hu";
