@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -5,7 +7,8 @@ using Xunit;
 /// Car game (wheel change at the pit): the car game logic with the car, the two lifting levers (their
 /// animations), the timer text and the evaluation window, under a running service. Entering the game drives
 /// the car in and starts the clock; a click on a lever under the car brings it under; when the time is up the
-/// round is scored by the time taken, in ten-second bands.
+/// round is scored by the time taken, in ten-second bands. A project's pit, from its bundle: the levers, the screw
+/// and the wheel clicked by mouse through the whole wheel change, and the evaluation's restart button starting over.
 /// </summary>
 public class CarGameTests : PlayerWorld
 {
@@ -110,5 +113,77 @@ public class CarGameTests : PlayerWorld
         var asleep = new GameObject("logicCarGame");
         asleep.SetActive(false);
         Assert.Equal(shown, asleep.AddComponent<LogicCarGame>().FormatTime(seconds));
+    }
+
+    // ---- the pit as its project's bundle holds it ----
+
+    static JsonObject Obj(string name, float x, float y, params JsonNode[] components)
+    {
+        var all = new JsonArray(new JsonObject { ["type"] = "Transform", ["fields"] = new JsonObject { ["localPosition"] = new JsonObject { ["x"] = x, ["y"] = y, ["z"] = 0f } } });
+        foreach (JsonNode c in components) all.Add(c);
+        return new JsonObject { ["name"] = name, ["components"] = all };
+    }
+
+    static JsonObject Clips(params string[] names) => new JsonObject { ["type"] = "Animation", ["fields"] = new JsonObject
+    {
+        ["clip"] = new JsonObject { ["name"] = names[0], ["length"] = 1 },
+        ["clips"] = new JsonArray(names.Select(n => (JsonNode)new JsonObject { ["name"] = n, ["length"] = 1 }).ToArray()),
+    } };
+
+    static JsonObject With(JsonObject parent, params JsonNode[] children)
+    {
+        parent["children"] = new JsonArray(children);
+        return parent;
+    }
+
+    [Fact]
+    public void ProjectsWheelIsChangedByMouseAndTheEvaluationsRestartButtonStartsTheRoundOver()
+    {
+        const string M = "Main Template/";
+        var project = new RunningProject();
+        JsonObject camera = Obj("camera", 0f, 0f, "Camera", "kCameraControl");
+        camera["components"][0]["fields"]["localPosition"]["z"] = -20f;
+        project.objects.Add(camera);
+        project.Cameras.Clear();
+        project.Cameras.Add("camera");
+        JsonObject Lever(string name, float x) => With(Obj(name, x, -3f, Clips("start", "odatol", "elvesz", "felemel", "leereszt")), Obj("handle", 0f, 0f, "MeshRenderer", "BoxCollider"));
+        project.objects.Add(RunningProject.Game("Main Template", new JsonArray(M + "logic"),
+            Obj("windowEvaluate", 0f, 0f, new JsonObject { ["type"] = "WindowQuiz", ["enabled"] = false }),
+            Obj("timer", 0f, 0f, "kText2D"),
+            Obj("car", 0f, 0f, Clips("bejon", "kimegy", "kocsi_felemel", "kocsi_nincs_kerek", "kocsi_letesz")),
+            Lever("lever1", -4f), Lever("lever2", 4f),
+            With(Obj("balElsoKerekek", 0f, 3f, Clips("bEstart", "bEstart 1", "bElevesz", "bEfeltesz", "bEfinish")), Obj("white", -1.5f, 0f, "MeshRenderer"), Obj("yellow", 1.5f, 0f, "MeshRenderer")),
+            With(Obj("screw", 0f, 0f, Clips("furas"), "ParticleAndSoundPlayer"), Obj("bolt", 0f, 0f, "MeshRenderer")),
+            With(Obj("click_icon_wheel1", 0f, 0f), Obj("icon", 0f, 0f, "MeshRenderer")),
+            Obj("logic", 0f, 0f, new JsonObject { ["type"] = "LogicCarGame", ["fields"] = new JsonObject
+            {
+                ["car"] = M + "car", ["timerText"] = M + "timer", ["windowEvaluate"] = M + "windowEvaluate",
+                ["levers"] = new JsonArray(new JsonObject { ["lever"] = M + "lever1" }, new JsonObject { ["lever"] = M + "lever2" }),
+                ["wheels"] = new JsonArray(new JsonObject { ["wheel"] = M + "balElsoKerekek", ["screw"] = M + "screw" }),
+            } })));
+        project.Start();
+        game = Object.FindObjectOfType<LogicCarGame>();
+        Camera view = GameObject.Find("camera").GetComponent<Camera>();
+        void Click(string path)
+        {
+            ClickAt(view.WorldToScreenPoint(GameObject.Find(M + path).transform.position));
+            Frames(200);
+        }
+        Frames(150);
+
+        // Both levers under the car lift it; the screw, the old wheel, the new wheel and the screw again change the
+        // wheel; a lever lets the car down, both levers taken away let it go.
+        foreach (string path in new[] { "lever1/handle", "lever2/handle", "screw/bolt", "balElsoKerekek/white", "balElsoKerekek/yellow", "screw/bolt", "lever1/handle", "lever1/handle", "lever2/handle" }) Click(path);
+        Assert.False(game.gameRunning);
+        Assert.Equal(WheelState.FelCsavaroz, game.wheels[0].wheelState);
+        Assert.True(game.windowEvaluate.enabled);
+
+        // The window goes straight to its evaluation, so its restart button is shown.
+        var corners = new Vector3[4];
+        Object.FindObjectOfType<GUIHierarchyWindowQuiz>().evaluateRestartButton.rectTransform.GetWorldCorners(corners);
+        ClickAt((corners[0] + corners[2]) / 2f);
+        Frames(30);
+        Assert.True(game.gameRunning);
+        Assert.False(game.windowEvaluate.enabled);
     }
 }
