@@ -1,10 +1,12 @@
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
 /// Colouring (kifestő): the colouring logic with its palette, a sheet of clickable parts and the sheet's camera,
 /// under a running service. Choosing a sheet from the menu makes its parts clickable; a click on the palette
-/// picks the colour under it (by the palette's mask); a click on a part fades it to the picked colour.
+/// picks the colour under it (by the palette's mask); a click on a part fades it to the picked colour. A project's
+/// colouring, from its bundle, on its canvas: the menu's sheet, the palette's swatch and the part clicked by mouse.
 /// </summary>
 public class ColouringTests : PlayerWorld
 {
@@ -103,5 +105,91 @@ public class ColouringTests : PlayerWorld
         ClickAt(new Vector3(3f, Screen.height - 5f, 0f));
         Frames(20);
         Assert.Equal(Color.white, part.GetComponent<Renderer>().material.color);
+    }
+
+    // ---- the colouring as its project's bundle holds it ----
+
+    static JsonObject Obj(string name, params JsonNode[] components) => new JsonObject { ["name"] = name, ["components"] = new JsonArray(components) };
+
+    static JsonObject Fields(string type, JsonObject fields) => new JsonObject { ["type"] = type, ["fields"] = fields };
+
+    static JsonObject With(JsonObject parent, params JsonNode[] children)
+    {
+        parent["children"] = new JsonArray(children);
+        return parent;
+    }
+
+    static JsonObject View(string name, float z, params JsonNode[] components)
+    {
+        var all = new JsonArray(Fields("Transform", new JsonObject { ["localPosition"] = new JsonObject { ["x"] = 0f, ["y"] = 0f, ["z"] = z } }), "Camera");
+        foreach (JsonNode c in components) all.Add(c);
+        return new JsonObject { ["name"] = name, ["components"] = all };
+    }
+
+    static JsonObject Rect(float width, float height, float x, float y) => Fields("RectTransform", new JsonObject
+    {
+        ["sizeDelta"] = new JsonObject { ["x"] = width, ["y"] = height }, ["anchoredPosition"] = new JsonObject { ["x"] = x, ["y"] = y },
+    });
+
+    static void ClickOn(RectTransform rect)
+    {
+        var corners = new Vector3[4];
+        rect.GetWorldCorners(corners);
+        ClickAt((corners[0] + corners[2]) / 2f);
+    }
+
+    [Fact]
+    public void ProjectsPartIsPaintedInTheSwatchClickedOnItsCanvasPaletteAfterItsSheetIsChosenFromTheMenu()
+    {
+        const string M = "Main Template/", C = M + "canvas/";
+        var project = new RunningProject();
+        project.objects.Add(View("menu camera", -10f, "kCameraControl"));
+        project.objects.Add(View("sheet camera", -5f, "kCameraControl"));
+        // The sheet's preview in the menu, named after its camera.
+        project.objects.Add(View("sheet camera_render", -5f));
+        project.Cameras.Clear();
+        project.Cameras.Add("menu camera");
+        project.Cameras.Add("sheet camera");
+        project.objects.Add(With(Obj("sheet"), Obj("flower", Fields("MeshRenderer", new JsonObject { ["sharedMaterials"] = new JsonArray("petal") }),
+            Fields("BoxCollider", new JsonObject { ["size"] = new JsonObject { ["x"] = 100f, ["y"] = 100f, ["z"] = 1f } }), "ClickHandlerKifesto")));
+        project.objects.Add(RunningProject.Game("Main Template", new JsonArray(M + "kifesto"),
+            Obj("kifesto", Fields("LogicKifesto", new JsonObject { ["sheetParent"] = "sheet", ["mainMenuCamera"] = "menu camera", ["sheets"] = new JsonArray(new JsonObject { ["parent"] = "sheet", ["camera"] = "sheet camera" }) }),
+                new JsonObject { ["type"] = "PaletteKifesto", ["enabled"] = false, ["fields"] = new JsonObject { ["texture"] = new JsonArray(20, 10), ["mask"] = new JsonArray(20, 10),
+                    ["colorSelections"] = new JsonArray(new JsonObject { ["texture"] = new JsonArray(20, 10, "red"), ["color"] = new JsonObject { ["r"] = 1, ["g"] = 0, ["b"] = 0, ["a"] = 1 } }) } },
+                "MainMenuKifesto"),
+            // The project's canvas lies above the player's GUI, whose virtual screen takes the pointer everywhere.
+            With(Obj("canvas", "RectTransform", Fields("Canvas", new JsonObject { ["sortingOrder"] = 10 }), "UnityEngine.UI.GraphicRaycaster"),
+                With(Obj("menu", Rect(800, 400, 0, 0), "UnityEngine.UI.GridLayoutGroup", Fields("KifestoMainMenuCanvasHandler", new JsonObject
+                    {
+                        ["gridLayoutGroup"] = C + "menu", ["mainMenuKifesto"] = M + "kifesto", ["logicKifesto"] = M + "kifesto",
+                        ["menuItems"] = new JsonArray(new JsonObject { ["renderCamera"] = "sheet camera_render", ["button"] = C + "menu/item", ["rawImage"] = C + "menu/item/preview" }),
+                    })),
+                    With(Obj("item", "RectTransform", "UnityEngine.UI.Image", Fields("UnityEngine.UI.Button", new JsonObject
+                        {
+                            ["onClick"] = new JsonArray(new JsonObject { ["target"] = C + "menu", ["component"] = "KifestoMainMenuCanvasHandler", ["method"] = "ButtonClick", ["argument"] = C + "menu/item" }),
+                        })),
+                        Obj("preview", Rect(100, 50, 0, 0), "UnityEngine.UI.RawImage"))),
+                // The swatch's image names the palette's colour it stands for.
+                With(Obj("palette", Rect(450, 347, 0, 0), "UnityEngine.UI.Image", Fields("KifestoMainPaletteCanvasHandler", new JsonObject
+                    {
+                        ["paletteKifesto"] = M + "kifesto", ["logicKifesto"] = M + "kifesto",
+                        ["colorSelections"] = new JsonArray(new JsonObject { ["selectionImage"] = C + "palette/red", ["selectionTransform"] = C + "palette/red" }),
+                    })),
+                    Obj("red", Rect(50, 50, 100, 100), Fields("UnityEngine.UI.Image", new JsonObject { ["sprite"] = new JsonArray(50, 50, "red") }))))));
+        project.Start();
+        logic = Object.FindObjectOfType<LogicKifesto>();
+        Renderer flower = GameObject.Find("sheet/flower").GetComponent<Renderer>();
+        Frames(200);
+
+        ClickOn(GameObject.Find(C + "menu/item").GetComponent<RectTransform>());
+        Frames(200);
+        Assert.Equal(LogicKifestoGameType.Sheets, logic.gameType);
+        Assert.Equal("sheet camera", k.cameraManager.GetCurrentCamera().name);
+
+        // The swatch's highlight is hidden until it is picked: the user clicks where it lies on the palette.
+        ClickOn((RectTransform)GameObject.Find(C + "palette").transform.Find("red"));
+        ClickAt(new Vector3(900f, 300f, 0f));
+        Frames(30);
+        Assert.Equal(Color.red, flower.material.color);
     }
 }
