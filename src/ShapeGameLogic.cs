@@ -189,6 +189,18 @@ public class ShapeGameLogic : Logic
 		}
 	}
 
+	/// <summary>
+	/// Each answer is rated, but the game moves through its own questions (NextQuestion): the logic
+	/// control hears what next only after the last one, so a right answer does not end the game.
+	/// </summary>
+	public override void DoWhatNext()
+	{
+		if (questionIndex >= questions.Length)
+		{
+			base.DoWhatNext();
+		}
+	}
+
 	public virtual IEnumerator NextQuestion()
 	{
 		yield return new WaitForSeconds(nextQuestionDelay);

@@ -8,8 +8,8 @@ using Xunit;
 /// Shape game: the shape game logic with its game type (shapes, their right and wrong pictures) and the UI
 /// manager's four corner images, under a running service. A question shows one shape and its pictures in
 /// the corners; a click on the right picture is right, hides the others and moves on; a wrong one is wrong. A
-/// project's game, from its bundle, shows its pictures by their names, and a click through its own event system
-/// beside the GUI hierarchy's counts once.
+/// project's game, from its bundle, shows its pictures by their names, a click through its own event system
+/// beside the GUI hierarchy's counts once, and the game goes through its shapes to the quiz window's evaluation.
 /// </summary>
 public class ShapeGameTests : PlayerWorld
 {
@@ -129,10 +129,10 @@ public class ShapeGameTests : PlayerWorld
     };
 
     [Fact]
-    public void ProjectShowsItsNamedPicturesAndOneClickWithItsOwnEventSystemCountsOnce()
+    public void ProjectShowsItsNamedPicturesOneClickWithItsOwnEventSystemCountsOnceAndTheLastShapeEvaluates()
     {
-        // The project's bundle: the game's shapes and named pictures, its canvas of four corners, and its own event system
-        // beside the GUI hierarchy's.
+        // The project's bundle: the game's shapes and named pictures, its quiz window, its canvas of four corners, and its
+        // own event system beside the GUI hierarchy's.
         var pictures = new JsonArray();
         var items = new JsonArray();
         for (int i = 0; i < 2; i++)
@@ -146,6 +146,7 @@ public class ShapeGameTests : PlayerWorld
             new JsonObject { ["name"] = "shapeGame", ["components"] = new JsonArray(new JsonObject { ["type"] = "ShapeGameLogic", ["fields"] = new JsonObject { ["gameTypes"] = new JsonArray(new JsonObject {
                 ["maxQuestion"] = 2, ["variantCount"] = 3, ["items"] = items, ["textures"] = pictures }) } }) },
             new JsonObject { ["name"] = "shape0" }, new JsonObject { ["name"] = "shape1" },
+            new JsonObject { ["name"] = "windowQuiz", ["components"] = new JsonArray(new JsonObject { ["type"] = "WindowQuiz", ["enabled"] = false }) },
             new JsonObject
             {
                 ["name"] = "canvas",
@@ -163,10 +164,25 @@ public class ShapeGameTests : PlayerWorld
         ShapeGameLogicUIImage[] shown = corners.Where(c => c.rawImage.enabled).ToArray();
         ShapeGameLogicUIImage wrong = Assert.Single(shown, c => c.rawImage.texture.name.EndsWith("a"));
         LogicControl control = Object.FindObjectOfType<LogicControl>();
-        Vector3[] at = new Vector3[4];
-        wrong.rectTransform.GetWorldCorners(at);
-        ClickAt((at[0] + at[2]) / 2f);
+        void ClickOn(RectTransform rect)
+        {
+            Vector3[] at = new Vector3[4];
+            rect.GetWorldCorners(at);
+            ClickAt((at[0] + at[2]) / 2f);
+        }
+        ClickOn(wrong.rectTransform);
         Assert.Equal(1f, control.scores.scoreWrong);
+
+        // Each shape's right picture moves on to the next; only the last one ends the game in the quiz window's evaluation.
+        WindowQuiz quiz = Object.FindObjectOfType<WindowQuiz>();
+        for (int q = 0; q < 2; q++)
+        {
+            Assert.True(FramesUntil(() => corners.Count(c => c.rawImage.enabled) == 3, 90));
+            Assert.NotEqual(QuizButtonState.Evaluate, quiz.GetButtonState());
+            ClickOn(corners.Single(c => c.rawImage.enabled && c.rawImage.texture.name.StartsWith("right")).rectTransform);
+        }
+        Assert.True(FramesUntil(() => quiz.GetButtonState() == QuizButtonState.Evaluate, 90));
+        Assert.Equal(2f, control.scores.scoreRight);
     }
 
     [Theory]
