@@ -9,7 +9,8 @@ using Xunit;
 /// manager's four corner images, under a running service. A question shows one shape and its pictures in
 /// the corners; a click on the right picture is right, hides the others and moves on; a wrong one is wrong. A
 /// project's game, from its bundle, shows its pictures by their names, a click through its own event system
-/// beside the GUI hierarchy's counts once, and the game goes through its shapes to the quiz window's evaluation.
+/// beside the GUI hierarchy's counts once, and the game goes through its shapes to the quiz window's evaluation, whose
+/// restart button starts it over.
 /// </summary>
 public class ShapeGameTests : PlayerWorld
 {
@@ -183,6 +184,12 @@ public class ShapeGameTests : PlayerWorld
         }
         Assert.True(FramesUntil(() => quiz.GetButtonState() == QuizButtonState.Evaluate, 90));
         Assert.Equal(2f, control.scores.scoreRight);
+
+        // The evaluation shows in the window, and its restart button starts the game over.
+        Frames(60);
+        ClickOn(quiz.GetGUIHierarchyWindow().GetComponentsInChildren<GUIHierarchyButton>().Single(b => b.name == "evaluateRestartButton").rectTransform);
+        Assert.True(FramesUntil(() => corners.Count(c => c.rawImage.enabled) == 3, 90));
+        Assert.NotEqual(QuizButtonState.Evaluate, quiz.GetButtonState());
     }
 
     [Theory]
