@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -5,7 +7,9 @@ using Xunit;
 /// Shadow puzzle: the pieces, laid out in the tray, are dragged with the mouse onto the board, and the in-place check
 /// runs when one is let go. The pieces of the game pool must each lie on an element of the current layout with the
 /// piece's name (within the stick distance), as laid out or, with a rotation origin, turned by a quarter turns about
-/// it; then the game stops and, a second later, the quiz window reports the puzzle solved.
+/// it; then the game stops and, a second later, the quiz window reports the puzzle solved. A project's puzzle, from its
+/// bundle: its pieces dragged by mouse onto their places, the quiz window's evaluation, and its restart button laying the
+/// pieces out in the tray again.
 /// </summary>
 public class ShadowPuzzleTests : PlayerWorld
 {
@@ -201,5 +205,85 @@ public class ShadowPuzzleTests : PlayerWorld
 
         Assert.Equal(!solved, puzzle.control.isPlaying);
         Assert.Equal(solved, puzzle.gamePoolItems[0].inPlace && puzzle.gamePoolItems[1].inPlace);
+    }
+
+    // ---- the puzzle as its project's bundle holds it ----
+
+    static JsonObject V(float x, float y, float z) => new JsonObject { ["x"] = x, ["y"] = y, ["z"] = z };
+
+    static JsonObject Obj(string name, params JsonNode[] components) => new JsonObject { ["name"] = name, ["components"] = new JsonArray(components) };
+
+    static JsonObject Fields(string type, JsonObject fields) => new JsonObject { ["type"] = type, ["fields"] = fields };
+
+    static JsonObject At(float x, float y, float z) => Fields("Transform", new JsonObject { ["localPosition"] = V(x, y, z) });
+
+    static JsonObject Key(float time, float value, float tangent) => new JsonObject { ["time"] = time, ["value"] = value, ["inTangent"] = tangent, ["outTangent"] = tangent };
+
+    /// <summary>
+    /// The puzzle of Played in a project: its two layouts of the unit cubes "bar" and "cube" (at (1, 0, 1) and (2, 0, 1), and
+    /// swapped), the board's grid, the tray, the hit plane, the reference bodies, the orbit camera above and the quiz window.
+    /// </summary>
+    static JsonObject PuzzleProject(RunningProject project)
+    {
+        const string P = "puzzle/";
+        project.Cameras.Clear();
+        project.Cameras.Add(P + "game camera");
+        var vertices = new JsonArray();
+        for (int i = 0; i < 8; i++) vertices.Add(V((i & 1) - 0.5f, (i >> 1) & 1, (i >> 2) - 0.5f));
+        int[] triangles = { 2, 6, 3, 3, 6, 7, 0, 1, 4, 1, 5, 4, 0, 2, 1, 1, 2, 3, 4, 5, 6, 5, 7, 6, 0, 4, 2, 2, 4, 6, 1, 3, 5, 3, 7, 5 };
+        JsonObject Piece(string name, float x) => Obj(name, At(x, 0f, 1f),
+            Fields("MeshFilter", new JsonObject { ["sharedMesh"] = new JsonObject { ["vertices"] = vertices.DeepClone(), ["triangles"] = new JsonArray(triangles.Select(t => (JsonNode)t).ToArray()) } }),
+            Fields("MeshRenderer", new JsonObject { ["sharedMaterials"] = new JsonArray("piece") }),
+            Fields("PuzzleElement", new JsonObject { ["surfaces"] = new JsonObject { ["lower"] = new JsonArray(V(0f, 0f, 0f)), ["upper"] = new JsonArray(V(0f, 1f, 0f)) } }));
+        JsonObject Parent(JsonObject parent, params JsonNode[] children)
+        {
+            parent["children"] = new JsonArray(children);
+            return parent;
+        }
+        JsonObject hitPlane = Obj("hit plane", At(0f, -10f, 0f), "BoxCollider");
+        hitPlane["scale"] = new JsonArray(1f, 0.01f, 1f);
+        return RunningProject.Game("puzzle", new JsonArray(P + "logic"),
+            Obj("target", At(1.5f, 0f, 2f)),
+            Obj("game camera", At(1.5f, 10f, 0f), new JsonObject { ["type"] = "Camera", ["enabled"] = false }, Fields("kCameraOrbit", new JsonObject { ["target"] = P + "target" })),
+            Parent(Obj("data", Fields("PuzzlePiecesData", new JsonObject { ["layoutParents"] = new JsonArray(P + "data/layout", P + "data/layout2") })),
+                Parent(Obj("layout", "PuzzleLayoutData"), Piece("bar", 1f), Piece("cube", 2f)), Parent(Obj("layout2", "PuzzleLayoutData"), Piece("bar", 2f), Piece("cube", 1f))),
+            Parent(Obj("field", Fields("PuzzleFieldData", new JsonObject { ["gridPuzzleElement"] = P + "field/grid", ["trayLayoutParent"] = P + "tray" })), Obj("grid", "PuzzleElement")),
+            Parent(Obj("tray"), Obj("bar", At(1f, 0f, 3f)), Obj("cube", At(2f, 0f, 3f))),
+            Obj("game pools"), hitPlane,
+            Obj("kinematic", At(0f, -20f, 0f), "Rigidbody"), Obj("dynamic", At(0f, -20f, 0f), "Rigidbody"), Obj("free", At(0f, -20f, 0f), "Rigidbody"),
+            Obj("windowQuiz", new JsonObject { ["type"] = "WindowQuiz", ["enabled"] = false }),
+            Obj("logic", Fields("ShadowPuzzleLogic", new JsonObject
+            {
+                ["gameCamera"] = P + "game camera", ["pieces"] = P + "data", ["field"] = P + "field", ["gamePoolsParent"] = P + "game pools",
+                ["editor"] = new JsonObject { ["puzzleElementStickDistance"] = 0.1f },
+                ["selectionSettings"] = new JsonObject { ["selectCurve"] = new JsonObject { ["keys"] = new JsonArray(Key(0f, 0f, 4f), Key(0.25f, 1f, 4f)) },
+                    ["deselectCurve"] = new JsonObject { ["keys"] = new JsonArray(Key(0f, 1f, -4f), Key(0.25f, 0f, -4f)) } },
+                ["surfaceCollider"] = P + "hit plane", ["referenceKinematicRigidBody"] = P + "kinematic", ["referenceDynamicRigidBody"] = P + "dynamic", ["referenceFreeRigidBody"] = P + "free",
+            })));
+    }
+
+    [Fact]
+    public void ProjectsPuzzleSolvedByMouseIsEvaluatedAndItsRestartButtonLaysThePiecesOutAgain()
+    {
+        var project = new RunningProject();
+        project.objects.Add(PuzzleProject(project));
+        project.Start();
+        puzzle = Object.FindObjectOfType<ShadowPuzzleLogic>();
+        Frames(90);
+        Transform layout = puzzle.pieces.layoutParents[puzzle.pieces.currentLayoutIndex].transform;
+        foreach (PuzzleElement piece in puzzle.gamePoolItems.ToArray()) Drag(puzzle.gameCamera, piece, layout.Find(piece.name).position);
+        Assert.False(puzzle.control.isPlaying);
+        WindowQuiz quiz = Object.FindObjectOfType<WindowQuiz>();
+        Assert.True(FramesUntil(() => quiz.GetButtonState() == QuizButtonState.Evaluate, 120));
+        Frames(60);
+
+        // The restart starts the game again (the engine's serializer left the game settings' environments empty, not null).
+        var corners = new Vector3[4];
+        quiz.GetGUIHierarchyWindow().GetComponentsInChildren<GUIHierarchyButton>().Single(b => b.name == "evaluateRestartButton").rectTransform.GetWorldCorners(corners);
+        ClickAt((corners[0] + corners[2]) / 2f);
+        Frames(120);
+        Assert.True(puzzle.control.isPlaying);
+        Assert.All(puzzle.gamePoolItems, p => Assert.False(p.inPlace));
+        Assert.All(puzzle.gamePoolItems, p => Assert.Equal(3f, p.transform.position.z, 3));
     }
 }

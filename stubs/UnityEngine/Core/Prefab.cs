@@ -22,7 +22,8 @@
 // "clips": [{...}, ...]}}). "enabled": false beside a component's "type" makes it start disabled. An object's
 // position and rotation are its Transform's fields ({"type": "Transform", "fields": {"localPosition": {"x": 0,
 // "y": 1, "z": -10}, "localEulerAngles": {"x": 90, "y": 0, "z": 0}}}), its "scale": [x, y, z] its local scale
-// (default 1, 1, 1), "layer": n its layer; "active": false makes it inactive.
+// (default 1, 1, 1), "layer": n its layer; "active": false makes it inactive. A field left out is as the engine's
+// serializer leaves it: an array, list or string empty, a serializable class of the scripts an instance, and so inside it.
 // Resources.Load answers it as an asset: a GameObject that is not in the scene (no messages, not found
 // by the Find look-ups) until Instantiate clones it. The host (the first scene's part) also saves an object
 // that it has built in the scene as such an asset (Save).
@@ -156,18 +157,21 @@ namespace UnityEngine
 
         // As the engine's serializer leaves them: a serialized field (public or [SerializeField]) of a
         // [Serializable] class type of the scripts holds an instance, and a serialized array, list or
-        // string is empty, never null.
-        static void Deserialized(Component component)
+        // string is empty, never null; so in the scripts' classes that it holds, down to its depth limit (10).
+        static void Deserialized(object component, int depth = 0)
         {
             foreach (var f in component.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
             {
                 Type t = f.FieldType;
-                if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsNotSerialized || f.IsInitOnly || f.IsLiteral || f.GetValue(component) != null) continue;
-                if (t == typeof(string)) f.SetValue(component, "");
+                if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsNotSerialized || f.IsInitOnly || f.IsLiteral) continue;
+                if (f.GetValue(component) != null) { }
+                else if (t == typeof(string)) f.SetValue(component, "");
                 else if (t.IsArray && t.GetArrayRank() == 1) f.SetValue(component, Array.CreateInstance(t.GetElementType(), 0));
                 else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(component, Activator.CreateInstance(t));
                 else if (t.IsClass && !typeof(Object).IsAssignableFrom(t) && t.IsSerializable && !(t.Namespace ?? "").StartsWith("System") && t.GetConstructor(Type.EmptyTypes) != null)
                     f.SetValue(component, Activator.CreateInstance(t));
+                if (depth < 10 && t.IsClass && !typeof(Object).IsAssignableFrom(t) && t.IsSerializable && t.Assembly != typeof(Object).Assembly && !(t.Namespace ?? "").StartsWith("System") && f.GetValue(component) is object held)
+                    Deserialized(held, depth + 1);
             }
         }
 
