@@ -1334,8 +1334,7 @@ public class LogicChess : Logic
     }
 
     /// <summary>
-    /// The turn change is suppressed for Quiz and FreePlay and under ignoreRules, so it happens
-    /// only for any other game type.
+    /// The turn change is suppressed for Quiz and under ignoreRules.
     /// </summary>
     public virtual void SwitchPlayerColor()
     {
@@ -1347,11 +1346,6 @@ public class LogicChess : Logic
         }
 
         if (gameType == LogicChessGameType.Quiz)
-        {
-            doSwitch = false;
-        }
-
-        if (gameType == LogicChessGameType.FreePlay)
         {
             doSwitch = false;
         }
