@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -5,7 +7,8 @@ using Xunit;
 /// Tangram: the stage editor's 3x3 grid of cells, its render cameras and the tangram logic with its quiz
 /// window, under a running service. A question's target is shot and shown as the example; a click on a cell
 /// lays a piece and sends the grid's combination, which the logic checks against the target as it is or
-/// mirrored for the game type.
+/// mirrored for the game type. A project's tangram, from its bundle: the target shot by the stage's render camera and
+/// laid by mouse on the cells.
 /// </summary>
 public class TangramTests : PlayerWorld
 {
@@ -110,5 +113,85 @@ public class TangramTests : PlayerWorld
         tangram.AddCombinationData(target);
 
         Assert.Equal(valid, tangram.CombinationIsValid(laid));
+    }
+
+    // ---- the tangram as its project's bundle holds it ----
+
+    static JsonObject V(float x, float y, float z) => new JsonObject { ["x"] = x, ["y"] = y, ["z"] = z };
+
+    static JsonObject Obj(string name, params JsonNode[] components) => new JsonObject { ["name"] = name, ["components"] = new JsonArray(components) };
+
+    static JsonObject Fields(string type, JsonObject fields) => new JsonObject { ["type"] = type, ["fields"] = fields };
+
+    static JsonObject At(float x, float y, float z) => Fields("Transform", new JsonObject { ["localPosition"] = V(x, y, z) });
+
+    static JsonObject With(JsonObject o, params JsonNode[] children)
+    {
+        o["children"] = new JsonArray(children);
+        return o;
+    }
+
+    static readonly string[] Parts = { "rectangle", "triangle0", "triangle90", "triangle180", "triangle270" };
+
+    /// <summary>
+    /// The stage under a camera looking down: its 3x3 cells, each with a collider a piece (the square in the middle, the
+    /// triangles at its corners), the piece templates, and the render cameras with their target textures; the game with
+    /// its tangram window (quad).
+    /// </summary>
+    static void TangramProject(RunningProject project)
+    {
+        const string S = "tangram/";
+        project.dataXML = "<tangram cim=\"Tangram\" kerdes=\"Lay the figure\"/>";
+        project.objects.Add(Obj("camera", Fields("Transform", new JsonObject { ["localPosition"] = V(2f, 20f, 2f), ["localEulerAngles"] = V(90f, 0f, 0f) }), "Camera", "kCameraControl"));
+        project.Cameras.Clear();
+        project.Cameras.Add("camera");
+        JsonObject Piece(string name) => Obj(name, Fields("MeshRenderer", new JsonObject { ["sharedMaterials"] = new JsonArray("blank") }));
+        JsonObject RenderCamera(string name) => With(Obj(name + " pivot"), Obj(name, Fields("Camera", new JsonObject { ["targetTexture"] = new JsonArray(16, 16) })));
+        var primitives = new JsonObject { ["rectangle"] = S + "templates/rectangle", ["triangle"] = S + "templates/triangle", ["ghostRectangle"] = S + "templates/ghostRectangle", ["ghostTriangle"] = S + "templates/ghostTriangle" };
+        JsonObject templates = With(Obj("templates"), Piece("rectangle"), Piece("triangle"), Piece("ghostRectangle"), Piece("ghostTriangle"));
+        templates["active"] = false;
+        JsonObject stage = With(Obj("tangram", Fields("TangramStageEditor", new JsonObject { ["cells"] = new JsonArray(), ["renderCameraQuad"] = S + "quad pivot/quad",
+            ["renderCameraDouble"] = S + "double pivot/double", ["sendObjects"] = new JsonArray("Main Template/logicTangram") })), templates, Obj("level"), RenderCamera("quad"), RenderCamera("double"));
+        for (int i = 0; i < 9; i++)
+        {
+            var colliders = new JsonObject();
+            JsonObject cell = Obj("cell" + i, At(2 * (i % 3), 0f, 2 * (2 - i / 3)), Fields("TangramCellManager", new JsonObject { ["level"] = S + "level", ["primitives"] = primitives.DeepClone(), ["colliders"] = colliders }));
+            cell["children"] = new JsonArray();
+            for (int c = 0; c < 5; c++)
+            {
+                colliders[Parts[c]] = S + "cell" + i + "/" + Parts[c];
+                float corner = c == 0 ? 0f : 0.4f, size = c == 0 ? 0.4f : 0.3f;
+                cell["children"].AsArray().Add(Obj(Parts[c], At(c == 1 || c == 4 ? -corner : corner, 0f, c < 3 ? -corner : corner), Fields("BoxCollider", new JsonObject { ["size"] = V(size, 0.1f, size) })));
+            }
+            stage["children"].AsArray().Add(cell);
+            stage["components"][0]["fields"]["cells"].AsArray().Add(S + "cell" + i);
+        }
+        project.objects.Add(stage);
+        project.objects.Add(RunningProject.Game("Main Template", new JsonArray("Main Template/logicTangram"),
+            Obj("windowTangram", new JsonObject { ["type"] = "WindowTangram", ["enabled"] = false }),
+            Obj("logicTangram", Fields("LogicTangram", new JsonObject { ["windowQuiz"] = "Main Template/windowTangram", ["gameType"] = "Quad", ["xmlChildIndex"] = 0 }))));
+    }
+
+    [Fact]
+    public void ProjectsTargetIsShotAndLaidByMouseOnTheCells()
+    {
+        var project = new RunningProject();
+        TangramProject(project);
+        project.Start();
+        Frames(120);
+        LogicTangram tangram = Object.FindObjectOfType<LogicTangram>();
+        Assert.NotNull(Object.FindObjectOfType<WindowTangram>().image);
+        string target = tangram.combinationData.Last().name;
+
+        // Each piece of the target is laid by a click on its part of its cell.
+        for (int i = 0; i < 9; i++)
+        {
+            if (target[i] == '0') continue;
+            ClickAt(project.camera.GetComponent<Camera>().WorldToScreenPoint(GameObject.Find("tangram/cell" + i + "/" + Parts[target[i] == '5' ? 0 : target[i] - '0']).transform.position));
+        }
+        Assert.Equal(target, Object.FindObjectOfType<TangramStageEditor>().GetCurrentCombination());
+        Frames(120);
+        Assert.Equal(1f, Object.FindObjectOfType<LogicControl>().scores.scoreRight);
+        Assert.Equal(QuizButtonState.Evaluate, Object.FindObjectOfType<WindowTangram>().GetButtonState());
     }
 }

@@ -8,7 +8,8 @@
 // object or its component of the field's type; a TextAsset takes its text; a Material, GUISkin or Font the
 // name of a blank placeholder of that kind (missing art), a GUISkin also the skin as an object of its fields
 // ({"name": "Skin LTR", "customStyles": [{"name": "Popup Menu Item", "fixedHeight": 30, "padding": {"top": 5}}]});
-// a Texture2D [width, height] (or [width, height, "name"], named as its asset), a blank placeholder of that size; a UnityEvent (a Button's "onClick") its persistent
+// a Texture2D [width, height] (or [width, height, "name"], named as its asset), a blank placeholder of that size, a
+// RenderTexture (a camera's "targetTexture") [width, height], one of that size; a UnityEvent (a Button's "onClick") its persistent
 // listeners, as the inspector wires them: [{"target": path, "component": "TypeName" (left out for the GameObject
 // itself), "method": "Name", "argument": value (where the method takes one, read as a field of the parameter's
 // type)}]; any other field a plain value: a number, string,
@@ -95,6 +96,7 @@ namespace UnityEngine
             else if (t == typeof(Material)) set(new Material((Shader)null) { name = v.GetString() });
             else if (t == typeof(GUISkin) && v.ValueKind == JsonValueKind.String) set(new GUISkin { name = v.GetString() });
             else if (t == typeof(Texture2D) || t == typeof(Texture)) set(new Texture2D(v[0].GetInt32(), v[1].GetInt32()) { name = v.GetArrayLength() > 2 ? v[2].GetString() : "" });
+            else if (t == typeof(RenderTexture)) set(new RenderTexture(v[0].GetInt32(), v[1].GetInt32(), 0));
             else if (t == typeof(Font)) set(new Font { name = v.GetString() });
             else if (t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
             {
