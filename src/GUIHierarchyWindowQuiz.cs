@@ -628,6 +628,7 @@ public class GUIHierarchyWindowQuiz : GUIHierarchyWindowQuizBase
 
 				switch(_buttonState)
 				{
+						case QuizButtonState.None:
 						case QuizButtonState.Waiting:
 								ret = true;
 								break;

@@ -8,7 +8,7 @@ using Xunit;
 /// window, under a running service. A question's target is shot and shown as the example; a click on a cell
 /// lays a piece and sends the grid's combination, which the logic checks against the target as it is or
 /// mirrored for the game type. A project's tangram, from its bundle: the target shot by the stage's render camera and
-/// laid by mouse on the cells.
+/// laid by mouse on the cells, the evaluation's restart button laying out a new one.
 /// </summary>
 public class TangramTests : PlayerWorld
 {
@@ -173,7 +173,7 @@ public class TangramTests : PlayerWorld
     }
 
     [Fact]
-    public void ProjectsTargetIsShotAndLaidByMouseOnTheCells()
+    public void ProjectsTargetIsShotAndLaidByMouseOnTheCellsAndTheEvaluationRestarts()
     {
         var project = new RunningProject();
         TangramProject(project);
@@ -193,5 +193,13 @@ public class TangramTests : PlayerWorld
         Frames(120);
         Assert.Equal(1f, Object.FindObjectOfType<LogicControl>().scores.scoreRight);
         Assert.Equal(QuizButtonState.Evaluate, Object.FindObjectOfType<WindowTangram>().GetButtonState());
+
+        // The window turns to its evaluation, whose restart button lays out a new target.
+        var corners = new Vector3[4];
+        Object.FindObjectOfType<GUIHierarchyWindowTangram>().GetComponentsInChildren<GUIHierarchyButton>().Single(b => b.name == "evaluateRestartButton").rectTransform.GetWorldCorners(corners);
+        ClickAt((corners[0] + corners[2]) / 2f);
+        Frames(120);
+        Assert.Single(tangram.combinationData);
+        Assert.True(tangram.receiveClicks);
     }
 }
