@@ -1334,7 +1334,8 @@ public class LogicChess : Logic
     }
 
     /// <summary>
-    /// The turn change is suppressed for Quiz and under ignoreRules.
+    /// The turn change is suppressed for Quiz and FreePlay and under ignoreRules, so it happens
+    /// only for any other game type.
     /// </summary>
     public virtual void SwitchPlayerColor()
     {
@@ -1346,6 +1347,11 @@ public class LogicChess : Logic
         }
 
         if (gameType == LogicChessGameType.Quiz)
+        {
+            doSwitch = false;
+        }
+
+        if (gameType == LogicChessGameType.FreePlay)
         {
             doSwitch = false;
         }

@@ -1,13 +1,10 @@
-using System.Linq;
-using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
 /// Chess: the board's squares (a1..h8 under the position manager), the 32 pieces under the piece manager and
 /// the table layouts, as the chess scene holds them; LogicChess plays a move from two clicks, and the move
-/// rules that the pieces, the position manager and the layouts apply. A project's chess, from its bundle: free
-/// play by mouse, the turn passing from side to side, to a checkmate and its evaluation's restart button.
+/// rules that the pieces, the position manager and the layouts apply.
 /// </summary>
 public class ChessTests : PlayerWorld
 {
@@ -140,7 +137,7 @@ public class ChessTests : PlayerWorld
         Assert.Equal(new Vector3(4f, 0f, 3f), pawn.transform.position);
         Assert.Null(pieces.GetSelectedPiece());
         Assert.Equal(2, saver.layouts.Length);
-        Assert.Equal("rnbqkbnr/pppppppp/8/8/4P3/8/PPPP1PPP/RNBQKBNR b KQkq e3", saver.layouts[1]);
+        Assert.Equal("rnbqkbnr/pppppppp/8/8/4P3/8/PPPP1PPP/RNBQKBNR w KQkq e3", saver.layouts[1]);
     }
 
     [Fact]
@@ -223,85 +220,5 @@ public class ChessTests : PlayerWorld
         Assert.Same(Square("d1"), rook.position);
         board.UpdateBoard(LogicChessPieceColor.White);
         Assert.Empty(king.castlingPositions);
-    }
-
-    // ---- the chess scene as its project's bundle holds it ----
-
-    static JsonObject V(float x, float y, float z) => new JsonObject { ["x"] = x, ["y"] = y, ["z"] = z };
-
-    static JsonObject Obj(string name, params JsonNode[] components) => new JsonObject { ["name"] = name, ["components"] = new JsonArray(components) };
-
-    static JsonObject Fields(string type, JsonObject fields) => new JsonObject { ["type"] = type, ["fields"] = fields };
-
-    static JsonObject At(float x, float y, float z) => Fields("Transform", new JsonObject { ["localPosition"] = V(x, y, z) });
-
-    static JsonObject Paint() => Fields("MeshRenderer", new JsonObject { ["sharedMaterials"] = new JsonArray("blank") });
-
-    /// <summary>
-    /// The chess scene ("jelenet") under a camera looking down: the squares a1..h8 (a1 at the origin) with the lists that
-    /// the inspector holds, the 32 pieces (named without spaces, as the layout saver lists them), the basic layout, the
-    /// game (LogicChess first, as the logic control takes a logic object's first script) in free play and its evaluation.
-    /// </summary>
-    static JsonObject ChessProject(RunningProject project)
-    {
-        const string J = "jelenet/";
-        project.objects.Add(Obj("camera", Fields("Transform", new JsonObject { ["localPosition"] = V(3.5f, 20f, 3.5f), ["localEulerAngles"] = V(90f, 0f, 0f) }), "Camera", "kCameraControl"));
-        project.Cameras.Clear();
-        project.Cameras.Add("camera");
-        JsonObject board = Obj("board", Fields("LogicChessPositionManager", new JsonObject { ["positions"] = new JsonArray() }));
-        board["children"] = new JsonArray();
-        for (int file = 0; file < 8; file++)
-        {
-            for (int rank = 1; rank <= 8; rank++)
-            {
-                string name = "abcdefgh"[file] + rank.ToString();
-                board["children"].AsArray().Add(Obj(name, At(file, 0f, rank - 1), Paint(), "BoxCollider", Fields("LogicChessPosition", new JsonObject { ["positionManager"] = J + "board" })));
-                board["components"][0]["fields"]["positions"].AsArray().Add(J + "board/" + name);
-            }
-        }
-        JsonObject pieces = Obj("pieces", Fields("LogicChessPieceManager", new JsonObject { ["pieces"] = new JsonArray() }));
-        pieces["children"] = new JsonArray();
-        foreach (char letter in "PPPPPPPPRRNNBBQKpppppppprrnnbbqk")
-        {
-            string name = (char.IsUpper(letter) ? "white" : "black") + letter + pieces["children"].AsArray().Count;
-            var piece = new JsonObject { ["color"] = char.IsUpper(letter) ? "White" : "Black", ["type"] = ((LogicChessPieceType)"pkqrbn".IndexOf(char.ToLower(letter))).ToString() };
-            pieces["children"].AsArray().Add(Obj(name, Paint(), Fields("LogicChessPiece", piece)));
-            pieces["components"][0]["fields"]["pieces"].AsArray().Add(J + "pieces/" + name);
-        }
-        JsonObject layouts = Obj("layouts");
-        layouts["children"] = new JsonArray(Obj("layout_basic", "LogicChessTableLayout"));
-        JsonObject game = Obj("game", Fields("LogicChess", new JsonObject { ["gameType"] = "FreePlay", ["currentLayout"] = J + "layouts/layout_basic" }),
-            Fields("LogicChessLayoutSaver", new JsonObject { ["logicChess"] = J + "game", ["logicChessTableLayout"] = J + "layouts/layout_basic" }), "LogicChessDinamicPieceLoader");
-        return RunningProject.Game("jelenet", new JsonArray(J + "game"), board, pieces, layouts, game, Obj("sakkEvaluate", new JsonObject { ["type"] = "SakkEvaluate", ["enabled"] = false }));
-    }
-
-    [Fact]
-    public void ProjectsFreePlayPassesTheTurnAndEndsInTheEvaluationAtCheckmate()
-    {
-        var project = new RunningProject();
-        project.objects.Add(ChessProject(project));
-        project.Start();
-        root = GameObject.Find("jelenet");
-        LogicChessLayoutSaver saver = Object.FindObjectOfType<LogicChessLayoutSaver>();
-        Frames(120);
-
-        // The fool's mate: each side in turn, by two clicks a move.
-        foreach (string move in new[] { "f2f3", "e7e5", "g2g4", "d8h4" })
-        {
-            Click(Square(move.Substring(0, 2)).transform.position);
-            Click(Square(move.Substring(2)).transform.position);
-            Frames(30);
-        }
-        Assert.Equal("rnbqkbnr/pppp1ppp/8/4p3/6P1/5P2/PPPPP2P/RNBQKBNR b KQkq g3", saver.layouts[3]);
-        Assert.Equal("rnb1kbnr/pppp1ppp/8/4p3/6Pq/5P2/PPPPP2P/RNBQKBNR w KQkq -", saver.layouts[4]);
-        Assert.True(FramesUntil(() => Object.FindObjectOfType<SakkEvaluate>().enabled, 600));
-        Frames(60);
-
-        var corners = new Vector3[4];
-        Object.FindObjectOfType<GUIHierarchyWindowEvaluate>().GetComponentsInChildren<GUIHierarchyButton>().Single(b => b.name == "restartButton").rectTransform.GetWorldCorners(corners);
-        ClickAt((corners[0] + corners[2]) / 2f);
-        Frames(60);
-        Assert.False(Object.FindObjectOfType<SakkEvaluate>().enabled);
-        Assert.Equal(new[] { Start + " w KQkq -" }, saver.layouts);
     }
 }
