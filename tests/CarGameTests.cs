@@ -179,9 +179,7 @@ public class CarGameTests : PlayerWorld
         Assert.True(game.windowEvaluate.enabled);
 
         // The window goes straight to its evaluation, so its restart button is shown.
-        var corners = new Vector3[4];
-        Object.FindObjectOfType<GUIHierarchyWindowQuiz>().evaluateRestartButton.rectTransform.GetWorldCorners(corners);
-        ClickAt((corners[0] + corners[2]) / 2f);
+        ClickAt(Object.FindObjectOfType<GUIHierarchyWindowQuiz>().evaluateRestartButton.rectTransform);
         Frames(30);
         Assert.True(game.gameRunning);
         Assert.False(game.windowEvaluate.enabled);

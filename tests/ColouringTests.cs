@@ -131,13 +131,6 @@ public class ColouringTests : PlayerWorld
         ["sizeDelta"] = new JsonObject { ["x"] = width, ["y"] = height }, ["anchoredPosition"] = new JsonObject { ["x"] = x, ["y"] = y },
     });
 
-    static void ClickOn(RectTransform rect)
-    {
-        var corners = new Vector3[4];
-        rect.GetWorldCorners(corners);
-        ClickAt((corners[0] + corners[2]) / 2f);
-    }
-
     [Fact]
     public void ProjectsPartIsPaintedInTheSwatchClickedOnItsCanvasPaletteAfterItsSheetIsChosenFromTheMenu()
     {
@@ -181,13 +174,13 @@ public class ColouringTests : PlayerWorld
         Renderer flower = GameObject.Find("sheet/flower").GetComponent<Renderer>();
         Frames(200);
 
-        ClickOn(GameObject.Find(C + "menu/item").GetComponent<RectTransform>());
+        ClickAt(GameObject.Find(C + "menu/item").GetComponent<RectTransform>());
         Frames(200);
         Assert.Equal(LogicKifestoGameType.Sheets, logic.gameType);
         Assert.Equal("sheet camera", k.cameraManager.GetCurrentCamera().name);
 
         // The swatch's highlight is hidden until it is picked: the user clicks where it lies on the palette.
-        ClickOn((RectTransform)GameObject.Find(C + "palette").transform.Find("red"));
+        ClickAt((RectTransform)GameObject.Find(C + "palette").transform.Find("red"));
         ClickAt(new Vector3(900f, 300f, 0f));
         Frames(30);
         Assert.Equal(Color.red, flower.material.color);

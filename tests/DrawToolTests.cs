@@ -57,9 +57,7 @@ public class DrawToolTests : PlayerWorld
     /// <summary>A user's click on the middle of a GUI hierarchy element.</summary>
     static void Click(Component element)
     {
-        var corners = new Vector3[4];
-        element.GetComponent<RectTransform>().GetWorldCorners(corners);
-        ClickAt((corners[0] + corners[2]) / 2);
+        ClickAt(element.GetComponent<RectTransform>());
         Frames(30);
     }
 

@@ -99,9 +99,7 @@ public class LogicColorTests : PlayerWorld
 
         foreach (var (label, light, colour) in new[] { ("Low", 1, 2), ("Red", 1, 1), ("High", 2, 1), ("Green", 2, 2) })
         {
-            var corners = new Vector3[4];
-            Object.FindObjectsOfType<GUIHierarchyWindowLogicColorItem>().Single(item => item.itemData.label == label).itemButton.rectTransform.GetWorldCorners(corners);
-            ClickAt((corners[0] + corners[2]) / 2f);
+            ClickAt(Object.FindObjectsOfType<GUIHierarchyWindowLogicColorItem>().Single(item => item.itemData.label == label).itemButton.rectTransform);
             Assert.Equal(new[] { light, colour }, states);
         }
     }

@@ -293,9 +293,7 @@ public class Menu3DTests : PlayerWorld
         ClickAt(new Vector3(Screen.width / 2, Screen.height / 2));
         Assert.True(FramesUntil(() => k.pageManager.GetCurrentPage() is Menu3DSearchPage, 60));
         Frames(30);
-        Vector3[] at = new Vector3[4];
-        Object.FindObjectOfType<GUIHierarchyMenu3DSearchPage>().inputField.inputField.GetComponent<RectTransform>().GetWorldCorners(at);
-        ClickAt((at[0] + at[2]) / 2f);
+        ClickAt(Object.FindObjectOfType<GUIHierarchyMenu3DSearchPage>().inputField.inputField.GetComponent<RectTransform>());
 
         Type(KeyCode.V, KeyCode.I, KeyCode.Z, KeyCode.X, KeyCode.Backspace, KeyCode.Return, KeyCode.A);
 

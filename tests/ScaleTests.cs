@@ -218,13 +218,6 @@ public class ScaleTests : PlayerWorld
         Frames(60);
     }
 
-    static void ClickOn(GUIHierarchyElement element)
-    {
-        var corners = new Vector3[4];
-        element.rectTransform.GetWorldCorners(corners);
-        ClickAt((corners[0] + corners[2]) / 2f);
-    }
-
     [Fact]
     public void ProjectsWeightsDraggedOntoThePansAreWeighedByTheQuizButtonAndTheEvaluationRestarts()
     {
@@ -242,7 +235,7 @@ public class ScaleTests : PlayerWorld
         DragOnto(camera, scale.weights.First(w => w.transform.position.x < 0f != heavyLeft), heavyLeft ? scale.placingPositionRight : scale.placingPositionLeft);
         DragOnto(camera, heavy, heavyLeft ? scale.placingPositionLeft : scale.placingPositionRight);
         Assert.True(scale.canMeasure);
-        ClickOn(Object.FindObjectOfType<GUIHierarchyWindowQuizScale>().footerStateButton);
+        ClickAt(Object.FindObjectOfType<GUIHierarchyWindowQuizScale>().footerStateButton.rectTransform);
         Frames(30);
         Assert.Same(heavyLeft ? scale.scaleMoveLeft : scale.scaleMoveRight, scale.scaleAnim.clip);
         Frames(150);
@@ -252,7 +245,7 @@ public class ScaleTests : PlayerWorld
         Frames(60);
 
         // The evaluation window fits its content, so its restart button lies within its scroll rect's mask.
-        ClickOn(Object.FindObjectOfType<GUIHierarchyWindowEvaluateScale>().GetComponentsInChildren<GUIHierarchyButton>().Single(b => b.name == "restartButton"));
+        ClickAt(Object.FindObjectOfType<GUIHierarchyWindowEvaluateScale>().GetComponentsInChildren<GUIHierarchyButton>().Single(b => b.name == "restartButton").rectTransform);
         Frames(60);
         Assert.False(scale.windowEvaluate.enabled);
         Assert.Equal(0f, control.scores.scoreRight);

@@ -278,9 +278,7 @@ public class ShadowPuzzleTests : PlayerWorld
         Frames(60);
 
         // The restart starts the game again (the engine's serializer left the game settings' environments empty, not null).
-        var corners = new Vector3[4];
-        quiz.GetGUIHierarchyWindow().GetComponentsInChildren<GUIHierarchyButton>().Single(b => b.name == "evaluateRestartButton").rectTransform.GetWorldCorners(corners);
-        ClickAt((corners[0] + corners[2]) / 2f);
+        ClickAt(quiz.GetGUIHierarchyWindow().GetComponentsInChildren<GUIHierarchyButton>().Single(b => b.name == "evaluateRestartButton").rectTransform);
         Frames(120);
         Assert.True(puzzle.control.isPlaying);
         Assert.All(puzzle.gamePoolItems, p => Assert.False(p.inPlace));

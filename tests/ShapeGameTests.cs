@@ -165,13 +165,7 @@ public class ShapeGameTests : PlayerWorld
         ShapeGameLogicUIImage[] shown = corners.Where(c => c.rawImage.enabled).ToArray();
         ShapeGameLogicUIImage wrong = Assert.Single(shown, c => c.rawImage.texture.name.EndsWith("a"));
         LogicControl control = Object.FindObjectOfType<LogicControl>();
-        void ClickOn(RectTransform rect)
-        {
-            Vector3[] at = new Vector3[4];
-            rect.GetWorldCorners(at);
-            ClickAt((at[0] + at[2]) / 2f);
-        }
-        ClickOn(wrong.rectTransform);
+        ClickAt(wrong.rectTransform);
         Assert.Equal(1f, control.scores.scoreWrong);
 
         // Each shape's right picture moves on to the next; only the last one ends the game in the quiz window's evaluation.
@@ -180,14 +174,14 @@ public class ShapeGameTests : PlayerWorld
         {
             Assert.True(FramesUntil(() => corners.Count(c => c.rawImage.enabled) == 3, 90));
             Assert.NotEqual(QuizButtonState.Evaluate, quiz.GetButtonState());
-            ClickOn(corners.Single(c => c.rawImage.enabled && c.rawImage.texture.name.StartsWith("right")).rectTransform);
+            ClickAt(corners.Single(c => c.rawImage.enabled && c.rawImage.texture.name.StartsWith("right")).rectTransform);
         }
         Assert.True(FramesUntil(() => quiz.GetButtonState() == QuizButtonState.Evaluate, 90));
         Assert.Equal(2f, control.scores.scoreRight);
 
         // The evaluation shows in the window, and its restart button starts the game over.
         Frames(60);
-        ClickOn(quiz.GetGUIHierarchyWindow().GetComponentsInChildren<GUIHierarchyButton>().Single(b => b.name == "evaluateRestartButton").rectTransform);
+        ClickAt(quiz.GetGUIHierarchyWindow().GetComponentsInChildren<GUIHierarchyButton>().Single(b => b.name == "evaluateRestartButton").rectTransform);
         Assert.True(FramesUntil(() => corners.Count(c => c.rawImage.enabled) == 3, 90));
         Assert.NotEqual(QuizButtonState.Evaluate, quiz.GetButtonState());
     }

@@ -195,9 +195,7 @@ public class TangramTests : PlayerWorld
         Assert.Equal(QuizButtonState.Evaluate, Object.FindObjectOfType<WindowTangram>().GetButtonState());
 
         // The window turns to its evaluation, whose restart button lays out a new target.
-        var corners = new Vector3[4];
-        Object.FindObjectOfType<GUIHierarchyWindowTangram>().GetComponentsInChildren<GUIHierarchyButton>().Single(b => b.name == "evaluateRestartButton").rectTransform.GetWorldCorners(corners);
-        ClickAt((corners[0] + corners[2]) / 2f);
+        ClickAt(Object.FindObjectOfType<GUIHierarchyWindowTangram>().GetComponentsInChildren<GUIHierarchyButton>().Single(b => b.name == "evaluateRestartButton").rectTransform);
         Frames(120);
         Assert.Single(tangram.combinationData);
         Assert.True(tangram.receiveClicks);

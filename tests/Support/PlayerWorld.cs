@@ -79,6 +79,14 @@ public abstract class PlayerWorld : IDisposable
         Frames(2);
     }
 
+    /// <summary>A user's left click in the middle of a UI element's rect (on a screen canvas its world corners are pixels).</summary>
+    protected static void ClickAt(RectTransform rect)
+    {
+        var corners = new Vector3[4];
+        rect.GetWorldCorners(corners);
+        ClickAt((corners[0] + corners[2]) / 2f);
+    }
+
     /// <summary>A user's typing: each key is pressed for a frame and released in the next.</summary>
     protected static void Type(params KeyCode[] keys)
     {
