@@ -634,6 +634,8 @@ public class LogicControl : MonoBehaviour
 	{
 		DoExitLogic();
 		
+		ResetScores();
+		
 		ResetWindows();
 		
 		DoEnterLogic(index, true, false);

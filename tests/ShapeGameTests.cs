@@ -10,7 +10,7 @@ using Xunit;
 /// the corners; a click on the right picture is right, hides the others and moves on; a wrong one is wrong. A
 /// project's game, from its bundle, shows its pictures by their names, a click through its own event system
 /// beside the GUI hierarchy's counts once, and the game goes through its shapes to the quiz window's evaluation, whose
-/// restart button starts it over.
+/// restart button starts it over from no scores.
 /// </summary>
 public class ShapeGameTests : PlayerWorld
 {
@@ -170,20 +170,27 @@ public class ShapeGameTests : PlayerWorld
 
         // Each shape's right picture moves on to the next; only the last one ends the game in the quiz window's evaluation.
         WindowQuiz quiz = Object.FindObjectOfType<WindowQuiz>();
-        for (int q = 0; q < 2; q++)
+        void ClickRightPictures()
         {
-            Assert.True(FramesUntil(() => corners.Count(c => c.rawImage.enabled) == 3, 90));
-            Assert.NotEqual(QuizButtonState.Evaluate, quiz.GetButtonState());
-            ClickAt(corners.Single(c => c.rawImage.enabled && c.rawImage.texture.name.StartsWith("right")).rectTransform);
+            for (int q = 0; q < 2; q++)
+            {
+                Assert.True(FramesUntil(() => corners.Count(c => c.rawImage.enabled) == 3, 90));
+                Assert.NotEqual(QuizButtonState.Evaluate, quiz.GetButtonState());
+                ClickAt(corners.Single(c => c.rawImage.enabled && c.rawImage.texture.name.StartsWith("right")).rectTransform);
+            }
+            Assert.True(FramesUntil(() => quiz.GetButtonState() == QuizButtonState.Evaluate, 90));
         }
-        Assert.True(FramesUntil(() => quiz.GetButtonState() == QuizButtonState.Evaluate, 90));
-        Assert.Equal(2f, control.scores.scoreRight);
+        ClickRightPictures();
 
-        // The evaluation shows in the window, and its restart button starts the game over.
+        // The evaluation shows in the window, and its restart button starts the game over from no scores; a flawless
+        // second round's evaluation counts only that round.
         Frames(60);
+        Assert.Equal((2f, 1f), (control.scores.scoreRight, control.scores.scoreWrong));
         ClickAt(quiz.GetGUIHierarchyWindow().GetComponentsInChildren<GUIHierarchyButton>().Single(b => b.name == "evaluateRestartButton").rectTransform);
         Assert.True(FramesUntil(() => corners.Count(c => c.rawImage.enabled) == 3, 90));
-        Assert.NotEqual(QuizButtonState.Evaluate, quiz.GetButtonState());
+        Assert.Equal((0f, 0f), (control.scores.scoreRight, control.scores.scoreWrong));
+        ClickRightPictures();
+        Assert.Equal((2f, 0f), (control.scores.scoreRight, control.scores.scoreWrong));
     }
 
     [Theory]
