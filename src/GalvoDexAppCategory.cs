@@ -47,9 +47,10 @@ public class GalvoDexAppCategory : MonoBehaviour {
 					if (previousCategory != default(CatType)) {
 						currentCategory = pickedCategory;
 
-						// Leaving ALL switches the view toggle, and choosing ALL toggles back
-						// below, so the two must stay paired.
-						if (previousCategory == CatType.ALL || (previousCategory == default(CatType) && app.views.activeView.type == ViewType.big)) {
+						// Leaving ALL switches the view toggle, and choosing ALL toggles back, so the
+						// two must stay paired; both before the page loads, as a toggle destroys the tiles.
+						if (previousCategory == CatType.ALL || (previousCategory == default(CatType) && app.views.activeView.type == ViewType.big)
+							|| (pickedCategory == CatType.ALL && app.views.activeView.type != ViewType.big)) {
 							yield return StartCoroutine(app.views.SetViewToggle());
 						}
 

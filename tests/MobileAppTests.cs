@@ -28,6 +28,11 @@ public class MobileAppTests : PlayerWorld
     GameObject canvas;
     readonly (int, int, float, ScreenOrientation) screen = (Screen.width, Screen.height, Screen.dpi, Screen.orientation);
 
+    const string Catalogue = "{\"data\":{\"number_of_pages\":1,\"number_of_items\":3,\"items\":{"
+        + "\"1234\":{\"url\":\"https://pages.example/volcano-777\",\"title\":\"Volcano\",\"description\":\"Lava\",\"isFree\":true,\"category\":\"FOL/termeszet\",\"fileUrl\":\"f?PHPSESSID=s1&x=1\"},"
+        + "\"1235\":{\"url\":\"https://pages.example/glacier-778\",\"title\":\"Glacier\",\"description\":\"Ice\",\"isFree\":false,\"category\":\"FIZ/termo\",\"fileUrl\":\"f?PHPSESSID=s1&x=1\"},"
+        + "\"1236\":{\"url\":\"https://pages.example/compass-779\",\"title\":\"Compass\",\"description\":\"North\",\"isFree\":true,\"category\":\"MOZ/tool\",\"fileUrl\":\"f?PHPSESSID=s1&x=1\"}}}}";
+
     public MobileAppTests()
     {
         // A phone held upright.
@@ -38,10 +43,7 @@ public class MobileAppTests : PlayerWorld
         DataManager.Delete();
         PlayerPrefs.DeleteKey("logintoken");
         server.Answer("/Auth/api/requestMwId", "{\"mwid\":\"m1\"}");
-        server.Answer("/EN/Media/api/list", "{\"data\":{\"number_of_pages\":1,\"number_of_items\":3,\"items\":{"
-            + "\"1234\":{\"url\":\"https://pages.example/volcano-777\",\"title\":\"Volcano\",\"description\":\"Lava\",\"isFree\":true,\"category\":\"FOL/termeszet\",\"fileUrl\":\"f?PHPSESSID=s1&x=1\"},"
-            + "\"1235\":{\"url\":\"https://pages.example/glacier-778\",\"title\":\"Glacier\",\"description\":\"Ice\",\"isFree\":false,\"category\":\"FIZ/termo\",\"fileUrl\":\"f?PHPSESSID=s1&x=1\"},"
-            + "\"1236\":{\"url\":\"https://pages.example/compass-779\",\"title\":\"Compass\",\"description\":\"North\",\"isFree\":true,\"category\":\"MOZ/tool\",\"fileUrl\":\"f?PHPSESSID=s1&x=1\"}}}}");
+        server.Answer("/EN/Media/api/list", Catalogue);
         StartApp();
     }
 
@@ -432,6 +434,39 @@ public class MobileAppTests : PlayerWorld
         Assert.Contains(server.Requests, r => r.Contains("/EN/Media/api/list?") && r.Contains("subject_id=MOZ") && r.Contains("page=1"));
         Assert.Equal(new[] { "1234", "1235", "1236" }, app.manager.containers.Select(c => c.sceneId));
         Assert.Equal(new[] { "Volcano", "Glacier", "Compass" }, TileTitles());
+    }
+
+    [Fact]
+    public void CategoryPickedInTheHeadersBarListsItsScenesAndAnEmptyFavouritesKeepsIt()
+    {
+        server.Answer("/EN/Media/api/list", "{\"data\":{\"number_of_pages\":1,\"number_of_items\":1,\"items\":{"
+            + "\"1237\":{\"url\":\"https://pages.example/heart-780\",\"title\":\"Heart\",\"description\":\"Pulse\",\"isFree\":true,\"category\":\"BIO/ember\",\"fileUrl\":\"f?PHPSESSID=s1&x=1\"}}}}");
+        Image icon = m3DStatic.FindObject(canvas, "CategoryIcon").GetComponent<Image>();
+        Sprite bio = m3DStatic.FindObject(canvas, "BIOImage").GetComponent<Image>().sprite;
+        Pick("BIO");
+        Assert.True(FramesUntil(() => server.Requests.Any(r => r.Contains("/EN/Media/api/list?") && r.Contains("subject_id=BIO")) && !app.manager.IsLoading()));
+
+        Assert.Equal(new[] { "Heart" }, TileTitles());
+        Assert.Same(bio, icon.sprite);
+
+        Pick("FAV");
+        Assert.True(FramesUntil(() => m3DStatic.FindObject(canvas, "Toast Text")?.GetComponent<Text>().text == "You have no favourites yet."));
+        Assert.Equal(CatType.BIO, app.category.currentCategory);
+        Assert.Equal(new[] { "Heart" }, TileTitles());
+        Assert.Same(bio, icon.sprite);
+
+        server.Answer("/EN/Media/api/list", Catalogue);
+        Pick("ALL");
+        Assert.True(FramesUntil(() => TileTitles().Length == 3 && !app.manager.IsLoading()));
+        Assert.Equal(new[] { "Volcano", "Glacier", "Compass" }, TileTitles());
+    }
+
+    /// <summary>A tap on the header's category icon, and once its bar has opened, on the category's item.</summary>
+    void Pick(string category)
+    {
+        Tap("CategoryIcon");
+        Assert.True(FramesUntil(() => app.panels.IsPanelActive("CategoryBar") && !app.panels.isTransitioning));
+        Tap(category + "Button");
     }
 
     // ---- search ----
