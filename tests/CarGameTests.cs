@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
+using static BundleJson;
 using Xunit;
 
 /// <summary>
@@ -119,7 +120,7 @@ public class CarGameTests : PlayerWorld
 
     static JsonObject Obj(string name, float x, float y, params JsonNode[] components)
     {
-        var all = new JsonArray(new JsonObject { ["type"] = "Transform", ["fields"] = new JsonObject { ["localPosition"] = new JsonObject { ["x"] = x, ["y"] = y, ["z"] = 0f } } });
+        var all = new JsonArray(At(x, y, 0f));
         foreach (JsonNode c in components) all.Add(c);
         return new JsonObject { ["name"] = name, ["components"] = all };
     }
@@ -129,12 +130,6 @@ public class CarGameTests : PlayerWorld
         ["clip"] = new JsonObject { ["name"] = names[0], ["length"] = 1 },
         ["clips"] = new JsonArray(names.Select(n => (JsonNode)new JsonObject { ["name"] = n, ["length"] = 1 }).ToArray()),
     } };
-
-    static JsonObject With(JsonObject parent, params JsonNode[] children)
-    {
-        parent["children"] = new JsonArray(children);
-        return parent;
-    }
 
     [Fact]
     public void ProjectsWheelIsChangedByMouseAndTheEvaluationsRestartButtonStartsTheRoundOver()

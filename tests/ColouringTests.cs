@@ -1,5 +1,6 @@
 using System.Text.Json.Nodes;
 using UnityEngine;
+using static BundleJson;
 using Xunit;
 
 /// <summary>
@@ -109,19 +110,9 @@ public class ColouringTests : PlayerWorld
 
     // ---- the colouring as its project's bundle holds it ----
 
-    static JsonObject Obj(string name, params JsonNode[] components) => new JsonObject { ["name"] = name, ["components"] = new JsonArray(components) };
-
-    static JsonObject Fields(string type, JsonObject fields) => new JsonObject { ["type"] = type, ["fields"] = fields };
-
-    static JsonObject With(JsonObject parent, params JsonNode[] children)
-    {
-        parent["children"] = new JsonArray(children);
-        return parent;
-    }
-
     static JsonObject View(string name, float z, params JsonNode[] components)
     {
-        var all = new JsonArray(Fields("Transform", new JsonObject { ["localPosition"] = new JsonObject { ["x"] = 0f, ["y"] = 0f, ["z"] = z } }), "Camera");
+        var all = new JsonArray(At(0f, 0f, z), "Camera");
         foreach (JsonNode c in components) all.Add(c);
         return new JsonObject { ["name"] = name, ["components"] = all };
     }

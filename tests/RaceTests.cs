@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
+using static BundleJson;
 using Xunit;
 
 /// <summary>
@@ -131,12 +132,6 @@ public class RaceTests : PlayerWorld
     static JsonObject Obj(string name, JsonArray components, params JsonNode[] children) =>
         new JsonObject { ["name"] = name, ["components"] = components ?? new JsonArray(), ["children"] = new JsonArray(children) };
 
-    static JsonObject Fields(string type, JsonObject fields) => new JsonObject { ["type"] = type, ["fields"] = fields };
-
-    static JsonObject Vector(float x, float y, float z) => new JsonObject { ["x"] = x, ["y"] = y, ["z"] = z };
-
-    static JsonObject Key(float time, float value, float tangent) => new JsonObject { ["time"] = time, ["value"] = value, ["inTangent"] = tangent, ["outTangent"] = tangent };
-
     /// <summary>A clip as the Clip helper makes it, in the bundle: its object's x from 0 to 1 over its length.</summary>
     static JsonObject ClipJson(string name, float length) => length > 0f
         ? new JsonObject { ["name"] = name, ["curves"] = new JsonArray(new JsonObject { ["type"] = "Transform", ["property"] = "localPosition.x",
@@ -186,15 +181,15 @@ public class RaceTests : PlayerWorld
         {
             string cart = "race/cart" + i;
             project.Cameras.Add("race/cart camera " + i);
-            children.Add(Obj("cart camera " + i, new JsonArray(Fields("Transform", new JsonObject { ["localPosition"] = Vector(i, 2f, -5f) }), new JsonObject { ["type"] = "Camera", ["enabled"] = false }, "kCameraOrbit")));
+            children.Add(Obj("cart camera " + i, new JsonArray(At(i, 2f, -5f), new JsonObject { ["type"] = "Camera", ["enabled"] = false }, "kCameraOrbit")));
             children.Add(Obj("cart" + i, new JsonArray("AudioSource"),
-                Obj("track", new JsonArray(Fields("Transform", new JsonObject { ["localPosition"] = Vector(0f, -50f, 0f) }), AnimatedJson(Run(10f + 2f * i))), Obj("dust", new JsonArray("ParticleSystem")),
+                Obj("track", new JsonArray(At(0f, -50f, 0f), AnimatedJson(Run(10f + 2f * i))), Obj("dust", new JsonArray("ParticleSystem")),
                     Obj("body", new JsonArray(Fields("Rigidbody", new JsonObject { ["isKinematic"] = true })), Obj("hull", new JsonArray("BoxCollider")))),
                 Obj("horses", new JsonArray(AnimatedJson(loStop, loStart, ClipJson("vagta", 1f), ClipJson("stop", 1f))),
                     Enumerable.Range(0, 4).Select(h => (JsonNode)Obj("horse_mesh" + h, new JsonArray(Fields("SkinnedMeshRenderer", new JsonObject { ["sharedMaterials"] = new JsonArray("horse") })))).ToArray()),
                 Obj("kocsi", new JsonArray(AnimatedJson(kocsiStop, kocsiStart))),
                 Obj("ostor", new JsonArray(AnimatedJson(new[] { ostorStop, ostorStart }.Concat(csapas).ToArray()))),
-                Obj("pick", new JsonArray(Fields("Transform", new JsonObject { ["localPosition"] = Vector(4f * i - 2f, 0f, 10f) }), "MeshRenderer", "BoxCollider",
+                Obj("pick", new JsonArray(At(4f * i - 2f, 0f, 10f), "MeshRenderer", "BoxCollider",
                     Fields("ColliderClickHandler", new JsonObject { ["onClickEvents"] = new JsonArray(new JsonObject { ["gameObject"] = "race/logicRace", ["functionName"] = "DoClick", ["gameObjectParameters"] = new JsonArray(cart + "/pick") }) })))));
             carts.Add(new JsonObject
             {
@@ -215,9 +210,9 @@ public class RaceTests : PlayerWorld
         children.Add(Obj("delfin", new JsonArray(AnimatedJson(laps))));
         children.Add(Obj("sign", null, Obj("board", new JsonArray(AnimatedJson(sign)))));
         foreach (string sound in new[] { "cheer", "boo", "whip" }) children.Add(Obj(sound, new JsonArray("AudioSource")));
-        children.Add(Obj("horse collider", new JsonArray(Fields("Transform", new JsonObject { ["localPosition"] = Vector(0f, -100f, 0f) })), Obj("hit", new JsonArray("BoxCollider"))));
-        children.Add(Obj("finish", new JsonArray(Fields("Transform", new JsonObject { ["localPosition"] = Vector(11f, -50f, 0f) }),
-            Fields("BoxCollider", new JsonObject { ["isTrigger"] = true, ["size"] = Vector(6f, 2f, 1f) }), "RaceEndLineTriggerCircusMaximus")));
+        children.Add(Obj("horse collider", new JsonArray(At(0f, -100f, 0f)), Obj("hit", new JsonArray("BoxCollider"))));
+        children.Add(Obj("finish", new JsonArray(At(11f, -50f, 0f),
+            Fields("BoxCollider", new JsonObject { ["isTrigger"] = true, ["size"] = V(6f, 2f, 1f) }), "RaceEndLineTriggerCircusMaximus")));
         return RunningProject.Game("race", new JsonArray("race/logicRace"), children.ToArray());
     }
 

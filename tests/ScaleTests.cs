@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
+using static BundleJson;
 using Xunit;
 
 /// <summary>
@@ -151,14 +152,6 @@ public class ScaleTests : PlayerWorld
     }
 
     // ---- the scale as its project's bundle holds it ----
-
-    static JsonObject V(float x, float y, float z) => new JsonObject { ["x"] = x, ["y"] = y, ["z"] = z };
-
-    static JsonObject Obj(string name, params JsonNode[] components) => new JsonObject { ["name"] = name, ["components"] = new JsonArray(components) };
-
-    static JsonObject Fields(string type, JsonObject fields) => new JsonObject { ["type"] = type, ["fields"] = fields };
-
-    static JsonObject At(float x, float y, float z) => Fields("Transform", new JsonObject { ["localPosition"] = V(x, y, z) });
 
     static JsonObject Box(float x, float y, float z, float centerY = 0f) => Fields("BoxCollider", new JsonObject { ["size"] = V(x, y, z), ["center"] = V(0f, centerY, 0f) });
 

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
+using static BundleJson;
 using Xunit;
 
 /// <summary>
@@ -208,16 +209,6 @@ public class ShadowPuzzleTests : PlayerWorld
     }
 
     // ---- the puzzle as its project's bundle holds it ----
-
-    static JsonObject V(float x, float y, float z) => new JsonObject { ["x"] = x, ["y"] = y, ["z"] = z };
-
-    static JsonObject Obj(string name, params JsonNode[] components) => new JsonObject { ["name"] = name, ["components"] = new JsonArray(components) };
-
-    static JsonObject Fields(string type, JsonObject fields) => new JsonObject { ["type"] = type, ["fields"] = fields };
-
-    static JsonObject At(float x, float y, float z) => Fields("Transform", new JsonObject { ["localPosition"] = V(x, y, z) });
-
-    static JsonObject Key(float time, float value, float tangent) => new JsonObject { ["time"] = time, ["value"] = value, ["inTangent"] = tangent, ["outTangent"] = tangent };
 
     /// <summary>
     /// The puzzle of Played in a project: its two layouts of the unit cubes "bar" and "cube" (at (1, 0, 1) and (2, 0, 1), and

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
+using static BundleJson;
 using Xunit;
 
 /// <summary>
@@ -116,20 +117,6 @@ public class TangramTests : PlayerWorld
     }
 
     // ---- the tangram as its project's bundle holds it ----
-
-    static JsonObject V(float x, float y, float z) => new JsonObject { ["x"] = x, ["y"] = y, ["z"] = z };
-
-    static JsonObject Obj(string name, params JsonNode[] components) => new JsonObject { ["name"] = name, ["components"] = new JsonArray(components) };
-
-    static JsonObject Fields(string type, JsonObject fields) => new JsonObject { ["type"] = type, ["fields"] = fields };
-
-    static JsonObject At(float x, float y, float z) => Fields("Transform", new JsonObject { ["localPosition"] = V(x, y, z) });
-
-    static JsonObject With(JsonObject o, params JsonNode[] children)
-    {
-        o["children"] = new JsonArray(children);
-        return o;
-    }
 
     static readonly string[] Parts = { "rectangle", "triangle0", "triangle90", "triangle180", "triangle270" };
 
