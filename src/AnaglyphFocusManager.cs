@@ -27,6 +27,7 @@ public class AnaglyphFocusManager : MonoBehaviour
   private float viewAngleOffset;
   private int lastPointX = 0;
   private int lastPointY = 0;
+  private float desiredInteraxialScale = float.NaN;
   private kCameraControl activeCamera;
 
   public Vector3 desiredFocalPointPosition = new Vector3();
@@ -110,9 +111,8 @@ public class AnaglyphFocusManager : MonoBehaviour
     {
       if (cameraDepthMaskManager.cameraData[i].camera == camera)
       {
-        // This reads the previous currentCameraData, so it must already be set before the first
-        // lookup.
-        if (currentCameraData.camera.target)
+        // Only a camera that has a target is taken as the current one.
+        if (cameraDepthMaskManager.cameraData[i].camera.target)
         {
           currentCameraData = cameraDepthMaskManager.cameraData[i];
           lastCameraPosition = currentCameraData.camera.transform.position;
@@ -234,7 +234,7 @@ public class AnaglyphFocusManager : MonoBehaviour
           // later switch to one of them starts from a neutral focus.
           for (i = 0; i < cameraDepthMaskManager.cameraData.Length; i++)
           {
-            if (cameraDepthMaskManager.cameraData[i] != currentCameraData)
+            if (cameraDepthMaskManager.cameraData[i] != currentCameraData && cameraDepthMaskManager.cameraData[i].camera.anaglyphSettings.focalPointTransform)
             {
               cameraDepthMaskManager.cameraData[i].camera.anaglyphSettings.focalPointTransform.position = cameraDepthMaskManager.cameraData[i].camera.GetOriginals().targetTransform.position;
             }
@@ -375,15 +375,16 @@ public class AnaglyphFocusManager : MonoBehaviour
         !Vector3Approximately(currentCameraData.camera.target.position, targetPosition) && !currentCameraData.cameraFreeview)
     {
       float closestOrthogonalDistance = Mathf.Infinity;
+      intersectionPointCamera = currentCameraData.camera.transform.position;
       float orthogonalLength = 0;
       float maxTargetPixelCount =
           Mathf.Max(currentCameraData.depthImage.height, currentCameraData.depthImage.width); //Store number of pixels of the target on both x and y axis
       float targetPointAngle = Vector3.Angle(currentCameraData.camera.target.position - targetPosition, currentCameraData.camera.transform.position - targetPosition);
 
       // There is about one segment per depth pixel across the swept angle. For example, 30 degrees
-      // on a 1024 pixel map gives floor(30 * 1024 / 360) = 85 segments. An angle of zero gives no
-      // segments, and then Vector3.zero is returned.
-      centerTargetSegmentCount = Mathf.FloorToInt(targetPointAngle * maxTargetPixelCount / 360);
+      // on a 1024 pixel map gives floor(30 * 1024 / 360) = 85 segments. An angle below one pixel
+      // still gives one segment.
+      centerTargetSegmentCount = Mathf.Max(1, Mathf.FloorToInt(targetPointAngle * maxTargetPixelCount / 360));
 
       for (i = 0; i < centerTargetSegmentCount; i++)
       {
@@ -485,8 +486,8 @@ public class AnaglyphFocusManager : MonoBehaviour
             }
           }
 
-          // intersectionPointCamera stays at Vector3.zero until the first intersection that is off
-          // the ray has been handled, so earlier lengths are measured from the world origin.
+          // intersectionPointCamera holds the camera position, so lengths are measured from the
+          // camera.
           intersectionRayLength = Vector3.Distance(intersectionPointCamera, intersectionPoint);
 
           if (intersectionRayLength < closestintersectionRayLength && !insideColliderArea)
@@ -648,18 +649,20 @@ public class AnaglyphFocusManager : MonoBehaviour
           }
         }
 
-        if (interpolateInteraxialScale)
+        // The depth range seen in view, max alpha minus min alpha in 0..1, maps linearly onto
+        // the interaxial scale range from minimum to maximum. For example, a range of 0.5 with
+        // 30..120 gives 75.
+        desiredInteraxialScale = interaxialScaleMinimum + (maxAlpha - alphaDelta) * (interaxialScaleMaximum - interaxialScaleMinimum);
+        if (!interpolateInteraxialScale)
         {
-          // The depth range seen in view, max alpha minus min alpha in 0..1, maps linearly onto
-          // the interaxial scale range from minimum to maximum. For example, a range of 0.5 with
-          // 30..120 gives 75.
-          k.anaglyph.minimumInteraxialScale = Mathf.Lerp(k.anaglyph.minimumInteraxialScale, interaxialScaleMinimum + (maxAlpha - alphaDelta) * (interaxialScaleMaximum - interaxialScaleMinimum),
-                                                              Time.deltaTime);
+          k.anaglyph.minimumInteraxialScale = desiredInteraxialScale;
         }
-        else
-        {
-          k.anaglyph.minimumInteraxialScale = interaxialScaleMinimum + (maxAlpha - alphaDelta) * (interaxialScaleMaximum - interaxialScaleMinimum);
-        }
+      }
+
+      if (interpolateInteraxialScale && !float.IsNaN(desiredInteraxialScale))
+      {
+        k.anaglyph.minimumInteraxialScale = Mathf.Lerp(k.anaglyph.minimumInteraxialScale, desiredInteraxialScale,
+                                                            Time.deltaTime);
       }
     }
   }
