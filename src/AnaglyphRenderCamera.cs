@@ -42,7 +42,15 @@ public class AnaglyphRenderCamera : MonoBehaviour {
 			}
 
 			if (kGlobals.contrastVisible && (bool)contrastMaterial) {
-				Graphics.Blit(cameraComponent.targetTexture, cameraComponent.targetTexture, contrastMaterial);
+				RenderTexture target = cameraComponent.targetTexture;
+				if ((bool)target) {
+					RenderTexture temp = RenderTexture.GetTemporary(target.width, target.height, 0, target.format);
+					Graphics.Blit(target, temp);
+					Graphics.Blit(temp, target, contrastMaterial);
+					RenderTexture.ReleaseTemporary(temp);
+				} else {
+					Graphics.Blit(target, target, contrastMaterial);
+				}
 			}
 	}
 }

@@ -166,5 +166,8 @@ namespace UnityEngine
         public void Release() { }
 
         public static RenderTexture active { get; set; }
+        public static RenderTexture GetTemporary(int width, int height, int depth) => new RenderTexture(width, height, depth);
+        public static RenderTexture GetTemporary(int width, int height, int depth, RenderTextureFormat format) => new RenderTexture(width, height, depth, format);
+        public static void ReleaseTemporary(RenderTexture temp) { }
     }
 }
