@@ -68,7 +68,7 @@ public class AniMat: MonoBehaviour{
 		Color tempColor;
 		Material[] tempMats = null;
 		//Meshrenderer
-		tempMats = gameObject.GetComponent<Renderer>().materials;	
+		tempMats = Application.isPlaying ? gameObject.GetComponent<Renderer>().materials : gameObject.GetComponent<Renderer>().sharedMaterials;	
 		//For each possible item created in the ControlItems array...
 		for(int i = 0; i < AniMatCurveControlItems.Length; i ++){
 			//If the material property is set to true...
