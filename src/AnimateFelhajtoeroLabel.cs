@@ -37,7 +37,7 @@ public class AnimateFelhajtoeroLabel : MonoBehaviour
 		if(player != false && player.enabled == true)
 		{
 			//count with 2 digits
-			var s1 = "" + (Mathf.Round(number * 100) / 100);
+			var s1 = (Mathf.Round(number * 100) / 100).ToString(System.Globalization.CultureInfo.InvariantCulture);
 			// Pads short results to two decimals, so "3" becomes "3.00" and "0.5" becomes "0.50".
 			if(s1.Length < 2)
 			{
@@ -45,7 +45,7 @@ public class AnimateFelhajtoeroLabel : MonoBehaviour
 			}
 			else if(s1.Length < 3)
 			{
-				s1 += "00";
+				s1 += ".00";
 			}
 			else if(s1.Length < 4)
 			{
