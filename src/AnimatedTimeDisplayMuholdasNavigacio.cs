@@ -25,7 +25,7 @@ public class AnimatedTimeDisplayMuholdasNavigacio : MonoBehaviour
 		// Rounds to decimalPrecision places and pads with zeros. With 4 places, 2.5 becomes
 		// "2.5000" and 3 becomes "3.0000".
 		var num = Mathf.Pow(10, decimalPrecision);
-		var s1 = "" + (Mathf.Round(time * num) / num);
+		var s1 = (Mathf.Round(time * num) / num).ToString(System.Globalization.CultureInfo.InvariantCulture);
 		var intIndex = s1.IndexOf(".");
 		if(intIndex == -1)
 		{
@@ -60,7 +60,7 @@ public class AnimatedTimeDisplayMuholdasNavigacio : MonoBehaviour
 					numberText[i].label.wrappedTextData = new GUIWrappedTextData[0];
 					numberText[i].label.SetRTLUpdated();
 					// The number label takes its hint from the matching prefix label.
-					if(prefixText[i].GetHint() != numberText[i].GetHint())
+					if(prefixText[i] != false && prefixText[i].GetHint() != numberText[i].GetHint())
 					{
 						numberText[i].SetHint(prefixText[i].GetHint());
 					}
@@ -76,7 +76,10 @@ public class AnimatedTimeDisplayMuholdasNavigacio : MonoBehaviour
 		for(i = 0; i < numberText.Length && i < prefixText.Length && i < postfixText.Length; i++)
 		{
 			numberText[i].SetText(textToSet);
-			numberText[i].SetHint(prefixText[i].GetHint());
+			if(prefixText[i] != false)
+			{
+				numberText[i].SetHint(prefixText[i].GetHint());
+			}
 		}
 	}
 }
