@@ -276,6 +276,7 @@ public class AnimationAssembler : MonoBehaviour{
         int i = 0;
 
         KeyframeStruct[] newKeys = new KeyframeStruct[0];
+        curveStruct.keys = curveStruct.keys.OrderBy(k => k.time).ToArray();
         for(i=0;i<curveStruct.keys.Length;i++){
             // The last key is always kept; the i+1 lookup is safe only because of the first check.
             if( i == curveStruct.keys.Length-1 || curveStruct.keys[i].time < curveStruct.keys[i+1].time ){
