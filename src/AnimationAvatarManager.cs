@@ -164,12 +164,12 @@ public class AnimationAvatarManager : MonoBehaviour {
     {
         int i = 0;
 
-        if (animationAssembler)
+        if (animationAssembler && animatedCamera && anim && animatedCameraControl && animatedCameraControl.target != null)
         {
             for (i = 0; i < animationAssembler.curves.Length; i++)
             {
                 // The relative path is recomputed for each curve; both animatedCamera and anim
-                // must be assigned or this throws.
+                // must be assigned, which is checked above.
                 if (animationAssembler.curves[i].path == animationAssembler.GetRelativePath(animatedCamera.gameObject, anim.transform))
                 {
                     if (animationAssembler.curves[i].propertyName == "m_LocalPosition.x")
