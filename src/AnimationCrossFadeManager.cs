@@ -236,7 +236,7 @@ public class AnimationCrossFadeManager : MonoBehaviour
 		else
 		{
 			DisableCameras();
-			for (int j = 0; j < parallelClips.Length; j++)
+			for (int j = 0; (bool)anim && j < parallelClips.Length; j++)
 			{
 				// This indexes anim by clip name, so every parallel clip must be added to anim, or
 				// the lookup fails.
