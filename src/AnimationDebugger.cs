@@ -94,7 +94,7 @@ public class AnimationDebugger : MonoBehaviour
     public string additionalProperties = "";
 
     public Animation anim = null;
-    int lastDataCount = 0;
+    int lastDataCount = -1;
     
     public AnimDebugData[] data = new AnimDebugData[0];
     public AnimDebugMonitor monitor = new AnimDebugMonitor();
@@ -110,6 +110,11 @@ public class AnimationDebugger : MonoBehaviour
 
         if (!Application.isPlaying)
         {
+            if (lastDataCount < 0)
+            {
+                lastDataCount = data.Length;
+            }
+
             // When the inspector array grows, the new slots are filled with fresh objects and not
             // left as copies of the last element.
             if (lastDataCount < data.Length)
