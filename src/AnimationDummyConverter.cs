@@ -64,6 +64,11 @@ public class AnimationDummyConverter : MonoBehaviour
 
 					AnimationDummy n_animationDummy = GetAnimationDummyByPath( animationAssembler.curves[ i ].path );
 
+					if( n_animationDummy == null )
+					{
+						continue;
+					}
+
 					if( animationAssembler.curves[ i ].propertyName == "rendererEnabled" )
 					{
 						n_type = "MeshRenderer";
