@@ -89,7 +89,7 @@ public class AppToggle : MonoBehaviour {
 
 	public virtual void OnClick(bool status) {
 		// Clicks during a running slide are ignored.
-		if(isLerping == false) {
+		if(isLerping == false && status != currentStatus) {
 			SetAllowedPosition();
 			StartAnimation(status);
 		}
