@@ -122,9 +122,9 @@ public class ExternalFileStruct {
                   int totalSamples = (int)this.vorbis.TotalSamples;
                   // The clip is streamed: Unity pulls samples through OnAudioRead and seeks
                   // through OnAudioSetPosition, so the VorbisReader must stay alive as long as the
-                  // clip is used. The length passed is per channel, e.g. 882000 interleaved
-                  // samples in stereo give 441000 frames.
-                  this.audioClip = AudioClip.Create("ogg", totalSamples / channels, channels, samplingRate, false, true, new AudioClip.PCMReaderCallback(this.OnAudioRead), new AudioClip.PCMSetPositionCallback(this.OnAudioSetPosition));
+                  // clip is used. The length passed is per channel, which is how TotalSamples
+                  // already counts it.
+                  this.audioClip = AudioClip.Create("ogg", totalSamples, channels, samplingRate, false, true, new AudioClip.PCMReaderCallback(this.OnAudioRead), new AudioClip.PCMSetPositionCallback(this.OnAudioSetPosition));
                }
                else {
                   this.audioClip = this.download.GetAudioClip(this.audioClipThreeD, true, kExternalAudioTypeExtensions.GetAudioType(extension));
@@ -483,7 +483,7 @@ public class kExternal : kAsset {
                   Debug.LogError(kLogMessages.ERR_EXTERNAL_LOADERROR + " (" + url + ")", this);
                }
             }
-            else {
+            else if (!fileLoaded) {
                kExternal.files.Remove(id);
                kService.events.DoExternalLoadError(id, url, FileType.Audio, file.GetDownload().error);
                Debug.LogError(kLogMessages.ERR_EXTERNAL_LOADERROR + " (" + url + ")", this);
@@ -826,7 +826,7 @@ public class kHTML : kAsset {
             bool isHTMLImageCaption = false;
             int pIndex = paragraph.IndexOf("<p");
             if (pIndex > -1) {
-               paragraphAttributes = kHTML.ParseAttributes(paragraph.Substring(pIndex, paragraph.IndexOf(">") - pIndex));
+               paragraphAttributes = kHTML.ParseAttributes(paragraph.Substring(pIndex, paragraph.IndexOf(">", pIndex) - pIndex));
                // A paragraph whose class is "lex-kep" becomes an image caption instead of text.
                isHTMLImageCaption = paragraphAttributes.ContainsKey("class") && (paragraphAttributes["class"] == "lex-kep");
             }
