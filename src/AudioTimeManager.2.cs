@@ -123,6 +123,10 @@ public class AudioTimeManager : UnityEngine.MonoBehaviour
 						else
 							data[i].audio.time = playTime;
 					}
+					else if(data[i].audio.isPlaying)
+					{
+						data[i].audio.Stop();
+					}
 				}
 				else
 				{
