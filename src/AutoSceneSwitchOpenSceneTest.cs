@@ -34,8 +34,8 @@ public class AutoSceneSwitchOpenSceneTest : MonoBehaviour
 		// Wait for download to complete
 		yield return www;
 
-		// A trailing newline leaves an empty last entry, and Substring(1) fails on it.
-		bundles = www.text.Split("\n"[0]);
+		// Empty entries, such as one left by a trailing newline, are dropped.
+		bundles = www.text.Split(new char[] { "\n"[0] }, System.StringSplitOptions.RemoveEmptyEntries);
 		currentBundle = 0;
 		tempTime = Time.time;
 		isSceneListLoaded = true;
