@@ -218,6 +218,10 @@ public class BezierCurveStruct
 		{ 
 			this.curvePoints[forCounter] = new BezierCurvePointStruct();
 			this.curvePoints[forCounter].anchorPosition = pathPointPositions[forCounter];
+			if(weights != null && forCounter < weights.Length)
+			{ 
+				this.curvePoints[forCounter].weights = weights[forCounter];
+			}
 			forCounter++;
 		}
 		CalculateControlPoints(this.curvePoints);
@@ -410,7 +414,7 @@ public class BezierCurveStruct
 								this.curveSegmentPointsDelta = this.curveSegmentPointsDelta.Concat(new Vector3[]{sourcePathCurve.data.curveSegmentPoints[this.sourceIndexFrom+forCounter]}).ToArray();
 								forCounter++;
 							}
-							this.curveSegmentPoints = this.curveSegmentPoints.Concat(new Vector3[]{sourcePathCurve.data.curveSegmentPoints[this.sourceIndexFrom+(this.overrideIndexTo-this.overrideIndexFrom)+forCounter]}).ToArray();
+							this.curveSegmentPoints = this.curveSegmentPointsDelta.Concat(this.newCurveSegmentPoints).ToArray();
 						}
 						else
 						{ 
