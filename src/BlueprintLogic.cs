@@ -319,6 +319,9 @@ public class BlueprintLogic : Logic {
 								// The 0.5 s delay means the alignment must hold that long.
 								StartCoroutine("StartCountdown", 0.5f);
 							}
+						} else if (countDownStarted) {
+							StopCoroutine("StartCountdown");
+							countDownStarted = false;
 						}
 					} else {
 						// Turning off either target cancels a pending countdown, so a pass through
@@ -574,6 +577,7 @@ public class BlueprintLogic : Logic {
 				string checkImage = splitTexture[splitTexture.Length - 1].Split(new char[]{'.'})[0];
 				tempImage = k.dataSource.internalFiles.GetImage(checkImage);
 				Debug.Log(imageFile + " " + checkImage + (tempImage != null ? (" " + tempImage.width + "x" + tempImage.height) : " ?x?"));
+				image = tempImage;
 			}
 		}
 	}
