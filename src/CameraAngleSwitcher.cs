@@ -162,9 +162,9 @@ class CameraAngleSwitcher : MonoBehaviour {
 								// stays within 0..1.
 								sliderCursorPositionX = Mathf.Clamp(sliderCursorPositionX, buttonCenterLeft, buttonCenterRight);
 								
-								// With a single icon both centres are equal and this divides by
-								// zero.
-								sliderCursorValue = (sliderCursorPositionX - buttonCenterLeft) / (buttonCenterRight - buttonCenterLeft);
+								// With a single icon both centres are equal, so the value is taken
+								// as zero.
+								sliderCursorValue = buttonCenterRight > buttonCenterLeft ? (sliderCursorPositionX - buttonCenterLeft) / (buttonCenterRight - buttonCenterLeft) : 0;
 								
 								if (useDragToSelectCamera) {
 									groupData[groupIndex].SetSlider(sliderCursorValue);
@@ -302,7 +302,13 @@ class CameraAngleSwitcher : MonoBehaviour {
 					if (groupData[i].switchOrder.Length != 0) {
 						// Metrics are taken relative to the last ordered camera, so the order
 						// chains from neighbour to neighbour.
-						UpdateCurrentMetrics(groupData[i].cameraData[groupData[i].switchOrder[groupData[i].switchOrder.Length - 1]].cameraControl);
+						int savedGroupIndex = groupIndex;
+						groupIndex = i;
+						try {
+							UpdateCurrentMetrics(groupData[i].cameraData[groupData[i].switchOrder[groupData[i].switchOrder.Length - 1]].cameraControl);
+						} finally {
+							groupIndex = savedGroupIndex;
+						}
 						float closestDistance = Mathf.Infinity;
 						float closestAngle = Mathf.Infinity;
 						int indexOfClosest = -1;
