@@ -276,21 +276,27 @@ public class CameraDepthMaskManager : MonoBehaviour
 		// only the baked scan meshes are hit. They are turned back on at the end.
 		GetOtherColliders();
 		SetCollidersEnabled( otherColliders, false );
-		Color[] pixels = null;
-		pixels = GetDepthImage( data, false );
-		data.depthImage = new Texture2D( depthImageWidth, depthImageHeight, TextureFormat.Alpha8, false );
-		data.depthImage.SetPixels( pixels );
-		data.depthImage.Apply();
-		data.SetDepthImagePixels( pixels );
-		if( data.insideOutScan )
+		try
 		{
-			pixels = GetDepthImage( data, true );
-			data.insideOutDepthImage = new Texture2D( depthImageWidth, depthImageHeight, TextureFormat.Alpha8, false );
-			data.insideOutDepthImage.SetPixels( pixels );
-			data.insideOutDepthImage.Apply();
-			data.SetInsideOutDepthImagePixels( pixels );
+			Color[] pixels = null;
+			pixels = GetDepthImage( data, false );
+			data.depthImage = new Texture2D( depthImageWidth, depthImageHeight, TextureFormat.Alpha8, false );
+			data.depthImage.SetPixels( pixels );
+			data.depthImage.Apply();
+			data.SetDepthImagePixels( pixels );
+			if( data.insideOutScan )
+			{
+				pixels = GetDepthImage( data, true );
+				data.insideOutDepthImage = new Texture2D( depthImageWidth, depthImageHeight, TextureFormat.Alpha8, false );
+				data.insideOutDepthImage.SetPixels( pixels );
+				data.insideOutDepthImage.Apply();
+				data.SetInsideOutDepthImagePixels( pixels );
+			}
 		}
-		SetCollidersEnabled( otherColliders, true );
+		finally
+		{
+			SetCollidersEnabled( otherColliders, true );
+		}
 	}
 
 	/////////////////////////////////////////////////////////////////////////////
@@ -461,7 +467,7 @@ public class CameraDepthMaskManager : MonoBehaviour
 		{
 			if( ignoreTransparent && IsHitTransparent( hit ) )
 			{
-				return GetHitDistanceBeyond( ray, hit, data, maxTargetDistance, geometryDistance );
+				return GetHitDistanceBeyond( ray, hit, data, maxTargetDistance, geometryDistance + hit.distance );
 			}
 			// The distance is the first hit plus the distance from the restart point. If nothing
 			// lies beyond, 0 is returned, which reads as the nearest depth.
