@@ -109,9 +109,9 @@ public class CameraFader : MonoBehaviour {
 	public virtual void DoFadingIn() {
 		state = FadingState.FadingIn;
 		if (faderImage != null) {
-			// The fade-in starts from the image's current alpha, which is doubled. On the image
-			// path it can therefore begin above the 0.5 clamp.
-			fromAlpha = faderImage.color.a;	
+			// The fade-in starts from the image's current alpha, which is doubled, so it is halved
+			// back into the 0 to 0.5 range.
+			fromAlpha = faderImage.color.a*0.5f;	
 		} 
 		toAlpha = 0;
 		smoothTime = 0.0f;
@@ -237,7 +237,9 @@ public class CameraFader : MonoBehaviour {
 	public virtual void SetupAnaglyph () {
 		// Anaglyph is attached only to a live-view fade, because it needs the temporary camera.
 		if(k.anaglyph.activated && !temporaryCamera.IsNull() && useAnaglyph){
-			kAnaglyph anaglyph = gameObject.AddComponent<kAnaglyph>();
+			kAnaglyph anaglyph = GetComponent<kAnaglyph>();
+			if(anaglyph == null)
+				anaglyph = gameObject.AddComponent<kAnaglyph>();
 			anaglyph.activated = true;
 			anaglyph.AttachToCamera(temporaryCamera, true);
 			anaglyph.ResizeTextures(Screen.width, Screen.height);
@@ -394,10 +396,10 @@ public class CameraFader : MonoBehaviour {
 			// the case, because Awake adds one.
 			if(GetComponent<GUITexture>() && texture){
 				faderImage.texture = texture;
-			}else{
-				if(GetComponent<GUITexture>() != null && texture != null){
-					GetComponent<GUITexture>().texture = texture;
-				}
+			}
+		}else{
+			if(GetComponent<GUITexture>() != null && texture != null){
+				GetComponent<GUITexture>().texture = texture;
 			}
 		}
 	}
@@ -439,17 +441,18 @@ public class CameraFader : MonoBehaviour {
 	}
 
 	public virtual IEnumerator DestroyTemporaryCamera () {
-		if(!temporaryCamera.IsNull()){
+		kCameraControl oldCamera = temporaryCamera;
+		if(!oldCamera.IsNull()){
 			// Waiting until the end of the frame lets the current frame finish rendering with the
 			// old camera before it is torn down.
 			yield return new WaitForEndOfFrame();
-			temporaryCamera.GetComponent<Camera>().enabled = false;
-			temporaryCamera.enabled = false;
+			oldCamera.GetComponent<Camera>().enabled = false;
+			oldCamera.enabled = false;
 			followSourceCamera = false;
 			followTargetCamera = false;
-			k.cameraManager.DestroyTargetTexture(temporaryCamera);
-			temporaryCamera.gameObject.SetActive(false);
-			Destroy(temporaryCamera.gameObject);
+			k.cameraManager.DestroyTargetTexture(oldCamera);
+			oldCamera.gameObject.SetActive(false);
+			Destroy(oldCamera.gameObject);
 		}
 	}
 	
