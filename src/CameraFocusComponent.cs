@@ -31,6 +31,12 @@ public class CameraFocusComponent : MonoBehaviour
 
     
 
+    void OnPreRender()
+    {
+        Shader.SetGlobalFloat("_focusLimit", cameraComp.farClipPlane);
+        Shader.SetGlobalVector("_focusOrigin", new Vector4(transform.position.x, transform.position.y, transform.position.z, 1));
+    }
+
     void OnPostRender()
     {
         if(kCamOrb!=null)
@@ -47,9 +53,6 @@ public class CameraFocusComponent : MonoBehaviour
         // frameDivider must not be zero.
         if(frameCounter % frameDivider==0 && GetComponent<Camera>().enabled && GetComponent<Camera>().targetTexture != null)
         {
-            Shader.SetGlobalFloat("_focusLimit", cameraComp.farClipPlane);
-            Shader.SetGlobalVector("_focusOrigin", new Vector4(transform.position.x, transform.position.y, transform.position.z, 1));
-
             tex.ReadPixels(new Rect(cameraComp.targetTexture.width/2-sampleSize/2, cameraComp.targetTexture.height/2-sampleSize/2, sampleSize, sampleSize), 0, 0, true);
             tex.Apply();
 
