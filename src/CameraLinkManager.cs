@@ -415,6 +415,10 @@ public class CameraLinkManager : MonoBehaviour
 					{
 						// get group camera's data
 						CameraLinkManagerData groupCameraData = this.GetCameraData(this.groupData[i].cameras[j]);
+						if (groupCameraData == null)
+						{
+							continue;
+						}
 
 						// replace with camera's linked data
 						groupCameraData.matchWidth = cameraData.matchWidth;
@@ -427,6 +431,7 @@ public class CameraLinkManager : MonoBehaviour
 					}
 				}
 				// add camera
+				if (cameraData != null)
 				for (j = 0; j < this.data.Length; j++)
 				{
 					this.data[j].matchWidth					= this.AddCameraArray( this.data[j].matchWidth, cameraData.camera, this.groupData[i].cameras );
