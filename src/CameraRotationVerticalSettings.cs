@@ -25,13 +25,15 @@ public class CameraRotationVerticalSettings : MonoBehaviour {
 	}
 	
 	public virtual void  Update () {
-		// Update has no null or limit check, so a change here requires a kCameraOrbit on this
-		// object. It also bypasses the zero-limit test that Start applies.
+		// Update applies a change only when a kCameraOrbit is on this object and has vertical
+		// limits, matching the test that Start applies.
 		if(lastPitchSpeed != pitchSpeed || lastRotationYMin != rotationYMin || lastRotationYMax != rotationYMax){
 			lastPitchSpeed = pitchSpeed;
 			lastRotationYMin = rotationYMin;
 			lastRotationYMax = rotationYMax;
-			cameraOrbit.SetRotationY(pitchSpeed, rotationYMin, rotationYMax);
+			if(cameraOrbit != null && (cameraOrbit.orbitMinimumY != 0 || cameraOrbit.orbitMaximumY != 0)){
+				cameraOrbit.SetRotationY(pitchSpeed, rotationYMin, rotationYMax);
+			}
 		}
 	}
 }
