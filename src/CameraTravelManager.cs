@@ -82,9 +82,10 @@ public class CameraTravelManagerDataStruct
 			// The handle length is split in proportion to the two neighbour distances. For
 			// example, with disA=2, disN=6 and a midpoint gap dirAN=4 at smoothness 0.5, disP1 =
 			// 2*4/8*0.5 = 0.5 and disP2 = 6*4/8*0.5 = 1.5. If both neighbours coincide with the
-			// point, the division is 0/0.
-			float disP1 = (disA * dirAN) / (disA + disN) * curveSmoothness;
-			float disP2 = (disN * dirAN) / (disA + disN) * curveSmoothness;
+			// point, both handle lengths are zero.
+			float disSum = disA + disN;
+			float disP1 = disSum > 0f ? (disA * dirAN) / disSum * curveSmoothness : 0f;
+			float disP2 = disSum > 0f ? (disN * dirAN) / disSum * curveSmoothness : 0f;
 			
 			
 			// The handles are parallel to the line joining the two neighbour midpoints. This keeps
