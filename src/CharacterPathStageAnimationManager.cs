@@ -125,7 +125,7 @@ public class CharacterPathStageAnimationManager : MonoBehaviour
 
 
 			// After the last standing clip, the point's walk clip is set and the character resumes
-			// moving. standingAnimationIndex stays at that last index.
+			// moving. standingAnimationIndex is reset to -1.
 			if (Time.time > nextTransitionTime)
 			{
 				if (standingAnimationIndex == -1 || nextStandingAnimationIndex == -1)
@@ -133,11 +133,15 @@ public class CharacterPathStageAnimationManager : MonoBehaviour
 					SetMovingAnimation();
 
 					characterPathManager.moving	= true;
+					standingAnimationIndex		= -1;
 				}
 				else
 				{
 					float length	= stageAnimationData[closestCurvePointIndex].standAnimationData[nextStandingAnimationIndex].clip.length;
 					float speed		= characterWalk.anim[stageAnimationData[closestCurvePointIndex].standAnimationData[nextStandingAnimationIndex].clip.name].speed;
+
+					characterPathManager.SetTransitionDuration(stageAnimationData[closestCurvePointIndex].standAnimationData[nextStandingAnimationIndex].transitionDuration);
+					characterPathManager.idleClip = stageAnimationData[closestCurvePointIndex].standAnimationData[nextStandingAnimationIndex].clip;
 
 					nextTransitionTime		+= (length / speed) - stageAnimationData[closestCurvePointIndex].standAnimationData[nextStandingAnimationIndex].transitionDuration;
 					standingAnimationIndex	= nextStandingAnimationIndex;
@@ -180,7 +184,7 @@ public class CharacterPathStageAnimationManager : MonoBehaviour
 					{
 						StartStandingAnimations();
 					}
-					else
+					else if (stageAnimationData[closestCurvePointIndex])
 					{
 						SetMovingAnimation();
 					}
