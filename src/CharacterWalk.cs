@@ -67,7 +67,7 @@ public class CharacterWalk : MonoBehaviour
 
     private int currentZone;
 
-    private int lastZone;
+    private int lastZone = -1;
 
     private float volumeScale = 0.5f;
 
@@ -436,8 +436,8 @@ public class CharacterWalk : MonoBehaviour
         {
             if (array3[this.i].collider.gameObject.GetComponent<FootstepCollider>())
             {
-                // The clamp can give 10, which is one past the last slot of the 10-element arrays.
-                int num = Mathf.Clamp(array3[this.i].collider.transform.parent.GetComponent<FootstepZone>().layer, 0, array2.Length);
+                // The clamp keeps the layer within the last slot of the 10-element arrays.
+                int num = Mathf.Clamp(array3[this.i].collider.transform.parent.GetComponent<FootstepZone>().layer, 0, array2.Length - 1);
                 if (Vector3.Distance(ray.origin, array3[this.i].point) < array[num])
                 {
                     array[num] = Vector3.Distance(ray.origin, array3[this.i].point);
