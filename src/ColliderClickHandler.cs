@@ -173,7 +173,7 @@ public class ColliderClickHandler : MonoBehaviour
 		{
 			tempObjects2 = new GameObject[] { messageData.gameObjectParameters[i] };
 			tempObjects = tempObjects.Concat(tempObjects2).ToArray();
-			tempString += messageData.gameObjectParameters[i].name + " ";
+			tempString += (messageData.gameObjectParameters[i] != null ? messageData.gameObjectParameters[i].name : "null") + " ";
 		}
 
 		// One trailing null is appended when there are parameters; three parameters become a
