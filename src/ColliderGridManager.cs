@@ -159,11 +159,11 @@ public class ColliderGridManager : MonoBehaviour {
             }
 
             // raycast
-            hits = Physics.RaycastAll(
+            hits = activeCamera ? Physics.RaycastAll(
                 activeCamera.GetComponent<Camera>().ScreenPointToRay(Input.mousePosition)
                 , Mathf.Infinity
                 , activeCamera.GetComponent<Camera>().cullingMask
-            );
+            ) : new RaycastHit[0];
 
             minDistance = Mathf.Infinity;
             minIndex = -1;
@@ -215,11 +215,11 @@ public class ColliderGridManager : MonoBehaviour {
                 if (closestCrossElement) {
                     // light transition
                     lightMoveTimeEnd = Time.time + lightMoveTimeInterval;
-                    if (lightMode == ColliderGridManagerLightMode.Directonal) {
+                    if (lightMode == ColliderGridManagerLightMode.Directonal && directionalLights.Length > 0) {
                         // The start is read from light 0 only; all lights are then moved together
                         // to the interpolated point.
                         lightStartPosition = directionalLights[0].transform.position;
-                    }else if(lightMode == ColliderGridManagerLightMode.Point) {
+                    }else if(lightMode == ColliderGridManagerLightMode.Point && pointLights.Length > 0) {
                         lightStartPosition = pointLights[0].transform.position;
                     }
                     lightDesiredPosition = closestCrossElement.transform.position;
