@@ -87,7 +87,7 @@ public class ConvertedLightmapHolder : MonoBehaviour {
 
   public void SetLightmaps(bool old = false) {
     LightmapData[] lightmapData = null;
-    // The array is sized from lightmapsData when it exists, even when the old set is applied.
+    // The array is sized from lightmapsData when it exists; the old branch resizes it to the old set.
     if (lightmapsData != null)
     {
       lightmapData = new LightmapData[lightmapsData.Length];
@@ -102,8 +102,7 @@ public class ConvertedLightmapHolder : MonoBehaviour {
       {
         if (lightmapsData != null && lightmapsData.Length != 0)
         {
-          // Both sets must be the same length, or the loop reads past the old array or leaves null
-          // entries.
+          // The array is sized from the converted set, so every entry is filled from it.
           for (int i = 0; i < lightmapData.Length; i++)
           {
             lightmapData[i] = lightmapsData[i].GetLightmapData();
@@ -117,6 +116,7 @@ public class ConvertedLightmapHolder : MonoBehaviour {
       {
         if (lightmapsDataOld != null && lightmapsDataOld.Length != 0)
         {
+          lightmapData = new LightmapData[lightmapsDataOld.Length];
           for (int i = 0; i < lightmapData.Length; i++)
           {
             lightmapData[i] = lightmapsDataOld[i].GetLightmapData();
