@@ -24,12 +24,17 @@ public class CornerCamera : MonoBehaviour {
 		if (k.contrast) {
 			Material material = k.contrast.GetMaterial();
 			if (material) {
-				// Applies the contrast material to the finished image in place.
+				// Applies the contrast material to the finished image via a temporary copy.
+				RenderTexture source = RenderTexture.active;
+				Camera cam = GetComponent<Camera>();
+				RenderTexture temp = RenderTexture.GetTemporary(cam.pixelWidth, cam.pixelHeight, 0);
+				Graphics.Blit(source, temp);
 				Graphics.Blit(
-					RenderTexture.active,
-					RenderTexture.active,
+					temp,
+					source,
 					material
 				);
+				RenderTexture.ReleaseTemporary(temp);
 			}
 		}
 	}
