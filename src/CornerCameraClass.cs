@@ -199,7 +199,7 @@ public class CornerCameraClass
 				renderGUITexture.pixelInset = tempRect;
 			} else if (handler.horizontalAlign == HorizontalAlign.Center){
 				tempRect = renderGUITexture.pixelInset;
-				tempRect.x = (fixedAlignTo == FixedAlignTo.VirtualScreen?kScreen.rect.width:Screen.width)*0.5f - renderGUITexture.pixelInset.width*0.5f;
+				tempRect.x = (fixedAlignTo == FixedAlignTo.VirtualScreen?(kScreen.rect.left + kScreen.rect.width*0.5f):Screen.width*0.5f) - renderGUITexture.pixelInset.width*0.5f;
 				renderGUITexture.pixelInset = tempRect;
 			}
 
