@@ -375,6 +375,12 @@ public class CornerCameraHandler : MonoBehaviour {
         }
         
         foreach (CornerCameraClass cornerCamera in cameras) {
+            if (cornerCamera.renderTexture) {
+                if (cornerCamera.renderCamera && cornerCamera.renderCamera.targetTexture == cornerCamera.renderTexture) {
+                    cornerCamera.renderCamera.targetTexture = null;
+                }
+                cornerCamera.renderTexture.Release();
+            }
             cornerCamera.renderTexture = new RenderTexture(Mathf.FloorToInt(usedPixelSizeVector.x), Mathf.FloorToInt(usedPixelSizeVector.y), 24, RenderTextureFormat.Default);
 
             cornerCamera.renderTexture.antiAliasing = 8;
