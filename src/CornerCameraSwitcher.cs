@@ -8,7 +8,7 @@ public class CornerCameraSwitcher : MonoBehaviour {
 
 	// DESIGNER VARIABLES
 	public CornerCameraHandler[] cornerCameraHandlers = new CornerCameraHandler[0];
-	private CornerCameraHandlerSwitchData[] cornerCameraHandlerSwitchDatas = new CornerCameraHandlerSwitchData[0];
+	[SerializeField] private CornerCameraHandlerSwitchData[] cornerCameraHandlerSwitchDatas = new CornerCameraHandlerSwitchData[0];
 	public int index;
 	// PRIVATE VARIABLES
 	private int lastIndex;
