@@ -48,9 +48,9 @@ public class DbInitData : kAsset {
 			passedDbinit = GetDbinit( passedDbinitString );
 			
 			if (passedDbinit != null) {
-                langs = passedDbinit["settings"]["languages"];
+                langs = kJson.JsonContainsKey( passedDbinit , "settings/languages" ) ? passedDbinit["settings"]["languages"] : null;
                 // Wherever "sr" is listed, "sr_la" is added to the same list as well.
-                if (langs.Contains("sr")){ 
+                if (langs != null && langs.Contains("sr")){ 
                 	langs.Add("sr_la");
                 }
 				if ( kJson.JsonContainsKey( passedDbinit , "settings/allowedLanguages" ) ) {
@@ -81,8 +81,8 @@ public class DbInitData : kAsset {
 					dbinit = MergeAdditiveDbInit( dbinit );
 					
 					if (dbinit != null) {
-						langs = dbinit["settings"]["languages"];
-						if (langs.Contains("sr")){ 
+						langs = kJson.JsonContainsKey( dbinit , "settings/languages" ) ? dbinit["settings"]["languages"] : null;
+						if (langs != null && langs.Contains("sr")){ 
 		                	langs.Add("sr_la");
 		                }
 						if ( kJson.JsonContainsKey( dbinit , "settings/allowedLanguages" ) ) {
@@ -132,8 +132,8 @@ public class DbInitData : kAsset {
 					dbinit = MergeAdditiveDbInit( dbinit );
 					
 					if (dbinit != null) {
-						langs = dbinit["settings"]["languages"];
-						if (langs.Contains("sr")){ 
+						langs = kJson.JsonContainsKey( dbinit , "settings/languages" ) ? dbinit["settings"]["languages"] : null;
+						if (langs != null && langs.Contains("sr")){ 
 		                	langs.Add("sr_la");
 		                }
 		    			
