@@ -53,9 +53,9 @@ public class DecalPolygon
                     // lie on opposite sides, so the divisor is never zero. Plane (0,1,0,0), v0
                     // (0,-1,0), v1 (0,3,0) gives dist 1 and point (0,0,0).
                     float dist = -(Vector3.Dot(n, v0) + plane.w) / Vector3.Dot(n, dir);
-                    clippedPolygon.tangent[clippedPolygon.verticeCount] = polygon.tangent[iCurr] + (polygon.tangent[iPrev] - polygon.tangent[iCurr]).normalized * dist;
+                    clippedPolygon.tangent[clippedPolygon.verticeCount] = Vector4.Lerp(polygon.tangent[iCurr], polygon.tangent[iPrev], dist / (v1 - v0).magnitude);
                     clippedPolygon.vertice[clippedPolygon.verticeCount] = v0 + (v1 - v0).normalized * dist;
-                    clippedPolygon.normal[clippedPolygon.verticeCount] = polygon.normal[iCurr] + (polygon.normal[iPrev] - polygon.normal[iCurr]).normalized * dist;
+                    clippedPolygon.normal[clippedPolygon.verticeCount] = Vector3.Lerp(polygon.normal[iCurr], polygon.normal[iPrev], dist / (v1 - v0).magnitude);
                     clippedPolygon.verticeCount++;
                 }
             }
@@ -69,9 +69,9 @@ public class DecalPolygon
                     Vector3 v1 = polygon.vertice[iCurr];
                     Vector3 dir = (v1 - v0).normalized;
                     float dist = -(Vector3.Dot(n, v0) + plane.w) / Vector3.Dot(n, dir);
-                    clippedPolygon.tangent[clippedPolygon.verticeCount] = polygon.tangent[iPrev] + (polygon.tangent[iCurr] - polygon.tangent[iPrev]).normalized * dist;
+                    clippedPolygon.tangent[clippedPolygon.verticeCount] = Vector4.Lerp(polygon.tangent[iPrev], polygon.tangent[iCurr], dist / (v1 - v0).magnitude);
                     clippedPolygon.vertice[clippedPolygon.verticeCount] = v0 + (v1 - v0).normalized * dist;
-                    clippedPolygon.normal[clippedPolygon.verticeCount] = polygon.normal[iPrev] + (polygon.normal[iCurr] - polygon.normal[iPrev]).normalized * dist;
+                    clippedPolygon.normal[clippedPolygon.verticeCount] = Vector3.Lerp(polygon.normal[iPrev], polygon.normal[iCurr], dist / (v1 - v0).magnitude);
                     clippedPolygon.verticeCount++;
                 }
 
