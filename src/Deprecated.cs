@@ -79,7 +79,7 @@ public class kAnimations : kAsset
                 // Reverse play is handled by ordering the frames low to high and using a negative
                 // speed, not by passing a descending range.
                 var reverse = startFrame > endFrame || speed < 0;
-                if( reverse )
+                if( startFrame > endFrame )
                 {
                     var temp = startFrame;
                     startFrame = endFrame;
@@ -466,7 +466,7 @@ public class kRender : kAsset
     {
         if( !kGlobals.useLocalFogSettings )
         {
-            RenderSettings.fogColor = new Color( r, g, b );
+            RenderSettings.fogColor = new Color( r / 255f, g / 255f, b / 255f );
             RenderSettings.fogDensity = density;
             RenderSettings.fog = true;
         }
