@@ -519,7 +519,7 @@ public class DownloadStruct {
 
     public virtual string GetSessionID() {
         string PHPSESSID = string.Empty;
-        if (downloadMethod == DownloadMethod.UnityWebClient) {
+        if (downloadMethod == DownloadMethod.UnityWWW && this.www != null) {
             Dictionary<string, string> cookiesDict = UnityCookies.ParseCookies(this.www);
             if (cookiesDict.ContainsKey("PHPSESSID")) {
                 PHPSESSID = cookiesDict["PHPSESSID"];
@@ -650,7 +650,8 @@ public class DownloadStruct {
                         // Stream the clip if the file name contains "music"
                         bool streamAudio = (this.name.IndexOf("music") > -1) ? true : false;
 
-                        this.audioClip = this.www.GetAudioClip(false, streamAudio, AudioType.OGGVORBIS);
+                        AudioType audioType = (kUtils.ExtractExtension(this.name).ToLower() == "mp3") ? AudioType.MPEG : AudioType.OGGVORBIS;
+                        this.audioClip = this.www.GetAudioClip(false, streamAudio, audioType);
                     }
                 } else {
                     if(!isFallback) {
