@@ -188,7 +188,7 @@ public class DragAndDropBounds : MonoBehaviour
                     float itemHeight = GetSize(secondaryDirection, items[i].GetBounds().extents) * 2;
 
                     //if new row start
-                    if (itemsWidth[rowIndex] + itemWidth > boundWidth)
+                    if (itemsWidth[rowIndex] > 0 && itemsWidth[rowIndex] + itemWidth > boundWidth)
                     {
                         startIndexes = startIndexes.Concat(new int[] { i }).ToArray();
                         itemsWidth = itemsWidth.Concat(new float[] { 0 }).ToArray();
