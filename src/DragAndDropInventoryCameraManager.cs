@@ -136,9 +136,9 @@ public class DragAndDropInventoryCameraManager : MonoBehaviour
             inventoryCamera.transform.localRotation = Quaternion.identity;
             // Renders only inventoryLayer, e.g. layer 31 gives mask 1<<31.
             inventoryCamera.cullingMask = 1 << inventoryLayer;
-            // No clear, drawn one depth above the drag camera, so the overlay is painted on top of
+            // Clears depth only, drawn one depth above the drag camera, so the overlay is painted on top of
             // its image.
-            inventoryCamera.clearFlags = CameraClearFlags.Nothing;
+            inventoryCamera.clearFlags = CameraClearFlags.Depth;
             inventoryCamera.depth = dragAndDropCamera.GetComponent<Camera>().depth + 1.0f;
             inventoryCamera.enabled = false;
         }
