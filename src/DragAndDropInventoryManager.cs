@@ -878,7 +878,7 @@ public class DragAndDropInventoryManager : MonoBehaviour, IDragHandler, IScrollH
 				// The canvas is parented to the camera target so it follows orbit and pan. It is
 				// only re-parented when the target changes, so localPosition is not reset on every
 				// frame.
-				if(inventoryCanvas.transform.parent.gameObject != activeCamera.target.gameObject)
+				if(inventoryCanvas.transform.parent == null || inventoryCanvas.transform.parent.gameObject != activeCamera.target.gameObject)
 				{
 					// Set inventoryWidget transform parent to active camera's target.
 					inventoryCanvas.transform.SetParent(activeCamera.target);
