@@ -197,7 +197,7 @@ public class DragComponent : MonoBehaviour
 			string[] m = new string[i*2];
 
 			for (int a = 0; a < m.Length; a++) {
-				path = Resources.Load("Drags/" + gameObject.name + "/" + a + "2" ) as TextAsset;
+				path = Resources.Load("Drags/" + gameObject.name + "/" + (a + 2) ) as TextAsset;
 				m[a] = path.text;
 			}
 
