@@ -35,6 +35,8 @@ public class DragExporter: MonoBehaviour
     {
         objects = new Dictionary<string, string>();
         ArrayList materialList = new ArrayList();
+        Clear();
+        usedMaterialList.Clear();
 
         // Spaces and "(Instance)" are removed so names form single whitespace-free tokens. The
         // mtllib line and the .mtl key must use the same name.
@@ -331,10 +333,13 @@ public class DragExporter: MonoBehaviour
             for (int i = 0; i < triangles.Length; i += 3)
             {
                 // Corners are written in order 1,0,2 to reverse the winding, because the X mirror
-                // above flips facing. Each corner uses one number for v, vt and vn, so positions,
-                // UVs and normals must share indices. Triangle (0,1,2) with zero offsets gives "f
+                // above flips facing. Each corner uses the same mesh index for v, vt and vn, each
+                // shifted by its own offset. Triangle (0,1,2) with zero offsets gives "f
                 // 2/2/2 1/1/1 3/3/3".
-                sb.Append(string.Format("f {1}/{1}/{1} {0}/{0}/{0} {2}/{2}/{2}\n", triangles[i] + 1 + vertexOffset, triangles[i + 1] + 1 + normalOffset, triangles[i + 2] + 1 + uvOffset));
+                sb.Append(string.Format("f {1}/{4}/{7} {0}/{3}/{6} {2}/{5}/{8}\n",
+                    triangles[i] + 1 + vertexOffset, triangles[i + 1] + 1 + vertexOffset, triangles[i + 2] + 1 + vertexOffset,
+                    triangles[i] + 1 + uvOffset, triangles[i + 1] + 1 + uvOffset, triangles[i + 2] + 1 + uvOffset,
+                    triangles[i] + 1 + normalOffset, triangles[i + 1] + 1 + normalOffset, triangles[i + 2] + 1 + normalOffset));
             } // for
         }
         if (skinned)
