@@ -820,7 +820,7 @@ using UnityEngine.SceneManagement;
 				}
 			} else {
 				//try to grab the xml content
-				if (editorXMLString == "") {
+				if (string.IsNullOrEmpty(editorXMLString)) {
 					StartCoroutine(LoadEditorXML ());
 				} else {
 					if (editorXMLString != "loading") {
