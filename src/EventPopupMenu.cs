@@ -123,9 +123,16 @@ public class EventPopupMenu : kGUIBase
 				int numShadow = 0;
 				if (k.controlBar.IsScrollable())
 				{
-					// shadowStyle is set only in OnClickedAnywhere, so this line needs that
-					// handler to have run once before the bar becomes scrollable.
-					numShadow = Mathf.FloorToInt(shadowStyle.fixedWidth);
+					// shadowStyle is cached in OnClickedAnywhere, or here when no click has
+					// reached that handler yet.
+					if (shadowStyle == null && k.skinManager != null && k.skinManager.GetCurrentGUISkin() != null)
+					{
+						shadowStyle = k.skinManager.GetCurrentGUISkin().GetStyle("Control Bar Scroll Space Left");
+					}
+					if (shadowStyle != null)
+					{
+						numShadow = Mathf.FloorToInt(shadowStyle.fixedWidth);
+					}
 				}
 				if (k.data.IsRightToLeft())
 				{
