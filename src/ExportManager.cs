@@ -106,7 +106,7 @@ public class ExportManager : MonoBehaviour
         DragComponent[] dc = Resources.FindObjectsOfTypeAll<DragComponent>();
         foreach (DragComponent d in dc)
         {
-            if (!d.gameObject.transform.parent.gameObject.gameObject.activeSelf)
+            if (d.gameObject.transform.parent != null && !d.gameObject.transform.parent.gameObject.gameObject.activeSelf)
             {
                 d.gameObject.transform.parent.gameObject.SetActive(true);
             }
@@ -509,7 +509,8 @@ public class ExportManager : MonoBehaviour
             }
             foreach (Component t in c)
             {
-                foreach (Material m in t.gameObject.GetComponent<Renderer>().materials) //outline shader
+                Renderer r = t.gameObject.GetComponent<Renderer>();
+                foreach (Material m in (r != null ? r.materials : new Material[0])) //outline shader
                 {
                     // Only this exact shader name gets the plain outline shader. Every other
                     // material gets the Molecula variant.
