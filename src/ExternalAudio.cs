@@ -51,6 +51,7 @@ public class ExternalAudio : MonoBehaviour {
 	AudioClip dummyClip;
 	string relativePath = "";
 	string url = "";
+	string urlLanguageId = "";
 	bool waitBundleLoad;
 	bool wasBundleLoad;
 	bool isLoadedOnAwake = false;
@@ -241,6 +242,7 @@ public class ExternalAudio : MonoBehaviour {
 					// The URL is copied so the coroutine and the cache lookup use this value even
 					// if url changes later.
 					string _url = url;
+					urlLanguageId = languageId;
 
 					if (k.external.IsLoaded(_url)) {
 						// A file already in the external cache is turned into a clip at once and
@@ -250,6 +252,10 @@ public class ExternalAudio : MonoBehaviour {
 
 						loaded = true;
 						completed = true;
+
+						if (GetComponent<AudioSource>() && GetComponent<AudioSource>().clip && playOnAwake) {
+							GetComponent<AudioSource>().Play();
+						}
 
 						if (type == ExternalAudioType.Music) {
 							SetMusicVisibleFromExternalFile();
@@ -403,9 +409,9 @@ public class ExternalAudio : MonoBehaviour {
 
 		if (kUtils.StringsEqual(url, _url, true)) {
 			SetAudioClip(externalFileStruct.audioClip);
-			// The clip is stored for the current language so later Load calls for that language
-			// reuse it.
-			GetLanguageData(kData.language.id).SetClip(externalFileStruct.audioClip);
+			// The clip is stored for the language the load asked for so later Load calls for that
+			// language reuse it.
+			GetLanguageData(urlLanguageId).SetClip(externalFileStruct.audioClip);
 			this.loaded = true;
 			completed = true;
 
@@ -427,12 +433,12 @@ public class ExternalAudio : MonoBehaviour {
 
 		// The categoryMusic flag lets the category fallback run only once, so a failed category
 		// download cannot start another fallback.
-		if (kUtils.StringsEqual(url, _url, true) && !categoryMusic) {
+		if (kUtils.StringsEqual(url, _url, true)) {
 			SetAudioClip(null);
 			this.loaded = false;
 			completed = true;
 
-			if (type == ExternalAudioType.Music) {
+			if (type == ExternalAudioType.Music && !categoryMusic) {
 				categoryMusic = true;
 				StartCoroutine(LoadExternalCategoryMusic());
 			}
