@@ -89,6 +89,10 @@ public class FadeScreen : MonoBehaviour {
 	/// The temporary rect.
 	/// </summary>
 	private	Rect						tempRect;
+	/// <summary>
+	/// The texture holding the last captured camera view.
+	/// </summary>
+	private	Texture2D					viewTexture;
 
 	/// <summary>
 	/// In Awake() the component will send itself to event receivers, sets its alpha to given color' value
@@ -314,6 +318,10 @@ public class FadeScreen : MonoBehaviour {
 		tex.ReadPixels(new Rect(0, 0, width, height), 0, 0);
 		tex.Apply();
 		gameObject.GetComponent<GUITexture>().texture = tex;
+		if (viewTexture != null) {
+			Destroy(viewTexture);
+		}
+		viewTexture = tex;
 	}
 
 }
