@@ -34,11 +34,11 @@ public class Feedback : MonoBehaviour
         {
             if (rating == QuizRating.Right)
             {
-                StartCoroutine(DoFeedbackRight());
+                StartCoroutine("DoFeedbackRight");
             }
             else if (rating == QuizRating.Wrong)
             {
-                StartCoroutine(DoFeedbackWrong());
+                StartCoroutine("DoFeedbackWrong");
             }
             isActive = true;
         }
@@ -64,6 +64,9 @@ public class Feedback : MonoBehaviour
 
     public virtual void StopFeedback()
     {
+        // Started by name, so the running feedback can be stopped by name.
+        StopCoroutine("DoFeedbackRight");
+        StopCoroutine("DoFeedbackWrong");
         isActive = false;
         ResetFeedback();
     }
