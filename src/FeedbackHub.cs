@@ -123,7 +123,7 @@ public class FeedbackHub : Feedback {
         // after a reset keeps the original index.
         SetNextFeedback(reseted);
         reseted=false;
-        if (isCharacter){
+        if (feedbacks[feedbackIndex] as FeedbackCharacter != null){
             // The current clip is saved before the default one replaces it, so the next
             // preparation can cross fade back to it.
             originalClip=((FeedbackCharacter) feedbacks[feedbackIndex]).animatingObject.clip;
@@ -158,6 +158,11 @@ public class FeedbackHub : Feedback {
         // When resetting at start is off, the rotation keeps going from wherever it stopped.
         if (resetFeedbackIndexAtStart){
             reseted=true;
+            if (feedbacks[feedbackIndex] as FeedbackCharacter != null&&originalClip!=null){
+                ((FeedbackCharacter) feedbacks[feedbackIndex]).animatingObject.CrossFade(originalClip.name,.5f);
+                ((FeedbackCharacter) feedbacks[feedbackIndex]).animatingObject.clip=originalClip;
+                originalClip=null;
+            }
             feedbackIndex=originalFeedbackIndex;
         }
         feedbacks[feedbackIndex].ResetFeedback();
