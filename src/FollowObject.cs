@@ -339,7 +339,7 @@ public class FollowObject : MonoBehaviour
 
                 // Syncing happens only when the chosen clip is the source's default clip. Then
                 // this object's own default clip state is set to the same time.
-                if (setAnimation.clip == setAnimation.animation.clip)
+                if (usedClip == setAnimation.animation.clip)
                 {
                     if (setAnimation.animation.isPlaying && !GetComponent<Animation>().isPlaying)
                     {
