@@ -79,8 +79,9 @@ public class FootstepHandler : MonoBehaviour
     public virtual void  Awake (){
         foreach (CharacterController FPlayer in Object.FindObjectsOfType<CharacterController>()) {
 			if (FPlayer.gameObject.name != "OVRPlayerController") {
-				FPSCharacters = FPSCharacters.Concat(new CharacterController[]{FPlayer}).ToArray();
 				kCameraFirstPerson cameraFirstPerson = (kCameraFirstPerson)FPlayer.gameObject.GetComponentInChildren(typeof(kCameraFirstPerson), true);
+				if (cameraFirstPerson == null) { continue; }
+				FPSCharacters = FPSCharacters.Concat(new CharacterController[]{FPlayer}).ToArray();
 				walkCameras = walkCameras.Concat(new kCameraFirstPerson[]{cameraFirstPerson}).ToArray();
 				defaultWalkSpeeds = defaultWalkSpeeds.Concat(new float[]{cameraFirstPerson.walkSpeed}).ToArray();
 			}
@@ -137,12 +138,15 @@ public class FootstepHandler : MonoBehaviour
     	// For example, with a 0.5 s clip and 0.4 a step can follow after 0.2 s.
     	if (Time.time - currentSoundStartTime > (currentSoundLength * soundOverlapScale)) {
             // Three or more sounds pick at random. Exactly two alternate between left and right.
-            // With one sound the index stays as before.
+            // With one sound the index is 0.
             if (footstepTypes[soundZone].sounds.Length > 2) {
                 randomSoundIndex = UnityEngine.Random.Range(0, footstepTypes[soundZone].sounds.Length);
             }
             else if (footstepTypes[soundZone].sounds.Length == 2) {
                 if (lastStepSideRight) { randomSoundIndex = 0; } else { randomSoundIndex = 1; }
+            }
+            else {
+                randomSoundIndex = 0;
             }
         	if (compCamera != null && FPSCharacter != null) {
 		        Vector3 cameraOriginalPosition = compCamera.GetOriginals().cameraTransform.position;
@@ -225,7 +229,7 @@ public class FootstepHandler : MonoBehaviour
                         lastCharacterPosition = FPSCharacter.transform.position;
                     }
                     else if (currentSpeed < minimumSpeed && walking && Vector3.Distance(lastCharacterPosition, FPSCharacter.transform.position) > 0.02f) {
-                        if (footstepTypes[soundZone].sounds.Length > randomSoundIndex && !footstepTypes[soundZone].sounds[randomSoundIndex].isPlaying) {
+                        if (footstepTypes[soundZone].sounds.Length > randomSoundIndex && footstepTypes[soundZone].sounds[randomSoundIndex] != null && !footstepTypes[soundZone].sounds[randomSoundIndex].isPlaying) {
                             DoStep((float)(footstepsVolume * 0.4f));
                         }
                         walking = false;
