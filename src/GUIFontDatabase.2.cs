@@ -150,7 +150,7 @@ public class GUIFontDatabase : MonoBehaviour
 				// A name match and a style match can both fire for one item; the style match comes
 				// later in the loop and overwrites. Items with a null font still take a font by
 				// style.
-				if ( items[i].font != null && fonts[j].font.name == items[i].font.name )
+				if ( items[i].font != null && fonts[j].font != null && fonts[j].font.name == items[i].font.name )
 				{
 					items[i].font = fonts[j].font;
 				}
