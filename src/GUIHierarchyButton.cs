@@ -320,9 +320,11 @@ public class GUIHierarchyButton : GUIHierarchyImage, IPointerDownHandler, IPoint
     if (this.visibility > 0)
     {
       int i = 0;
-      // uq is used here without a null check, unlike in OnPointerClick, so a button without uq
-      // throws on press.
-      this.uq.RegisterPointerDown(this, eventData);
+      // uq is skipped when unset, as in OnPointerClick, so listeners still receive the press.
+      if (this.uq != null)
+      {
+        this.uq.RegisterPointerDown(this, eventData);
+      }
       for (i = 0; i < this.pointerDownCallbackObjects.Length; i++)
       {
         this.pointerDownCallbackObjects[i].SendMessage("PassOnPointerDown", new object[] { eventData, this, null }, SendMessageOptions.DontRequireReceiver);
