@@ -199,9 +199,8 @@ public class GUIHierarchyCornerCameraHandler : GUIHierarchyElement {
     data = new GUIHierarchyCornerCameraHandlerData[cornerCameraHandler.cameras.Length];
     bgTexture = (Texture2D)Resources.Load ("Textures/Camera Fader/Camera Fader Texture", typeof(Texture2D));
     for (int a = 0; a < cornerCameraHandler.cameras.Length; a++) {
-      // The target texture is read before the null check just below, so every camera entry needs a
-      // renderCamera when this runs.
-      Texture cameraTargetTexture = cornerCameraHandler.cameras[a].renderCamera.targetTexture;
+      // The target texture is read only when the entry has a renderCamera; otherwise it is null.
+      Texture cameraTargetTexture = cornerCameraHandler.cameras[a].renderCamera != null ? cornerCameraHandler.cameras[a].renderCamera.targetTexture : null;
       if (cornerCameraHandler.cameras[a].renderCamera != null) {
         newData = new GUIHierarchyCornerCameraHandlerData ();
         if (newData.imageWrapper == null) {
