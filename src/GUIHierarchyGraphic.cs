@@ -291,9 +291,9 @@ public class GUIHierarchyGraphic : GUIHierarchyElement
 
         for (i = 0; i < graphic.Length; i++)
         {
-            // Recurses into every child; a null entry in graphic would throw here, because only
-            // UpdateVisibility checks for null.
-            if (graphic[i].GraphicIncluded(searchedGraphic))
+            // Recurses into every child; null entries in graphic are skipped, as in
+            // UpdateVisibility.
+            if (graphic[i] != null && graphic[i].GraphicIncluded(searchedGraphic))
             {
                 return true;
             }
@@ -314,7 +314,7 @@ public class GUIHierarchyGraphic : GUIHierarchyElement
         // afterwards.
         for (int i = 0; i < graphic.Length; i++)
         {
-            if (graphic[i].HierarchyGraphicIncluded(searchedGraphic))
+            if (graphic[i] != null && graphic[i].HierarchyGraphicIncluded(searchedGraphic))
                 return true;
         }
 
