@@ -209,9 +209,10 @@ public class GUIHierarchyGraphicFrame : GUIHierarchyGraphic
 
     public virtual void CalculateRelativePosition(RectTransform itemRectTransform, RectTransform screenRectTransform)
     {
-        // Width of the screen's parent minus the screen itself. This requires the screen to have a
-        // RectTransform parent, otherwise the cast gives null and this line throws.
-        pageOffsetSize = (screenRectTransform.parent as RectTransform).rect.width - screenRectTransform.rect.width;
+        // Width of the screen's parent minus the screen itself. Without a RectTransform parent the
+        // offset is zero.
+        RectTransform screenParentRectTransform = screenRectTransform.parent as RectTransform;
+        pageOffsetSize = screenParentRectTransform != null ? screenParentRectTransform.rect.width - screenRectTransform.rect.width : 0;
 
         // In right-to-left layouts the x origin moves left by the page offset; for example, with a
         // parent 1200 wide and a screen 1000 wide, x is reduced by 200.
