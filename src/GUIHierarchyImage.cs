@@ -190,7 +190,7 @@ public class GUIHierarchyImage : GUIHierarchyGraphic {
             if (!HasSprite()) {
                 image.material = null;
             }
-            else {
+            else if (uq != null) {
                 image.material = uq.imageMaterial;
             }
         }
