@@ -33,12 +33,12 @@ public class GUIHierarchyImageSpriteStruct {
             sprite = _sprite;
             texture = sprite.texture;
             // Fields are still zero at this point, so width and height always come from the
-            // texture.
+            // sprite's own rectangle.
             if (width <= 0) {
-                width = texture.width;
+                width = Mathf.RoundToInt(sprite.rect.width);
             }
             if (height <= 0) {
-                height = texture.height;
+                height = Mathf.RoundToInt(sprite.rect.height);
             }
             visualBorder = new RectOffset(0, 0, 0, 0);
         }
@@ -92,8 +92,7 @@ public class GUIHierarchyImageDataStruct {
         if (normal != null && normal.sprite) {
             if (active == null || !active.sprite) {
                 if (CLONE_SINGLE_VARIABLES) {
-                    // CloneVariables writes into the first argument, so a null target throws here
-                    // when CLONE_SINGLE_VARIABLES is true.
+                    // CloneVariables writes into the first argument, creating it when it is null.
                     active = CloneVariables(active, normal);
                 }
                 else {
@@ -159,6 +158,9 @@ public class GUIHierarchyImageDataStruct {
     }
 
     public virtual GUIHierarchyImageSpriteStruct CloneVariables(GUIHierarchyImageSpriteStruct to, GUIHierarchyImageSpriteStruct from) {
+        if (to == null) {
+            to = new GUIHierarchyImageSpriteStruct();
+        }
         to.sprite = from.sprite;
         to.texture = from.texture;
         to.width = from.width;
@@ -298,9 +300,9 @@ public class GUIHierarchyImageData : MonoBehaviour {
     }
 
     public virtual void AddSprite(Sprite sprite, bool rtlState, bool activeState, bool hoverState) {
-        // This dereferences sprite before the null check below, so a null sprite throws here.
-        debugString += sprite.name + " rtlState:" + rtlState.ToString() + " activeState:" + activeState.ToString() + " hoverState:" + hoverState.ToString() + "\n";
         if (sprite) {
+            // Only sprites that exist are logged.
+            debugString += sprite.name + " rtlState:" + rtlState.ToString() + " activeState:" + activeState.ToString() + " hoverState:" + hoverState.ToString() + "\n";
             if (rtlState) {
                 rtl.AddSprite(sprite, activeState, hoverState);
             }
