@@ -145,9 +145,12 @@ public class GUIHierarchyInputField : GUIHierarchyImage {
 		clearButtonWrapper.layoutGroupSettings.paddingMirror = true;
 		clearButtonWrapper.SetHorizontalLayoutGroup(clearButtonWrapper.layoutGroupSettings);
 
-		// AddComponent is called on every run. It returns null if a ContentSizeFitter is already
-		// there, which would make the next lines throw.
-		clearButtonWrapper.contentSizeFitter = clearButtonWrapper.gameObject.AddComponent<ContentSizeFitter>();
+		// An existing ContentSizeFitter is reused, because AddComponent returns null if one is
+		// already there.
+		clearButtonWrapper.contentSizeFitter = clearButtonWrapper.gameObject.GetComponent<ContentSizeFitter>();
+		if(!clearButtonWrapper.contentSizeFitter){
+			clearButtonWrapper.contentSizeFitter = clearButtonWrapper.gameObject.AddComponent<ContentSizeFitter>();
+		}
 		clearButtonWrapper.contentSizeFitter.verticalFit = ContentSizeFitter.FitMode.PreferredSize;
 		clearButtonWrapper.contentSizeFitter.horizontalFit = ContentSizeFitter.FitMode.PreferredSize;
 
