@@ -58,7 +58,7 @@ public class GUIHierarchyLogicChessWindow : GUIHierarchyWindowQuiz {
 		base.Update();
 
 		// Update Step Back Button
-		if (stepBackButton != null) {
+		if (stepBackButton != null && logicChessWindow != null) {
 			// The visibility is only written when it differs from the target, so a steady state
 			// does not reassign it every frame. Full visibility means a move can be undone, and
 			// half visibility dims the button when none can.
