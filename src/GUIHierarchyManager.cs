@@ -974,6 +974,10 @@ public class GUIHierarchyManager : MonoBehaviour
 					setSiblingIndexBufferIndex = 0;
 					setSiblingIndexBuffer = new Transform[ 0 ];
 				}
+				else
+				{
+					setSiblingIndexBufferCountdown ++;
+				}
 			}
 			
 			// The countdown keeps going below zero. It stops at -1, which leaves the buffer idle
