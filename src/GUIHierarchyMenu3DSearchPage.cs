@@ -132,8 +132,8 @@ public class GUIHierarchyMenu3DSearchPage : GUIHierarchyPage, IDragHandler
 				createListCounter--;
 			}
 
-			// A fresh build always starts from index 0. An expansion on the same frame then moves
-			// it forward by one batch.
+			// A fresh build always starts from index 0. Expansion waits until no rebuild is pending
+			// or running, so it never moves this window.
 			if (createList)
 			{
 				creationIndexMin = 0;
@@ -146,7 +146,7 @@ public class GUIHierarchyMenu3DSearchPage : GUIHierarchyPage, IDragHandler
 				bool expand = false;
 				// A size near 1 means all content fits in view, so another batch is loaded and the
 				// scroll is reset. A value near 0 means the view is scrolled to the bottom.
-				if (Time.time > nextExpandTime)
+				if (Time.time > nextExpandTime && !createList && createListCounter == -1)
 				{
 					if (scrollPanel.scrollBar.scrollBar.size > 0.99f)
 					{
