@@ -155,9 +155,12 @@ public class GUIHierarchyScrollBar : GUIHierarchyGraphic {
 		if (orientation == GUIHierarchyScrollPanelOrientation.Horizontal) {
 			layoutElementSettings.minHeight = size;
 			layoutElementSettings.preferredHeight = size;
+			layoutElementSettings.flexibleWidth = 1;
 		}
 		// Lets the track stretch to fill the cross axis of the panel.
-		layoutElementSettings.flexibleHeight = 1;
+		if (orientation == GUIHierarchyScrollPanelOrientation.Vertical) {
+			layoutElementSettings.flexibleHeight = 1;
+		}
 		
 		wrapper.SetLayoutElement(layoutElementSettings);
 		// Starts hidden until Update decides the content overflows.
@@ -183,7 +186,7 @@ public class GUIHierarchyScrollBar : GUIHierarchyGraphic {
 		}
 		
 		if (orientation == GUIHierarchyScrollPanelOrientation.Horizontal && scrollBar) {
-			scrollBar.direction = Scrollbar.Direction.RightToLeft;
+			scrollBar.direction = Scrollbar.Direction.LeftToRight;
 		}
 		
 		if (!slidingArea) {
