@@ -128,7 +128,9 @@ public class GUIHierarchyScrollPanel : GUIHierarchyGraphic {
 		base.InitializeHierarchy();
 		// Content is created first, because the scroll bar picks up its ScrollRect.
 		InitializeScrollContent();
-		InitializeScrollBar();
+		if (useScrollBar) {
+			InitializeScrollBar();
+		}
 		
 		if (scrollContentRect != null && scrollBar != null && scrollBar.wrapper != null) {
 			// Fixes the sibling order: content first, then the bar after it.
