@@ -73,7 +73,7 @@ public class GUIHierarchyScrollRect : GUIHierarchyMask, IBeginDragHandler, IDrag
             currentHeight = rectTransform.rect.height;
             if (currentHeight != previousHeight)
             {
-                UpdateHeightChange(currentHeight, previousHeight);
+                UpdateHeightChange(previousHeight, currentHeight);
                 // A height change can leave the content outside its valid range, so it is clamped
                 // in the same frame.
                 ClampContentPosition();
