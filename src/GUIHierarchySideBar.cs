@@ -237,8 +237,8 @@ public class GUIHierarchySideBar : GUIHierarchyGraphicFrame, IPointerDownHandler
         zoomBarWrapper.layoutGroupSettings.padding = new RectOffset(0, 0, 10, 0);
     }
     zoomBarWrapper.layoutGroupSettings.paddingMirror = true;
-    zoomBarWrapper.SetVerticalLayoutGroup(layoutGroupSettings);
-    contrastBarWrapper.SetRelativeRectTransformReference(barWrapper.rectTransform);
+    zoomBarWrapper.SetVerticalLayoutGroup(zoomBarWrapper.layoutGroupSettings);
+    zoomBarWrapper.SetRelativeRectTransformReference(barWrapper.rectTransform);
     zoomBarWrapper.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
     zoomBarWrapper.layoutElementSettings.preferredHeight = 0.75f;
     zoomBarWrapper.SetLayoutElement(zoomBarWrapper.layoutElementSettings);
