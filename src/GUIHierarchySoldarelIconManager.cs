@@ -116,7 +116,7 @@ public class GUIHierarchySoldarelIconManager : GUIHierarchyElement
 
         // initialization
 
-        if (initialized == false)
+        if (InitializationRequirementsMet() == true)
         {
 
             Initialize();
