@@ -448,7 +448,7 @@ public class GUIHierarchySoldarelText2DExtension : MonoBehaviour, IDragHandler, 
                     hotSpotManager = CreateHotSpotManager(i + "");
 
                     hotSpotManagers = hotSpotManagers.Concat(new SoldarelHotSpotManager[] { hotSpotManager }).ToArray();
-                    hotSpotButtons = hotSpotButtons.Concat(new GUIHierarchyButton[] { hotSpotManager.hotSpotButton }).ToArray();
+                    hotSpotButtons = hotSpotButtons.Concat(new GUIHierarchyButton[] { hotSpotButton }).ToArray();
 
                 }
 
@@ -459,12 +459,11 @@ public class GUIHierarchySoldarelText2DExtension : MonoBehaviour, IDragHandler, 
         for (i = 0; i < hotSpotManagers.Length; i++)
         {
 
-            if (hotSpotManagers[i] != null && hotSpotManagers[i].canvasGroup != null)
+            if (hotSpotManagers[i] != null && hotSpotManagers[i].canvasGroup != null && hotSpotManagers[i].hotSpotButton != null)
             {
 
-                // The field hotSpotButton holds the button from the last CreateHotSpotManager
-                // call, so every manager gets that button's visibility.
-                hotSpotManagers[i].canvasGroup.alpha = hotSpotButton.visibility;
+                // Each manager takes the visibility of its own hotspot button.
+                hotSpotManagers[i].canvasGroup.alpha = hotSpotManagers[i].hotSpotButton.visibility;
 
             }
 
@@ -665,7 +664,7 @@ public class GUIHierarchySoldarelText2DExtension : MonoBehaviour, IDragHandler, 
         if (soldarelText2D != null && soldarelText2D.soldarelText2DManager != null && soldarelText2D.soldarelText2DManager.hotSpotPrototype != null)
         {
 
-            hotSpotManager = Instantiate(soldarelText2D.soldarelText2DManager.hotSpotManager);
+            hotSpotManager = Instantiate(soldarelText2D.soldarelText2DManager.hotSpotPrototype).GetComponent<SoldarelHotSpotManager>();
             hotSpotManager.name = "hotSpotManager_" + postfix;
             hotSpotManager.canvasGroup.alpha = 0f;
             hotSpotManager.hotSpotButton = hotSpotButton;
