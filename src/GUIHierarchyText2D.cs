@@ -960,7 +960,7 @@ public class GUIHierarchyText2D : GUIHierarchyElement, IPointerEnterHandler, IPo
 			textButtonVisibility = color.a;
 		}
 
-		if(textButton != null) {
+		if(textButton != null && text2D.backgroundTexture == null) {
 			string imageDataItemName = "Text2D Bg Grey";
 			if(kService.textManager.IsBackgroundColored(color)) {
 				imageDataItemName = "Text2D Bg Colored";
