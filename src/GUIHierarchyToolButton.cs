@@ -246,8 +246,8 @@ public class GUIHierarchyToolButton : GUIHierarchyIcon
 
         if (slider)
         {
-            // The raw settings value is passed here, not the normalized one UpdateSlider uses.
-            slider.SetSliderValue(toolButtonStruct.sliderValue);
+            // The settings value is normalized here, the same as UpdateSlider uses.
+            slider.SetSliderValue((toolButtonStruct.sliderValue - toolButtonStruct.sliderMin) / (toolButtonStruct.sliderMax - toolButtonStruct.sliderMin));
             slider.sliderValue = toolButtonStruct.sliderValue;
         }
     }
