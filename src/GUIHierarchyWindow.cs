@@ -1603,7 +1603,7 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 
 	public virtual void UpdateHeaderSize () {
 		if ( this.headerContent != null ) {
-			float minimumWidth = GetMinimumHeaderWidth();
+			float minimumWidth = GetMinimumHeaderWidth() * uq.skinSize;
 			// The width field is unscaled, so it is multiplied by skinSize here and divided back
 			// when set as the preferred width.
 			minimumWidth = Mathf.Max( this.width * uq.skinSize, minimumWidth );
