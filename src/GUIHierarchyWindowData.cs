@@ -60,7 +60,10 @@ public class GUIHierarchyWindowData : GUIHierarchyWindow
 			{
 				AddContent(_contentIndex);
 			}
-			contents[_contentIndex].SetTitleText(_title, _rawtitle);
+			if(contents[_contentIndex] != null)
+			{
+				contents[_contentIndex].SetTitleText(_title, _rawtitle);
+			}
 		}
 		if(initialized)
 		{
@@ -142,7 +145,7 @@ public class GUIHierarchyWindowData : GUIHierarchyWindow
 
 			if(contentIndex > -1 && contentIndex < contents.Length)
 			{
-				for(a = 0; a < contents[contentIndex].rows.Length; a ++)
+				for(a = 0; contents[contentIndex] != null && a < contents[contentIndex].rows.Length; a ++)
 				{
 					size1 = Mathf.Max(size1, contents[contentIndex].rows[a].itemLeftLabel.labelLayoutElement.preferredWidth);
 					size2 = Mathf.Max(size2, contents[contentIndex].rows[a].itemRightLabel.labelLayoutElement.preferredWidth);
@@ -182,9 +185,11 @@ public class GUIHierarchyWindowData : GUIHierarchyWindow
 		{
 			AddContent(a);
 		}
-		// Initialize assumes the page at contentIndex has rows; a page with no rows gets no
-		// content object.
-		contents[contentIndex].SetContentActive();
+		// A page with no rows gets no content object, so there may be nothing to activate.
+		if(contents[contentIndex] != null)
+		{
+			contents[contentIndex].SetContentActive();
+		}
 		updateLabels = 6;
 	}
 
@@ -267,7 +272,7 @@ public class GUIHierarchyWindowData : GUIHierarchyWindow
 		if(contentIndex >= 0 && contentIndex < contents.Length)
 		{
 			// A width of exactly 100 is skipped, keeping the last other measured width.
-			if(contents[contentIndex].rectTransform.rect.width != 100)
+			if(contents[contentIndex] != null && contents[contentIndex].rectTransform.rect.width != 100)
 			{
 				lastContentWidth = contents[contentIndex].rectTransform.rect.width;
 			}
@@ -374,7 +379,7 @@ public class GUIHierarchyWindowData : GUIHierarchyWindow
 			Debug.LogWarning("contents[" + contentIndex + "] == null");
 		}
 
-		if(contentIndex >= 0 && contentIndex < contents.Length)
+		if(contentIndex >= 0 && contentIndex < contents.Length && contents[contentIndex] != null)
 		{
 			contents[contentIndex].SetArrangeColumns(2);
 		}
@@ -383,7 +388,7 @@ public class GUIHierarchyWindowData : GUIHierarchyWindow
 	public override void EndContentChange()
 	{
 		base.EndContentChange();
-		if(contentIndex < contents.Length)
+		if(contentIndex < contents.Length && contents[contentIndex] != null)
 		{
 			contents[contentIndex].SetContentActive();
 		}
