@@ -40,7 +40,8 @@ public class GUIHierarchyWindowDataContent : GUIHierarchyWindowContent {
     // The countdown only fires on the frame it reaches exactly 0. After that it sits at -1, so it
     // never fires again.
     if (updateLabelsCountdown >= 0) { updateLabelsCountdown--; }
-    if (updateLabels || updateLabelsCountdown == 0) {
+    if (updateLabelsCountdown == 0) { updateLabels = true; }
+    if (updateLabels) {
       // Label refresh waits while a column arrangement is pending. A pending updateLabels flag is
       // kept and retried on a later frame.
       if (arrangeColumns < 0) {
@@ -48,7 +49,7 @@ public class GUIHierarchyWindowDataContent : GUIHierarchyWindowContent {
         updateLabels = false;
       }
     }
-    // Columns are arranged only after every row has non-empty text and a measured width. Arranging
+    // Columns are arranged only after every row with text has a measured width. Arranging
     // earlier would size the columns from zero widths.
     if (arrangeColumns == 0 && initialized) {
       if (rowsInitialized) {
@@ -62,6 +63,8 @@ public class GUIHierarchyWindowDataContent : GUIHierarchyWindowContent {
               if (rows[i].itemLeftLabel.labelLayoutElement.preferredWidth > 0 || rows[i].itemRightLabel.labelLayoutElement.preferredWidth > 0) {
                 rowsReady++;
               }
+            } else {
+              rowsReady++;
             }
           }
         }
@@ -70,6 +73,8 @@ public class GUIHierarchyWindowDataContent : GUIHierarchyWindowContent {
         if (rowsReady == rows.Length) {
           rowsInitialized = true;
         }
+      } else {
+        arrangeColumns = -1;
       }
     }
     // Decrements after the zero check, so a value of 2 arranges on the third Update from now.
@@ -84,9 +89,8 @@ public class GUIHierarchyWindowDataContent : GUIHierarchyWindowContent {
     for (i = 0; i < rows.Length; i++) {
       ShowRow(i);
     }
-    // When the data is empty, no row is hidden, so every existing row stays visible with its old
-    // data.
-    if (rows.Length > 0 && contentData.data.Length > 0) {
+    // Rows beyond the data length are hidden, and missing rows are added.
+    if (rows.Length != contentData.data.Length) {
       if (rows.Length > contentData.data.Length) {
         for (i = contentData.data.Length; i < rows.Length; i++) {
           HideRow(i);
