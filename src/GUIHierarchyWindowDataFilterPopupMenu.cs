@@ -210,9 +210,9 @@ public class GUIHierarchyWindowDataFilterPopupMenu : GUIHierarchyWindow {
           break;
         }
       }
-      // A body padding of zero on either side is treated as not yet measured. A layout whose real
-      // padding is zero would never set gotSizes or call UpdateHeight.
-      if (bodyPaddingTop != 0 && bodyPaddingBottom != 0 && itemHeight > 0) {
+      // The body paddings count as measured once the body layout group has been read, even when
+      // they are zero.
+      if (layoutGroupSettings != null && itemHeight > 0) {
         gotSizes = true;
         UpdateHeight();
       }
