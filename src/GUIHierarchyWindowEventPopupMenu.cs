@@ -58,7 +58,10 @@ public class GUIHierarchyWindowEventPopupMenu : GUIHierarchyWindow
         } // if
       } // for
 
-      displayActiveMenuRect = layoutDefault.controlBar.buttons[activeMenuIndex].GetRect();
+      if (activeMenuIndex >= 0)
+      {
+        displayActiveMenuRect = layoutDefault.controlBar.buttons[activeMenuIndex].GetRect();
+      } // if
     } // if
 
     popupPositions = Vector2.zero;
