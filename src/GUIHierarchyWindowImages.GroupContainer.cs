@@ -113,6 +113,7 @@ public class GUIHierarchyWindowImagesGroup: GUIHierarchyElement{
 		// An index past the end is kept for later instead of throwing; negative values are not
 		// checked.
 		if(contentIndex < contents.Length){
+			this.contentIndex = contentIndex;
 			contents[contentIndex].SetContentActive();
 		}else{
 			pendingActiveIndex = contentIndex;
