@@ -489,7 +489,7 @@ public class GUIHierarchyWindowImages : GUIHierarchyWindow
 					// scale 0.5 targets 256. If maxImageHeight is 200, the height becomes 200 and
 					// the width 200 × aspect. At an aspect ratio of 1.5 that gives 300.
 					targetImageHeight = (currentImage.image.sprite.texture.height * ((windowImages.imageScale > 0f)? windowImages.imageScale : 1f) * screenSizeRatio);
-					targetImageWidth = targetImageHeight*this.groups[this.groupIndex].contents[this.contentIndex].imageAspectRatio;
+					targetImageWidth = targetImageHeight*this.groups[this.groupIndex].contents[i].imageAspectRatio;
 
 					if(maxImageHeight < targetImageHeight){
 						imageHeight = maxImageHeight;
@@ -497,7 +497,7 @@ public class GUIHierarchyWindowImages : GUIHierarchyWindow
 						imageHeight = targetImageHeight;
 					}
 
-					imageWidth = imageHeight*this.groups[this.groupIndex].contents[this.contentIndex].imageAspectRatio;
+					imageWidth = imageHeight*this.groups[this.groupIndex].contents[i].imageAspectRatio;
 
 					// The LayoutElement is added on first use and reused after that.
 					if((UnityEngine.Object)this.groups[this.groupIndex].contents[i].layoutElement == (UnityEngine.Object)null){
@@ -519,7 +519,7 @@ public class GUIHierarchyWindowImages : GUIHierarchyWindow
 						// that case.
 						if(windowImages.GetSkinBasedScale()){
 							currentImage.layoutElementSettings.preferredHeight = (currentImage.image.sprite.texture.height * ((windowImages.imageScale > 0f)? windowImages.imageScale : 1f));
-							currentImage.layoutElementSettings.preferredWidth = currentImage.layoutElementSettings.preferredHeight * this.groups[this.groupIndex].contents[this.contentIndex].imageAspectRatio;
+							currentImage.layoutElementSettings.preferredWidth = currentImage.layoutElementSettings.preferredHeight * this.groups[this.groupIndex].contents[i].imageAspectRatio;
 						}else{
 							currentImage.layoutElementSettings.preferredWidth = imageWidth;
 							currentImage.layoutElementSettings.preferredHeight = imageHeight;
