@@ -245,6 +245,13 @@ public class GUIHierarchyWindowLayoutDataItem : GUIHierarchyElement
             // Needs data.rows to have at least as many entries as rowItems, or it is out of range.
             rowItems[i].UpdateRow(data.rows[i]);
         }
+        // Rows added to the data since the rows were built get their own row items.
+        for (; i < data.rows.Length; i++)
+        {
+            GUIHierarchyWindowLayoutDataRow rowItem = CreateRow(data.rows[i]);
+            rowItem.SetWindowContent(hierarchWindowContent);
+            rowItems = rowItems.Concat(new GUIHierarchyWindowLayoutDataRow[] { rowItem }).ToArray();
+        }
     }
 
     public virtual float GetMinimumContentWidth()
