@@ -74,9 +74,8 @@ public class GUIHierarchyWindowNotation : GUIHierarchyWindow
 
         if (notaionContent.Length > 0)
         {
-            // contentIndex is not range checked here; an index outside 0..Length-1 throws, unlike
-            // SetContentIndex.
-            notaionContent[notationWindow.contentIndex].SetContentActive();
+            // SetContentIndex ignores an index outside 0..Length-1.
+            SetContentIndex(notationWindow.contentIndex);
         }
     }
 
