@@ -179,7 +179,7 @@ public class GUIHierarchyWindowQuizNegyszinTetel : GUIHierarchyWindowQuiz {
 		solutionButton = uq.CreateGUIHierarchyButton("solutionButton", quizWrapper.transform, "");
 		solutionButton.label = uq.CreateGUIHierarchyLabel("label", solutionButton.transform, "Evaluate Button Restart");
 		// Applies text stored by an earlier SetSolutionLabel; the button then keeps it.
-		if(solutionButtonText!="") {
+		if(!string.IsNullOrEmpty(solutionButtonText)) {
 			solutionButton.label.label.SetNewText(solutionButtonText);
 		}
 		solutionButton.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
