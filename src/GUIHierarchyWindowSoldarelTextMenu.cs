@@ -223,8 +223,9 @@ public class GUIHierarchyWindowSoldarelTextMenu : GUIHierarchyWindow {
         // textButtons. InitializeHierarchy allocates both with the same length.
         for (i = this.textButtons.Length - 1; i >= 0; i--) {
 
+            canBeShown = textButtons[i].gameObject.activeSelf;
             if (canBeShown) {
-                // Because canBeShown starts true and stays true, every button is set active here.
+                // canBeShown follows the state UpdateButtons gave each button, so hidden buttons stay hidden.
                 // This runs after UpdateButtons in the same frame.
                 if (!textButtons[i].gameObject.activeSelf) {
                     textButtons[i].gameObject.SetActive(true);
