@@ -153,14 +153,13 @@ public class GUIHierarchyWindowTable : GUIHierarchyWindow {
     }
     
     /// <summary>
-    /// Every table rebuilds its nodes after a language change; this assumes that no table slot is
-    /// null.
+    /// Every table rebuilds its nodes after a language change; null table slots are skipped.
     /// </summary>
     public override void OnLanguageChanged(object[] _params) {
         int i = 0;
         
         for(i = 0; i < tables.Length; i++) {
-            tables[i].SetNode();
+            if(tables[i] != null) tables[i].SetNode();
         }
     }
     
