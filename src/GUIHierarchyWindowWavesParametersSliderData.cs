@@ -122,9 +122,8 @@ public class GUIHierarchyWindowWavesParametersSliderData
 					// value.
 					if(slider.normalizedValue != slider.slider.value || slider.slider.value != settingsValue)
 					{
-						// The slider moved while the setting still equals the last synced value,
-						// so the slider wins.
-						if(slider.normalizedValue != slider.slider.value && slider.normalizedValue == settingsValue)
+						// The slider moved since the last synced value, so the slider wins.
+						if(slider.normalizedValue != slider.slider.value)
 						{
 							//slider change
 							Debug.Log(id + " - //slider change");
