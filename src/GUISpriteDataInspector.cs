@@ -86,6 +86,15 @@ public class GUISpriteDataInspectorImageStruct
         this.imageName = imageName;
         this.imageData = imageData;
 
+        if (spriteStruct != null && spriteStruct.sprite != null)
+        {
+            sprite = spriteStruct.sprite;
+            texture = sprite.texture;
+#if UNITY_EDITOR
+            imagePath = UnityEditor.AssetDatabase.GetAssetPath(sprite);
+#endif
+        }
+
         // An empty id is filled from the object name, which changes the shared image data itself.
         if (imageData.id == "")
         {
@@ -362,13 +371,14 @@ public class GUISpriteDataInspector : MonoBehaviour
 
             tempImageData = new GUIHierarchyImageData[0];
 
-            // Rebuilds the array in sorted order, each time taking the first entry with that id;
-            // with duplicate ids the first entry appears twice and later ones drop out.
+            // Rebuilds the array in sorted order, each time taking the first entry with that id
+            // not yet taken, so entries with duplicate ids are each kept once.
             for (j = 0; j < imageDataNames.Length; j++)
             {
                 for (i = 0; i < skinStruct.imageDataManager.imageData.Length; i++)
                 {
-                    if (imageDataNames[j] == skinStruct.imageDataManager.imageData[i].id)
+                    if (imageDataNames[j] == skinStruct.imageDataManager.imageData[i].id &&
+                        !tempImageData.Contains(skinStruct.imageDataManager.imageData[i]))
                     {
                         tempImageData = tempImageData.Concat
                             (
