@@ -65,8 +65,8 @@ public class GalvoDexAndroidFloat : MonoBehaviour {
 		// Toggles are ignored while a move is running, so a second tap cannot start a competing
 		// coroutine.
 		if (!isCorutineRunning) {
-			// Visibility is taken from the real X position, not the stored flag, so a panel moved
-			// elsewhere is still judged correctly.
+			// Visibility is taken from the real position (X, or Y for vertical panels), not the
+			// stored flag, so a panel moved elsewhere is still judged correctly.
 			checkIfItsVisible();
 
 			if (isVisible) {
@@ -231,7 +231,9 @@ public class GalvoDexAndroidFloat : MonoBehaviour {
 	private void checkIfItsVisible () {
 		// X is rounded before comparing, so visiblePosition must hold a whole number or the panel
 		// never counts as visible.
-		if (Mathf.Round(transform.localPosition.x) == visiblePosition) {
+		if (isVerticalFloat) {
+			isVisible = checkIfItsCloseEnough(closeEnough, transform.localPosition.y, endYPositionSave);
+		} else if (Mathf.Round(transform.localPosition.x) == visiblePosition) {
 			isVisible = true;
 		} else {
 			isVisible = false;
