@@ -459,7 +459,7 @@ public class GalvoDexAppAccess : MonoBehaviour
     public virtual string GetLang(string textId, string catId)
     {
         string result = "";
-        if (kJson.JsonContainsKey(kData.language.service, textId))
+        if (kJson.JsonContainsKey(kData.language.service, catId + "/" + textId))
         {
             result = kJson.JsonToString(kData.language.service[catId][textId]);
         }
