@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// One float and one fade can run at the same time. They share turnItOff, selfDestroy and
+/// One float and one fade can run at the same time. They share selfDestroy and
 /// callbackObject.
 /// </summary>
 [System.Serializable]
@@ -44,6 +44,7 @@ public class GalvoDexAppAnimation : MonoBehaviour {
     private float fadeEndValue;
 
     private bool turnItOff;
+    private bool fadeTurnItOff;
     private bool destroy;
     private bool selfDestroy;
     
@@ -73,8 +74,8 @@ public class GalvoDexAppAnimation : MonoBehaviour {
 			//floating ends
 			if( tmpPerc>=1 ) {
 
-				// turnItOff is also read by an active fade, so whichever finishes first hides its
-				// own object and clears the flag.
+				// turnItOff is only set by a float; a fade uses its own flag, so this hides the
+				// float object and clears the flag.
 				if(turnItOff) {
 					if( floatObject != null ) {
 						floatObject.SetActive (false);
@@ -94,7 +95,7 @@ public class GalvoDexAppAnimation : MonoBehaviour {
 				// Notifies galvoDexFreeViewCanvas, if it exists, after the end state is applied.
 				Callback();
 			
-				if(selfDestroy) {
+				if(selfDestroy && !isFading) {
 					Destroy(this.gameObject);
 				}
 
@@ -114,14 +115,14 @@ public class GalvoDexAppAnimation : MonoBehaviour {
             if (fadeTmpPerc >= 1)
             {
 
-                if (turnItOff)
+                if (fadeTurnItOff)
                 {
                     if (fadeObject != null)
                     {
                         fadeObject.SetActive(false);
                     }
 
-                    turnItOff = false;
+                    fadeTurnItOff = false;
                 } else if (destroy)
                 {
                     Destroy(fadeObject);
@@ -140,7 +141,7 @@ public class GalvoDexAppAnimation : MonoBehaviour {
                 // straight away.
                 Callback();
                 
-                if (selfDestroy)
+                if (selfDestroy && !isFloating)
                 {
                     Destroy(this.gameObject);
                 }
@@ -228,7 +229,7 @@ public class GalvoDexAppAnimation : MonoBehaviour {
 
 			//to turn object off after fading, if it fades out completely.
 			if( fadeEndValue == 0 ) {
-				turnItOff = true;
+				fadeTurnItOff = true;
 			}
 		}
 	}
@@ -251,7 +252,7 @@ public class GalvoDexAppAnimation : MonoBehaviour {
 
 			//to turn object off after fading, if it fades out completely.
 			if( fadeEndValue == 0 ) {
-				turnItOff = true;
+				fadeTurnItOff = true;
 			}
 			if(_selfDestroy) {
 				selfDestroy = true;
