@@ -49,7 +49,7 @@ public class GalvoDexAppBackButton : MonoBehaviour
 			if (statusHistoryStack.Length == 0 || !s.IsEqual(statusHistoryStack[statusHistoryStack.Length - 1]))
 				statusHistoryStack = statusHistoryStack.Concat(new AppStatus[] { s }).ToArray();
 		}
-		else
+		else if (!s.IsEqual(statusHistoryStack[statusHistoryStack.Length - 1]))
 		{
 			// When full, the oldest entry after the root is dropped, never the root itself. The
 			// length then stays at stackMaxDepth + 1.
