@@ -12,6 +12,8 @@ public class GalvoDexAppCacheSlider : MonoBehaviour {
 
 	public GalvoDexAppController appController;
 
+	private bool rtlLayoutApplied;
+
 	// Use this for initialization
 	public virtual void Awake () {
 		if (app.controller)
@@ -26,10 +28,14 @@ public class GalvoDexAppCacheSlider : MonoBehaviour {
 
 	public virtual void OnEnable()
 	{
-		// In right-to-left layouts the title and value label swap positions and alignments on
-		// every enable.
-		if (app.language.isRTLLayoutActive) 
+		if (app.controller)
+			app.controller.detectSwipes = false;
+
+		// In right-to-left layouts the title and value label swap positions and alignments once,
+		// on the first enable.
+		if (app.language.isRTLLayoutActive && !rtlLayoutApplied) 
 		{
+			rtlLayoutApplied = true;
 			Vector3 temp = title.transform.position;
 
 			title.transform.position = textField.gameObject.transform.position;
