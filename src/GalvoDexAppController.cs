@@ -149,7 +149,7 @@ public class GalvoDexAppController : MonoBehaviour
 			{
 				UserData userData = app.prefs.GetData();
 
-				if (userData.rateStatus == RateStatus.askToRate || userData.rateStatus == RateStatus.neverAgain)
+				if (userData.rateStatus == RateStatus.askToRate)
 				{
 					if (popUpSceneCount >= popUpSceneCountLimit)
 					{
@@ -431,11 +431,11 @@ public class GalvoDexAppController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Removes every occurrence of extraItemName from the favourites string and saves the result.
+	/// Removes every favourites token equal to extraItemName and saves the result.
 	/// </summary>
 	public virtual void RemoveFavorite(string extraItemName)
 	{
-		favorites = favorites.Replace(extraItemName, string.Empty);
+		favorites = string.Join(" ", favorites.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Where(t => t != extraItemName).ToArray());
 		UserData temp = app.prefs.GetData(app.manager.galvodexLoginInfo.GetOriginalUsername());
 		temp.favorites = favorites;
 		app.prefs.SetData(temp);
