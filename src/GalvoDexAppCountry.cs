@@ -84,11 +84,12 @@ public class GalvoDexAppCountry : MonoBehaviour {
 			}
 		}
 		
-		// If the counts differ, no countries are added. Each call appends again, so repeated calls
-		// create duplicates.
+		// If the counts differ, no countries are added. Each call appends only codes not already
+		// in the list, so repeated calls add no duplicates.
 		if( countryCodes.Length == countries.Length ) {
 			for( int index=0; index<countryCodes.Length; index++ ) {
-				countryList = countryList.Concat(new[]{new CountryInfo(countryCodes[index],countries[index])}).ToArray();
+				if( !countryList.Any(c => c.countryID == countryCodes[index]) )
+					countryList = countryList.Concat(new[]{new CountryInfo(countryCodes[index],countries[index])}).ToArray();
 			}
 		}
 		yield return null;
