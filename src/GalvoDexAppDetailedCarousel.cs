@@ -44,13 +44,20 @@ public class GalvoDexAppDetailedCarousel : MonoBehaviour, IPointerClickHandler, 
         m_graphicRaycaster.Raycast(pointerEventData, results);
 
         targetIndex = 0;
+        bool found = false;
         foreach (Component childRenderer in carouselHolderRenderers) {
-            // Assumes the first raycast hit is a carousel image. With no hits results[0] throws;
-            // with no match the index equals the renderer count.
-            if (results[0].gameObject == childRenderer.gameObject) {
+            // Only the first raycast hit is matched, and only images with a sprite count as
+            // pages, as in the Scroll Snap.
+            if (results.Count > 0 && results[0].gameObject == childRenderer.gameObject && ((Image)childRenderer).sprite != null) {
+                found = true;
                 break;
             }
-            targetIndex++;
+            if (((Image)childRenderer).sprite != null) {
+                targetIndex++;
+            }
+        }
+        if (!found) {
+            return;
         }
         FadeIn(targetIndex);
     }
