@@ -25,6 +25,8 @@ public class GalvoDexAppDetails : MonoBehaviour {
     [Space(10)]
     public GalvoDex3DContainer[] currentRelatedContainers = new GalvoDex3DContainer[0];
     ScreenshotHolder[] screenshotHolders;
+    ScreenshotDownloadStruct[] currentDownloads;
+    float oneExtraWidth;
     GalvoDex3DContainer detailsContainer;
     GameObject keywordsHolder;
     ScrollRect coruselScroll, extrasScroll, relatedsScroll;
@@ -138,6 +140,7 @@ public class GalvoDexAppDetails : MonoBehaviour {
         // reloaded, and the loading flags are set straight away so the overlay can close.
         if (sameContainer == false || lastDetailsLanguage != app.manager.languageId) {
             keywordSearchActive = false;
+            currentDownloads = null;
             lastDetailsLanguage = app.manager.languageId;
             yield return StartCoroutine(SetDetailsMainImage(container));
             SetDetailsTexts(container);
@@ -150,7 +153,7 @@ public class GalvoDexAppDetails : MonoBehaviour {
                 yield return StartCoroutine(GetAndSetDetailsExtrasInfoFromDbInit(dbInit, container));
                 yield return StartCoroutine(GetDetailsScreenshotTitlesFromDbInit(JsonMapper.ToObject<JsonData>(kJson.CleanJsonDataString(dbInit)), container));
                 // With no visible control buttons, no screenshot download is started, and
-                // loading.screenshots stays false unless it is set elsewhere.
+                // loading.screenshots is set in the else branch.
                 if (container.screenshotTitleArray.Length != 0) {
                     // This is not awaited. Screenshots keep loading while the relateds below are
                     // fetched.
@@ -158,7 +161,11 @@ public class GalvoDexAppDetails : MonoBehaviour {
                 }
                 else {
                     Debug.Log("Hiba: üres a screenshot titles");
+                    loading.screenshots = true;
                 }
+            }
+            else {
+                loading.screenshots = true;
             }
             RTLize(app.language.isRTL);
             yield return StartCoroutine(GetAndSetRelateds(container, loading));
@@ -205,9 +212,12 @@ public class GalvoDexAppDetails : MonoBehaviour {
 
             GameObject Holder = app.om.GetObject("ExtrasNewContent");
             bool tablet = app.utilities.IsDeviceTablet();
-            // The per-icon width is the holder's rect x divided by all its children, active or
-            // not. This runs before the icons' active states are changed below.
-            float oneExtraWidth = Holder.GetComponent<RectTransform>().rect.x / Holder.transform.childCount;
+            // The per-icon width is the holder's rect width divided by all its children, active or
+            // not. It is taken once, before the holder is first resized to its visible icons, so
+            // later openings keep the same width.
+            if (oneExtraWidth == 0f) {
+                oneExtraWidth = Holder.GetComponent<RectTransform>().rect.width / Holder.transform.childCount;
+            }
 
             SetObjectActiveState("Details Extras Free", container.isFree); 
             SetObjectActiveState("Details Extras VR", !tablet);
@@ -312,8 +322,11 @@ public class GalvoDexAppDetails : MonoBehaviour {
         for (int i = 0; i < container.screenshotTitleArray.Length; i++) {
             downloads = downloads.Concat(new ScreenshotDownloadStruct[] { new ScreenshotDownloadStruct(container.screenshotTitleArray[i], screenshotHolders[i]) }).ToArray();
         }
+        currentDownloads = downloads;
         yield return StartCoroutine(LoadAndSetScreenshotImages(container, downloads, loading));
-        StartCoroutine(SetHolderSize(app.om.GetObject("CoruselHolder"), downloads));
+        if (downloads == currentDownloads) {
+            StartCoroutine(SetHolderSize(app.om.GetObject("CoruselHolder"), downloads));
+        }
     }
     IEnumerator ClearScreenshots(int screenshotCount, ScreenshotDownloadStruct[] downloads) {
         if (app.om != null) {
@@ -397,6 +410,9 @@ public class GalvoDexAppDetails : MonoBehaviour {
                 string imageUrl = baseUrl + downloads[i].title + ".jpg";
                 DownloadStruct download = RenderPlayer.downloadManager.CreateDownload(imageUrl);
                 yield return StartCoroutine(download.WaitForDownload());
+                if (downloads != currentDownloads) {
+                    yield break;
+                }
                 if (string.IsNullOrEmpty(download.error)) {
                     if (download.texture) {
                         Texture2D texture = download.texture;
@@ -614,8 +630,11 @@ public class GalvoDexAppDetails : MonoBehaviour {
                     yield return StartCoroutine(app.model.LoadImage(project.container, project, ImageType.icon));
                     project.SetImage();
                 }
-                // This is set only when at least one related exists. With an empty list,
-                // loading.relateds is not set here.
+                // This is set here when at least one related exists. With an empty list,
+                // loading.relateds is set in the else branch.
+                loading.relateds = true;
+            }
+            else {
                 loading.relateds = true;
             }
         }
