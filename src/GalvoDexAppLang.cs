@@ -74,6 +74,7 @@ public class GalvoDexAppLang : MonoBehaviour
     private IEnumerator GetJSON()
     {
         InternalFileStruct internalFiles = RenderPlayer.renderPlayer.internalDataService.internalFiles;
+        service = null;
 
         for (int i = 0; i < internalFiles.languages.Length; i++)
         {
@@ -98,7 +99,7 @@ public class GalvoDexAppLang : MonoBehaviour
 
         // An empty selected text means no bundled file matched. The default language's text is
         // used instead, and languageId is rewritten so later comparisons agree.
-        if (service == "")
+        if (string.IsNullOrEmpty(service))
         {
             service = serviceDefault;
             app.manager.languageId = app.manager.defaultLanguageId;
