@@ -294,10 +294,10 @@ public partial class GalvoDexAppLoading : MonoBehaviour
 
 	public virtual void OnRestartLoading()
 	{
-		// These become absolute times, while Update compares them to the timer, which counts up
-		// from zero since the last reset.
-		netCheckingTime = Time.time + netCheckingTimeModifier;
-		loadingTimeTreshold = Time.time + loadingTimeTresholdModifier;
+		// These are offset from the current timer value, since Update compares them to the timer,
+		// which counts up from zero since the last reset.
+		netCheckingTime = timer + netCheckingTimeModifier;
+		loadingTimeTreshold = timer + loadingTimeTresholdModifier;
 		loadingCircle.SetActive(true);
 		tempColor = background.color;
 		tempColor.a = 1.0f;
