@@ -54,8 +54,8 @@ public class GalvoDexAppOptions : MonoBehaviour
             isSaveEnergy = false;
         }
 
-        // Every option with a toggle is subscribed, but only the isStayLoggedIn toggle gets its
-        // initial status set here.
+        // Every option with a toggle is subscribed, and the isStayLoggedIn and isSaveEnergy toggles
+        // get their initial status set here.
         foreach (var o in options)
         {
             if (o.toggle != null)
@@ -63,6 +63,10 @@ public class GalvoDexAppOptions : MonoBehaviour
                 if (o.optionToSet == "isStayLoggedIn")
                 {
                     o.toggle.initialStatus = isStayLoggedIn;
+                }
+                else if (o.optionToSet == "isSaveEnergy")
+                {
+                    o.toggle.initialStatus = isSaveEnergy;
                 }
 
                 // Each call adds another subscription, so calling InitOptions again makes one
