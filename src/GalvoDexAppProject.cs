@@ -121,6 +121,7 @@ public class GalvoDexAppProject : MonoBehaviour{
                     app.server.ShowNetDialog(this.container);
                 } else {
                     RenderSharp.Debug.Log(app.server.internet.internetType.ToString());
+                    app.manager.SetLoading(false, "Play");
                 }
             } else if (app.offline.IsOfflineModeActivated()) {
                 // Offline, the scene loads only if the offline store grants access; otherwise a
