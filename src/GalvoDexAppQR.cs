@@ -297,6 +297,10 @@ public class GalvoDexAppQR : MonoBehaviour
 			// An empty result means the code is in neither downloaded nor built-in QR data, so no
 			// access check runs and only the "not valid" toast may show.
 			string bundlePath = ExtractBundleIdFromQRUrl( url );
+			if ( !String.IsNullOrEmpty( bundlePath ) && accessCheckRunning ) {
+				SetScanEnabled(true);
+				yield break;
+			}
 			// accessCheckRunning drops a second scan while one check is in flight; it is cleared
 			// at the end of this coroutine whichever branch ran.
 			if ( !String.IsNullOrEmpty( bundlePath ) && !accessCheckRunning ) {
