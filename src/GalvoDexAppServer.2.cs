@@ -227,7 +227,7 @@ public class GalvoDexAppServer : MonoBehaviour {
 			ud.serverId = GetActiveServer ().id;
 			app.prefs.SetData (ud);
 		}
-		while (GetActiveServer () != GetServerByCoreID (s.coreID)) {
+		while (s != null && GetActiveServer ().id != s.id) {
 			yield return null;
 		}
 		yield return null;
@@ -437,8 +437,8 @@ public class GalvoDexAppServer : MonoBehaviour {
 				yield return StartCoroutine (download.WaitForDownload ());
 
 
-				if (!string.IsNullOrEmpty (download.error) || download.GetIsAborted ()) {
-					test.responseTime = Time.time - timeAtStart + 100;
+				if (string.IsNullOrEmpty (download.error) && !download.GetIsAborted ()) {
+					test.responseTime = Time.time - timeAtStart;
 
 					if (test.responseTime < downloadServer.responseTime) {
 						SetDownloadServer (test);
