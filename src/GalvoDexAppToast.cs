@@ -63,7 +63,7 @@ public static class GalvoDexAppToast {
 	}
 
 	private static void SetupToast(float time, string id, string extraText, ToastType type, ToastOrientation orientation, bool isQueue) {
-		WaitingToast toastItem = new WaitingToast (id, time, type, orientation);
+		WaitingToast toastItem = new WaitingToast (id, extraText, time, type, orientation);
 
 		if (!isToasting) {
 			if (!isQueue) {
@@ -74,8 +74,8 @@ public static class GalvoDexAppToast {
 		
 			DoToast (time, id, type, extraText, orientation);
 		} else {
-			// A toast arriving while another is showing is queued without its extra text, so the
-			// placeholder will not be replaced when it plays.
+			// A toast arriving while another is showing is queued with its extra text, so the
+			// placeholder is replaced when it plays.
 			toastQueue = toastQueue.Concat (new WaitingToast[]{ toastItem }).ToArray ();
 		}
 	}
@@ -166,7 +166,7 @@ public static class GalvoDexAppToast {
 		isToasting = false;
 
 		if (toastQueue.Length > 0 && toastQueue [0] != null) {
-			Toast (toastQueue [0].time, toastQueue [0].id, true, toastQueue[0].type, "", toastQueue[0].orientation);
+			Toast (toastQueue [0].time, toastQueue [0].id, true, toastQueue[0].type, toastQueue[0].msg, toastQueue[0].orientation);
 		}
 	}
 
