@@ -47,6 +47,8 @@ public class GalvoDexAppToggle : MonoBehaviour {
 		if (app.options.GetOptionValue (optionToChange) && value == false) {
 			if (knob.GetComponent<RectTransform> ().localPosition.x < 0) {
 				ToggleLerp ();
+			} else {
+				value = true;
 			}
 			SetToggleStatus ("ON");
 		} else if (app.options.GetOptionValue (optionToChange) == false && value == true) {
