@@ -14,6 +14,7 @@ public class GalvoDexAppUIFader : MonoBehaviour {
 	/// </summary>
 	public void FadeIn()
 	{
+		StopAllCoroutines ();
 		StartCoroutine (FadeCanvasGroup (uiPanel, uiPanel.alpha, 1f, panelFade));
 		StartCoroutine (FadeCanvasGroup (uiDetails, uiDetails.alpha, 1f, detailsFade));
 	}
