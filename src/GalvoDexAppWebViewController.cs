@@ -409,10 +409,12 @@ public class GalvoDexAppWebViewController : MonoBehaviour
 				if (lines[i].Contains("<h") && lines[i].Contains("</h"))
 				{
 					title = lines[i];
+					break;
 				}
 				else if(lines[i].Contains("<h"))
 				{
-					title = lines[i] + "\n" + lines[i+1] + "\n" + lines[i+2];
+					title = string.Join("\n", lines.Skip(i).Take(3).ToArray());
+					break;
 				}
 			}
 		}
