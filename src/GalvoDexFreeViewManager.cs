@@ -804,8 +804,7 @@ public class GalvoDexFreeViewManager : MonoBehaviour {
 		categoryFilter = "" + catID;
 		// Enum.Parse throws for a string that is not a CatType name.
 		app.category.currentCategory = (CatType)Enum.Parse(typeof(CatType), categoryFilter);
-		// This records the literal text "catID", not the category value.
-		app.backButton.Push(new AppStatus(MainActivity.Category, "catID"));
+		app.backButton.Push(new AppStatus(MainActivity.Category, catID));
 
 		app.search.ResetSearch();
 
@@ -873,6 +872,9 @@ public class GalvoDexFreeViewManager : MonoBehaviour {
 		    {
 
 		        SetLoading(true, "MainPage");
+
+		        timeSinceLastStart = Time.realtimeSinceStartup;
+		        error = false;
 
 		        containers = new GalvoDex3DContainer[0];
 
@@ -1622,10 +1624,13 @@ public class GalvoDexFreeViewManager : MonoBehaviour {
 					}
 
 					// Extracts the session id from the first item's fileUrl when none was received
-					// by cookie. The value starts at "PHPSESSID", runs up to the first "&" or "#",
-					// and the part after "=" is kept. For example "...?PHPSESSID=abc&x=1" yields
-					// "abc".
-					string middlePart = exStr.Substring(exStr.IndexOf("PHPSESSID"), exStr.IndexOf(concatenatedSymbol) - exStr.IndexOf("PHPSESSID"));
+					// by cookie. The value starts at "PHPSESSID", runs up to the next "&" or "#"
+					// after it (or the end of the url), and the part after "=" is kept. For example
+					// "...?PHPSESSID=abc&x=1" yields "abc".
+					int sessionStart = exStr.IndexOf("PHPSESSID");
+					int sessionEnd = concatenatedSymbol == string.Empty ? -1 : exStr.IndexOf(concatenatedSymbol, sessionStart);
+					if (sessionEnd < 0) { sessionEnd = exStr.Length; }
+					string middlePart = exStr.Substring(sessionStart, sessionEnd - sessionStart);
 					middlePart = middlePart.Substring(middlePart.IndexOf("=") + 1);
 
 					SetSessionID(middlePart);
