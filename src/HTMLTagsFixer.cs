@@ -192,8 +192,8 @@ public class HTMLTagsFixer : MonoBehaviour
     {
         int iCurrent = 0;
         int i = 0;
-        // The counts run on across lines and are never reset, so parity carries from one line into
-        // the next.
+        // The counts are reset at the start of each line, so parity does not carry from one line
+        // into the next.
         int[] parCount = new int[parenthesis.Length / 2];
         string[] lines = str.Split('\n');
 
@@ -208,6 +208,7 @@ public class HTMLTagsFixer : MonoBehaviour
         for (j = 0; j < lineSplits.Length; j++)
         {
             List<string> substrs = lineSplits[j];
+            Array.Clear(parCount, 0, parCount.Length);
             // Each line is walked from right to left. The last bracket of a pair becomes the
             // closer, and an even running count maps back to the opener.
             substrs.Reverse();
