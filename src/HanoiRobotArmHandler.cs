@@ -618,8 +618,8 @@ public class HanoiRobotArmHandler : MonoBehaviour
 		// first time is special
 		if (UnityEngine.Application.isPlaying)
 		{
-			// When no stored solution exists for this count, one is generated here. GenerateMoves
-			// moves the disks it just stacked and appends to stepQueue.
+			// When no stored solution exists for this count, one is generated and stored here, and
+			// the disks that GenerateMoves moved are stacked again.
 			GetSolution(diskCount);
 		}
 
@@ -655,7 +655,11 @@ public class HanoiRobotArmHandler : MonoBehaviour
 		{
 			generateMovesCount = _diskCount;
 
+			stepQueue = new HanoiRobotArmHandlerStepData[0];
 			GenerateMoves(generateMovesCount - 1, rodFrom, rodTo, rodTemp);
+
+			AddSolution();
+			DoResetRods();
 		}
 	}
 
@@ -893,9 +897,9 @@ public class HanoiRobotArmHandler : MonoBehaviour
 	{
 		if (stepIndex < GetQueueLength() && stepIndex >= 0)
 		{
-			// The direction comes from the last value passed to any step, not from this step's own
-			// history. It therefore changes with the order in which steps are visited.
-			if(lastProgress < progress)
+			// The direction comes from this step's own last progress, so it does not depend on
+			// the order in which steps are visited.
+			if(GetQueueItem(stepIndex).progress < progress)
 			{
 				progressDirection = 1; // rod from
 			}
@@ -1491,12 +1495,12 @@ public class HanoiRobotArmHandler : MonoBehaviour
 
 	public virtual HanoiRobotArmHandlerStepData GetQueueItem(int index)
 	{
-		// Solutions are looked up by position, not by their diskCount field: slot diskCount - 1
-		// must hold the queue for that many disks. A diskCount of 0 or less, or a queue index
-		// below zero, is not guarded here.
-		if (diskCount - 1 < solutions.Length && index < solutions[diskCount - 1].stepQueue.Length)
+		// Solutions are looked up by their diskCount field. A queue index below zero is not
+		// guarded here.
+		HanoiRobotArmHandlerStepQueueData solution = FindSolution();
+		if (solution != null && index < solution.stepQueue.Length)
 		{
-			return solutions[diskCount - 1].stepQueue[index];
+			return solution.stepQueue[index];
 		}
 
 		return null;
@@ -1504,15 +1508,29 @@ public class HanoiRobotArmHandler : MonoBehaviour
 
 	public virtual int GetQueueLength()
 	{
-		// Uses the same positional lookup as GetQueueItem and returns 0 when no solution sits at
-		// slot diskCount - 1. Callers divide by this value, so 0 leads to infinite or NaN progress
+		// Uses the same lookup as GetQueueItem and returns 0 when no solution holds diskCount
+		// disks. Callers divide by this value, so 0 leads to infinite or NaN progress
 		// values.
-		if (diskCount - 1 < solutions.Length)
+		HanoiRobotArmHandlerStepQueueData solution = FindSolution();
+		if (solution != null)
 		{
-			return solutions[diskCount - 1].stepQueue.Length;
+			return solution.stepQueue.Length;
 		}
 
 		return 0;
+	}
+
+	private HanoiRobotArmHandlerStepQueueData FindSolution()
+	{
+		for (int i = 0; i < solutions.Length; i++)
+		{
+			if (solutions[i].diskCount == diskCount)
+			{
+				return solutions[i];
+			}
+		}
+
+		return null;
 	}
 
 	/// <summary>
