@@ -123,9 +123,10 @@ public class HanoiRobotArmHandlerAnimationControl
 					if(turnState<=1.0f)
 					{
 						handler.robotAnimation[handler.rodTemp.clip.name].weight=Mathf.Min(maxWeight, turnState);
-						// This assumes rodTo has a clip; its weight is cleared here during the
+						// The rodTo weight, when it has a clip, is cleared here during the
 						// first half.
-						handler.robotAnimation[handler.rodTo.clip.name].weight=0.0f;
+						if(handler.rodTo.clip!=null)
+							handler.robotAnimation[handler.rodTo.clip.name].weight=0.0f;
 					}
 					if(turnState>1.0f)
 					{
@@ -145,7 +146,8 @@ public class HanoiRobotArmHandlerAnimationControl
 						// To-rod weight fades in over the second half; at exactly 1.0 both temp
 						// and to blocks run and to-rod gets 0.
 						handler.robotAnimation[handler.rodTo.clip.name].weight=Mathf.Min(maxWeight, turnState - 1.0f);
-						handler.robotAnimation[handler.rodFrom.clip.name].weight=0.0f;
+						if(handler.rodFrom.clip!=null)
+							handler.robotAnimation[handler.rodFrom.clip.name].weight=0.0f;
 					}
 					handler.robotAnimation[handler.rodTo.clip.name].time = heightState;
 				}
