@@ -135,7 +135,7 @@ public class kHelpPage : kPage
 									((IDictionary)contentPart).Add ("text", jdata [kJson.JsonToString (contentPart ["nolang_link_text"])] ["text"]);
 								}
 								//look for nolang_link_image
-								if (!((IDictionary)contentPart).Contains ("image") && ((IDictionary)contentPart).Contains ("nolang_link_image")) {
+								if (!((IDictionary)contentPart).Contains ("image") && !((IDictionary)contentPart).Contains ("nolang_image") && ((IDictionary)contentPart).Contains ("nolang_link_image")) {
 									((IDictionary)contentPart).Add ("nolang_image", jdata [kJson.JsonToString (contentPart ["nolang_link_image"])] ["nolang_image"]);
 								}
 								// A missing "text" or "image" is first borrowed from the linked
