@@ -52,8 +52,11 @@ public class HintEventHandler : MonoBehaviour
 	// Events
 	public virtual void OnHintShow(object[] _params)
 	{
-		PauseAnimations();
-		pausedByHint = true;
+		if (!pausedByHint)
+		{
+			PauseAnimations();
+			pausedByHint = true;
+		}
 	}
 
 	public virtual void OnHintHide(object[] _params)
