@@ -26,7 +26,7 @@ public class ImageLoaderRenderTextureData
 	{
 		// Rebuilds at base size times skinSize, floored; base 256 with skin 1.5 gives 384. The old
 		// texture is released, not destroyed, and the new one gets a 24-bit depth buffer.
-		if (renderTexture.width != baseSize.x * skinSize || renderTexture.height != baseSize.y * skinSize)
+		if (renderTexture.width != Mathf.FloorToInt(baseSize.x * skinSize) || renderTexture.height != Mathf.FloorToInt(baseSize.y * skinSize))
 		{
 			renderTexture.Release();
 			renderTexture = new RenderTexture(Mathf.FloorToInt(baseSize.x * skinSize), Mathf.FloorToInt(baseSize.y * skinSize), 24);
