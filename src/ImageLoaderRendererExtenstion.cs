@@ -9,7 +9,7 @@ class ImageLoaderRendererExtenstionMaterialData {
 	public bool materialUpdated;
 	public void Set (Material _material) {
 		material = _material;
-		textureName = _material.mainTexture.name;
+		textureName = (_material != null && _material.mainTexture != null) ? _material.mainTexture.name : null;
 	}
 	/// <summary>
 	/// Points the material at the loader entry whose file name matches its texture name. An entry
@@ -126,22 +126,24 @@ class ImageLoaderRendererExtenstion : MonoBehaviour {
 		}
 	}
 	/// <summary>
-	/// Retries every frame until no two material slots resolve to the same loader index. Materials
+	/// Retries every frame until no two material slots with different texture names resolve to the same loader index. Materials
 	/// that have not found an entry all stay at one index and keep the retry running.
 	/// </summary>
 	public void UpdateReferences () {
 		Debug.Log(gameObject.name+" - UpdateReferences");
 		int[] _usedImageIndexes = new int[0];
+		string[] _usedTextureNames = new string[0];
 		for (int i = 0; i < data.Length; i++) {
 			for (int i1 = 0; i1 < data[i].materials.Length; i1++) {
 				data[i].materials[i1].UpdateImagesLoaderDataIndex(imageLoader);
 				_usedImageIndexes = _usedImageIndexes.Concat(new int[]{data[i].materials[i1].imagesLoaderDataIndex}).ToArray();
+				_usedTextureNames = _usedTextureNames.Concat(new string[]{data[i].materials[i1].textureName}).ToArray();
 			}
 		}
 		bool _complete = true;
 		for (int i = 0; i < _usedImageIndexes.Length; i++) {
 			for (int i1 = i+1; i1 < _usedImageIndexes.Length; i1++) {
-				if (_usedImageIndexes[i] == _usedImageIndexes[i1]) {
+				if (_usedImageIndexes[i] == _usedImageIndexes[i1] && _usedTextureNames[i] != _usedTextureNames[i1]) {
 					_complete = false;
 					break;
 				}
