@@ -306,8 +306,8 @@ public class JsonDataConverter : MonoBehaviour
             if (ind > -1 && ind < startButtonString.Length - 1) {
                 serviceSettings["startButton"] = startButtonString.Substring(0, ind);
 
-                // sceneStateContainer is looked up only on this path. The sceneState block below
-                // needs it too, and it is otherwise null unless an earlier call set it.
+                // sceneStateContainer is looked up here. The sceneState block below looks it up
+                // too when it is still null.
                 sceneStateContainer = FindObjectOfType<SceneStateContainer>();
                 if (sceneStateManager == null) {
                     sceneStateManager = FindObjectOfType<SceneStateManager>();
@@ -330,6 +330,9 @@ public class JsonDataConverter : MonoBehaviour
                 !kUtils.StringEmpty(kJson.JsonToString(valdatroLocals["sceneState"] as JsonData))) {
             if (sceneStateManager == null) {
                 sceneStateManager = FindObjectOfType<SceneStateManager>();
+            }
+            if (sceneStateContainer == null) {
+                sceneStateContainer = FindObjectOfType<SceneStateContainer>();
             }
 
             if (sceneStateManager != null && sceneStateContainer != null) {
