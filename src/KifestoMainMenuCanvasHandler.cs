@@ -153,9 +153,9 @@ public class KifestoMainMenuCanvasHandler : MonoBehaviour
 	    		if(menuItems[i].rawImage.rectTransform.sizeDelta.x == 0 || menuItems[i].rawImage.rectTransform.sizeDelta.y == 0)
 					imageSizeSet = false;
 
-	    		if(menuItems[i].renderTexture == null || menuItems[i].renderTexture != logicKifesto.sheets[i].GetRenderCamera().targetTexture || !imageSizeSet)
+	    		if(menuItems[i].renderTexture == null || menuItems[i].renderTexture != menuItems[i].renderCamera.targetTexture || !imageSizeSet)
 	    		{
-	    			menuItems[i].renderTexture = logicKifesto.sheets[i].GetRenderCamera().targetTexture;
+	    			menuItems[i].renderTexture = menuItems[i].renderCamera.targetTexture;
 					menuItems[i].rawImage.texture = menuItems[i].renderTexture;
 					renderTextureSize = new Vector2(menuItems[i].renderTexture.width, menuItems[i].renderTexture.height);
 					imageSize = Mathf.Min(gridLayoutGroup.cellSize.x, gridLayoutGroup.cellSize.y);
