@@ -79,6 +79,6 @@ public class LandscapeModeOptimizerGridCellRatio : MonoBehaviour
     {
         Debug.Log("Unity 4.6-ban ez nem jó értéket ad vissza");
         Debug.Log(GetComponent<GridLayoutGroup>().cellSize.x + " / " + Screen.width + " " + GetComponent<GridLayoutGroup>().cellSize.y + " / " + Screen.height);
-        cellRatio = (new Vector2((GetComponent<GridLayoutGroup>().cellSize.x * 100) / Screen.width, GetComponent<GridLayoutGroup>().cellSize.y)) * 100 / Screen.height;
+        cellRatio = new Vector2(GetComponent<GridLayoutGroup>().cellSize.x / Screen.width, GetComponent<GridLayoutGroup>().cellSize.y / Screen.height);
     }
 }
