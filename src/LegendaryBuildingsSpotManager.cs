@@ -669,7 +669,7 @@ public virtual void StepBack()
 			pageTurning = false;
 		}
 
-		if (lastSelectedSpotIndex != selectedSpotIndex && pageTurning == false)
+		if ((lastSelectedSpotIndex != selectedSpotIndex || waitingForShrinking == true) && pageTurning == false)
 		{
 			// Only the first selection skips the shrink and plays the page turn at once.
 			if (lastSelectedSpotIndex > -1)
