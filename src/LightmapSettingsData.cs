@@ -112,9 +112,10 @@ public class LightmapSettingsData : MonoBehaviour {
                 for (index = 0; index < LightmapSettings.lightmaps.Length; index++) {
                     this.lightmapsData[index] = new LightmapSettingsDataStruct(LightmapSettings.lightmaps[index]);
                 }
-                // This branch does not capture bakedColorSpace, so it keeps its earlier value.
+                // This branch captures bakedColorSpace from the current LightmapSettings.
                 this.lightmapsMode = LightmapSettings.lightmapsMode;
                 this.lightProbes = LightmapSettings.lightProbes;
+                this.bakedColorSpace = LightmapSettings.bakedColorSpace;
                 Renderer[] foundRenderers_1 = FindObjectsOfType<Renderer>();
                 foreach (Renderer element_1 in foundRenderers_1) {
                     if (!element_1.gameObject.GetComponent<RendererLightmapHolder>()) {
