@@ -159,6 +159,9 @@ public class LoaderObjectManager : MonoBehaviour {
             fromCamera.GetComponent<Camera>().Render();
 
             // Create a new Texture2D to hold the screenshot
+            if (loaderScreenshotTexture) {
+                Destroy(loaderScreenshotTexture);
+            }
             loaderScreenshotTexture = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, true);
 
             // Read the screenshot from the RenderTexture
@@ -171,6 +174,8 @@ public class LoaderObjectManager : MonoBehaviour {
             fromCamera.GetComponent<Camera>().targetTexture = null;
             // Restoring the target and active texture lets the camera render to screen again.
             RenderTexture.active = previousRenderTexture;
+            customRenderTexture.Release();
+            Destroy(customRenderTexture);
 
             // Use the screenshot as the background for the loader camera
             fadeOutCamera.backgroundTexture = loaderScreenshotTexture;
