@@ -140,8 +140,8 @@ public class LogicAdventCalendar : Logic
 
 		for (i = 0; i < days.Length; i++)
 		{
-			// Runs once from Start, before the date request has finished, so active is normally
-			// still false here and this requests nothing.
+			// Runs once after the date request has finished, so only the active day's image is
+			// requested.
 			if (days[i].active && days[i].sceneImage == null)
 			{
 				imageLoader.LoadImage(days[i].sceneImagePath);
@@ -187,9 +187,14 @@ public class LogicAdventCalendar : Logic
 	{
 		base.Start();
 		SetDayTexts();
-		// Runs as a coroutine, so the days have no active or visible state yet when the next line
-		// runs.
-		StartCoroutine(SetActiveDays());
+		// Runs as a coroutine; the scene textures are requested once the days have their active
+		// and visible state.
+		StartCoroutine(SetActiveDaysAndLoadTextures());
+	}
+
+	private IEnumerator SetActiveDaysAndLoadTextures()
+	{
+		yield return StartCoroutine(SetActiveDays());
 		LoadSceneTextures();
 	}
 
