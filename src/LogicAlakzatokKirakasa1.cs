@@ -1368,11 +1368,11 @@ public class LogicAlakzatokKirakasa1: LogicAlakzatokKirakasa
 		SetFloorOcclusion(false);
 		string feladat = "";
 		// Uses the same last-question test as DoWhatNext, to pick the completion text.
-		if (current < (maxQuestion - 1))
+		if (kData.language.dataXML != null && current < (maxQuestion - 1))
 		{
             feladat = kData.language.dataXML.children[0].children[1].attributes["kesz"];
         }
-		else
+		else if (kData.language.dataXML != null)
         {
             feladat = kData.language.dataXML.children[0].children[1].attributes["vege"];
 		}
