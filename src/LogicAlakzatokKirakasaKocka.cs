@@ -1311,13 +1311,13 @@ public class LogicAlakzatokKirakasaKocka : LogicAlakzatokKirakasa
 		SetFloorOcclusion(false);
 		
 		string tempString = "";
-		// On the last puzzle the message uses the "vege" text instead of "kesz". This reads the
-		// language XML with no null check, unlike DoShowCurrentQuestion.
-		if (current < (maxQuestion - 1))
+		// On the last puzzle the message uses the "vege" text instead of "kesz". Like
+		// DoShowCurrentQuestion, this reads the language XML only when it is loaded.
+		if (kData.language.dataXML != null && current < (maxQuestion - 1))
 		{
 			tempString = (string) kData.language.dataXML.children[0].children[1].attributes["kesz"];
 		}
-		else
+		else if (kData.language.dataXML != null)
 		{
 			tempString = (string) kData.language.dataXML.children[0].children[1].attributes["vege"];
 		}
