@@ -414,14 +414,15 @@ public class LogicBetuKeresoAlphabet : Logic
 								selectedCube.material.color = Color.Lerp(selectedCube.material.color, selectionColor, colorLerpProgress);	
 							}
 							yield return new WaitForSeconds(1f);
+							colorLerpProgress = 0;
 							while (colorLerpProgress < 1)
 							{
 								colorLerpProgress += Time.deltaTime * selectionSpeed;
 								selectedCube.material.color = Color.Lerp(selectedCube.material.color, originalColor, colorLerpProgress);
 							}
 							
-							isClickable = true;
 						}
+						isClickable = true;
 					}
 					else
 					{
