@@ -412,7 +412,7 @@ public class LogicCarGame : Logic
 			
 			if (clickHandler.clickedObject) {
 				for (i = 0; i < levers.Length; i++) {
-					if (clickHandler.clickedObject.transform.parent == levers[i].lever.transform || clickHandler.clickedObject.transform.parent.gameObject.name == "click_icon_lever" + (i + 1)) {
+					if (clickHandler.clickedObject.transform.parent && (clickHandler.clickedObject.transform.parent == levers[i].lever.transform || clickHandler.clickedObject.transform.parent.gameObject.name == "click_icon_lever" + (i + 1))) {
 
 						// A lever click is ignored while the lever or the car is animating. Off ->
 						// On needs the car Down, and Down -> Off needs the car Ready.
@@ -552,7 +552,7 @@ public class LogicCarGame : Logic
 						}
 
 						if (clickHandler.clickedObject) {
-							if (clickHandler.clickedObject.transform.parent == levers [0].lever.transform || clickHandler.clickedObject.transform.parent == levers [1].lever.transform || clickHandler.clickedObject.transform.parent.gameObject.name == "click_icon_lever1" || clickHandler.clickedObject.transform.parent.gameObject.name == "click_icon_lever2") {
+							if (clickHandler.clickedObject.transform.parent && (clickHandler.clickedObject.transform.parent == levers [0].lever.transform || clickHandler.clickedObject.transform.parent == levers [1].lever.transform || clickHandler.clickedObject.transform.parent.gameObject.name == "click_icon_lever1" || clickHandler.clickedObject.transform.parent.gameObject.name == "click_icon_lever2")) {
 								if (wheelsAreReady) {
 									for (i = 0; i < wheels.Length; i++) {
 										if (wheels[i].wheel.name == "balElsoKerekek") {
