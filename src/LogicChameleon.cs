@@ -153,6 +153,10 @@ public class LogicChameleon : Logic {
                     randomPositionIndex = Random.Range(0, layouts[layoutIndex].kameleonData.Length);
                 }
 
+                if (layouts[layoutIndex].kameleonData.Length < 2) {
+                    randomPositionIndex = 0;
+                }
+
                 if (!layouts[layoutIndex].kameleonData[randomPositionIndex].seen) {
                     break;
                 }
