@@ -853,6 +853,7 @@ public class LogicChess : Logic
             {
                 ResetCounters();
                 examineChechMate = false;
+                findingMyEnemyCurrentPositionInProgress = true;
                 Debug.Log("Vége a játéknak!");
                 sakkEvaluate.enabled = true;
             }
@@ -1073,8 +1074,8 @@ public class LogicChess : Logic
 
     /// <summary>
     /// Collects the squares the quiz expects the user to mark: each piece's steps that are not also
-    /// hit squares, skipping hidden entries. Duplicates from several pieces are kept, and
-    /// RemovePosition clears all copies on the first correct click.
+    /// hit squares, skipping hidden entries. A square reachable by several pieces is listed once,
+    /// so one correct click accounts for it.
     /// </summary>
     public virtual void GetQuizStepsPositions()
     {
@@ -1092,6 +1093,7 @@ public class LogicChess : Logic
                     for (j = 0; j < currentLayout.piecePositions[i].piece.stepPositions.Length; j++)
                     {
                         if (!IsPositionInArray(currentLayout.piecePositions[i].piece.stepPositions[j], currentLayout.piecePositions[i].piece.hitPositions) &&
+                            !IsPositionInArray(currentLayout.piecePositions[i].piece.stepPositions[j], quizStepsPositions) &&
                             !currentLayout.piecePositions[i].hidden)
                         {
                             quizStepsPositions = quizStepsPositions.Concat(new LogicChessPosition[] {currentLayout.piecePositions[i].piece.stepPositions[j]}).ToArray();
@@ -1334,8 +1336,8 @@ public class LogicChess : Logic
     }
 
     /// <summary>
-    /// The turn change is suppressed for Quiz and FreePlay and under ignoreRules, so it happens
-    /// only for any other game type.
+    /// The turn change is suppressed for Quiz and under ignoreRules, so it happens in FreePlay
+    /// with rules enforced and for any other game type.
     /// </summary>
     public virtual void SwitchPlayerColor()
     {
@@ -1353,7 +1355,7 @@ public class LogicChess : Logic
 
         if (gameType == LogicChessGameType.FreePlay)
         {
-            doSwitch = false;
+            doSwitch = !ignoreRules;
         }
 
         SwitchPlayerColor(doSwitch);

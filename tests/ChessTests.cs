@@ -137,7 +137,11 @@ public class ChessTests : PlayerWorld
         Assert.Equal(new Vector3(4f, 0f, 3f), pawn.transform.position);
         Assert.Null(pieces.GetSelectedPiece());
         Assert.Equal(2, saver.layouts.Length);
-        Assert.Equal("rnbqkbnr/pppppppp/8/8/4P3/8/PPPP1PPP/RNBQKBNR w KQkq e3", saver.layouts[1]);
+        Assert.Equal("rnbqkbnr/pppppppp/8/8/4P3/8/PPPP1PPP/RNBQKBNR b KQkq e3", saver.layouts[1]);
+
+        // Black is to move: a click on its e7 pawn selects it.
+        Click(Square("e7").transform.position);
+        Assert.Same(Square("e7").piece, pieces.GetSelectedPiece());
     }
 
     [Fact]
