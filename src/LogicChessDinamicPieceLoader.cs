@@ -252,6 +252,7 @@ public class LogicChessDinamicPieceLoader : MonoBehaviour
 			names[0] = SplitPieceNames(position.piece.name);
 			for (int i = 0; i < pieceManager.pieces.Length; i++) {
 				if (position.piece.name.Contains("_clone")) {
+					names[1] = null;
 					if (pieceManager.pieces[i].name.Contains("_clone")) {
 						names[1] = SplitPieceNames(pieceManager.pieces[i].name);
 					}
