@@ -388,7 +388,7 @@ public class LogicChessWindow : WindowQuiz
         // every measured row. Example: widths {180, 210} with width 200 gives 210.
         this.width = Mathf.Max(widths2) > Mathf.Max(widths) ? Mathf.FloorToInt(Mathf.Max(widths2)) : Mathf.FloorToInt(Mathf.Max(widths));
 
-        if (this.heightUpdated == false)
+        if (this.heightUpdated == false && (type != LogicChessWindowType.KnightStep || this.lastRect.height > 1))
         {
             // Height is set only once, from the header, footer, content padding, the y of the
             // content and a 4 px margin.
