@@ -355,7 +355,7 @@ public class LogicColor : Logic
         this.UpdateCornerButton();
         this.UpdateTexts();
 
-        // A new 1x1 texture is created on every frame.
+        // The 1x1 texture is refreshed on every frame.
         this.UpdatePerceptionTexture();
     }
 
@@ -444,7 +444,7 @@ public class LogicColor : Logic
                     {
                         // The tiny term keeps the uv below 1 at the far edge. Only a fully opaque
                         // element pixel counts as a hit, and the first element hit wins.
-                        if (this.colorData[i].paletteElement.GetPixelBilinear((mousePos.x) / (this.palette.width + 0.00001f), (mousePos.y) / (this.palette.height + 0.00001f)).a == 1.0f)
+                        if (this.colorData[i].paletteElement && this.colorData[i].paletteElement.GetPixelBilinear((mousePos.x) / (this.palette.width + 0.00001f), (mousePos.y) / (this.palette.height + 0.00001f)).a == 1.0f)
                         {
                             this.colorData[i].active = !this.colorData[i].active;
 
@@ -473,7 +473,10 @@ public class LogicColor : Logic
 
     public virtual void UpdatePerceptionTexture()
     {
-        this.perceptionTexture = new Texture2D(1, 1, TextureFormat.ARGB32, false);
+        if (!this.perceptionTexture)
+        {
+            this.perceptionTexture = new Texture2D(1, 1, TextureFormat.ARGB32, false);
+        }
 
         this.perceptionTexture.SetPixel(0, 0, this.GetSeenColor());
         this.perceptionTexture.Apply();
