@@ -279,8 +279,8 @@ public class LogicColorTest : Logic
 
 			styleButton = new GUIStyle();
 
-			prev = GUI.Button(rectButtonLeft, (leftButton) ? new GUIContent(leftButton) : new GUIContent("<<"), styleButton);
-			next = GUI.Button(rectButtonRight, (rightButton) ? new GUIContent(rightButton) : new GUIContent(">>"), styleButton);
+			prev = GUI.Button(rectButtonLeft, (leftButton) ? new GUIContent(leftButton) : new GUIContent("<<"), styleButton) || prev;
+			next = GUI.Button(rectButtonRight, (rightButton) ? new GUIContent(rightButton) : new GUIContent(">>"), styleButton) || next;
 		}
 	}
 }
