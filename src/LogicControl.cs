@@ -148,7 +148,7 @@ public class LogicControl : MonoBehaviour
 	{
 		for (int i = 0; i < logics.Length; i++)
 		{
-			if (objectReference == logics[i])
+			if (logics[i] && objectReference == logics[i].gameObject)
 			{
 				logics[i] = logics[i].GetComponent(type) as Logic;
 						
@@ -167,7 +167,11 @@ public class LogicControl : MonoBehaviour
 	{
 		for (int i = 0; i < logics.Length; i++)
 		{
-			if (!logicsReseted[i] && logics[i] && logics[i].IsDataLoaded())
+			if (logicsReseted[i])
+			{
+				continue;
+			}
+			else if (logics[i] && logics[i].IsDataLoaded())
 			{
 				logics[i].ResetLogicAtStart();
 				
