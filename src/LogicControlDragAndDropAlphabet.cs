@@ -273,7 +273,7 @@ public class LogicControlDragAndDropAlphabet : LogicDragAndDrop
 				localNum++;
 				// The current bound is flushed when it is full and filling moves on to the next
 				// bound. Items left over after the last flush are not added.
-				if (localNum >= bCounts[index])
+				if (index < bCounts.Length && localNum >= bCounts[index])
 				{
 					settings.bounds[index].AddItems(tempLocal);
 					tempLocal = new DragAndDropClick[0];
