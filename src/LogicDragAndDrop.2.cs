@@ -207,7 +207,7 @@ public class LogicDragAndDrop : Logic
 		
 		lastMousePosition = Input.mousePosition;
 		
-		if(mainCamera != null)
+		if(mainCamera != null && mainCamera.gameObject.GetComponent<kCameraOrbit>() != null)
 		{
 			mainCameraOrbit = mainCamera.gameObject.GetComponent<kCameraOrbit>();
 			
@@ -682,7 +682,7 @@ public class LogicDragAndDrop : Logic
 			originalPixelPosition = selectedItem.GetOriginalPosition();
 			// The original position is projected onto the hit plane along the camera ray. If the
 			// ray misses the plane layer, the unprojected position is used.
-			if(Physics.Raycast(activeCamera.GetComponent<Camera>().transform.position, originalPixelPosition - activeCamera.GetComponent<Camera>().transform.position, out hit, Mathf.Infinity, 1 << settings.hitPlane.layer))
+			if(settings.hitPlane && Physics.Raycast(activeCamera.GetComponent<Camera>().transform.position, originalPixelPosition - activeCamera.GetComponent<Camera>().transform.position, out hit, Mathf.Infinity, 1 << settings.hitPlane.layer))
 			{
 				originalPixelPosition = hit.point;
 			}
