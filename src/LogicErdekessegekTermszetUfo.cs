@@ -17,6 +17,7 @@ public class LogicErdekessegekTermszetUfo : LogicQuiz
 	/// </summary>
 	protected Vector3 ufoAnimTargetPosition = Vector3.zero;
 	protected Quaternion ufoAnimTargetRotation = Quaternion.identity;
+	private bool ufoAnimSnapped = false;
 
 	protected CommonClickHandler commonClickHandler;
 
@@ -101,6 +102,7 @@ public class LogicErdekessegekTermszetUfo : LogicQuiz
 				{
 					ufoAnimTargetPosition = hits[minId].point;
 					ufoAnimTargetRotation = Quaternion.LookRotation(ufoAnimTargetPosition - ufoAnim.transform.position);
+					ufoAnimSnapped = false;
 					ufoAnim[ufoAnim.clip.name].time = 0;
 					ufoAnim[ufoAnim.clip.name].speed = 1;
 					ufoAnim.Play();
@@ -121,9 +123,10 @@ public class LogicErdekessegekTermszetUfo : LogicQuiz
 				ufoAnim.transform.rotation = Quaternion.Lerp(ufoAnim.transform.rotation, ufoAnimTargetRotation, Time.deltaTime * rotationSpeed);
 				diffAngle = Quaternion.Angle(ufoAnim.transform.rotation, ufoAnimTargetRotation);
 				// Snaps once the gap is under 0.1 degrees and replays the clip at deathRaySpeed;
-				// the positive check keeps it from replaying each frame after the snap.
-				if (diffAngle < 0.1f && diffAngle > 0)
+				// the snapped flag keeps it from replaying each frame after the snap.
+				if (diffAngle < 0.1f && !ufoAnimSnapped)
 				{
+					ufoAnimSnapped = true;
 					ufoAnim.transform.rotation = ufoAnimTargetRotation;
 					ufoAnim[ufoAnim.clip.name].time = 0;
 					ufoAnim[ufoAnim.clip.name].speed = deathRaySpeed;
