@@ -88,6 +88,16 @@ public class LogicGyarmattartoOrszagok : LogicQuiz
 			Debug.Log("!currentNode");
 		}
 
+		for (i = 0; i < clickRenderers.Length; i++)
+		{
+			if (clickRenderers[i])
+			{
+				tempColor = clickRenderers[i].material.color;
+				tempColor.a = clickRendererAlphas[i];
+				clickRenderers[i].material.color = tempColor;
+			}
+		}
+
 		clicks = new Collider[0];
 		clickRenderers = new Renderer[0];
 		clickRendererAlphas = new float[0];
