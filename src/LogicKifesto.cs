@@ -309,7 +309,9 @@ public class LogicKifesto : Logic
 		// mode.
 		if((lastLogicKifestoGameType != gameType || lastSheetIndex != sheetIndex))
 		{
-			DoStartWithType(gameType, sheetIndex);
+			lastLogicKifestoGameType = gameType;
+			lastSheetIndex = sheetIndex;
+			StartCoroutine(DoStart());
 		}
 
 		// The first start runs here in Update rather than in Start.
