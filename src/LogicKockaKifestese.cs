@@ -261,6 +261,7 @@ public class LogicKockaKifestese : LogicQuiz
 				}
 
 				// Answers are read in order until the first missing number, at most 99.
+				int answerCount = 0;
 				for (i = 1; i <= 99; i++) {
 					string valaszIndex = "valasz"+i;
 					if (!currentNode.HasAttribute(valaszIndex)) {
@@ -274,10 +275,11 @@ public class LogicKockaKifestese : LogicQuiz
 						windowQuiz.AddAnswer (valasz);
 						
 						if (isRightAnswer) {
-							// The index assumes no earlier answer was skipped as blank; a skipped
-							// one shifts the later answers.
-							windowQuiz.SetCorrectAnswer (i-1);
+							// The index counts only the answers actually added, so blank ones
+							// are not counted.
+							windowQuiz.SetCorrectAnswer (answerCount);
 						}
+						answerCount++;
 					}
 				}
 			}
