@@ -1173,7 +1173,18 @@ public class kCameraControl : kModifiedInput
         // if contrast is enabled...
         if (kGlobals.contrastVisible && contrastMaterial)
         {
-            Graphics.Blit(cameraComponent.targetTexture, cameraComponent.targetTexture, contrastMaterial);
+            RenderTexture target = cameraComponent.targetTexture;
+            if (target)
+            {
+                RenderTexture temp = RenderTexture.GetTemporary(target.width, target.height, 0, target.format);
+                Graphics.Blit(target, temp);
+                Graphics.Blit(temp, target, contrastMaterial);
+                RenderTexture.ReleaseTemporary(temp);
+            }
+            else
+            {
+                Graphics.Blit(target, target, contrastMaterial);
+            }
         }
 
         // restore global fog
