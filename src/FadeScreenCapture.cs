@@ -22,6 +22,10 @@ public class FadeScreenCapture : MonoBehaviour {
 	/// The grey texture reference.
 	/// </summary>
 	public	Texture2D		greyTexture;
+	/// <summary>
+	/// The texture holding the last captured camera view.
+	/// </summary>
+	private	Texture2D		viewTexture;
 
 	/// <summary>
 	/// Gets the camera view.
@@ -38,6 +42,10 @@ public class FadeScreenCapture : MonoBehaviour {
 		if (fadeScreen) {
 			fadeScreen.gameObject.GetComponent<GUITexture>().texture = tex;
 		}
+		if (viewTexture != null) {
+			Destroy(viewTexture);
+		}
+		viewTexture = tex;
 	}
 
 	/// <summary>
