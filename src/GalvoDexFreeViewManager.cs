@@ -1430,7 +1430,7 @@ public class GalvoDexFreeViewManager : MonoBehaviour {
 			{
 				if (key != string.Empty)
 				{
-					app.controller.favorites = app.controller.favorites.Replace(key, string.Empty);
+					app.controller.favorites = string.Join(" ", app.controller.favorites.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Where(t => t != key).ToArray());
 				}
 			}
 		}
