@@ -39,7 +39,7 @@ public class HanoiRobotArmCounterPanelHub : MonoBehaviour
 					}
 					
 					if(max.hanoiRobotArmStartPanelHandler!=null && max.hanoiRobotArmHandler!=null)
-						max.displayedNumber = max.hanoiRobotArmHandler.solutions[max.hanoiRobotArmStartPanelHandler.GetDiskCount()-1].stepQueue.Length;
+						max.displayedNumber = max.hanoiRobotArmHandler.FindSolution(max.hanoiRobotArmStartPanelHandler.GetDiskCount()).stepQueue.Length;
 				}
 				break;
 				
@@ -49,7 +49,7 @@ public class HanoiRobotArmCounterPanelHub : MonoBehaviour
 						counter.displayedNumber = 0;
 					
 					if(max.hanoiRobotArmStartPanelHandler!=null && max.hanoiRobotArmHandler!=null)
-						max.displayedNumber = max.hanoiRobotArmHandler.solutions[max.hanoiRobotArmStartPanelHandler.GetDiskCount()-1].stepQueue.Length;
+						max.displayedNumber = max.hanoiRobotArmHandler.FindSolution(max.hanoiRobotArmStartPanelHandler.GetDiskCount()).stepQueue.Length;
 				}
 				break;
 			}

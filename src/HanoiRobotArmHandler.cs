@@ -1497,7 +1497,7 @@ public class HanoiRobotArmHandler : MonoBehaviour
 	{
 		// Solutions are looked up by their diskCount field. A queue index below zero is not
 		// guarded here.
-		HanoiRobotArmHandlerStepQueueData solution = FindSolution();
+		HanoiRobotArmHandlerStepQueueData solution = FindSolution(diskCount);
 		if (solution != null && index < solution.stepQueue.Length)
 		{
 			return solution.stepQueue[index];
@@ -1511,7 +1511,7 @@ public class HanoiRobotArmHandler : MonoBehaviour
 		// Uses the same lookup as GetQueueItem and returns 0 when no solution holds diskCount
 		// disks. Callers divide by this value, so 0 leads to infinite or NaN progress
 		// values.
-		HanoiRobotArmHandlerStepQueueData solution = FindSolution();
+		HanoiRobotArmHandlerStepQueueData solution = FindSolution(diskCount);
 		if (solution != null)
 		{
 			return solution.stepQueue.Length;
@@ -1520,11 +1520,11 @@ public class HanoiRobotArmHandler : MonoBehaviour
 		return 0;
 	}
 
-	private HanoiRobotArmHandlerStepQueueData FindSolution()
+	public virtual HanoiRobotArmHandlerStepQueueData FindSolution(int _diskCount)
 	{
 		for (int i = 0; i < solutions.Length; i++)
 		{
-			if (solutions[i].diskCount == diskCount)
+			if (solutions[i].diskCount == _diskCount)
 			{
 				return solutions[i];
 			}
