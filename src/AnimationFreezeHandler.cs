@@ -13,6 +13,8 @@ public class AnimationFreezeHandler : MonoBehaviour
 	
 	private float[] animationSpeeds = new float[0];
 	
+	private bool frozen = false;
+	
 	public AnimationFreezeMode mode = AnimationFreezeMode.Hint;
 	
 	/// <summary>
@@ -26,14 +28,16 @@ public class AnimationFreezeHandler : MonoBehaviour
 	
 	/// <summary>
 	/// In Hint mode, saves each clip's speed, sets it to zero, and stops every child particle
-	/// system.
+	/// system, unless they are frozen already.
 	/// </summary>
 	public virtual void OnHintShow( object[] _params )
 	{
 		object _transform = _params[0];
 
-		if( mode == AnimationFreezeMode.Hint )
+		if( mode == AnimationFreezeMode.Hint && !frozen )
 		{
+			frozen = true;
+			
 			for( int i = 0; i < animations.Length; i++ )
 			{
 				animationSpeeds[ i ] = animations[ i ][ animations[ i ].clip.name ].speed;
@@ -52,15 +56,16 @@ public class AnimationFreezeHandler : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Restores the speeds saved by the last OnHintShow. Show and hide need to alternate: a second
-	/// show saves the already-zero speed.
+	/// Restores the speeds saved when the animations were frozen.
 	/// </summary>
 	public virtual void OnHintHide( object[] _params )
 	{
 		object _transform = _params[0];
 
-		if( mode == AnimationFreezeMode.Hint )
+		if( mode == AnimationFreezeMode.Hint && frozen )
 		{
+			frozen = false;
+			
 			for( int i = 0; i < animations.Length; i++ )
 			{
 				animations[ i ][ animations[ i ].clip.name ].speed = animationSpeeds[ i ];
