@@ -262,6 +262,7 @@ public class LogicQuiz : Logic
 					correctAnswersInt[i] = Convert.ToInt32(correctAnswers[i]);
 				}
 				
+				int answerCount = 0;
 				for (int i = 1; i <= 99; i++)
 				{
 					string answerIndex = "valasz" + i;
@@ -278,10 +279,11 @@ public class LogicQuiz : Logic
 							
 							if (correct)
 							{
-								// The window's answer index is zero-based, so answer number 3 is
-								// slot 2. Blank answers are skipped without shifting this index.
-								windowQuiz.SetCorrectAnswer(i - 1);
+								// The window's answer index is zero-based and counts only the
+								// answers added, so blank answers are not counted.
+								windowQuiz.SetCorrectAnswer(answerCount);
 							}
+							answerCount++;
 						}
 					}
 					else

@@ -114,6 +114,7 @@ public class LogicQuizCameraMatch : LogicQuiz
 
 				// Answers are read from valasz1 upward and stop at the first missing number, so a
 				// gap hides every later answer.
+				int answerCount = 0;
 				for (i = 1; i <= 99; i++) {
 					string answerAttribute = "valasz" + i;
 
@@ -128,11 +129,11 @@ public class LogicQuizCameraMatch : LogicQuiz
 
 						windowQuiz.AddAnswer(answer);
 						if (iscorrect) {
-							// The index passed is i - 1, while blank answers are skipped without
-							// being added, so a blank answer ahead of a correct one shifts the
-							// positions.
-							windowQuiz.SetCorrectAnswer(i - 1);
+							// Blank answers are skipped without being added, so the index counts
+							// only the answers added.
+							windowQuiz.SetCorrectAnswer(answerCount);
 						}
+						answerCount++;
 					}
 				}
 			}

@@ -252,7 +252,8 @@ public class LogicQuizKeresztezodes : LogicQuiz {
 				}
 
 				// Reads valasz1 up to valasz99 and stops at the first missing one; blank answers
-				// are skipped, yet SetCorrectAnswer still uses i - 1 as the index.
+				// are skipped, and the correct answer's index counts only the answers added.
+				int answerCount = 0;
 				for (int i = 1; i <= 99; i++) {
 
 					string checkString = "valasz" + i;
@@ -273,9 +274,11 @@ public class LogicQuizKeresztezodes : LogicQuiz {
 
 						if (isAnswerCorrect) {
 
-							windowQuiz.SetCorrectAnswer (i - 1);
+							windowQuiz.SetCorrectAnswer (answerCount);
 
 						}
+
+						answerCount++;
 
 					}
 

@@ -267,6 +267,7 @@ public class LogicQuizKockaElei : LogicQuiz {
 
 				}
 
+				int answerCount = 0;
 				for (int i = 1; i <= 99; i++) {
 
 					string checkString = "nolang_valasz" + i;
@@ -287,9 +288,11 @@ public class LogicQuizKockaElei : LogicQuiz {
 
 						if (isAnswerCorrect) {
 
-							windowQuiz.SetCorrectAnswer (i - 1);
+							windowQuiz.SetCorrectAnswer (answerCount);
 
 						}
+
+						answerCount++;
 
 					}
 

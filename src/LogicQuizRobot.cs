@@ -343,8 +343,9 @@ public class LogicQuizRobot : LogicQuiz
 
                 // Answers are read as valasz1, valasz2 ... until the first missing one, up to 99.
                 // Blank answers are skipped but still consume their number, so the 1-based index
-                // used for correctness stays tied to the attribute number, not to the position in
-                // the window.
+                // used for correctness stays tied to the attribute number, while the correct
+                // answer's position in the window counts only the answers added.
+                int answerCount = 0;
                 for (int i = 1; i <= 99; i++)
                 {
                     string valaszElem = "valasz" + i;
@@ -363,8 +364,9 @@ public class LogicQuizRobot : LogicQuiz
                         windowQuiz.AddAnswer(answer);
                         if (isCorrect)
                         {
-                            windowQuiz.SetCorrectAnswer(i - 1);
+                            windowQuiz.SetCorrectAnswer(answerCount);
                         }
+                        answerCount++;
                     }
                 }
             }
