@@ -159,8 +159,9 @@ public class GUIHierarchyImageDataManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// A sprite overrides the texture. Width and height are taken from the texture only while they
-	/// are zero or negative, so sizes that were already set are kept.
+	/// A sprite overrides the texture. Width and height are taken from the sprite's rectangle, or
+	/// the texture without a sprite, only while they are zero or negative, so sizes that were
+	/// already set are kept.
 	/// </summary>
 	public virtual void CorrectImageData(GUIHierarchyImageSpriteStruct imageData, GUIHierarchyImageData imageDataObject){
 		if(imageData.sprite){
@@ -168,10 +169,10 @@ public class GUIHierarchyImageDataManager : MonoBehaviour {
 		}
 		if(imageData.texture){
 			if(imageData.width <= 0){
-				imageData.width = imageData.texture.width;
+				imageData.width = imageData.sprite ? Mathf.RoundToInt(imageData.sprite.rect.width) : imageData.texture.width;
 			}
 			if(imageData.height <= 0){
-				imageData.height = imageData.texture.height;
+				imageData.height = imageData.sprite ? Mathf.RoundToInt(imageData.sprite.rect.height) : imageData.texture.height;
 			}
 		}
 	}
