@@ -104,12 +104,13 @@ public class HanoiTests : PlayerWorld
         panel.functions = new[] { move };
         scene.Start();
         arm.SetActive(true);
-        handler.generateMovesCount = 3;
-        handler.generateMoves = true;
         Frames(1);
+        // No solution is stored for the three disks: bringing the arm in makes and stores one, and stacks the disks on A.
         handler.SetState(HanoiRobotArmHandlerState.In);
         Frames(70);
+        Assert.Equal(7, handler.GetQueueLength());
         Assert.Equal(new[] { 3, 2, 1 }, Sizes(handler.rodFrom));
+        Assert.Empty(handler.rodTo.disks);
         Assert.Equal(1f, handler.animationControl.GetArmReady());
 
         Click();
