@@ -110,6 +110,12 @@ public class MobileAppTests : PlayerWorld
         Assert.Contains(server.Requests, r => r.StartsWith("/galvodex.app/EN/Media/api/list?") && r.Contains("page=1"));
         Assert.Equal(new[] { "Volcano", "Glacier", "Compass" }, TileTitles());
         Assert.Equal(AdvertisementType.guest, app.controller.GetAdvertisementType());
+
+        // The session id last in the file urls, and no session cookie: it is still read, and every tile listed.
+        server.Answer("/EN/Media/api/list", Catalogue.Replace("f?PHPSESSID=s1&x=1", "f?x=1&PHPSESSID=s1"));
+        Restart();
+        Assert.Equal(new[] { "Volcano", "Glacier", "Compass" }, TileTitles());
+        Assert.Equal("s1", app.manager.GetSessionID());
     }
 
     // ---- cache settings ----
@@ -419,6 +425,21 @@ public class MobileAppTests : PlayerWorld
         Tap("DetailsPlay");
         Assert.True(FramesUntil(() => server.Requests.Any(r => r.StartsWith("/galvodex.app/elnono3D/FOL/termeszet/1234/bundle_s/android/"))));
         Assert.False(canvas.activeSelf);
+    }
+
+    [Fact]
+    public void DetailsOfASceneWithNoDbinitNorRelatedsOpenAndTheirStarTakesOutOnlyItsOwnFavourite()
+    {
+        UserData guest = app.prefs.GetData();
+        guest.favorites = "11234#7777 1234#777";
+        app.prefs.SetData(guest);
+        Restart();
+
+        Tap(app.manager.pageHolder.GetComponentsInChildren<GalvoDexAppProject>().Single(p => p.container.title == "Volcano").gameObject);
+        Assert.True(FramesUntil(() => app.panels.IsPanelActive("DetailsSheet") && !app.manager.IsLoading()));
+
+        Tap("FavoriteImage");
+        Assert.Equal("11234#7777", DataManager.Load().dataSet.Single(u => u.username == "guest").favorites);
     }
 
     static Color IconColor(string extra) => GameObject.Find("Details Extras " + extra).GetComponentInChildren<Image>().color;
