@@ -89,6 +89,58 @@ public class AudioTests : PlayerWorld
         else Assert.Equal("_dummy_", clip.name);
     }
 
+    /// <summary>
+    /// The test tone as a stereo file: its identification header (the first page's only packet) names two
+    /// channels, and that page's checksum is made again.
+    /// </summary>
+    static byte[] Stereo(byte[] monoOgg)
+    {
+        byte[] ogg = (byte[])monoOgg.Clone();
+        int packet = 27 + ogg[26];
+        ogg[packet + 11] = 2;
+        Array.Clear(ogg, 22, 4);
+        uint crc = 0;
+        for (int i = 0; i < packet + ogg[27]; i++)
+        {
+            crc ^= (uint)ogg[i] << 24;
+            for (int bit = 0; bit < 8; bit++) crc = (crc & 0x80000000) != 0 ? (crc << 1) ^ 0x04C11DB7 : crc << 1;
+        }
+        BitConverter.GetBytes(crc).CopyTo(ogg, 22);
+        return ogg;
+    }
+
+    [Theory]
+    [InlineData(1)]
+    [InlineData(2)]
+    public void NarrationMissingFromTheProjectFolderLoadsWholeFromTheOnlineBundle(int channels)
+    {
+        using var bundles = new BundleServer();
+        bundles.Add("/online/languages/hu/audio/intro.ogg", channels == 1 ? LocalServer.ToneOgg : Stereo(LocalServer.ToneOgg));
+        Program.CreateFirstScene(TextWriter.Null);
+        var parts = new ServiceParts();
+        parts.Add<kEvents>();
+        kDataSource dataSource = parts.Add<kDataSource>();
+        dataSource.accessMode = DataAccessMode.External;
+        dataSource.SetBundlePath(bundles.Url + "/proj");
+        dataSource.SetOnlineBundlePath(bundles.Url + "/online");
+        parts.Add<kExternal>();
+        k.downloadManager = RenderPlayer.downloadManager;
+        kData.language = new LanguageStruct { id = "hu" };
+        ExternalAudio narration = Narration("intro");
+
+        narration.Load(true);
+
+        Assert.True(FramesUntil(() => narration.IsCompleted()));
+        Assert.Contains("/proj/languages/hu/audio/intro.ogg", bundles.Requests);
+        Assert.True(narration.IsLoaded());
+        // The download stays with the external files under the narration's url, for its next load.
+        Assert.True(k.external.IsLoaded(bundles.Url + "/proj/languages/hu/audio/intro.ogg"));
+        AudioSource source = narration.GetAudioSource();
+        Assert.True(source.isPlaying);
+        Assert.Equal(channels, source.clip.channels);
+        Assert.Equal(0.5f, source.clip.length, 3);
+    }
+
     [Fact]
     public void NarrationPhasesStretchTheAnimationToTheNarration()
     {

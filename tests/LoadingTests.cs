@@ -124,6 +124,19 @@ public class LoadingTests : PlayerWorld
         Assert.Contains("{\"OnUnityExit\":{}}", sent.ToString());
     }
 
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void AProjectWhoseDbinitListsNoLanguagesEndsItsLoadingInAnErrorThatNamesTheMissingKey(bool hasDbinit)
+    {
+        RunningProject.Write(hasDbinit, "{\"id\":\"proj\",\"settings\":{},\"controls\":{}}");
+
+        Open("{\"bundleUrl\":\"" + RunningProject.Url + "\"}");
+
+        Assert.True(FramesUntil(() => k.dataSource && k.dataSource.GetLoadingState() == DataLoadingState.Error, 2000));
+        Assert.Contains(kLogMessages.ERR_DATA_MISSINGKEY_DBINIT, log.ToString());
+    }
+
     [Fact]
     public void ADownloadThatTheCdnLacksIsFetchedFromTheOrigin()
     {
