@@ -127,6 +127,23 @@ public class QuizTests : PlayerWorld
         Assert.Equal(1f, scores.scoreRight + scores.scoreWrong);
     }
 
+    [Fact]
+    public void RightAnswerAfterABlankOneCountsRightWhenClicked()
+    {
+        string data = "<quiz>";
+        for (int i = 1; i <= 5; i++) data += "<q kerdes=\"" + i + " = " + i + "?\" valasz1=\"\" valasz2=\"Nem\" valasz3=\"Igen\" nolang_helyes=\"3\"/>";
+        Service(data + "</quiz>");
+        LogicControl control = Quiz("0", out WindowQuiz window);
+
+        control.DoStartQueue();
+        Frames(1);
+        Assert.Equal(2, window.GetAnswersCount());
+        window.DoAnswerClick(System.Array.IndexOf(window.GetRawAnswers(), "Igen"));
+
+        Assert.Equal(1f, control.scores.scoreRight);
+        Assert.Equal(0f, control.scores.scoreWrong);
+    }
+
     [Theory]
     [InlineData(5, "", 5, true)]
     [InlineData(4, "<q kerdes=\"Egy?\" valasz1=\"a\" nolang_helyes=\"1\"/><q kerdes=\"\" valasz1=\"a\" valasz2=\"b\"/>", 4, false)]

@@ -95,6 +95,18 @@ public class WordSearchTests : PlayerWorld
         Assert.True(sounds.transform.Find(played).GetComponent<AudioSource>().isPlaying);
         void Click(string letter) => ClickAt(game.WorldToScreenPoint(cubes.transform.Find(letter).position));
 
+        // A click on the other cube, the mouse off the cubes the frame after the release: it flashes and fades back, and a
+        // second click on it is taken as the first.
+        Input.mousePosition = game.WorldToScreenPoint(cubes.transform.Find(other).position);
+        Frames(1);
+        Input.SetMouseButton(0, true);
+        Frames(3);
+        Input.SetMouseButton(0, false);
+        Frames(1);
+        Input.mousePosition = Vector3.zero;
+        Assert.Equal(search.selectionColor, cubes.transform.Find(other).GetComponent<Renderer>().material.color);
+        Frames(65);
+        Assert.Equal(Color.gray, cubes.transform.Find(other).GetComponent<Renderer>().material.color);
         Click(other);
         Assert.Equal(search.selectionColor, cubes.transform.Find(other).GetComponent<Renderer>().material.color);
         Frames(65);
