@@ -10,7 +10,8 @@ using Xunit;
 /// and closed through its hierarchy window, the popup menu with the service's items, the side bars and
 /// their menu button, the info and help pages, a dialog answered with its button, the layout run without an
 /// exception (its hint's panel as wide as its label); a project opened from the start used with the mouse (its
-/// animation player's button, the tool bar's volume slider, its help page); then the element rules they rest on:
+/// animation player's button, the tool bar's volume slider and zoom button, its help page), and one whose data window
+/// shows a page without rows; then the element rules they rest on:
 /// the queue of actions, layout sizes scaled by the skin size, right-to-left mirroring.
 /// </summary>
 public class GuiHierarchyTests : PlayerWorld
@@ -59,7 +60,8 @@ public class GuiHierarchyTests : PlayerWorld
         project.objects.Add(JsonNode.Parse("{\"name\":\"Door\",\"components\":[{\"type\":\"Animation\",\"fields\":{\"clip\":{\"name\":\"open\",\"length\":20}}}]}"));
         project.objects.Add(JsonNode.Parse("{\"name\":\"Animation Player\",\"components\":[{\"type\":\"kAnimationPlayer\",\"fields\":{\"animationList\":[{\"animations\":[\"Door\"]}]}}]}"));
         project.Start(serviceJson: "{\"toolButtons\":{\"Volume\":{\"type\":\"slider\",\"order\":0,\"visible\":true,\"sliderMin\":0,\"sliderMax\":1,\"sliderValue\":1}," +
-            "\"Screenshot\":{\"type\":\"button\",\"order\":1,\"visible\":true},\"Help\":{\"type\":\"button\",\"order\":2,\"visible\":true}}}");
+            "\"Screenshot\":{\"type\":\"button\",\"order\":1,\"visible\":true},\"Help\":{\"type\":\"button\",\"order\":2,\"visible\":true}," +
+            "\"Zoom\":{\"type\":\"slider\",\"order\":3,\"visible\":true,\"sliderMin\":0,\"sliderMax\":2,\"sliderValue\":1}}}");
 
         // The player's bar comes back under the mouse; a click on its button pauses the animation.
         var player = Object.FindObjectOfType<kAnimationPlayer>();
@@ -83,6 +85,13 @@ public class GuiHierarchyTests : PlayerWorld
         Frames(2);
         Assert.Equal(0.75f, kGlobals.volume, 2);
 
+        // A click on the zoom button beside its slider leaves the zoom as it is set.
+        GUIHierarchyToolButton zoom = toolButtons.Single(button => button.toolButtonStruct.id == "Zoom");
+        Assert.Equal(1f, zoom.toolButtonStruct.sliderValue);
+        ClickAt(zoom.icon.GetRect().center);
+        Frames(5);
+        Assert.Equal(1f, zoom.toolButtonStruct.sliderValue);
+
         // The help page opens from its tool button as wide as a page is, and closes from its close button.
         ClickAt(toolButtons.Single(button => button.toolButtonStruct.id == "Help").GetRect().center);
         GUIHierarchyHelpPage page = Object.FindObjectOfType<GUIHierarchyHelpPage>();
@@ -90,6 +99,22 @@ public class GuiHierarchyTests : PlayerWorld
         Assert.Equal(page.pageWidth, page.GetRect().width);
         ClickAt(page.closeButton.GetRect().center);
         Assert.True(FramesUntil(() => page.windowAnimationState == GUIHierarchyWindowAnimationState.Closed, 90));
+        Assert.Empty(exceptions);
+    }
+
+    [Fact]
+    public void DataWindowOnAPageWithoutRowsOpensWithoutAnException()
+    {
+        var exceptions = new System.Collections.Generic.List<string>();
+        var project = new RunningProject { dataXML = "<adatok cim=\"Heart\"><lap cim=\"Size\"><sor adatok1=\"Mass\" adatok2=\"300 g\"/></lap><lap cim=\"Notes\"/></adatok>" };
+        Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text + stack); };
+        // The scene's data window shows the heart's last page, which has no rows.
+        project.objects.Add(JsonNode.Parse("{\"name\":\"Heart Data\",\"components\":[{\"type\":\"WindowData\",\"fields\":{\"contentIndex\":1}}]}"));
+        project.Start();
+
+        GUIHierarchyWindowData window = Object.FindObjectOfType<GUIHierarchyWindowData>();
+        Assert.True(FramesUntil(() => window.windowAnimationState == GUIHierarchyWindowAnimationState.Opened, 90));
+        Frames(10);
         Assert.Empty(exceptions);
     }
 
