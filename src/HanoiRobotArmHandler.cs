@@ -638,20 +638,7 @@ public class HanoiRobotArmHandler : MonoBehaviour
 
 	public virtual void GetSolution(int _diskCount)
 	{
-		int solutionIndex = 0;
-		bool solutionFound = false;
-
-		for(solutionIndex = 0; solutionIndex < solutions.Length; solutionIndex++)
-		{
-			if (solutions[solutionIndex].diskCount == _diskCount)
-			{
-				// solution found
-				solutionFound = true;
-				break;
-			}
-		}
-
-		if (!solutionFound)
+		if (FindSolution(_diskCount) == null)
 		{
 			generateMovesCount = _diskCount;
 
