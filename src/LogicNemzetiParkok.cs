@@ -47,11 +47,14 @@ public class LogicNemzetiParkok : LogicQuiz {
 	public override void DoEnterLogic(bool needReset) {
 		base.DoEnterLogic(needReset);
 
-		// XML loading waits for the current node, so the arrays can still be empty while GetInfo
-		// picks a random id and then stay empty until it finishes.
-		StartCoroutine(LoadXML());
-		
+		// XML loading waits for the current node; GetInfo runs only once the arrays are filled.
 		infoIdHistory = new int[]{};
+		StartCoroutine(LoadXMLAndGetInfo());
+	}
+	
+	private IEnumerator LoadXMLAndGetInfo() {
+		yield return StartCoroutine(LoadXML());
+		
 		GetInfo();
 		clickable = true;
 
@@ -257,7 +260,7 @@ public class LogicNemzetiParkok : LogicQuiz {
 			}
 			
 			// Update answers
-			if (!windowInfo.enabled) {
+			if (windowInfo && !windowInfo.enabled) {
 				windowInfo.UpdateImages();
 			}
 		}
