@@ -388,8 +388,10 @@ public class LogicQuizClick : LogicQuiz
 						if (rightClickObjects.Length == 1 && rightClickObjects[0].queue)
 						{
                             // Queue mode judges only the nearest hit. If that collider is not in
-                            // clickObjects the index is -1 and the lookup throws.
+                            // clickObjects the click is ignored.
                             clickedObjectIndex = GetClickObjectIndexByCollider(_hits[firstObjectIndex].collider);
+                            if (clickedObjectIndex > -1)
+                            {
                             clickedObject = clickObjects[clickedObjectIndex];
 
                             queueClickObject = rightClickObjects[0];
@@ -474,6 +476,7 @@ public class LogicQuizClick : LogicQuiz
                             }
 
                             windowQuiz.SetQuestion((useVerticalSpace ? "\n" : "") + GetQuestion(allNodes, currentNode, true, _queueIndexes) + (useVerticalSpace ? "\n" : ""));
+                            }
 						}
 						// regular click hadling
 						else
@@ -515,10 +518,13 @@ public class LogicQuizClick : LogicQuiz
 								}
                             }
 
+							if (doRight || doWrong)
+							{
 							windowQuiz.SetQuestion((useVerticalSpace ? "\n" : "") + GetQuestion(allNodes, currentNode, true) + (useVerticalSpace ? "\n" : ""), true);
 
                             // disable colliders (after coroutine, because it uses the colliders)
-                            SetCollidersEnabled(false);
+                                SetCollidersEnabled(false);
+							}
 						}
 					}
 				}
@@ -817,6 +823,11 @@ public class LogicQuizClick : LogicQuiz
                 LogicQuizClickObjectData queueClickObject = new LogicQuizClickObjectData();
                 queueClickObject.queue = true;
                 queueClickObject.queueIndexes = new LogicQuizClickObjectQueueIndexData[0];
+
+                for (i = 0; i < clickObjects.Length; i++)
+                {
+                    clickObjects[i].hidden = false;
+                }
 
                 // get all click<index> attributes from node
 				for (i = 1; i < 100; i++)
