@@ -145,12 +145,12 @@ public class LogicQuizClickHaszonallatok : LogicQuizClick
     /// <summary>
     /// Several click objects may share one collider. The entry whose gameObject matches
     /// objectReference wins and sets rightClicked; otherwise the last entry with that collider is
-    /// returned, or 0 when none matches, so the result is never -1.
+    /// returned, or -1 when none matches.
     /// </summary>
     public virtual int GetClickObjectIndexByCollider(Collider collider, GameObject objectReference)
     {
         int i = 0;
-        int lastIndex = 0;
+        int lastIndex = -1;
         int mostRelevantIndex = -1;
 
         // This result is stored in a field and read by Update right after the call, so that call
