@@ -278,9 +278,13 @@ public class LogicQuizClickIdozonak : LogicQuizClick
             if( currentNode.HasAttribute( citiesAttributeName ) )
             {
               string s = currentNode.attributes[citiesAttributeName];
-              // The value is split on ';'. If the attribute is absent, the previous question's
-              // list stays in place and is revealed again after the next answer.
+              // The value is split on ';'. If the attribute is absent, the list is cleared so
+              // nothing from an earlier question is revealed after the next answer.
               citiesRightAnswer = s.Split(";"[0]);
+            }
+            else
+            {
+              citiesRightAnswer = new string[]{};
             }
             
             DoShowScore();
