@@ -457,14 +457,13 @@ public class LogicQuizClickKerekparbiztonsag : LogicQuizClick
                 rightClickObjects = new LogicQuizClickObjectData[0];
                 if (currentNode.HasAttribute(clickAttributeName))
                 {
-                    // clickPrefix is prepended to the whole attribute string, so it only applies
-                    // to the first id after the split.
-                    types = clickPrefix + currentNode.attributes[clickAttributeName];
+                    // clickPrefix is prepended to each id after the split.
+                    types = currentNode.attributes[clickAttributeName];
                     Debug.Log(types);
                     string[] rightChildren = types.Split(clickAttributeNameDelimiter[0]);
                     for (int i = 0; i < clickObjects.Length; i++)
                     {
-                        if (clickObjects[i] != null && clickObjects[i].click && IsStringInArray(clickObjects[i].click.name, rightChildren))
+                        if (clickObjects[i] != null && clickObjects[i].click && IsStringInArray(clickObjects[i].click.name, rightChildren, clickPrefix))
                         {
                             rightClickObjects = rightClickObjects.Concat(new LogicQuizClickObjectData[] { clickObjects[i] }).ToArray();
                         }
