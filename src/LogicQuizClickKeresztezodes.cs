@@ -81,8 +81,12 @@ public class LogicQuizClickKeresztezodes : LogicQuizClick
         {
             for (int j = 0; j < rightClickObjects.Length; j++)
             {
-                // A queued joint entry has no click object, so this throws for questions that use
+                // A queued joint entry has no click object, so it is skipped for questions that use
                 // numbered click attributes.
+                if (!rightClickObjects[j].click)
+                {
+                    continue;
+                }
                 if (rightClickObjects[j].click.name == sounds[i].name)
                 {
                     sounds[i].maxDistance = 200;
