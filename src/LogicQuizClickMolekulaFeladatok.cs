@@ -196,7 +196,7 @@ public class LogicQuizClickMolekulaFeladatok : LogicQuizClick
 		
 		// If any name did not match an object, rightClickObjects is shorter than the names, and
 		// clickNameFieldIndex can point at a different right object or none.
-		if (rightClickObjects.Length > clickNameFieldIndex) {
+		if (rightClickObjects.Length > clickNameFieldIndex && rightClickObjects[clickNameFieldIndex].click) {
 	        rightClickObjects[clickNameFieldIndex].click.gameObject.SetActive(true);
 	        rightClickObjects[clickNameFieldIndex].click.transform.position = positions[3].position;
 		}
