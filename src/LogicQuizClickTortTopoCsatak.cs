@@ -457,11 +457,11 @@ public class LogicQuizClickTortTopoCsatak : LogicQuizClick
 				{
 					RaycastHit hit = hits[i];
 
-					if (hit.collider)
+					if (hit.collider && hit.collider.transform.parent)
 					{
 						// Hits are ranked by the distance from the collider's parent position to
-						// the hit point, not by the ray distance. A collider with no parent would
-						// make this line throw.
+						// the hit point, not by the ray distance. Colliders with no parent are
+						// skipped.
 						float distance = Vector3.Distance(hit.collider.transform.parent.position, hit.point);
 						bool is3DText = hit.collider.gameObject.GetComponent<kText3D>() != null;
 
