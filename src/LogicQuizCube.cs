@@ -505,7 +505,7 @@ public class LogicQuizCube : LogicQuiz
 					debugRaysFrom = debugRaysFrom.Concat(new Vector3[]{staticCubes[t].transform.position + translate}).ToArray();
 					debugRaysTo = debugRaysTo.Concat(new Vector3[]{staticCubes[t].transform.position + translate + directions[u] * 0.55f}).ToArray();
 				}
-				if(!hit || (hit && rayHit.collider && !IsStringInArray(rayHit.collider.name, cubeNamesToShow) && !IsGameObjectInArray(rayHit.collider.gameObject, staticCubes)))
+				if(!hit || (hit && rayHit.collider && !IsStringInArray(rayHit.collider.name, cubeNamesToShow) && !IsGameObjectInArray(rayHit.collider.gameObject, extraCubes) && !IsGameObjectInArray(rayHit.collider.gameObject, staticCubes)))
 				{
 					staticSideCount++;
 					if(debug == true)
@@ -534,9 +534,9 @@ public class LogicQuizCube : LogicQuiz
 					debugRaysFrom = debugRaysFrom.Concat(new Vector3[]{extraCubes[t].transform.position + translate}).ToArray();
 					debugRaysTo = debugRaysTo.Concat(new Vector3[]{extraCubes[t].transform.position + translate + directions[u] * 0.55f}).ToArray();
 				}
-				// Extra cubes count a face only when the ray hits nothing at all, so any collider
-				// next to them, including a hidden cube, covers the face.
-				if(!hit)
+				// Extra cubes count a face as open by the same rule as the table cubes, so a hidden
+				// cube next to them does not cover the face.
+				if(!hit || (hit && rayHit.collider && !IsStringInArray(rayHit.collider.name, cubeNamesToShow) && !IsGameObjectInArray(rayHit.collider.gameObject, extraCubes) && !IsGameObjectInArray(rayHit.collider.gameObject, staticCubes)))
 				{
 					extraSideCount++;
 					if(debug == true)
