@@ -545,8 +545,11 @@ public class LogicQuizForgastestek : LogicQuiz {
 
 
 			// nolang_helyes is read as a 1-based number here, e.g. "3" gives answer index 2; a
-			// missing value leaves an empty string for Convert.ToInt32.
-			windowQuiz.SetCorrectAnswer (System.Convert.ToInt32 (helyes_str) - 1);
+			// missing or non-numeric value sets no correct answer.
+			int helyes_num;
+			if (int.TryParse (helyes_str, out helyes_num)) {
+				windowQuiz.SetCorrectAnswer (helyes_num - 1);
+			}
 
 
 
