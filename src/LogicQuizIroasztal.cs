@@ -132,16 +132,21 @@ public class LogicQuizIroasztal : LogicQuizClick {
 
 		if (rightClickObjects.Length > 0) {
 
-			rightClickObjects [0].click.gameObject.SetActive (true);
+			Collider rightClick = rightClickObjects [0].click;
+			if (!rightClick && rightClickObjects [0].queue && rightClickObjects [0].queueIndexes.Length > 0 && rightClickObjects [0].queueIndexes [0].list.Length > 0) {
+				rightClick = clickObjects [rightClickObjects [0].queueIndexes [0].list [0]].click;
+			}
+
+			rightClick.gameObject.SetActive (true);
 
 			// The right object always takes slot 2 of the shuffled positions, and the wrong ones
 			// take slots 0 and 1, so the three places stay separate; positions needs at least
 			// three entries.
-			rightClickObjects [0].click.transform.parent.position = positions [2].position;
+			rightClick.transform.parent.position = positions [2].position;
 
 			// The rotation manager at the same index as the click object is moved along with it,
 			// so rotationManagers must follow the order of clickObjects.
-			rotationManagers [GetIndexByClick (rightClickObjects [0].click)].transform.position = positions [2].position;
+			rotationManagers [GetIndexByClick (rightClick)].transform.position = positions [2].position;
 
 		} else {
 
@@ -564,6 +569,10 @@ public class LogicQuizIroasztal : LogicQuizClick {
 					for (int j = 0; j < clickObjects.Length; j++) {
 
 						if (clickObjects [j].click && IsStringInArray (clickObjects [j].click.name, clicked)) {
+
+							if (i == 1 && newObject.queueIndexes [0].list.Length == 0) {
+								rightClickName = clickObjects [j].click.name;
+							}
 
 							newObject.queueIndexes [newObject.queueIndexes.Length - 1].list = newObject.queueIndexes [newObject.queueIndexes.Length - 1].list.Concat (new int[] { j }).ToArray();
 
