@@ -315,9 +315,9 @@ public class LogicQuizRobot : LogicQuiz
             SetCurrentImage(currentKep);
 
             int valaszIndex = 0;
-            // Convert.ToInt32 reads the whole attribute, so a list like "2,3" throws here even
-            // though the answer loop below splits on commas.
-            if (currentNode.HasAttribute("nolang_helyes")) valaszIndex = Convert.ToInt32(currentNode.attributes["nolang_helyes"]);
+            // Only the first number of a list like "2,3" picks the camera; the answer loop below
+            // reads every comma-separated number.
+            if (currentNode.HasAttribute("nolang_helyes")) valaszIndex = Convert.ToInt32(currentNode.attributes["nolang_helyes"].Split(new[] { ',' })[0]);
             SetCurrentCamera(valaszIndex);
 
             // Without a silhouette attribute currentKep still holds the main image name, so the
