@@ -138,6 +138,7 @@ public class LogicSingleImageQuiz : LogicQuiz
 		if (currentNode != null)
 		{
 			imageLoadState = 0;
+			imageSettings.image = null;
 		
 			// imageLoadState is cleared first because LoadImage only runs when the state is 0.
 			StartCoroutine(LoadImage(k.dataSource.GetFileUrl(imageSettings.imagesFolder + currentNode.attributes["nolang_kep"])));
