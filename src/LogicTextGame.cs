@@ -7,6 +7,7 @@ public class LogicTextGame : Logic
 	public int maxQuestion = 10;
 	
 	private bool waitForCameraChange;
+	private bool waitForCameraPlayNext;
 	private bool waitForPlayTime;
 	private float playTimeDelay = 0.5f;
 	
@@ -59,6 +60,8 @@ public class LogicTextGame : Logic
 		
 		Debug.Log(this.gameObject.name + " - DoEnterLogic" ?? "");
 		
+		// Read before base.DoEnterLogic, which sets isActive.
+		bool wasActive = isActive;
 		base.DoEnterLogic(needReset);
 		
 		// Playback only starts on the main camera; otherwise Update starts it once the camera
@@ -81,6 +84,7 @@ public class LogicTextGame : Logic
 		else
 		{
 			waitForCameraChange = true;
+			waitForCameraPlayNext = wasActive;
 		}
 		
 		setActiveDelay = -1;
@@ -186,7 +190,14 @@ public class LogicTextGame : Logic
 			{
 				if (k.cameraManager.GetCurrentCamera() == mainCamera)
 				{
-					Play();
+					if (waitForCameraPlayNext)
+					{
+						PlayNext();
+					}
+					else
+					{
+						Play();
+					}
 					
 					waitForCameraChange = false;
 				}
