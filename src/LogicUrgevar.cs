@@ -153,6 +153,7 @@ public class LogicUrgevar : Logic
                 critters[a].stayBeginTime = Time.time;
                 critters[a].catched = false;
                 critters[a].startAnim = false;
+                critters[a].stopAnim = false;
                 critters[a].animationUp = true;
 				// The idle cycle count restarts on every pop-up, so stayCycle is counted from zero
 				// each time.
@@ -355,11 +356,10 @@ public class LogicUrgevar : Logic
         stayTimeMaxLerp = Mathf.Lerp(stayTimeMaxLerp,settings.difficulty[currentDifficulty].stayTimeMax,Time.deltaTime * settings.difficultySettingsLerpSpeed);
         waitTimeMinLerp = Mathf.Lerp(waitTimeMinLerp,settings.difficulty[currentDifficulty].waitTimeMin,Time.deltaTime * settings.difficultySettingsLerpSpeed);
         waitTimeMaxLerp = Mathf.Lerp(waitTimeMaxLerp,settings.difficulty[currentDifficulty].waitTimeMax,Time.deltaTime * settings.difficultySettingsLerpSpeed);
-        // Flooring each frame can only lower the value. Rising toward a higher target, it stays
-        // where it is while the step is below one; for example 5 toward 6 gives 5.x, which floors
-        // back to 5.
-        stayCycleMinLerp = Mathf.FloorToInt(Mathf.Lerp(stayCycleMinLerp,settings.difficulty[currentDifficulty].stayCycleMin,Time.deltaTime * settings.difficultySettingsLerpSpeed));
-        stayCycleMaxLerp = Mathf.FloorToInt(Mathf.Lerp(stayCycleMaxLerp,settings.difficulty[currentDifficulty].stayCycleMax,Time.deltaTime * settings.difficultySettingsLerpSpeed));
+        // Flooring when falling and ceiling when rising moves the value toward its target each
+        // frame; for example 5 toward 6 gives 5.x, which ceils to 6.
+        stayCycleMinLerp = settings.difficulty[currentDifficulty].stayCycleMin > stayCycleMinLerp ? Mathf.CeilToInt(Mathf.Lerp(stayCycleMinLerp,settings.difficulty[currentDifficulty].stayCycleMin,Time.deltaTime * settings.difficultySettingsLerpSpeed)) : Mathf.FloorToInt(Mathf.Lerp(stayCycleMinLerp,settings.difficulty[currentDifficulty].stayCycleMin,Time.deltaTime * settings.difficultySettingsLerpSpeed));
+        stayCycleMaxLerp = settings.difficulty[currentDifficulty].stayCycleMax > stayCycleMaxLerp ? Mathf.CeilToInt(Mathf.Lerp(stayCycleMaxLerp,settings.difficulty[currentDifficulty].stayCycleMax,Time.deltaTime * settings.difficultySettingsLerpSpeed)) : Mathf.FloorToInt(Mathf.Lerp(stayCycleMaxLerp,settings.difficulty[currentDifficulty].stayCycleMax,Time.deltaTime * settings.difficultySettingsLerpSpeed));
         moveSpeedUpMinLerp = Mathf.Lerp(moveSpeedUpMinLerp,settings.difficulty[currentDifficulty].moveSpeedUpMin,Time.deltaTime * settings.difficultySettingsLerpSpeed);
         moveSpeedUpMaxLerp = Mathf.Lerp(moveSpeedUpMaxLerp,settings.difficulty[currentDifficulty].moveSpeedUpMax,Time.deltaTime * settings.difficultySettingsLerpSpeed);
         moveSpeedIdleMinLerp = Mathf.Lerp(moveSpeedIdleMinLerp,settings.difficulty[currentDifficulty].moveSpeedIdleMin,Time.deltaTime * settings.difficultySettingsLerpSpeed);
