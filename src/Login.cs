@@ -54,7 +54,7 @@ public class GalvoDexAppText : MonoBehaviour
                 GalvoDexAppTextItem textItemComponent = element.field.gameObject.GetComponent<GalvoDexAppTextItem>();
                 GalvoDexAppTextElement textItem = textItemComponent.element;
                 // An element whose group is not defined is moved to TextGroup.None. GetGroup then
-                // returns null on mobile, which leads to the log message below.
+                // returns null, which leads to the log message below.
                 CheckIfGroupExist(element);
                 // Device sizing: on mobile, the mobile size is used as is. On a tablet, the tablet
                 // size is used unless it is 0 or the global divider is on; otherwise the mobile
@@ -70,6 +70,10 @@ public class GalvoDexAppText : MonoBehaviour
                     {
                         Debug.Log(element.field.name + " missing a text group");
                     }
+                }
+                else if (GetGroup(element) == null)
+                {
+                    Debug.Log(element.field.name + " missing a text group");
                 }
                 else if (GetGroup(element).predefinedSizeOnTablet != 0 && !useGlobalDivider)
                 {
@@ -641,7 +645,7 @@ public class GalvoDexAppViews : MonoBehaviour
 			tempVec2 = scrollRect.sizeDelta;
             tempVec2.y += lastHeaderSize;
             scrollRect.sizeDelta = tempVec2;
-            tempVec2.y = -headerHeight;
+            tempVec2.y -= headerHeight;
             scrollRect.sizeDelta = tempVec2;
 
 			lastHeaderSize = headerHeight;
