@@ -218,9 +218,9 @@ public class MainMenuAminosavak : MonoBehaviour
 
                 GUI.Label(textRect,aminoText,aminoStyle);
 
-                // An item starts when the mouse is over it in the Layout event, which is hover and
-                // not a click.
-                if (controlButtons.IsInitialized() && Event.current.type == EventType.Layout && itemRect.Contains(Event.current.mousePosition) && !k.popupMenu.IsMouseOverMenu())
+                // An item starts when the menu is enabled and the mouse is released over it, which
+                // is a click.
+                if (menuEnabled && controlButtons.IsInitialized() && Event.current.type == EventType.MouseUp && itemRect.Contains(Event.current.mousePosition) && !k.popupMenu.IsMouseOverMenu())
                 {
                     if (aminoMenuItems[a].callTemplate)
                     {
