@@ -181,6 +181,11 @@ public class MainMenuKifesto : MonoBehaviour
 					logic.sheets[i].GetRenderCamera().fieldOfView = currentFieldOfView;
 				}
 
+				if(logic.sheets[i].GetRenderCamera() == null)
+				{
+					continue;
+				}
+
 				// Portrait widens the field of view so the view width matches the default view
 				// height; screenWidth here is still last frame's value.
 				viewHeight = 2.0f * Mathf.Tan(defaultFieldOfView * 0.5f * Mathf.Deg2Rad) * logic.sheets[i].GetRenderCamera().nearClipPlane;
@@ -195,6 +200,10 @@ public class MainMenuKifesto : MonoBehaviour
 					neededViewldOfView = Mathf.Atan(neededViewHeight / (2.0f * logic.sheets[i].GetRenderCamera().nearClipPlane)) / (Mathf.Deg2Rad * 0.5f);
 
 					currentFieldOfView = neededViewldOfView;
+				}
+				else
+				{
+					currentFieldOfView = defaultFieldOfView;
 				}
 			}
 		
@@ -231,7 +240,7 @@ public class MainMenuKifesto : MonoBehaviour
 				
 				// Textures are remade on Show or whenever the target size changes; the old one is
 				// released first so its memory is freed.
-				if(refreshScale || logic.sheets[i].GetTexture() == null || logic.sheets[i].GetTexture().width != imageWidth || logic.sheets[i].GetTexture().height != imageHeight)
+				if(logic.sheets[i].GetRenderCamera() != null && (refreshScale || logic.sheets[i].GetTexture() == null || logic.sheets[i].GetTexture().width != imageWidth || logic.sheets[i].GetTexture().height != imageHeight))
 				{
 					logic.sheets[i].GetRenderCamera().enabled = true;
 					if(logic.sheets[i].GetTexture() != null)
