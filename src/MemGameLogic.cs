@@ -163,6 +163,7 @@ public class MemGameLogic : LogicQuiz
 	public virtual void StartMiniGame()
 	{
 		miniGameEnabled = true;
+		flippedTotal = 0;
 
 		foreach (Renderer card in cards)
 		{
