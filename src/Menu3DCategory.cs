@@ -318,7 +318,7 @@ public class Menu3DCategory : Menu3DElement
 		}
 
 		// Removes scenes held by a shared segment from both categories' own segments, so a shared
-		// scene shows up once. This needs both own segments to exist; it returns null otherwise.
+		// scene shows up once. The parent's own segment must exist; a second category without one is skipped.
 		for (i = 0; i < categoryNeighbourSegments.Length; i++) {
 			if (categoryNeighbourSegments [i].segmentedCategoryNeighbourDataParent != null) {
 				Menu3DCategoryNeighbourSegment parentSegment = GetCategoryNeighbourSegmentParent (categoryNeighbourSegments [i].segmentedCategoryNeighbourDataParent.category);
@@ -331,12 +331,14 @@ public class Menu3DCategory : Menu3DElement
 				parentSegment.scenes = newSceneArray;
 				Menu3DCategoryNeighbourSegment secondSegment = GetCategoryNeighbourSegmentParent (categoryNeighbourSegments [i].segmentedCategoryNeighbourData.category);
 				newSceneArray = new Menu3DScene[]{ };
-				for (j = 0; j < secondSegment.scenes.Length; j++) {
+				for (j = 0; secondSegment != null && j < secondSegment.scenes.Length; j++) {
 					if (!manager.IsSceneInArray (secondSegment.scenes [j], categoryNeighbourSegments [i].scenes)) {
 						newSceneArray = newSceneArray.Concat (new Menu3DScene[]{ secondSegment.scenes [j] }).ToArray ();
 					}
 				}
-				secondSegment.scenes = newSceneArray;
+				if (secondSegment != null) {
+					secondSegment.scenes = newSceneArray;
+				}
 			}
 		}
 
