@@ -99,8 +99,10 @@ public class Menu3DElement : MonoBehaviour
 	{
 		int i = 0;
 		if (languageId == _languageId) {
-			// Unlike GetTitle, this does not check the cached index against tags.Length.
-			return tags [languageIndex].text;
+			// Like GetTitle, this checks the cached index against tags.Length.
+			if (languageIndex < tags.Length) {
+				return tags [languageIndex].text;
+			}
 		} else {
 			for (i = 0; i < tags.Length; i++) {
 				if (tags [i].languageId == _languageId) {
