@@ -68,7 +68,10 @@ public class Menu3DFilterDisplay : MonoBehaviour
 		// The table index is used only if it points to an icon; a name-only hit would come from a
 		// language plane. Failing that, it rebuilds the table and searches by name.
 		if (indexTable.Contains (id)) {
-			icon = iconPlanes [System.Convert.ToInt32 (indexTable [id])];
+			int index = System.Convert.ToInt32 (indexTable [id]);
+			if (index < iconPlanes.Length && iconPlanes [index].name == id) {
+				icon = iconPlanes [index];
+			}
 		}
 		if (icon == null) {
 			InitSearchTable ();
