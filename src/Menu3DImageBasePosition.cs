@@ -233,7 +233,10 @@ public class Menu3DImageBasePosition : MonoBehaviour
 					// Normalised progress from 0 to 1 over the transition window, eased at both
 					// ends by SmoothStep.
 					segmentIndexTransitionTime = (Time.time - segmentIndexTransitionStartTime) / (segmentIndexTransitionEndTime - segmentIndexTransitionStartTime);
-					segmentIndexTransitionTime = Mathf.SmoothStep(0, 1, segmentIndexTransitionTime);
+					if (segmentIndexTransitionTime <= 1)
+					{
+						segmentIndexTransitionTime = Mathf.SmoothStep(0, 1, segmentIndexTransitionTime);
+					}
 				}
 
 				if (segmentIndexTransitionTime >= 0 && segmentIndexTransitionTime <= 1)
