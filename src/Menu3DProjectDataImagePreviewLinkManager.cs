@@ -106,9 +106,11 @@ public class Menu3DProjectDataImagePreviewLinkManager : MonoBehaviour
 					{
 						for (i = 0; i < projectDataImagePreviewLink.previews.Length; i++)
 						{
-							// Each preview slot is dereferenced without a null check, so every
-							// slot must hold a live preview.
-							projectDataImagePreviewLink.previews[i].UpdateImagePlane();
+							// Empty or destroyed preview slots are skipped.
+							if (projectDataImagePreviewLink.previews[i] != null)
+							{
+								projectDataImagePreviewLink.previews[i].UpdateImagePlane();
+							}
 						}
 					}
 				}
