@@ -481,14 +481,13 @@ public class Menu3DSearchData : MonoBehaviour {
 		
 		if(searchDataEndIndex > searchDataLength) {
 		
-			searchDataIndex = searchDataEndIndex;
 			searchDataEndIndex = searchDataLength;
 		}
 		
 		for(i = searchDataIndex; i < searchDataEndIndex; i++) {
 		
 			// if the word is too short, extend the index ends
-			if(!AddSearchData(searchData[i])) {
+			if(!AddSearchData(searchData[i]) && searchDataEndIndex < searchData.Length) {
 		
 				searchDataEndIndex ++;
 			}
@@ -714,6 +713,12 @@ public class Menu3DSearchData : MonoBehaviour {
 	/// ignores duplicates.
 	/// </summary>
 	public virtual void AddSearchData(string word, Menu3DScene scene) {
+		
+		// The hashtable is not serialized, so it is rebuilt from the array when empty.
+		if(searchDataIndexTable.Count == 0 && searchData.Length > 0) {
+		
+			InitSearchTable();
+		}
 		
 		// if the index table has the item
 		if(searchDataIndexTable.Contains(word)) {
