@@ -93,7 +93,7 @@ public class Menu3DTextPoolManager : MonoBehaviour
 		int i = 0;
 		for (i = 0; i < text2Ds.Length; i++)
 		{
-			if (textBackgrounds[i] != null)
+			if (i < textBackgrounds.Length && textBackgrounds[i] != null)
 			{
 				// text3Ds is only read here when i is below its length, so a 3D pool shorter than
 				// the 2D pool is allowed.
@@ -391,9 +391,12 @@ public class Menu3DTextPoolManager : MonoBehaviour
 				// renders that image.
 				text3Ds[assingIndex].gameObject.layer = menu3DImageBase.gameObject.layer;
 			}
-			SetTextPivot(textPivots[assingIndex], menu3DFilterDisplayManager.HasFilterOn());
+			SetTextPivot(textPivots[assingIndex], menu3DFilterDisplayManager != null && menu3DFilterDisplayManager.HasFilterOn());
 			text2Ds[assingIndex].gameObject.layer = menu3DImageBase.gameObject.layer;
-			textBackgrounds[assingIndex].gameObject.layer = menu3DImageBase.gameObject.layer;
+			if (assingIndex < textBackgrounds.Length)
+			{
+				textBackgrounds[assingIndex].gameObject.layer = menu3DImageBase.gameObject.layer;
+			}
 			menu3DImageBases[assingIndex] = menu3DImageBase;
 			assingIndex++;
 			if (assingIndex >= text2Ds.Length)
