@@ -337,7 +337,7 @@ public class Menu3DWall : MonoBehaviour
 			// parent and the curve data is rebuilt to match.
 			if (curveSize == 0f)
 			{
-				curveSize = curveParent.localScale.magnitude;
+				curveSize = curveParent.localScale.x;
 			}
 			else
 			{
@@ -896,9 +896,9 @@ public class Menu3DWall : MonoBehaviour
 
 		for (i = 0; i < categoryImageObjects.Length; i++)
 		{
-			RenderPlayerMenuData syntheticCategory = categoryImageObjects[i].data;
+			RenderPlayerMenuSyntheticCategoryData syntheticCategory = categoryImageObjects[i].data as RenderPlayerMenuSyntheticCategoryData;
 
-			if (syntheticCategory && syntheticCategory.GetComponent<Type>().ToString() == id)
+			if (syntheticCategory && syntheticCategory.type.ToString() == id)
 			{
 				return categoryImageObjects[i];
 			}
