@@ -53,7 +53,14 @@ public class Menu3DWallSceneData
 				categoryPriorityData[i].priorityData = new Menu3DWallScenePriorityData[0];
 			}
 		}
+		Menu3DWallCategoryPriorityData[] previousData = categoryPriorityData;
+		categoryPriorityData = new Menu3DWallCategoryPriorityData[0];
 		CreatePriorityData(syntheticCategories);
+		for (i = 0; i < categoryPriorityData.Length && i < previousData.Length; i++)
+		{
+			categoryPriorityData[i].categoryElementGap = previousData[i].categoryElementGap;
+			categoryPriorityData[i].usedElementCount = previousData[i].usedElementCount;
+		}
 
 		// Grid is column-major: cell index = column * rowCount + row, as CreateProjectRow's modulo
 		// shows.
