@@ -30,7 +30,7 @@ public class MeshParticles : MonoBehaviour
 			// Draws one mesh per particle system at the shape's position and rotation, scaled by
 			// start size; meshLayer is not used, the object's own layer is.
 			meshMatrix.SetTRS(shape.position, Quaternion.Euler(shape.rotation.x, shape.rotation.y, shape.rotation.z), (meshScale * particles[i].startSize));
-			Graphics.DrawMesh(particleMesh, meshMatrix, meshMaterial, gameObject.layer);
+			Graphics.DrawMesh(particleMesh, transform.localToWorldMatrix * meshMatrix, meshMaterial, gameObject.layer);
 		}
 	}
 }
