@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Globalization;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -696,7 +697,7 @@ public class NarrationPhaseManager : MonoBehaviour
 						float length = 0;
 						if (narrationNode.HasAttribute("length"))
 						{
-							float.TryParse(narrationNode.attributes["length"], out length);
+							float.TryParse(narrationNode.attributes["length"], NumberStyles.Float, CultureInfo.InvariantCulture, out length);
 						}
 						int frequency = 1000;
 						// The silent clip uses a 1000 Hz sample rate. Example: a length of 12.5 s
@@ -730,7 +731,7 @@ public class NarrationPhaseManager : MonoBehaviour
 						// only the fields it needs.
 						if (!string.IsNullOrEmpty(phaseNode.attributes["from"]))
 						{
-							float.TryParse(phaseNode.attributes["from"], out languageData[languageIndex].phaseData[i].from);
+							float.TryParse(phaseNode.attributes["from"], NumberStyles.Float, CultureInfo.InvariantCulture, out languageData[languageIndex].phaseData[i].from);
 						}
 						if (!string.IsNullOrEmpty(phaseNode.attributes["skip"]))
 						{
