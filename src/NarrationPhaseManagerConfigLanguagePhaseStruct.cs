@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -45,9 +46,9 @@ public class NarrationPhaseManagerConfigLanguagePhaseStruct
 
         if (!String.IsNullOrEmpty(s))
         {
-            // Uses the current culture's number format. A null, empty or unparsable string yields
+            // Uses the invariant culture's number format. A null, empty or unparsable string yields
             // 0.
-            if (float.TryParse(s, out f))
+            if (float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out f))
             {
                 return f;
             }
