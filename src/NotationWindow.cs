@@ -114,9 +114,9 @@ public class NotationWindow : kWindow {
 		var iconCount = 0;
 		var thisData = new NotationWindowData();
 		if (node.HasAttribute(ATTRIBUTE_TITLE)) {
-			// The attribute is tested on the node but read from its first child. When the node
+			// The attribute is tested and read on the node itself. When the node
 			// lacks it, the page inherits whatever title was last set.
-			title = node.children[rowCount].attributes[ATTRIBUTE_TITLE];
+			title = node.attributes[ATTRIBUTE_TITLE];
 			if (k.service.UsingOnGUI() && k.data.IsRightToLeft()) {
 				title = kConverter.TextToRTL(title);
 			}
@@ -135,7 +135,7 @@ public class NotationWindow : kWindow {
 				string thisID = node.children[rowCount].attributes[ATTRIBUTE_ID];
 				Texture2D icon = null;
 				// An icon is matched by its asset name equal to the row id. With no match the row
-				// keeps a null icon, and Content then dereferences icon.width for that row.
+				// keeps a null icon, and Content then gives that row an icon width of 0.
 				for (iconCount = 0; iconCount < icons.Length; iconCount++) {
 					if (thisID == icons[iconCount].name) {
 						icon = icons[iconCount];
@@ -177,7 +177,7 @@ public class NotationWindow : kWindow {
 		
 		GUI.BeginGroup(rect);
 		float maxIconW = 0f;
-		if (contentData.Length > 0) {
+		if (contentIndex >= 0 && contentIndex < contentData.Length) {
 			for (rowCount = 0; rowCount < contentData[contentIndex].rows.Length; rowCount++) {
 				if (contentData[contentIndex].rows[rowCount].textSize.x > maxIconW) {
 					maxIconW = contentData[contentIndex].rows[rowCount].textSize.x;
@@ -192,7 +192,7 @@ public class NotationWindow : kWindow {
 			for (rowCount = 0; rowCount < contentData[contentIndex].rows.Length; rowCount++) {
 				// The icon is scaled to iconSize in height, keeping its aspect ratio. For example,
 				// a 64x32 icon with iconSize 32 and skinSize 1 gives iconW 64.
-				iconW = (float)contentData[contentIndex].rows[rowCount].icon.width*((float)(iconSize + 0)/(float)contentData[contentIndex].rows[rowCount].icon.height)*kGlobals.skinSize;
+				iconW = contentData[contentIndex].rows[rowCount].icon == null ? 0f : (float)contentData[contentIndex].rows[rowCount].icon.width*((float)(iconSize + 0)/(float)contentData[contentIndex].rows[rowCount].icon.height)*kGlobals.skinSize;
 				GUIStyle labelStyle = new GUIStyle("label");
 				labelStyle.wordWrap = false;
 				contentData[contentIndex].rows[rowCount].textSize = labelStyle.CalcSize(new GUIContent(contentData[contentIndex].rows[rowCount].text));
