@@ -192,6 +192,17 @@ public class ObjectFadeHandler : MonoBehaviour {
 			thisTemporaryObject.transform.localScale = changedObjects[i].gameObject.transform.lossyScale;
 			thisTemporaryObject.layer = temporaryObjectLayer;
 			changedObjects[i].temporaryObject = thisTemporaryObject;
+
+			// Nested renderers that are tracked get their own copies, so they are removed from this one.
+			Renderer[] originalRenderers = changedObjects[i].gameObject.GetComponentsInChildren<Renderer>(true);
+			Renderer[] copiedRenderers = thisTemporaryObject.GetComponentsInChildren<Renderer>(true);
+			for (int c = 0; c < originalRenderers.Length && c < copiedRenderers.Length; c++) {
+				GameObject originalChild = originalRenderers[c].gameObject;
+				if (originalChild != changedObjects[i].gameObject && objectData.Any(d => d.gameObject == originalChild)) {
+					copiedRenderers[c].gameObject.SetActive(false);
+					Destroy(copiedRenderers[c].gameObject);
+				}
+			}
 			
 			foreach (var thisFlare in thisTemporaryObject.GetComponentsInChildren<LensFlare>()) {
 				thisFlare.enabled = false;
@@ -246,6 +257,13 @@ public class ObjectFadeHandler : MonoBehaviour {
 			// Renderer on each copy.
 			temporaryObjects[i].SetActive(changedObjects[i].active);
 			temporaryObjects[i].GetComponent<Renderer>().enabled = changedObjects[i].rendererEnabled;
+			// The clones of an earlier fade are destroyed; the materials the copy took from its
+			// original at creation are still the original's.
+			foreach (Material oldMaterial in temporaryObjects[i].GetComponent<Renderer>().sharedMaterials) {
+				if (!changedObjects[i].gameObject.GetComponent<Renderer>().sharedMaterials.Contains(oldMaterial)) {
+					Destroy(oldMaterial);
+				}
+			}
 			temporaryObjects[i].GetComponent<Renderer>().materials = new Material[0];
 			
 			for (j = 0; j < changedObjects[i].materials.Length; j++) {
