@@ -504,6 +504,10 @@ public class OrganIser : MonoBehaviour{
 		int d; 
 
 		for(d = 0; d < organGroups[g].organStruct[o].renderers.Length; d++){
+			// A missing renderer is skipped, as in Prepare.
+			if(!organGroups[g].organStruct[o].renderers[d]){
+				continue;
+			}
 			// The materials array is a copy, so the changed array has to be assigned back below
 			// for the swap to take effect.
 			Material[] materials = organGroups[g].organStruct[o].renderers[d].materials;
@@ -566,6 +570,7 @@ public class OrganIser : MonoBehaviour{
 					
 					if(!organGroup.organStruct[i].renderers[j]){
 						Debug.Log("missing renderer - " + organGroup.organStruct[i].name);
+						continue;
 					}
 					
 					for(int k = 0; k < organGroup.organStruct[i].renderers[j].materials.Length; k++){
