@@ -22,10 +22,10 @@ public class ObjectSwitchAgykamraData
 
     public virtual bool CoveringMissing()
     {
-        // This assumes noShadowIfHidden is non-null with non-null entries. Unlike hideWhenVisible,
-        // it is not null-checked.
+        // This assumes noShadowIfHidden is non-null and skips empty entries. Unlike hideWhenVisible,
+        // the array itself is not null-checked.
         for (int i = 0; i < noShadowIfHidden.Length; i++)
-            if (noShadowIfHidden[i].GetComponent<Renderer>() && !noShadowIfHidden[i].GetComponent<Renderer>().enabled)
+            if (noShadowIfHidden[i] && noShadowIfHidden[i].GetComponent<Renderer>() && !noShadowIfHidden[i].GetComponent<Renderer>().enabled)
                 return true;
         return false;
     }
