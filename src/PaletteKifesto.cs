@@ -265,8 +265,10 @@ public class PaletteKifesto : MonoBehaviour {
 				    
 				    selection 	= GetSelectionByPosition( Event.current.mousePosition, rect);
 
-					selectionTexture 	= selection.texture;
-					SetColor( selection.color );
+					if ( selection != null ) {
+						selectionTexture 	= selection.texture;
+						SetColor( selection.color );
+					}
 
 				} else {
 					SetColor( COLOR_NULL );
