@@ -100,14 +100,17 @@ public class PanTargetManager
             tempCube.transform.localEulerAngles = Vector3.zero;
             // The cube stands in for the pan target's visual size. A panRadius of 0.5 gives an
             // edge of 1, so its height equals the target's diameter.
-            tempCube.transform.localScale = Vector3.one * cameraOrbit.panRadius * 2;
-
             if (cameraOrbit != null)
             {
-                if (tempCameraTransform == null)
-                {
-                    tempCameraTransform = new GameObject("tempCameraTransform").transform;
-                }
+                tempCube.transform.localScale = Vector3.one * cameraOrbit.panRadius * 2;
+            }
+
+            if (tempCameraTransform == null)
+            {
+                tempCameraTransform = new GameObject("tempCameraTransform").transform;
+            }
+            if (cameraOrbit != null)
+            {
                 tempCameraTransform.SetParent(cameraOrbit.transform);
                 tempCameraTransform.localPosition = Vector3.zero;
                 tempCameraTransform.localEulerAngles = Vector3.zero;
@@ -125,7 +128,7 @@ public class PanTargetManager
             // does not change the reference height.
             tempCubeHeight = tempCube.bounds.size.y;
 
-            if (tempTarget == null)
+            if (tempTarget == null && cameraOrbit != null)
             {
                 tempTarget = new GameObject("tempTarget").transform;
                 tempTarget.transform.position = cameraOrbit.target.position;
@@ -245,7 +248,7 @@ public class PanTargetManager
 
             // Clamped at 0 so a view wider than the reach cannot ask for a negative size.
             minimumPanHeight = Mathf.Max(0, maximumPanReach - maximumViewHeight);
-            maximumPanHeight = maximumPanReach - minimumViewHeight;
+            maximumPanHeight = Mathf.Max(0, maximumPanReach - minimumViewHeight);
         }
     }
 }
