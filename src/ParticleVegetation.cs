@@ -31,7 +31,8 @@ public class ParticleVegetation : MonoBehaviour {
 	/// already spread out keep their values.
 	/// </summary>
 	public virtual void RandomizeUV () {
-		m_Particles = null;
+		if (m_System == null) m_System = GetComponent<ParticleSystem>();
+		m_Particles = new ParticleSystem.Particle[m_System.particleCount];
 		int particleCount = m_System.GetParticles(m_Particles);
 		if (particleCount > 1 && m_Particles[0].remainingLifetime == m_Particles[1].remainingLifetime) {
 			for (int i=0; i < particleCount; i++) {

@@ -95,6 +95,7 @@ namespace UnityEngine
         }
         public bool isPlaying { get { Prune(); return m_Playing && !m_Paused && (Emitting || m_Particles.Count > 0); } }
         public bool isPaused => m_Paused;
+        public int particleCount { get { Prune(); return m_Particles.Count; } }
 
         public void Play() => Play(true);
         public void Play(bool withChildren)
