@@ -30,11 +30,14 @@ public class ParticleWarmUp : MonoBehaviour {
 	/// Start this instance.
 	/// </summary>
 	public virtual void Start () {
-		// Calls Play once per iteration, and only when this object has a ParticleSystem.
+		// Simulates one step of stepSize per iteration, and only when this object has a ParticleSystem.
 		for (int i = 0; i < iterations; i++) {
 			if (GetComponent<ParticleSystem>() != null) {
-				GetComponent<ParticleSystem>().Play();
+				GetComponent<ParticleSystem>().Simulate(stepSize, true, false);
 			}
+		}
+		if (!freeze && GetComponent<ParticleSystem>() != null) {
+			GetComponent<ParticleSystem>().Play();
 		}
 		// With freeze set, the system is stopped in the same Start call, right after the loop.
 		if (freeze) {

@@ -134,6 +134,12 @@ namespace UnityEngine
             m_PlayClock -= t;
             for (int i = 0; i < m_Particles.Count; i++) m_Particles[i] = (m_Particles[i].p, m_Particles[i].born - t);
         }
+        public void Simulate(float t, bool withChildren, bool restart)
+        {
+            if (restart) { Clear(false); m_Playing = false; }
+            Simulate(t);
+            if (withChildren) foreach (var c in Children()) c.Simulate(t, false, restart);
+        }
 
         public void Emit(int count)
         {
