@@ -176,9 +176,9 @@ public class PathCurveInterpolationData {
 
                 deltaKey = currentKey - prevKey;
 
-                // A zero time step or a flat value sets an infinite tangent, which makes the curve
+                // A zero time step sets an infinite tangent, which makes the curve
                 // step at that key instead of sloping.
-                if (deltaKey.x == 0 || deltaKey.y == 0) {
+                if (deltaKey.x == 0) {
                     keys[i].inTangent = float.PositiveInfinity;
                 } else {
                     keys[i].inTangent = deltaKey.y / deltaKey.x;
@@ -191,7 +191,7 @@ public class PathCurveInterpolationData {
 
                 deltaKey = nextKey - currentKey;
 
-                if (deltaKey.x == 0 || deltaKey.y == 0) {
+                if (deltaKey.x == 0) {
                     keys[i].outTangent = float.PositiveInfinity;
                 } else {
                     keys[i].outTangent = deltaKey.y / deltaKey.x;
