@@ -24,7 +24,7 @@ public class PreferedSizeFitter : MonoBehaviour
         }
         Text txt = GetComponent<Text>();
 
-        if (rt.sizeDelta.x < txt.preferredHeight || rt.sizeDelta.y < txt.preferredHeight)
+        if (rt.sizeDelta.x < txt.preferredWidth || rt.sizeDelta.y < txt.preferredHeight)
         {
             rt.sizeDelta = new Vector2(txt.preferredWidth + _spacing.x, txt.preferredHeight + _spacing.y);
         }
