@@ -31,6 +31,11 @@ namespace Prototype.Scripts.HelixUI.Utility.LandscapeOptimizers
             OnOrientationChanged(Screen.orientation);
         }
 
+        void OnDestroy()
+        {
+            OrientationDetector.onOrientationChanged -= OnOrientationChanged;
+        }
+
         void OnOrientationChanged(ScreenOrientation orientation)
         {
             RectTransform RT = gameObject.GetComponent<RectTransform>();
