@@ -17,6 +17,11 @@ namespace Prototype.Scripts.HelixUI.Utility.LandscapeOptimizers
             OnOrientationChanged(Screen.orientation);
         }
 
+        void OnDestroy()
+        {
+            OrientationDetector.onOrientationChanged -= OnOrientationChanged;
+        }
+
         /// <summary>
         /// Orientations other than Portrait and LandscapeLeft leave the rect as it is rather than
         /// throwing.
@@ -34,9 +39,10 @@ namespace Prototype.Scripts.HelixUI.Utility.LandscapeOptimizers
                     break;
                 case ScreenOrientation.LandscapeLeft:
                     Vector3 localPosition = RT.localPosition;
+                    RectTransformDeepCopy.Set(m_originalRect, RT);
                     RectTransformAnchorPresets.ApplyAnchorPreset(RT, TextAnchor.MiddleCenter, false, false);
                     Vector2 size = RT.sizeDelta;
-                    // Adds a quarter of the screen height to the current height, e.g. 1080 px adds
+                    // Adds a quarter of the screen height to the original height, e.g. 1080 px adds
                     // 270.
                     size = new Vector2(size.x, size.y + Screen.height / 4f);
                     RT.sizeDelta = size;
