@@ -19,6 +19,11 @@ namespace Prototype.Scripts.HelixUI.Utility.LandscapeOptimizers
             OrientationDetector.onOrientationChanged += OnOrientationChanged;
         }
 
+        void OnDestroy()
+        {
+            OrientationDetector.onOrientationChanged -= OnOrientationChanged;
+        }
+
         /// <summary>
         /// Portrait restores the authored rect, LandscapeLeft fills the screen height, Unknown does
         /// nothing, and every other orientation throws.
