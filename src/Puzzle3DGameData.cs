@@ -108,9 +108,9 @@ public class Puzzle3DGameData
             manager = GameObject.FindObjectOfType<GUIHierarchyManager>();
         }
 
-        if(manager != null)
+        if(manager != null && renderPanel != null)
         {
-            // This assumes renderPanel is assigned whenever a manager exists.
+            // The material is applied only when both a manager and a renderPanel exist.
             renderPanel.material = manager.imageMaterial;
         }
         
