@@ -114,7 +114,7 @@ public class ReconPhotos : MonoBehaviour
 					tempRect.width = screenSize.x;
 					tempRect.height = screenSize.x / aspectRatio;
 					// Centres the overflowing height vertically by shifting down half the excess.
-					tempRect.y -= (photos[i].image.pixelInset.height - screenSize.y) * 0.5f;
+					tempRect.y -= (tempRect.height - screenSize.y) * 0.5f;
 					photos[i].image.pixelInset = tempRect;
 				} else {
 					tempRect = photos[i].image.pixelInset;
