@@ -387,9 +387,8 @@ public class RectTransformInspector : MonoBehaviour {
 		bool anchorMinMaxYEquals = ((rectTransform.anchorMin.y == 0 && rectTransform.anchorMax.y == 1))?true:false;
 		bool anchorMinMaxEquals = ((rectTransform.anchorMin.x == rectTransform.anchorMax.x && rectTransform.anchorMin.y == rectTransform.anchorMax.y))?true:false;
 		
-		// Full stretch on both axes, or on neither, is treated as MiddleCenter. Because the
-		// neither case is caught here, the point-anchored corner cases further down are never
-		// reached.
+		// Full stretch on both axes, or on neither, is treated as MiddleCenter. A point anchor
+		// sitting at a corner is then replaced by the corner cases further down.
 		if((anchorMinMaxXEquals && anchorMinMaxYEquals) || (!anchorMinMaxXEquals && !anchorMinMaxYEquals)){
 			content = "\t" + rectTransform.name + ".CreateRectTransformData(TextAnchor.MiddleCenter, " + offsetString + ");\n";
 		}
@@ -411,7 +410,7 @@ public class RectTransformInspector : MonoBehaviour {
 				content = "\t" + rectTransform.name + ".CreateRectTransformData(TextAnchor.MiddleRight, " + offsetString + ");\n";
 			}
 		}
-		else if(anchorMinMaxEquals){
+		if(anchorMinMaxEquals){
 			if(rectTransform.anchorMin.x == 0 && rectTransform.anchorMin.y == 0){
 				content = "\t" + rectTransform.name + ".CreateRectTransformData(TextAnchor.LowerLeft, " + offsetString + ");\n";
 			}
