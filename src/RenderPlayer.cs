@@ -164,6 +164,7 @@ public partial class RenderPlayer : MonoBehaviour
     private RenderPlayerServiceInitializationDelay serviceDelay = null;
     private GameObjectReSendMessageStruct pendingMessage = null;
     private bool hasErrorId = false;
+    private bool proxyRetryDone = false;
 
     private int bundleUrlHistoryId = 0;
     private bool goingBackInHistory = false;
@@ -1364,8 +1365,10 @@ public partial class RenderPlayer : MonoBehaviour
             && kUtils.StringsEqual(errorId, "errorProxyAuthenticationRequired")
             && !string.IsNullOrEmpty(proxyServer) 
             && !string.IsNullOrEmpty(proxyUsername) 
-            && !string.IsNullOrEmpty(proxyPassword))
+            && !string.IsNullOrEmpty(proxyPassword)
+            && !proxyRetryDone)
         {
+			proxyRetryDone = true;
 			downloadManager.SetProxySettings(proxyServer, proxyUsername, proxyPassword);
 			ReloadScene();
 		}
@@ -1522,7 +1525,7 @@ public partial class RenderPlayer : MonoBehaviour
             skin = GetSkinTypeFromConfigFiles();
         }
         SetCurrentCategories(bundleUrl);
-        if (skin.Contains("Flat"))
+        if (skin != null && skin.Contains("Flat"))
         {
             skin = "Flat";
         }
@@ -1839,11 +1842,11 @@ public partial class RenderPlayer : MonoBehaviour
         if (container.type != AssetBundleType.CustomSetup)
         {
             container.bundleId = container.id + AssetBundleTypeSubNames.GetFilePostFix(container.type);
+            container.bundleUrl = bundleUrl + "/bundle_s" + platformDir + AssetBundleTypeSubNames.GetSubDir(container.type) + "/" + container.bundleId;
             if (container.type == AssetBundleType.ProjectBundleNarr)
             {
                 container.bundleUrl += currentLang;
             }
-            container.bundleUrl = bundleUrl + "/bundle_s" + platformDir + AssetBundleTypeSubNames.GetSubDir(container.type) + "/" + container.bundleId;
             container.bundleUrl += platformSpecificBundleExtension;
         }
         container.urlPostFix = urlSessionPostFix;
@@ -1895,6 +1898,7 @@ public partial class RenderPlayer : MonoBehaviour
         PlayerPrefs.SetString("RENDERPLAYER_PS", kConverter.EncodeBase64(proxyServer));
         PlayerPrefs.SetString("RENDERPLAYER_PU", kConverter.EncodeBase64(proxyUsername));
         PlayerPrefs.SetString("RENDERPLAYER_PP", kConverter.EncodeBase64(proxyPassword));
+        proxyRetryDone = false;
         downloadManager.SetProxySettings(proxyServer, proxyUsername, proxyPassword);
     }
 
