@@ -78,9 +78,9 @@ public class RenderPlayerAssetBundleLoader : MonoBehaviour {
 
 		RenderPlayer.renderPlayer.SetupAssetBundleContainer(container);
 
-		// Needs loadFailed already false with no bundle held, which depends on the state
+		// Needs loadFailed already false with a bundle held, which depends on the state
 		// SetupAssetBundleContainer leaves behind.
-		if(container.createInstance && !container.loadFailed && container.assetBundle == null)
+		if(container.createInstance && !container.loadFailed && container.assetBundle != null)
 		{
 			yield return StartCoroutine(CreateInstance(container));
 			onlyCreate = true;
