@@ -282,6 +282,8 @@ public partial class RenderPlayerMenuDataManager : MonoBehaviour
 		}
 		
 		syntheticCategories = array3;
+
+		InitSearchTable();
 	}
 
 	public virtual void UpdateImages()
@@ -397,6 +399,7 @@ public partial class RenderPlayerMenuDataManager : MonoBehaviour
 				
 				for (i=0; i<row.Length; i++)
 				{
+					row[i] = row[i].Replace("\"", "");
 					// Support id, path option
 					if (row[i] == "priority")
 					{
@@ -471,6 +474,7 @@ public partial class RenderPlayerMenuDataManager : MonoBehaviour
 	/// </summary>
 	public virtual string PrepareCSV(string text)
 	{
+		text = System.Text.RegularExpressions.Regex.Replace(text, @"(?<=;)[0-9]+(?=;|\r|$)", m => m.Value == "0" ? "\"\"" : "\"" + m.Value + "\"", System.Text.RegularExpressions.RegexOptions.Multiline);
 		text = text.Replace(";0;", ";\"\";");
 		// The replacement is run twice because adjacent fields share a semicolon: ";0;0;" becomes
 		// `;"";0;` after the first pass and `;"";"";` after the second.
@@ -525,6 +529,8 @@ public partial class RenderPlayerMenuDataManager : MonoBehaviour
 			    // The first field keeps its opening quote after the split, which the Replace below
 			    // strips off.
 			    row = line.Split(new string[] { "\";\"" }, System.StringSplitOptions.None);
+			    // The last field keeps its closing quote (and a line end) after the split.
+			    row[row.Length - 1] = row[row.Length - 1].Trim().TrimEnd("\""[0]);
 			    
 				row2 = row[0].Replace("\"", "").Split("/"[0]);
 				
@@ -595,7 +601,7 @@ public partial class RenderPlayerMenuDataManager : MonoBehaviour
 					
 					float priority = 0f;
 					// An unparsable or missing priority cell falls back to 0.
-					if (priorityIndex > -1)
+					if (priorityIndex > -1 && priorityIndex < row.Length)
 						if (!float.TryParse (row[priorityIndex], out priority))
 							priority = 0f;
 							
@@ -605,7 +611,7 @@ public partial class RenderPlayerMenuDataManager : MonoBehaviour
 					for (i=0; i<source.titleExport.languageIds.Length; i++)
 					{
 						GUITextLanguageData	textLanguageData 	= new GUITextLanguageData(source.titleExport.languageIds[i].id, new GUITextData());
-						string 				labelText 			= row[source.titleExport.languageIds[i].columnIndex];
+						string 				labelText 			= source.titleExport.languageIds[i].columnIndex < row.Length ? row[source.titleExport.languageIds[i].columnIndex] : "0";
 						// A cell holding "0" means the title is empty.
 						textLanguageData.label.rawText 			= kUtils.StringsEqual(labelText, "0") ? "" : labelText;
 						
@@ -1098,6 +1104,7 @@ public partial class RenderPlayerMenuDataManager : MonoBehaviour
 	public virtual RenderPlayerMenuSyntheticCategoryData GetSyntheticCategory(string _id)
 	{
 		int i = 0;
+		string sourceId = _id;
 
 		// Several source ids are folded into one shared category. For example, the history and
 		// arts variants of the same period both map to the same id, so those projects end up in
@@ -1149,7 +1156,7 @@ public partial class RenderPlayerMenuDataManager : MonoBehaviour
 			{
 				// This fallback compares names without regard to case, but the cache key keeps the
 				// case that was passed in.
-				if (kUtils.StringsEqual(_id.ToLower(), syntheticCategories[i].name.ToLower()))
+				if (kUtils.StringsEqual(_id.ToLower(), syntheticCategories[i].name.ToLower()) || kUtils.StringsEqual(sourceId.ToLower(), syntheticCategories[i].name.ToLower()))
 				{
 					result = syntheticCategories[i];
 					SetData(syntheticCategoryPrefix + _id, result);
