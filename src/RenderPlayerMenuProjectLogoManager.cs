@@ -166,9 +166,8 @@ public class RenderPlayerMenuProjectLogoManager : MonoBehaviour
 				int maximumIndex = -1;
 				for(int i = 0; i < minimumSyntheticCategory.projects.Length; i++)
 				{
-					// The candidate is read back one step late: the project picked at index i only
-					// becomes maximumProjectData at the next index, so a pick on the last index is
-					// not applied.
+					// The candidate is set as soon as it is picked; this read-back keeps it in step
+					// with maximumIndex.
 					if(maximumIndex > -1)
 					{
 						maximumProjectData = minimumSyntheticCategory.projects[maximumIndex];
@@ -183,6 +182,7 @@ public class RenderPlayerMenuProjectLogoManager : MonoBehaviour
 						if(maximumProjectData == null || minimumSyntheticCategory.projects[i].priority >= maximumProjectData.priority)
 						{
 							maximumIndex = i;
+							maximumProjectData = minimumSyntheticCategory.projects[i];
 							maximumBaseProjectCount = baseProjectCount;
 						}
 					}
