@@ -184,23 +184,21 @@ public class RenderPlayerMenuSearchData : MonoBehaviour {
 		int j = 0;
 		searchDataLength = searchDataContainer.searchData.Length;
 		// Advances a window of searchDataExpansionSize entries per call; e.g. index 20, size 10,
-		// length 25 gives a limit of 30, which is clamped to 25, while the index is set to 30
-		// before the loop.
+		// length 25 gives a limit of 30, which is clamped to 25, so entries 20 to 24 are expanded.
 		int limitTmp = searchDataIndex + searchDataExpansionSize;
 		if (limitTmp > searchDataLength)
 		{
-			searchDataIndex = limitTmp;
 			limitTmp = searchDataLength;
 		}
 
-		// When the index has passed the length after clamping, the loop runs zero times and the
-		// final check below resets the index to 0.
+		// When the window reaches the end of the array, the final check below resets the index
+		// to 0.
 		for (j = searchDataIndex; j < limitTmp; j ++)
 		{
 			// A skipped entry widens the window by one, so each call tries to produce up to
-			// searchDataExpansionSize successful expansions. The limit can then grow past the
-			// array length, which the loop condition does not check.
-			if (!AddSearchData(searchDataContainer.searchData[j]))
+			// searchDataExpansionSize successful expansions. The limit does not grow past the
+			// array length.
+			if (!AddSearchData(searchDataContainer.searchData[j]) && (limitTmp < searchDataContainer.searchData.Length))
 			{
 				limitTmp ++;
 			}
@@ -297,9 +295,8 @@ public class RenderPlayerMenuSearchData : MonoBehaviour {
 	public virtual RenderPlayerMenuProjectData[] FindProject(string keyword, RenderPlayerMenuSearchDataStruct[] _searchData)
 	{
 		int j = 0;
-		// Only searchDataContainer's index table is consulted, whichever array is passed in. Its
-		// word-to-position mapping is used to index _searchData, so the table must have been built
-		// from that same array.
+		// Each keyword's position is looked up in the array passed in, so it always matches
+		// _searchData. For duplicate words, the last index wins.
 		if (searchDataContainer.searchDataIndexTable.Count == 0)
 		{
 			InitSearchTable();
@@ -311,9 +308,10 @@ public class RenderPlayerMenuSearchData : MonoBehaviour {
 		RenderPlayerMenuProjectData[] projectsNewTmp = new RenderPlayerMenuProjectData[]{};
 		for (j = 0; j < keywords.Length; j ++)
 		{
-			if (searchDataContainer.searchDataIndexTable.Contains(keywords[j]))
+			int indexTmp = Array.FindLastIndex(_searchData, d => d.word == keywords[j]);
+			if (indexTmp >= 0)
 			{
-				var searchData = _searchData[Convert.ToInt32(searchDataContainer.searchDataIndexTable[keywords[j]])];
+				var searchData = _searchData[indexTmp];
 				// Keywords combine by intersection (AND). An empty running result is treated as
 				// "nothing yet", so after an intersection comes up empty the next keyword's
 				// projects replace it instead of keeping it empty.
