@@ -61,13 +61,13 @@ public class RenderPlayerMenuSubCategoryData : RenderPlayerMenuData
 	}
 	
 	/// <summary>
-	/// An index outside titles is ignored and the current title is kept. This stores the label
-	/// object itself, not a copy made with Set.
+	/// An index outside titles is ignored and the current title is kept. This copies the label
+	/// into title with Set.
 	/// </summary>
 	public virtual void SetTitle (int index)
 	{
 		if (index >= 0 && index < titles.Length) {
-			title = titles [index].label;
+			title.Set (titles [index].label);
 		}
 	}
 	
