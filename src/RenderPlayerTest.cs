@@ -304,7 +304,7 @@ public partial class RenderPlayer : MonoBehaviour
                         CheckScreenPhysicalSize();
 
                         DownloadStruct dsm = downloadManager.CreateDownload(_initApiUrl, false, DownloadMethod.WebRequest);
-                        StartCoroutine(dsm.WaitForDownload());
+                        yield return StartCoroutine(dsm.WaitForDownload());
 
                         if (!string.IsNullOrEmpty(dsm.error))
                         {
