@@ -230,7 +230,7 @@ public class SceneStateCameraControl : SceneStateBase {
 
 		if (savedCamera == null) {
 			savedCamera = k.cameraManager.GetCurrentCamera ();
-			SetState (savedCamera);
+			if (savedCamera != null) { SetState (savedCamera); }
 		}
 
 		json += prpTabs + "\"cameraControlState\": {\n";
