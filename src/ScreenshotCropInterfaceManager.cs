@@ -133,7 +133,7 @@ public class ScreenshotCropInterfaceManager : MonoBehaviour, IBeginDragHandler, 
         rectTransform.sizeDelta = new Vector2(res.x * 0.6f, res.y * 0.6f);
 
         // Write all relevant UI values to the private variable
-        rectOrgSize = rectTransform.sizeDelta / scaleFactor;
+        rectOrgSize = rectTransform.sizeDelta;
         rectOrgPos = rectTransform.anchoredPosition;
 
 
