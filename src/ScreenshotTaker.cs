@@ -303,6 +303,8 @@ public class ScreenshotTaker : MonoBehaviour
 				k.control.SetFullScreen(false);
 				k.watermark.Show();
 				k.menuButtonBar.Show();
+				if (freeFlyCameraIsActive)
+					currentCam.gameObject.SetActive (true);
 				SwitchBetweenCameras(false, true, false);
 			}
 
