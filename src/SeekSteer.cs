@@ -242,9 +242,8 @@ public class SeekSteer : MonoBehaviour
             {
                 a = Vector3.zero;
             }
-            // Compares the existence of the Animation component with the existence of that clip's
-            // state, so it crossfades only when just one of the two exists.
-            if (this.animationMove && (bool)base.GetComponent<Animation>() != (bool)base.GetComponent<Animation>()[this.animationMove.name])
+            // Crossfades only when the Animation component exists and has a state for that clip.
+            if (this.animationMove && (bool)base.GetComponent<Animation>() && (bool)base.GetComponent<Animation>()[this.animationMove.name])
             {
                 base.GetComponent<Animation>().CrossFade(this.animationMove.name);
             }
@@ -253,7 +252,7 @@ public class SeekSteer : MonoBehaviour
         else
         {
             this.nextMessageTime = 0f;
-            if (this.animationStand && (bool)base.GetComponent<Animation>() != (bool)base.GetComponent<Animation>()[this.animationStand.name])
+            if (this.animationStand && (bool)base.GetComponent<Animation>() && (bool)base.GetComponent<Animation>()[this.animationStand.name])
             {
                 base.GetComponent<Animation>().CrossFade(this.animationStand.name);
             }
