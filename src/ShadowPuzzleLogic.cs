@@ -334,16 +334,21 @@ public class ShadowPuzzleLogic : Logic
 
 		
 		// All layouts of this difficulty have been seen. The history is cut down to the most
-		// recent one, so the retry can pick any layout except the one just played.
-		if(!gotNew)
+		// recent one, so the retry can pick any layout except the one just played; a history of
+		// only one entry is cleared instead, so that layout can be played again.
+		if(!gotNew && seenLayouts.Length > 0)
 		{
 			debuginfo += "all seen ...";
 
 			int lastSeenNumber = seenLayouts[seenLayouts.Length - 1];
+			bool keepLastSeen = seenLayouts.Length > 1;
 			
 			seenLayouts = new int[0];
 			
-			seenLayouts = Enumerable.Concat(seenLayouts, new int[] {lastSeenNumber}).ToArray();
+			if(keepLastSeen)
+			{
+				seenLayouts = Enumerable.Concat(seenLayouts, new int[] {lastSeenNumber}).ToArray();
+			}
 
 			GetNewlayout();
 		}
@@ -768,11 +773,11 @@ public class ShadowPuzzleLogic : Logic
 					// along x with random z.
 					if(currentIndex1 < itemCount1 / 2)
 					{
-						puzzleElement.transform.position = new Vector3(field.scatterPoint.transform.position.x + tempValueX, field.scatterPoint.transform.position.y, Mathf.Lerp(size / 2, field.scatterPoint.transform.position.z - size / 2, (currentIndex1 + 0.0f)/((itemCount1 * 0.5f))));
+						puzzleElement.transform.position = new Vector3(field.scatterPoint.transform.position.x + tempValueX, field.scatterPoint.transform.position.y, Mathf.Lerp(field.scatterPoint.transform.position.z + size / 2, field.scatterPoint.transform.position.z - size / 2, (currentIndex1 + 0.0f)/((itemCount1 * 0.5f))));
 					}
 					else
 					{
-						puzzleElement.transform.position = new Vector3(Mathf.Lerp(field.scatterPoint.transform.position.x - size / 2, size / 2, (currentIndex1 - itemCount1/2 + 0.0f)/((itemCount1 * 0.5f))), field.scatterPoint.transform.position.y, field.scatterPoint.transform.position.z + tempValueZ);
+						puzzleElement.transform.position = new Vector3(Mathf.Lerp(field.scatterPoint.transform.position.x - size / 2, field.scatterPoint.transform.position.x + size / 2, (currentIndex1 - itemCount1/2 + 0.0f)/((itemCount1 * 0.5f))), field.scatterPoint.transform.position.y, field.scatterPoint.transform.position.z + tempValueZ);
 					}
 				}
 
