@@ -416,7 +416,7 @@ public class PuzzlePiecesData : MonoBehaviour
 				num = 0;
 				while (num < layoutParents[num2].puzzleElements.Length)
 				{
-					if ((bool)layoutParents[num2].puzzleElements[num].GetComponent<Renderer>())
+					if ((bool)layoutParents[num2].puzzleElements[num].GetComponent<Renderer>() && layoutParents[num2].puzzleElements[num] != logic.field.gridPuzzleElement)
 					{
 						layoutParents[num2].puzzleElements[num].GetComponent<Renderer>().enabled = false;
 					}
