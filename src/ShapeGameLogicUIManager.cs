@@ -74,6 +74,11 @@ public class ShapeGameLogicUIManager : MonoBehaviour
 
     uiMode = ! k.service.UsingOnGUI();
 
+    if (uiCanvas && uiCanvas.enabled != uiMode)
+    {
+      uiCanvas.enabled = uiMode;
+    }
+
     // Acts only when visibility changes, so textures are not cleared every frame.
     if (shapeGameLogic && shapeGameLogic.IsGUIVisible() != imagesActive)
     {
