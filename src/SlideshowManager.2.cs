@@ -332,11 +332,11 @@ public class SlideshowManager : MonoBehaviour {
 	}
 
 	public virtual bool IsMovementDataLinked (SlideshowMovementData movementData) {
-		if (movementData.index == previousMovementIndex) {
+		if ((previousMovementIndex > -1) && (this.movementData[previousMovementIndex] == movementData)) {
 			return true;
-		} else if (movementData.index == currentMovementIndex) {
+		} else if ((currentMovementIndex > -1) && (this.movementData[currentMovementIndex] == movementData)) {
 			return true;
-		} else if (movementData.index == nextMovementIndex) {
+		} else if ((nextMovementIndex > -1) && (this.movementData[nextMovementIndex] == movementData)) {
 			return true;
 		}
 		return false;
@@ -392,7 +392,7 @@ public class SlideshowManager : MonoBehaviour {
 				if (transitionData.active) {
 					// During a transition only the from and to images stay visible; every other
 					// image is hidden.
-					if ((i != imageQueue[transitionData.indexFrom]) && (i != imageQueue[transitionData.indexTo])) {
+					if ((i != transitionData.indexFrom) && (i != transitionData.indexTo)) {
 						imageData[i].SetAlpha(0);
 						imageData[i].text2D.textColor.a = 0;
 					}
