@@ -185,7 +185,7 @@ public class SoldarelAnimationHandler : MonoBehaviour {
 
         for ( int i = 0; i < carData.disconnectors.Length; i++ ) {
             // Disconnectors are matched by transform, and only the first match is opened.
-            if ( carData.disconnectors[i].collider.transform == collider.transform ) {
+            if ( carData.disconnectors[i].collider != null && carData.disconnectors[i].collider.transform == collider.transform ) {
                 carData.disconnectors[i].OpenUp();
                 return;
             }
@@ -218,6 +218,9 @@ public class SoldarelAnimationHandler : MonoBehaviour {
     /// collider is disabled so it cannot take clicks.
     /// </summary>
     public virtual void AddCollider( Collider collider, SoldarelAnimationHandlerCarPieceData carPieceData ) {
+        if ( collider == null ) {
+            return;
+        }
         if ( carPieceData.transform != null ) {
             carPieceData.collider = collider;
             carPieceData.collider.transform.SetParent( carPieceData.transform );
@@ -446,7 +449,7 @@ public class SoldarelAnimationHandlerCarPieceData {
     }
 
     public virtual void ResetAnimation() {
-        if ( animation != null ) {
+        if ( animation != null && animation.clip != null ) {
             // Negative speed from time 0 runs the clip backward from its start, which snaps the
             // part to its closed pose at once instead of animating closed.
             animation[animation.clip.name].speed = -1.0f;
