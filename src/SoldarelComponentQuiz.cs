@@ -277,7 +277,7 @@ public class SoldarelComponentQuiz : MonoBehaviour {
 		assignedObjectCount = GetAssignedObjectCount ();
 		// Auto-check runs only when fully zoomed out and only once per change in the number of
 		// answered parts, when all are answered.
-		if (targetProgress == 0) {
+		if (interpolatedTargetProgress == 0) {
 			if (assignedObjectCount != lastAssignedObjectCount) {
 				if (assignedObjectCount == objects.Length) {
 					Check ();
