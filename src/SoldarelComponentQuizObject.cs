@@ -118,6 +118,9 @@ public class SoldarelComponentQuizObject : MonoBehaviour
 
                 transform.position = Vector3.Lerp (originalPosition, transformedCenter.position, soldarelComponentQuiz.objectProgressCurve.Evaluate (targetProgress));
             }
+            else {
+                desiredProgressTransition = 1f;
+            }
 
             // A dynamic change deferred by SetDynamic mid-transition is applied once the
             // transition passes the quiz threshold.
