@@ -182,12 +182,16 @@ public class SoldarelText2DManager : MonoBehaviour {
 			// Plain texts are those with no click event that are neither draggable nor a target.
 			if (this.texts[a].onClickTemplateEvent == null && this.texts[a].gameMode != SoldarelText2DGameMode.Draggable && this.texts[a].gameMode != SoldarelText2DGameMode.Target) {
 
+				bool inSpecialGroup = false;
 				for (int b = 0; b < this.specialLinkTextColors.Length; b++) {
-					// The text is added once for every special colour group that lacks it, so it
-					// can appear more than once. With no groups it is never added.
-					if (!IsSoldarelText2DInArray(this.texts[a], this.specialLinkTextColors[b].texts)) {
-						this.standardTexts = this.standardTexts.Concat(new kText2D[] { this.texts[a] }).ToArray();
+					// The text is added once, and only when no special colour group holds it.
+					if (IsSoldarelText2DInArray(this.texts[a], this.specialLinkTextColors[b].texts)) {
+						inSpecialGroup = true;
+						break;
 					}
+				}
+				if (!inSpecialGroup) {
+					this.standardTexts = this.standardTexts.Concat(new kText2D[] { this.texts[a] }).ToArray();
 				}
 			}
 
@@ -214,13 +218,11 @@ public class SoldarelText2DManager : MonoBehaviour {
 	}
 
 	public virtual float GetColorDistance(Color color1, Color color2) {
-		float redDistance = Mathf.Abs(color1.r - color2.r);
-		float greenDistance = Mathf.Abs(color1.g - color2.g);
-		float blueDistance = Mathf.Abs(color1.b - color2.b);
-		// This is the product of the per-channel differences, not a sum or Euclidean distance, so
-		// one matching channel gives zero. With channels in 0..1 the product is at most 1, so it
-		// is always below 12 and every colour counts as close.
-		float distance = redDistance * greenDistance * blueDistance;
+		float redDistance = Mathf.Abs(color1.r - color2.r) * 255f;
+		float greenDistance = Mathf.Abs(color1.g - color2.g) * 255f;
+		float blueDistance = Mathf.Abs(color1.b - color2.b) * 255f;
+		// This is the Euclidean distance of the channel differences on a 0..255 scale.
+		float distance = Mathf.Sqrt(redDistance * redDistance + greenDistance * greenDistance + blueDistance * blueDistance);
 		return distance;
 	}
 
