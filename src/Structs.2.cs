@@ -143,7 +143,6 @@ public class SettingStruct {
 		if (typeString.Trim().ToLower() == "slider") {
 			type = SettingType.Slider;
 		}
-		type = SettingType.Toggle;
 		return type;
 	}
 
