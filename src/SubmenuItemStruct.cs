@@ -194,7 +194,7 @@ public class SubmenuItemStruct{
 			try{
 				var skin = kService.skinManager.GetCurrentGUISkin();
 				var style = skin.GetStyle("Submenu Item");
-				_text = kConverter.TextToRTL(_text, style.fixedWidth, style, this);
+				this.tempText = kConverter.TextToRTL(_text, style.fixedWidth, style, this);
 			}catch(Exception e){
 			}
 			
@@ -219,7 +219,7 @@ public class SubmenuItemStruct{
 		this.altLabel.SetRawText(this.tempText);
 		
 		if(kService.data.IsRightToLeft() && !kUtils.StringEmpty(_altText)){
-			_altText = kConverter.TextToRTL(_altText);
+			this.tempText = kConverter.TextToRTL(_altText);
 		}
 		
 		this.altLabel.SetText(this.tempText);
