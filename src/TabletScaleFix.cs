@@ -118,7 +118,7 @@ public class TabletScaleFix : MonoBehaviour
                 // keeps its place.
                 Prototype.Scripts.HelixUI.Utility.RectTransforms.Static.RectTransformAnchorPresets.ApplyAnchorPreset(rTransform, TextAnchor.MiddleCenter, false, false);
 
-                rTransform.sizeDelta = new Vector2(rTransform.sizeDelta.x * divider, rTransform.sizeDelta.x * divider);
+                rTransform.sizeDelta = new Vector2(rTransform.sizeDelta.x * divider, rTransform.sizeDelta.y * divider);
 
                 rTransform.localPosition = originalPositon;
             }
