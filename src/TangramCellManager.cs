@@ -112,7 +112,7 @@ public class TangramCellManager : MonoBehaviour
 		{
 			if(triangle.GetComponent<Renderer>().enabled)
 			{
-				return Mathf.FloorToInt((triangle.transform.eulerAngles.y / 90) + 1);
+				return (Mathf.RoundToInt(triangle.transform.eulerAngles.y / 90) % 4) + 1;
 			}
 			else
 			{
