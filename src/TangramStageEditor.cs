@@ -470,16 +470,14 @@ public class TangramStageEditor : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Only the current camera gets its mask back; other cameras changed by ExcludeGameLayerMask
-	/// keep the stripped mask.
+	/// Every camera changed by ExcludeGameLayerMask gets its stored mask back.
 	/// </summary>
 	public virtual void ResetGameLayerMask(){
 		int i;
 		Camera c = k.cameraManager.GetCurrentCamera().GetComponent<Camera>();
 		for(i=0; i<cameras.Length; i++){
-			if(c==cameras[i]){
-				c.cullingMask = cameraCullingMasks[i];
-				break;
+			if(cameras[i]){
+				cameras[i].cullingMask = cameraCullingMasks[i];
 			}
 		}
 	}
