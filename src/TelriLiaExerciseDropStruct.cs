@@ -25,8 +25,8 @@ public class TelriLiaExerciseDropStruct : TelriLiaFunctionStruct
 	public virtual object[] CreateParameters()
 	{
 		object[] par;
-		// With no target tool there are four parameters. Any other value adds a fifth, which is
-		// always "targetTool=boardgame" whatever the field holds.
+		// With no target tool there are four parameters. Any other value adds a fifth, which
+		// carries the value of the targetTool field.
 		if (string.IsNullOrEmpty(targetTool))
 		{
 			par = new string[4] {
@@ -42,7 +42,7 @@ public class TelriLiaExerciseDropStruct : TelriLiaFunctionStruct
 			"imageData="+imageData,
 			"exerciseType="+exerciseType,
 			"stateData="+stateData,
-			"targetTool=boardgame"
+			"targetTool="+targetTool
 		};
 		return par;
 	}
@@ -65,10 +65,10 @@ public class TelriLiaExerciseDropStruct : TelriLiaFunctionStruct
 		
 		string _json_data="";
 		_json_data+=	t + "\"" + f_name + "\" : {\n";
-		// None of the values are escaped, so quotes inside them would break the JSON.
-		_json_data+=	td + "\"" + "exerciseType" + "\" : \"" + exerciseType + "\",\n";
-		_json_data+=	td + "\"" + "imageData" + "\" : \"" + imageData + "\",\n";
-		_json_data+=	td + "\"" + "stateData" + "\" : \"" + stateData + "\",\n";
+		// The values are escaped so that quotes and control characters inside them keep the JSON valid.
+		_json_data+=	td + "\"" + "exerciseType" + "\" : \"" + JsonEscape(exerciseType) + "\",\n";
+		_json_data+=	td + "\"" + "imageData" + "\" : \"" + JsonEscape(imageData) + "\",\n";
+		_json_data+=	td + "\"" + "stateData" + "\" : \"" + JsonEscape(stateData) + "\",\n";
 		if(string.IsNullOrEmpty(targetTool))
 		{
 			// An empty or null target tool falls back to the fixed tool name shown, so the JSON
@@ -82,5 +82,28 @@ public class TelriLiaExerciseDropStruct : TelriLiaFunctionStruct
 		_json_data+=	t + "}\n";
 
 		return _json_data;
+	}
+
+	// Escapes a value for use inside a JSON string literal.
+	private static string JsonEscape(string s)
+	{
+		if (s == null) return "";
+		System.Text.StringBuilder sb = new System.Text.StringBuilder();
+		foreach (char c in s)
+		{
+			switch (c)
+			{
+				case '"': sb.Append("\\\""); break;
+				case '\\': sb.Append("\\\\"); break;
+				case '\n': sb.Append("\\n"); break;
+				case '\r': sb.Append("\\r"); break;
+				case '\t': sb.Append("\\t"); break;
+				default:
+					if (c < 0x20) sb.Append("\\u" + ((int)c).ToString("x4"));
+					else sb.Append(c);
+					break;
+			}
+		}
+		return sb.ToString();
 	}
 }
