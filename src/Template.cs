@@ -75,7 +75,7 @@ public class FeedbackTemplateEvent  : FeedbackWindowQuiz {
 	/// Please don't use this either for the same reason.
 	/// </summary>
 	public override void Start(){
-		base.Awake();
+		base.Start();
 	}
 	/// <summary>
 	/// Update this instance.
