@@ -94,7 +94,7 @@ public class TemplateEventAnimationsSettingsStruct{
         if(diff > 0 && diff < closestDifference){
           closestDifference = diff;
           newTime = currentCycleBeginTime + timePositions[i];
-        }else if (anim[clipName].wrapMode == WrapMode.Loop && setTimeMode == TemplateEventAnimationsSetTimeMode.ToNextTimePosition && diff < 0){
+        }else if (anim[clipName].wrapMode == WrapMode.Loop && setTimeMode == TemplateEventAnimationsSetTimeMode.ToNextTimePosition && diff < 0 && diff + anim[clipName].length < closestDifference){
           closestDifference = diff + anim[clipName].length;
           newTime = currentCycleBeginTime + timePositions[i] + anim[clipName].length;
         }
@@ -434,7 +434,10 @@ if(this.interpolatedSettingsTimeSegment > 0){
 				    : null
 				);
 
-        // There is no null check on anim here, unlike the other loops.
+        // Empty slots are skipped, as in the other loops.
+        if(!anim){
+          continue;
+        }
         clipName = clip != null ? clip.name : anim.clip.name;
 
 	      if(Time.time < this.interpolatedSettingsTimeEnd){
@@ -456,6 +459,7 @@ if(this.interpolatedSettingsTimeSegment > 0){
 
 	      }else {
 	        this.interpolatedSettingsTimeSegment = 0;
+	        this.interpolatedSettingsTimeInterpolation = 1f;
 					if(this.settings.setSpeed){
 		        anim[clipName].speed = this.settings.speed;
 					}	
