@@ -67,7 +67,7 @@ public class TemplateEventAnimatorFloatInterpolationData{
 	/// <summary>
 	/// Moves one step while running and not frozen, and returns whether it did. The value is taken
 	/// from the fraction before time advances, so the step that reaches 1 writes the final value
-	/// and then Reset clears the data.
+	/// and then Reset clears the rest of the data.
 	/// </summary>
 	public virtual bool Update(){
     float interpolation = this.GetInterpolation();
@@ -75,10 +75,12 @@ public class TemplateEventAnimatorFloatInterpolationData{
     if(this.IsInProgress() && !this.frozen){
       this.interpolatedValue = Mathf.Lerp(this.fromValue, this.toValue, interpolation);					
 
-			this.time += Time.deltaTime;
+			this.time = Mathf.Min(this.time + Time.deltaTime, this.timeEnd);
 
 			if(interpolation >= 1){
+				float finalValue = this.interpolatedValue;
 				this.Reset();
+				this.interpolatedValue = finalValue;
 			}
 
       return true;
