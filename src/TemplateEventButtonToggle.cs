@@ -256,8 +256,9 @@ public class TemplateEventButtonToggle : TemplateEventButton
 
     // Only the entry for the current button is run, on or off by the toggle's state, and at most
     // one entry runs.
-    string btnEventId = k.controlButtons.GetCurrentButton().id;
-    for (i = 0; i < buttonEvents.Length; i++)
+    var currentButton = k.controlButtons.GetCurrentButton();
+    string btnEventId = currentButton != null ? currentButton.id : null;
+    for (i = 0; currentButton != null && i < buttonEvents.Length; i++)
     {
       if (buttonEvents[i].button)
       {
