@@ -58,9 +58,8 @@ public class TemplateEventCallFunction : TemplateEvent
 				}
 				for(j = 0; j < callFunction[i].gameObjectParameters.Length; j++)
 				{
-					// A null entry in gameObjectParameters throws here, since its name is read
-					// unguarded.
-					details = details + callFunction[i].gameObjectParameters[j].name + " ";
+					// A null entry in gameObjectParameters is listed as null instead of by name.
+					details = details + (callFunction[i].gameObjectParameters[j] ? callFunction[i].gameObjectParameters[j].name : "null") + " ";
 				}
 				details = details + "]";
 			}
