@@ -297,7 +297,7 @@ public class TemplateEventCamera : ProgressEvent
 			{
 				if(isSameCamera 
 					&& isSamePosition 
-					&& cameraLinkManager.IsCameraMatching(currentCamera.GetComponent<Camera>(), cameraTo.GetComponent<Camera>()))
+					&& (!cameraLinkManager || cameraLinkManager.IsCameraMatching(currentCamera.GetComponent<Camera>(), cameraTo.GetComponent<Camera>())))
 				{
 					registerEventEnd = true;					
 				}
