@@ -216,10 +216,10 @@ public class TemplateEventCaseAnimation : TemplateEvent
 			}
 			
 			// When checkIsPlaying is set, it replaces the clip test outright: valid only if the
-			// animation is playing and isPlaying is true. Setting isPlaying false never matches.
+			// animation's playing state equals isPlaying.
 			if(condintion.checkIsPlaying)
 			{
-				if(condintion.animation.isPlaying && condintion.isPlaying)
+				if(condintion.animation.isPlaying == condintion.isPlaying)
 				{
 					isValid = true;
 				}
