@@ -14,6 +14,7 @@ public class TemplateEventCaseGlobalState : TemplateEvent {
 	public TemplateEventCaseGlobalStateLanguage[] languageGlobalState = new TemplateEventCaseGlobalStateLanguage[]{};
 	public bool updateCase = false;
 	bool lastGlobalState = false;
+	int lastTemplateManagerCaseIndex = -1;
 	bool ready = false;
 	string projectId = "";
 	bool projectIdLoaded = false;
@@ -208,10 +209,14 @@ public class TemplateEventCaseGlobalState : TemplateEvent {
 			for (i = 0; i < templateManagerGlobalState.caseEvent.Length; i++) {
 				// First matching case wins; later cases with the same value never run.
 				if (templateManagerGlobalState.caseEvent[i].value == templateEventManager.globalStates[templateManagerGlobalState.index]) {
-					DoStartLinkedEvents(templateManagerGlobalState.caseEvent[i].events, doStartLinkedEventsStartCounter);
+					if (i != lastTemplateManagerCaseIndex) {
+						DoStartLinkedEvents(templateManagerGlobalState.caseEvent[i].events, doStartLinkedEventsStartCounter);
+						lastTemplateManagerCaseIndex = i;
+					}
 					return;
 				}
 			}
+			lastTemplateManagerCaseIndex = -1;
 		} else {
 			bool globalState = GetGlobalState();
 			// Only a change of state fires events, and not before the scene has started, though
