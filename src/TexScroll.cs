@@ -137,7 +137,8 @@ public class TexScroll : MonoBehaviour {
 		else {
 			// material_ID must be a valid index into sharedMaterials.
 			if (materials[material_ID].HasProperty(prop)) {
-				materials[material_ID].SetTextureOffset(prop, new Vector2(i, j));
+				Vector2 offset = materials[material_ID].GetTextureOffset(prop);
+				materials[material_ID].SetTextureOffset(prop, new Vector2(offset.x + i, offset.y + j));
 			}
 		}
 
