@@ -98,7 +98,7 @@ public class TextGameButton
 
 	public virtual bool IsSelected()
 	{
-		return (state == TextGameButtonState.None);
+		return (state == TextGameButtonState.Selected);
 	}
 	
 	public virtual bool IsWrong()
