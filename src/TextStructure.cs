@@ -301,7 +301,7 @@ public class TextStructureFactory : MonoBehaviour
         string url = "Assets/External Data/languages/hu/data/data.xml";
         string data = GetDataXMLString();
 
-        if (textStructureManager != null)
+        if (textStructureManager != null && sceneData != null)
         {
             textStructureManager.WriteData(url, data);
         }
@@ -324,13 +324,13 @@ public class TextStructureFactory : MonoBehaviour
 
             sceneData = GetSceneById(sceneId);
 
-            for (i = 0; i < sceneData.views.Length; i++)
+            for (i = 0; sceneData != null && i < sceneData.views.Length; i++)
             {
                 result += "<text" + (i + 1) + ">\n";
 
                 for (j = 0; j < sceneData.views[i].texts.Length; j++)
                 {
-                    result += "\t<text text=\"" + sceneData.views[i].texts[j].text + "\" />\n";
+                    result += "\t<text text=\"" + System.Security.SecurityElement.Escape(sceneData.views[i].texts[j].text) + "\" />\n";
                 }
 
 
@@ -471,6 +471,8 @@ public class TextStructureFactory : MonoBehaviour
                 }
                 else
                 {
+                    jsonData[i].json = jsonData[i].www.text;
+                    jsonData[i].www = null;
                     break;
                 }
             }
