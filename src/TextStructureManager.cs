@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using System.Linq;
+using System.Globalization;
 using UnityEngine;
 using LitJson;
 
@@ -454,7 +455,7 @@ public class TextStructureManager : MonoBehaviour
 					guiColor = GUI.color;
 					// Red marks the current view when its camera has moved from the saved pose or
 					// the active camera is not that view's camera.
-					if (!CloseEnough(currentScene.views[i2].cameraControl, currentScene.views[i2].cameraData) && i2 == currentScene.viewIndex)
+					if (currentScene.views[i2].cameraControl != null && !CloseEnough(currentScene.views[i2].cameraControl, currentScene.views[i2].cameraData) && i2 == currentScene.viewIndex)
 					{
 						GUI.color = UnityEngine.Color.red;
 					}
@@ -650,9 +651,9 @@ public class TextStructureManager : MonoBehaviour
 		{
 			// Multiple points are flattened into one object with numbered keys x0, y0, z0, x1 and
 			// so on, which the loader reads back in that form.
-			text += "\"x" + i + "\": " + positions[i].x + ", ";
-			text += "\"y" + i + "\": " + positions[i].y + ", ";
-			text += "\"z" + i + "\": " + positions[i].z;
+			text += "\"x" + i + "\": " + positions[i].x.ToString(CultureInfo.InvariantCulture) + ", ";
+			text += "\"y" + i + "\": " + positions[i].y.ToString(CultureInfo.InvariantCulture) + ", ";
+			text += "\"z" + i + "\": " + positions[i].z.ToString(CultureInfo.InvariantCulture);
 			if (i < positions.Length - 1)
 			{
 				text += ", ";
@@ -667,9 +668,9 @@ public class TextStructureManager : MonoBehaviour
 	{
 		string text = "";
 		text += "{";
-		text += "\"x\": " + position.x + ", ";
-		text += "\"y\": " + position.y + ", ";
-		text += "\"z\": " + position.z;
+		text += "\"x\": " + position.x.ToString(CultureInfo.InvariantCulture) + ", ";
+		text += "\"y\": " + position.y.ToString(CultureInfo.InvariantCulture) + ", ";
+		text += "\"z\": " + position.z.ToString(CultureInfo.InvariantCulture);
 		text += "}";
 		return text;
 	}
@@ -678,8 +679,8 @@ public class TextStructureManager : MonoBehaviour
 	{
 		string text = "";
 		text += "{";
-		text += "\"x\": " + position.x + ", ";
-		text += "\"y\": " + position.y;
+		text += "\"x\": " + position.x.ToString(CultureInfo.InvariantCulture) + ", ";
+		text += "\"y\": " + position.y.ToString(CultureInfo.InvariantCulture);
 		text += "}";
 		return text;
 	}
@@ -717,7 +718,7 @@ public class TextStructureManager : MonoBehaviour
 			text = text + tabs + "\t\"text\": " + "\"" + (view.texts[i]).text + "\"" + ",\n";
 			text = text + tabs + "\t\"text3DPosition\": " + PrintPosition(view.texts[i].text3DPosition) + ",\n";
 			text = text + tabs + "\t\"text2DPosition\": " + PrintPosition(view.texts[i].text2DPosition) + ",\n";
-			text = text + tabs + "\t\"textDepth\": " + view.texts[i].textDepth + ",\n";
+			text = text + tabs + "\t\"textDepth\": " + view.texts[i].textDepth.ToString(CultureInfo.InvariantCulture) + ",\n";
 			// A text with several line points is written in the numbered form; otherwise the
 			// single point is written with plain x, y and z keys.
 			if ((view.texts[i]).line3DPositions.Length != 0)
@@ -753,8 +754,8 @@ public class TextStructureManager : MonoBehaviour
 		text = text + tabs + "{\n";
 		text = text + tabs + "\t\"cameraPosition\" : " + PrintPosition(cameraData.cameraTransform.position) + ", \n";
 		text = text + tabs + "\t\"targetPosition\" : " + PrintPosition(cameraData.targetTransform.position) + ", \n";
-		text = text + tabs + "\t\"fieldOfView\" : " + cameraData.fieldOfView + ", \n";
-		text = text + tabs + "\t\"orthographicSize\" : " + cameraData.orthographicSize + ", \n";
+		text = text + tabs + "\t\"fieldOfView\" : " + cameraData.fieldOfView.ToString(CultureInfo.InvariantCulture) + ", \n";
+		text = text + tabs + "\t\"orthographicSize\" : " + cameraData.orthographicSize.ToString(CultureInfo.InvariantCulture) + ", \n";
 		text += tabs + "\t\"cullingMask\" : " + cameraData.cullingMask + "\n";
 		text = text + tabs + "}";
 		return text;
@@ -821,8 +822,8 @@ public class TextStructureManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// JSON is assembled by hand; numbers use the current culture's formatting, so the output
-	/// should be parsed in a matching culture.
+	/// JSON is assembled by hand; numbers use invariant culture formatting, so the output
+	/// does not depend on the system locale.
 	/// </summary>
 	public virtual string GetJsonText()
 	{
