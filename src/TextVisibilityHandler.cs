@@ -63,7 +63,7 @@ public class TextVisibilityHandler : MonoBehaviour
                 while(j < data[i].textParents.Length)
                 {
                     // GetComponentsInChildren also includes the parent itself if it has a kText2D.
-                    kText2D[] temp = data[i].textParents[j].GetComponentsInChildren<kText2D>();
+                    kText2D[] temp = data[i].textParents[j] ? data[i].textParents[j].GetComponentsInChildren<kText2D>() : new kText2D[0];
                     foreach(kText2D text in temp)
                     {
                         data[i].texts = data[i].texts.Concat(new kText2D[] { text }).ToArray();
