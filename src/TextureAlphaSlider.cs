@@ -36,8 +36,7 @@ public class TextureAlphaSlider : kPlayer
     {
         base.OnEnable();
 
-        // Rewinding on enable puts time at fadeLength and alpha at 1, so the textures start fully
-        // opaque.
+        // Rewinding on enable puts the fade at its start, with the textures transparent.
         Rewind();
     }
 
@@ -178,7 +177,7 @@ public class TextureAlphaSlider : kPlayer
             if(lastTime != time)
             {
                 lastTime = time;
-                SetAlpha(time);
+                SetAlpha(time / fadeLength);
             }
 
             isGUIChanged = GUI.changed;
@@ -215,9 +214,11 @@ public class TextureAlphaSlider : kPlayer
     {
         base.Rewind();
 
-        SetTime(fadeLength);
+        // The fade starts at time 0 on the OnGUI slider; the GUI hierarchy slider runs backwards,
+        // so its start is time fadeLength.
+        SetTime(k.service.UsingOnGUI() ? 0.0f : fadeLength);
 
-        SetAlpha(1.0f);
+        SetAlpha();
     }
 
     //----------------------------------------------
