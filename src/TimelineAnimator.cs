@@ -69,6 +69,10 @@ public class TimelineAnimator : MonoBehaviour {
     // Update is called once per frame
     public void Update ()
     {
+        if (playableDirector == null)
+        {
+            return;
+        }
         if(playableDirector != null)
         {
             timelineProgress = (float)(playableDirector.time / playableDirector.duration);
