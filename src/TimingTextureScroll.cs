@@ -47,10 +47,10 @@ public class TimingTextureScroll : MonoBehaviour
 
         nettotime = end_time - start_time;
 
-        if (!addmode)
+        if (!addmode && nettotime != 0.0f)
         {
             // Outside add mode the offsets are the total shift over the time window, e.g. 0.1 over
-            // 5 s becomes 0.02 per second; equal times give a zero divisor.
+            // 5 s becomes 0.02 per second; equal times leave the offsets as they are.
             offset_U = offset_U / nettotime;
             offset_V = offset_V / nettotime;
         }
