@@ -319,6 +319,8 @@ public class TyrannoGameManager : MonoBehaviour {
         if (!character.isDead) {
             gameObject.SendMessage("DoEventGUIHide");
             isPlaying = true;
+            jumpButton.gameObject.SetActive(true);
+            movementControlHelp.gameObject.SetActive(true);
             character.AllowLean(true);
         }
     }
