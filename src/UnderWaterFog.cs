@@ -71,7 +71,7 @@ public class UnderWaterFog : MonoBehaviour {
             RenderSettings.fog = naturalFogEnabled;
 
             // Restore original Field of View
-            cam.fieldOfView = defaultFOV;
+            if (changeFOV) cam.fieldOfView = defaultFOV;
 
             // Reflections
             if (defaultWaterReflections == true && k.performance.level == PerformanceLevel.High) waterBaseLayer.GetComponent<Renderer>().material.SetFloat("_DoReflections", 1);
