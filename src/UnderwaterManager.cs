@@ -61,7 +61,7 @@ public class UnderwaterManager : MonoBehaviour {
 		// Only the entry at currentCam switches fog and sounds. Each other entry stops its sounds,
 		// except an object shared at the same index with the current camera.
 		for (int c = 0; c < includedCameras.Length; c++) {
-			if (c==currentCam) {
+			if (c==currentCam && camFound) {
 				// Strictly below the water transform's y counts as underwater, so equal height is
 				// above.
 				if (cam.transform.position.y < waterLevel.position.y) {
@@ -123,7 +123,7 @@ public class UnderwaterManager : MonoBehaviour {
 			else{
 				for (int t = 0; t < includedCameras[c].soundAbove.Length; t++) {
 					checkSound=includedCameras[c].soundAbove[t];
-					if(includedCameras[currentCam].soundAbove.Length>t && checkSound!=includedCameras[currentCam].soundAbove[t]){ 
+					if(includedCameras[currentCam].soundAbove.Length<=t || checkSound!=includedCameras[currentCam].soundAbove[t]){ 
 						includedCameras[c].soundAbove[t].GetComponent<AudioSource>().Stop ();
 
 					}
@@ -138,7 +138,7 @@ public class UnderwaterManager : MonoBehaviour {
 				}
 				for (int t = 0; t < includedCameras[c].soundUnder.Length; t++) {
 					checkSound=includedCameras[c].soundUnder[t];
-					if(includedCameras[currentCam].soundUnder.Length>t && checkSound!=includedCameras[currentCam].soundUnder[t]){ 
+					if(includedCameras[currentCam].soundUnder.Length<=t || checkSound!=includedCameras[currentCam].soundUnder[t]){ 
 						includedCameras[c].soundUnder[t].GetComponent<AudioSource>().Stop ();
 					}
 					if(includedCameras[currentCam].soundUnder.Length==0){
