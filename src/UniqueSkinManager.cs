@@ -137,6 +137,8 @@ public class UniqueSkinManager : MonoBehaviour
                         // right margin.
                         logoPadding.x = k.skinManager.GetCurrentGUISkin().GetStyle("Control Bar Logo").margin.right;
 
+                        if (desiredWatermark)
+                        {
                         k.skinManager.GetCurrentGUISkin().GetStyle("Watermark Logo").normal.background = desiredWatermark;
                         k.skinManager.GetCurrentGUISkin().GetStyle("Watermark Logo").fixedWidth = desiredWatermark.width * kGlobals.skinSize;
                         k.skinManager.GetCurrentGUISkin().GetStyle("Watermark Logo").fixedHeight = desiredWatermark.height * kGlobals.skinSize;
@@ -144,6 +146,7 @@ public class UniqueSkinManager : MonoBehaviour
                         // The watermark box is the scaled image plus 5 scaled units on each axis.
                         k.skinManager.GetCurrentGUISkin().GetStyle("Watermark").fixedWidth = desiredWatermark.width * kGlobals.skinSize + (5 * kGlobals.skinSize);
                         k.skinManager.GetCurrentGUISkin().GetStyle("Watermark").fixedHeight = desiredWatermark.height * kGlobals.skinSize + (5 * kGlobals.skinSize);
+                        }
 
                         k.controlButtons.UpdateRects();
 				        k.watermark.UpdateWatermark();
