@@ -127,6 +127,7 @@ public class UseTargetCameraAnimation : MonoBehaviour {
 	public virtual void ApplyAnimationTime(float roundPhase){
 		// Play animation
 		int baseZero = Mathf.FloorToInt(roundPhase);
+		if (baseZero < 0 || baseZero >= targetAnimationData.Length) return;
 		// Playback starts only if it has stopped, so Play does not restart the clip every frame.
 		if (!targetAnimationData[baseZero].anim.isPlaying)
         {
