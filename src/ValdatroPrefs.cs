@@ -175,7 +175,7 @@ public class ValdatroPrefs : MonoBehaviour {
 		}
 		PlayerPrefs.DeleteKey ("mwid");
 		foreach(UserData d in data) {
-			if(d.GetUsername() == user) {
+			if(d.GetUsername() == user.ToLower()) {
 				d.played = "";
 				d.favorites = "";
 				d.stayLoggedIn = true;
@@ -346,14 +346,13 @@ public class ValdatroPrefs : MonoBehaviour {
 		}
 		
 		if( PlayerPrefs.HasKey("Favorites") ) {
-			// These add to a fresh GetData result, which can be a separate object from pref and is
-			// saved on its own.
-			AddFavorites( PlayerPrefs.GetString("Favorites"), GetData() );
+			// These add to pref, so the final save below keeps them.
+			AddFavorites( PlayerPrefs.GetString("Favorites"), pref );
 			Debug.Log( PlayerPrefs.GetString("Favorites") );
 			PlayerPrefs.DeleteKey("Favorites");
 		}
 		if( PlayerPrefs.HasKey("Played") ) {
-			AddPlayed( PlayerPrefs.GetString("Played"), GetData() );
+			AddPlayed( PlayerPrefs.GetString("Played"), pref );
 			Debug.Log( PlayerPrefs.GetString("Played") );
 			PlayerPrefs.DeleteKey("Played");
 		}
