@@ -6,6 +6,7 @@ public class VelletiaRepaintVertexColors : MonoBehaviour {
 
 	public Color32 newColor ;
 	public bool onlyThisMesh;
+	private Mesh ownSkinnedMesh;
 
 	// Use this for initialization
 	virtual public void  Start (){
@@ -46,8 +47,10 @@ public class VelletiaRepaintVertexColors : MonoBehaviour {
 		// if this gameobject has a skinned mesh renderer, do its vertices
         if ((bool)gameObject.GetComponent<SkinnedMeshRenderer>())
         {
-            // sharedMesh is the asset itself, so every object using that skinned mesh gets the new
-            // colour, and the change can persist in the editor.
+            // sharedMesh is the asset itself, so this object is given its own copy once and the copy
+            // is painted, leaving other users of the asset untouched.
+            SkinnedMeshRenderer skin = GetComponent<SkinnedMeshRenderer>();
+            if (skin.sharedMesh != ownSkinnedMesh) { ownSkinnedMesh = Instantiate(skin.sharedMesh); skin.sharedMesh = ownSkinnedMesh; }
             paints = new Color[GetComponent<SkinnedMeshRenderer>().sharedMesh.vertices.Length];
 			for ( int i = 0 ; i < paints.Length ; i++ ){
 				paints [i] = newColor;
