@@ -187,9 +187,9 @@ public class VideoPlayerWindow : kWindow
 		if (timeParameter < 1)
 		{
 			timeParameter += Time.deltaTime * 0.9f;
-			// The window is moved only while both coordinates differ from the screen corner, so a
-			// window already on one edge is not moved.
-			if (windowRect.y != kScreen.rect.top && windowRect.x != kScreen.rect.left)
+			// The window is moved while either coordinate differs from the screen corner, so it
+			// ends at the top-left corner.
+			if (windowRect.y != kScreen.rect.top || windowRect.x != kScreen.rect.left)
 			{
 				windowRect.y = Mathf.Lerp(windowRect.y, kScreen.rect.top, timeParameter);
 				windowRect.x = Mathf.Lerp(windowRect.x, kScreen.rect.left, timeParameter);
