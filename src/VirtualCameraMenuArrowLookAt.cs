@@ -51,14 +51,13 @@ public class VirtualCameraMenuArrowLookAt : MonoBehaviour
       // Changes the arrow's rotation to look at the target image.
 			transform.rotation = Quaternion.LookRotation(targetImage.transform.position - transform.position, transform.parent.forward);
       // This block runs only when a target exists, so the arrow keeps its previous alpha while no
-      // target is set. It also reads virtualCameraMenu.uiAlpha without the null check made above,
-      // so a target with no menu throws here.
+      // target is set. Without a menu, the uiAlpha factor is taken as 1.
       if (arrowImage != null) {
         tempColor = arrowImage.color;
         // The arrow fades in as the target fades out. For example, target alpha 0.25, visibility 1
         // and uiAlpha 0.8 give (1 - 0.25) * 1 * 0.8 = 0.6. Clamping keeps a target alpha outside
         // 0..1 from making the factor negative or above 1.
-        tempColor.a = (1 - Mathf.Clamp(targetImage.color.a, 0, 1)) * arrowImageVisibility * virtualCameraMenu.uiAlpha;
+        tempColor.a = (1 - Mathf.Clamp(targetImage.color.a, 0, 1)) * arrowImageVisibility * (virtualCameraMenu != null ? virtualCameraMenu.uiAlpha : 1f);
         arrowImage.color = tempColor;
       }
 		}
