@@ -331,10 +331,9 @@ public class VirtualCameraMenuPanel : MonoBehaviour
 			{
 				tempPos = transform.localScale;
 				tempPos.x = targetUIWidth;
-				// y and z take the x scale from before the new width is written, not the new
-				// width.
-				tempPos.y = transform.localScale.x;
-				tempPos.z = transform.localScale.x;
+				// y and z take the new width, so the panel scales uniformly.
+				tempPos.y = targetUIWidth;
+				tempPos.z = targetUIWidth;
 				transform.localScale = tempPos;
 				updateScale = false;
 			
