@@ -139,9 +139,12 @@ public class WalkQuizIconHandler : MonoBehaviour
 				if(CloseEnough(GetAlpha(), desiredAlpha))
 				{
 					SetAlpha(desiredAlpha);
-					// Ends by hiding the icon and turning off clicks, even when fading in.
-					SetVisible(false);
-					SetOcclusion(false);
+					// A finished fade-out ends by hiding the icon and turning off clicks.
+					if(desiredAlpha <= 0f)
+					{
+						SetVisible(false);
+						SetOcclusion(false);
+					}
 					fading = false;
 				}
 			}
