@@ -301,9 +301,8 @@ public class WaterDistortionCameraManager : MonoBehaviour
                     maxDepth = Mathf.Max(maxDepth, allCameras[i].depth);
                 }
             }
-            // An equal depth with no margin can leave draw order between equal-depth cameras
-            // undecided.
-            distortionCamera.depth = maxDepth;
+            // One above the largest depth so the distortion camera draws after the others.
+            distortionCamera.depth = maxDepth + 1;
         }
     }
     /// <summary>
