@@ -174,7 +174,7 @@ public class WavesParametersLineManager : MonoBehaviour
                     waveTransformIndexOffset = 0;
                 }
                 // Back to original configuration.
-                else if (waveTransforms[1].position.x > maxPositionX && SkipOffsetCorrectionToggleInTime())
+                else if (waveTransforms.Length > 1 && waveTransforms[1].position.x > maxPositionX && SkipOffsetCorrectionToggleInTime())
                 {
                     waveTransformIndexOffset = 0;
                     SetSkipOffsetCorrection(true);
