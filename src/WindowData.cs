@@ -364,10 +364,10 @@ public class WindowData : kWindow
             this.lastClosable = this.closable;
             this.lastIconType = this.iconType;
 
-            // Only the first row is measured and that size is applied to every two-column row; an
-            // empty data array throws here.
-            Vector2 size1 = GUI.skin.label.CalcSize(new GUIContent(this.data[0].data1));
-            Vector2 size2 = GUI.skin.label.CalcSize(new GUIContent(this.data[0].data2));
+            // The first row's size is passed on; CalcColumnsWidth measures every two-column row
+            // itself. An empty data array gives a zero size.
+            Vector2 size1 = this.data.Length > 0 ? GUI.skin.label.CalcSize(new GUIContent(this.data[0].data1)) : Vector2.zero;
+            Vector2 size2 = this.data.Length > 0 ? GUI.skin.label.CalcSize(new GUIContent(this.data[0].data2)) : Vector2.zero;
 
             this.CalcTitleWidth();
 
@@ -685,6 +685,9 @@ public class WindowData : kWindow
 
                 if (item.HasData() == true && item.TwoColumns() == true)
                 {
+                    size1 = GUI.skin.label.CalcSize(new GUIContent(item.data1));
+                    size2 = GUI.skin.label.CalcSize(new GUIContent(item.data2));
+
                     if (size1.x > this.texts.column1.maxWidth)
                     {
                         this.currentColumnWidth1 = this.texts.column1.maxWidth;
