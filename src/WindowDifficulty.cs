@@ -118,8 +118,8 @@ public class WindowDifficulty : kWindow
 
     protected override void Footer(Rect rect, bool isRTL, Event eventReference)
     {
-        // Draws the header again as the footer.
-        base.Header(rect, isRTL, eventReference);
+        // Draws the base footer.
+        base.Footer(rect, isRTL, eventReference);
     }
 
     public override void OnDisable()
