@@ -202,13 +202,13 @@ public class WindowEvaluateScale : WindowEvaluate
 		if (guiHierarchyWindowEvaluateScale == null)
 		{
 			guiHierarchyWindowEvaluateScale = _guiHierarchyWindowEvaluate;
-			// At this point the texts may still be null if GetWindowTexts has not run yet; unlike
-			// GetWindowTexts, "good" is not sent here.
+			// At this point the texts may still be null if GetWindowTexts has not run yet.
 			guiHierarchyWindowEvaluateScale.AddText("restart", restart);
 			guiHierarchyWindowEvaluateScale.AddText("measure1", measure1);
 			guiHierarchyWindowEvaluateScale.AddText("measure2", measure2);
 			guiHierarchyWindowEvaluateScale.AddText("flawless", flawless);
 			guiHierarchyWindowEvaluateScale.AddText("wrong", wrong);
+			guiHierarchyWindowEvaluateScale.AddText("good", good);
 			guiHierarchyWindowEvaluateScale.AddText("lucky", lucky);
 		}
 	}
