@@ -624,10 +624,11 @@ public class WindowImages : kWindow
                     if (imageGroupData[imageGroupIndex].imageData[desiredImageIndex].image)
                     {
                         desiredImageStartPos = (contentSizeWidth - imageBorder * 2 - Mathf.Round(imageHeight * (imageGroupData[imageGroupIndex].imageData[desiredImageIndex].image.width * 1.0f) / (imageGroupData[imageGroupIndex].imageData[desiredImageIndex].image.height * 1.0f))) / 2;
-                        // This reads the last image's texture without a null check, so
-                        // lastImageGroupIndex and lastImageIndex must point at a loaded image
-                        // whenever the desired one is loaded.
-                        lastImageStartPos = (contentSizeWidth - imageBorder * 2 - Mathf.Round(imageHeight * (imageGroupData[lastImageGroupIndex].imageData[lastImageIndex].image.width * 1.0f) / (imageGroupData[lastImageGroupIndex].imageData[lastImageIndex].image.height * 1.0f))) / 2;
+                        // The last image's loaded texture is used when present, otherwise the
+                        // texture currently shown.
+                        Texture lastImage = imageGroupData[lastImageGroupIndex].imageData[lastImageIndex].image;
+                        if (!lastImage) lastImage = image;
+                        lastImageStartPos = (contentSizeWidth - imageBorder * 2 - Mathf.Round(imageHeight * (lastImage.width * 1.0f) / (lastImage.height * 1.0f))) / 2;
 
                         // Content width is the largest of the header width, this image's width and
                         // the desired image's width, each with both borders.
@@ -639,7 +640,7 @@ public class WindowImages : kWindow
                         // outgoing and incoming images each keep their shape.
                         if (imageFadingState == WindowImagesFadingState.Fading)
                         {
-                            imageRect = new Rect(imageBorder + lastImageStartPos, imageBorder, Mathf.Round(imageHeight * (imageGroupData[lastImageGroupIndex].imageData[lastImageIndex].image.width * 1.0f) / (imageGroupData[lastImageGroupIndex].imageData[lastImageIndex].image.height * 1.0f)), imageHeight);
+                            imageRect = new Rect(imageBorder + lastImageStartPos, imageBorder, Mathf.Round(imageHeight * (lastImage.width * 1.0f) / (lastImage.height * 1.0f)), imageHeight);
                             desiredImageRect = new Rect(imageBorder + desiredImageStartPos, imageBorder, Mathf.Round(imageHeight * (imageGroupData[imageGroupIndex].imageData[desiredImageIndex].image.width * 1.0f) / (imageGroupData[imageGroupIndex].imageData[desiredImageIndex].image.height * 1.0f)), imageHeight);
                         }
                         else
@@ -668,7 +669,7 @@ public class WindowImages : kWindow
                         {
                             GUI.DrawTexture(desiredImageRect, imageGroupData[imageGroupIndex].imageData[desiredImageIndex].image);
                         }
-                        else
+                        else if (imageGroupData[imageGroupIndex].imageData[desiredImageIndex].internalImageIndex > -1)
                         {
                             GUI.DrawTexture(desiredImageRect, internalImages[imageGroupData[imageGroupIndex].imageData[desiredImageIndex].internalImageIndex]);
                         }
