@@ -424,7 +424,10 @@ public class WindowInfo : WindowBase
 				newArray[i] = itemIndex;
 			}
 		}
-		data[contentIndex].itemOrder = newArray;
+		if(!foundIndex)
+		{
+			data[contentIndex].itemOrder = newArray;
+		}
 	}
 
 	/// <summary>
