@@ -95,6 +95,10 @@ public class WindowKockaKifestese : WindowQuiz
 				}
 			}
 		}
+		if(i % maximumRowCount != 0)
+		{
+			y = Mathf.FloorToInt(y + finalVerticalGap);
+		}
 		float questionHeight = style.CalcHeight(new GUIContent(question), finalWidth);
 		GUI.Label(new Rect(border, y + border, finalWidth, questionHeight), question, style);
 		y = Mathf.FloorToInt(y + questionHeight + border * 2);
