@@ -244,6 +244,7 @@ public class WindowLayoutDataItemStruct{
 
 			for(i = 0; i < rows.Length; i++){
 				GUILayout.BeginHorizontal(guiLayoutOptions);
+				maxRowHeight = 0f;
 				Rect itemRect = new Rect(rect.x, rect.y, rect.width, rect.height);
 				
 				// Row width is shared out as fixed widths first, then loaded image widths, then an
@@ -309,8 +310,7 @@ public class WindowLayoutDataItemStruct{
 					}
 				}
 				GUILayout.EndHorizontal();
-				// Height is added per row, but maxRowHeight is not reset between rows, so each row
-				// adds the tallest height seen so far in any row.
+				// Height is added per row, each row adding the tallest height of its own items.
 				cumulativeRect.height += maxRowHeight;
 			}
 
