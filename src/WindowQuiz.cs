@@ -370,8 +370,8 @@ public class WindowQuiz : kWindow {
 		
 		ClearAnswers();
 		
-		answers = s;
-		rawAnswers = s;
+		answers = (string[])s.Clone();
+		rawAnswers = (string[])s.Clone();
 		answersIds = new string[0];
 		
 		for (i = 0; i < answers.Length; i++) {
