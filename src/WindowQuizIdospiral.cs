@@ -57,11 +57,14 @@ public class WindowQuizIdospiral : WindowQuiz
             textsUpdated = true;
         }
 
-        // In Update, guiHierarchyWindowQuizIdospiral is used here before the fetch below has run,
-        // so this block dereferences it while it may still be null.
+        // In Update, guiHierarchyWindowQuizIdospiral may not have been fetched yet here, so it is
+        // only used when set; the question is pushed again once the window is initialized.
         if (!questionUpdated)
         {
-            guiHierarchyWindowQuizIdospiral.SetQuestion(rawQuestion);
+            if (guiHierarchyWindowQuizIdospiral)
+            {
+                guiHierarchyWindowQuizIdospiral.SetQuestion(rawQuestion);
+            }
             question = kConverter.TextToRTL(rawQuestion);
             UpdateHeight();
             questionUpdated = true;
@@ -75,6 +78,7 @@ public class WindowQuizIdospiral : WindowQuiz
         // pushed again once it reports initialized, and only once.
         if (!guiHierarchyWindowQuizIdospiralSet && guiHierarchyWindowQuizIdospiral && guiHierarchyWindowQuizIdospiral.IsInitialized())
         {
+            guiHierarchyWindowQuizIdospiral.SetQuestion(rawQuestion);
             guiHierarchyWindowQuizIdospiral.SetQuestionEvent(rawQuestionEventHeader, rawQuestionEvent);
             guiHierarchyWindowQuizIdospiral.SetQuestionYear(rawQuestionYearHeader, rawQuestionYear);
             guiHierarchyWindowQuizIdospiralSet = true;
