@@ -62,9 +62,8 @@ public class WindowQuizImage : WindowQuiz
     {
         if (k.data.IsRightToLeft())
         {
-            // contentWidth is the width from the last draw, so text set before the first draw is
-            // wrapped at 0 width.
-            answer = kConverter.TextToRTL(_answer, contentWidth, GetCurrentContentStyle());
+            // Wrapped at the working width used for drawing, which is known before the first draw.
+            answer = kConverter.TextToRTL(_answer, width - GetContentSizeOffset().x, GetCurrentContentStyle());
         }
         else
         {
@@ -86,7 +85,7 @@ public class WindowQuizImage : WindowQuiz
     {
         if (k.data.IsRightToLeft())
         {
-            label = kConverter.TextToRTL(_label, contentWidth, GetCurrentContentStyle());
+            label = kConverter.TextToRTL(_label, width - GetContentSizeOffset().x, GetCurrentContentStyle());
         }
         else
         {
