@@ -87,7 +87,7 @@ public class WindowQuizNegyszinTetel : WindowQuiz
 		int iconsPerRow = Mathf.FloorToInt(icons.Length * 0.5F);
 		// Spacing is based on the first icon's width, so icons of differing widths will not line
 		// up evenly; an empty icons array throws here.
-		float iconOffset = (rect.width - iconsPerRow * icons[0].width) / (iconsPerRow + 1);
+		float iconOffset = (rect.width - iconsPerRow * icons[0].width * kGlobals.skinSize) / (iconsPerRow + 1);
 		
 		offsetX = Mathf.FloorToInt(iconOffset);
 		// The palette starts one gap down from the top, the same gap that separates icons
@@ -115,13 +115,13 @@ public class WindowQuizNegyszinTetel : WindowQuiz
 				float brushOffset = (icons[i].width - brush.width) * 0.5F;
 				GUI.DrawTexture(new Rect(offsetX + brushOffset * kGlobals.skinSize, offsetY + brushOffset * kGlobals.skinSize, brush.width * kGlobals.skinSize, brush.height * kGlobals.skinSize), brush);
 			}
-			offsetX += Mathf.FloorToInt(icons[i].width + iconOffset);
+			offsetX += Mathf.FloorToInt(icons[i].width * kGlobals.skinSize + iconOffset);
 			// Wraps to the second row after the last icon of the first row; there is no third row,
 			// so any further icons continue on the second row.
 			if (i == iconsPerRow - 1)
 			{
 				offsetX = Mathf.FloorToInt(iconOffset);
-				offsetY += Mathf.FloorToInt(icons[i].height + iconOffset);
+				offsetY += Mathf.FloorToInt(icons[i].height * kGlobals.skinSize + iconOffset);
 			}
 		}
 		offsetY += Mathf.FloorToInt(iconOffset * 2);
