@@ -210,8 +210,8 @@ public class WindowSoldarelModelSelect : WindowBase
     }
 
     /// <summary>
-    /// Appends to data and never clears it, so each call adds another full set of entries after the
-    /// earlier ones.
+    /// Clears data and rebuilds it, so each call leaves one full set of entries from the current
+    /// XML.
     /// </summary>
     protected override void LoadTextsFromXML()
     {
@@ -230,6 +230,8 @@ public class WindowSoldarelModelSelect : WindowBase
                 DebugLog("LoadTextsFromXML - no data Node @" + xmlChildIndex);
                 return;
             }
+
+            data = new WindowSoldarelModelSelectData[0];
 
             for (i = 0; i < dataNode.children.Length; i++)
             {
