@@ -90,7 +90,6 @@ public class WorldCanvasManager : MonoBehaviour
         transform.localEulerAngles = Vector3.zero;
 
         guiHierarchyManager = FindObjectOfType<GUIHierarchyManager>();
-        activeCamera = k.cameraManager.GetCurrentCamera();
         if (guiHierarchyManager != null)
         {
             for (i = 0; i < guiHierarchyManager.canvasData.Length; i++)
