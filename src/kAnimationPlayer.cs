@@ -203,7 +203,10 @@ public class kAnimationPlayer : kPlayer
 		    remoteInput = false;
         }
 				
-		if ( currentItem.longestAnimation[currentItem.longestAnimation.clip.name] != null )
+		if ( currentItem == null )
+			return;
+
+		if ( currentItem.longestAnimation != null && currentItem.longestAnimation[currentItem.longestAnimation.clip.name] != null )
 		{
 			this.currentTime = currentItem.longestAnimation[currentItem.longestAnimation.clip.name].time;
 			this.time = this.currentTime;
