@@ -119,8 +119,15 @@ public class kAudioListener : kAsset {
 	public virtual void SetMasterVolume( float _masterVolume ) {
 		
 		masterVolume = _masterVolume;
+		float restoreVolume = originalVolume;
 		// Reapplies the current volume so that the new master factor takes effect immediately.
 		SetVolume( volume );
+		// While muted the volume is zero; keep the restore point used by Unmute.
+		if( volume == 0f ) {
+			
+			originalVolume = restoreVolume;
+			
+		}
 		
 	} // SetMasterVolume
 	
