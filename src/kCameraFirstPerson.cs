@@ -284,7 +284,11 @@ public class kCameraFirstPerson : kCameraControl
 				{
 					bool clickCheck = false;
 					
+					#if PLATFORM_ANDROID || PLATFORM_IOS && !UNITY_EDITOR
 					if(Input.touchCount == 1)
+					#else
+					if(Input.touchCount <= 1)
+					#endif
 					{
 						#if PLATFORM_ANDROID || PLATFORM_IOS && !UNITY_EDITOR
 						if(Input.GetTouch(0).phase == TouchPhase.Began && clicked == false && kService.input.IsTouchFree())
@@ -303,7 +307,11 @@ public class kCameraFirstPerson : kCameraControl
 						#endif
 					}
 					
+					#if PLATFORM_ANDROID || PLATFORM_IOS && !UNITY_EDITOR
 					if((Input.touchCount == 1 && clicked == true))
+					#else
+					if((Input.touchCount <= 1 && clicked == true))
+					#endif
 					{
 						float clickPositionDistance;
 						
@@ -444,7 +452,7 @@ public class kCameraFirstPerson : kCameraControl
 							distance = 0.0001f;
 						}
 						
-						moveDirection = controller.transform.TransformDirection(walkingStruct.toPosition - controller.transform.position);
+						moveDirection = walkingStruct.toPosition - controller.transform.position;
 						moveDirection.y = 0;
 						moveDirection *= ((clickSettings.walkSpeed * (clickSettings.running ? 2.0f : 1.0f)) / distance);
 					}
