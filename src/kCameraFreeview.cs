@@ -109,10 +109,10 @@ public class kCameraFreeview : kCameraControl
 					desiredRotationDelta.y=desiredRotationDelta.y+deltaMove.y*sensitivityY*0.05f*(reverseDirectionY?-1.0f:1.0f);
 					desiredRotationX=desiredRotationDelta.x;
 					desiredRotationY=desiredRotationDelta.y;
-					// This adds the running total rather than this frame's move, so the
-					// unconstrained angle grows faster than the clamped one.
-					unconstrainedDesiredRotationX+=desiredRotationDelta.x;
-					unconstrainedDesiredRotationY+=desiredRotationDelta.y;
+					// This adds only this frame's move, so the unconstrained angle keeps pace
+					// with the clamped one.
+					unconstrainedDesiredRotationX+=deltaMove.x*sensitivityX*0.05f*(reverseDirectionX?-1.0f:1.0f);
+					unconstrainedDesiredRotationY+=deltaMove.y*sensitivityY*0.05f*(reverseDirectionY?-1.0f:1.0f);
 					if ((lookMinimumX!=-360)&&(lookMaximumX!=360)) desiredRotationX=Mathf.Clamp(desiredRotationX,lookMinimumX,lookMaximumX);
 					if ((lookMinimumY!=-360)&&(lookMaximumY!=360)) desiredRotationY=Mathf.Clamp(desiredRotationY,lookMinimumY,lookMaximumY);			
 					DoRotationGesture();
