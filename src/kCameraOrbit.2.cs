@@ -226,6 +226,9 @@ public class kCameraOrbit : kCameraControl
 		currentX	= transform.eulerAngles.y;
 		currentY	= transform.eulerAngles.x;
 		
+		//Setting angles between -180 to 180
+		if (currentY > 180) currentY -= 360;
+		
 		desiredX	= currentX;
 		desiredY	= currentY;
 		UpdateDesiredYPercentage();
@@ -310,7 +313,7 @@ public class kCameraOrbit : kCameraControl
                 rotationTargetPivot.SetParent(rotationTarget.parent);
                 rotationTargetPivot.position = rotationTargetAxisReference.position;
 
-                rotationTargetPivot.transform.rotation = Quaternion.LookRotation(transform.position - rotationTargetAxisY.position, Vector3.up);
+                rotationTargetPivot.transform.rotation = Quaternion.LookRotation(transform.position - rotationTargetPivot.position, Vector3.up);
                 tempQuaternion = rotationTargetPivot.transform.rotation;
                 tempVec3 = tempQuaternion.eulerAngles;
                 tempVec3.x = 0;
@@ -609,8 +612,8 @@ public class kCameraOrbit : kCameraControl
 			// Solves for the lowest pitch that keeps the camera above the plane: asin(vertical gap
 			// / camera-to-target distance), negated so it points below the horizon. Example: a gap
 			// of 5 at distance 10 gives asin(0.5) = 30 degrees, so the minimum is -30. If the gap
-			// exceeds the distance, Asin returns NaN.
-			absOrbitMinimumY = Mathf.Asin(targetVerticalDistance / Vector3.Distance(transform.position, target.position)) * Mathf.Rad2Deg * -1.0f;
+			// exceeds the distance, the ratio is clamped to 1, so the minimum is -90.
+			absOrbitMinimumY = Mathf.Asin(Mathf.Clamp(targetVerticalDistance / Vector3.Distance(transform.position, target.position), -1.0f, 1.0f)) * Mathf.Rad2Deg * -1.0f;
 		}
 		
 		UpdateSoftZoomLimits();
@@ -2000,16 +2003,13 @@ public class kCameraOrbit : kCameraControl
 		}
 		else applyZoomSpeedModifier = false;
 		
+		float zoomSpeedFactor = normalizedZoomSpeed;
 		if (zoomSpeedCurve.keys.Length > 1 && applyZoomSpeedModifier)
 		{
 			// The speed curve is sampled at the current zoom progress, so zooming slows near the
 			// ends, down to 0.05 at progress 0 or 1. It only applies in the direction(s) chosen by
 			// the modifier type.
-			normalizedZoomSpeed = zoomSpeedCurve.Evaluate(zoomProgress);
-		}
-		else
-		{
-			normalizedZoomSpeed = 1.0f;
+			zoomSpeedFactor *= zoomSpeedCurve.Evaluate(zoomProgress);
 		}
 		
 		switch (zoomMethod)
@@ -2018,18 +2018,18 @@ public class kCameraOrbit : kCameraControl
 			zoomDistance = zoomPositionMaximum - zoomPositionMinimum;
 			// A positive delta (spreading fingers) lowers the distance. Position zoom goes through
 			// AddDesiredDeltaDistance so that the overflow and percentage stay in step.
-			AddDesiredDeltaDistance(zoomDelta * zoomDistance * -1 * normalizedZoomSpeed);
+			AddDesiredDeltaDistance(zoomDelta * zoomDistance * -1 * zoomSpeedFactor);
 			break;
 		case ZoomMethod.FieldOfView:
 			zoomDistance = zoomFieldOfViewMaximum - zoomFieldOfViewMinimum;
-			desiredFieldOfView -= zoomDelta * zoomDistance * normalizedZoomSpeed;
-			desiredFieldOfViewOverflow -= zoomDelta * zoomDistance * normalizedZoomSpeed;
+			desiredFieldOfView -= zoomDelta * zoomDistance * zoomSpeedFactor;
+			desiredFieldOfViewOverflow -= zoomDelta * zoomDistance * zoomSpeedFactor;
 			zoomProgress = (desiredFieldOfView - zoomFieldOfViewMinimum) / (zoomFieldOfViewMaximum - zoomFieldOfViewMinimum);
 			break;
 		case ZoomMethod.Orthographic:
 			zoomDistance = zoomOrthographicMaximum - zoomOrthographicMinimum;
-			desiredOrthographicSize -= zoomDelta * zoomDistance * normalizedZoomSpeed;
-			desiredOrthographicSizeOverflow -= zoomDelta * zoomDistance * normalizedZoomSpeed;
+			desiredOrthographicSize -= zoomDelta * zoomDistance * zoomSpeedFactor;
+			desiredOrthographicSizeOverflow -= zoomDelta * zoomDistance * zoomSpeedFactor;
 			zoomProgress = (desiredOrthographicSize - zoomOrthographicMinimum) / (zoomOrthographicMaximum - zoomOrthographicMinimum);
 			break;
 		}
