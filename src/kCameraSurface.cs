@@ -654,6 +654,23 @@ public class kCameraSurface : kCameraControl
 				}
 				this.panningTransform.Translate(-this.horzPan, Space.World);
 				this.panningTransform.Translate(-this.vertPan, Space.World);
+				this.newAngle = this.angle + (float)(9 * j);
+				this.GetNewAngles();
+				this.horzPan.x = this.newA;
+				this.vertPan.y = this.newB;
+				this.panningTransform.Translate(this.horzPan, Space.World);
+				this.panningTransform.Translate(this.vertPan, Space.World);
+				if (Physics.Raycast(this.panningTransform.position, this.panningTransform.forward, out this.hit3, float.PositiveInfinity, this.layerMask) && this.hit3.collider.gameObject.CompareTag("CameraCanMove"))
+				{
+					this.desiredTarget.position = this.hit3.point;
+					this.desiredCamera.position = this.hit3.point + this.hit3.normal * this.currentDistance;
+					this.desiredCamera.LookAt(this.desiredTarget.position);
+					this.panningTransform.position = this.hit3.point + this.hit3.normal * this.currentDistance;
+					this.panningTransform.LookAt(this.hit3.point);
+					return;
+				}
+				this.panningTransform.Translate(-this.horzPan, Space.World);
+				this.panningTransform.Translate(-this.vertPan, Space.World);
 				if (j == 9)
 				{
 					this.PingPong();
