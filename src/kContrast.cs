@@ -159,8 +159,8 @@ public class kContrast : kModifiedInput
 
 	public virtual bool IsTouchOverBar()
 	{
-		// Needs at least two touches, so it is always false for a single touch.
-		bool hover = (Input.touchCount > 1 && (rectLeft.Contains(Input.GetTouch(0).position) || rectRight.Contains(Input.GetTouch(0).position)));
+		// Checks the first touch against both bars.
+		bool hover = (Input.touchCount > 0 && (rectLeft.Contains(Input.GetTouch(0).position) || rectRight.Contains(Input.GetTouch(0).position)));
 		return (enabled && kGlobals.contrastVisible && isTouched && hover);
 	}
 
