@@ -177,8 +177,8 @@ public class kControlButtons : kGUIBase
 		string retVal = "";
 
 		ControlButtonStruct button = GetButton (id);
-		// Buttons without an infoId return an empty string; the infos lookup keys on the button
-		// id, not on the infoId.
+		// Buttons without an infoId return an empty string; the infos lookup keys on the button's
+		// infoId.
 		if (button != null && !kUtils.StringEmpty (button.infoId) && kJson.JsonContainsKey (jsonData, "infos"))
 		{
 			try
@@ -188,7 +188,7 @@ public class kControlButtons : kGUIBase
 					JsonData data = item.Value;
 					string key = item.Key;
 
-					if (kUtils.StringsEqual (id, key, true))
+					if (kUtils.StringsEqual (button.infoId, key, true))
 					{
 						retVal = kJson.JsonToString (data ["text"]);
 						break;
