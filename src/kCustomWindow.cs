@@ -326,7 +326,10 @@ public class kCustomWindow: kGUIBase {
     // Only a button close spreads upward to the controller; an ordinary hide leaves the controller
     // open.
     if (_closedWithButton && controllerWindow != null) {
-      controllerWindow.Hide(_disableAfterHide, _closedWithButton);
+      kCustomWindow controller = controllerWindow;
+      controllerWindow = null;
+      controller.Hide(_disableAfterHide, _closedWithButton);
+      controllerWindow = controller;
     }
   }
 
