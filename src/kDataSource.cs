@@ -187,10 +187,9 @@ public class kDataSource : kAsset
 			}
 		}
 
-		// DefaultLanguageDataLoaded returns a boxed bool, which is never null, so this moves to
-		// Testing on the first frame spent in DbinitLang, whether or not the language data has
-		// finished.
-		if (loadingState == DataLoadingState.DbinitLang && DefaultLanguageDataLoaded() != null)
+		// DefaultLanguageDataLoaded returns a boxed bool, so this moves to Testing only once
+		// that value is true, that is, once the language data has finished.
+		if (loadingState == DataLoadingState.DbinitLang && System.Object.Equals(DefaultLanguageDataLoaded(), true))
 		{
 			loadingState = DataLoadingState.Testing;
 		}
