@@ -131,7 +131,7 @@ public class kDownloadManager : kAsset {
             Debug.LogError("Nem kaptunk MWID-t az Api-tól");
         }
 
-        while (RenderPlayer.renderPlayer.GetMwId() != mwid) {
+        while (!String.IsNullOrEmpty(mwid) && RenderPlayer.renderPlayer.GetMwId() != mwid) {
             yield return null;
         }
 
