@@ -493,12 +493,12 @@ public class kDrawTool : kGUIBase {
 		GUILayout.BeginHorizontal();
 		for (i = 0; i < lineWidthPanelTextures.Length; i++)
 		{
-			// In right-to-left layouts icons are drawn in reverse order. The highlight uses the
-			// reversed index li, while the click passes the loop index i.
+			// In right-to-left layouts icons are drawn in reverse order. Both the highlight and
+			// the click use the reversed index li.
 			var li = k.data.IsRightToLeft() ? lineWidthPanelTextures.Length - 1 - i : i;
 			if (GUILayout.Button(brushSize == (li + 1) * 0.5f ? lineWidthPanelTexturesActive[li] : lineWidthPanelTextures[li], lineWidthIconStyle))
 			{
-				SetBrushSizeByLineWidthIndex(i);
+				SetBrushSizeByLineWidthIndex(li);
 				if (subPanelType != DrawToolSubPanelType.None) {
 					subPanelType = DrawToolSubPanelType.None;
 				}
