@@ -34,10 +34,10 @@ public class kHacks:kAsset
 		if(text)
 		{
 			text.text = ".";
-			// This changes the color on the Text's material, not on the Text itself.
-			tempColor = text.material.color;
+			// This changes the color on the Text itself, not on its shared material.
+			tempColor = text.color;
 			tempColor.a = 0;
-			text.material.color = tempColor;
+			text.color = tempColor;
 		}
 
 		kCameraControl currentCamera = kService.cameraManager.GetCurrentCamera();
