@@ -351,6 +351,7 @@ public class kHint : kGUIBase {
 			// virtual screen.
 			hintRect.x = hint.position.x;
 			hintRect.y = kScreen.rect.top + hint.position.y;
+			return hintRect;
 		}
 
 		return CalcRect(hintRect, isRTL, textRect, hasBG, pixelCorrectionVector, false);
