@@ -111,6 +111,7 @@ public class kInfoPage : kPage {
     public virtual void SetInfo(InfoStruct info) {
         if (info != null) {
             string previousInfoId = currentInfo != null ? currentInfo.id : null;
+            InfoPageBlockState[] previousBlockStates = infoPageBlockStates;
             ClearInfo();
 
             // Stores a copy, so the caller's instance is not held. The copy still shares the
@@ -123,6 +124,7 @@ public class kInfoPage : kPage {
             // Reloading the same article, for example after a language change, keeps which
             // paragraphs are selected.
             if (previousInfoId != null && info.id == previousInfoId) {
+                infoPageBlockStates = previousBlockStates;
                 SetHtmlText(info.label.GetText(), true);
             } else {
                 SetHtmlText(info.label.GetText());
@@ -145,6 +147,8 @@ public class kInfoPage : kPage {
 
     public virtual void ClearInfo() {
         htmlBlocks = new HTMLBlock[0];
+        unwrappedHtmlBlocks = new HTMLBlock[0];
+        infoPageBlockStates = new InfoPageBlockState[0];
         currentInfo = null;
 
         ResetScrollPosition();
@@ -231,18 +235,12 @@ public class kInfoPage : kPage {
         bool[] _oldSelectedInfoPageBlock = new bool[0];
 
         if (!kUtils.StringEmpty(htmlString)) {
-            // Nothing here runs for empty input, so the previous block states and unwrapped blocks
-            // are left as they were.
+            // Runs only for non-empty input. Empty input just clears the block states, below.
             htmlBlocks = kHTML.Parse(htmlString, k.data.IsRightToLeft());
 
-            // csak RTL nyelv esetén
-            if (k.data.IsRightToLeft()) {
-                // Parsed a second time so that the wrapping below can always start from the
-                // original text instead of already wrapped text.
-                unwrappedHtmlBlocks = kHTML.Parse(htmlString, k.data.IsRightToLeft());
-            } else {
-                unwrappedHtmlBlocks = htmlBlocks;
-            }
+            // Parsed a second time so that the wrapping below can always start from the
+            // original text instead of already wrapped text.
+            unwrappedHtmlBlocks = kHTML.Parse(htmlString, k.data.IsRightToLeft());
 
             if (keepSelection) {
                 _oldSelectedInfoPageBlock = new bool[infoPageBlockStates.Length];
@@ -274,6 +272,8 @@ public class kInfoPage : kPage {
             ResetScrollPosition();
 
             k.guiTextDataManager.infoPage.SetHtmlBlocks(currentInfo, htmlBlocks);
+        } else {
+            infoPageBlockStates = new InfoPageBlockState[0];
         }
     }
 
