@@ -76,9 +76,7 @@ public class kInput : kAsset {
 
 					// A press that starts on the joystick never arms a long-press, so holding the
 					// stick does not fire one.
-					if( !kService.virtualJoystick.IsTouchOverJoystick() ){
-						longClicked = true;
-					}
+					longClicked = !kService.virtualJoystick.IsTouchOverJoystick();
 
 					doubleClicked = false;
 					longClickTime = Time.time;
