@@ -59,8 +59,8 @@ public class kMenuButton : kModifiedInput
 
 	public virtual bool IsTouchOverButton()
 	{
-		// Tests the newest touch and requires at least two touches.
-		bool hover = (Input.touchCount > 1 &&	(rectLeft.Contains(Input.GetTouch(Input.touchCount - 1).position) || 
+		// Tests the newest touch.
+		bool hover = (Input.touchCount > 0 &&	(rectLeft.Contains(Input.GetTouch(Input.touchCount - 1).position) || 
 			rectRight.Contains(Input.GetTouch(Input.touchCount - 1).position)));
 		return (enabled && kGlobals.menuButtonVisible && k.popupMenu.popupMenuEnabled && Input.touchCount > 0 && hover);
 	}
