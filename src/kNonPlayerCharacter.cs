@@ -509,7 +509,8 @@ public class NonPlayerCharacterControllerAttentionSettings
 		{
 			randomLookAtObjectParent = new GameObject("_randomLookAtObjectParent").transform;
 			randomLookAtObjectParent.parent = nonPlayerCharacterController.transform;
-			randomLookAtObjectParent.position = nonPlayerCharacterController.headBiped.position+Vector3.forward*maximumDistance;
+			randomLookAtObjectParent.localRotation = Quaternion.identity;
+			randomLookAtObjectParent.position = nonPlayerCharacterController.headBiped.position+nonPlayerCharacterController.transform.forward*maximumDistance;
 			// The scale stretches the unit grid below to 1.5 × 3 by 0.3 × 3 character heights,
 			// centered maximumDistance in front of the head.
 			randomLookAtObjectParent.localScale = new Vector3(nonPlayerCharacterController.characterHeight*1.5f,nonPlayerCharacterController.characterHeight*0.3f,0);
