@@ -196,7 +196,7 @@ public class kPageManager : kAsset
     kPage page = null;
     // A built-in id is resolved first, and then every external page is checked. An external page
     // with the same id as a built-in page replaces it, and the last matching external page wins.
-    // This loop calls GetId on each entry without a null check.
+    // Unassigned slots in the array are skipped.
     PageType pageType = k.pageManager.PageIdToEnum(id);
     
     if (pageType != PageType.Unknown)
@@ -206,7 +206,7 @@ public class kPageManager : kAsset
 
     for (i = 0; i < externalPages.Length; i++)
     {
-      if (externalPages[i].GetId() == id)
+      if (externalPages[i] && externalPages[i].GetId() == id)
       {
         page = externalPages[i];
       }
