@@ -53,7 +53,7 @@ public class LogicQuizClickKockaHaloi : LogicQuizClick
         {
             clickObjects[i].click.gameObject.SetActive(false);
         }
-        if (rightClickObjects.Length != 0)
+        if (rightClickObjects.Length != 0 && rightClickObjects[0].click)
         {
             // The right net always goes to whichever transform lands at shuffled slot 3; the wrong
             // nets fill slots 0 to 2.
