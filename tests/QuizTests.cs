@@ -44,7 +44,9 @@ public class QuizTests : PlayerWorld
     }
 
     /// <summary>The quiz of a project's template: its window, its logic and the control that runs the queue.</summary>
-    static LogicControl Quiz(string queue, out WindowQuiz window)
+    static LogicControl Quiz(string queue, out WindowQuiz window) => Quiz<LogicQuiz>(queue, out window);
+
+    static LogicControl Quiz<T>(string queue, out WindowQuiz window) where T : LogicQuiz
     {
         var template = new GameObject("Main Template");
         template.AddComponent<TemplateEventManager>();
@@ -54,7 +56,7 @@ public class QuizTests : PlayerWorld
         window = quiz.AddComponent<WindowQuiz>();
         var logicObject = new GameObject("Quiz Logic");
         logicObject.transform.SetParent(quiz.transform);
-        LogicQuiz logic = logicObject.AddComponent<LogicQuiz>();
+        LogicQuiz logic = logicObject.AddComponent<T>();
         logic.windowQuiz = window;
         LogicControl control = quiz.AddComponent<LogicControl>();
         control.logics = new Logic[] { logic };
@@ -142,6 +144,22 @@ public class QuizTests : PlayerWorld
 
         Assert.Equal(1f, control.scores.scoreRight);
         Assert.Equal(0f, control.scores.scoreWrong);
+    }
+
+    [Fact]
+    public void RobotQuestionWithTwoRightAnswersIsShownWithBothMarkedRight()
+    {
+        string data = "<quiz>";
+        for (int i = 1; i <= 5; i++) data += "<q kerdes=\"" + i + ". robot?\" valasz1=\"Alul\" valasz2=\"Felul\" valasz3=\"Elol\" nolang_helyes=\"2,3\"/>";
+        Service(data + "</quiz>");
+        LogicControl control = Quiz<LogicQuizRobot>("0", out WindowQuiz window);
+
+        control.DoStartQueue();
+        Frames(1);
+
+        Assert.True(window.enabled);
+        Assert.Equal(3, window.GetAnswersCount());
+        Assert.Equal(new[] { "Elol", "Felul" }, window.GetCorrectAnswers().Select(i => window.GetRawAnswers()[i]).OrderBy(a => a).ToArray());
     }
 
     [Theory]
