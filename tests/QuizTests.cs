@@ -162,6 +162,61 @@ public class QuizTests : PlayerWorld
         Assert.Equal(new[] { "Elol", "Felul" }, window.GetCorrectAnswers().Select(i => window.GetRawAnswers()[i]).OrderBy(a => a).ToArray());
     }
 
+    [Fact]
+    public void ClickQuizClickBesideThePartsJudgesNothingAndTheQuestionStaysOpen()
+    {
+        var scene = new ServiceScene();
+        GameObject view = scene.Object("view", new Vector3(0f, 0f, -10f));
+        Camera camera = view.AddComponent<Camera>();
+        scene.cameraManager.cameras = new[] { view.AddComponent<kCameraControl>() };
+        GameObject template = scene.Object("Main Template", Vector3.zero);
+        template.AddComponent<TemplateEventManager>();
+        GameObject Solid(string name, Vector3 position, Vector3 size)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(template.transform, false);
+            go.transform.localPosition = position;
+            go.transform.localScale = size;
+            go.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null) { color = Color.gray };
+            go.AddComponent<BoxCollider>();
+            return go;
+        }
+        GameObject left = Solid("left", new Vector3(-2f, 0f, 0f), Vector3.one), right = Solid("right", new Vector3(2f, 0f, 0f), Vector3.one);
+        Solid("wall", new Vector3(0f, 0f, 5f), new Vector3(20f, 20f, 1f));
+        var quiz = new GameObject("Quiz");
+        quiz.SetActive(false);
+        quiz.transform.SetParent(template.transform);
+        WindowQuiz window = quiz.AddComponent<WindowQuiz>();
+        var logicObject = new GameObject("Quiz Logic");
+        logicObject.transform.SetParent(quiz.transform);
+        LogicQuizClick logic = logicObject.AddComponent<LogicQuizClick>();
+        logic.windowQuiz = window;
+        logic.clickObjects = new[] { left, right }.Select(part => new LogicQuizClickObjectData { gameObject = part, click = part.GetComponent<Collider>() }).ToArray();
+        LogicControl control = quiz.AddComponent<LogicControl>();
+        control.logics = new Logic[] { logic };
+        control.gameQueue = "0";
+        control.scores = new Scores();
+        quiz.SetActive(true);
+        scene.WakeBeforeService(template);
+        scene.Start();
+        string data = "<quiz>";
+        for (int i = 1; i <= 5; i++) data += "<q kerdes=\"" + i + ". Melyik a jobb?\" nolang_click=\"right\" nev=\"A jobb oldali\"/>";
+        kData.language = new LanguageStruct { id = "hu", dataXML = kXML.Parse(data + "</quiz>") };
+        window.SetDataReady();
+
+        control.DoStartQueue();
+        Frames(2);
+        string asked = window.GetQuestion();
+        ClickAt(camera.WorldToScreenPoint(new Vector3(0f, 3f, 4.5f)));
+
+        Assert.Contains("Melyik a jobb?", asked);
+        Assert.Equal(0f, control.scores.scoreRight + control.scores.scoreWrong);
+        // The name of the right part is only added once a click is judged.
+        Assert.Equal(asked, window.GetQuestion());
+        ClickAt(camera.WorldToScreenPoint(right.transform.position));
+        Assert.Equal(1f, control.scores.scoreRight);
+    }
+
     [Theory]
     [InlineData(5, "", 5, true)]
     [InlineData(4, "<q kerdes=\"Egy?\" valasz1=\"a\" nolang_helyes=\"1\"/><q kerdes=\"\" valasz1=\"a\" valasz2=\"b\"/>", 4, false)]
