@@ -217,6 +217,57 @@ public class QuizTests : PlayerWorld
         Assert.Equal(1f, control.scores.scoreRight);
     }
 
+    [Fact]
+    public void MemoryGameStartedAgainAfterAMatchedPairNeedsEveryPairOfTheNewRound()
+    {
+        var scene = new ServiceScene();
+        GameObject view = scene.Object("view", new Vector3(0f, 0f, -10f));
+        Camera camera = view.AddComponent<Camera>();
+        scene.cameraManager.cameras = new[] { view.AddComponent<kCameraControl>() };
+        GameObject template = scene.Object("Main Template", Vector3.zero);
+        template.AddComponent<TemplateEventManager>();
+        var game = new GameObject("Memory Game");
+        game.SetActive(false);
+        game.transform.SetParent(template.transform);
+        for (int i = 0; i < 4; i++)
+        {
+            var card = new GameObject("card" + i);
+            card.transform.SetParent(game.transform, false);
+            card.transform.localPosition = new Vector3(i * 2f - 3f, 0f, 0f);
+            card.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+        }
+        MemGameLogic logic = game.AddComponent<MemGameLogic>();
+        logic.pics = new Texture[] { new Texture2D(2, 2) { name = "a" }, new Texture2D(2, 2) { name = "b" } };
+        LogicControl control = game.AddComponent<LogicControl>();
+        control.logics = new Logic[] { logic };
+        control.gameQueue = "0";
+        control.scores = new Scores();
+        game.SetActive(true);
+        scene.WakeBeforeService(template);
+        scene.Start();
+        Renderer[] cards = game.GetComponentsInChildren<Renderer>();
+        void MatchAPair()
+        {
+            Renderer first = cards.First(card => card.enabled);
+            Renderer second = cards.First(card => card != first && card.enabled && card.material.mainTexture == first.material.mainTexture);
+            ClickAt(camera.WorldToScreenPoint(first.transform.position));
+            ClickAt(camera.WorldToScreenPoint(second.transform.position));
+            Frames(90);
+        }
+
+        control.DoStartQueue();
+        Frames(1);
+        MatchAPair();
+        Assert.Equal(2, cards.Count(card => !card.enabled));
+        control.DoStartQueue();
+        Frames(1);
+        MatchAPair();
+
+        Assert.True(logic.miniGameEnabled);
+        Assert.Equal(0f, control.scores.scoreRight);
+        Assert.Equal(2, cards.Count(card => card.enabled));
+    }
+
     [Theory]
     [InlineData(5, "", 5, true)]
     [InlineData(4, "<q kerdes=\"Egy?\" valasz1=\"a\" nolang_helyes=\"1\"/><q kerdes=\"\" valasz1=\"a\" valasz2=\"b\"/>", 4, false)]
