@@ -55,7 +55,7 @@ public class RenderPlayerMenuMainCategoryData : RenderPlayerMenuData {
 
     public virtual void SetTitle(int index) {
         if (index >= 0 && index < titles.Length) {
-            title = titles[index].label;
+            title.Set(titles[index].label);
         }
     }
 
