@@ -164,7 +164,7 @@ public class RenderPlayerMenuProjectData : RenderPlayerMenuData {
 
     public virtual void SetTitle(int index, GUITextLanguageData[] _titles) {
         if (index >= 0 && index < _titles.Length) {
-            title = _titles[index].label;
+            title.Set(_titles[index].label);
         }
     }
 
