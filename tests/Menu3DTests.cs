@@ -174,6 +174,21 @@ public class Menu3DTests : PlayerWorld
         Assert.Same(okor, dataManager.GetSyntheticCategory(sourceId));
     }
 
+    [Fact]
+    public void ProjectsListedUnderOneHistoryPeriodInTheCategoryExportAreFiledInOneCategory()
+    {
+        RenderPlayerMenuProjectData piramis = Project("piramis"), szfinx = Project("szfinx");
+        catalogue.SetActive(true);
+        Frames(1);
+        dataManager.source.category = new RenderPlayerMenuCategorySourceStruct { sourceCsv = new TextAsset("piramis;tortenelem_okor\nszfinx;tortenelem_okor\n") };
+        dataManager.CreateParents();
+
+        dataManager.CreateSyntheticCategories();
+
+        RenderPlayerMenuSyntheticCategoryData okor = Assert.Single(dataManager.syntheticCategories);
+        Assert.Equal(new[] { piramis, szfinx }, okor.projects);
+    }
+
     [Theory]
     [InlineData("MOZ", "tool", new[] { "p1" }, true, false)]
     [InlineData("MOZ", "", new[] { "tool" }, true, true)]
