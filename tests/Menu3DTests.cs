@@ -189,6 +189,26 @@ public class Menu3DTests : PlayerWorld
         Assert.Equal(new[] { piramis, szfinx }, okor.projects);
     }
 
+    [Fact]
+    public void TheTitleExportGivesAProjectItsPriorityOfSeveralDigitsAndTheTitleOfItsLastColumn()
+    {
+        new ServiceScene().Start();
+        catalogue.SetActive(true);
+        // The exports of the scene's data source: the languages' and the titles' (none of the others).
+        dataManager.source.m3dData = new RenderPlayerMenuM3dSourceStruct();
+        dataManager.source.keywordExport = new RenderPlayerMenuKeywordSourceStruct();
+        dataManager.source.category = new RenderPlayerMenuCategorySourceStruct();
+        dataManager.source.languageState = new RenderPlayerMenuLanguageSourceStruct { sourceCsv = new TextAsset("id;hu;en\n") };
+        dataManager.source.titleExport = new RenderPlayerMenuTitleSourceStruct { sourceCsv = new TextAsset("\"path\";\"hu\";\"priority\";\"en\"\r\n\"tortenelem/okor/piramis\";\"Piramis\";12;\"Pyramid\"\r\n") };
+        dataManager.CreateParents();
+
+        dataManager.CreateHierarchy();
+
+        RenderPlayerMenuProjectData piramis = Assert.Single(dataManager.projects);
+        Assert.Equal(12f, piramis.priority);
+        Assert.Equal(new[] { ("hu", "Piramis"), ("en", "Pyramid") }, piramis.titles.Select(title => (title.id, title.label.rawText)));
+    }
+
     [Theory]
     [InlineData("MOZ", "tool", new[] { "p1" }, true, false)]
     [InlineData("MOZ", "", new[] { "tool" }, true, true)]
