@@ -193,6 +193,22 @@ public class ShapeGameTests : PlayerWorld
         Assert.Equal((2f, 0f), (control.scores.scoreRight, control.scores.scoreWrong));
     }
 
+    [Fact]
+    public void TheProjectsCanvasOfTheCornerPicturesShowsWhenItsGUIIsNotDrawnThroughOnGUI()
+    {
+        var project = new RunningProject();
+        project.objects.Add(new JsonObject
+        {
+            ["name"] = "canvas",
+            ["components"] = new JsonArray("RectTransform", "Canvas", new JsonObject { ["type"] = "ShapeGameLogicUIManager", ["fields"] = new JsonObject { ["uiCanvas"] = "canvas" } }),
+        });
+        project.Start();
+        Canvas canvas = Object.FindObjectOfType<ShapeGameLogicUIManager>().uiCanvas;
+
+        Assert.False(k.service.UsingOnGUI());
+        Assert.True(FramesUntil(() => canvas.enabled, 10));
+    }
+
     [Theory]
     [InlineData(3, 5, true, 3)]
     [InlineData(3, 5, false, 5)]
