@@ -254,6 +254,30 @@ public class ShadowPuzzleTests : PlayerWorld
     }
 
     [Fact]
+    public void TheBoardsGridStaysShownWhicheverOfTheProjectsLayoutsIsPlayed()
+    {
+        var project = new RunningProject();
+        JsonObject game = PuzzleProject(project);
+        // The board's grid is drawn.
+        game["children"].AsArray().Single(child => (string)child["name"] == "field")["children"][0]["components"].AsArray().Add("MeshRenderer");
+        project.objects.Add(game);
+        project.Start();
+        puzzle = Object.FindObjectOfType<ShadowPuzzleLogic>();
+        Renderer grid = puzzle.field.gridPuzzleElement.GetComponent<Renderer>();
+
+        // Each next game takes the other layout.
+        var played = new System.Collections.Generic.List<int>();
+        for (int i = 0; i < 3; i++)
+        {
+            if (i > 0) puzzle.StartGame();
+            Frames(90);
+            played.Add(puzzle.pieces.currentLayoutIndex);
+            Assert.True(grid.enabled);
+        }
+        Assert.Equal(new[] { 0, 1 }, played.Distinct().OrderBy(index => index));
+    }
+
+    [Fact]
     public void ProjectsPuzzleSolvedByMouseIsEvaluatedAndItsRestartButtonLaysThePiecesOutAgain()
     {
         var project = new RunningProject();
