@@ -752,6 +752,11 @@ public class RenderPlayerMenuSearchData : MonoBehaviour {
 
 	public virtual void AddSearchData(string word, RenderPlayerMenuProjectData project)
 	{
+		// The hashtable is not serialized, so it is rebuilt from the array when empty.
+		if (searchDataContainer.searchDataIndexTable.Count == 0 && searchDataContainer.searchData.Length > 0)
+		{
+			InitSearchTable(searchDataContainer.searchData);
+		}
 		AddSearchData(word, project, searchDataContainer);
 	}
 	public virtual void AddSearchData(string word, RenderPlayerMenuProjectData project, RenderPlayerMenuSearchDataContainer _searchDataContainer)
