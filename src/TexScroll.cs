@@ -72,10 +72,10 @@ public class TexScroll : MonoBehaviour {
 	/// </summary>
 	public virtual void Start () {
 		// In non-add mode the offsets mean a total scroll over the timed window, made into a
-		// per-second rate. 0.5 over 2 to 12 s gives 0.05 per second. start_time and end_time must
-		// differ.
+		// per-second rate. 0.5 over 2 to 12 s gives 0.05 per second. Equal times leave the offsets
+		// as they are.
 		nettotime = end_time - start_time;
-		if (addmode == false) {
+		if (addmode == false && nettotime != 0) {
 			offset_U = offset_U / nettotime;
 			offset_V = offset_V / nettotime;
 		}
