@@ -80,6 +80,22 @@ public class ScreenshotExportTests : PlayerWorld
         Assert.False(kGlobals.fullScreen);
     }
 
+    [Fact]
+    public void TheGiveTaskIconSendsTheBoardGameWithItsStateAsAJsonString()
+    {
+        project.Start();
+
+        k.control.OnControlIconClick(new object[] { new ControlIconStruct { id = "task", style = ControlIconStyle.GiveTask } });
+        Assert.True(FramesUntil(() => project.SentBack.ToString().Contains("OnExerciseDrop"), 10));
+
+        JsonData drop = LastSent()["OnExerciseDrop"];
+        Assert.Equal(kImageDrop.BOARD_GAME_EXERCISE_TYPE, (string)drop["exerciseType"]);
+        Assert.Equal(kImageDrop.BOARD_GAME_EXERCISE_TYPE, (string)drop["targetTool"]);
+        JsonData state = JsonMapper.ToObject((string)drop["stateData"]);
+        Assert.True(state["texts"].IsArray);
+        Assert.True(state["quiz"].IsArray);
+    }
+
     /// <summary>The export page, whose content is drawn as its OnGUI draws it inside the page frame (which needs a loaded skin).</summary>
     sealed class DrawnExportPage : kExportPage
     {
