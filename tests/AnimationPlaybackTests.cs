@@ -188,6 +188,27 @@ public class AnimationPlaybackTests : PlayerWorld
     }
 
     [Fact]
+    public void AnAnimationBlendedToItsEndEndsItsEventSoItsLinkedEventsFollow()
+    {
+        NewScene();
+        Animation door = Animated("Door", 1f);
+        Animation light = Animated("Light", 1f);
+        Template(out GameObject root);
+        TemplateEventAnimations openDoor = Play(root, door);
+        openDoor.settings.setTime = true;
+        openDoor.settings.setTimeMode = TemplateEventAnimationsSetTimeMode.SetToEnd;
+        openDoor.settings.crossFade = 0.5f;
+        openDoor.linkedEvents = new TemplateEvent[] { Play(root, light) };
+        scene.Start();
+
+        openDoor.StartEvent();
+
+        Assert.True(ServiceScene.Until(() => light.isPlaying, 120));
+        Assert.Equal(1f, Time(door), 3);
+        Assert.False(openDoor.IsActive());
+    }
+
+    [Fact]
     public void ADelayedEventStartsAfterItsDelayUnlessTheEventsAreReset()
     {
         NewScene();
