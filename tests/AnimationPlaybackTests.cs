@@ -380,6 +380,31 @@ public class AnimationPlaybackTests : PlayerWorld
     }
 
     [Fact]
+    public void AnUpdatingGlobalStateCaseStartsItsEventsWhenTheStateComesToItsValue()
+    {
+        NewScene();
+        Animation door = Animated("Door", 1f);
+        TemplateEventManager manager = Template(out GameObject root);
+        manager.globalStates = new int[2];
+        var choose = Event<TemplateEventCaseGlobalState>(root, "choose");
+        choose.type = TemplateEventCaseGlobalStateType.TemplateManager;
+        choose.updateCase = true;
+        choose.templateManagerGlobalState.index = 1;
+        choose.templateManagerGlobalState.caseEvent = new[] { new TemplateEventCaseGlobalStateCase { value = 1, events = new TemplateEvent[] { Play(root, door) } } };
+        scene.Start();
+        var view = new ControlButtonStruct { id = "view", type = ControlButtonType.Button };
+        kControlButtons.buttons = new[] { view };
+        k.controlButtons.SetCurrentButton(view);
+        Frames(10);
+        Assert.False(door.isPlaying);
+
+        manager.globalStates[1] = 1;
+        Frames(10);
+
+        Assert.True(door.isPlaying);
+    }
+
+    [Fact]
     public void AVisibilityEventHidesAndShowsObjectsWithTheirChildrenOrJustTheirRenderers()
     {
         NewScene();
