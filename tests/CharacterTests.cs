@@ -263,6 +263,24 @@ public class CharacterTests : PlayerWorld
     }
 
     [Fact]
+    public void ARoundResumedAfterThePauseShowsTheJumpButtonAndTheMovementHelpAgain()
+    {
+        Dinosaur(out TyrannoGameManager game, settings =>
+        {
+            settings.jumpButton = new GameObject("Jump Button").AddComponent<UnityEngine.UI.Button>();
+            settings.movementControlHelp = new GameObject("Movement Help");
+        });
+
+        game.PauseGame();
+        Assert.False(game.jumpButton.gameObject.activeSelf);
+        game.ResumeGame();
+
+        Assert.True(game.isPlaying);
+        Assert.True(game.jumpButton.gameObject.activeSelf);
+        Assert.True(game.movementControlHelp.activeSelf);
+    }
+
+    [Fact]
     public void MeteorsComeFasterAsTheDinosaurSurvives()
     {
         TyrannoCharacterController dinosaur = Dinosaur(out TyrannoGameManager game, settings =>
