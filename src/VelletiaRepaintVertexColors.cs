@@ -64,6 +64,7 @@ public class VelletiaRepaintVertexColors : MonoBehaviour {
             SkinnedMeshRenderer[] childmeshes2 = GetComponentsInChildren<SkinnedMeshRenderer>();
             for (int i2 = 0; i2 < childmeshes2.Length; i2++)
             {
+                if (childmeshes2[i2].sharedMesh != ownSkinnedMesh) childmeshes2[i2].sharedMesh = Instantiate(childmeshes2[i2].sharedMesh);
                 paints = new Color[childmeshes2[i2].sharedMesh.vertices.Length];
                 for (int i = 0; i < paints.Length; i++)
                 {
