@@ -300,4 +300,39 @@ public class CharacterTests : PlayerWorld
         Assert.Equal(0.5f, game.spawnTime, 3);
         Assert.Equal(Mathf.Round((started + 30.5f) * 100), game.roundedTimeSurvived, 0);
     }
+
+    /// <summary>A character with a skinned mesh on its body and on a child (its hat), sharing the two mesh assets.</summary>
+    static GameObject SkinnedCharacter(string name, Mesh body, Mesh hat)
+    {
+        var character = new GameObject(name);
+        character.SetActive(false);
+        character.AddComponent<SkinnedMeshRenderer>().sharedMesh = body;
+        var child = new GameObject("Hat");
+        child.transform.SetParent(character.transform);
+        child.AddComponent<SkinnedMeshRenderer>().sharedMesh = hat;
+        return character;
+    }
+
+    [Fact]
+    public void RepaintedCharacterLeavesTheMeshesItSharesWithOtherCharactersUnpainted()
+    {
+        var body = new Mesh { vertices = new Vector3[3] };
+        var hat = new Mesh { vertices = new Vector3[4] };
+        GameObject painted = SkinnedCharacter("Painted", body, hat);
+        painted.AddComponent<VelletiaRepaintVertexColors>().newColor = new Color32(255, 0, 0, 255);
+        GameObject other = SkinnedCharacter("Other", body, hat);
+        painted.SetActive(true);
+        other.SetActive(true);
+        Frames(1);
+
+        foreach (SkinnedMeshRenderer skin in painted.GetComponentsInChildren<SkinnedMeshRenderer>())
+        {
+            Assert.NotEmpty(skin.sharedMesh.colors);
+            Assert.All(skin.sharedMesh.colors, colour => Assert.Equal(Color.red, colour));
+        }
+        // The other character's body and hat keep their own colours.
+        Assert.Empty(body.colors);
+        Assert.Empty(hat.colors);
+        Assert.Same(body, other.GetComponent<SkinnedMeshRenderer>().sharedMesh);
+    }
 }
