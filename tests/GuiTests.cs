@@ -79,4 +79,33 @@ public class GuiTests : PlayerWorld
         Assert.Equal(1f, child.canvasGroup.alpha);
         Assert.True(child.canvasGroup.interactable);
     }
+
+    [Fact]
+    public void DataWindowDrawnThroughOnGUIOpensOnAPageWithoutRowsWithoutAnException()
+    {
+        var exceptions = new System.Collections.Generic.List<string>();
+        Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text + stack); };
+        // The scene's GUI draws through OnGUI.
+        Program.CreateFirstScene(TextWriter.Null).uiPrefab.GetComponentInChildren<GUIHierarchyManager>().usingOnGUI = true;
+        var parts = new ServiceParts();
+        parts.Add<kEvents>();
+        parts.Add<kData>();
+        parts.Add<kSkinManager>();
+        parts.Add<kPerformance>();
+        parts.Add<kTemporary>().Create();
+        parts.Add<kTextToSpeech>();
+        kData.language = new LanguageStruct { id = "hu", dataXML = kXML.Parse(
+            "<adatok cim=\"Heart\"><lap cim=\"Size\"><sor adatok1=\"Mass\" adatok2=\"300 g\"/></lap><lap cim=\"Notes\"/></adatok>") };
+        // The scene's data window shows the heart's last page, which has no rows.
+        WindowData window = new GameObject("Heart Data").AddComponent<WindowData>();
+        window.contentIndex = 1;
+        parts.Add<kWindowManager>().Initialize();
+        window.SetDataReady();
+
+        window.Show();
+        Frames(10);
+
+        Assert.True(window.enabled);
+        Assert.Empty(exceptions);
+    }
 }
