@@ -152,7 +152,7 @@ public class kZoom : kModifiedInput
 
 	public virtual bool IsTouchOverBar()
 	{
-		bool hover = (Input.touchCount > 1 &&	(rectLeft.Contains(Input.GetTouch(0).position) ||
+		bool hover = (Input.touchCount > 0 &&	(rectLeft.Contains(Input.GetTouch(0).position) ||
 			rectRight.Contains(Input.GetTouch(0).position)));
 		return (enabled && kGlobals.zoomVisible && isTouched && hover);
 	}
