@@ -221,6 +221,21 @@ public class CameraTests : PlayerWorld
         Assert.False(manager.IsCameraChangeLockActive());
     }
 
+    [Fact]
+    public void OrbitCameraLookingUpAtItsTargetKeepsItsViewWithinItsPitchLimits()
+    {
+        NewScene();
+        // From below the target it looks up about 11 degrees, well within its limits.
+        kCameraOrbit orbit = Orbit("Orbit", new Vector3(0, -2, -10));
+        orbit.orbitMinimumY = -30;
+        orbit.orbitMaximumY = 30;
+        scene.Start();
+        Frames(60);
+
+        Assert.Equal(-2f, orbit.transform.position.y, 2);
+        Assert.Equal(-10f, orbit.transform.position.z, 2);
+    }
+
     kCameraFirstPerson Walker(out GameObject player)
     {
         NewScene();
