@@ -286,6 +286,20 @@ public class CameraTests : PlayerWorld
     }
 
     [Fact]
+    public void FirstPersonCameraWalksToTheFloorPointClickedWithTheMouse()
+    {
+        kCameraFirstPerson walker = Walker(out GameObject player);
+        walker.clickSettings.floorLayer = 1;
+
+        ClickAt(walker.GetComponent<Camera>().WorldToScreenPoint(new Vector3(0, 0.1f, 12)));
+        Assert.True(walker.IsWalking());
+        Assert.True(ServiceScene.Until(() => !walker.IsWalking()));
+
+        Assert.InRange(player.transform.position.z, 6.5f, 8f);
+        Assert.Equal(0f, player.transform.position.x, 2);
+    }
+
+    [Fact]
     public void AnimatedCameraKeepsLookingAtItsTargetWhileItMoves()
     {
         NewScene();
