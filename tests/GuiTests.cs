@@ -54,6 +54,17 @@ public class GuiTests : PlayerWorld
     }
 
     [Fact]
+    public void TheInterfacesSharedMaterialStaysOpaqueOnceTheProjectIsReady()
+    {
+        new ServiceScene().Start();
+        Frames(2);
+
+        // A UI graphic with no material of its own draws with the engine's default UI material, shared by all.
+        var image = new GameObject("Image").AddComponent<UnityEngine.UI.Image>();
+        Assert.Equal(1f, image.material.color.a);
+    }
+
+    [Fact]
     public void ConcealedElementShowsItsWholeHierarchyTwoFramesAfterShow()
     {
         new ServiceParts().Add<kPerformance>();
