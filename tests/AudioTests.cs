@@ -183,6 +183,53 @@ public class AudioTests : PlayerWorld
         Assert.Equal(11f, animation["take"].time, 3);
     }
 
+    [Fact]
+    public void NarrationPhaseTimesWithADecimalPointAreReadOnASystemWithADecimalComma()
+    {
+        System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("hu-HU");
+        try
+        {
+            ServiceParts parts = InternalData();
+            parts.Add<kData>();
+            ConfigData config = parts.Add<ConfigData>();
+            parts.Add<LanguageData>();
+            kData.language = new LanguageStruct { id = "hu" };
+            k.data.languageId = "hu";
+            k.dataSource.internalFiles.config = new[] { new TextAsset("<narration><language id=\"hu\" length=\"8\">"
+                + "<phase from=\"0\" skip=\"0\" type=\"stretch\"/><phase from=\"2.5\" skip=\"0\" type=\"begin\"/></language></narration>") { name = "narrationphasemanager.xml" } };
+            var model = new GameObject("Model");
+            Animation animation = model.AddComponent<Animation>();
+            var clip = new AnimationClip { name = "take", legacy = true };
+            var curve = new AnimationCurve();
+            curve.AddKey(new Keyframe(0, 0));
+            curve.AddKey(new Keyframe(16, 1));
+            clip.SetCurve("", typeof(Transform), "localPosition.x", curve);
+            animation.AddClip(clip, "take");
+            animation.clip = clip;
+            var holder = new GameObject("Narration Phases");
+            holder.SetActive(false);
+            NarrationPhaseManager phases = holder.AddComponent<NarrationPhaseManager>();
+            phases.animations = new[] { animation };
+            phases.phaseArray = new[] { 0f, 10f };
+            phases.dummyAnimation = holder.AddComponent<Animation>();
+            holder.SetActive(true);
+
+            config.Initialize();
+            phases.OnReady();
+            Frames(1);
+
+            // The first narration phase is 0-2.5 s, as the config writes it, not 0-25 s or empty.
+            phases.GetAnimationTime(1.25f, true);
+            Assert.Equal(5f, animation["take"].time, 3);
+            Assert.Equal(4f, animation["take"].speed, 3);
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+    }
+
     kTextToSpeech TextToSpeech(string language)
     {
         server = new LocalServer(LocalServer.ToneOgg);
