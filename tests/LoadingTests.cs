@@ -302,6 +302,27 @@ public class LoadingTests : PlayerWorld
         Assert.True(FramesUntil(() => server.Requests.Count(r => r.EndsWith("/dbinit.txt")) > opened));
     }
 
+    [Fact]
+    public void AProxyAuthenticationErrorThatComesBackAfterOpeningAgainWithTheStoredProxyIsShown()
+    {
+        server.Add("/MOZ/tool/proj/dbinit.txt", "{\"settings\":{}}");
+        Open("{\"bundleUrl\":\"" + Project + "\"}");
+        Assert.True(FailedDisplayShown());
+        player.bundleLoadFailedDisplay.gameObject.SetActive(false);
+        player.SetRenderPlayerProxySettings("{\"server\":\"" + server.Url + "\",\"username\":\"u\",\"password\":\"p\"}");
+        int opened = server.Requests.Count(r => r.EndsWith("/dbinit.txt"));
+        player.OnDataLoadError(new object[] { null, "407 Proxy Authentication Required" });
+        Assert.True(FramesUntil(() => server.Requests.Count(r => r.EndsWith("/dbinit.txt")) > opened));
+        Assert.True(FailedDisplayShown());
+        player.bundleLoadFailedDisplay.gameObject.SetActive(false);
+
+        // The stored proxy did not help: the error is shown instead of opening the project again and again.
+        player.OnDataLoadError(new object[] { null, "407 Proxy Authentication Required" });
+
+        Assert.True(player.bundleLoadFailedDisplay.gameObject.activeSelf);
+        Assert.Equal("errorProxyAuthenticationRequired", player.bundleLoadFailedDisplay.errorId);
+    }
+
     [Theory]
     [InlineData("{}")]
     [InlineData("{\"bundleUrl\":\"\"}")]
