@@ -137,6 +137,17 @@ public class Menu3DTests : PlayerWorld
     }
 
     [Fact]
+    public void CategoryWallLaidOutAgainKeepsItsLayout()
+    {
+        var okor = Category("okor", Project("low1"), Project("top1", 5), Project("top2", 5), Project("low2"), Project("mid", 3));
+        Menu3DWall wall = Wall(3, 2, okor);
+        string[] first = Layout(wall);
+
+        Assert.Equal(first, Layout(wall));
+        Assert.Single(wall.sceneData.categoryPriorityData);
+    }
+
+    [Fact]
     public void ExcludedSceneAndWallExceptionAreLeftOffTheWall()
     {
         RenderPlayerMenuProjectData excepted;
