@@ -119,6 +119,22 @@ public class GuiHierarchyTests : PlayerWorld
     }
 
     [Fact]
+    public void NotationWindowPagesTakeTheirOwnTitles()
+    {
+        var exceptions = new System.Collections.Generic.List<string>();
+        var project = new RunningProject { dataXML = "<jelmagyarazat cim=\"Legend\"><lap cim=\"Bones\"><sor nolang_id=\"bone\" text=\"Bone\"/></lap>"
+            + "<lap cim=\"Muscles\"><sor nolang_id=\"muscle\" text=\"Muscle\"/></lap></jelmagyarazat>" };
+        Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text + stack); };
+        project.objects.Add(JsonNode.Parse("{\"name\":\"Legend\",\"components\":[{\"type\":\"NotationWindow\"}]}"));
+        project.Start();
+
+        GUIHierarchyWindowNotation window = Object.FindObjectOfType<GUIHierarchyWindowNotation>();
+        Assert.True(FramesUntil(() => window.notaionData.Length == 2, 90));
+        Assert.Equal(new[] { "Bones", "Muscles" }, window.notaionData.Select(page => page.title));
+        Assert.Empty(exceptions);
+    }
+
+    [Fact]
     public void ProjectWindowOpensAndClosesThroughItsHierarchyWindow()
     {
         gui = new GuiScene();
