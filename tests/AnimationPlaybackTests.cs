@@ -188,6 +188,27 @@ public class AnimationPlaybackTests : PlayerWorld
     }
 
     [Fact]
+    public void AnAnimationBlendedToItsEndEndsItsEventSoItsLinkedEventsFollow()
+    {
+        NewScene();
+        Animation door = Animated("Door", 1f);
+        Animation light = Animated("Light", 1f);
+        Template(out GameObject root);
+        TemplateEventAnimations openDoor = Play(root, door);
+        openDoor.settings.setTime = true;
+        openDoor.settings.setTimeMode = TemplateEventAnimationsSetTimeMode.SetToEnd;
+        openDoor.settings.crossFade = 0.5f;
+        openDoor.linkedEvents = new TemplateEvent[] { Play(root, light) };
+        scene.Start();
+
+        openDoor.StartEvent();
+
+        Assert.True(ServiceScene.Until(() => light.isPlaying, 120));
+        Assert.Equal(1f, Time(door), 3);
+        Assert.False(openDoor.IsActive());
+    }
+
+    [Fact]
     public void ADelayedEventStartsAfterItsDelayUnlessTheEventsAreReset()
     {
         NewScene();
@@ -356,6 +377,31 @@ public class AnimationPlaybackTests : PlayerWorld
         Assert.Equal(state, manager.globalStates[1]);
         Assert.Equal(doorPlays, door.isPlaying);
         Assert.Equal(lightPlays, light.isPlaying);
+    }
+
+    [Fact]
+    public void AnUpdatingGlobalStateCaseStartsItsEventsWhenTheStateComesToItsValue()
+    {
+        NewScene();
+        Animation door = Animated("Door", 1f);
+        TemplateEventManager manager = Template(out GameObject root);
+        manager.globalStates = new int[2];
+        var choose = Event<TemplateEventCaseGlobalState>(root, "choose");
+        choose.type = TemplateEventCaseGlobalStateType.TemplateManager;
+        choose.updateCase = true;
+        choose.templateManagerGlobalState.index = 1;
+        choose.templateManagerGlobalState.caseEvent = new[] { new TemplateEventCaseGlobalStateCase { value = 1, events = new TemplateEvent[] { Play(root, door) } } };
+        scene.Start();
+        var view = new ControlButtonStruct { id = "view", type = ControlButtonType.Button };
+        kControlButtons.buttons = new[] { view };
+        k.controlButtons.SetCurrentButton(view);
+        Frames(10);
+        Assert.False(door.isPlaying);
+
+        manager.globalStates[1] = 1;
+        Frames(10);
+
+        Assert.True(door.isPlaying);
     }
 
     [Fact]

@@ -221,6 +221,21 @@ public class CameraTests : PlayerWorld
         Assert.False(manager.IsCameraChangeLockActive());
     }
 
+    [Fact]
+    public void OrbitCameraLookingUpAtItsTargetKeepsItsViewWithinItsPitchLimits()
+    {
+        NewScene();
+        // From below the target it looks up about 11 degrees, well within its limits.
+        kCameraOrbit orbit = Orbit("Orbit", new Vector3(0, -2, -10));
+        orbit.orbitMinimumY = -30;
+        orbit.orbitMaximumY = 30;
+        scene.Start();
+        Frames(60);
+
+        Assert.Equal(-2f, orbit.transform.position.y, 2);
+        Assert.Equal(-10f, orbit.transform.position.z, 2);
+    }
+
     kCameraFirstPerson Walker(out GameObject player)
     {
         NewScene();
@@ -268,6 +283,20 @@ public class CameraTests : PlayerWorld
         Assert.Equal(0f, reached.z, 2);
         // It turned to face where it walked.
         Assert.Equal(90f, walker.transform.eulerAngles.y, 0);
+    }
+
+    [Fact]
+    public void FirstPersonCameraWalksToTheFloorPointClickedWithTheMouse()
+    {
+        kCameraFirstPerson walker = Walker(out GameObject player);
+        walker.clickSettings.floorLayer = 1;
+
+        ClickAt(walker.GetComponent<Camera>().WorldToScreenPoint(new Vector3(0, 0.1f, 12)));
+        Assert.True(walker.IsWalking());
+        Assert.True(ServiceScene.Until(() => !walker.IsWalking()));
+
+        Assert.InRange(player.transform.position.z, 6.5f, 8f);
+        Assert.Equal(0f, player.transform.position.x, 2);
     }
 
     [Fact]

@@ -54,6 +54,17 @@ public class GuiTests : PlayerWorld
     }
 
     [Fact]
+    public void TheInterfacesSharedMaterialStaysOpaqueOnceTheProjectIsReady()
+    {
+        new ServiceScene().Start();
+        Frames(2);
+
+        // A UI graphic with no material of its own draws with the engine's default UI material, shared by all.
+        var image = new GameObject("Image").AddComponent<UnityEngine.UI.Image>();
+        Assert.Equal(1f, image.material.color.a);
+    }
+
+    [Fact]
     public void ConcealedElementShowsItsWholeHierarchyTwoFramesAfterShow()
     {
         new ServiceParts().Add<kPerformance>();
@@ -78,5 +89,34 @@ public class GuiTests : PlayerWorld
         Assert.False(child.IsConcealed());
         Assert.Equal(1f, child.canvasGroup.alpha);
         Assert.True(child.canvasGroup.interactable);
+    }
+
+    [Fact]
+    public void DataWindowDrawnThroughOnGUIOpensOnAPageWithoutRowsWithoutAnException()
+    {
+        var exceptions = new System.Collections.Generic.List<string>();
+        Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text + stack); };
+        // The scene's GUI draws through OnGUI.
+        Program.CreateFirstScene(TextWriter.Null).uiPrefab.GetComponentInChildren<GUIHierarchyManager>().usingOnGUI = true;
+        var parts = new ServiceParts();
+        parts.Add<kEvents>();
+        parts.Add<kData>();
+        parts.Add<kSkinManager>();
+        parts.Add<kPerformance>();
+        parts.Add<kTemporary>().Create();
+        parts.Add<kTextToSpeech>();
+        kData.language = new LanguageStruct { id = "hu", dataXML = kXML.Parse(
+            "<adatok cim=\"Heart\"><lap cim=\"Size\"><sor adatok1=\"Mass\" adatok2=\"300 g\"/></lap><lap cim=\"Notes\"/></adatok>") };
+        // The scene's data window shows the heart's last page, which has no rows.
+        WindowData window = new GameObject("Heart Data").AddComponent<WindowData>();
+        window.contentIndex = 1;
+        parts.Add<kWindowManager>().Initialize();
+        window.SetDataReady();
+
+        window.Show();
+        Frames(10);
+
+        Assert.True(window.enabled);
+        Assert.Empty(exceptions);
     }
 }

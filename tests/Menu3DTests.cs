@@ -137,6 +137,17 @@ public class Menu3DTests : PlayerWorld
     }
 
     [Fact]
+    public void CategoryWallLaidOutAgainKeepsItsLayout()
+    {
+        var okor = Category("okor", Project("low1"), Project("top1", 5), Project("top2", 5), Project("low2"), Project("mid", 3));
+        Menu3DWall wall = Wall(3, 2, okor);
+        string[] first = Layout(wall);
+
+        Assert.Equal(first, Layout(wall));
+        Assert.Single(wall.sceneData.categoryPriorityData);
+    }
+
+    [Fact]
     public void ExcludedSceneAndWallExceptionAreLeftOffTheWall()
     {
         RenderPlayerMenuProjectData excepted;
@@ -172,6 +183,41 @@ public class Menu3DTests : PlayerWorld
         catalogue.SetActive(true);
 
         Assert.Same(okor, dataManager.GetSyntheticCategory(sourceId));
+    }
+
+    [Fact]
+    public void ProjectsListedUnderOneHistoryPeriodInTheCategoryExportAreFiledInOneCategory()
+    {
+        RenderPlayerMenuProjectData piramis = Project("piramis"), szfinx = Project("szfinx");
+        catalogue.SetActive(true);
+        Frames(1);
+        dataManager.source.category = new RenderPlayerMenuCategorySourceStruct { sourceCsv = new TextAsset("piramis;tortenelem_okor\nszfinx;tortenelem_okor\n") };
+        dataManager.CreateParents();
+
+        dataManager.CreateSyntheticCategories();
+
+        RenderPlayerMenuSyntheticCategoryData okor = Assert.Single(dataManager.syntheticCategories);
+        Assert.Equal(new[] { piramis, szfinx }, okor.projects);
+    }
+
+    [Fact]
+    public void TheTitleExportGivesAProjectItsPriorityOfSeveralDigitsAndTheTitleOfItsLastColumn()
+    {
+        new ServiceScene().Start();
+        catalogue.SetActive(true);
+        // The exports of the scene's data source: the languages' and the titles' (none of the others).
+        dataManager.source.m3dData = new RenderPlayerMenuM3dSourceStruct();
+        dataManager.source.keywordExport = new RenderPlayerMenuKeywordSourceStruct();
+        dataManager.source.category = new RenderPlayerMenuCategorySourceStruct();
+        dataManager.source.languageState = new RenderPlayerMenuLanguageSourceStruct { sourceCsv = new TextAsset("id;hu;en\n") };
+        dataManager.source.titleExport = new RenderPlayerMenuTitleSourceStruct { sourceCsv = new TextAsset("\"path\";\"hu\";\"priority\";\"en\"\r\n\"tortenelem/okor/piramis\";\"Piramis\";12;\"Pyramid\"\r\n") };
+        dataManager.CreateParents();
+
+        dataManager.CreateHierarchy();
+
+        RenderPlayerMenuProjectData piramis = Assert.Single(dataManager.projects);
+        Assert.Equal(12f, piramis.priority);
+        Assert.Equal(new[] { ("hu", "Piramis"), ("en", "Pyramid") }, piramis.titles.Select(title => (title.id, title.label.rawText)));
     }
 
     [Theory]

@@ -44,7 +44,9 @@ public class QuizTests : PlayerWorld
     }
 
     /// <summary>The quiz of a project's template: its window, its logic and the control that runs the queue.</summary>
-    static LogicControl Quiz(string queue, out WindowQuiz window)
+    static LogicControl Quiz(string queue, out WindowQuiz window) => Quiz<LogicQuiz>(queue, out window);
+
+    static LogicControl Quiz<T>(string queue, out WindowQuiz window) where T : LogicQuiz
     {
         var template = new GameObject("Main Template");
         template.AddComponent<TemplateEventManager>();
@@ -54,7 +56,7 @@ public class QuizTests : PlayerWorld
         window = quiz.AddComponent<WindowQuiz>();
         var logicObject = new GameObject("Quiz Logic");
         logicObject.transform.SetParent(quiz.transform);
-        LogicQuiz logic = logicObject.AddComponent<LogicQuiz>();
+        LogicQuiz logic = logicObject.AddComponent<T>();
         logic.windowQuiz = window;
         LogicControl control = quiz.AddComponent<LogicControl>();
         control.logics = new Logic[] { logic };
@@ -142,6 +144,128 @@ public class QuizTests : PlayerWorld
 
         Assert.Equal(1f, control.scores.scoreRight);
         Assert.Equal(0f, control.scores.scoreWrong);
+    }
+
+    [Fact]
+    public void RobotQuestionWithTwoRightAnswersIsShownWithBothMarkedRight()
+    {
+        string data = "<quiz>";
+        for (int i = 1; i <= 5; i++) data += "<q kerdes=\"" + i + ". robot?\" valasz1=\"Alul\" valasz2=\"Felul\" valasz3=\"Elol\" nolang_helyes=\"2,3\"/>";
+        Service(data + "</quiz>");
+        LogicControl control = Quiz<LogicQuizRobot>("0", out WindowQuiz window);
+
+        control.DoStartQueue();
+        Frames(1);
+
+        Assert.True(window.enabled);
+        Assert.Equal(3, window.GetAnswersCount());
+        Assert.Equal(new[] { "Elol", "Felul" }, window.GetCorrectAnswers().Select(i => window.GetRawAnswers()[i]).OrderBy(a => a).ToArray());
+    }
+
+    [Fact]
+    public void ClickQuizClickBesideThePartsJudgesNothingAndTheQuestionStaysOpen()
+    {
+        var scene = new ServiceScene();
+        GameObject view = scene.Object("view", new Vector3(0f, 0f, -10f));
+        Camera camera = view.AddComponent<Camera>();
+        scene.cameraManager.cameras = new[] { view.AddComponent<kCameraControl>() };
+        GameObject template = scene.Object("Main Template", Vector3.zero);
+        template.AddComponent<TemplateEventManager>();
+        GameObject Solid(string name, Vector3 position, Vector3 size)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(template.transform, false);
+            go.transform.localPosition = position;
+            go.transform.localScale = size;
+            go.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null) { color = Color.gray };
+            go.AddComponent<BoxCollider>();
+            return go;
+        }
+        GameObject left = Solid("left", new Vector3(-2f, 0f, 0f), Vector3.one), right = Solid("right", new Vector3(2f, 0f, 0f), Vector3.one);
+        Solid("wall", new Vector3(0f, 0f, 5f), new Vector3(20f, 20f, 1f));
+        var quiz = new GameObject("Quiz");
+        quiz.SetActive(false);
+        quiz.transform.SetParent(template.transform);
+        WindowQuiz window = quiz.AddComponent<WindowQuiz>();
+        var logicObject = new GameObject("Quiz Logic");
+        logicObject.transform.SetParent(quiz.transform);
+        LogicQuizClick logic = logicObject.AddComponent<LogicQuizClick>();
+        logic.windowQuiz = window;
+        logic.clickObjects = new[] { left, right }.Select(part => new LogicQuizClickObjectData { gameObject = part, click = part.GetComponent<Collider>() }).ToArray();
+        LogicControl control = quiz.AddComponent<LogicControl>();
+        control.logics = new Logic[] { logic };
+        control.gameQueue = "0";
+        control.scores = new Scores();
+        quiz.SetActive(true);
+        scene.WakeBeforeService(template);
+        scene.Start();
+        string data = "<quiz>";
+        for (int i = 1; i <= 5; i++) data += "<q kerdes=\"" + i + ". Melyik a jobb?\" nolang_click=\"right\" nev=\"A jobb oldali\"/>";
+        kData.language = new LanguageStruct { id = "hu", dataXML = kXML.Parse(data + "</quiz>") };
+        window.SetDataReady();
+
+        control.DoStartQueue();
+        Frames(2);
+        string asked = window.GetQuestion();
+        ClickAt(camera.WorldToScreenPoint(new Vector3(0f, 3f, 4.5f)));
+
+        Assert.Contains("Melyik a jobb?", asked);
+        Assert.Equal(0f, control.scores.scoreRight + control.scores.scoreWrong);
+        // The name of the right part is only added once a click is judged.
+        Assert.Equal(asked, window.GetQuestion());
+        ClickAt(camera.WorldToScreenPoint(right.transform.position));
+        Assert.Equal(1f, control.scores.scoreRight);
+    }
+
+    [Fact]
+    public void MemoryGameStartedAgainAfterAMatchedPairNeedsEveryPairOfTheNewRound()
+    {
+        var scene = new ServiceScene();
+        GameObject view = scene.Object("view", new Vector3(0f, 0f, -10f));
+        Camera camera = view.AddComponent<Camera>();
+        scene.cameraManager.cameras = new[] { view.AddComponent<kCameraControl>() };
+        GameObject template = scene.Object("Main Template", Vector3.zero);
+        template.AddComponent<TemplateEventManager>();
+        var game = new GameObject("Memory Game");
+        game.SetActive(false);
+        game.transform.SetParent(template.transform);
+        for (int i = 0; i < 4; i++)
+        {
+            var card = new GameObject("card" + i);
+            card.transform.SetParent(game.transform, false);
+            card.transform.localPosition = new Vector3(i * 2f - 3f, 0f, 0f);
+            card.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+        }
+        MemGameLogic logic = game.AddComponent<MemGameLogic>();
+        logic.pics = new Texture[] { new Texture2D(2, 2) { name = "a" }, new Texture2D(2, 2) { name = "b" } };
+        LogicControl control = game.AddComponent<LogicControl>();
+        control.logics = new Logic[] { logic };
+        control.gameQueue = "0";
+        control.scores = new Scores();
+        game.SetActive(true);
+        scene.WakeBeforeService(template);
+        scene.Start();
+        Renderer[] cards = game.GetComponentsInChildren<Renderer>();
+        void MatchAPair()
+        {
+            Renderer first = cards.First(card => card.enabled);
+            Renderer second = cards.First(card => card != first && card.enabled && card.material.mainTexture == first.material.mainTexture);
+            ClickAt(camera.WorldToScreenPoint(first.transform.position));
+            ClickAt(camera.WorldToScreenPoint(second.transform.position));
+            Frames(90);
+        }
+
+        control.DoStartQueue();
+        Frames(1);
+        MatchAPair();
+        Assert.Equal(2, cards.Count(card => !card.enabled));
+        control.DoStartQueue();
+        Frames(1);
+        MatchAPair();
+
+        Assert.True(logic.miniGameEnabled);
+        Assert.Equal(0f, control.scores.scoreRight);
+        Assert.Equal(2, cards.Count(card => card.enabled));
     }
 
     [Theory]

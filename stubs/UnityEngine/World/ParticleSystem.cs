@@ -95,6 +95,7 @@ namespace UnityEngine
         }
         public bool isPlaying { get { Prune(); return m_Playing && !m_Paused && (Emitting || m_Particles.Count > 0); } }
         public bool isPaused => m_Paused;
+        public int particleCount { get { Prune(); return m_Particles.Count; } }
 
         public void Play() => Play(true);
         public void Play(bool withChildren)
@@ -132,6 +133,12 @@ namespace UnityEngine
             if (!m_Playing) { m_Playing = true; m_PlayClock = Now; }
             m_PlayClock -= t;
             for (int i = 0; i < m_Particles.Count; i++) m_Particles[i] = (m_Particles[i].p, m_Particles[i].born - t);
+        }
+        public void Simulate(float t, bool withChildren, bool restart)
+        {
+            if (restart) { Clear(false); m_Playing = false; }
+            Simulate(t);
+            if (withChildren) foreach (var c in Children()) c.Simulate(t, false, restart);
         }
 
         public void Emit(int count)
