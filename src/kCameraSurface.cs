@@ -641,40 +641,14 @@ public class kCameraSurface : kCameraControl
 			this.vertPan.y = this.newB;
 			this.panningTransform.Translate(this.horzPan, Space.World);
 			this.panningTransform.Translate(this.vertPan, Space.World);
-			if (Physics.Raycast(this.panningTransform.position, this.panningTransform.forward, out this.hit2, float.PositiveInfinity, this.layerMask))
+			if (Physics.Raycast(this.panningTransform.position, this.panningTransform.forward, out this.hit2, float.PositiveInfinity, this.layerMask) && this.hit2.collider.gameObject.CompareTag("CameraCanMove"))
 			{
-				if (this.hit2.collider.gameObject.CompareTag("CameraCanMove"))
-				{
-					this.desiredTarget.position = this.hit2.point;
-					this.desiredCamera.position = this.hit2.point + this.hit2.normal * this.currentDistance;
-					this.desiredCamera.LookAt(this.desiredTarget.position);
-					this.panningTransform.position = this.hit2.point + this.hit2.normal * this.currentDistance;
-					this.panningTransform.LookAt(this.hit2.point);
-					return;
-				}
-				this.panningTransform.Translate(-this.horzPan, Space.World);
-				this.panningTransform.Translate(-this.vertPan, Space.World);
-				this.newAngle = this.angle + (float)(9 * j);
-				this.GetNewAngles();
-				this.horzPan.x = this.newA;
-				this.vertPan.y = this.newB;
-				this.panningTransform.Translate(this.horzPan, Space.World);
-				this.panningTransform.Translate(this.vertPan, Space.World);
-				if (Physics.Raycast(this.panningTransform.position, this.panningTransform.forward, out this.hit3, float.PositiveInfinity, this.layerMask) && this.hit3.collider.gameObject.CompareTag("CameraCanMove"))
-				{
-					this.desiredTarget.position = this.hit3.point;
-					this.desiredCamera.position = this.hit3.point + this.hit3.normal * this.currentDistance;
-					this.desiredCamera.LookAt(this.desiredTarget.position);
-					this.panningTransform.position = this.hit3.point + this.hit3.normal * this.currentDistance;
-					this.panningTransform.LookAt(this.hit3.point);
-					return;
-				}
-				this.panningTransform.Translate(-this.horzPan, Space.World);
-				this.panningTransform.Translate(-this.vertPan, Space.World);
-				if (j == 9)
-				{
-					this.PingPong();
-				}
+				this.desiredTarget.position = this.hit2.point;
+				this.desiredCamera.position = this.hit2.point + this.hit2.normal * this.currentDistance;
+				this.desiredCamera.LookAt(this.desiredTarget.position);
+				this.panningTransform.position = this.hit2.point + this.hit2.normal * this.currentDistance;
+				this.panningTransform.LookAt(this.hit2.point);
+				return;
 			}
 			else
 			{
