@@ -259,8 +259,9 @@ public class ObjectFadeHandler : MonoBehaviour {
 			temporaryObjects[i].GetComponent<Renderer>().enabled = changedObjects[i].rendererEnabled;
 			// The clones of an earlier fade are destroyed; the materials the copy took from its
 			// original at creation are still the original's.
+			Material[] originalMaterials = changedObjects[i].gameObject.GetComponent<Renderer>().sharedMaterials;
 			foreach (Material oldMaterial in temporaryObjects[i].GetComponent<Renderer>().sharedMaterials) {
-				if (!changedObjects[i].gameObject.GetComponent<Renderer>().sharedMaterials.Contains(oldMaterial)) {
+				if (!originalMaterials.Contains(oldMaterial)) {
 					Destroy(oldMaterial);
 				}
 			}
