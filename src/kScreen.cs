@@ -289,14 +289,19 @@ public class kScreen : kAsset
   #region Screen Screenshot
   #region TakeScreenshot()
   /// <summary>
-  /// The capture runs in a coroutine after the end of the frame, so the event is raised before the
+  /// The capture runs in a coroutine after the end of the frame, so the event is raised once the
   /// new texture is assigned.
   /// </summary>
   public virtual void TakeScreenshot (int width, int height)
   {
     // Clear and generate screenshot.
     ClearScreenshotTexture();
-    StartCoroutine(CreateScreenshotTexture(width, height));
+    StartCoroutine(CreateScreenshotAndNotify(width, height));
+  }
+
+  private IEnumerator CreateScreenshotAndNotify (int width, int height)
+  {
+    yield return StartCoroutine(CreateScreenshotTexture(width, height));
 
     k.events.DoScreenshot(screenshotTexture);
   }
