@@ -257,7 +257,7 @@ public class kScreenshotTool : kAsset
 		// The view is restored on the third Update from here, through DisableFullscreenMode.
 		disableFullscreenModeCountdown = 2;
 		k.events.DoExerciseShotTaken();
-		if (callbackObject != null)
+		if (_isExercise && callbackObject != null)
 		{
 			// The receiver gets an array of two objects: the Base64 PNG string and a null.
 			callbackObject.SendMessage("OnScreenshotCreated", new object[]
@@ -280,6 +280,7 @@ public class kScreenshotTool : kAsset
 		// This restores the exercise label styling for the type recorded by GetScreenshot, and
 		// re-enables SetScreenshotColors.
 		SetOriginalColors(type);
+		type = ExerciseExportType.None;
 		k.events.DoScreenshotTaken();
 	}
 
@@ -735,6 +736,28 @@ public class kScreenshotTool : kAsset
 				foreach (kText3D kText3D2 in array2)
 				{
 					kText3D2.visible = kText3D2.GetStoredVisible();
+					if (kText3D2.GetTextMesh().color.a > 0.25f && kText3D2.IsVisibleForCamera())
+					{
+						kLine[] lines6 = kText3D2.lines;
+						foreach (kLine kLine10 in lines6)
+						{
+							if ((bool)(UnityEngine.Object)kLine10 && kLine10.lineBase.gameObject == kText3D2.gameObject)
+							{
+								kLine10.SetVisible(kLine10.GetStoredVisible());
+							}
+						}
+					}
+					else
+					{
+						kLine[] lines6 = kText3D2.lines;
+						foreach (kLine kLine11 in lines6)
+						{
+							if ((bool)(UnityEngine.Object)kLine11)
+							{
+								kLine11.SetVisible(kLine11.GetStoredVisible());
+							}
+						}
+					}
 				}
 			}
 			else if (type == ExerciseExportType.Choice)
