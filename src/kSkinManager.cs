@@ -595,10 +595,13 @@ public class kSkinManager : kAsset
 						}
 					}
 				} else {
-					// A failed download raises DoSkinLoadError on every frame while wwwSkin stays
-					// set, since nothing here clears it.
-					k.events.DoSkinLoadError(newSkin.id, wwwSkin.url, wwwSkin.error);
-					BralaVel.Debug.LogError(kLogMessages.ERR_SKIN_LOADERROR + " (" + wwwSkin.url + ")", this);
+					// A failed download raises DoSkinLoadError once; the download is cleared and
+					// loading ends before the event so a fallback load can start.
+					DownloadStruct failedSkin = wwwSkin;
+					wwwSkin = null;
+					isSkinLoading = false;
+					k.events.DoSkinLoadError(newSkin.id, failedSkin.url, failedSkin.error);
+					BralaVel.Debug.LogError(kLogMessages.ERR_SKIN_LOADERROR + " (" + failedSkin.url + ")", this);
 				}
 			} else {
 				// While the download runs the texture index is reset so the staged loading starts
@@ -1033,7 +1036,7 @@ public class kSkinManager : kAsset
 					_item.langStruct.flags.small = _item.langStruct.flags.icon;
 				}
 				// Entries whose icon is still missing stay queued for the next frame.
-				if(_item.langStruct.flags.icon == null) {
+				if(_item.langStruct != null && _item.langStruct.flags.icon == null) {
 					newPendingIconLoads = newPendingIconLoads.Concat( new PendingIconLoadStruct[] { _item } ).ToArray();
 				}
 			}
