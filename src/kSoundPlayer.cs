@@ -279,9 +279,9 @@ public class kSoundPlayer : kPlayer
         leadAnimation[leadAnimation.clip.name].speed = 0;
         for (int i = 0; i < currentItem.sounds.Length; i++)
         {
-            // Unlike the other loops, a null AudioSource entry is not checked here before .clip is
+            // As in the other loops, a null AudioSource entry is checked here before .clip is
             // read.
-            if (currentItem != null && currentItem.sounds[i].clip)
+            if (currentItem != null && currentItem.sounds[i] && currentItem.sounds[i].clip)
             {
                 currentItem.sounds[i].Pause();
             }
