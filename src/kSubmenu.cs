@@ -542,7 +542,7 @@ public class kSubmenu : kGUIBase
 			}
 			else if (popupMenuRect.x - menuRect.width < kScreen.rect.left + alignOffset.left && rtl)
 			{
-				menuRect.x = popupMenuRect.x + menuRect.width + submenuStyle.margin.right;
+				menuRect.x = popupMenuRect.x + popupMenuRect.width + submenuStyle.margin.right;
 				pivotAlign = SubmenuPivotAlign.Right;
 			}
 			else if (rtl)
