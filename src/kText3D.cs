@@ -124,6 +124,7 @@ public class kText3D : kAsset
         this.originalTextColor = this.textColor;
         this.originalHintMaxWidth = this.hintMaxWidth;
         this.originalShadow = this.shadow;
+        this.originalBackgroundTextureColored = k.textManager.IsBackgroundColored(this.backgroundColor);
         this.lastBendValue = this.bendValue;
         this.lastIsTrigger = this.isTrigger;
         this.lastShadow = this.shadow;
@@ -1162,16 +1163,16 @@ public class kText3D : kAsset
         // The shader is switched first because the offset is written into the material that this
         // switch selects.
         this.SetShaderType((_shadow) ? Text3DShaderType.Shadowed : Text3DShaderType.Normal);
-        this.SetShadowOffset(this.shadowOffset);
         this.lastShadow = _shadow;
         this.shadow = _shadow;
+        this.SetShadowOffset(this.shadowOffset);
     }
     public virtual void SetOriginalShadow()
     {
         this.SetShaderType((this.originalShadow) ? Text3DShaderType.Shadowed : Text3DShaderType.Normal);
-        this.SetShadowOffset(this.shadowOffset);
         this.lastShadow = this.originalShadow;
         this.shadow = this.originalShadow;
+        this.SetShadowOffset(this.shadowOffset);
     }
     private void SetShadowOffset(Vector3 _shadowOffset)
     {
