@@ -485,6 +485,8 @@ public class kTextGameWindow : kWindow
 		// fail individually also fall back to "..." without logging.
 		title = "...";
 		restartButtonText = "...";
+		evaluationTexts = Enumerable.Repeat("...", 5).ToArray();
+		rawEvaluationTexts = Enumerable.Repeat("...", 5).ToArray();
 		if (kJson.JsonContainsKey(kData.language.service, "windows/textGame"))
 		{
 			try
