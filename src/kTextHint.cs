@@ -280,7 +280,7 @@ public class kTextHint : kHint
 					}
 					else  if (hintSizeType == HintSizeType.UpperNormal)
 					{
-						tempRect.y = parentRect.y - tempRect.height - kScreen.rect.top;
+						tempRect.y = parentRect.y - tempRect.height - parentRect.height;
 					}
 					else  if (hintSizeType == HintSizeType.LowerMinimized)
 					{
