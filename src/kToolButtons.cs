@@ -204,8 +204,8 @@ public class kToolButtons : kGUIBase
     }
 
     /// <summary>
-    /// The queue is cleared only when every entry found its button; if any is still missing, all
-    /// entries, including those already applied, are applied again next frame.
+    /// Applied entries leave the queue; entries whose button is still missing are kept and tried
+    /// again next frame.
     /// </summary>
     protected virtual void UpdatePendingButtonVisibilitySettings()
     {
@@ -225,9 +225,11 @@ public class kToolButtons : kGUIBase
                     b = false;
             }
 
-            // All-or-nothing clear: one missing id keeps the whole list alive.
+            // Only entries whose button is still missing stay queued.
             if (b)
                 pendingButtonVisibility = new PendingButtonVisibilityStruct[0];
+            else
+                pendingButtonVisibility = pendingButtonVisibility.Where(p => GetButton(p.id) == null).ToArray();
         }
     }    
 
@@ -251,6 +253,8 @@ public class kToolButtons : kGUIBase
 
             if (b)
                 pendingButtonState = new PendingButtonStateStruct[0];
+            else
+                pendingButtonState = pendingButtonState.Where(p => GetButton(p.id) == null).ToArray();
         }
     }
 
