@@ -265,7 +265,7 @@ public class GUIRelatedPageProjectData {
 		// The sprite is made only once, pivoted at the texture centre; later image changes do not
 		// replace it.
 		if (image == null && relatedStruct.image != null) {
-			image = Sprite.Create(relatedStruct.image, new Rect(0, 0, relatedStruct.image.width, relatedStruct.image.height), new Vector2( relatedStruct.image.width * 0.5f , relatedStruct.image.height * 0.5f ) );
+			image = Sprite.Create(relatedStruct.image, new Rect(0, 0, relatedStruct.image.width, relatedStruct.image.height), new Vector2( 0.5f , 0.5f ) );
 		}
 	}
 }
