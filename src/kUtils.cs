@@ -191,6 +191,7 @@ public class kUtils : kAsset {
 		if (!StringEmpty(s)) {
 			if (s.IndexOf("\n") > -1) {
 				string[] lines = s.Split("\n"[0]);
+				line = lines[0];
 				for (int i = 0 ; i < lines.Length; i++) {
 					if (lines[i].Length > line.Length) {
 						line = lines[i];
@@ -379,6 +380,8 @@ public class kUtils : kAsset {
 					}
 				} else if (!StringEmpty(_text)) {
 					_text = _text.Trim() + "...";
+				} else {
+					_text = "...";
 				}
 				
 				guiHeight = Mathf.FloorToInt(style.CalcHeight(new GUIContent(_text), _maxWidth));
@@ -460,6 +463,8 @@ public class kUtils : kAsset {
 			// Everything after the last dot is removed: "a/f.tar.gz" gives "f.tar".
 			p = p.Substring(i + 1, p.Length - i - 1);
 			p = ReverseString(p);
+		} else {
+			p = ExtractFileName(p);
 		}
 		
 		return p;
