@@ -112,11 +112,13 @@ public class kVR : kAsset
 		}
 
 		if(vrHelpCanvasGroup != null)
+		{
 			vrHelpCanvasGroup.alpha = vrHelpCurrentAlpha;
 
-		// An overlay that is fully transparent must not catch input meant for the scene below.
-		vrHelpCanvasGroup.interactable = vrHelpCanvasGroup.alpha > 0;
-		vrHelpCanvasGroup.blocksRaycasts = vrHelpCanvasGroup.alpha > 0; 
+			// An overlay that is fully transparent must not catch input meant for the scene below.
+			vrHelpCanvasGroup.interactable = vrHelpCanvasGroup.alpha > 0;
+			vrHelpCanvasGroup.blocksRaycasts = vrHelpCanvasGroup.alpha > 0; 
+		}
 
 		// ---------------------------------------------------------------
 
@@ -137,15 +139,18 @@ public class kVR : kAsset
 		}
 		
 		if(vrWarningCanvasGroup != null)
+		{
 			vrWarningCanvasGroup.alpha = vrWarningCurrentAlpha;
 
-		vrWarningCanvasGroup.interactable = vrWarningCanvasGroup.alpha > 0;
-		vrWarningCanvasGroup.blocksRaycasts = vrWarningCanvasGroup.alpha > 0;
+			vrWarningCanvasGroup.interactable = vrWarningCanvasGroup.alpha > 0;
+			vrWarningCanvasGroup.blocksRaycasts = vrWarningCanvasGroup.alpha > 0;
+		}
 	}
 
 	public virtual void ActivateVRMode()
 	{
-		virtualCameraMenu.SetActive(true);
+		if(virtualCameraMenu != null)
+			virtualCameraMenu.SetActive(true);
 
 		// Hide all visible windows
 		kCustomWindow[] windows = k.windowManager.GetActiveWindows();
@@ -174,7 +179,8 @@ public class kVR : kAsset
 
 	public virtual void DeactivateVRMode()
 	{
-		virtualCameraMenu.SetActive(false);
+		if(virtualCameraMenu != null)
+			virtualCameraMenu.SetActive(false);
 
 		if(k.cameraManager.GetCurrentCamera() as kCameraFirstPerson != null)
 			k.virtualJoystick.AttachToCamera((kCameraFirstPerson)k.cameraManager.GetCurrentCamera());
