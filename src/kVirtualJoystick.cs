@@ -125,9 +125,9 @@ public class kVirtualJoystick : kAsset {
 					// still touching
 					if(isTouched && touchedElement) {
 						// Moving more than four radii from the origin on either axis ends the
-						// drag, as does a cancel. With radius 20 that is 80 px. A zero turn is
+						// drag, as does a cancel or a lift. With radius 20 that is 80 px. A zero turn is
 						// sent so the camera stops.
-						if(touch.phase == TouchPhase.Canceled || Mathf.Abs(touch.position.x - pxOrigPosition.x) > pixelRadius * 4 || Mathf.Abs(touch.position.y - pxOrigPosition.y) > pixelRadius * 4) {
+						if(touch.phase == TouchPhase.Canceled || touch.phase == TouchPhase.Ended || Mathf.Abs(touch.position.x - pxOrigPosition.x) > pixelRadius * 4 || Mathf.Abs(touch.position.y - pxOrigPosition.y) > pixelRadius * 4) {
 							pxOffset = Vector2.zero;
 							isTouched = false;
 							kService.events.DoJoystickMoveTurn(cameraToAttach.gameObject, 0, 0);
@@ -299,16 +299,16 @@ public class kVirtualJoystick : kAsset {
 			tempRect = stick.pixelInset;
 			tempRect.width = Mathf.Round(originals.stickWidth * _scale);
 			tempRect.height = Mathf.Round(originals.stickHeight * _scale);
-			tempRect.x = -Mathf.Round(stick.pixelInset.width / 2);
-			tempRect.y = -Mathf.Round(stick.pixelInset.height / 2);
+			tempRect.x = -Mathf.Round(tempRect.width / 2);
+			tempRect.y = -Mathf.Round(tempRect.height / 2);
 			stick.pixelInset = tempRect;
 			
 			// set background...
 			tempRect = background.pixelInset;
 			tempRect.width = Mathf.Round(originals.backgroundWidth * _scale);
 			tempRect.height = Mathf.Round(originals.backgroundHeight * _scale);
-			tempRect.x = -Mathf.Round(background.pixelInset.width / 2);
-			tempRect.y = -Mathf.Round(background.pixelInset.height / 2);
+			tempRect.x = -Mathf.Round(tempRect.width / 2);
+			tempRect.y = -Mathf.Round(tempRect.height / 2);
 			background.pixelInset = tempRect;
 			
 			// align...
