@@ -238,8 +238,8 @@ public class kWatermark : kGUIBase
 
     public virtual void OnFullScreen(object[] _params)
     {
-        // Leaves VR when the full-screen event arrives with a null first parameter.
-        if (_params[0] == null && kGlobals.vr)
+        // Leaves VR when the full-screen event arrives with a null or false first parameter.
+        if ((_params[0] == null || (_params[0] is bool && !(bool)_params[0])) && kGlobals.vr)
             k.control.SetVR(false);
     }
 }
