@@ -94,15 +94,15 @@ public class kXML : kAsset {
     }
     /// <summary>
     /// Returns a new "NONE" node that holds references, not copies, to count randomly ordered
-    /// children of baseNode. Indices listed in exceptions are skipped. The shuffled index list is
+    /// children of baseNode. Indices listed in exceptions are skipped. The returned indices are
     /// remembered for GetRandomNodesNoRepeat.
     /// </summary>
     public static XMLNode GetRandomNodes(XMLNode baseNode, int count, int[] exceptions) {
         int i = 0;
         int j = 0;
         int temp = 0;
-        // count is capped before exceptions are removed. With 5 children, 2 exceptions and count
-        // 5, only 3 indices are allowed, and indexing past them throws.
+        // count is capped by the child count here and by the allowed count once exceptions are
+        // removed.
         if (count > baseNode.children.Length) {
             count = baseNode.children.Length;
         }
@@ -122,6 +122,9 @@ public class kXML : kAsset {
                 }).ToArray();
             }
         }
+        if (count > alowedNodes.Length) {
+            count = alowedNodes.Length;
+        }
         // Swapping each slot with any slot gives a slightly biased order, but every allowed index
         // still appears exactly once.
         for (i = 0; i < alowedNodes.Length; i++) {
@@ -130,9 +133,8 @@ public class kXML : kAsset {
             alowedNodes[i] = alowedNodes[newPosition];
             alowedNodes[newPosition] = temp;
         }
-        // Every allowed index is stored, not only the count taken, so a no-repeat call excludes
-        // all of them.
-        kXML.lastNodeNumbers = alowedNodes;
+        // Only the indices taken are stored, so a no-repeat call excludes just those.
+        kXML.lastNodeNumbers = alowedNodes.Take(count).ToArray();
         var newNode = new XMLNode();
         for (i = 0; i < count; i++) {
             newNode.children = newNode.children.Concat(new XMLNode[] {
@@ -142,8 +144,7 @@ public class kXML : kAsset {
         return newNode;
     }
     /// <summary>
-    /// Excludes every index the previous call allowed. On a list of 4 with count 2, the second call
-    /// gets nothing allowed and throws, unless ClearLastNodeNumbers ran first.
+    /// Excludes every index the previous call returned, unless ClearLastNodeNumbers ran first.
     /// </summary>
     public static XMLNode GetRandomNodesNoRepeat(XMLNode baseNode, int count) {
         return kXML.GetRandomNodes(baseNode, count, kXML.lastNodeNumbers);
