@@ -437,7 +437,7 @@ public class kAnimationPlayer : kPlayer
 			SetAnimationsSpeed(0.0f); // for instant measurement;
 			
             for ( i = 0; i < currentItem.sounds.Length; i++)				
-				if ( currentItem != null && currentItem.sounds[i].clip) currentItem.sounds[i].Pause();
+				if ( currentItem != null && currentItem.sounds[i] && currentItem.sounds[i].clip) currentItem.sounds[i].Pause();
 		}
 	}
 
