@@ -81,6 +81,24 @@ public class ScreenshotExportTests : PlayerWorld
     }
 
     [Fact]
+    public void AScreenshotAfterAnExerciseSendsItsImageWithoutSendingTheExerciseAgain()
+    {
+        project.Start();
+        ShowView();
+        k.windowExerciseExport.ProcessPanelItemPress(ExerciseExportType.Quiz, kControlButtons.buttons[0]);
+        k.windowExerciseExport.ProcessGenerateButtonPress();
+        Assert.True(FramesUntil(() => project.SentBack.ToString().Contains("OnExerciseDrop"), 120));
+        Frames(5);
+
+        k.control.StartCoroutine(k.imageDrop.DoScreenShot());
+        Assert.True(FramesUntil(() => project.SentBack.ToString().Contains("OnImageDrop"), 10));
+        Frames(5);
+
+        string sent = project.SentBack.ToString();
+        Assert.Equal(sent.IndexOf("OnExerciseDrop"), sent.LastIndexOf("OnExerciseDrop"));
+    }
+
+    [Fact]
     public void TheGiveTaskIconSendsTheBoardGameWithItsStateAsAJsonString()
     {
         project.Start();
