@@ -320,6 +320,26 @@ public class AudioTests : PlayerWorld
     }
 
     [Fact]
+    public void SoundPlayerWithAnEmptySoundSlotPausesItsSounds()
+    {
+        var scene = new ServiceScene();
+        GameObject window = scene.Object("Sound Player", Vector3.zero);
+        kSoundPlayer player = window.AddComponent<kSoundPlayer>();
+        AudioSource bell = new GameObject("Bell").AddComponent<AudioSource>();
+        bell.clip = AudioClip.Create("bell", 10000, 1, 1000, false);
+        player.soundList = new[] { new SoundListItem { sounds = new AudioSource[] { null, bell } } };
+        scene.WakeBeforeService(window);
+        scene.Start();
+        player.Show();
+        Assert.True(FramesUntil(() => player.GetState() == PlayerState.Playing && bell.isPlaying, 60));
+
+        player.Pause();
+
+        Assert.Equal(PlayerState.Paused, player.GetState());
+        Assert.False(bell.isPlaying);
+    }
+
+    [Fact]
     public void AudioTemplateEventPlaysItsSoundsAtAShareOfTheirFirstVolume()
     {
         var rain = new GameObject("Rain");
