@@ -61,10 +61,10 @@ public class TextObjectTests : PlayerWorld
         return text;
     }
 
-    static InternalFileLanguageStruct Language(string id, string xml, string dbinit = "{}") => new InternalFileLanguageStruct
+    static InternalFileLanguageStruct Language(string id, string xml, string dbinit = "{}", string service = TextGameTexts) => new InternalFileLanguageStruct
     {
         id = id,
-        service = new TextAsset(TextGameTexts),
+        service = new TextAsset(service),
         dbinit = new TextAsset(dbinit),
         dataXML = new TextAsset(xml),
     };
@@ -74,11 +74,11 @@ public class TextObjectTests : PlayerWorld
     /// sets Hungarian, which loads the texts; once the texts' starting fade-outs are over, texts are
     /// switched on as the scene's start does.
     /// </summary>
-    void Start(string hungarianDbinit = "{}")
+    void Start(string hungarianDbinit = "{}", string hungarianService = TextGameTexts)
     {
         scene.Start();
         k.dataSource.accessMode = DataAccessMode.Internal;
-        k.dataSource.internalFiles.languages = new[] { Language("HU", Hungarian, hungarianDbinit), Language("EN", English), Language("AR", Arabic) };
+        k.dataSource.internalFiles.languages = new[] { Language("HU", Hungarian, hungarianDbinit, hungarianService), Language("EN", English), Language("AR", Arabic) };
         k.data.ParseService("{\"supportedLanguages\":{"
             + "\"hu\":{\"caption\":\"Magyar\",\"captionHu\":\"Magyar\",\"latin\":true,\"arNum\":false,\"order\":0,\"textDir\":\"ltr\"},"
             + "\"en\":{\"caption\":\"English\",\"captionHu\":\"Angol\",\"latin\":true,\"arNum\":false,\"order\":1,\"textDir\":\"ltr\"},"
@@ -446,5 +446,23 @@ public class TextObjectTests : PlayerWorld
         Assert.Equal(TextHiddenState.Visible, lung.GetHiddenState());
         // Two texts found with one mistake: 67 percent, the middle of the five marks.
         Assert.Equal(2, typeof(kTextGameWindow).GetField("evaluationIndex", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(k.textGameWindow));
+    }
+
+    [Fact]
+    public void TextGameWithoutItsWindowTextsInTheLanguageEndsWithTheEvaluation()
+    {
+        Scene();
+        kText2D lung = Text2D("Lung", new Vector3(-2f, 1f, 0f), 0);
+        // The language's service has no texts for the text game's window: it falls back to "...".
+        Start(hungarianService: "{}");
+        k.windowManager.Initialize();
+        k.textManager.SetTextMode(TextMode.Game);
+        Frames(2);
+
+        k.textGameWindow.DoButtonClick(k.textGame.GetAvailableItems()[0]);
+        k.textManager.DoText2DClick(new TextClickStruct { text2D = lung, region = TextRegion.Text });
+
+        Assert.False(k.textGame.isPlaying);
+        Assert.Equal(TextHiddenState.Visible, lung.GetHiddenState());
     }
 }
