@@ -14,6 +14,7 @@ public class TextTests : PlayerWorld
 {
     public override void Dispose()
     {
+        kSkinManager.skin = new SkinStruct();
         base.Dispose();
         ServiceParts.Reset();
     }
@@ -118,6 +119,23 @@ public class TextTests : PlayerWorld
         Assert.Equal(region == SubmenuItemRegion.Label, arabic.state);
         Assert.Equal(region == SubmenuItemRegion.Label, !k.submenu.GetItem(menu.id, "Languages_hu").state);
         Assert.Equal(region == SubmenuItemRegion.Label ? "ar" : "", PlayerPrefs.GetString("user_selected_lang"));
+    }
+
+    [Fact]
+    public void RightToLeftTheLanguageListOfAMenuAtTheLeftEdgeOpensRightBesideIt()
+    {
+        Languages(Language("HU", "Kilépés", "Szív"), Language("AR", "خروج", "قلب"));
+        StartWithDefaultLanguage();
+        k.data.SetLanguage("ar");
+        Assert.True(FramesUntil(() => kData.language.id == "ar", 10));
+        // The right-to-left skin gives the menu and its list their widths.
+        kSkinManager.skin.skinRTL = (GUISkin)ScriptableObject.CreateInstance(typeof(GUISkin));
+        kSkinManager.skin.skinRTL.customStyles = new[] { new GUIStyle { name = "Popup Menu Item", fixedWidth = 200, fixedHeight = 30 }, new GUIStyle { name = "Submenu Item", fixedWidth = 120, fixedHeight = 30 } };
+
+        k.popupMenu.Show(Vector2.zero);
+        k.submenu.Show(k.popupMenu.GetItem("Languages"));
+
+        Assert.Equal(k.popupMenu.GetRect().xMax, k.submenu.GetRect().xMin);
     }
 
     [Fact]
