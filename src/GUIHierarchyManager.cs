@@ -1287,20 +1287,20 @@ public class GUIHierarchyManager : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// The pivot is given in pixels, as half the texture size, and the mesh is FullRect so the
+	/// The pivot is the texture centre, in normalized units, and the mesh is FullRect so the
 	/// nine-slice border can be applied; 100 pixels per unit sets how big the sprite is in world
 	/// units.
 	/// </summary>
 	public virtual Sprite CreateSprite( Texture2D image, Vector4 border )
 	{
-		return Sprite.Create( image, new Rect( 0.0f, 0.0f, image.width, image.height ), new Vector2( image.width * 0.5f, image.height * 0.5f ), 100.0f, 0, SpriteMeshType.FullRect, border );  
+		return Sprite.Create( image, new Rect( 0.0f, 0.0f, image.width, image.height ), new Vector2( 0.5f, 0.5f ), 100.0f, 0, SpriteMeshType.FullRect, border );  
 	}
 	
 	public virtual Sprite CreateSprite( Texture2D image )
 	{
 		if( image != null )
 		{
-			return Sprite.Create( image, new Rect( 0.0f, 0.0f, image.width, image.height ), new Vector2( image.width * 0.5f, image.height * 0.5f ) );
+			return Sprite.Create( image, new Rect( 0.0f, 0.0f, image.width, image.height ), new Vector2( 0.5f, 0.5f ) );
 		}
 		else
 		{
