@@ -227,6 +227,27 @@ public class TextObjectTests : PlayerWorld
     }
 
     [Fact]
+    public void HintShownAboveATextAtTheScreensBottomStaysThereWhileItFadesOut()
+    {
+        Scene();
+        // Too near the screen's bottom for its hint to go below it.
+        kText2D lung = Text2D("Lung", new Vector3(0f, -5.3f, 0f), 0);
+        lung.hintUptime = 0.3f;
+        Start();
+        kSkinManager.skin.skinLTR = (GUISkin)ScriptableObject.CreateInstance(typeof(GUISkin));
+        k.textManager.DoText2DClick(new TextClickStruct { text2D = lung, region = TextRegion.Hint });
+        FieldInfo box = typeof(kTextHint).GetField("viewRect", BindingFlags.Instance | BindingFlags.NonPublic);
+        FieldInfo fading = typeof(kHint).GetField("fadingState", BindingFlags.Instance | BindingFlags.NonPublic);
+        Frames(5);
+        var shown = (Rect)box.GetValue(k.textHint);
+
+        Assert.True(FramesUntil(() => (GUIFadingState)fading.GetValue(k.textHint) == GUIFadingState.FadingOut, 60));
+        Frames(1);
+        Assert.True(k.textHint.enabled);
+        Assert.Equal(shown, (Rect)box.GetValue(k.textHint));
+    }
+
+    [Fact]
     public void HintClickOnATextWithItsOwnHintWindowShowsTheHintThere()
     {
         Scene();
