@@ -269,6 +269,27 @@ public class CameraTests : PlayerWorld
     }
 
     [Fact]
+    public void LiftingTheFingerFromTheVirtualJoystickStopsTheTurn()
+    {
+        kCameraFirstPerson walker = Walker(out _);
+        Assert.True(k.virtualJoystick.IsAttached());
+        Vector2 origin = walker.GetComponent<Camera>().ViewportToScreenPoint(k.virtualJoystick.GetStick().transform.position);
+
+        // Press the stick, drag it right, lift the finger.
+        foreach (var (phase, x) in new[] { (TouchPhase.Began, 0f), (TouchPhase.Moved, 15f), (TouchPhase.Ended, 15f) })
+        {
+            Input.touches = new[] { new Touch { phase = phase, position = origin + new Vector2(x, 0) } };
+            EngineLoop.RunFrame(1f / 60f);
+        }
+        Input.touches = new Touch[0];
+        Frames(120);
+        float yaw = walker.transform.eulerAngles.y;
+        Frames(60);
+
+        Assert.Equal(yaw, walker.transform.eulerAngles.y, 1);
+    }
+
+    [Fact]
     public void AFloorPointIsWalkedToUntilItIsWithinTheTriggerDistance()
     {
         kCameraFirstPerson walker = Walker(out GameObject player);
