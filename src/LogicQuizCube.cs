@@ -474,9 +474,7 @@ public class LogicQuizCube : LogicQuiz
 						debugRaysFrom = debugRaysFrom.Concat(new Vector3[]{cube.transform.position + translate}).ToArray();
 						debugRaysTo = debugRaysTo.Concat(new Vector3[]{cube.transform.position + translate + directions[u] * 0.55f}).ToArray();
 					}
-					// A face is visible when nothing is adjacent or when the adjacent collider is
-					// not a shown, extra or static cube.
-					if(!hit || (hit && rayHit.collider && !IsStringInArray(rayHit.collider.name, cubeNamesToShow) && !IsGameObjectInArray(rayHit.collider.gameObject, extraCubes) && !IsGameObjectInArray(rayHit.collider.gameObject, staticCubes)))
+					if(IsFaceOpen(hit, rayHit))
 					{
 						sideCount++;
 						if(debug == true)
@@ -505,7 +503,7 @@ public class LogicQuizCube : LogicQuiz
 					debugRaysFrom = debugRaysFrom.Concat(new Vector3[]{staticCubes[t].transform.position + translate}).ToArray();
 					debugRaysTo = debugRaysTo.Concat(new Vector3[]{staticCubes[t].transform.position + translate + directions[u] * 0.55f}).ToArray();
 				}
-				if(!hit || (hit && rayHit.collider && !IsStringInArray(rayHit.collider.name, cubeNamesToShow) && !IsGameObjectInArray(rayHit.collider.gameObject, extraCubes) && !IsGameObjectInArray(rayHit.collider.gameObject, staticCubes)))
+				if(IsFaceOpen(hit, rayHit))
 				{
 					staticSideCount++;
 					if(debug == true)
@@ -536,7 +534,7 @@ public class LogicQuizCube : LogicQuiz
 				}
 				// Extra cubes count a face as open by the same rule as the table cubes, so a hidden
 				// cube next to them does not cover the face.
-				if(!hit || (hit && rayHit.collider && !IsStringInArray(rayHit.collider.name, cubeNamesToShow) && !IsGameObjectInArray(rayHit.collider.gameObject, extraCubes) && !IsGameObjectInArray(rayHit.collider.gameObject, staticCubes)))
+				if(IsFaceOpen(hit, rayHit))
 				{
 					extraSideCount++;
 					if(debug == true)
@@ -886,6 +884,14 @@ public class LogicQuizCube : LogicQuiz
 			}
 		}
 		return false;
+	}
+
+
+	// A face is visible when nothing is adjacent or when the adjacent collider is not a shown,
+	// extra or static cube.
+	public virtual bool IsFaceOpen(bool hit, RaycastHit rayHit)
+	{
+		return !hit || (hit && rayHit.collider && !IsStringInArray(rayHit.collider.name, cubeNamesToShow) && !IsGameObjectInArray(rayHit.collider.gameObject, extraCubes) && !IsGameObjectInArray(rayHit.collider.gameObject, staticCubes));
 	}
 
 
