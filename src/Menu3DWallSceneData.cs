@@ -42,17 +42,6 @@ public class Menu3DWallSceneData
 		{
 			projectExceptionSettings = wall.gameObject.GetComponent<Menu3DWallProjectExceptionSettings>();
 		}
-		if (deleteData == true)
-		{
-			categoryPriorityData = new Menu3DWallCategoryPriorityData[0];
-		}
-		else
-		{
-			for (i = 0; i < categoryPriorityData.Length; i++)
-			{
-				categoryPriorityData[i].priorityData = new Menu3DWallScenePriorityData[0];
-			}
-		}
 		Menu3DWallCategoryPriorityData[] previousData = categoryPriorityData;
 		categoryPriorityData = new Menu3DWallCategoryPriorityData[0];
 		CreatePriorityData(syntheticCategories);
