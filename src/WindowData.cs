@@ -364,14 +364,10 @@ public class WindowData : kWindow
             this.lastClosable = this.closable;
             this.lastIconType = this.iconType;
 
-            // The first row's size is passed on; CalcColumnsWidth measures every two-column row
-            // itself. An empty data array gives a zero size.
-            Vector2 size1 = this.data.Length > 0 ? GUI.skin.label.CalcSize(new GUIContent(this.data[0].data1)) : Vector2.zero;
-            Vector2 size2 = this.data.Length > 0 ? GUI.skin.label.CalcSize(new GUIContent(this.data[0].data2)) : Vector2.zero;
-
             this.CalcTitleWidth();
 
-            this.CalcColumnsWidth(size1, size2);
+            // CalcColumnsWidth measures every two-column row itself.
+            this.CalcColumnsWidth(Vector2.zero, Vector2.zero);
         }
 
         this.windowStyle = GUI.skin.GetStyle("Window Data Content");
