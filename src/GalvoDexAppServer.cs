@@ -1,102 +1,567 @@
-using System;
-using System.Xml.XPath;
+using UnityEngine;
 using System.Collections;
-using System.Collections.Generic;
+using System;
+using System.Linq;
+
+using System.Net;
+using System.Net.Sockets;
 using LitJson;
-using System.Security.Cryptography;
 
-/// <summary>
-/// One server entry. An entry with an empty id, or with both prefix and postfix empty, counts as
-/// null.
-/// </summary>
-[System.Serializable]
-public class Server{
+using UnityEngine.Networking;
+using Debug = RenderSharp.Debug;
 
-    public string serverPrefix;
-    public string serverPostfix;
+[Serializable]
+public class GalvoDexAppServer : MonoBehaviour {
 
-    public bool inAppSubscribe;
+	#region Variables
 
-    public string id = "";
+	[HideInInspector]
+	public	string		additionalProperties;
 
-    public string coreID = "";
+	[Space(10)]
+	public	Server[]	servers						= new Server[0];
+	public	string		forcedCoreID;
 
-    public bool serverActive = true; // Kérdés ez még. Nemtom hogy beletegyem az isCoreServerAvaliable-be vagy se.
-    public bool useWWW = true;
+	public	InternetStatus internet					= new InternetStatus();
 
-    public bool isCoreAvaliable = true;
+	private	string		urlWWW						= "www.";
+	private	string		urlBody						= "galvodex.";
 
-    /// <summary>
-    /// Starts high so an untested server ranks last by response time.
-    /// </summary>
-    public float responseTime = 9999f;
+	private	string		coreServerID;
+	public	bool		useDownloadServerGlobal		= true;
 
-    public string[] neighbour = new string[0];
+	[Space(10)]
+	public	bool		simulateCarrierNetwork;		//-----------szimulációhoz
+	public	bool		simulateOfflineNetwork;		//-----------szimulációhoz
+	/*
+	 * True: szimulál offline állapotot
+	 * false normál működés
+	 */
 
-    public virtual bool IsNull() {
-        if(id == string.Empty){
-            return true;
-        }
-        if(serverPostfix == string.Empty && serverPrefix == string.Empty){
-            return true;
-        }
-        return false;
-    }
-}
+	private	bool		watchConnection;
+	public	float		pingTime;
+	public	float		pingTimeModifier			= 5;		//ennyi idő telik el internetvesztés informálások között
+	private GalvoDex3DContainer waitingContainer;
 
-/// <summary>
-/// Network state shared by the app. simulateCarrierNetwork makes IsMobile report mobile data even
-/// on Wi-Fi.
-/// </summary>
-[System.Serializable]
-public class InternetStatus {
-    public InternetType internetType;
-    public bool online = false;
-    // FormerlySerializedAs is for keeping settings of a variable name change intact
-    [UnityEngine.Serialization.FormerlySerializedAs("checked")]
-    public bool isChecked = false;
-    public bool unlimitedDataUsage = false;
-    // Check for net type beforeinit
-    public virtual IEnumerator CheckStatus () {
-        if (app.server.IsMobileNetwork ()) {
-            app.server.internet.internetType = InternetType.mobile;
-        } else {
-            // A fallback if it is not checked elsehwere dunno this or not
-            app.server.internet.internetType = InternetType.wifi;
-        }
-        yield return null;
-    }
 
-    // Internet type
 
-    public virtual bool IsWifi () {
-        return internetType == InternetType.wifi;
-    }
 
-    public virtual bool IsMobile () {
-        return internetType == InternetType.mobile || app.server.simulateCarrierNetwork;
-    }
+	private	Server		activeServer;
+	private ServerTestStruct[] downloadsToWatch		= new ServerTestStruct[0];
+	private Server		downloadServer;
 
-    /// <summary>
-    /// Mobile data counts only when unlimited data usage is also allowed.
-    /// </summary>
-    public virtual bool IsMobileAndPlay () {
-        return (internetType == InternetType.mobile || app.server.simulateCarrierNetwork) && unlimitedDataUsage;
-    }
-}
+	private string		versionFileSubpath			= "/elnono3D/service_ng/install/update/version.txt";
+	private JsonData	versionObject				= null;
+	private bool		hasUpdate;
+	private bool		hasCriticalUpdate;
+	private	string		storeURL;
 
-// Create and get struct
-[System.Serializable]
-public class ServerTestStruct {
-    public bool active;
-    public DownloadStruct download;
-    public float startTime;
-    public float timeOut;
+	public GameObject	criticalUpdateDialog;
+	public GameObject	commonUpdateDialog;
+	#endregion
 
-    public ServerTestStruct (DownloadStruct download, float timeOut) {
-        this.active = true;
-        this.download = download;
-        this.startTime = UnityEngine.Time.time;
-        this.timeOut = timeOut;
-    }
+	#region Initialize
+
+	//Start is called before the first frame update
+	public virtual void Start () {
+
+		UserData ud = app.prefs.GetData();
+		if (!string.IsNullOrEmpty(ud.serverId) )
+		{
+			SetServer( GetServer(ud.serverId) );
+		}
+		else
+		{
+			SetServer (GetServer("eu"));
+		}
+	}
+
+
+	public virtual void SetActiveServer (Server server)
+	{
+		if (GetActiveServer () != null) {//ha más szervert akarunk beállítani - hívjuk meg a beállításra szánt logikát
+			if (GetActiveServer ().id != server.id) {//figyeljünk arra ha azonos szerver akkor hagyjuk békén
+				Debug.Log ("Setting active server to: " + server.id);
+				activeServer = server;
+			}
+		}
+	}
+
+	public virtual Server GetActiveServer ()
+	{
+		if (activeServer == null) { //Még nem álllt be aktív szerver,--beállítjuk a a location alapján az EU-ra és mindent ráhúzunk
+			Debug.Log ("Setting empty active server to " + GetServer ("eu").id);
+			activeServer = GetServer ("eu");
+		}
+		return activeServer;
+	}
+
+
+	public virtual IEnumerator SetDownloadServer ()
+	{
+		yield return StartCoroutine(GetCoreServer());
+		if (coreServerID != string.Empty) {
+			downloadServer = GetServerByCoreID (coreServerID);
+
+		} else  {
+			Debug.Log ("Nem sikerült core id-t szerezni.");
+		}
+
+	}
+
+
+	private IEnumerator TestServers()
+	{
+
+		yield return StartCoroutine (CheckCoreNeighbour ());
+
+	}
+	public virtual void SetDownloadServer (Server s)
+	{
+		downloadServer = s;
+		Debug.Log ("Setting download server to: " + s.id);
+	}
+
+	public virtual Server GetDownloadServer ()
+	{
+		if (useDownloadServerGlobal  && downloadServer != null) {//ha be van kapcsolva
+			return downloadServer;
+		}
+		return activeServer;
+
+	}
+
+
+
+
+	IEnumerator GetCoreServer ()
+	{
+
+		string url = CreateUrl();
+		url += "/Mobile/api/mw_config";
+
+		DownloadStruct download = RenderPlayer.downloadManager.CreateDownload (url,false,DownloadMethod.WebRequest);
+
+		yield return StartCoroutine (download.WaitForDownload ());
+
+		if (string.IsNullOrEmpty (download.error) && !kUtils.StringEmpty (download.text)) {
+			JsonData reponseJson = JsonMapper.ToObject<JsonData> (kJson.CleanJsonDataString (download.text));
+			if (kJson.JsonContainsKey (reponseJson, "base_server/id")) {
+				string[] result = kJson.JsonToString (reponseJson ["base_server"] ["id"]).Split ('_');
+				if (result.Length != 0) {
+					this.coreServerID = result [0];
+				}
+			}
+		}
+
+	}
+
+
+	public virtual Server GetForcedCoreServer ()
+	{
+		if (forcedCoreID != "") {
+			return GetServer (forcedCoreID);
+		}
+		return null;
+	}
+
+	public virtual Server GetServerByCoreID (string coreID)
+	{
+
+		foreach (Server s in servers) {
+			if (s.coreID == coreID) {
+				return GetServer (s.id);
+			}
+		}
+		return null;
+	}
+
+	public virtual Server GetServer (string id)
+	{
+		if (app.manager.serverLock != "") {
+			foreach (Server s in servers) {
+				if (s.id == app.manager.serverLock) {
+					if (s.serverActive == false) {
+						Debug.LogError ("ServerLock nem aktiv szerveren, ez nem jó!");
+					} else {
+						return s;
+					}
+				}
+			}
+		} else {
+			foreach (Server s in servers) {
+				if (s.id == id && s.serverActive == true) {
+					return s;
+				}
+			}
+		}
+
+		foreach (Server s in servers) {
+			if (s.serverActive == true) {
+				return s;
+			}
+		}
+		Debug.LogError ("Nem sikerült semmilyen szervert találnunk, ez nem jó!");
+
+		return null;
+
+	}
+
+
+	public virtual void SetServer (Server s)
+	{
+		if (s != null) {
+			UserData ud = app.prefs.GetData();
+
+			SetActiveServer (s);
+			ud.serverId = GetActiveServer ().id;
+			app.prefs.SetData (ud);
+		}
+	}
+
+	public IEnumerator ServerSet (Server s)
+	{
+		if (s != null) {
+			UserData ud = app.prefs.GetData();
+			SetActiveServer (s);
+			ud.serverId = GetActiveServer ().id;
+			app.prefs.SetData (ud);
+		}
+		while (s != null && GetActiveServer ().id != s.id) {
+			yield return null;
+		}
+		yield return null;
+	}
+
+	public IEnumerator SetAppServer (Server s)
+	{
+
+		yield return StartCoroutine (ServerSet (s));
+
+	}
+
+	public virtual string CreateUrl ()
+	{
+		return CreateUrl (false);
+	}
+
+	public virtual string CreateUrl (bool useDownloadServer)
+	{
+		return CreateUrl (useDownloadServer, false);
+	}
+
+	public virtual string CreateUrl (bool useDownloadServer, bool forceCOM)
+	{
+		string url = "";
+
+		if (useDownloadServer == true && forceCOM == false && useDownloadServerGlobal == true) {
+			if (downloadServer != null && !downloadServer.IsNull())
+				url = CreateUrlForServer (downloadServer);
+			else url = CreateUrlForServer (GetActiveServer ());//lockolt szervere, emi viszont ha törlődni fog, akkor kell locationös csatlakozási logika
+		} else if (forceCOM == true) {
+			url = CreateUrlForServer (GetForcedCoreServer ());
+		} else {
+			url = CreateUrlForServer (GetActiveServer ());
+		}
+
+		return url;
+	}
+
+	public virtual string CreateUrlForServer (Server s)
+	{
+
+		string url = "";
+		if (s.useWWW == true) {//az ajánlottak pl. nem használnak www-t
+			url = "http://" + urlWWW + s.serverPrefix + urlBody + s.serverPostfix;
+		} else {
+			url = "http://" + s.serverPrefix + urlBody + s.serverPostfix;
+		}
+
+
+
+		return url;
+	}
+
+
+
+
+	public virtual void ServerLock (string id)
+	{
+		SetServer (GetServer (id));
+	}
+
+	public virtual bool IsMobileNetwork ()
+	{
+		bool answ = false;
+
+		string[] parts = GetLocalIPAddress ().Split ('.');
+		if (parts.Length != 0) {
+			if (int.Parse (parts [0]) == 100) {
+				answ = true;
+			}
+		}
+
+		if (simulateCarrierNetwork == true) {
+			answ = true;
+		}
+		return answ;
+	}
+
+
+
+	public static string GetLocalIPAddress ()
+	{
+		var host = Dns.GetHostEntry (Dns.GetHostName ());
+		foreach (var ip in host.AddressList) {
+			if (ip.AddressFamily == AddressFamily.InterNetwork) {
+				return ip.ToString ();
+			}
+		}
+		throw new Exception ("No network adapters with an IPv4 address in the system!");
+	}
+	#endregion
+
+	#region Internet check
+	public virtual void Update ()
+	{
+		if (internet.IsMobile () && !internet.IsMobileAndPlay () && watchConnection == true) {
+			if (Time.time > pingTime) {
+				pingTime = Time.time + pingTimeModifier;
+
+
+			}
+		}
+
+
+		if (downloadsToWatch.Length > 0) {
+			foreach (ServerTestStruct s in downloadsToWatch) {
+				if (s.active == true) {
+					if ((Time.time - s.startTime) > s.timeOut) {
+						if (s.download.isDone == false) {
+							s.download.Abort ();
+						}
+						s.active = false;
+					} else {
+						if (s.download.isDone == true) {
+							s.active = false;
+						}
+					}
+				}
+			}
+		}
+	}
+
+	public virtual void ShowNetDialog ()
+	{
+		DialogBoxButton[] myButtons = new DialogBoxButton[0];
+		myButtons = myButtons.Concat (new DialogBoxButton[] { new DialogBoxButton ("net_yes", "Net Yes", ButtonValue.positive) }).ToArray ();
+		myButtons = myButtons.Concat (new DialogBoxButton[] { new DialogBoxButton ("sandwich_exit", "Net Back", ButtonValue.negative) }).ToArray ();
+		GalvoDexAppDialog.CreateDialog ("NetStart", "warning", "message_no_internet_start", DialogStyle.elnono, myButtons, true);
+	}
+
+	public virtual void ShowNetDialog (GalvoDex3DContainer container)
+	{
+		watchConnection = true;
+		waitingContainer = container;
+		DialogBoxButton[] myButtons = new DialogBoxButton[0];
+		myButtons = myButtons.Concat (new DialogBoxButton[] { new DialogBoxButton ("net_yes", "Net Yes", ButtonValue.positive) }).ToArray ();
+		myButtons = myButtons.Concat (new DialogBoxButton[] { new DialogBoxButton ("net_no", "Net No", ButtonValue.negative) }).ToArray ();
+		GalvoDexAppDialog.CreateDialog ("Net", "warning", "net_question", DialogStyle.android, myButtons, true);
+	}
+
+	public virtual void NetCallback (ButtonValue _b)
+	{
+		switch (_b) {
+		case ButtonValue.positive:
+			internet.unlimitedDataUsage = true;
+			if (waitingContainer != null) {
+				if (waitingContainer.category != CatType.MOZ) {
+					StartCoroutine (app.access.CheckSceneAccessForGalvodexApp (waitingContainer));
+				} else {
+					StartCoroutine (app.manager.Load3D (waitingContainer));
+				}
+			}
+			break;
+
+	
+		}
+
+		watchConnection = false;
+	}
+
+	public virtual void DialogCallbackNetStart (ButtonValue _b)
+	{
+
+		switch (_b) {
+
+		case ButtonValue.positive:
+			internet.unlimitedDataUsage = true;
+			break;
+		case ButtonValue.negative:
+			app.utilities.QuitApplication ();
+			break;
+		default:
+			internet.unlimitedDataUsage = true;
+			break;
+
+		}
+
+	}
+	#endregion
+
+	public virtual IEnumerator CheckCoreNeighbour ()
+	{
+		string post = "/ping.php";
+		float startTime = Time.time;
+		if (useDownloadServerGlobal == true && downloadServer != null && !downloadServer.IsNull()) {
+			string url = CreateUrlForServer (downloadServer) + post;
+			DownloadStruct downloadServerDownload = RenderPlayer.downloadManager.CreateDownload (url, false);
+
+			float timeAtStart = Time.time;
+			yield return StartCoroutine (downloadServerDownload.WaitForDownload ());
+
+
+			if (string.IsNullOrEmpty (downloadServerDownload.error)) {
+				downloadServer.responseTime = Time.time - timeAtStart;
+			}
+
+			foreach (string s in downloadServer.neighbour) {
+				Debug.Log ("Checking server neighbour: " + s);
+				Server test = GetServer (s);
+				url = CreateUrlForServer (test) + post;
+
+				DownloadStruct download = RenderPlayer.downloadManager.CreateDownload (url, false);
+
+				timeAtStart = Time.time;
+				WaitForServerTestToFinish (download, downloadServer.responseTime);
+				yield return StartCoroutine (download.WaitForDownload ());
+
+
+				if (string.IsNullOrEmpty (download.error) && !download.GetIsAborted ()) {
+					test.responseTime = Time.time - timeAtStart;
+
+					if (test.responseTime < downloadServer.responseTime) {
+						SetDownloadServer (test);
+					}
+
+				}
+
+			}
+		} else {
+			Debug.Log ("Nem használunk download servert");
+		}
+
+		if(downloadServer!= null) Debug.Log ("Server picker by downloadManager, time taken: " + (Time.time - startTime) + ". Download server : " + downloadServer.id);
+	}
+
+	public virtual void WaitForServerTestToFinish (DownloadStruct test,float timeOut)
+	{
+
+		downloadsToWatch = downloadsToWatch.Concat (new ServerTestStruct[] { new ServerTestStruct (test, timeOut)}).ToArray ();
+
+	}
+
+	public virtual IEnumerator CheckInternetConnection (string _url)
+	{
+		string url = _url + "/ping.php";
+		DownloadStruct download = RenderPlayer.downloadManager.CreateDownload (url, false);
+
+		yield return StartCoroutine (download.WaitForDownload ());
+
+		if (string.IsNullOrEmpty (download.error) && !simulateOfflineNetwork) {
+			internet.online = true;
+			internet.isChecked = true;
+
+		} else {
+			internet.online = false;
+			internet.isChecked = true;
+		}
+
+
+		StartCoroutine (internet.CheckStatus ());
+	}
+
+
+
+	public IEnumerator CheckUpdates()
+	{
+
+		while (RenderPlayer.renderPlayer.GetMwId () == null) {
+			yield return null;
+		}
+
+		DownloadStruct www = RenderPlayer.downloadManager.CreateDownload(CreateUrl(true) + versionFileSubpath, false, DownloadMethod.WebRequest);
+		www.SetReadOnly (true);
+		yield return StartCoroutine (www.WaitForDownload ());
+
+		if (string.IsNullOrEmpty(www.error))
+        {
+			versionObject = JsonMapper.ToObject<JsonData>(kJson.CleanJsonDataString(www.text));
+
+			if (versionObject != null && kJson.JsonToInt(ReadVersionFileValue("GalvoDex", "Android_beta", "latest_version")) > kConverter.StringToInt(RenderPlayer.renderPlayer.buildNumber) )
+			{
+				hasUpdate = true;
+
+				if (hasUpdate==true) {
+					hasCriticalUpdate = Convert.ToBoolean(ReadVersionFileValue("GalvoDex", "Android_beta", "critical").ToString());
+					storeURL = ReadVersionFileValue ("GalvoDex", "Android_beta", "updater_url").ToString ();
+				}
+			}
+
+			if (hasCriticalUpdate && hasUpdate) {
+				criticalUpdateDialog.gameObject.SetActive(true);
+			} else if (!hasCriticalUpdate && hasUpdate) {
+				commonUpdateDialog.gameObject.SetActive(true);
+			}
+		}
+
+
+
+
+	}
+
+
+	public virtual void ButtonClick(string buttonvalue) {
+		if (buttonvalue == "yes")
+		{
+			//critical update dialog show esetén
+			Application.OpenURL(app.manager.GetTargetStore());
+		}
+		else if (buttonvalue == "no_quit")
+		{
+			Application.Quit();
+		}
+		else if (buttonvalue == "no_hide")
+		{
+			commonUpdateDialog.gameObject.SetActive(false);
+		}
+	}
+
+	public virtual JsonData ReadVersionFileValue(string mode, string platform, string key)
+	{
+		if (kJson.JsonContainsKey(versionObject, mode + "/" + platform + "/" + key))
+		{
+			return kJson.JsonGetData(versionObject, mode + "/" + platform + "/" + key);
+
+		}
+		return null;
+
+	}
+
+
+
+
+	public virtual bool GetHasCriticalUpdate()
+	{
+
+		return hasCriticalUpdate;
+	}
+
+	public virtual bool GetHasUpdate()
+	{
+
+		return hasUpdate;
+	}
+
+
 }

@@ -1,337 +1,495 @@
 using UnityEngine;
-
-using System;
 using System.Linq;
 
-[Serializable]
-public class SlideshowTransitionData
-{
-  public bool active;
-  public int indexFrom;
-  public int indexTo;
+[System.Serializable]
+[ExecuteInEditMode]
+public class SlideshowManager : MonoBehaviour {
+	public Vector2 screenSize = Vector2.zero;
+	public SlideshowImageData[] imageData = new SlideshowImageData[0];
+	public SlideshowMovementData[] movementData = new SlideshowMovementData[0];
+	public int[] imageQueue = new int[0];
+	public kCameraControl slideshowCamera = null;
+	public SlideshowTransitionData transitionData = null;
+	public int previousQueueIndex = 0;
+	public int currentQueueIndex = 0;
+	public int nextQueueIndex = 0;
+	public int previousMovementIndex = 0;
+	public int currentMovementIndex = 0;
+	public int nextMovementIndex = 0;
+	public float imageQueueProgress = 0;
+	public float animatedImageQueueProgress = 0;
+	[Range(0, 1)]
+	public float imageQueueProgressOffset = 0;
+	[Range(0, 1)]
+	public float imageLeanWeight = 0.5f;
+	[Range(0, 1)]
+	public float transitionLength = 0.2f;
+	public float movementSpeed = 0.1f;
+	public float apparentSize = 0.8f;
+	public kText2DGlobalSettings text2DGlobalSettings = null;
 
-  [Range(0f, 1f)]
-  public float progress;
+	public bool printTextXml = false;
 
-  private SlideshowManager manager;
+	private float usedImageQueueProgress = 0;
+	private float normalizedImageQueueProgress = 0;
+	private float lastImageQueueProgress = 0;
+	private int movementDirection = 1;
+	private bool transitionTime = false;
+	private float tanstionRemainder = 0;
+	private float lastTanstionRemainder = 0;
+	private bool transitionActiveSwitch = false;
+	private ImageLoader imageLoader = null;
+	private ImageLoader[] imageLoaders = new ImageLoader[0];
+	private bool[] imagesYoinked = new bool[0];
+	private string[] imagePathChunks = new string[0];
 
-  public virtual void Update(SlideshowManager _manager)
-  {
-    if (_manager != null)
-    {
-      manager = _manager;
+	[HideInInspector]
+	public string additionalProperties = null;
 
-      // Only upper bounds are checked; a negative index would throw.
-      if (indexFrom < manager.imageData.Length && indexTo < manager.imageData.Length)
-      {
-        manager.imageData[indexTo].SetAlpha(progress);
-        // Text fades over the second half only: at progress 0.75 the incoming text alpha is (0.75
-        // - 0.5) * 2 = 0.5, and the outgoing text is fully transparent by 0.5.
-        manager.imageData[indexTo].text2D.textColor.a = Mathf.Max(0f, progress - 0.5f) * 2f;
+	public virtual void Awake () {
+		bool applicationIsPlaying = Application.isPlaying;
 
-        manager.imageData[indexFrom].SetAlpha(1f - progress);
-        manager.imageData[indexFrom].text2D.textColor.a = Mathf.Max(0f, (1f - progress) - 0.5f) * 2f;
-      }
-    }
-  }
-}
+		imageLoaders = FindObjectsOfType<ImageLoader>();
+	}
 
-[Serializable]
-public class SlideshowMovementData
-{
-  [HideInInspector]
-  public string name;
-  public bool active;
-  public int index;
-  public TextAnchor anchorFrom;
-  public TextAnchor anchorTo;
-  public float magnitude;
+	/// <summary>
+	/// Returns false while nothing has been matched yet, so an empty flag array keeps the loader
+	/// check running.
+	/// </summary>
+	public virtual bool AllImagesYoinked () {
+		int i = 0;
+		if (imagesYoinked.Length != 0) {
+			for (i = 0; i < imagesYoinked.Length; i++) {
+				if (!imagesYoinked[i]) {
+					return false;
+				}
+			}
+			return true;
+		}
+		return false;
+	}
 
-  public float zoom = 0.2f;
+	public virtual void UpdateImageLoader () {
+		int i = 0;
+		int q = 0;
+		int r = 0;
 
-  [Range(0f, 1f)]
-  public float progress;
+		// Takes a loader with at least as many entries as there are images; if several qualify,
+		// one with exactly as many entries wins.
+		for (i = 0; i < imageLoaders.Length; i++) {
+			if (imageLoaders[i].data.Length >= imageData.Length) {
+				imageLoader = imageLoaders[i];
+				r++;
+			}
+		}
+		if (r > 1) {
+			for (i = 0; i < imageLoaders.Length; i++) {
+				if (imageLoaders[i].data.Length == imageData.Length) {
+					imageLoader = imageLoaders[i];
+				}
+			}
+		}
+		if (!AllImagesYoinked() && (imageLoader != null) && (imageLoader.data.Length != 0)) {
+			if (imagesYoinked.Length != imageLoader.data.Length) {
+				imagesYoinked = new bool[imageLoader.data.Length];
+			}
+			imagePathChunks = new string[0];
+			for (i = 0; i < imageLoader.data.Length; i++) {
+				if (imageLoader.data[i].image != null) {
+					// Matches a loaded file to an image by its file name before the first dot,
+					// e.g. "a/b/photo.jpg" gives "photo", compared with the current texture name.
+					imagePathChunks = imageLoader.data[i].path.Split("/"[0]);
+					if (imagePathChunks.Length != 0) {
+						imagePathChunks = imagePathChunks[(int)(imagePathChunks.Length - 1)].Split("."[0]);
+						if (imagePathChunks.Length != 0) {
+							for (q = 0; q < imageData.Length; q++) {
+								if (!imagesYoinked[q] && (imageData[q].material != null) && (imageData[q].material.mainTexture != null) && (imagePathChunks[0] == imageData[q].material.mainTexture.name) && (imageLoader.data[i].image != null)) {
+									imageData[q].image = imageLoader.data[i].image as Texture2D;
+									imageData[q].material.mainTexture = imageLoader.data[i].image;
+									// The texture name is restored so later passes still match by
+									// the same name.
+									imageData[q].material.mainTexture.name = imagePathChunks[0];
+									imagesYoinked[q] = true;
+								}
+							}
+		 				}
+					}
+				}
+			}
+		}
+	}
 
-  [Range(0f, 1f)]
-  public float normalizedProgress;
+	/// <summary>
+	/// Adds four background-coloured quads around each image, hanging off pivots at the image
+	/// edges, so image edges blend into the camera background.
+	/// </summary>
+	public virtual void CreateBorders () {
+		int i = 0;
+		GameObject pivotRight = null;
+		GameObject quadRight = null;
+		GameObject pivotLeft = null;
+		GameObject quadLeft = null;
+		GameObject pivotTop = null;
+		GameObject quadTop = null;
+		GameObject pivotBottom = null;
+		GameObject quadBottom = null;
 
-  private Vector3 positionFrom;
-  private Vector3 positionTo;
+		for (i = 0; i < imageData.Length; i++) {
+			pivotRight = new GameObject("pivotRight");
+			pivotRight.transform.SetParent(imageData[i].renderer.transform);
+			pivotRight.transform.localPosition = new Vector3(0.5f, 0, 0);
+			pivotRight.transform.localEulerAngles = new Vector3(0, 0, 0);
+			pivotRight.transform.localScale = new Vector3(10.0f, 1, 1);
+			quadRight = GameObject.CreatePrimitive(PrimitiveType.Quad);
+			quadRight.GetComponent<Renderer>().material = new Material(Shader.Find("SYDALIO | Transparent/Alphablend | Unlit/Color"));
+			quadRight.GetComponent<Renderer>().material.color = slideshowCamera.GetComponent<Camera>().backgroundColor;
+			(quadRight as Object).name = "quadRight";
+			quadRight.transform.SetParent(pivotRight.transform);
+			quadRight.transform.localPosition = new Vector3(0.5f, 0, 0);
+			quadRight.transform.localEulerAngles = new Vector3(0, 0, 0);
+			quadRight.transform.localScale = new Vector3(1.0f, 1, 1);
 
-  private SlideshowManager manager;
+			pivotLeft = new GameObject("pivotLeft");
+			pivotLeft.transform.SetParent(imageData[i].renderer.transform);
+			pivotLeft.transform.localPosition = new Vector3(-0.5f, 0, 0);
+			pivotLeft.transform.localEulerAngles = new Vector3(0, 0, 0);
+			pivotLeft.transform.localScale = new Vector3(10.0f, 1, 1);
+			quadLeft = GameObject.CreatePrimitive(PrimitiveType.Quad);
+			quadLeft.GetComponent<Renderer>().material = new Material(Shader.Find("SYDALIO | Transparent/Alphablend | Unlit/Color"));
+			quadLeft.GetComponent<Renderer>().material.color = slideshowCamera.GetComponent<Camera>().backgroundColor;
+			(quadLeft as Object).name = "quadLeft";
+			quadLeft.transform.SetParent(pivotLeft.transform);
+			quadLeft.transform.localPosition = new Vector3(-0.5f, 0, 0);
+			quadLeft.transform.localEulerAngles = new Vector3(0, 0, 0);
+			quadLeft.transform.localScale = new Vector3(1.0f, 1, 1);
 
-  public Vector3 scale;
+			pivotTop = new GameObject("pivotTop");
+			pivotTop.transform.SetParent(imageData[i].renderer.transform);
+			pivotTop.transform.localPosition = new Vector3(0, 0.5f, 0);
+			pivotTop.transform.localEulerAngles = new Vector3(0, 0, 0);
+			pivotTop.transform.localScale = new Vector3(7, 10, 1);
+			quadTop = GameObject.CreatePrimitive(PrimitiveType.Quad);
+			quadTop.GetComponent<Renderer>().material = new Material(Shader.Find("SYDALIO | Transparent/Alphablend | Unlit/Color"));
+			quadTop.GetComponent<Renderer>().material.color = slideshowCamera.GetComponent<Camera>().backgroundColor;
+			(quadTop as Object).name = "quadTop";
+			quadTop.transform.SetParent(pivotTop.transform);
+			quadTop.transform.localPosition = new Vector3(0, 0.5f, 0);
+			quadTop.transform.localEulerAngles = new Vector3(0, 0, 0);
+			quadTop.transform.localScale = new Vector3(3.0f, 1, 1);
 
-  public virtual void Update(SlideshowManager _manager)
-  {
-    int o = 0;
-    int total = 50;
+			pivotBottom = new GameObject("pivotBottom");
+			pivotBottom.transform.SetParent(imageData[i].renderer.transform);
+			pivotBottom.transform.localPosition = new Vector3(0, -0.5f, 0);
+			pivotBottom.transform.localEulerAngles = new Vector3(0, 0, 0);
+			pivotBottom.transform.localScale = new Vector3(7, 10, 1);
+			quadBottom = GameObject.CreatePrimitive(PrimitiveType.Quad);
+			quadBottom.GetComponent<Renderer>().material = new Material(Shader.Find("SYDALIO | Transparent/Alphablend | Unlit/Color"));
+			quadBottom.GetComponent<Renderer>().material.color = slideshowCamera.GetComponent<Camera>().backgroundColor;
+			(quadBottom as Object).name = "quadBottom";
+			quadBottom.transform.SetParent(pivotBottom.transform);
+			quadBottom.transform.localPosition = new Vector3(0, -0.5f, 0);
+			quadBottom.transform.localEulerAngles = new Vector3(0, 0, 0);
+			quadBottom.transform.localScale = new Vector3(3.0f, 1, 1);
 
-    // Builds an inspector label like "3 ] |||||-----... [" with 50 cells filled in proportion to
-    // progress.
-    name = "" + index + " ] ";
-    for (o = 0; o < total; ++o)
-    {
-      if (o < progress * total)
-      {
-        name += "|";
-      }
-      else
-      {
-        name += "-";
-      }
-    }
-    name += " [";
+			// These quads are registered with the image so they follow its alpha and depth
+			// together.
+			imageData[i].AddRenderer(quadBottom.GetComponent<Renderer>());
+			imageData[i].AddRenderer(quadTop.GetComponent<Renderer>());
+			imageData[i].AddRenderer(quadLeft.GetComponent<Renderer>());
+			imageData[i].AddRenderer(quadRight.GetComponent<Renderer>());
+		}
+	}
 
-    manager = _manager;
-    if (active && manager != null && index < manager.imageData.Length)
-    {
-      Update(manager.imageData[index]);
-    }
-  }
+	public virtual void Start () {
+		int i = 0;
 
-  /// <summary>
-  /// Offset along the anchor direction, scaled by the horizontal and vertical screen extents;
-  /// MiddleCenter gives no offset.
-  /// </summary>
-  public virtual Vector3 GetPositionVector(TextAnchor textAnchor, Vector3 scale, float _magnitude, float _depth)
-  {
-    Vector3 _position = Vector3.zero;
+		bool applicationIsPlaying = Application.isPlaying;
 
-    _position.z = _depth;
+		for (i = 0; i < imageData.Length; i++) {
+			imageData[i].SetSlideshowCamera(slideshowCamera);
+		}
+	}
 
-    switch (textAnchor)
-    {
-      case TextAnchor.UpperLeft:
-        _position.x = scale.x * -1f * _magnitude;
-        _position.y = scale.y * 1f * _magnitude;
-        break;
-      case TextAnchor.UpperCenter:
-        _position.x = 0f;
-        _position.y = scale.y * 1f * _magnitude;
-        break;
-      case TextAnchor.UpperRight:
-        _position.x = scale.x * 1f * _magnitude;
-        _position.y = scale.y * 1f * _magnitude;
-        break;
-      case TextAnchor.MiddleLeft:
-        _position.x = scale.x * -1f * _magnitude;
-        _position.y = 0f;
-        break;
-      case TextAnchor.MiddleCenter:
-        _position.x = 0f;
-        _position.y = 0f;
-        break;
-      case TextAnchor.MiddleRight:
-        _position.x = scale.x * 1f * _magnitude;
-        _position.y = 0f;
-        break;
-      case TextAnchor.LowerLeft:
-        _position.x = scale.x * -1f * _magnitude;
-        _position.y = scale.y * -1f * _magnitude;
-        break;
-      case TextAnchor.LowerCenter:
-        _position.x = 0f;
-        _position.y = scale.y * -1f * _magnitude;
-        break;
-      case TextAnchor.LowerRight:
-        _position.x = scale.x * 1f * _magnitude;
-        _position.y = scale.y * -1f * _magnitude;
-        break;
-    }
+	public virtual void UpdateImageQueueProgress () {
+		int i = 0;
 
-    return _position;
-  }
+		// Wraps progress into the queue length; with 5 images, progress 6.3 gives slot 1 with
+		// fraction 0.3. An empty queue would make this modulo undefined.
+		usedImageQueueProgress = ((imageQueueProgress + imageQueueProgressOffset) % imageQueue.Length);
+		currentQueueIndex = Mathf.FloorToInt(usedImageQueueProgress);
+		nextQueueIndex = currentQueueIndex + 1;
+		previousQueueIndex = currentQueueIndex - 1;
+		if (nextQueueIndex >= imageQueue.Length) {
+			nextQueueIndex = 0;
+		}
+		if (previousQueueIndex < 0) {
+			previousQueueIndex = imageQueue.Length - 1;
+		}
+		previousMovementIndex = -1;
+		currentMovementIndex = -1;
+		nextMovementIndex = -1;
+		for (i = 0; i < movementData.Length; i++) {
+			if ((previousQueueIndex > -1) && (previousQueueIndex < imageQueue.Length) && (movementData[i].index == imageQueue[previousQueueIndex])) {
+				previousMovementIndex = i;
+			}
+			if ((currentQueueIndex > -1) && (currentQueueIndex < imageQueue.Length) && (movementData[i].index == imageQueue[currentQueueIndex])) {
+				currentMovementIndex = i;
+			}
+			if ((nextQueueIndex < imageQueue.Length) && (nextQueueIndex > -1) && (movementData[i].index == imageQueue[nextQueueIndex])) {
+				nextMovementIndex = i;
+			}
+		}
+		if (currentMovementIndex > -1) {
+			// compute normalized progress
+			normalizedImageQueueProgress = usedImageQueueProgress - currentQueueIndex;
+			movementData[currentMovementIndex].normalizedProgress = normalizedImageQueueProgress;
+			// Each image's movement spans its own slot plus half a transition on each side, so
+			// progress is divided by 1 + transitionLength.
+			float end = 1 + (transitionLength * 1);
 
-  public virtual void Update(SlideshowImageData imageData)
-  {
-    scale = Vector3.zero;
+			if ((currentMovementIndex > -1) && (previousMovementIndex > -1) && (nextMovementIndex > -1)) {
+				// if currentTransition is active override next and previous progress vars
+				if (movementData[currentMovementIndex].normalizedProgress > 1 - (transitionLength * 0.5f)) {
+					// In the last half-transition the next image starts moving; with
+					// transitionLength 0.2, a fraction of 0.95 gives next progress (0.95 - 0.9) /
+					// 1.2.
+					movementData[nextMovementIndex].progress = (movementData[currentMovementIndex].normalizedProgress - (1 - (transitionLength * 0.5f))) / end;
+				} else if (movementData[currentMovementIndex].normalizedProgress < transitionLength * 0.5f) {
+					movementData[previousMovementIndex].progress = (1 + movementData[currentMovementIndex].normalizedProgress + (transitionLength * 0.5f)) / end;
+				}
+				movementData[currentMovementIndex].progress = (movementData[currentMovementIndex].normalizedProgress + (transitionLength * 0.5f)) / end;
+			}
 
-    if (Application.isPlaying && k.service.IsInitialized())
-    {
-      // Width over height: with 1920 by 1080 the ratio is about 1.78.
-      scale.x = (float)manager.screenSize.x / (float)(kScreen.rect.bottom - kScreen.rect.top);
-    }
-    else
-    {
-      scale.x = (float)manager.screenSize.x / (float)manager.screenSize.y;
-    }
-    
-    // Corrects for the aspect ratio of the image quad so horizontal travel matches the screen
-    // width.
-    if (imageData.renderer.transform.localScale.x > 0 && imageData.renderer.transform.localScale.y > 0)
-    {
-      scale.x = scale.x * (imageData.renderer.transform.localScale.x / imageData.renderer.transform.localScale.y);
-    }
-    scale.y = 1f;
-    scale.z = 1f;
+			// Positive only in the last half-transition of the current slot.
+			tanstionRemainder = (normalizedImageQueueProgress - (1 - (transitionLength * 0.5f)));
 
-    if (imageData != null)
-    {
-      positionFrom = GetPositionVector(anchorFrom, scale, magnitude, imageData.depth);
-      positionTo = GetPositionVector(anchorTo, scale, magnitude, imageData.depth);
+			// True for one frame only, when the remainder first turns positive.
+			if ((tanstionRemainder > 0) && (lastTanstionRemainder <= 0)) {
+				transitionActiveSwitch = true;
+			} else {
+				transitionActiveSwitch = false;
+			}
 
-      imageData.renderer.transform.localPosition = Vector3.Lerp(positionFrom, positionTo, progress);
+			lastTanstionRemainder = tanstionRemainder;
 
-      if (zoom > 0)
-      {
-        // Zooms across a band of width zoom centred on the manager's size: 0.8 with zoom 0.2 runs
-        // from 0.7 to 0.9.
-        imageData.apparentSize = Mathf.Lerp(manager.apparentSize - (zoom * 0.5f), manager.apparentSize + (zoom * 0.5f), progress);
-      }
-      else
-      {
-        imageData.apparentSize = manager.apparentSize;
-      }
+			transitionTime = (tanstionRemainder > 0) || ((normalizedImageQueueProgress < transitionLength * 0.5f));
+			if (!transitionTime) {
+				transitionData.active = false;
+			} else if ((movementDirection > 0) && transitionActiveSwitch) {
+				transitionData.active = true;
+			}
 
-      if (manager.slideshowCamera != null)
-      {
-        // imageLeanWeight blends between facing straight down the camera axis (0) and facing the
-        // image's own position (1).
-        Vector3 toLook = Vector3.Lerp(manager.slideshowCamera.transform.position + (manager.slideshowCamera.transform.forward * imageData.depth), imageData.renderer.transform.position, manager.imageLeanWeight);
-        Debug.DrawLine(toLook, manager.slideshowCamera.transform.position, Color.red);
+			if (transitionData.active) {
+				if ((tanstionRemainder > 0) && (movementDirection > 0)) {
+					// Progress runs 0 to 0.5 over the end of the old slot and 0.5 to 1 over the
+					// start of the new one.
+					transitionData.progress = tanstionRemainder / transitionLength;
+				} else if ((normalizedImageQueueProgress < transitionLength * 0.5f) && (movementDirection > 0)) {
+					transitionData.progress = 0.5f + (normalizedImageQueueProgress / transitionLength);
+				} else {
+					transitionData.progress = 0.5f;
+				}
+			} else {
+				transitionData.progress = 0.0f;
+			}
+			// From and to indices are frozen while a transition runs so they don't change
+			// mid-blend at the slot boundary.
+			if (!transitionData.active) {
+				transitionData.indexFrom = movementData[currentMovementIndex].index;
+			}
+		}
+		if (nextMovementIndex > -1) {
+			if (transitionData.progress == 0) {
+				movementData[nextMovementIndex].progress = 0;
+			}
+			if (!transitionData.active) {
+				transitionData.indexTo = movementData[nextMovementIndex].index;
+			}
+		}
+	}
 
-        imageData.renderer.transform.rotation = Quaternion.LookRotation(toLook - manager.slideshowCamera.transform.position);
-      }
-    }
-  }
-}
+	/// <summary>
+	/// Fills the queue with 0..n-1 and then runs ten rounds of random swaps to shuffle it.
+	/// </summary>
+	public virtual void InitializeImageQueue () {
+		int i = 0;
+		int j = 0;
 
-[Serializable]
-public class SlideshowImageData
-{
-  [HideInInspector]
-  public string name;
-  public Renderer renderer;
-  public Texture2D image;
-  public Material material;
-  public float depth;
-  public float apparentSize = 0.8f;
+		imageQueue = new int[imageData.Length];
+		for (i = 0; i < imageData.Length; i++) {
+			imageQueue[i] = i;
+		}
+		int index = 0;
+		int temp = 0;
+		for (j = 0; j < 10; j++) {
+			for (i = 0; i < imageQueue.Length; i++) {
+				index = Random.Range(0, imageQueue.Length);
+				temp = imageQueue[index];
+				imageQueue[index] = imageQueue[i];
+				imageQueue[i] = temp;
+			}
+		}
+	}
 
-  public kText2D text2D;
+	public virtual bool IsMovementDataLinked (SlideshowMovementData movementData) {
+		if ((previousMovementIndex > -1) && (this.movementData[previousMovementIndex] == movementData)) {
+			return true;
+		} else if ((currentMovementIndex > -1) && (this.movementData[currentMovementIndex] == movementData)) {
+			return true;
+		} else if ((nextMovementIndex > -1) && (this.movementData[nextMovementIndex] == movementData)) {
+			return true;
+		}
+		return false;
+	}
 
-  private Renderer[] renderers = new Renderer[] {};
+	/// <summary>
+	/// Returns a movement slot whose image is none of the previous, current or next queued images,
+	/// so it can be reused; null if all are in use.
+	/// </summary>
+	public virtual SlideshowMovementData GetFirstFreeMovementData () {
+		int i = 0;
 
-  private float imageAspectRatio;
-  private kCameraControl slideshowCamera;
+		for (i = 0; i < movementData.Length; i++) {
+			if ((movementData[i].index != imageQueue[previousQueueIndex]) && (movementData[i].index != imageQueue[currentQueueIndex]) && (movementData[i].index != imageQueue[nextQueueIndex])) {
+				return movementData[i];
+			}
+		}
+		return null;
+	}
 
-  public virtual void SetSlideshowCamera(kCameraControl _slideshowCamera)
-  {
-    slideshowCamera = _slideshowCamera;
-  }
+	/// <summary>
+	/// Gives an image to each of the three neighbouring slots that has no movement data yet; this
+	/// runs before progress is updated in the same frame.
+	/// </summary>
+	public virtual void UpdateMovementQueue () {
+		SlideshowMovementData temp = null;
 
-  public virtual void AddRenderer(Renderer _renderer)
-  {
-    renderers = renderers.Concat(new Renderer[] {_renderer}).ToArray();
-  }
+		if (previousMovementIndex == -1) {
+			temp = GetFirstFreeMovementData();
+			if (temp != null) {
+				temp.index = imageQueue[previousQueueIndex];
+			}
+		}
+		if (currentMovementIndex == -1) {
+			temp = GetFirstFreeMovementData();
+			if (temp != null) {
+				temp.index = imageQueue[currentQueueIndex];
+			}
+		}
+		if (nextMovementIndex == -1) {
+			temp = GetFirstFreeMovementData();
+			if (temp != null) {
+				temp.index = imageQueue[nextQueueIndex];
+			}
+		}
+	}
 
-  public virtual void SetAlpha(float _alpha)
-  {
-    int o = 0;
+	public virtual void UpdateInactiveImages () {
+		int i = 0;
 
-    tempColor = this.material.color;
-    tempColor.a = _alpha;
-    this.material.color = tempColor;
+		if (Application.isPlaying) {
+			for (i = 0; i < imageData.Length; i++) {
+				if (transitionData.active) {
+					// During a transition only the from and to images stay visible; every other
+					// image is hidden.
+					if ((i != transitionData.indexFrom) && (i != transitionData.indexTo)) {
+						imageData[i].SetAlpha(0);
+						imageData[i].text2D.textColor.a = 0;
+					}
+				} else if (currentMovementIndex > -1) {
+					if (i == movementData[currentMovementIndex].index) {
+						imageData[i].SetAlpha(1);
+						imageData[i].text2D.textColor.a = 1;
+					} else {
+						imageData[i].SetAlpha(0);
+						imageData[i].text2D.textColor.a = 0;
+					}
+				}
+			}
+		}
+	}
 
-    // Objects at zero alpha are deactivated and reactivated once alpha rises, so fully faded
-    // images cost nothing to draw.
-    if (_alpha == 0 && renderer.gameObject.activeSelf)
-    {
-      renderer.gameObject.SetActive(false);
-    }
+	public virtual void UpdateImageDepth () {
+		int i = 0;
+		float depthOffset = 0;
+		float depth = 0;
 
-    if (_alpha > 0 && ! renderer.gameObject.activeSelf)
-    {
-      renderer.gameObject.SetActive(true);
-    }
+		if (slideshowCamera != null) {
+			// Spreads the images evenly between near and far clip; with clip 0.3 to 10.3 and 4
+			// images the step is 2, giving depths 2.3, 4.3, 6.3, 8.3.
+			depthOffset = (slideshowCamera.GetComponent<Camera>().farClipPlane - slideshowCamera.GetComponent<Camera>().nearClipPlane) / (imageData.Length + 1);
+			depth = slideshowCamera.GetComponent<Camera>().nearClipPlane + depthOffset;
+			for (i = 0; i < imageData.Length; i++) {
+				imageData[i].depth = depth;
+				depth += depthOffset;
+			}
+		}
+	}
 
-    for (o = 0; o < renderers.Length; ++o)
-    {
-      if (_alpha == 0 && renderers[o].gameObject.activeSelf)
-      {
-        renderers[o].gameObject.SetActive(false);
-      }
+	/// <summary>
+	/// Appends an image in the editor; a null texture is ignored.
+	/// </summary>
+	public virtual void AddImage (Texture2D addImage) {
+		if (addImage != null) {
+			SlideshowImageData imageData = new SlideshowImageData();
+			imageData.image = addImage;
+			this.imageData = this.imageData.Concat(new SlideshowImageData[] { imageData }).ToArray();
+		}
+	}
 
-      if (_alpha > 0 && ! renderers[o].gameObject.activeSelf)
-      {
-        renderers[o].gameObject.SetActive(true);
-      }
+	public virtual void Update () {
+		int i = 0;
 
-      tempColor = renderers[o].material.color;
-      tempColor.a = _alpha;
-      renderers[o].material.color = tempColor;
-    }
-  }
+		if (imageQueue.Length == 0) {
+			InitializeImageQueue();
+		}
+		if (Application.isPlaying) {
+			if (GetComponent<Animation>() != null) {
+				// With an Animation, the clip time sets progress so one full clip passes through
+				// every image once.
+				imageQueueProgress = imageData.Length * (GetComponent<Animation>()[GetComponent<Animation>().clip.name].time / GetComponent<Animation>()[GetComponent<Animation>().clip.name].length);
+			} else {
+				imageQueueProgress += Time.deltaTime * movementSpeed;
+			}
+			// Equal progress keeps the last direction.
+			if (imageQueueProgress > lastImageQueueProgress) {
+				movementDirection = 1;
+			}
+			if (imageQueueProgress < lastImageQueueProgress) {
+				movementDirection = -1;
+			}
+			lastImageQueueProgress = imageQueueProgress;
+			UpdateImageLoader();
+		}
+		// Queue logic is skipped until progress goes above zero.
+		if (imageQueueProgress > 0) {
+			UpdateInactiveImages();
+			UpdateMovementQueue();
+			UpdateImageQueueProgress();
+			UpdateImageDepth();
+		}
+		screenSize.x = Screen.width;
+		screenSize.y = Screen.height;
+		for (i = 0; i < imageData.Length; i++) {
+			imageData[i].SetSlideshowCamera(slideshowCamera);
+			imageData[i].Update();
+		}
+		transitionData.Update(this);
+		for (i = 0; i < movementData.Length; i++) {
+			movementData[i].Update(this);
+		}
+		bool applicationIsPlaying = Application.isPlaying;
+	}
 
-  private Color tempColor;
-  private Vector3 tempPos;
-  public virtual void Update()
-  {
-    if (image != null)
-    {
-      imageAspectRatio = (float)image.width / (float)image.height;
-    }
-    else
-    {
-      imageAspectRatio = 0f;
-    }
+	public virtual void PrintTextXml () {
+		int i = 0;
+		string ret = "<text[X] translation_id=\"text[X]\">\n";
+		for (i = 0; i < imageData.Length; i++) {
+			ret += "\t<text text=\"" + imageData[i].image.name + "\" translation_id=\"text[X].text_" + (i + 1) + "\"/>\n";
+		}
+		ret += "</text[X]>\n";
+		Debug.Log(ret);
+	}
 
-    if (this.material != null)
-    {
-      if (Application.isPlaying && image == null)
-      {
-        image = this.material.mainTexture as Texture2D;
-      }
-      this.name = this.material.name;
-    }
 
-    if (renderer != null && slideshowCamera != null)
-    {
-      // Keeps the image inside the clip range so it never drops out of view.
-      depth = Mathf.Clamp(depth, slideshowCamera.GetComponent<Camera>().nearClipPlane + 0.01f, slideshowCamera.GetComponent<Camera>().farClipPlane - 0.01f);
-      
-      if (depth > 0)
-      {
-        tempPos = renderer.transform.localPosition;
-        tempPos.z = depth;
-        renderer.transform.localPosition = tempPos;
-      }
-
-      tempPos = renderer.transform.localScale;
-      // Height that exactly fills the vertical field of view at this depth: at 60 degrees and
-      // depth 10 it is 2 * tan(30°) * 10, about 11.5.
-      tempPos.y = 2f * Mathf.Tan(slideshowCamera.GetOriginals().fieldOfView * 0.5f * Mathf.Deg2Rad) * depth;
-
-      renderer.transform.localScale = tempPos;
-
-      if (apparentSize > 0.0f)
-      {
-        tempPos = renderer.transform.localScale;
-        tempPos.y = tempPos.y * apparentSize;
-        renderer.transform.localScale = tempPos;
-      }
-
-      if (imageAspectRatio > 0)
-      {
-        tempPos = renderer.transform.localScale;
-        // Width follows height times the texture aspect ratio, so the picture is not stretched.
-        tempPos.x = renderer.transform.localScale.y * imageAspectRatio;
-        renderer.transform.localScale = tempPos;
-      }
-    }
-
-    if (renderer != null)
-    {
-      if (Application.isPlaying)
-      {
-        // In play mode material creates a per-renderer instance, so alpha changes do not touch the
-        // asset; the shared material is used in the editor to avoid leaking instances.
-        renderer.material = this.material;
-      }
-      else
-      {
-        renderer.sharedMaterial = this.material;
-      }
-    }
-  }
 }
