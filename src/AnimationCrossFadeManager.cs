@@ -247,7 +247,7 @@ public class AnimationCrossFadeManager : MonoBehaviour
 
 	public virtual void AddTransitionSegment()
 	{
-		GameObject obj = new GameObject(transitionData.transitionSegments.Length + "_segment")
+		GameObject segmentObject = new GameObject(transitionData.transitionSegments.Length + "_segment")
 		{
 			transform =
 			{
@@ -255,7 +255,7 @@ public class AnimationCrossFadeManager : MonoBehaviour
 				localPosition = Vector3.zero
 			}
 		};
-		AnimationCrossFadeTransitionSegment segment = obj.AddComponent<AnimationCrossFadeTransitionSegment>();
+		AnimationCrossFadeTransitionSegment segment = segmentObject.AddComponent<AnimationCrossFadeTransitionSegment>();
 		transitionData.transitionSegments = new AnimationCrossFadeTransitionSegment[0].Concat(transitionData.transitionSegments).Concat(new AnimationCrossFadeTransitionSegment[1] { segment }).ToArray();
 	}
 
@@ -307,7 +307,7 @@ public class AnimationCrossFadeManager : MonoBehaviour
 	public virtual LayerMask GetCurrentLayerMask()
 	{
 		int i = 0;
-		int num = 0;
+		int phaseIndex = 0;
 		float animationTime = GetAnimationTime();
 		// GetCurrentLayerMask picks the first phase whose [startTime, endTime) half-open range
 		// contains the clip time. If no phase matches, it falls back to phase 0, and an empty
@@ -316,11 +316,11 @@ public class AnimationCrossFadeManager : MonoBehaviour
 		{
 			if (animationTime >= layerChangeData.animLayerChange.phases[i].startTime && animationTime < layerChangeData.animLayerChange.phases[i].endTime)
 			{
-				num = i;
+				phaseIndex = i;
 				break;
 			}
 		}
-		return layerChangeData.animLayerChange.phases[num].layerMask;
+		return layerChangeData.animLayerChange.phases[phaseIndex].layerMask;
 	}
 
 	public virtual int GetFirstVisibleLayer(int mask)
@@ -393,10 +393,10 @@ public class AnimationCrossFadeManager : MonoBehaviour
 	{
 		if ((bool)camera)
 		{
-			kCameraControl component = camera.gameObject.GetComponent<kCameraControl>();
-			if ((bool)component)
+			kCameraControl cameraControl = camera.gameObject.GetComponent<kCameraControl>();
+			if ((bool)cameraControl)
 			{
-				return component.target;
+				return cameraControl.target;
 			}
 		}
 		return null;
@@ -411,31 +411,31 @@ public class AnimationCrossFadeManager : MonoBehaviour
 		// UpdateSegmentSmoothCurves resamples each rising span of transitionSmoothCurve into 50
 		// points and normalises both axes to 0..1, so a segment's timeSmoothCurve maps its local
 		// progress to its share of the distance covered. Example: keys (2s, 10) and (4s, 30) give
-		// num2 = 20 and num3 = 2; at local time 1s the sample is (0.5, (value - 10) / 20).
-		int num = 50;
+		// valueSpan = 20 and timeSpan = 2; at local time 1s the sample is (0.5, (value - 10) / 20).
+		int sampleCount = 50;
 		for (int i = 0; i < transitionData.transitionSmoothCurve.keys.Length - 1; i++)
 		{
-			Keyframe keyframe = transitionData.transitionSmoothCurve.keys[i];
-			Keyframe keyframe2 = transitionData.transitionSmoothCurve.keys[i + 1];
-			// Spans whose value does not rise are skipped, which also keeps num2 above zero in the
+			Keyframe startKey = transitionData.transitionSmoothCurve.keys[i];
+			Keyframe endKey = transitionData.transitionSmoothCurve.keys[i + 1];
+			// Spans whose value does not rise are skipped, which also keeps valueSpan above zero in the
 			// division below. Key pair i feeds segment i, so pairs past the segment count are
 			// ignored.
-			if (!(keyframe.value < keyframe2.value) || i >= transitionData.transitionSegments.Length)
+			if (!(startKey.value < endKey.value) || i >= transitionData.transitionSegments.Length)
 			{
 				continue;
 			}
-			float num2 = keyframe2.value - keyframe.value;
-			float num3 = keyframe2.time - keyframe.time;
+			float valueSpan = endKey.value - startKey.value;
+			float timeSpan = endKey.time - startKey.time;
 			AnimationCurve animationCurve = new AnimationCurve();
-			float num4 = num3 / (float)num;
-			float num5 = 0f;
-			for (int j = 0; j < num; j++)
+			float timeStep = timeSpan / (float)sampleCount;
+			float sampleTime = 0f;
+			for (int j = 0; j < sampleCount; j++)
 			{
-				float value = transitionData.transitionSmoothCurve.Evaluate(keyframe.time + num5);
-				animationCurve.AddKey(num5 / num3, (value - keyframe.value) / num2);
-				num5 += num4;
+				float value = transitionData.transitionSmoothCurve.Evaluate(startKey.time + sampleTime);
+				animationCurve.AddKey(sampleTime / timeSpan, (value - startKey.value) / valueSpan);
+				sampleTime += timeStep;
 			}
-			// The sampling loop stops one step short of num3, so the end point (1, 1) is added
+			// The sampling loop stops one step short of timeSpan, so the end point (1, 1) is added
 			// here to pin the curve's end.
 			animationCurve.AddKey(1f, 1f);
 			transitionData.transitionSegments[i].timeSmoothCurve = animationCurve;
@@ -446,53 +446,53 @@ public class AnimationCrossFadeManager : MonoBehaviour
 	{
 		// UpdateTransitionSmoothCurve rebuilds the curve from scratch on each call. Time runs
 		// along the segments in order, and the value is the accumulated camera travel distance of
-		// the view path. num2 is the running start time and num is the running distance.
+		// the view path. startTime is the running start time and travelledDistance is the running distance.
 		transitionData.transitionSmoothCurve = new AnimationCurve();
-		float num = 0f;
-		float num2 = 0f;
+		float travelledDistance = 0f;
+		float startTime = 0f;
 		for (int i = 0; i < transitionData.transitionSegments.Length; i++)
 		{
 			// transitionIndex indexes straight into cameraManagerSample.transitions, so it must
 			// lie inside that array.
 			TransitionStruct transitionStruct = transitionData.cameraManagerSample.transitions[transitionData.transitionSegments[i].transitionIndex];
-			float num3 = transitionData.transitionSegments[i].length;
+			float segmentLength = transitionData.transitionSegments[i].length;
 			if ((bool)transitionData.transitionSegments[i].attachPoint)
 			{
-				AnimationAvatarCameraKey component = transitionData.transitionSegments[i].attachPoint.GetComponent<AnimationAvatarCameraKey>();
-				if ((bool)component)
+				AnimationAvatarCameraKey attachKey = transitionData.transitionSegments[i].attachPoint.GetComponent<AnimationAvatarCameraKey>();
+				if ((bool)attachKey)
 				{
 					// An attach key overrides the running start time with its own time.
-					num2 = component.time;
+					startTime = attachKey.time;
 				}
 			}
 			if ((bool)transitionData.transitionSegments[i].detachPoint)
 			{
-				AnimationAvatarCameraKey component2 = transitionData.transitionSegments[i].detachPoint.GetComponent<AnimationAvatarCameraKey>();
-				if ((bool)component2)
+				AnimationAvatarCameraKey detachKey = transitionData.transitionSegments[i].detachPoint.GetComponent<AnimationAvatarCameraKey>();
+				if ((bool)detachKey)
 				{
 					// A detach key sets the length to its time minus the start, so it must come
 					// after the attach time or the length goes negative. A length of zero divides
 					// by zero in the speed values below.
-					num3 = component2.time - num2;
+					segmentLength = detachKey.time - startTime;
 				}
 			}
 			// This overwrites the shared view and parallel fields, so the distances read right
 			// after it belong to segment i.
 			UpdateInterpolationValues(transitionStruct, i);
-			float num4 = Vector3.Distance(viewCameraPositionFrom, viewCameraPositionTo);
-			float num5 = num4 / num3;
-			float num6 = Vector3.Distance(parallelCameraPositionFrom, parallelCameraPositionTo);
-			float num7 = num6 / num3;
-			transitionData.transitionSmoothCurve.AddKey(new Keyframe(num2, num));
+			float viewDistance = Vector3.Distance(viewCameraPositionFrom, viewCameraPositionTo);
+			float viewSpeed = viewDistance / segmentLength;
+			float parallelDistance = Vector3.Distance(parallelCameraPositionFrom, parallelCameraPositionTo);
+			float parallelSpeed = parallelDistance / segmentLength;
+			transitionData.transitionSmoothCurve.AddKey(new Keyframe(startTime, travelledDistance));
 			// Each segment adds two keys, (start, distance so far) and (start + length, distance
 			// so far + this segment's distance). Example: lengths 2 and 3 with distances 10 and 30
 			// give keys (0,0), (2,10), (2,10), (5,40).
-			transitionData.transitionSmoothCurve.AddKey(new Keyframe(num2 + num3, num + num4));
-			num += num4;
-			Debug.Log(i + "# transition - distance: " + num4 + " (" + num5 + ") / " + num6 + " (" + num7 + ")");
+			transitionData.transitionSmoothCurve.AddKey(new Keyframe(startTime + segmentLength, travelledDistance + viewDistance));
+			travelledDistance += viewDistance;
+			Debug.Log(i + "# transition - distance: " + viewDistance + " (" + viewSpeed + ") / " + parallelDistance + " (" + parallelSpeed + ")");
 			// The next segment starts where this one ends unless its own attach key overrides
 			// that.
-			num2 += num3;
+			startTime += segmentLength;
 		}
 	}
 
@@ -546,10 +546,10 @@ public class AnimationCrossFadeManager : MonoBehaviour
 
 	public virtual void UpdateInterpolationValues(PathCurveTransformManagerData pathCurveTransformManagerData, int transitionSegmentIndex)
 	{
-		float num = 0f;
-		float num2 = 0f;
-		float num3 = 0f;
-		float num4 = 0f;
+		float parallelNearClipPlaneFrom = 0f;
+		float viewNearClipPlaneTo = 0f;
+		float viewFarClipPlaneTo = 0f;
+		float parallelFarClipPlaneFrom = 0f;
 		currentFromCamera = pathCurveTransformManagerData.fromCamera;
 		currentToCamera = pathCurveTransformManagerData.toCamera;
 		viewCameraPositionFrom = pathCurveTransformManagerData.FromCameraTransform().position;
@@ -590,27 +590,27 @@ public class AnimationCrossFadeManager : MonoBehaviour
 			// camera, times the target distance on the virtual camera. Example: far 100, target
 			// distance 10, virtual distance 4 gives 40. The near plane keeps the source camera's
 			// near/far ratio. A target at zero distance divides by zero.
-			float num5 = Vector3.Distance(currentToCamera.transform.position, currentToCamera.target.position);
-			float num6 = currentToCamera.GetComponent<Camera>().farClipPlane / num5;
-			float num7 = Vector3.Distance(pathCurveTransformManagerData.ToVirtualCameraTransform().position, pathCurveTransformManagerData.ToVirtualCameraTargetTransform().position);
-			num4 = num6 * num7;
-			num = currentFromCamera.GetComponent<Camera>().nearClipPlane * (num4 / currentFromCamera.GetComponent<Camera>().farClipPlane);
+			float toTargetDistance = Vector3.Distance(currentToCamera.transform.position, currentToCamera.target.position);
+			float toFarPlaneRatio = currentToCamera.GetComponent<Camera>().farClipPlane / toTargetDistance;
+			float toVirtualTargetDistance = Vector3.Distance(pathCurveTransformManagerData.ToVirtualCameraTransform().position, pathCurveTransformManagerData.ToVirtualCameraTargetTransform().position);
+			parallelFarClipPlaneFrom = toFarPlaneRatio * toVirtualTargetDistance;
+			parallelNearClipPlaneFrom = currentFromCamera.GetComponent<Camera>().nearClipPlane * (parallelFarClipPlaneFrom / currentFromCamera.GetComponent<Camera>().farClipPlane);
 		}
 		if ((bool)currentFromCamera.target)
 		{
-			float num8 = Vector3.Distance(currentFromCamera.transform.position, currentFromCamera.target.position);
-			float num9 = currentFromCamera.GetComponent<Camera>().farClipPlane / num8;
-			float num10 = Vector3.Distance(pathCurveTransformManagerData.FromVirtualCameraTransform().position, pathCurveTransformManagerData.FromVirtualCameraTargetTransform().position);
-			num3 = num9 * num10;
-			num2 = currentToCamera.GetComponent<Camera>().nearClipPlane * (num3 / currentToCamera.GetComponent<Camera>().farClipPlane);
+			float fromTargetDistance = Vector3.Distance(currentFromCamera.transform.position, currentFromCamera.target.position);
+			float fromFarPlaneRatio = currentFromCamera.GetComponent<Camera>().farClipPlane / fromTargetDistance;
+			float fromVirtualTargetDistance = Vector3.Distance(pathCurveTransformManagerData.FromVirtualCameraTransform().position, pathCurveTransformManagerData.FromVirtualCameraTargetTransform().position);
+			viewFarClipPlaneTo = fromFarPlaneRatio * fromVirtualTargetDistance;
+			viewNearClipPlaneTo = currentToCamera.GetComponent<Camera>().nearClipPlane * (viewFarClipPlaneTo / currentToCamera.GetComponent<Camera>().farClipPlane);
 		}
 		viewCameraNearClipPlaneFrom = currentFromCamera.GetComponent<Camera>().nearClipPlane;
-		viewCameraNearClipPlaneTo = num2;
-		parallelCameraNearClipPlaneFrom = num;
+		viewCameraNearClipPlaneTo = viewNearClipPlaneTo;
+		parallelCameraNearClipPlaneFrom = parallelNearClipPlaneFrom;
 		parallelCameraNearClipPlaneTo = currentToCamera.GetComponent<Camera>().nearClipPlane;
 		viewCameraFarClipPlaneFrom = currentFromCamera.GetComponent<Camera>().farClipPlane;
-		viewCameraFarClipPlaneTo = num3;
-		parallelCameraFarClipPlaneFrom = num4;
+		viewCameraFarClipPlaneTo = viewFarClipPlaneTo;
+		parallelCameraFarClipPlaneFrom = parallelFarClipPlaneFrom;
 		parallelCameraFarClipPlaneTo = currentToCamera.GetComponent<Camera>().farClipPlane;
 		viewCameraFieldOfViewFrom = currentFromCamera.GetComponent<Camera>().fieldOfView;
 		viewCameraFieldOfViewTo = currentToCamera.GetComponent<Camera>().fieldOfView;
@@ -626,38 +626,38 @@ public class AnimationCrossFadeManager : MonoBehaviour
 		// drives the parallel camera. Any other count uses the single flyingStruct for both.
 		if (usedTransition.flyingStructBundle.Length == 2)
 		{
-			FlyingStruct flyingStruct = usedTransition.flyingStructBundle[1];
-			FlyingStruct flyingStruct2 = usedTransition.flyingStructBundle[0];
-			viewCameraPositionFrom = flyingStruct2.fromCameraPosition;
-			viewCameraPositionTo = flyingStruct2.toCameraPosition;
-			viewTargetPositionFrom = flyingStruct2.fromTargetPosition;
-			viewTargetPositionTo = flyingStruct2.toTargetPosition;
-			parallelCameraPositionFrom = flyingStruct.fromCameraPosition;
-			parallelCameraPositionTo = flyingStruct.toCameraPosition;
-			parallelTargetPositionFrom = flyingStruct.fromTargetPosition;
-			parallelTargetPositionTo = flyingStruct.toTargetPosition;
-			viewCameraRotationFrom = flyingStruct2.fromCameraRotation;
-			viewCameraRotationTo = flyingStruct2.toCameraRotation;
-			parallelCameraRotationFrom = flyingStruct.fromCameraRotation;
-			parallelCameraRotationTo = flyingStruct.toCameraRotation;
-			viewCameraFromDirectionUp = flyingStruct2.fromDirectionUp;
-			parallelCameraFromDirectionUp = flyingStruct.fromDirectionUp;
-			viewCameraToDirectionUp = flyingStruct2.toDirectionUp;
-			parallelCameraToDirectionUp = flyingStruct.toDirectionUp;
+			FlyingStruct parallelFlyingStruct = usedTransition.flyingStructBundle[1];
+			FlyingStruct viewFlyingStruct = usedTransition.flyingStructBundle[0];
+			viewCameraPositionFrom = viewFlyingStruct.fromCameraPosition;
+			viewCameraPositionTo = viewFlyingStruct.toCameraPosition;
+			viewTargetPositionFrom = viewFlyingStruct.fromTargetPosition;
+			viewTargetPositionTo = viewFlyingStruct.toTargetPosition;
+			parallelCameraPositionFrom = parallelFlyingStruct.fromCameraPosition;
+			parallelCameraPositionTo = parallelFlyingStruct.toCameraPosition;
+			parallelTargetPositionFrom = parallelFlyingStruct.fromTargetPosition;
+			parallelTargetPositionTo = parallelFlyingStruct.toTargetPosition;
+			viewCameraRotationFrom = viewFlyingStruct.fromCameraRotation;
+			viewCameraRotationTo = viewFlyingStruct.toCameraRotation;
+			parallelCameraRotationFrom = parallelFlyingStruct.fromCameraRotation;
+			parallelCameraRotationTo = parallelFlyingStruct.toCameraRotation;
+			viewCameraFromDirectionUp = viewFlyingStruct.fromDirectionUp;
+			parallelCameraFromDirectionUp = parallelFlyingStruct.fromDirectionUp;
+			viewCameraToDirectionUp = viewFlyingStruct.toDirectionUp;
+			parallelCameraToDirectionUp = parallelFlyingStruct.toDirectionUp;
 			viewCameraCullingMask = usedTransition.flyingStruct.fromCamera.GetComponent<Camera>().cullingMask | (1 << fadeTexture.gameObject.layer);
 			fadeCameraCullingMask = usedTransition.flyingStruct.toCamera.GetComponent<Camera>().cullingMask;
-			viewCameraNearClipPlaneFrom = flyingStruct2.fromNearClipPlane;
-			viewCameraNearClipPlaneTo = flyingStruct2.toNearClipPlane;
-			parallelCameraNearClipPlaneFrom = flyingStruct.fromNearClipPlane;
-			parallelCameraNearClipPlaneTo = flyingStruct.toNearClipPlane;
-			viewCameraFarClipPlaneFrom = flyingStruct2.fromFarClipPlane;
-			viewCameraFarClipPlaneTo = flyingStruct2.toFarClipPlane;
-			parallelCameraFarClipPlaneFrom = flyingStruct.fromFarClipPlane;
-			parallelCameraFarClipPlaneTo = flyingStruct.toFarClipPlane;
-			viewCameraFieldOfViewFrom = flyingStruct2.fromFieldOfView;
-			viewCameraFieldOfViewTo = flyingStruct2.toFieldOfView;
-			parallelCameraFieldOfViewFrom = flyingStruct.fromFieldOfView;
-			parallelCameraFieldOfViewTo = flyingStruct.toFieldOfView;
+			viewCameraNearClipPlaneFrom = viewFlyingStruct.fromNearClipPlane;
+			viewCameraNearClipPlaneTo = viewFlyingStruct.toNearClipPlane;
+			parallelCameraNearClipPlaneFrom = parallelFlyingStruct.fromNearClipPlane;
+			parallelCameraNearClipPlaneTo = parallelFlyingStruct.toNearClipPlane;
+			viewCameraFarClipPlaneFrom = viewFlyingStruct.fromFarClipPlane;
+			viewCameraFarClipPlaneTo = viewFlyingStruct.toFarClipPlane;
+			parallelCameraFarClipPlaneFrom = parallelFlyingStruct.fromFarClipPlane;
+			parallelCameraFarClipPlaneTo = parallelFlyingStruct.toFarClipPlane;
+			viewCameraFieldOfViewFrom = viewFlyingStruct.fromFieldOfView;
+			viewCameraFieldOfViewTo = viewFlyingStruct.toFieldOfView;
+			parallelCameraFieldOfViewFrom = parallelFlyingStruct.fromFieldOfView;
+			parallelCameraFieldOfViewTo = parallelFlyingStruct.toFieldOfView;
 			return;
 		}
 		viewCameraPositionFrom = usedTransition.flyingStruct.fromCameraPosition;
@@ -681,13 +681,13 @@ public class AnimationCrossFadeManager : MonoBehaviour
 		AnimationCrossFadeTransitionSegment animationCrossFadeTransitionSegment = transitionData.transitionSegments[transitionSegmentIndex];
 		if ((bool)animationCrossFadeTransitionSegment.attachPoint)
 		{
-			AnimationAvatarCameraKey component = animationCrossFadeTransitionSegment.attachPoint.GetComponent<AnimationAvatarCameraKey>();
+			AnimationAvatarCameraKey attachKey = animationCrossFadeTransitionSegment.attachPoint.GetComponent<AnimationAvatarCameraKey>();
 			viewCameraPositionFrom = animationCrossFadeTransitionSegment.attachPoint.transform.position;
 			parallelCameraPositionFrom = animationCrossFadeTransitionSegment.attachPoint.transform.position;
-			if ((bool)component && (bool)component.target)
+			if ((bool)attachKey && (bool)attachKey.target)
 			{
-				viewTargetPositionFrom = component.target.transform.position;
-				parallelTargetPositionFrom = component.target.transform.position;
+				viewTargetPositionFrom = attachKey.target.transform.position;
+				parallelTargetPositionFrom = attachKey.target.transform.position;
 			}
 			viewCameraRotationFrom = animationCrossFadeTransitionSegment.attachPoint.transform.rotation;
 			parallelCameraRotationFrom = animationCrossFadeTransitionSegment.attachPoint.transform.rotation;
@@ -696,13 +696,13 @@ public class AnimationCrossFadeManager : MonoBehaviour
 		}
 		if ((bool)animationCrossFadeTransitionSegment.detachPoint)
 		{
-			AnimationAvatarCameraKey component2 = animationCrossFadeTransitionSegment.detachPoint.GetComponent<AnimationAvatarCameraKey>();
+			AnimationAvatarCameraKey detachKey = animationCrossFadeTransitionSegment.detachPoint.GetComponent<AnimationAvatarCameraKey>();
 			viewCameraPositionTo = animationCrossFadeTransitionSegment.detachPoint.transform.position;
 			parallelCameraPositionTo = animationCrossFadeTransitionSegment.detachPoint.transform.position;
-			if ((bool)component2 && (bool)component2.target)
+			if ((bool)detachKey && (bool)detachKey.target)
 			{
-				viewTargetPositionTo = component2.target.transform.position;
-				parallelTargetPositionTo = component2.target.transform.position;
+				viewTargetPositionTo = detachKey.target.transform.position;
+				parallelTargetPositionTo = detachKey.target.transform.position;
 			}
 			viewCameraRotationTo = animationCrossFadeTransitionSegment.detachPoint.transform.rotation;
 			parallelCameraRotationTo = animationCrossFadeTransitionSegment.detachPoint.transform.rotation;
@@ -772,33 +772,33 @@ public class AnimationCrossFadeManager : MonoBehaviour
 		float y = value.y;
 		float z = value.z;
 		float w = value.w;
-		KeyframeStruct keyframeStruct = new KeyframeStruct(time, x);
-		keyframeStruct.inTangentType = KeyframeStructTangentTpye.Linear;
-		keyframeStruct.outTangentType = KeyframeStructTangentTpye.Linear;
-		KeyframeStruct keyframeStruct2 = new KeyframeStruct(time, y);
-		keyframeStruct2.inTangentType = KeyframeStructTangentTpye.Linear;
-		keyframeStruct2.outTangentType = KeyframeStructTangentTpye.Linear;
-		KeyframeStruct keyframeStruct3 = new KeyframeStruct(time, z);
-		keyframeStruct3.inTangentType = KeyframeStructTangentTpye.Linear;
-		keyframeStruct3.outTangentType = KeyframeStructTangentTpye.Linear;
-		KeyframeStruct keyframeStruct4 = new KeyframeStruct(time, w);
-		keyframeStruct4.inTangentType = KeyframeStructTangentTpye.Linear;
-		keyframeStruct4.outTangentType = KeyframeStructTangentTpye.Linear;
-		return new KeyframeStruct[4] { keyframeStruct, keyframeStruct2, keyframeStruct3, keyframeStruct4 };
+		KeyframeStruct xKey = new KeyframeStruct(time, x);
+		xKey.inTangentType = KeyframeStructTangentTpye.Linear;
+		xKey.outTangentType = KeyframeStructTangentTpye.Linear;
+		KeyframeStruct yKey = new KeyframeStruct(time, y);
+		yKey.inTangentType = KeyframeStructTangentTpye.Linear;
+		yKey.outTangentType = KeyframeStructTangentTpye.Linear;
+		KeyframeStruct zKey = new KeyframeStruct(time, z);
+		zKey.inTangentType = KeyframeStructTangentTpye.Linear;
+		zKey.outTangentType = KeyframeStructTangentTpye.Linear;
+		KeyframeStruct wKey = new KeyframeStruct(time, w);
+		wKey.inTangentType = KeyframeStructTangentTpye.Linear;
+		wKey.outTangentType = KeyframeStructTangentTpye.Linear;
+		return new KeyframeStruct[4] { xKey, yKey, zKey, wKey };
 	}
 
 	public virtual KeyframeStruct[] GetKeyVector3(float time, Vector3 value)
 	{
-		KeyframeStruct keyframeStruct = new KeyframeStruct(time, value.x);
-		keyframeStruct.inTangentType = KeyframeStructTangentTpye.Linear;
-		keyframeStruct.outTangentType = KeyframeStructTangentTpye.Linear;
-		KeyframeStruct keyframeStruct2 = new KeyframeStruct(time, value.y);
-		keyframeStruct2.inTangentType = KeyframeStructTangentTpye.Linear;
-		keyframeStruct2.outTangentType = KeyframeStructTangentTpye.Linear;
-		KeyframeStruct keyframeStruct3 = new KeyframeStruct(time, value.z);
-		keyframeStruct3.inTangentType = KeyframeStructTangentTpye.Linear;
-		keyframeStruct3.outTangentType = KeyframeStructTangentTpye.Linear;
-		return new KeyframeStruct[3] { keyframeStruct, keyframeStruct2, keyframeStruct3 };
+		KeyframeStruct xKey = new KeyframeStruct(time, value.x);
+		xKey.inTangentType = KeyframeStructTangentTpye.Linear;
+		xKey.outTangentType = KeyframeStructTangentTpye.Linear;
+		KeyframeStruct yKey = new KeyframeStruct(time, value.y);
+		yKey.inTangentType = KeyframeStructTangentTpye.Linear;
+		yKey.outTangentType = KeyframeStructTangentTpye.Linear;
+		KeyframeStruct zKey = new KeyframeStruct(time, value.z);
+		zKey.inTangentType = KeyframeStructTangentTpye.Linear;
+		zKey.outTangentType = KeyframeStructTangentTpye.Linear;
+		return new KeyframeStruct[3] { xKey, yKey, zKey };
 	}
 
 	public virtual void CreateCameras()
@@ -876,30 +876,30 @@ public class AnimationCrossFadeManager : MonoBehaviour
 
 	public virtual void AddParallelClip(AnimationClip targetClip)
 	{
-		bool flag = false;
-		AnimationClip[] array = new AnimationClip[0];
+		bool targetReplaced = false;
+		AnimationClip[] updatedClips = new AnimationClip[0];
 		for (int i = 0; i < parallelClips.Length; i++)
 		{
 			// AddParallelClip drops nulls and duplicates, and replaces a clip with the same name
 			// in place, keeping its position. A new name is appended at the end.
-			if (!(parallelClips[i] == null) && !IsAnimationClipInArray(parallelClips[i], array))
+			if (!(parallelClips[i] == null) && !IsAnimationClipInArray(parallelClips[i], updatedClips))
 			{
 				if (parallelClips[i].name == targetClip.name)
 				{
-					flag = true;
-					array = new AnimationClip[0].Concat(array).Concat(new AnimationClip[1] { targetClip }).ToArray();
+					targetReplaced = true;
+					updatedClips = new AnimationClip[0].Concat(updatedClips).Concat(new AnimationClip[1] { targetClip }).ToArray();
 				}
 				else
 				{
-					array = new AnimationClip[0].Concat(array).Concat(new AnimationClip[1] { parallelClips[i] }).ToArray();
+					updatedClips = new AnimationClip[0].Concat(updatedClips).Concat(new AnimationClip[1] { parallelClips[i] }).ToArray();
 				}
 			}
 		}
-		if (!flag)
+		if (!targetReplaced)
 		{
-			array = new AnimationClip[0].Concat(array).Concat(new AnimationClip[1] { targetClip }).ToArray();
+			updatedClips = new AnimationClip[0].Concat(updatedClips).Concat(new AnimationClip[1] { targetClip }).ToArray();
 		}
-		parallelClips = array;
+		parallelClips = updatedClips;
 	}
 
 	public virtual void UpdateFadeTexture()
@@ -947,30 +947,30 @@ public class AnimationCrossFadeManager : MonoBehaviour
 			parallelParentObject.transform.localPosition = Vector3.zero;
 			parallelParentObject.transform.localRotation = Quaternion.identity;
 		}
-		GameObject gameObject = new GameObject(cameraName);
-		GameObject gameObject2 = new GameObject(cameraName + "_target");
-		Camera result = gameObject.AddComponent<Camera>();
-		gameObject.AddComponent<GUILayer>();
-		kCameraAnimated animated = gameObject.AddComponent<kCameraAnimated>();
+		GameObject cameraObject = new GameObject(cameraName);
+		GameObject targetObject = new GameObject(cameraName + "_target");
+		Camera result = cameraObject.AddComponent<Camera>();
+		cameraObject.AddComponent<GUILayer>();
+		kCameraAnimated animated = cameraObject.AddComponent<kCameraAnimated>();
 		// Helper cameras start disabled and only render when the fade turns them on.
 		result.enabled = false;
 		// Depth-only clearing lets a helper camera draw over whatever rendered before it.
 		result.clearFlags = CameraClearFlags.Depth;
-		gameObject.transform.parent = parallelParentObject.transform;
-		gameObject.transform.position = animatedCamera.transform.position;
-		gameObject.transform.rotation = animatedCamera.transform.rotation;
-		gameObject2.transform.parent = parallelParentObject.transform;
+		cameraObject.transform.parent = parallelParentObject.transform;
+		cameraObject.transform.position = animatedCamera.transform.position;
+		cameraObject.transform.rotation = animatedCamera.transform.rotation;
+		targetObject.transform.parent = parallelParentObject.transform;
 		GetReferences();
 		if ((bool)animatedCameraControl && (bool)animatedCameraControl.target)
 		{
-			gameObject2.transform.position = animatedCameraControl.target.position;
-			gameObject2.transform.rotation = animatedCameraControl.target.rotation;
+			targetObject.transform.position = animatedCameraControl.target.position;
+			targetObject.transform.rotation = animatedCameraControl.target.rotation;
 		}
 		if ((bool)animatedCameraControl)
 		{
 			animated.backgroundTexture = animatedCameraControl.backgroundTexture;
 		}
-		animated.target = gameObject2.transform;
+		animated.target = targetObject.transform;
 		animated.looksAtTargetInPlayMode = true;
 		SetupCamera(result);
 		return result;
@@ -993,14 +993,14 @@ public class AnimationCrossFadeManager : MonoBehaviour
 		}
 		if (!fadeTexture)
 		{
-			GameObject obj = new GameObject(fadeTextureName);
+			GameObject fadeTextureObject = new GameObject(fadeTextureName);
 			// parallelParentObject exists here only if CreateCamera ran above. Without an animated
 			// camera this throws.
-			obj.transform.parent = parallelParentObject.transform;
+			fadeTextureObject.transform.parent = parallelParentObject.transform;
 			// A zero x and y scale on a GUITexture leaves its size to pixelInset, which
 			// AlignFaderToScreen fills.
-			obj.transform.localScale = new Vector3(0f, 0f, 1f);
-			fadeTexture = obj.AddComponent<GUITexture>();
+			fadeTextureObject.transform.localScale = new Vector3(0f, 0f, 1f);
+			fadeTexture = fadeTextureObject.AddComponent<GUITexture>();
 			fadeTexture.enabled = false;
 			SetFaderPosition();
 		}
