@@ -182,13 +182,13 @@ public class CharacterWalk : MonoBehaviour
             Transform[] componentsInChildren = base.gameObject.GetComponentsInChildren<Transform>();
             Transform[] array = componentsInChildren;
             this.bones = new GameObject[0];
-            foreach (Transform transform in array)
+            foreach (Transform child in array)
             {
                 // Rebuilds the array once per child transform, so the cost grows with the square
                 // of the bone count; this is paid once, on Awake.
                 this.bones = this.bones.Concat(new[]
                 {
-                    transform.gameObject
+                    child.gameObject
                 }).ToArray<GameObject>();
                 if (this.bones[this.bones.Length - 1] == this.leftFoot)
                 {
@@ -421,27 +421,27 @@ public class CharacterWalk : MonoBehaviour
         Ray ray = default(Ray);
         ray.origin = stepPosition;
         ray.direction = new Vector3(0f, -1f, 0f);
-        float[] array = new float[10];
-        int[] array2 = new int[10];
+        float[] closestHitDistances = new float[10];
+        int[] closestZoneTypeIds = new int[10];
         this.i = 0;
-        while (this.i < array2.Length)
+        while (this.i < closestZoneTypeIds.Length)
         {
-            array2[this.i] = -1;
-            array[this.i] = float.PositiveInfinity;
+            closestZoneTypeIds[this.i] = -1;
+            closestHitDistances[this.i] = float.PositiveInfinity;
             this.i++;
         }
-        RaycastHit[] array3 = Physics.RaycastAll(ray, float.PositiveInfinity);
+        RaycastHit[] hits = Physics.RaycastAll(ray, float.PositiveInfinity);
         this.i = 0;
-        while (this.i < array3.Length)
+        while (this.i < hits.Length)
         {
-            if (array3[this.i].collider.gameObject.GetComponent<FootstepCollider>())
+            if (hits[this.i].collider.gameObject.GetComponent<FootstepCollider>())
             {
                 // The clamp keeps the layer within the last slot of the 10-element arrays.
-                int num = Mathf.Clamp(array3[this.i].collider.transform.parent.GetComponent<FootstepZone>().layer, 0, array2.Length - 1);
-                if (Vector3.Distance(ray.origin, array3[this.i].point) < array[num])
+                int zoneLayer = Mathf.Clamp(hits[this.i].collider.transform.parent.GetComponent<FootstepZone>().layer, 0, closestZoneTypeIds.Length - 1);
+                if (Vector3.Distance(ray.origin, hits[this.i].point) < closestHitDistances[zoneLayer])
                 {
-                    array[num] = Vector3.Distance(ray.origin, array3[this.i].point);
-                    array2[num] = array3[this.i].collider.transform.parent.GetComponent<FootstepZone>().zoneTypeID;
+                    closestHitDistances[zoneLayer] = Vector3.Distance(ray.origin, hits[this.i].point);
+                    closestZoneTypeIds[zoneLayer] = hits[this.i].collider.transform.parent.GetComponent<FootstepZone>().zoneTypeID;
                 }
             }
             this.i++;
@@ -449,14 +449,14 @@ public class CharacterWalk : MonoBehaviour
         if (this.compFootstepHandler)
         {
             this.i = 0;
-            while (this.i < array2.Length)
+            while (this.i < closestZoneTypeIds.Length)
             {
                 // Only the layer-0 result is used. With no layer-0 hit the previous zone and
                 // volume stay in place.
-                if (array2[this.i] > -1 && this.i == 0)
+                if (closestZoneTypeIds[this.i] > -1 && this.i == 0)
                 {
-                    this.currentZone = array2[this.i];
-                    this.footstepsVolume = this.compFootstepHandler.footstepTypes[array2[this.i]].footstepsVolume;
+                    this.currentZone = closestZoneTypeIds[this.i];
+                    this.footstepsVolume = this.compFootstepHandler.footstepTypes[closestZoneTypeIds[this.i]].footstepsVolume;
                 }
                 this.i++;
             }
@@ -473,30 +473,30 @@ public class CharacterWalk : MonoBehaviour
         // the search through the children.
         if (this.currentZone != this.lastZone)
         {
-            Component[] array4;
+            Component[] particleSystems;
             if (this.leftFootSound != null)
             {
-                array4 = this.leftFootSound.gameObject.GetComponentsInChildren<ParticleSystem>();
-                this.particleComponents = array4;
+                particleSystems = this.leftFootSound.gameObject.GetComponentsInChildren<ParticleSystem>();
+                this.particleComponents = particleSystems;
                 this.leftFootParticles = new ParticleSystem[0];
-                foreach (Component rhs in this.particleComponents)
+                foreach (Component particleSystemComponent in this.particleComponents)
                 {
                     this.leftFootParticles = this.leftFootParticles.Concat(new[]
                     {
-                        rhs as ParticleSystem
+                        particleSystemComponent as ParticleSystem
                     }).ToArray<ParticleSystem>();
                 }
             }
             if (this.rightFootSound != null)
             {
-                array4 = this.rightFootSound.gameObject.GetComponentsInChildren<ParticleSystem>();
-                this.particleComponents = array4;
+                particleSystems = this.rightFootSound.gameObject.GetComponentsInChildren<ParticleSystem>();
+                this.particleComponents = particleSystems;
                 this.rightFootParticles = new ParticleSystem[0];
-                foreach (Component rhs2 in this.particleComponents)
+                foreach (Component particleSystemComponent in this.particleComponents)
                 {
                     this.rightFootParticles = this.rightFootParticles.Concat(new[]
                     {
-                        rhs2 as ParticleSystem
+                        particleSystemComponent as ParticleSystem
                     }).ToArray<ParticleSystem>();
                 }
             }

@@ -648,8 +648,8 @@ public class kSounds : kAsset
 
     public virtual void StopAll ()
     {
-        var array = UnityEngine.Object.FindObjectsOfType<AudioSource>();
-        foreach( var i in array )
+        var audioSources = UnityEngine.Object.FindObjectsOfType<AudioSource>();
+        foreach( var i in audioSources )
         {
             if( i )
                 i.Stop();
@@ -663,8 +663,8 @@ public class kSounds : kAsset
     void StoreOriginalVolumes ()
     {
         originalVolumes.Clear();
-        var array = UnityEngine.Object.FindObjectsOfType<AudioSource>();
-        foreach( var i in array )
+        var audioSources = UnityEngine.Object.FindObjectsOfType<AudioSource>();
+        foreach( var i in audioSources )
         {
             originalVolumes[i.gameObject] = i.volume;
         }

@@ -89,14 +89,14 @@ public class DragAndDropHierarchy : MonoBehaviour
                 // with their direct child.
                 if (meshParent.transform != t && t.parent == meshParent.transform)
                 {
-                    var obj = GameObject.Instantiate<GameObject>(t.gameObject);
-                    obj.transform.parent = this.transform;
-                    obj.transform.position = t.transform.position;
-                    obj.transform.rotation = t.transform.rotation;
-                    obj.name = t.name;
+                    var copy = GameObject.Instantiate<GameObject>(t.gameObject);
+                    copy.transform.parent = this.transform;
+                    copy.transform.position = t.transform.position;
+                    copy.transform.rotation = t.transform.rotation;
+                    copy.name = t.name;
                     // Concat rebuilds the array for every mesh, so this grows quadratically with
                     // the mesh count.
-                    this.meshObjects = this.meshObjects.Concat(new GameObject[] { obj }).ToArray();
+                    this.meshObjects = this.meshObjects.Concat(new GameObject[] { copy }).ToArray();
                 }
                 meshIndex += 1;
             }
@@ -130,12 +130,12 @@ public class DragAndDropHierarchy : MonoBehaviour
                         }
                         if (z > -1)
                         {
-                            var obj = GameObject.Instantiate<GameObject>(t.gameObject);
-                            obj.transform.position = t.transform.position;
-                            obj.transform.rotation = t.transform.rotation;
-                            obj.transform.parent = this.transform;
-                            obj.name = t.name;
-                            xRayObjects[z] = obj;
+                            var copy = GameObject.Instantiate<GameObject>(t.gameObject);
+                            copy.transform.position = t.transform.position;
+                            copy.transform.rotation = t.transform.rotation;
+                            copy.transform.parent = this.transform;
+                            copy.name = t.name;
+                            xRayObjects[z] = copy;
                         }
                         else
                         {
@@ -175,13 +175,13 @@ public class DragAndDropHierarchy : MonoBehaviour
                         }
                         if (clickObjectIndex > -1)
                         {
-                            var obj = GameObject.Instantiate<GameObject>(t.gameObject);
-                            obj.transform.position = t.transform.position;
-                            obj.transform.rotation = t.transform.rotation;
-                            obj.transform.parent = this.transform;
-                            obj.name = t.name;
-                            obj.AddComponent<DragAndDropClick>();
-                            DragAndDropClick click = obj.GetComponent<DragAndDropClick>();
+                            var copy = GameObject.Instantiate<GameObject>(t.gameObject);
+                            copy.transform.position = t.transform.position;
+                            copy.transform.rotation = t.transform.rotation;
+                            copy.transform.parent = this.transform;
+                            copy.name = t.name;
+                            copy.AddComponent<DragAndDropClick>();
+                            DragAndDropClick click = copy.GetComponent<DragAndDropClick>();
                             click.meshObject = meshObjects[clickObjectIndex];
                             if (xRayObjects.Length > clickObjectIndex)
                             {

@@ -119,21 +119,21 @@ public class FeedbackCharacter : Feedback
 				// focal distance is camera to its target.
 				characterCamera.anaglyphSettings.eyeDistance = Vector3.Distance(eyes[0].transform.position, eyes[1].transform.position) * 0.5f;
 				characterCamera.anaglyphSettings.focalPointDistance = Vector3.Distance(characterCamera.transform.position, characterCamera.target.transform.position);
-				GameObject gameObject = null;
+				GameObject referenceObject = null;
 				lookAtEyeBaseObject = new GameObject();
 				lookAtEyeBaseObject.name = "eyeBaseObject";
 				lookAtEyeBaseObject.transform.position = Vector3.Lerp(eyes[0].transform.position, eyes[1].transform.position, 0.5f);
 				for (i = 0; i < lookAtCameras.Length; i++) {
 					if (lookAtCameras[i] != neck) {
-						gameObject = new GameObject();
-						gameObject.name = lookAtCameras[i].name + "objectReference";
-						gameObject.transform.parent = lookAtEyeBaseObject.transform;
-						gameObject.transform.position = lookAtCameras[i].transform.position;
+						referenceObject = new GameObject();
+						referenceObject.name = lookAtCameras[i].name + "objectReference";
+						referenceObject.transform.parent = lookAtEyeBaseObject.transform;
+						referenceObject.transform.position = lookAtCameras[i].transform.position;
 						// Each eye now aims at its own helper placed at the eye, so moving the eye
 						// base moves both gaze targets together.
-						lookAtCameras[i].targetCam = gameObject;
+						lookAtCameras[i].targetCam = referenceObject;
 						lookAtCameras[i].lookAtObject = true;
-						originalLookAtObject[i] = gameObject;
+						originalLookAtObject[i] = referenceObject;
 					}
 				}
 

@@ -296,41 +296,41 @@ public class GUIFontDatabase : MonoBehaviour
 		int i = 0;
 		if( skinLTR != null )
 		{
-			GUIStyle[] array = new GUIStyle[ 0 ];
+			GUIStyle[] styles = new GUIStyle[ 0 ];
 			
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.box } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.button } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.horizontalScrollbar } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.horizontalScrollbarLeftButton } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.horizontalScrollbarRightButton } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.horizontalScrollbarThumb } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.horizontalSlider } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.horizontalSliderThumb } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.label } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.scrollView } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.textArea } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.textField } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.toggle } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.verticalScrollbar } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.verticalScrollbarDownButton } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.verticalScrollbarThumb } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.verticalScrollbarUpButton } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.verticalSlider } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.verticalSliderThumb } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.window } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.box } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.button } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.horizontalScrollbar } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.horizontalScrollbarLeftButton } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.horizontalScrollbarRightButton } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.horizontalScrollbarThumb } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.horizontalSlider } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.horizontalSliderThumb } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.label } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.scrollView } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.textArea } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.textField } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.toggle } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.verticalScrollbar } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.verticalScrollbarDownButton } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.verticalScrollbarThumb } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.verticalScrollbarUpButton } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.verticalSlider } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.verticalSliderThumb } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.window } ).ToArray<GUIStyle>();
 			
 			// Custom styles follow the built-in ones, so each item gets the colour of the first
 			// style with its name.
 			for ( i = 0; i < skinLTR.customStyles.Length; i++ )
 			{
-				array = array.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.customStyles[i] } ).ToArray<GUIStyle>();
+				styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skinLTR.customStyles[i] } ).ToArray<GUIStyle>();
 			}
 			
-			for ( i = 0; i < array.Length; i++ )
+			for ( i = 0; i < styles.Length; i++ )
 			{
 				// Only items whose id matches a style name are changed. New styles are not added
 				// here.
-				UpdateColors( array[i] );
+				UpdateColors( styles[i] );
 			}
 			
 		}	
@@ -360,36 +360,36 @@ public class GUIFontDatabase : MonoBehaviour
 			// Clears every existing item, including any edited by hand, before rebuilding from the
 			// skin.
 			items = new GUIFontDatabaseItem[ 0 ];
-			GUIStyle[] array = new GUIStyle[ 0 ];
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skin.box } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skin.button } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skin.horizontalScrollbar } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skin.horizontalScrollbarLeftButton } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skin.horizontalScrollbarRightButton } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skin.horizontalScrollbarThumb } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skin.horizontalSlider } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skin.horizontalSliderThumb } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skin.label } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skin.scrollView } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skin.textArea } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skin.textField } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skin.toggle } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skin.verticalScrollbar } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skin.verticalScrollbarDownButton } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skin.verticalScrollbarThumb } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skin.verticalScrollbarUpButton } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skin.verticalSlider } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skin.verticalSliderThumb } ).ToArray<GUIStyle>();
-			array = array.Concat<GUIStyle>( new GUIStyle[]{ skin.window } ).ToArray<GUIStyle>();
+			GUIStyle[] styles = new GUIStyle[ 0 ];
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skin.box } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skin.button } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skin.horizontalScrollbar } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skin.horizontalScrollbarLeftButton } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skin.horizontalScrollbarRightButton } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skin.horizontalScrollbarThumb } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skin.horizontalSlider } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skin.horizontalSliderThumb } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skin.label } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skin.scrollView } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skin.textArea } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skin.textField } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skin.toggle } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skin.verticalScrollbar } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skin.verticalScrollbarDownButton } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skin.verticalScrollbarThumb } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skin.verticalScrollbarUpButton } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skin.verticalSlider } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skin.verticalSliderThumb } ).ToArray<GUIStyle>();
+			styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skin.window } ).ToArray<GUIStyle>();
 			
 			for ( i = 0; i < skin.customStyles.Length; i++ )
 			{
-				array = array.Concat<GUIStyle>( new GUIStyle[]{ skin.customStyles[i] } ).ToArray<GUIStyle>();
+				styles = styles.Concat<GUIStyle>( new GUIStyle[]{ skin.customStyles[i] } ).ToArray<GUIStyle>();
 			}
 			
-			for ( i = 0; i < array.Length; i++ )
+			for ( i = 0; i < styles.Length; i++ )
 			{
-				AddFontFromStyle( array[i] );
+				AddFontFromStyle( styles[i] );
 			}
 		}
 	}

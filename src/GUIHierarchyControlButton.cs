@@ -56,18 +56,18 @@ public class GUIHierarchyControlButton : GUIHierarchyButton, IPointerClickHandle
 		if (this.controlButtonStruct != null)
 		{
 			GUIHierarchyControlButton gUIHierarchyControlButton = this;
-			bool flag;
+			bool isVisible;
 			// Separators and images stay visible without text; other buttons need a non-empty
 			// label.
 			if (this.controlButtonStruct.IsVisible() && ((this.label != null && this.label.label != null && this.label.label.HasText()) || this.controlButtonStruct.type == ControlButtonType.Separator || this.controlButtonStruct.type == ControlButtonType.Image))
 			{
-				flag = true;
+				isVisible = true;
 			}
 			else
 			{
-				flag = false;
+				isVisible = false;
 			}
-			gUIHierarchyControlButton.shouldBeVisible = flag;
+			gUIHierarchyControlButton.shouldBeVisible = isVisible;
 			if (this.visible != this.shouldBeVisible)
 			{
 				this.visible = this.shouldBeVisible;
@@ -192,11 +192,11 @@ public class GUIHierarchyControlButton : GUIHierarchyButton, IPointerClickHandle
 			}
 			this.icon.SetLayoutElement(this.icon.layoutElementSettings);
 			this.label.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
-			float num = (float)(this.layoutGroupSettings.padding.left + this.layoutGroupSettings.padding.right);
-			float num2 = (float)(rectOffset.left + rectOffset.right);
+			float paddingWidth = (float)(this.layoutGroupSettings.padding.left + this.layoutGroupSettings.padding.right);
+			float rectOffsetWidth = (float)(rectOffset.left + rectOffset.right);
 			// The label gets whatever minimum width is left after the icon and padding. Example:
 			// 110 - 32 icon - 20 padding = 58; for stretched buttons the result is negative.
-			this.labelOriginalMinWidth = this.layoutElementSettings.minWidth - this.icon.layoutElementSettings.preferredWidth - num2 - num;
+			this.labelOriginalMinWidth = this.layoutElementSettings.minWidth - this.icon.layoutElementSettings.preferredWidth - rectOffsetWidth - paddingWidth;
 			this.label.layoutElementSettings.minWidth = this.labelOriginalMinWidth;
 			this.label.SetLayoutElement(this.label.layoutElementSettings);
 		}

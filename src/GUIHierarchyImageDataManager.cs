@@ -96,9 +96,9 @@ public class GUIHierarchyImageDataManager : MonoBehaviour {
 	/// disabled texture becomes normal and the enabled one becomes active.
 	/// </summary>
 	public virtual GUIHierarchyImageData AddImageData(Texture2D iconEnabled, Texture2D iconDisabled, string imageDataObjName){
-		var obj = new GameObject(imageDataObjName);
-		obj.transform.parent = transform;
-		var imageData = obj.AddComponent<GUIHierarchyImageData>();
+		var imageDataGameObject = new GameObject(imageDataObjName);
+		imageDataGameObject.transform.parent = transform;
+		var imageData = imageDataGameObject.AddComponent<GUIHierarchyImageData>();
 
 		imageData.id = imageDataObjName;
 		imageData.ltr = new GUIHierarchyImageDataStruct();
@@ -120,9 +120,9 @@ public class GUIHierarchyImageDataManager : MonoBehaviour {
 	/// The result is not appended to imageData. The caller has to add it.
 	/// </summary>
 	public virtual GUIHierarchyImageData CreateImageData(GUIHierarchyImageData imageDataNormal, GUIHierarchyImageData imageDataActive, string imageDataObjName){
-		var obj = new GameObject(imageDataObjName);
-		obj.transform.parent = transform;
-		var imageData = obj.AddComponent<GUIHierarchyImageData>();
+		var imageDataGameObject = new GameObject(imageDataObjName);
+		imageDataGameObject.transform.parent = transform;
+		var imageData = imageDataGameObject.AddComponent<GUIHierarchyImageData>();
 
 		imageData.id = imageDataObjName;
 		imageData.ltr = new GUIHierarchyImageDataStruct();
@@ -237,9 +237,9 @@ public class GUIHierarchyImageDataManager : MonoBehaviour {
 			spriteDisabled.name.Replace(" Disable", " Enable");
 		}
 
-		var obj = new GameObject(id);
-		obj.transform.parent = transform;
-		var imageData = obj.AddComponent<GUIHierarchyImageData>();
+		var imageDataGameObject = new GameObject(id);
+		imageDataGameObject.transform.parent = transform;
+		var imageData = imageDataGameObject.AddComponent<GUIHierarchyImageData>();
 		
 		imageData.id = id;
 		imageData.ltr = new GUIHierarchyImageDataStruct();
@@ -385,10 +385,10 @@ public class GUIHierarchyImageDataManager : MonoBehaviour {
 	}
 
 	public virtual GUIHierarchyImageData AddImageData(string id){
-		var obj = new GameObject(id);
-		obj.transform.parent = transform;
-		obj.transform.localPosition = Vector3.zero;
-		var imageData = obj.AddComponent<GUIHierarchyImageData>();
+		var imageDataGameObject = new GameObject(id);
+		imageDataGameObject.transform.parent = transform;
+		imageDataGameObject.transform.localPosition = Vector3.zero;
+		var imageData = imageDataGameObject.AddComponent<GUIHierarchyImageData>();
 		imageData.id = id;
 		imageData.SetManager(manager);
 		this.imageData = this.imageData.Concat(new GUIHierarchyImageData[]{ imageData }).ToArray();
