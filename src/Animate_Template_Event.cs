@@ -62,10 +62,10 @@ public class AnimateTemplateEvent : MonoBehaviour
 	{
 		//if player == false, show event
 		//if the player is enabled, player exists and the animationIndex property in player = animationIndex, show event
-		bool b1 = (player == false || (player != false && player.enabled == true && player.animationIndex == animationIndex));
+		bool showForPlayer = (player == false || (player != false && player.enabled == true && player.animationIndex == animationIndex));
 		// Nothing runs before OnReady, or while a different animation index is active in the
 		// player.
-		if(GetComponent<Animation>() != false && b1 == true && ready == true)
+		if(GetComponent<Animation>() != false && showForPlayer == true && ready == true)
 		{		
 			// The current phase's events fire once when playback starts. They fire again whenever
 			// the rounded phase changes.

@@ -22,10 +22,10 @@ public class AnimatedTextHoldfazisok : MonoBehaviour
 	// Update is called once per frame
 	public virtual void Update ()
 	{
-		float num = 29f;
+		float stepCount = 29f;
 		// The position in the looping idle clip is scaled to 29 steps and rounded. The increment
 		// makes the count start at 1.
-		int i = System.Convert.ToInt32(anim.time %  anim.length / (anim.length / num));
+		int i = System.Convert.ToInt32(anim.time %  anim.length / (anim.length / stepCount));
 
 		i++;
 	

@@ -24,8 +24,8 @@ public class AnimatedTimeDisplayMuholdasNavigacio : MonoBehaviour
 	
 		// Rounds to decimalPrecision places and pads with zeros. With 4 places, 2.5 becomes
 		// "2.5000" and 3 becomes "3.0000".
-		var num = Mathf.Pow(10, decimalPrecision);
-		var s1 = (Mathf.Round(time * num) / num).ToString(System.Globalization.CultureInfo.InvariantCulture);
+		var roundingFactor = Mathf.Pow(10, decimalPrecision);
+		var s1 = (Mathf.Round(time * roundingFactor) / roundingFactor).ToString(System.Globalization.CultureInfo.InvariantCulture);
 		var intIndex = s1.IndexOf(".");
 		if(intIndex == -1)
 		{

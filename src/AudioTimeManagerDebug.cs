@@ -25,10 +25,10 @@ class AudioTimeManagerInspectorEditor : NVDebugManagerInspectorEditor
 
         EditorGUILayout.BeginHorizontal();
 
-        AudioTimeManager obj = (AudioTimeManager)target;
+        AudioTimeManager manager = (AudioTimeManager)target;
 
 
-        if (!obj.debug.isPlaying) {
+        if (!manager.debug.isPlaying) {
  
             if(GUILayout.Button("|>", GUILayout.Width(guiIconWidth))) {
                 AudioTimeManager[] objs = FindObjectsOfType<AudioTimeManager>();
@@ -41,36 +41,36 @@ class AudioTimeManagerInspectorEditor : NVDebugManagerInspectorEditor
                     }
                 }
 
-                if (!obj.debug.isPlaying) {
-                    obj.debug.doPlay = true;
+                if (!manager.debug.isPlaying) {
+                    manager.debug.doPlay = true;
                 }
             }
         } else {
             if(GUILayout.Button("[] stop", GUILayout.Width(guiIconWidth))) {
-                obj.debug.doPlay = false;
+                manager.debug.doPlay = false;
 
-                EditorUtility.SetDirty(obj);
+                EditorUtility.SetDirty(manager);
             }
         }
 
 
 
-        EditorGUILayout.ProgressBar(obj.debug.time, "");
+        EditorGUILayout.ProgressBar(manager.debug.time, "");
 
-        EditorGUILayout.FloatField ("", obj.debug.time, GUILayout.Width(paramWidth));
+        EditorGUILayout.FloatField ("", manager.debug.time, GUILayout.Width(paramWidth));
 
         EditorGUILayout.EndHorizontal();
 
-        if (obj.audioClip != null)
+        if (manager.audioClip != null)
         {
             if (GUILayout.Button("remove audioClip", GUILayout.MaxWidth(170)))
             {
-                AssetDatabase.RemoveObjectFromAsset(obj.audioClip);
+                AssetDatabase.RemoveObjectFromAsset(manager.audioClip);
 
-                EditorUtility.SetDirty(obj);
+                EditorUtility.SetDirty(manager);
 
                 AssetDatabase.SaveAssets();
-                AssetDatabase.ImportAsset(AssetDatabase.GetAssetPath(obj));
+                AssetDatabase.ImportAsset(AssetDatabase.GetAssetPath(manager));
             }
         }
     }

@@ -23,38 +23,38 @@ public class BezierInspectorEditor : NVDebugManagerInspectorEditor {
     public override void OnInspectorGUI () {
         EditorGUILayout.BeginHorizontal();
 
-        BezierHandle obj = (BezierHandle)target;
+        BezierHandle handle = (BezierHandle)target;
 
         if (GUILayout.Button("add anchor")) {
             List<BezierCurvePointStruct> bz = new List<BezierCurvePointStruct>();
-            for (int i = 0; i < obj.bezierPoints.Length; i++) 
+            for (int i = 0; i < handle.bezierPoints.Length; i++) 
             {
-                bz.Add(obj.bezierPoints[i]);
+                bz.Add(handle.bezierPoints[i]);
             }
 
             GameObject ginst = new GameObject("bezierCurvePair");
             Transform t = null;
-            if(obj.bezierCurvesTransform.Count > 0)
+            if(handle.bezierCurvesTransform.Count > 0)
             {
-                t = obj.bezierCurvesTransform[obj.bezierCurvesTransform.Count - 1];
+                t = handle.bezierCurvesTransform[handle.bezierCurvesTransform.Count - 1];
             }
             if(t != null) {
                 ginst.transform.localPosition = t.localPosition;
             }
-            obj.bezierCurvesTransform.Add(ginst.transform);
+            handle.bezierCurvesTransform.Add(ginst.transform);
             BezierCurvePointStruct bzcp = new BezierCurvePointStruct()
             {
                 rotation = new Vector3(-90, 0, 0),
                 controlPoint1 = new Vector3(0, 0, 0),
                 controlPoint2 = new Vector3(0, 0, .1F),
                 weights = new Vector2(.1F, .1F),
-                anchorPosition = new Vector3(0, obj.bezierPoints.Length * 2, 0),
+                anchorPosition = new Vector3(0, handle.bezierPoints.Length * 2, 0),
                 anchor = ginst.transform,
                 name = ginst.name,
             };
 
             bz.Add(bzcp);
-            obj.bezierPoints = bz.ToArray();
+            handle.bezierPoints = bz.ToArray();
 
             EditorUtility.SetDirty(target);
         }

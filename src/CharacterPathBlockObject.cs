@@ -41,16 +41,16 @@ public class CharacterPathBlockObject
 
 			// Because forward is unit length, the cross product's magnitude is the perpendicular
 			// distance from the obstacle to the forward line.
-			Vector3 vector	= Vector3.Cross(characterRayForward.direction, blockObjectPosition - characterRayForward.origin);
+			Vector3 cross	= Vector3.Cross(characterRayForward.direction, blockObjectPosition - characterRayForward.origin);
 			float distance	= Vector3.Distance(blockObjectPosition, characterPosition);
 
-			Debug.DrawLine(transform.position, transform.position + vector, Color.white);
+			Debug.DrawLine(transform.position, transform.position + cross, Color.white);
 			Debug.DrawLine(characterRayForward.origin, characterRayForward.origin + characterRayForward.direction * distance, Color.gray);
 
-			Debug.DrawLine(transform.position, transform.position + vector.normalized * (radius + characterRadius), Color.yellow);
-			Debug.DrawLine(transform.position, transform.position + vector.normalized * radius, Color.red);
+			Debug.DrawLine(transform.position, transform.position + cross.normalized * (radius + characterRadius), Color.yellow);
+			Debug.DrawLine(transform.position, transform.position + cross.normalized * radius, Color.red);
 
-			float distanceToLine	= vector.magnitude;
+			float distanceToLine	= cross.magnitude;
 			float distanceLimit		= characterRadius + radius;
 
 

@@ -44,24 +44,24 @@ public class DistortPlaneManager : MonoBehaviour
 
         RestoreCullingMasks();
         
-        int index = GetCameraControlIndex(cameraFlyingFrom, distortedCameras);
-        int index2 = GetCameraControlIndex(cameraFlyingTo, distortedCameras);
+        int fromIndex = GetCameraControlIndex(cameraFlyingFrom, distortedCameras);
+        int toIndex = GetCameraControlIndex(cameraFlyingTo, distortedCameras);
 
-        if(index > -1)
+        if(fromIndex > -1)
         {
             // The outgoing camera stops rendering the transition layer, and its plane goes back to
             // the template layer.
-            cameraFlyingFrom.GetComponent<Camera>().cullingMask = distortedCameraCullingMasks[index] & ~(1 << transitionLayer);
-            distortPlanes[index].layer = distortPlane.layer;
+            cameraFlyingFrom.GetComponent<Camera>().cullingMask = distortedCameraCullingMasks[fromIndex] & ~(1 << transitionLayer);
+            distortPlanes[fromIndex].layer = distortPlane.layer;
         }
 
-        if (index2 > -1)
+        if (toIndex > -1)
         {
             // The incoming camera is made to render the transition layer, and its plane is moved
             // onto it and shown. Example: transitionLayer 3 ORs in bit 8.
-            cameraFlyingTo.GetComponent<Camera>().cullingMask= distortedCameraCullingMasks[index2] | (1 << transitionLayer);
-            distortPlanes[index2].layer = transitionLayer;
-            distortPlanes[index2].SetActive(true);
+            cameraFlyingTo.GetComponent<Camera>().cullingMask= distortedCameraCullingMasks[toIndex] | (1 << transitionLayer);
+            distortPlanes[toIndex].layer = transitionLayer;
+            distortPlanes[toIndex].SetActive(true);
         }
     }
 
