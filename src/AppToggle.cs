@@ -150,7 +150,7 @@ public class AppToggle : MonoBehaviour {
 	}
 
 	public virtual void OnFinishedChange() {
-		OnFinishedChange((bool)false);
+		OnFinishedChange(false);
 	}
 
 	public virtual void OnFinishedChange(bool initial) {

@@ -53,7 +53,7 @@ public class ExternalFileStruct {
    /// </summary>
    public virtual void OnAudioRead (float[] buffer) {
       try {
-         this.vorbis.ReadSamples(buffer, 0, (int)buffer.Length);
+         this.vorbis.ReadSamples(buffer, 0, buffer.Length);
       }
       catch (ArgumentOutOfRangeException e) {
       }

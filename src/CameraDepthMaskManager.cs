@@ -401,7 +401,7 @@ public class CameraDepthMaskManager : MonoBehaviour
 							// Outside-in rays start maxTargetDistance back from the target and
 							// point toward it, so hit distance is measured from a sphere around
 							// the target rather than from the target itself.
-							ray.origin = data.camera.target.position - ray.direction.normalized*(float)maxTargetDistance;
+							ray.origin = data.camera.target.position - ray.direction.normalized*maxTargetDistance;
 						}
 					}
 					float hitDistance = maxTargetDistance;

@@ -230,7 +230,7 @@ public class FootstepHandler : MonoBehaviour
                     }
                     else if (currentSpeed < minimumSpeed && walking && Vector3.Distance(lastCharacterPosition, FPSCharacter.transform.position) > 0.02f) {
                         if (footstepTypes[soundZone].sounds.Length > randomSoundIndex && footstepTypes[soundZone].sounds[randomSoundIndex] != null && !footstepTypes[soundZone].sounds[randomSoundIndex].isPlaying) {
-                            DoStep((float)(footstepsVolume * 0.4f));
+                            DoStep(footstepsVolume * 0.4f);
                         }
                         walking = false;
                         maximumSpeed = 0.001f;

@@ -183,8 +183,8 @@ public class GUIHierarchyControlButton : GUIHierarchyButton, IPointerClickHandle
 			this.icon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 			if (this.icon.imageData != null)
 			{
-				this.icon.layoutElementSettings.preferredWidth = (float)this.icon.imageData.GetWidth();
-				this.icon.layoutElementSettings.preferredHeight = (float)this.icon.imageData.GetHeight();
+				this.icon.layoutElementSettings.preferredWidth = this.icon.imageData.GetWidth();
+				this.icon.layoutElementSettings.preferredHeight = this.icon.imageData.GetHeight();
 			}
 			else
 			{

@@ -153,7 +153,7 @@ public class GUIHierarchyEventGUIMenuItem : GUIHierarchyImage
 		SetLayoutElement(layoutElementSettings);
 
 		layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
-		layoutGroupSettings.padding = new RectOffset(0, 0, (int)Mathf.FloorToInt(buttonGap), (int)Mathf.FloorToInt(buttonGap));
+		layoutGroupSettings.padding = new RectOffset(0, 0, Mathf.FloorToInt(buttonGap), Mathf.FloorToInt(buttonGap));
 		layoutGroupSettings.paddingMirror = true;
 		layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
 		layoutGroupSettings.childAlignmentMirror = true;

@@ -892,7 +892,7 @@ public class GUIHierarchyManager : MonoBehaviour
 						// Negative padding pulls the icon out over the sprite's transparent visual
 						// border, so the visible pixels line up with the button edge. The same
 						// padding is used for right-to-left layout.
-						layoutGroupSettings.padding = new RectOffset( (int)visualBorder.left * -1, (int)visualBorder.right * -1, 0, 0 );
+						layoutGroupSettings.padding = new RectOffset( visualBorder.left * -1, visualBorder.right * -1, 0, 0 );
 						layoutGroupSettings.SetPaddingRTL( layoutGroupSettings.padding );
 						
 						hierarchyButton.iconVisualBorder.SetHorizontalLayoutGroup( layoutGroupSettings );
