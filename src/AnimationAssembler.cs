@@ -397,7 +397,7 @@ public class AnimationAssembler : MonoBehaviour{
         Transform t = null;
 
         foreach(Transform _t  in components){
-            t = (Transform)_t;
+            t = _t;
             string t_path = GetRelativePath(t.gameObject, rootTransform);
             if( path == t_path ){
                 go = t.gameObject;
@@ -412,7 +412,7 @@ public class AnimationAssembler : MonoBehaviour{
             }
             if( name != ""){
                 foreach(Transform _t  in components){
-                    t = (Transform)_t;
+                    t = _t;
                     if( t.name == name){
                         go = t.gameObject;
                     }

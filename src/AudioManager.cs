@@ -56,7 +56,7 @@ public class AudioManager : MonoBehaviour
 	/// </summary>
 	public virtual AudioSource GetClone(AudioSource source, string cloneName)
 	{
-		AudioSource clone = (AudioSource)Instantiate(source);
+		AudioSource clone = Instantiate(source);
 		clone.gameObject.name = cloneName;
 		clones.Add(clone);
 		return clone;

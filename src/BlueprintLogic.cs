@@ -416,7 +416,7 @@ public class BlueprintLogic : Logic {
 		}
 
 		// Background Color
-		selectedColor = ((MatchBackgroundColorBlueprint)(base.gameObject.GetComponent<MatchBackgroundColorBlueprint>())).avgColor;
+		selectedColor = base.gameObject.GetComponent<MatchBackgroundColorBlueprint>().avgColor;
 		// The factor grows with Time.time and reaches 1 after 2000 s, so later color changes snap
 		// faster.
 		lerpedColor = Color.Lerp(lerpedColor, selectedColor,  Time.time * 0.0005f);

@@ -463,7 +463,7 @@ public class CameraFader : MonoBehaviour {
 		if(sourceCamera.name == "Loader Camera"){
 			SetRenderMode(CameraFaderRenderMode.Passive);
 		}
-		temporaryCamera = (kCameraControl)Instantiate(sourceCamera);
+		temporaryCamera = Instantiate(sourceCamera);
 		temporaryCamera.ResetCameraAngleOffset();
 		// Only the cloned camera itself is kept. Child objects such as attached rigs or markers
 		// would otherwise be duplicated into the scene.

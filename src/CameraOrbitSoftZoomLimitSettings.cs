@@ -21,7 +21,7 @@ public class CameraOrbitSoftZoomLimitSettings : MonoBehaviour {
 	private kCameraOrbit cameraOrbit;
 	
 	public virtual void Awake () {
-		cameraOrbit = (kCameraOrbit)gameObject.GetComponent<kCameraOrbit>();
+		cameraOrbit = gameObject.GetComponent<kCameraOrbit>();
 		if(cameraOrbit){
 			// Zero is treated as unset and replaced by the orbit camera's hard zoom limits or its
 			// current field of view.

@@ -11,7 +11,7 @@ public class CameraRotationTargetSettings : MonoBehaviour {
 	private kCameraOrbit cameraOrbit;
 	
 	public virtual void  Awake () {
-		cameraOrbit = (kCameraOrbit)gameObject.GetComponent<kCameraOrbit>();
+		cameraOrbit = gameObject.GetComponent<kCameraOrbit>();
 		if(cameraOrbit != null){
 			cameraOrbit.SetRotationTarget(rotationTarget);
 			cameraOrbit.SetRotationTargetAxisReference(rotationTargetAxisReference);

@@ -14,7 +14,7 @@ public class CameraRotationVerticalSettings : MonoBehaviour {
 	private kCameraOrbit cameraOrbit;
 	
 	public virtual void  Start () {
-		cameraOrbit = (kCameraOrbit)gameObject.GetComponent<kCameraOrbit>();
+		cameraOrbit = gameObject.GetComponent<kCameraOrbit>();
 		if(cameraOrbit != null){
 			// The range is skipped at start when the orbit camera has no vertical limits (both are
 			// zero).

@@ -246,8 +246,8 @@ public class CharacterWalk : MonoBehaviour
                         }
                         else
                         {
-                            this.leftFootSounds[this.i] = ((AudioSource) UnityEngine.Object.Instantiate(
-                                this.compFootstepHandler.footstepTypes[this.i].sounds[0]));
+                            this.leftFootSounds[this.i] = UnityEngine.Object.Instantiate(
+                                this.compFootstepHandler.footstepTypes[this.i].sounds[0]);
                             this.leftFootSounds[this.i].gameObject.name = "footstep_L_" + this.i;
                         }
                         if (this.compFootstepHandler.footstepTypes[this.i].soundOffsets.Length > 0)
@@ -273,8 +273,8 @@ public class CharacterWalk : MonoBehaviour
                             }
                             else
                             {
-                                this.rightFootSounds[this.i] = ((AudioSource) UnityEngine.Object.Instantiate(
-                                    this.compFootstepHandler.footstepTypes[this.i].sounds[1]));
+                                this.rightFootSounds[this.i] = UnityEngine.Object.Instantiate(
+                                    this.compFootstepHandler.footstepTypes[this.i].sounds[1]);
                                 this.rightFootSounds[this.i].gameObject.name = "footstep_R_" + this.i;
                             }
                         }
@@ -288,8 +288,8 @@ public class CharacterWalk : MonoBehaviour
                         }
                         else
                         {
-                            this.rightFootSounds[this.i] = ((AudioSource) UnityEngine.Object.Instantiate(
-                                this.leftFootSounds[this.i]));
+                            this.rightFootSounds[this.i] = UnityEngine.Object.Instantiate(
+                                this.leftFootSounds[this.i]);
                             this.rightFootSounds[this.i].gameObject.name = "footstep_R_" + this.i;
                         }
                         // Clones are parented to this object at its origin; StepSound moves them

@@ -88,7 +88,7 @@ public class kAnimations : kAsset
                 
                 // The current clip is copied, so the frame range is cut from whichever clip is
                 // current at the time of the call.
-                var clip = (AnimationClip)UnityEngine.Object.Instantiate( animation.clip );
+                var clip = UnityEngine.Object.Instantiate( animation.clip );
                 clip.name = "PlayAnimation (Clone)";
                 clip.wrapMode = loop ? WrapMode.Loop : WrapMode.ClampForever;
                 animation.AddClip( clip, clip.name, startFrame, endFrame, loop );

@@ -51,7 +51,7 @@ public class DragAndDropHierarchy : MonoBehaviour
         int i = 0;
         while (i < children.Length)
         {
-            Transform t = (Transform)children[i];
+            Transform t = children[i];
             // GetComponentsInChildren includes this transform, and a child destroyed earlier also
             // destroys its own children, so the null check skips those already gone.
             if (t && this.transform != t)
@@ -84,7 +84,7 @@ public class DragAndDropHierarchy : MonoBehaviour
             int meshIndex = 0;
             while (meshIndex < children.Length)
             {
-                Transform t = (Transform)children[meshIndex];
+                Transform t = children[meshIndex];
                 // Only direct children of the parent count; deeper descendants are copied along
                 // with their direct child.
                 if (meshParent.transform != t && t.parent == meshParent.transform)
@@ -111,7 +111,7 @@ public class DragAndDropHierarchy : MonoBehaviour
                 int xIndex = 0;
                 while (xIndex < children.Length)
                 {
-                    Transform t = (Transform)children[xIndex];
+                    Transform t = children[xIndex];
                     if (xRayParent.transform != t && t.parent == xRayParent.transform)
                     {
                         int z = -1;
@@ -157,7 +157,7 @@ public class DragAndDropHierarchy : MonoBehaviour
                 int clickIndex = 0;
                 while (clickIndex < children.Length)
                 {
-                    Transform t = (Transform)children[clickIndex];
+                    Transform t = children[clickIndex];
                     if (clickParent.transform != t && t.parent == clickParent.transform)
                     {
                         int clickObjectIndex = -1;

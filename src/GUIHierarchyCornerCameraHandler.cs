@@ -155,7 +155,7 @@ public class GUIHierarchyCornerCameraHandler : GUIHierarchyElement {
     CreateRectTransformData (TextAnchor.MiddleCenter, new Vector2 (0, 0));
 
     if (imagePivot == null) {
-      imagePivot = (GUIHierarchyElement)uq.CreateGUIHierarchyElement ("imagePivot", transform);
+      imagePivot = uq.CreateGUIHierarchyElement ("imagePivot", transform);
     }
     imagePivot.CreateRectTransformData (TextAnchor.MiddleCenter, Vector2.zero);
 
@@ -233,7 +233,7 @@ public class GUIHierarchyCornerCameraHandler : GUIHierarchyElement {
         // The middle row lays out left border, image and right border horizontally, in the order
         // they are created. That creation order is what fixes their positions.
         if (newData.cornerCameraRenderImageMiddle == null) {
-          newData.cornerCameraRenderImageMiddle = (GUIHierarchyElement)uq.CreateGUIHierarchyElement ("cornerCameraRenderImageMiddle", newData.imageWrapper.transform);
+          newData.cornerCameraRenderImageMiddle = uq.CreateGUIHierarchyElement ("cornerCameraRenderImageMiddle", newData.imageWrapper.transform);
         }
         newData.cornerCameraRenderImageMiddle.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings ();
         newData.cornerCameraRenderImageMiddle.SetHorizontalLayoutGroup (newData.cornerCameraRenderImageMiddle.layoutGroupSettings);

@@ -613,10 +613,10 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
         newCanvasCanvasScaler.scaleFactor = mouseCanvasData.canvasScaler.scaleFactor;
         newCanvasCanvasScaler.referencePixelsPerUnit = mouseCanvasData.canvasScaler.referencePixelsPerUnit;
 
-        GUIHierarchyElement newVirtualScreenBase = (GUIHierarchyElement)uq.CreateGUIHierarchyElement("virtualScreenBase_" + _id, newCanvas.transform);
+        GUIHierarchyElement newVirtualScreenBase = uq.CreateGUIHierarchyElement("virtualScreenBase_" + _id, newCanvas.transform);
         newVirtualScreenBase.CreateRectTransformData(TextAnchor.MiddleCenter, TextAnchor.LowerLeft, Vector2.zero);
 
-        GUIHierarchyElement newVirtualScreen = (GUIHierarchyElement)uq.CreateGUIHierarchyElement("virtualScreen_" + _id, newVirtualScreenBase.transform);
+        GUIHierarchyElement newVirtualScreen = uq.CreateGUIHierarchyElement("virtualScreen_" + _id, newVirtualScreenBase.transform);
         newVirtualScreen.CreateRectTransformData(TextAnchor.MiddleCenter, TextAnchor.LowerLeft, Vector2.zero);
 
         newCanvasData = uq.AddCanvasData(newCanvas, _id, newVirtualScreenBase, newVirtualScreen);
@@ -1191,7 +1191,7 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
             sideBarRight.SetNeighbour(sideBarLeft);
         }
         if(!pagesWrapper) {
-            pagesWrapper = (GUIHierarchyElement)uq.CreateGUIHierarchyElement("pagesWrapper", virtualScreenBase.transform);
+            pagesWrapper = uq.CreateGUIHierarchyElement("pagesWrapper", virtualScreenBase.transform);
         }
 		// Pages are anchored to the right. The pivot is kept fixed in RTL, since the page offset
 		// logic handles mirroring itself.
@@ -1200,20 +1200,20 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
         
         if(!text2DWrapper)
         {
-            text2DWrapper = (GUIHierarchyElement)uq.CreateGUIHierarchyElement("text2DWrapper", text2DCanvas != null ? text2DCanvas.transform : transform);
+            text2DWrapper = uq.CreateGUIHierarchyElement("text2DWrapper", text2DCanvas != null ? text2DCanvas.transform : transform);
         }
         text2DWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, TextAnchor.LowerLeft, new Vector2(0,0));
 		text2DWrapper.UseRTLPivot(false);
 
         if(!text2DWorldSpaceWrapper) {
-            text2DWorldSpaceWrapper = (GUIHierarchyElement)uq.CreateGUIHierarchyElement("text2DWorldSpaceWrapper", worldSpaceCanvasData != null ? worldSpaceCanvasData.canvas.transform : transform);
+            text2DWorldSpaceWrapper = uq.CreateGUIHierarchyElement("text2DWorldSpaceWrapper", worldSpaceCanvasData != null ? worldSpaceCanvasData.canvas.transform : transform);
         }
         text2DWorldSpaceWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, TextAnchor.LowerLeft, new Vector2(0,0));
         text2DWorldSpaceWrapper.UseRTLPivot(false);
         
         if(!inactiveText2DWrapper)
         {
-            inactiveText2DWrapper = (GUIHierarchyElement)uq.CreateGUIHierarchyElement("inactiveText2DWrapper", text2DCanvas != null ? text2DCanvas.transform : transform);
+            inactiveText2DWrapper = uq.CreateGUIHierarchyElement("inactiveText2DWrapper", text2DCanvas != null ? text2DCanvas.transform : transform);
         }
         inactiveText2DWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, TextAnchor.LowerLeft, new Vector2(0,0));
         inactiveText2DWrapper.UseRTLPivot(false);
@@ -1227,7 +1227,7 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
         
         if(!hintWrapper)
         {
-            hintWrapper = (GUIHierarchyElement)uq.CreateGUIHierarchyElement("hintWrapper", text2DCanvas != null ? text2DCanvas.transform : transform);
+            hintWrapper = uq.CreateGUIHierarchyElement("hintWrapper", text2DCanvas != null ? text2DCanvas.transform : transform);
         }
         hintWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, TextAnchor.LowerLeft, new Vector2(0,0));
         hintWrapper.UseRTLPivot(false);
@@ -1235,14 +1235,14 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
 
         if(!text2DMirrorWrapper)
         {
-            text2DMirrorWrapper = (GUIHierarchyElement)uq.CreateGUIHierarchyElement("text2DMirrorWrapper", text2DCanvas != null ? text2DCanvas.transform : transform);
+            text2DMirrorWrapper = uq.CreateGUIHierarchyElement("text2DMirrorWrapper", text2DCanvas != null ? text2DCanvas.transform : transform);
         }
         text2DMirrorWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, TextAnchor.LowerLeft, new Vector2(0,0));
         text2DMirrorWrapper.UseRTLPivot(false);
         
         if(!customUIWrapper)
         {
-            customUIWrapper = (GUIHierarchyElement)uq.CreateGUIHierarchyElement("customUIWrapper", virtualScreenBase.transform);
+            customUIWrapper = uq.CreateGUIHierarchyElement("customUIWrapper", virtualScreenBase.transform);
         }
         customUIWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, TextAnchor.LowerLeft, new Vector2(0,0));
         customUIWrapper.UseRTLPivot(false);
@@ -1254,7 +1254,7 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
         if(appearanceSettings.popupMenuButton)
         {
 		    if(!popupMenuWrapper) {
-                popupMenuWrapper = (GUIHierarchyElement)uq.CreateGUIHierarchyElement("popupMenuWrapper", virtualScreenBase.transform);
+                popupMenuWrapper = uq.CreateGUIHierarchyElement("popupMenuWrapper", virtualScreenBase.transform);
             }
 		    popupMenuWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, TextAnchor.LowerLeft, new Vector2(0,0));
 		    popupMenuWrapper.UseRTLPivot(false);
@@ -1264,14 +1264,14 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
 
 		if(!drawToolImageWrapper)
         {
-            drawToolImageWrapper = (GUIHierarchyElement)uq.CreateGUIHierarchyElement("drawToolImageWrapper", transform);
+            drawToolImageWrapper = uq.CreateGUIHierarchyElement("drawToolImageWrapper", transform);
         }
         drawToolImageWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, TextAnchor.LowerLeft, new Vector2(0,0));
         drawToolImageWrapper.UseRTLPivot(false);
         
         if(!overlayUIWrapper)
         {
-            overlayUIWrapper = (GUIHierarchyElement)uq.CreateGUIHierarchyElement("overlayUIWrapper", transform);
+            overlayUIWrapper = uq.CreateGUIHierarchyElement("overlayUIWrapper", transform);
         }
         overlayUIWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, TextAnchor.LowerLeft, new Vector2(0,0));
         overlayUIWrapper.UseRTLPivot(false);
@@ -1287,7 +1287,7 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
 
         if(!drawToolImage)
         {
-            drawToolImage = (GUIHierarchyImage)uq.CreateGUIHierarchyImage("drawToolImage", drawToolImageWrapper.rectTransform, "???");
+            drawToolImage = uq.CreateGUIHierarchyImage("drawToolImage", drawToolImageWrapper.rectTransform, "???");
         }
         drawToolImage.CreateRectTransformData(TextAnchor.MiddleCenter, TextAnchor.LowerLeft, new Vector2(0,0));
         drawToolImage.UseRTLPivot(false);
@@ -1590,7 +1590,7 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
         if(uq) {
             // Mirrors go to the mirror wrapper and normal labels start in the inactive wrapper.
             // Both start concealed until activation.
-            GUIHierarchyText2D newElement = (GUIHierarchyText2D)( uq.CreateUIElement( text2D.name + (isMirror ? "_mirror" : "") , ( isMirror ? text2DMirrorWrapper : inactiveText2DWrapper).transform).gameObject.AddComponent<GUIHierarchyText2D>() );
+            GUIHierarchyText2D newElement = uq.CreateUIElement( text2D.name + (isMirror ? "_mirror" : "") , ( isMirror ? text2DMirrorWrapper : inactiveText2DWrapper).transform).gameObject.AddComponent<GUIHierarchyText2D>();
             if(isMirror)
             {
                 newElement.SetMirrorGUIHierarchyText2D();
@@ -1608,7 +1608,7 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
 
     public virtual GUIHierarchyHint CreateGUIHierarchyHint() {
         if(uq) {
-            GUIHierarchyHint newElement = (GUIHierarchyHint)( uq.CreateUIElement( "hint" , hintWrapper.transform).gameObject.AddComponent<GUIHierarchyHint>() );
+            GUIHierarchyHint newElement = uq.CreateUIElement( "hint" , hintWrapper.transform).gameObject.AddComponent<GUIHierarchyHint>();
             newElement.SetManager(uq);
             newElement.SetLayoutDefault(this);
             k.textHint.SetGUIHierarchyHint(newElement);
@@ -1794,7 +1794,7 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
     public virtual GUIHierarchyVirtualScreen CreateVirtualScreen()
     {
         if(virtualScreenBase == null) {
-            virtualScreenBase = (GUIHierarchyElement)uq.CreateGUIHierarchyElement("virtualScreenBase", transform);
+            virtualScreenBase = uq.CreateGUIHierarchyElement("virtualScreenBase", transform);
         }
         virtualScreenBase.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
 
@@ -1816,7 +1816,7 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
     public virtual GUIHierarchyToolBar CreateToolBar()
     {
         if(controlAndToolBarWrapper == null) {
-            controlAndToolBarWrapper = (GUIHierarchyElement)uq.CreateGUIHierarchyElement("controlAndToolBarWrapper", transform);
+            controlAndToolBarWrapper = uq.CreateGUIHierarchyElement("controlAndToolBarWrapper", transform);
             controlAndToolBarWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
         }
 
@@ -2247,7 +2247,7 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
     public virtual GUIHierarchyControlBar CreateControlBar()
     {
         if(controlAndToolBarWrapper == null) {
-            controlAndToolBarWrapper = (GUIHierarchyElement)uq.CreateGUIHierarchyElement("controlAndToolBarWrapper", transform);
+            controlAndToolBarWrapper = uq.CreateGUIHierarchyElement("controlAndToolBarWrapper", transform);
             controlAndToolBarWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
         }
 
