@@ -413,8 +413,7 @@ public class AnimationAvatarManager : MonoBehaviour {
             // float time.
             if (avatarKeys[i] && avatarKeys[i].time == time)
             {
-                AnimationAvatarCameraKey key = avatarKeys[i] as AnimationAvatarCameraKey;
-                return key;
+                return avatarKeys[i] as AnimationAvatarCameraKey;
             }
         }
         return CreateAvatarKey(time);

@@ -504,8 +504,7 @@ public class AnimationCrossFadeManager : MonoBehaviour
 	{
 		// NormalizeDirectionUp scales the vector so that y becomes 1, not to unit length. For
 		// example, (0.5, 0.5, 0) becomes (1, 1, 0). A y of 0 gives infinities.
-		float num = 1f / directionUp.y;
-		directionUp *= num;
+		directionUp *= 1f / directionUp.y;
 		return directionUp;
 	}
 

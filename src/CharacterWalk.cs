@@ -180,9 +180,8 @@ public class CharacterWalk : MonoBehaviour
         if (Application.isPlaying)
         {
             Transform[] componentsInChildren = base.gameObject.GetComponentsInChildren<Transform>();
-            Transform[] array = componentsInChildren;
             this.bones = new GameObject[0];
-            foreach (Transform child in array)
+            foreach (Transform child in componentsInChildren)
             {
                 // Rebuilds the array once per child transform, so the cost grows with the square
                 // of the bone count; this is paid once, on Awake.

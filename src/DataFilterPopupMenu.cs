@@ -957,8 +957,7 @@ public class DataFilterPopupMenu : kGUIBase
 			// sort by order
 			if (this.items.Length > 0)
 			{
-				object[] array = this.items;
-				kUtils.SelectionSort(array, this.CompareItemOrders);
+				kUtils.SelectionSort(this.items, this.CompareItemOrders);
 			}
 			
 			// Each item gets its enabled and disabled icons from the current skin.
@@ -1035,8 +1034,7 @@ public class DataFilterPopupMenu : kGUIBase
 		{
 			item.hasSubmenu = true;
 			
-			object[] array = item.submenu;
-			kUtils.SelectionSort(array, this.CompareSubmenuItemOrders);
+			kUtils.SelectionSort(item.submenu, this.CompareSubmenuItemOrders);
 		}
 	}
 

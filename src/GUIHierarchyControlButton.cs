@@ -55,7 +55,6 @@ public class GUIHierarchyControlButton : GUIHierarchyButton, IPointerClickHandle
 		}
 		if (this.controlButtonStruct != null)
 		{
-			GUIHierarchyControlButton gUIHierarchyControlButton = this;
 			bool isVisible;
 			// Separators and images stay visible without text; other buttons need a non-empty
 			// label.
@@ -67,7 +66,7 @@ public class GUIHierarchyControlButton : GUIHierarchyButton, IPointerClickHandle
 			{
 				isVisible = false;
 			}
-			gUIHierarchyControlButton.shouldBeVisible = isVisible;
+			this.shouldBeVisible = isVisible;
 			if (this.visible != this.shouldBeVisible)
 			{
 				this.visible = this.shouldBeVisible;
