@@ -786,7 +786,7 @@ public class AnimateMultiMaterial : MonoBehaviour
 		// tempStructs[i] throw past index 19.
 		MaterialStruct [] tempStructs = new MaterialStruct[20];
 		MaterialStruct [] structsArray = new MaterialStruct[]{material0, material1, material2, material3, material4, material5, material6, material7, material8, material9, material10, material11, material12, material13, material14, material15, material16, material17, material18, material19};
-		object o3 = new object ();
+		object boxedStruct = new object ();
 		for(int i= 0; i < m_renderer.sharedMaterials.Length; i++)
 		{
 			if(m_renderer.sharedMaterials[i] != null)
@@ -799,13 +799,13 @@ public class AnimateMultiMaterial : MonoBehaviour
 						{
 							// The struct is boxed so FieldInfo.SetValue changes the boxed copy;
 							// setting on the struct itself would change a temporary and be lost.
-							o3 = tempStructs[i];
-							o3.GetType().GetField(colorProperties[j]).SetValue(o3, m_renderer.sharedMaterials[i].GetColor(colorProperties[j]));
+							boxedStruct = tempStructs[i];
+							boxedStruct.GetType().GetField(colorProperties[j]).SetValue(boxedStruct, m_renderer.sharedMaterials[i].GetColor(colorProperties[j]));
 							// The flag is carried over from the current slot so refreshing values
 							// does not clear what was chosen to animate.
-							o3.GetType().GetField("animate"+ colorProperties[j]).SetValue(o3, structsArray[i].GetType().GetField("animate"+ colorProperties[j]).GetValue(structsArray[i]));
+							boxedStruct.GetType().GetField("animate"+ colorProperties[j]).SetValue(boxedStruct, structsArray[i].GetType().GetField("animate"+ colorProperties[j]).GetValue(structsArray[i]));
 
-							tempStructs[i] = (MaterialStruct)o3;
+							tempStructs[i] = (MaterialStruct)boxedStruct;
 						}
 					}
 					catch(System.Exception e)
@@ -819,12 +819,12 @@ public class AnimateMultiMaterial : MonoBehaviour
 					{
 						if(m_renderer.sharedMaterials[i].HasProperty(textureProperties[j]))
 						{
-							o3 = tempStructs[i];
+							boxedStruct = tempStructs[i];
 							// Packs scale into x,y and offset into z,w, the layout Update unpacks.
 							tempVector4 = new Vector4(m_renderer.sharedMaterials[i].GetTextureScale(textureProperties[j]).x, m_renderer.sharedMaterials[i].GetTextureScale(textureProperties[j]).y, m_renderer.sharedMaterials[i].GetTextureOffset(textureProperties[j]).x, m_renderer.sharedMaterials[i].GetTextureOffset(textureProperties[j]).y);
-							o3.GetType().GetField(textureProperties[j] + "_ST").SetValue(o3, tempVector4);
-							o3.GetType().GetField("animate"+ textureProperties[j]).SetValue(o3, structsArray[i].GetType().GetField("animate"+ textureProperties[j]).GetValue(structsArray[i]));
-							tempStructs[i] = (MaterialStruct)o3;
+							boxedStruct.GetType().GetField(textureProperties[j] + "_ST").SetValue(boxedStruct, tempVector4);
+							boxedStruct.GetType().GetField("animate"+ textureProperties[j]).SetValue(boxedStruct, structsArray[i].GetType().GetField("animate"+ textureProperties[j]).GetValue(structsArray[i]));
+							tempStructs[i] = (MaterialStruct)boxedStruct;
 
 						}
 					}
@@ -839,11 +839,11 @@ public class AnimateMultiMaterial : MonoBehaviour
 					{
 						if(m_renderer.sharedMaterials[i].HasProperty(cubeProperties[j]))
 						{
-							o3 = tempStructs[i];
+							boxedStruct = tempStructs[i];
 							tempVector4 = new Vector4(m_renderer.sharedMaterials[i].GetTextureScale(cubeProperties[j]).x, m_renderer.sharedMaterials[i].GetTextureScale(cubeProperties[j]).y, m_renderer.sharedMaterials[i].GetTextureOffset(cubeProperties[j]).x, m_renderer.sharedMaterials[i].GetTextureOffset(cubeProperties[j]).y);
-							o3.GetType().GetField(cubeProperties[j] + "_ST").SetValue(o3, tempVector4);
-							o3.GetType().GetField("animate"+ cubeProperties[j]).SetValue(o3, structsArray[i].GetType().GetField("animate"+ cubeProperties[j]).GetValue(structsArray[i]));
-							tempStructs[i] = (MaterialStruct)o3;
+							boxedStruct.GetType().GetField(cubeProperties[j] + "_ST").SetValue(boxedStruct, tempVector4);
+							boxedStruct.GetType().GetField("animate"+ cubeProperties[j]).SetValue(boxedStruct, structsArray[i].GetType().GetField("animate"+ cubeProperties[j]).GetValue(structsArray[i]));
+							tempStructs[i] = (MaterialStruct)boxedStruct;
 
 						}
 					}
@@ -858,10 +858,10 @@ public class AnimateMultiMaterial : MonoBehaviour
 					{
 						if(m_renderer.sharedMaterials[i].HasProperty(vectorProperties[j]))
 						{							
-							o3 = tempStructs[i];
-							o3.GetType().GetField(vectorProperties[j]).SetValue(o3, m_renderer.sharedMaterials[i].GetVector(vectorProperties[j]));
-							o3.GetType().GetField("animate"+ vectorProperties[j]).SetValue(o3, structsArray[i].GetType().GetField("animate"+ vectorProperties[j]).GetValue(structsArray[i]));
-							tempStructs[i] = (MaterialStruct)o3;
+							boxedStruct = tempStructs[i];
+							boxedStruct.GetType().GetField(vectorProperties[j]).SetValue(boxedStruct, m_renderer.sharedMaterials[i].GetVector(vectorProperties[j]));
+							boxedStruct.GetType().GetField("animate"+ vectorProperties[j]).SetValue(boxedStruct, structsArray[i].GetType().GetField("animate"+ vectorProperties[j]).GetValue(structsArray[i]));
+							tempStructs[i] = (MaterialStruct)boxedStruct;
 						}
 					}
 					catch(System.Exception e)
@@ -883,10 +883,10 @@ public class AnimateMultiMaterial : MonoBehaviour
 						}
 						if(m_renderer.sharedMaterials[i].HasProperty(floatProperties[j]))
 						{
-							o3 = tempStructs[i];
-							o3.GetType().GetField(floatProperties[j]).SetValue(o3, m_renderer.sharedMaterials[i].GetFloat(floatProperties[j]));
-							o3.GetType().GetField("animate"+ tempString + floatProperties[j]).SetValue(o3, structsArray[i].GetType().GetField("animate"+ tempString + floatProperties[j]).GetValue(structsArray[i]));
-							tempStructs[i] = (MaterialStruct)o3;
+							boxedStruct = tempStructs[i];
+							boxedStruct.GetType().GetField(floatProperties[j]).SetValue(boxedStruct, m_renderer.sharedMaterials[i].GetFloat(floatProperties[j]));
+							boxedStruct.GetType().GetField("animate"+ tempString + floatProperties[j]).SetValue(boxedStruct, structsArray[i].GetType().GetField("animate"+ tempString + floatProperties[j]).GetValue(structsArray[i]));
+							tempStructs[i] = (MaterialStruct)boxedStruct;
 						}
 					}
 					catch(System.Exception e)
@@ -928,129 +928,129 @@ public class AnimateMultiMaterial : MonoBehaviour
 		{
 		// Boxing is required for the same reason as in SetStartingValues: the slot is a struct, so
 		// the flag is set on the box and the box is copied back.
-		object o0 = new object();
+		object boxedStruct = new object();
 
 		switch(index)
 		{
 			case 0:
-			o0 = material0;
-			o0.GetType().GetField("animate" + property).SetValue(o0, b);
-			material0 = (MaterialStruct)o0;
+			boxedStruct = material0;
+			boxedStruct.GetType().GetField("animate" + property).SetValue(boxedStruct, b);
+			material0 = (MaterialStruct)boxedStruct;
 			break;
 
 			case 1:
-				o0 = material1;
-			o0.GetType().GetField("animate" + property).SetValue(o0, b);
-			material1 = (MaterialStruct)o0;
+				boxedStruct = material1;
+			boxedStruct.GetType().GetField("animate" + property).SetValue(boxedStruct, b);
+			material1 = (MaterialStruct)boxedStruct;
 			break;
 
 			case 2:
-				o0 = material2;
-			o0.GetType().GetField("animate" + property).SetValue(o0, b);
-			material2 = (MaterialStruct)o0;
+				boxedStruct = material2;
+			boxedStruct.GetType().GetField("animate" + property).SetValue(boxedStruct, b);
+			material2 = (MaterialStruct)boxedStruct;
 			break;
 
 			case 3:
-				o0 = material3;
-			o0.GetType().GetField("animate" + property).SetValue(o0, b);
-			material3 = (MaterialStruct)o0;
+				boxedStruct = material3;
+			boxedStruct.GetType().GetField("animate" + property).SetValue(boxedStruct, b);
+			material3 = (MaterialStruct)boxedStruct;
 			break;
 
 			case 4:
-				o0 = material4;
-			o0.GetType().GetField("animate" + property).SetValue(o0, b);
-			material4 = (MaterialStruct)o0;
+				boxedStruct = material4;
+			boxedStruct.GetType().GetField("animate" + property).SetValue(boxedStruct, b);
+			material4 = (MaterialStruct)boxedStruct;
 			break;
 
 			case 5:
-				o0 = material5;
-			o0.GetType().GetField("animate" + property).SetValue(o0, b);
-			material5 = (MaterialStruct)o0;
+				boxedStruct = material5;
+			boxedStruct.GetType().GetField("animate" + property).SetValue(boxedStruct, b);
+			material5 = (MaterialStruct)boxedStruct;
 			break;
 
 			case 6:
-				o0 = material6;
-			o0.GetType().GetField("animate" + property).SetValue(o0, b);
-			material6 = (MaterialStruct)o0;
+				boxedStruct = material6;
+			boxedStruct.GetType().GetField("animate" + property).SetValue(boxedStruct, b);
+			material6 = (MaterialStruct)boxedStruct;
 			break;
 
 			case 7:
-				o0 = material7;
-			o0.GetType().GetField("animate" + property).SetValue(o0, b);
-			material7 = (MaterialStruct)o0;
+				boxedStruct = material7;
+			boxedStruct.GetType().GetField("animate" + property).SetValue(boxedStruct, b);
+			material7 = (MaterialStruct)boxedStruct;
 			break;
 
 			case 8:
-				o0 = material8;
-			o0.GetType().GetField("animate" + property).SetValue(o0, b);
-			material8 = (MaterialStruct)o0;
+				boxedStruct = material8;
+			boxedStruct.GetType().GetField("animate" + property).SetValue(boxedStruct, b);
+			material8 = (MaterialStruct)boxedStruct;
 			break;
 
 			case 9:
-				o0 = material9;
-			o0.GetType().GetField("animate" + property).SetValue(o0, b);
-			material9 = (MaterialStruct)o0;
+				boxedStruct = material9;
+			boxedStruct.GetType().GetField("animate" + property).SetValue(boxedStruct, b);
+			material9 = (MaterialStruct)boxedStruct;
 			break;
 
 			case 10:
-				o0 = material10;
-			o0.GetType().GetField("animate" + property).SetValue(o0, b);
-			material10 = (MaterialStruct)o0;
+				boxedStruct = material10;
+			boxedStruct.GetType().GetField("animate" + property).SetValue(boxedStruct, b);
+			material10 = (MaterialStruct)boxedStruct;
 			break;
 
 			case 11:
-				o0 = material11;
-			o0.GetType().GetField("animate" + property).SetValue(o0, b);
-			material11 = (MaterialStruct)o0;
+				boxedStruct = material11;
+			boxedStruct.GetType().GetField("animate" + property).SetValue(boxedStruct, b);
+			material11 = (MaterialStruct)boxedStruct;
 			break;
 
 			case 12:
-				o0 = material12;
-			o0.GetType().GetField("animate" + property).SetValue(o0, b);
-			material12 = (MaterialStruct)o0;
+				boxedStruct = material12;
+			boxedStruct.GetType().GetField("animate" + property).SetValue(boxedStruct, b);
+			material12 = (MaterialStruct)boxedStruct;
 			break;
 
 			case 13:
-				o0 = material13;
-			o0.GetType().GetField("animate" + property).SetValue(o0, b);
-			material13 = (MaterialStruct)o0;
+				boxedStruct = material13;
+			boxedStruct.GetType().GetField("animate" + property).SetValue(boxedStruct, b);
+			material13 = (MaterialStruct)boxedStruct;
 			break;
 
 			case 14:
-				o0 = material14;
-			o0.GetType().GetField("animate" + property).SetValue(o0, b);
-			material14 = (MaterialStruct)o0;
+				boxedStruct = material14;
+			boxedStruct.GetType().GetField("animate" + property).SetValue(boxedStruct, b);
+			material14 = (MaterialStruct)boxedStruct;
 			break;
 
 			case 15:
-				o0 = material15;
-			o0.GetType().GetField("animate" + property).SetValue(o0, b);
-			material15 = (MaterialStruct)o0;
+				boxedStruct = material15;
+			boxedStruct.GetType().GetField("animate" + property).SetValue(boxedStruct, b);
+			material15 = (MaterialStruct)boxedStruct;
 			break;
 
 			case 16:
-				o0 = material16;
-			o0.GetType().GetField("animate" + property).SetValue(o0, b);
-			material16 = (MaterialStruct)o0;
+				boxedStruct = material16;
+			boxedStruct.GetType().GetField("animate" + property).SetValue(boxedStruct, b);
+			material16 = (MaterialStruct)boxedStruct;
 			break;
 
 			case 17:
-				o0 = material17;
-			o0.GetType().GetField("animate" + property).SetValue(o0, b);
-			material17 = (MaterialStruct)o0;
+				boxedStruct = material17;
+			boxedStruct.GetType().GetField("animate" + property).SetValue(boxedStruct, b);
+			material17 = (MaterialStruct)boxedStruct;
 			break;
 
 			case 18:
 
-				o0 = material18;
-			o0.GetType().GetField("animate" + property).SetValue(o0, b);
-			material18 = (MaterialStruct)o0;
+				boxedStruct = material18;
+			boxedStruct.GetType().GetField("animate" + property).SetValue(boxedStruct, b);
+			material18 = (MaterialStruct)boxedStruct;
 			break;
 
 			case 19:
-				o0 = material19;
-			o0.GetType().GetField("animate" + property).SetValue(o0, b);
-			material19 = (MaterialStruct)o0;
+				boxedStruct = material19;
+			boxedStruct.GetType().GetField("animate" + property).SetValue(boxedStruct, b);
+			material19 = (MaterialStruct)boxedStruct;
 			break;
 		}
 		}
