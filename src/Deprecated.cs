@@ -88,7 +88,7 @@ public class kAnimations : kAsset
                 
                 // The current clip is copied, so the frame range is cut from whichever clip is
                 // current at the time of the call.
-                var clip = (AnimationClip)UnityEngine.Object.Instantiate( animation.clip );
+                var clip = UnityEngine.Object.Instantiate( animation.clip );
                 clip.name = "PlayAnimation (Clone)";
                 clip.wrapMode = loop ? WrapMode.Loop : WrapMode.ClampForever;
                 animation.AddClip( clip, clip.name, startFrame, endFrame, loop );
@@ -648,8 +648,8 @@ public class kSounds : kAsset
 
     public virtual void StopAll ()
     {
-        var array = UnityEngine.Object.FindObjectsOfType<AudioSource>();
-        foreach( var i in array )
+        var audioSources = UnityEngine.Object.FindObjectsOfType<AudioSource>();
+        foreach( var i in audioSources )
         {
             if( i )
                 i.Stop();
@@ -663,8 +663,8 @@ public class kSounds : kAsset
     void StoreOriginalVolumes ()
     {
         originalVolumes.Clear();
-        var array = UnityEngine.Object.FindObjectsOfType<AudioSource>();
-        foreach( var i in array )
+        var audioSources = UnityEngine.Object.FindObjectsOfType<AudioSource>();
+        foreach( var i in audioSources )
         {
             originalVolumes[i.gameObject] = i.volume;
         }

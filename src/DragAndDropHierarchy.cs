@@ -51,7 +51,7 @@ public class DragAndDropHierarchy : MonoBehaviour
         int i = 0;
         while (i < children.Length)
         {
-            Transform t = (Transform)children[i];
+            Transform t = children[i];
             // GetComponentsInChildren includes this transform, and a child destroyed earlier also
             // destroys its own children, so the null check skips those already gone.
             if (t && this.transform != t)
@@ -84,19 +84,19 @@ public class DragAndDropHierarchy : MonoBehaviour
             int meshIndex = 0;
             while (meshIndex < children.Length)
             {
-                Transform t = (Transform)children[meshIndex];
+                Transform t = children[meshIndex];
                 // Only direct children of the parent count; deeper descendants are copied along
                 // with their direct child.
                 if (meshParent.transform != t && t.parent == meshParent.transform)
                 {
-                    var obj = GameObject.Instantiate<GameObject>(t.gameObject);
-                    obj.transform.parent = this.transform;
-                    obj.transform.position = t.transform.position;
-                    obj.transform.rotation = t.transform.rotation;
-                    obj.name = t.name;
+                    var copy = GameObject.Instantiate<GameObject>(t.gameObject);
+                    copy.transform.parent = this.transform;
+                    copy.transform.position = t.transform.position;
+                    copy.transform.rotation = t.transform.rotation;
+                    copy.name = t.name;
                     // Concat rebuilds the array for every mesh, so this grows quadratically with
                     // the mesh count.
-                    this.meshObjects = this.meshObjects.Concat(new GameObject[] { obj }).ToArray();
+                    this.meshObjects = this.meshObjects.Concat(new GameObject[] { copy }).ToArray();
                 }
                 meshIndex += 1;
             }
@@ -111,7 +111,7 @@ public class DragAndDropHierarchy : MonoBehaviour
                 int xIndex = 0;
                 while (xIndex < children.Length)
                 {
-                    Transform t = (Transform)children[xIndex];
+                    Transform t = children[xIndex];
                     if (xRayParent.transform != t && t.parent == xRayParent.transform)
                     {
                         int z = -1;
@@ -130,12 +130,12 @@ public class DragAndDropHierarchy : MonoBehaviour
                         }
                         if (z > -1)
                         {
-                            var obj = GameObject.Instantiate<GameObject>(t.gameObject);
-                            obj.transform.position = t.transform.position;
-                            obj.transform.rotation = t.transform.rotation;
-                            obj.transform.parent = this.transform;
-                            obj.name = t.name;
-                            xRayObjects[z] = obj;
+                            var copy = GameObject.Instantiate<GameObject>(t.gameObject);
+                            copy.transform.position = t.transform.position;
+                            copy.transform.rotation = t.transform.rotation;
+                            copy.transform.parent = this.transform;
+                            copy.name = t.name;
+                            xRayObjects[z] = copy;
                         }
                         else
                         {
@@ -157,7 +157,7 @@ public class DragAndDropHierarchy : MonoBehaviour
                 int clickIndex = 0;
                 while (clickIndex < children.Length)
                 {
-                    Transform t = (Transform)children[clickIndex];
+                    Transform t = children[clickIndex];
                     if (clickParent.transform != t && t.parent == clickParent.transform)
                     {
                         int clickObjectIndex = -1;
@@ -175,13 +175,13 @@ public class DragAndDropHierarchy : MonoBehaviour
                         }
                         if (clickObjectIndex > -1)
                         {
-                            var obj = GameObject.Instantiate<GameObject>(t.gameObject);
-                            obj.transform.position = t.transform.position;
-                            obj.transform.rotation = t.transform.rotation;
-                            obj.transform.parent = this.transform;
-                            obj.name = t.name;
-                            obj.AddComponent<DragAndDropClick>();
-                            DragAndDropClick click = obj.GetComponent<DragAndDropClick>();
+                            var copy = GameObject.Instantiate<GameObject>(t.gameObject);
+                            copy.transform.position = t.transform.position;
+                            copy.transform.rotation = t.transform.rotation;
+                            copy.transform.parent = this.transform;
+                            copy.name = t.name;
+                            copy.AddComponent<DragAndDropClick>();
+                            DragAndDropClick click = copy.GetComponent<DragAndDropClick>();
                             click.meshObject = meshObjects[clickObjectIndex];
                             if (xRayObjects.Length > clickObjectIndex)
                             {
