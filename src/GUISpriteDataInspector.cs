@@ -233,11 +233,11 @@ public class GUISpriteDataInspector : MonoBehaviour
 
         string str = "";
 
-        string str1 = "";
-        string str2 = "";
-        string str3 = "";
+        string sourcePath = "";
+        string targetPath = "";
+        string targetFolder = "";
 
-        string[] strArray = new string[0];
+        string[] targetPathParts = new string[0];
 
         for (i = 0; i < skinStruct.Length; i++)
         {
@@ -245,24 +245,24 @@ public class GUISpriteDataInspector : MonoBehaviour
             {
                 // Both paths are built from the project root by removing "Assets" from the data
                 // path; any other "Assets" in the path is removed too.
-                str1 = Application.dataPath.Replace("Assets", "") + skinStruct[i].imageStruct[j].imagePath;
-                str2 = Application.dataPath.Replace("Assets", "_sprite_export/") + skinStruct[i].imageStruct[j].imagePath;
+                sourcePath = Application.dataPath.Replace("Assets", "") + skinStruct[i].imageStruct[j].imagePath;
+                targetPath = Application.dataPath.Replace("Assets", "_sprite_export/") + skinStruct[i].imageStruct[j].imagePath;
 
-                strArray = str2.Split('/');
-                str3 = "";
+                targetPathParts = targetPath.Split('/');
+                targetFolder = "";
 
                 // Every part but the last, i.e. the folder holding the target file, ending with a
                 // slash.
-                for (k = 0; k < strArray.Length - 1; k++)
+                for (k = 0; k < targetPathParts.Length - 1; k++)
                 {
-                    str3 += strArray[k] + "/";
+                    targetFolder += targetPathParts[k] + "/";
                 }
 
-                str += "mkdir \"" + str3 + "\"\n";
+                str += "mkdir \"" + targetFolder + "\"\n";
 
                 str += "copy ";
-                str += "\"" + str1 + "\" ";
-                str += "\"" + str2 + "\"";
+                str += "\"" + sourcePath + "\" ";
+                str += "\"" + targetPath + "\"";
                 str += "\n";
             }
         }

@@ -174,11 +174,11 @@ public class GalvoDexAppUtils
         }
         // Shifts the position by the pivot change in world space, so the rect stays put on screen
         // while its pivot moves.
-        Vector2 vector = pivot - target.pivot;
-        vector.Scale(target.rect.size);
-        Vector3 vector2 = target.position + target.TransformVector(vector);
+        Vector2 pivotOffset = pivot - target.pivot;
+        pivotOffset.Scale(target.rect.size);
+        Vector3 newPosition = target.position + target.TransformVector(pivotOffset);
         target.pivot = pivot;
-        target.position = vector2;
+        target.position = newPosition;
     }
 
     public static Vector2 GetUIElementSize(GameObject element)
