@@ -71,8 +71,8 @@ public class GUIHierarchyWindowDataContent : GUIHierarchyHorizontalLayoutGroup
         _guiHierarchyWindowDataRow = (GUIHierarchyWindowDataRow)uq.FindElementByName(_guiHierarchyWindowDataRow.name);
         for (int i = 0; i < GetTotalLines(); i++)
         {
-            GUIHierarchyWindowDataRow fe = GetLine(i);
-            if (fe == _guiHierarchyWindowDataRow)
+            GUIHierarchyWindowDataRow line = GetLine(i);
+            if (line == _guiHierarchyWindowDataRow)
             {
                 return i;
             }
@@ -99,10 +99,10 @@ public class GUIHierarchyWindowDataContent : GUIHierarchyHorizontalLayoutGroup
         // Only the first totalLines rows are checked, so totalLines must not exceed lines.Length.
         for(int i = 0; i < totalLines; i++)
         {
-            GUIHierarchyWindowDataRow fe = GetLine(i);
-            if(fe != null && fe.IsMouseOver())
+            GUIHierarchyWindowDataRow line = GetLine(i);
+            if(line != null && line.IsMouseOver())
             {
-                return fe;
+                return line;
             }
         }
         return null;
@@ -122,8 +122,8 @@ public class GUIHierarchyWindowDataContent : GUIHierarchyHorizontalLayoutGroup
     {
         for(int i = 0; i < GetTotalLines(); i++)
         {
-            GUIHierarchyWindowDataRow fe = GetLine(i);
-            if(fe.IsMouseOver())
+            GUIHierarchyWindowDataRow line = GetLine(i);
+            if(line.IsMouseOver())
             {
                 return i;
             }
@@ -133,13 +133,13 @@ public class GUIHierarchyWindowDataContent : GUIHierarchyHorizontalLayoutGroup
     #endregion
     public virtual Vector2 GetTotalLimits()
     {
-        Vector2 fe = new Vector2(0, 0);
+        Vector2 totalLimits = new Vector2(0, 0);
         // x = max(maxLines + 1, vertical limit x) - maxLines, which is always at least 1. With
         // maxLines 10, a limit of 4 gives 1 and a limit of 15 gives 5. y is at least totalLines. A
         // matching key pair must exist for this lookup.
-        fe.x = Mathf.Max(maxLines + 1, guiHierarchyWindowDataContentScrollbarManager.GetKeyValuePair().value.data.verticalLimits.x) - maxLines;
-        fe.y = Mathf.Max(totalLines, guiHierarchyWindowDataContentScrollbarManager.GetKeyValuePair().value.data.verticalLimits.y);
-        return fe;
+        totalLimits.x = Mathf.Max(maxLines + 1, guiHierarchyWindowDataContentScrollbarManager.GetKeyValuePair().value.data.verticalLimits.x) - maxLines;
+        totalLimits.y = Mathf.Max(totalLines, guiHierarchyWindowDataContentScrollbarManager.GetKeyValuePair().value.data.verticalLimits.y);
+        return totalLimits;
     }
     public virtual void ResetLines()
     {
@@ -320,24 +320,24 @@ public class GUIHierarchyWindowDataContentScrollbarManager : GUIHierarchyHorizon
         // Either way it falls back to "NONE", then to null.
         if(uq.CoreTabExists(hierarchyWindowDataType))
         {
-            GUIHierarchyWindowDataContentScrollbarManagerKeyValuePairs fe = SearchKeyValuePairsByKeyExact("CORE_" + hierarchyWindowDataType);
-            if (fe != null)
+            GUIHierarchyWindowDataContentScrollbarManagerKeyValuePairs keyValuePair = SearchKeyValuePairsByKeyExact("CORE_" + hierarchyWindowDataType);
+            if (keyValuePair != null)
             {
-                return fe;
+                return keyValuePair;
             }
         }
         else
         {
-            GUIHierarchyWindowDataContentScrollbarManagerKeyValuePairs fe = SearchKeyValuePairsByKeyExact(hierarchyWindowDataType);
-            if (fe != null)
+            GUIHierarchyWindowDataContentScrollbarManagerKeyValuePairs keyValuePair = SearchKeyValuePairsByKeyExact(hierarchyWindowDataType);
+            if (keyValuePair != null)
             {
-                return fe;
+                return keyValuePair;
             }
         }
-        GUIHierarchyWindowDataContentScrollbarManagerKeyValuePairs fe2 = SearchKeyValuePairsByKeyExact("NONE");
-        if(fe2 != null)
+        GUIHierarchyWindowDataContentScrollbarManagerKeyValuePairs fallbackKeyValuePair = SearchKeyValuePairsByKeyExact("NONE");
+        if(fallbackKeyValuePair != null)
         {
-            return fe2;
+            return fallbackKeyValuePair;
         }
         return null;
     }

@@ -76,8 +76,8 @@ public class GUIHierarchyWindowDataFilterPopupMenuItem : GUIHierarchyPopupMenuIt
             buttonWrapper = uq.CreateGUIHierarchyElement("buttonWrapper", transform);
         }
 
-        RectTransform fe = uq.CreateUIElement("toggleButton", buttonWrapper.transform);
-        toggleButton = fe.gameObject.AddComponent<GUIHierarchyButton>();
+        RectTransform toggleButtonRect = uq.CreateUIElement("toggleButton", buttonWrapper.transform);
+        toggleButton = toggleButtonRect.gameObject.AddComponent<GUIHierarchyButton>();
         toggleButton = uq.SetupGUIHierarchyButton(toggleButton, "", "GUI Settings Toggle Icon");
         toggleButton.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         // Padding is 5 on the left and 2 on the right. With mirroring on, the sides and the
@@ -103,15 +103,15 @@ public class GUIHierarchyWindowDataFilterPopupMenuItem : GUIHierarchyPopupMenuIt
         // The order list is rebuilt from scratch: the toggle comes first, then each optional
         // element that exists, in this fixed sequence. Null elements are left out.
         rectTransformOrder = new GUIHierarchyElementRectTransformOrder[] { };
-        GUIHierarchyElementRectTransformOrder fe2 = new GUIHierarchyElementRectTransformOrder();
-        fe2.elements = new GUIHierarchyElement[] { };
+        GUIHierarchyElementRectTransformOrder order = new GUIHierarchyElementRectTransformOrder();
+        order.elements = new GUIHierarchyElement[] { };
         if (toggleButton != null)
         {
-            fe2.elements = fe2.elements.Concat(new GUIHierarchyElement[] { toggleButton }).ToArray();
+            order.elements = order.elements.Concat(new GUIHierarchyElement[] { toggleButton }).ToArray();
         }
         if (iconButton != null)
         {
-            fe2.elements = fe2.elements.Concat(new GUIHierarchyElement[] { iconButton }).ToArray();
+            order.elements = order.elements.Concat(new GUIHierarchyElement[] { iconButton }).ToArray();
             if (iconId != "")
             {
                 iconButton.iconId = iconId;
@@ -119,25 +119,25 @@ public class GUIHierarchyWindowDataFilterPopupMenuItem : GUIHierarchyPopupMenuIt
         }
         if (iconLeftButton != null)
         {
-            fe2.elements = fe2.elements.Concat(new GUIHierarchyElement[] { iconLeftButton }).ToArray();
+            order.elements = order.elements.Concat(new GUIHierarchyElement[] { iconLeftButton }).ToArray();
         }
         if (iconRightButton != null)
         {
-            fe2.elements = fe2.elements.Concat(new GUIHierarchyElement[] { iconRightButton }).ToArray();
+            order.elements = order.elements.Concat(new GUIHierarchyElement[] { iconRightButton }).ToArray();
         }
         if (labelButton != null)
         {
-            fe2.elements = fe2.elements.Concat(new GUIHierarchyElement[] { labelButton }).ToArray();
+            order.elements = order.elements.Concat(new GUIHierarchyElement[] { labelButton }).ToArray();
         }
         if (slider != null)
         {
-            fe2.elements = fe2.elements.Concat(new GUIHierarchyElement[] { slider }).ToArray();
+            order.elements = order.elements.Concat(new GUIHierarchyElement[] { slider }).ToArray();
         }
         if (subMenuButton != null)
         {
-            fe2.elements = fe2.elements.Concat(new GUIHierarchyElement[] { subMenuButton }).ToArray();
+            order.elements = order.elements.Concat(new GUIHierarchyElement[] { subMenuButton }).ToArray();
         }
-        AddRectTransformOrder(fe2);
+        AddRectTransformOrder(order);
 
         // Clicks on these three buttons come back to this item's OnButtonClick.
         toggleButton.SetClickCallbackObject(gameObject);
@@ -148,10 +148,10 @@ public class GUIHierarchyWindowDataFilterPopupMenuItem : GUIHierarchyPopupMenuIt
     {
         // Expects _params[0] to be a PointerEventData and _params[1] to be the clicked button. Any
         // other shape throws on the cast or the index.
-        PointerEventData fe1 = (PointerEventData)_params[0];
-        GUIHierarchyButton fe = (GUIHierarchyButton)_params[1];
+        PointerEventData eventData = (PointerEventData)_params[0];
+        GUIHierarchyButton clickedButton = (GUIHierarchyButton)_params[1];
 
-        if (fe == toggleButton || fe == iconButton || fe == labelButton)
+        if (clickedButton == toggleButton || clickedButton == iconButton || clickedButton == labelButton)
         {
             // The menu has to be set through SetGUIHierarchyWindowDataFilterPopupMenu before any
             // click arrives.

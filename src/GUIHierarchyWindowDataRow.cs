@@ -350,10 +350,10 @@ public class GUIHierarchyWindowDataRow : GUIHierarchyElement
 
         // The left cell is ordered before the right cell. With mirrored layout, the visual order
         // flips for right-to-left.
-        GUIHierarchyElementRectTransformOrder fe = new GUIHierarchyElementRectTransformOrder();
-        fe.elements = fe.elements.Concat(new GUIHierarchyElement[] { itemLeftElement }).ToArray();
-        fe.elements = fe.elements.Concat(new GUIHierarchyElement[] { itemRightElement }).ToArray();
-        AddRectTransformOrder(fe);
+        GUIHierarchyElementRectTransformOrder order = new GUIHierarchyElementRectTransformOrder();
+        order.elements = order.elements.Concat(new GUIHierarchyElement[] { itemLeftElement }).ToArray();
+        order.elements = order.elements.Concat(new GUIHierarchyElement[] { itemRightElement }).ToArray();
+        AddRectTransformOrder(order);
     }
     public override void SetManager(GUIHierarchyManager _manager)
     {
