@@ -103,11 +103,11 @@ public class GalvoDexAppCountry : MonoBehaviour {
 		
 		string groupName = "PickerHolderCountry";
 		
-		string[] temp = new string[0];
+		string[] countryNames = new string[0];
 		
-		if ( temp.Length == 0) {
+		if ( countryNames.Length == 0) {
 			for( i=0 ; i<countryList.Length ; i++ ) {
-				temp = temp.Concat(new[]{countryList[i].countryName}).ToArray();
+				countryNames = countryNames.Concat(new[]{countryList[i].countryName}).ToArray();
 			}
 		}
 		
@@ -119,30 +119,30 @@ public class GalvoDexAppCountry : MonoBehaviour {
 			holder.GetComponent<ScrollRect>().content = group.GetComponent<RectTransform>();
 		}
 		if (group) {
-			GameObject[] temp2 = m3DStatic.GetChildGameObjects(group);
+			GameObject[] pickerRows = m3DStatic.GetChildGameObjects(group);
 			// Removes surplus rows or adds missing ones so there is one picker row per country.
 			// Destroy takes effect at the end of the frame.
-			if( temp2.Length > temp.Length ) {
-				i=temp.Length;
-				for( ; i<temp2.Length; i++){
-					Destroy( temp2[i] );
+			if( pickerRows.Length > countryNames.Length ) {
+				i=countryNames.Length;
+				for( ; i<pickerRows.Length; i++){
+					Destroy( pickerRows[i] );
 				}
 			}
-			if( temp2.Length < temp.Length ) {
+			if( pickerRows.Length < countryNames.Length ) {
 				GameObject go = (GameObject)Resources.Load("Prefabs/PickerPrefab",typeof(GameObject));
-				i=temp2.Length;
-				for( ; i<temp.Length; i++ ) {
-					GameObject temp3 = (GameObject)Instantiate(go);
-					temp3.transform.SetParent(group.transform,false);
+				i=pickerRows.Length;
+				for( ; i<countryNames.Length; i++ ) {
+					GameObject pickerRow = (GameObject)Instantiate(go);
+					pickerRow.transform.SetParent(group.transform,false);
 				}
 			}
 			// Surplus rows that are still pending destruction are counted here, so labels are only
 			// set when the counts match.
-			temp2 = m3DStatic.GetChildGameObjects(group);
-			if( temp2.Length == temp.Length ) {
-				for( i=0 ; i<temp.Length ; i++) {
-					GameObject text = m3DStatic.FindObject(temp2[i] , "picker_text");
-					text.GetComponent<Text>().text = temp[i];
+			pickerRows = m3DStatic.GetChildGameObjects(group);
+			if( pickerRows.Length == countryNames.Length ) {
+				for( i=0 ; i<countryNames.Length ; i++) {
+					GameObject text = m3DStatic.FindObject(pickerRows[i] , "picker_text");
+					text.GetComponent<Text>().text = countryNames[i];
 				}
 			}
 		}

@@ -107,9 +107,9 @@ public partial class GalvoDexAppLoading : MonoBehaviour
 	{
 		background = loadingPanel.GetComponent<UnityEngine.UI.Image>();
 		backgroundCanvasGroup = loadingPanel.GetComponent<CanvasGroup>();
-		GameObject childGameObject1 = new GameObject("LOADING_ANIM");
-		childGameObject1.transform.SetParent(GameObject.Find("galvoDexFreeViewCanvas").transform, false);
-		appAnimation = childGameObject1.AddComponent<GalvoDexAppAnimation>();
+		GameObject animationObject = new GameObject("LOADING_ANIM");
+		animationObject.transform.SetParent(GameObject.Find("galvoDexFreeViewCanvas").transform, false);
+		appAnimation = animationObject.AddComponent<GalvoDexAppAnimation>();
 		if(loadingPanel.activeInHierarchy)
 		{
 			loadingPanel.GetComponent<CanvasGroup>().alpha = 1;

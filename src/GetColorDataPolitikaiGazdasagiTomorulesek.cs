@@ -89,8 +89,8 @@ public class GetColorDataPolitikaiGazdasagiTomorulesek : MonoBehaviour
 
                         // Needs logic.edit.meshParent; without it componentsInChildrenAlt stays
                         // null and this throws.
-                        Renderer[] renderer1 = componentsInChildrenAlt.OfType<Renderer>().ToArray();
-                        foreach (Renderer item in renderer1)
+                        Renderer[] childRenderers = componentsInChildrenAlt.OfType<Renderer>().ToArray();
+                        foreach (Renderer item in childRenderers)
                         {
                             // Rows link to meshes by the nolang_obj attribute matching the
                             // renderer's object name.
