@@ -141,16 +141,12 @@ public class GUIHierarchySlider : GUIHierarchyGraphic
 	{
 		// Only initialization state is checked, so this returns true once and false after
 		// Initialize runs.
-		bool requirementsMet = !initialized;
-
-		return requirementsMet;
+		return !initialized;
 	}
 
 	public override bool ReadyToInitialize()
 	{
-		bool readyToInitialize = InitializationAllowed() && InitializationRequirementsMet();
-
-		return readyToInitialize;
+		return InitializationAllowed() && InitializationRequirementsMet();
 	}
 
 	public override void Initialize()

@@ -558,8 +558,7 @@ InitializeAnimationStateData();
             guiHierarchyToolButton.toolButtonStruct = _toolButtonStruct;
             guiHierarchyToolButton.iconId = _toolButtonStruct.id;
             guiHierarchyToolButton.iconOrder = _toolButtonStruct.order;
-            string text1 = "GUI Tool Button";
-            guiHierarchyToolButton = (GUIHierarchyToolButton)(uq.SetupGUIHierarchyButton(guiHierarchyToolButton, text1, ("GUI Tool Button Icon " + guiHierarchyToolButton.toolButtonStruct.id)));
+            guiHierarchyToolButton = (GUIHierarchyToolButton)(uq.SetupGUIHierarchyButton(guiHierarchyToolButton, "GUI Tool Button", ("GUI Tool Button Icon " + guiHierarchyToolButton.toolButtonStruct.id)));
             guiHierarchyToolButton.SetManager(uq);
             // This writes into the toolbar's own layoutGroupSettings field, which is also used for
             // the button's icon padding, so the field is overwritten each time a button is

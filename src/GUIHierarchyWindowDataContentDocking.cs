@@ -174,8 +174,7 @@ public class GUIHierarchyWindowDataContent : GUIHierarchyHorizontalLayoutGroup
     {
         // Movement over a row and movement over the content background are handled in the same
         // way.
-        GUIHierarchyWindowDataRow fe = IsMouseOverLine();
-        if(fe != null)
+        if(IsMouseOverLine() != null)
         {
             OnMouseMoveInContent();
         }
@@ -186,8 +185,7 @@ public class GUIHierarchyWindowDataContent : GUIHierarchyHorizontalLayoutGroup
     }
     public virtual void MouseMoveEventVertical()
     {
-        GUIHierarchyWindowDataRow fe = IsMouseOverLine();
-        if (fe != null)
+        if (IsMouseOverLine() != null)
         {
             OnMouseMoveInContentVertical();
         }
@@ -198,8 +196,7 @@ public class GUIHierarchyWindowDataContent : GUIHierarchyHorizontalLayoutGroup
     }
     public virtual void MouseMoveEventHorizontal()
     {
-        GUIHierarchyWindowDataRow fe = IsMouseOverLine();
-        if (fe != null)
+        if (IsMouseOverLine() != null)
         {
             OnMouseMoveInContentHorizontal();
         }

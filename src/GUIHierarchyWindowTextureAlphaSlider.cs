@@ -84,13 +84,11 @@ public class GUIHierarchyWindowTextureAlphaSlider : GUIHierarchyWindowPlayer
 	public override bool InitializationRequirementsMet()
 	{
 		// Initialization runs only once; after it the requirement is never met again.
-		bool initializationRequirementsMet = !initialized;
-		return initializationRequirementsMet;
+		return !initialized;
 	}
 	public override bool ReadyToInitialize()
 	{	
-		bool readyToInitialize = (InitializationAllowed() && InitializationRequirementsMet());
-		return readyToInitialize;
+		return (InitializationAllowed() && InitializationRequirementsMet());
 	}
 	public override void Initialize()
 	{
