@@ -36,7 +36,7 @@ public class GalvoDexAppButtonToLoading : MonoBehaviour {
 	/// </summary>
 	private void DoAnimateButton () {
 		GameObject loadingCircle = (GameObject)Resources.Load("Prefabs/LoadingCircle", typeof(GameObject));
-		circle = (GameObject)Instantiate (loadingCircle);
+		circle = Instantiate (loadingCircle);
 		circle.transform.SetParent (this.gameObject.transform,false);
 		text.SetActive(false);
 		gameObject.GetComponent<CanvasGroup>().blocksRaycasts = false;

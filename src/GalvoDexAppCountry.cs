@@ -114,7 +114,7 @@ public class GalvoDexAppCountry : MonoBehaviour {
 		GameObject holder = app.om.GetObject("Country Picker Scroll");
 		GameObject group = app.om.GetObject (groupName);
 		if( group==null && holder ) {
-			group = (GameObject)Instantiate((GameObject)Resources.Load("Prefabs/Picker/PickerHolderCountry",typeof(GameObject)));
+			group = Instantiate((GameObject)Resources.Load("Prefabs/Picker/PickerHolderCountry",typeof(GameObject)));
 			group.transform.SetParent(holder.transform,false);
 			holder.GetComponent<ScrollRect>().content = group.GetComponent<RectTransform>();
 		}
@@ -132,7 +132,7 @@ public class GalvoDexAppCountry : MonoBehaviour {
 				GameObject go = (GameObject)Resources.Load("Prefabs/PickerPrefab",typeof(GameObject));
 				i=pickerRows.Length;
 				for( ; i<countryNames.Length; i++ ) {
-					GameObject pickerRow = (GameObject)Instantiate(go);
+					GameObject pickerRow = Instantiate(go);
 					pickerRow.transform.SetParent(group.transform,false);
 				}
 			}

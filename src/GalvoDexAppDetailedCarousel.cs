@@ -141,7 +141,7 @@ public class GalvoDexAppDetailedCarousel : MonoBehaviour, IPointerClickHandler, 
         // An image is created only when the render player has a camera, so the image count can
         // fall behind the sprites.
         if (RenderPlayer.renderPlayer.gameObject.GetComponent<Camera>() != null) {
-            GameObject Image = Instantiate(carouselImagePrefab) as GameObject;
+            GameObject Image = Instantiate(carouselImagePrefab);
             Image.name = "scrollSnapImage";
             Image.GetComponent<RectTransform>().sizeDelta = new Vector2(RenderPlayer.renderPlayer.gameObject.GetComponent<Camera>().pixelWidth, RenderPlayer.renderPlayer.gameObject.GetComponent<Camera>().pixelHeight);
             

@@ -345,7 +345,7 @@ public class GalvoDexAppDetails : MonoBehaviour {
                 // Missing holders are created from the prefab and appended, until there is one
                 // holder per title.
                 while (screenshotCount > screenshotHolders.Length) {
-                    GameObject instance = Instantiate(screenshotPrefab) as GameObject;
+                    GameObject instance = Instantiate(screenshotPrefab);
                     instance.transform.SetParent(corusel.transform, false);
                     instance.transform.localScale = new Vector3(1, 1, 1);
                     screenshotHolders = screenshotHolders.Concat(new ScreenshotHolder[] { instance.GetComponent<ScreenshotHolder>() }).ToArray();
@@ -619,7 +619,7 @@ public class GalvoDexAppDetails : MonoBehaviour {
                     if (waitUntilRelatedLoadingFinished == false && i > relatedLoadingTreshold) {
                         loading.relateds = true;
                     }
-                    GameObject instance = Instantiate(prefab) as GameObject;
+                    GameObject instance = Instantiate(prefab);
                     instance.transform.SetParent(relatedHolder.transform, false);
                     instance.transform.localScale = new Vector3(1, 1, 1);
                     GalvoDexAppProject project = instance.GetComponent<GalvoDexAppProject>();

@@ -112,7 +112,7 @@ public static class GalvoDexAppDialog {
 
 				// A style with no matching prefab leaves prefab null, and Instantiate is then
 				// given null.
-				prefab = (GameObject)GameObject.Instantiate(prefab);
+				prefab = GameObject.Instantiate(prefab);
 				activateDialog.entity = prefab.GetComponent<GalvoDexAppDialogEntity>();
 				prefab.name = _dialog.name;
 				prefab.transform.SetParent (app.manager.gameObject.transform, false);

@@ -45,7 +45,7 @@ public static class GalvoDexAppPicker {
 				GameObject pickerPrefab = (GameObject)Resources.Load (PICKER_PREFAB_PATH, typeof(GameObject));
 				GameObject pickerPrefabChild = (GameObject)Resources.Load (PICKER_ITEM_PREFAB_PATH, typeof(GameObject));
 				picker = null;
-				picker = (GameObject)GameObject.Instantiate (pickerPrefab);
+				picker = GameObject.Instantiate (pickerPrefab);
 				// The animation object is named after the picker's instance ID so the picker can
 				// be matched to it.
 				anim.name = picker.GetInstanceID().ToString();
@@ -60,7 +60,7 @@ public static class GalvoDexAppPicker {
 
 				for (int i = 0; i < options.Length; i++) {
 					//Create the picker
-					GameObject p = (GameObject)GameObject.Instantiate (pickerPrefabChild);
+					GameObject p = GameObject.Instantiate (pickerPrefabChild);
 					Text pickerText = m3DStatic.FindObject(p, "picker_text").GetComponent<Text>();
 					pickerText.text = options[i];
 

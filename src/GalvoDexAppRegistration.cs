@@ -200,7 +200,7 @@ public class GalvoDexAppRegistration : MonoBehaviour
 			}
 			
 			
-			var countryPickerField = m3DStatic.FindObject(gameObject, "RCountryInput") as GameObject;
+			var countryPickerField = m3DStatic.FindObject(gameObject, "RCountryInput");
 			var countryCode = gameObject.GetComponent<GalvoDexAppCountry>().GetCountryCode(countryPickerField.GetComponent<Text>().text);
 
 			var tempArray = email.Split('@');
@@ -550,7 +550,7 @@ public class GalvoDexAppRegistration : MonoBehaviour
 
 		if (picked != "Dismiss")
 		{
-			var KonyvInput = m3DStatic.FindObject(gameObject, "RCountryInput") as GameObject;
+			var KonyvInput = m3DStatic.FindObject(gameObject, "RCountryInput");
 			if (KonyvInput != null)
 			{
 				KonyvInput.GetComponent<Text>().text = picked;

@@ -128,7 +128,7 @@ public class GalvoDexAppWebViewController : MonoBehaviour
 		}
 
 		GameObject go = (GameObject) Resources.Load("Prefabs/UniWebView", typeof(GameObject));
-		go = Instantiate(go) as GameObject;
+		go = Instantiate(go);
 		go.transform.SetParent(app.manager.gameObject.transform, false);
 
 		webView = go.GetComponent<UniWebView>();

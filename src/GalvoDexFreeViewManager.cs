@@ -1579,7 +1579,7 @@ public class GalvoDexFreeViewManager : MonoBehaviour {
 		// so a partial list can result.
 		try {
 		int sceneCount = 0;
-		foreach (KeyValuePair<string, JsonData> item in (JsonData)json) {
+		foreach (KeyValuePair<string, JsonData> item in json) {
 
 			if (maxScenes < 0 || sceneCount < maxScenes) {
 
@@ -1690,7 +1690,7 @@ public class GalvoDexFreeViewManager : MonoBehaviour {
                 continue;
             }
 
-            containers[i].obj = Instantiate(app.views.activeView.container) as GameObject;
+            containers[i].obj = Instantiate(app.views.activeView.container);
 
             containers[i].obj.transform.SetParent(pageHolder.transform, false);
             containers[i].obj.transform.SetSiblingIndex(pageHolder.transform.childCount);
