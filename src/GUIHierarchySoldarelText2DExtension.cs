@@ -284,7 +284,7 @@ public class GUIHierarchySoldarelText2DExtension : MonoBehaviour, IDragHandler, 
                         if (guiHierarchyText2D.textButton.horizontalLayoutGroup != null)
                         {
 
-                            guiHierarchyText2D.textButton.horizontalLayoutGroup.padding = new RectOffset((int)0, (int)0, (int)0, (int)0);
+                            guiHierarchyText2D.textButton.horizontalLayoutGroup.padding = new RectOffset(0, 0, 0, 0);
 
                         }
 

@@ -548,7 +548,7 @@ InitializeAnimationStateData();
     {
         // Names take the form "button_<index>(<id>)". The index is the current count, formatted by
         // uq.GetIndex with the argument 2.
-        return(CreateButton(("button_" + uq.GetIndex(buttons.Length, 2) + "(" + (string)_toolButtonStruct.id + ")"), toolIconsWrapper.transform, _toolButtonStruct));
+        return(CreateButton(("button_" + uq.GetIndex(buttons.Length, 2) + "(" + _toolButtonStruct.id + ")"), toolIconsWrapper.transform, _toolButtonStruct));
     }
     public virtual GUIHierarchyToolButton CreateButton(string name, Transform parent, ToolButtonStruct _toolButtonStruct)
     {

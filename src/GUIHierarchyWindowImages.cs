@@ -372,7 +372,7 @@ public class GUIHierarchyWindowImages : GUIHierarchyWindow
 	}
 
 	public virtual GUIHierarchyWindowImagesGroup CreateGroup(string name, Transform parent, WindowImageGroupStruct groupData ){
-		GUIHierarchyWindowImagesGroup returnObject = uq.CreateUIElement( name, (Transform)parent ).gameObject.AddComponent<GUIHierarchyWindowImagesGroup>();
+		GUIHierarchyWindowImagesGroup returnObject = uq.CreateUIElement( name, parent ).gameObject.AddComponent<GUIHierarchyWindowImagesGroup>();
 		returnObject.SetManager(uq);
 		returnObject.groupData = groupData;
 		returnObject.SetGUIHierarchyWindowImages(this);

@@ -254,7 +254,7 @@ public class GUIHierarchyWindowInfoDataItem : GUIHierarchyElement
     if (this.maxWidth > 0f)
       this.imageElement.layoutElementSettings.preferredWidth = Mathf.Min(this.maxWidth, (float) (this.itemData.imageData.image.width * this.itemData.imageData.scale));
     else
-      this.imageElement.layoutElementSettings.preferredWidth = (float) (this.itemData.imageData.image.width * this.itemData.imageData.scale);
+      this.imageElement.layoutElementSettings.preferredWidth = this.itemData.imageData.image.width * this.itemData.imageData.scale;
     this.imageElement.layoutElementSettings.preferredHeight = (float) this.itemData.imageData.image.height * (this.imageElement.layoutElementSettings.preferredWidth / (float) this.itemData.imageData.image.width);
     this.imageElement.SetLayoutElement(this.imageElement.layoutElementSettings);
     this.imageElement.DoUpdateSprite();

@@ -33,7 +33,7 @@ public class GUIHierarchyWindowTable : GUIHierarchyWindow {
     }
     
     public virtual GUIHierarchyWindowContent CreateContentWrapper(string name, Transform parent) {
-        GUIHierarchyWindowContent _e = ((RectTransform)uq.CreateUIElement(name, parent)).gameObject.AddComponent<GUIHierarchyWindowContent>();
+        GUIHierarchyWindowContent _e = uq.CreateUIElement(name, parent).gameObject.AddComponent<GUIHierarchyWindowContent>();
         _e.SetManager(uq);
         _e.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
         _e.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();

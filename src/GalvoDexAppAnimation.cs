@@ -165,7 +165,7 @@ public class GalvoDexAppAnimation : MonoBehaviour {
 			floatStartPosition = startPosition;
 			floatEndPosition = endPosition;
 			floatObject = objectReference;
-			callbackObject = (GameObject)objectReference;
+			callbackObject = objectReference;
 		
 			floatTimeTaken = time;
 			floatDirection = direction;
@@ -189,7 +189,7 @@ public class GalvoDexAppAnimation : MonoBehaviour {
 			floatStartPosition = startPosition;
 			floatEndPosition = endPosition;
 			floatObject = objectReference;
-			callbackObject = (GameObject)objectReference;
+			callbackObject = objectReference;
 		
 			floatTimeTaken = time;
 			floatDirection = direction;
@@ -218,7 +218,7 @@ public class GalvoDexAppAnimation : MonoBehaviour {
 		if( !isFading ) {
 
 			fadeObject = objectReference;
-			callbackObject = (GameObject)objectReference;
+			callbackObject = objectReference;
 		
 			fadeTimeTaken = time;
 			fadeStartTime = Time.time;
@@ -241,7 +241,7 @@ public class GalvoDexAppAnimation : MonoBehaviour {
 		if( !isFading ) {
 
 			fadeObject = objectReference;
-			callbackObject = (GameObject)objectReference;
+			callbackObject = objectReference;
 		
 			fadeTimeTaken = time;
 			fadeStartTime = Time.time;
@@ -274,7 +274,7 @@ public class GalvoDexAppAnimation : MonoBehaviour {
 		if( !isFading ) {
 
 			fadeObject = objectReference;
-			callbackObject = (GameObject)objectReference;
+			callbackObject = objectReference;
 		
 			fadeTimeTaken = time;
 			fadeStartTime = Time.time;

@@ -110,7 +110,7 @@ public class GalvoDexAppToggle : MonoBehaviour {
 		startPosition = knob.GetComponent<RectTransform> ().localPosition.x;
 		// The end position mirrors the start across zero, so the knob must start off-centre; at
 		// exactly zero it stays put and SetStatus changes no colour.
-		endPosition = (float)(knob.GetComponent<RectTransform> ().localPosition.x * -1);
+		endPosition = knob.GetComponent<RectTransform> ().localPosition.x * -1;
 	}
 
 	/// <summary>

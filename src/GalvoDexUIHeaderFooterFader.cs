@@ -43,7 +43,7 @@ public class GalvoDexUIHeaderFooterFader : MonoBehaviour {
 		}
 
 		if (targetUIElement && targetScrollRect) {
-			scrollValue = (float) targetScrollRect.verticalNormalizedPosition;
+			scrollValue = targetScrollRect.verticalNormalizedPosition;
 
 			numberOfTiles = app.manager.GetNumberOfTiles();
 
