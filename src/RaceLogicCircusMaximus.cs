@@ -214,29 +214,29 @@ public class RaceLogicCircusMaximus : Logic
     {
         // Only the first parameter is used. It must be a GameObject with a Collider, or the click
         // is ignored.
-        GameObject gameObject = _params[0] as GameObject;
-        if ((bool)gameObject && (bool)gameObject.GetComponent<Collider>())
+        GameObject clickedObject = _params[0] as GameObject;
+        if ((bool)clickedObject && (bool)clickedObject.GetComponent<Collider>())
         {
-            DoClick(gameObject.GetComponent<Collider>());
+            DoClick(clickedObject.GetComponent<Collider>());
         }
     }
 
     public virtual void DoClick(Collider collider)
     {
-        int num = 0;
-        int num2 = 0;
+        int index = 0;
+        int horseIndex = 0;
         // A cart can be selected only while the menu camera is active, so clicks during the race
         // only whip horses.
         if (k.cameraManager.GetCurrentCamera().GetComponent<Camera>() == menuCamera)
         {
-            num = 0;
-            for (; num < carts.Length; num++)
+            index = 0;
+            for (; index < carts.Length; index++)
             {
-                if (carts[num].menuClickObject == collider)
+                if (carts[index].menuClickObject == collider)
                 {
-                    playerIndex = num;
-                    ((kCameraOrbit)carts[num].camera.GetComponent<kCameraControl>()).animatedTarget = false;
-                    k.cameraManager.Match(carts[num].camera.name, true);
+                    playerIndex = index;
+                    ((kCameraOrbit)carts[index].camera.GetComponent<kCameraControl>()).animatedTarget = false;
+                    k.cameraManager.Match(carts[index].camera.name, true);
                     // Sets the countdown deadline. The race itself starts once the start sign
                     // animation passes 3 seconds in Update.
                     raceStartTime = Time.time + raceCountDownTime;
@@ -262,37 +262,37 @@ public class RaceLogicCircusMaximus : Logic
         {
             return;
         }
-        num = 0;
-        for (; num < horseAttentionNeeded.Length; num++)
+        index = 0;
+        for (; index < horseAttentionNeeded.Length; index++)
         {
             // The horse collider is a child of the horse mesh (see Awake), so its grandparent is
             // compared with the horse transform. This assumes the clicked collider has two
             // ancestors.
-            if (collider.transform.parent.parent == carts[playerIndex].horses[num].transform && horseAttentionNeeded[num])
+            if (collider.transform.parent.parent == carts[playerIndex].horses[index].transform && horseAttentionNeeded[index])
             {
                 // Picks one of indices 0-3 to flash next; every other horse is set to never flash.
                 // If the player's cart has fewer than 4 horses, sometimes no horse gets a time and
                 // no horse flashes again.
-                int num3 = UnityEngine.Random.Range(0, 4);
-                num2 = 0;
-                while (num2 < horseAttentionNeeded.Length)
+                int nextFlashingHorse = UnityEngine.Random.Range(0, 4);
+                horseIndex = 0;
+                while (horseIndex < horseAttentionNeeded.Length)
                 {
-                    if (num2 == num3)
+                    if (horseIndex == nextFlashingHorse)
                     {
-                        horseAttentionTimes[num2] = Time.time + UnityEngine.Random.Range(horseAttentionIntervalMin, horseAttentionIntervalMax);
+                        horseAttentionTimes[horseIndex] = Time.time + UnityEngine.Random.Range(horseAttentionIntervalMin, horseAttentionIntervalMax);
                     }
                     else
                     {
-                        horseAttentionTimes[num2] = float.PositiveInfinity;
+                        horseAttentionTimes[horseIndex] = float.PositiveInfinity;
                     }
-                    num2++;
+                    horseIndex++;
                 }
                 // Restarts the whip clip and sound only when this horse's whip clip is not already
                 // set, so repeated clicks do not retrigger it.
-                if (carts[playerIndex].animOstor.clip != animOstorCsapas[num])
+                if (carts[playerIndex].animOstor.clip != animOstorCsapas[index])
                 {
                     ostorSound.Play();
-                    carts[playerIndex].animOstor.clip = animOstorCsapas[num];
+                    carts[playerIndex].animOstor.clip = animOstorCsapas[index];
                     carts[playerIndex].animOstor.Play();
                 }
                 // The boost is applied in Update once the whip sound has ended or passed 0.7 s.
@@ -303,12 +303,12 @@ public class RaceLogicCircusMaximus : Logic
 
     public virtual void ResetParticles()
     {
-        GameObject gameObject = GameObject.Find("verseny_pivot");
-        if (!gameObject)
+        GameObject racePivot = GameObject.Find("verseny_pivot");
+        if (!racePivot)
         {
             return;
         }
-        Component[] componentsInChildren = gameObject.GetComponentsInChildren<ParticleSystem>();
+        Component[] componentsInChildren = racePivot.GetComponentsInChildren<ParticleSystem>();
         for (int i = 0; i < componentsInChildren.Length; i++)
         {
             ((ParticleSystem)componentsInChildren[i]).Clear();
@@ -395,10 +395,10 @@ public class RaceLogicCircusMaximus : Logic
                 // flash reset.
                 if (skinnedMeshRenderer.gameObject.name.IndexOf("horse_mesh") > -1)
                 {
-                    GameObject gameObject = UnityEngine.Object.Instantiate(horseCollider);
-                    gameObject.transform.parent = ((Component)skinnedMeshRenderer).transform;
-                    gameObject.transform.localPosition = Vector3.zero;
-                    gameObject.transform.localRotation = Quaternion.identity;
+                    GameObject colliderObject = UnityEngine.Object.Instantiate(horseCollider);
+                    colliderObject.transform.parent = ((Component)skinnedMeshRenderer).transform;
+                    colliderObject.transform.localPosition = Vector3.zero;
+                    colliderObject.transform.localRotation = Quaternion.identity;
                     // Horses and horseColors grow in step, so index j of each refers to the same
                     // horse.
                     carts[i].horses = carts[i].horses.Concat(new GameObject[1] { ((Component)skinnedMeshRenderer).gameObject }).ToArray();
@@ -491,19 +491,19 @@ public class RaceLogicCircusMaximus : Logic
                 }
                 else
                 {
-                    float num = 0f;
-                    int num2 = 0;
+                    float bestProgress = 0f;
+                    int winnerIndex = 0;
                     for (int j = 0; j < carts.Length; j++)
                     {
                         // The winner is the cart with the largest normalised animation time. On a
                         // tie, the lower index wins.
-                        if (carts[j].animation[carts[j].animation.clip.name].time / carts[j].animation[carts[j].animation.clip.name].length > num)
+                        if (carts[j].animation[carts[j].animation.clip.name].time / carts[j].animation[carts[j].animation.clip.name].length > bestProgress)
                         {
-                            num = carts[j].animation[carts[j].animation.clip.name].time / carts[j].animation[carts[j].animation.clip.name].length;
-                            num2 = j;
+                            bestProgress = carts[j].animation[carts[j].animation.clip.name].time / carts[j].animation[carts[j].animation.clip.name].length;
+                            winnerIndex = j;
                         }
                     }
-                    if (num2 == playerIndex)
+                    if (winnerIndex == playerIndex)
                     {
                         animateWin = true;
                     }
@@ -548,14 +548,14 @@ public class RaceLogicCircusMaximus : Logic
 
     public override void Update()
     {
-        int num = 0;
+        int horseIndex = 0;
         base.Update();
         if (playerSelect)
         {
             PlayerSelect();
             playerSelect = false;
         }
-        int num2 = 0;
+        int index = 0;
         if (ostorozas)
         {
             // The boost is applied once the whip sound is past 0.7 s or has stopped. All flashing
@@ -564,11 +564,11 @@ public class RaceLogicCircusMaximus : Logic
             {
                 gameSuccessRate = speedBoost;
                 ostorozas = false;
-                num2 = 0;
-                while (num2 < horseAttentionNeeded.Length)
+                index = 0;
+                while (index < horseAttentionNeeded.Length)
                 {
-                    horseAttentionNeeded[num2] = false;
-                    num2++;
+                    horseAttentionNeeded[index] = false;
+                    index++;
                 }
             }
         }
@@ -624,37 +624,37 @@ public class RaceLogicCircusMaximus : Logic
             endLineReach = 0;
             animDelfin.clip = animDelfinClips[0];
             animDelfin.Play();
-            num2 = 0;
-            while (num2 < carts.Length)
+            index = 0;
+            while (index < carts.Length)
             {
-                carts[num2].desiredSpeedAprox = 0f;
-                if (num2 == playerIndex)
+                carts[index].desiredSpeedAprox = 0f;
+                if (index == playerIndex)
                 {
-                    horseAttentionNeeded = new bool[carts[num2].horses.Length];
-                    horseAttentionTimes = new float[carts[num2].horses.Length];
+                    horseAttentionNeeded = new bool[carts[index].horses.Length];
+                    horseAttentionTimes = new float[carts[index].horses.Length];
                 }
                 // Gives AI carts a random finish speed within +/-0.1. The player's cart ignores
                 // this offset.
-                carts[num2].endSpeedOffset = UnityEngine.Random.Range(-0.1f, 0.1f);
-                (carts[num2].camera.GetComponent<kCameraControl>() as kCameraOrbit).animatedTarget = true;
-                carts[num2].animation[carts[num2].animation.clip.name].speed = 0f;
-                carts[num2].animLo["vagta"].speed = 0f;
-                StartCoroutine(StartCart(carts[num2], UnityEngine.Random.Range(0f, 0.5f)));
-                num2++;
+                carts[index].endSpeedOffset = UnityEngine.Random.Range(-0.1f, 0.1f);
+                (carts[index].camera.GetComponent<kCameraControl>() as kCameraOrbit).animatedTarget = true;
+                carts[index].animation[carts[index].animation.clip.name].speed = 0f;
+                carts[index].animLo["vagta"].speed = 0f;
+                StartCoroutine(StartCart(carts[index], UnityEngine.Random.Range(0f, 0.5f)));
+                index++;
             }
-            int num3 = UnityEngine.Random.Range(0, 4);
-            num = 0;
-            while (num < horseAttentionNeeded.Length)
+            int nextFlashingHorse = UnityEngine.Random.Range(0, 4);
+            horseIndex = 0;
+            while (horseIndex < horseAttentionNeeded.Length)
             {
-                if (num == num3)
+                if (horseIndex == nextFlashingHorse)
                 {
-                    horseAttentionTimes[num] = Time.time + UnityEngine.Random.Range(horseAttentionIntervalMin, horseAttentionIntervalMax);
+                    horseAttentionTimes[horseIndex] = Time.time + UnityEngine.Random.Range(horseAttentionIntervalMin, horseAttentionIntervalMax);
                 }
                 else
                 {
-                    horseAttentionTimes[num] = float.PositiveInfinity;
+                    horseAttentionTimes[horseIndex] = float.PositiveInfinity;
                 }
-                num++;
+                horseIndex++;
             }
             startRace = false;
         }
@@ -676,90 +676,90 @@ public class RaceLogicCircusMaximus : Logic
         }
         if (playerIndex > -1 && playerIndex < carts.Length)
         {
-            bool flag = false;
-            num2 = 0;
-            while (num2 < horseAttentionTimes.Length)
+            bool anyHorseFlashing = false;
+            index = 0;
+            while (index < horseAttentionTimes.Length)
             {
-                if (horseAttentionTimes[num2] < Time.time)
+                if (horseAttentionTimes[index] < Time.time)
                 {
-                    horseAttentionNeeded[num2] = true;
+                    horseAttentionNeeded[index] = true;
                 }
-                if (horseAttentionNeeded[num2] && carts[playerIndex].running)
+                if (horseAttentionNeeded[index] && carts[playerIndex].running)
                 {
-                    flag = true;
-                    carts[playerIndex].horses[num2].GetComponent<Renderer>().material.color = carts[playerIndex].horseColors[num2] * new Color(1.7f, 0.8f, 0.8f);
+                    anyHorseFlashing = true;
+                    carts[playerIndex].horses[index].GetComponent<Renderer>().material.color = carts[playerIndex].horseColors[index] * new Color(1.7f, 0.8f, 0.8f);
                 }
                 else
                 {
-                    carts[playerIndex].horses[num2].GetComponent<Renderer>().material.color = carts[playerIndex].horseColors[num2];
+                    carts[playerIndex].horses[index].GetComponent<Renderer>().material.color = carts[playerIndex].horseColors[index];
                 }
-                num2++;
+                index++;
             }
-            if (flag)
+            if (anyHorseFlashing)
             {
                 // While any horse flashes, the rate is pulled toward -1 but clamped at -0.25.
                 gameSuccessRate = Mathf.Lerp(gameSuccessRate, -1f, Time.deltaTime * gameSuccesRateDropSpeed);
             }
         }
-        num2 = 0;
-        while (num2 < carts.Length)
+        index = 0;
+        while (index < carts.Length)
         {
-            if (carts[num2].running && carts[num2].standing)
+            if (carts[index].running && carts[index].standing)
             {
-                StartCart(carts[num2]);
-                carts[num2].standing = false;
+                StartCart(carts[index]);
+                carts[index].standing = false;
             }
-            if (carts[num2].running)
+            if (carts[index].running)
             {
-                carts[num2].desiredSpeedAprox = Mathf.Lerp(carts[num2].desiredSpeedAprox, carts[num2].desiredSpeed, Time.deltaTime * 2f);
+                carts[index].desiredSpeedAprox = Mathf.Lerp(carts[index].desiredSpeedAprox, carts[index].desiredSpeed, Time.deltaTime * 2f);
                 // Cart speed blends from its desired speed to its end speed as cart 0 progresses.
                 // The player's cart also gets the smoothed rate, so cart 0's clip drives the blend
                 // for all carts.
-                carts[num2].animation[carts[num2].animation.clip.name].speed = Mathf.Lerp(carts[num2].desiredSpeedAprox, carts[num2].endSpeed + ((num2 == playerIndex) ? 0f : carts[num2].endSpeedOffset), carts[0].animation[carts[0].animation.clip.name].time / carts[0].animation[carts[0].animation.clip.name].length) + ((num2 == playerIndex) ? gameSuccessRateAprox : 0f);
-                carts[num2].animProgressPercent = Mathf.FloorToInt(carts[num2].animation[carts[num2].animation.clip.name].time / carts[num2].animation[carts[num2].animation.clip.name].length * 100f);
+                carts[index].animation[carts[index].animation.clip.name].speed = Mathf.Lerp(carts[index].desiredSpeedAprox, carts[index].endSpeed + ((index == playerIndex) ? 0f : carts[index].endSpeedOffset), carts[0].animation[carts[0].animation.clip.name].time / carts[0].animation[carts[0].animation.clip.name].length) + ((index == playerIndex) ? gameSuccessRateAprox : 0f);
+                carts[index].animProgressPercent = Mathf.FloorToInt(carts[index].animation[carts[index].animation.clip.name].time / carts[index].animation[carts[index].animation.clip.name].length * 100f);
                 // Engine sound volume follows cart speed, capped at maxVolume.
-                carts[num2].sound.volume = Mathf.Min(maxVolume, carts[num2].animation[carts[num2].animation.clip.name].speed);
-                carts[num2].animLo["vagta"].speed = Mathf.Lerp(carts[num2].animLo["vagta"].speed, carts[num2].animation[carts[num2].animation.clip.name].speed, Time.deltaTime);
+                carts[index].sound.volume = Mathf.Min(maxVolume, carts[index].animation[carts[index].animation.clip.name].speed);
+                carts[index].animLo["vagta"].speed = Mathf.Lerp(carts[index].animLo["vagta"].speed, carts[index].animation[carts[index].animation.clip.name].speed, Time.deltaTime);
             }
             else
             {
-                if (!carts[num2].standing)
+                if (!carts[index].standing)
                 {
-                    ((Component)carts[num2].animation).GetComponentInChildren<ParticleSystem>().Stop();
+                    ((Component)carts[index].animation).GetComponentInChildren<ParticleSystem>().Stop();
                     // Below 0.3 the cart plays its stop poses and brakes faster (5x deltaTime).
                     // Below 0.01 it counts as standing.
-                    if (carts[num2].animation[carts[num2].animation.clip.name].speed < 0.3f && carts[num2].animation[carts[num2].animation.clip.name].speed > 0.01f)
+                    if (carts[index].animation[carts[index].animation.clip.name].speed < 0.3f && carts[index].animation[carts[index].animation.clip.name].speed > 0.01f)
                     {
-                        carts[num2].animKocsi.CrossFade(kocsiStop.name, 0.6f);
-                        carts[num2].animLo.CrossFade(loStop.name, 0.6f);
-                        carts[num2].animOstor.CrossFade(animOstorStop.name, 0.6f);
-                        carts[num2].animLo["stop"].speed = 1f;
-                        carts[num2].sound.volume = 0f;
-                        carts[num2].animation[carts[num2].animation.clip.name].speed = Mathf.Lerp(carts[num2].animation[carts[num2].animation.clip.name].speed, 0f, Time.deltaTime * 5f);
+                        carts[index].animKocsi.CrossFade(kocsiStop.name, 0.6f);
+                        carts[index].animLo.CrossFade(loStop.name, 0.6f);
+                        carts[index].animOstor.CrossFade(animOstorStop.name, 0.6f);
+                        carts[index].animLo["stop"].speed = 1f;
+                        carts[index].sound.volume = 0f;
+                        carts[index].animation[carts[index].animation.clip.name].speed = Mathf.Lerp(carts[index].animation[carts[index].animation.clip.name].speed, 0f, Time.deltaTime * 5f);
                     }
-                    else if (carts[num2].animation[carts[num2].animation.clip.name].speed < 0.01f)
+                    else if (carts[index].animation[carts[index].animation.clip.name].speed < 0.01f)
                     {
-                        carts[num2].standing = true;
-                        carts[num2].animation[carts[num2].animation.clip.name].speed = 0f;
+                        carts[index].standing = true;
+                        carts[index].animation[carts[index].animation.clip.name].speed = 0f;
                     }
                     else
                     {
-                        carts[num2].animation[carts[num2].animation.clip.name].speed = Mathf.Lerp(carts[num2].animation[carts[num2].animation.clip.name].speed, 0f, Time.deltaTime * 2.5f);
-                        carts[num2].animLo["vagta"].speed = Mathf.Clamp(carts[num2].animation[carts[num2].animation.clip.name].speed * 2f, 0f, 1f);
+                        carts[index].animation[carts[index].animation.clip.name].speed = Mathf.Lerp(carts[index].animation[carts[index].animation.clip.name].speed, 0f, Time.deltaTime * 2.5f);
+                        carts[index].animLo["vagta"].speed = Mathf.Clamp(carts[index].animation[carts[index].animation.clip.name].speed * 2f, 0f, 1f);
                     }
                 }
                 else
                 {
-                    carts[num2].sound.Stop();
+                    carts[index].sound.Stop();
                 }
-                if ((bool)carts[num2].standingSound)
+                if ((bool)carts[index].standingSound)
                 {
-                    if (carts[num2].standingSound.isPlaying)
+                    if (carts[index].standingSound.isPlaying)
                     {
-                        Debug.DrawLine(((Component)carts[num2].standingSound).transform.position, ((Component)carts[num2].standingSound).transform.position + Vector3.up, Color.red);
+                        Debug.DrawLine(((Component)carts[index].standingSound).transform.position, ((Component)carts[index].standingSound).transform.position + Vector3.up, Color.red);
                         // Full volume for the first 3 seconds, then fades linearly to silence by 4
                         // seconds.
-                        carts[num2].standingSound.volume = 1f - Mathf.Max(0f, carts[num2].standingSound.time - 3f);
+                        carts[index].standingSound.volume = 1f - Mathf.Max(0f, carts[index].standingSound.time - 3f);
                     }
                     if (randomStableSoundTime < Time.time)
                     {
@@ -783,11 +783,11 @@ public class RaceLogicCircusMaximus : Logic
             }
             // Carts are stopped 1 second before their clip ends, so the deceleration fits before
             // the track end.
-            if (carts[num2].animation[carts[num2].animation.clip.name].time >= carts[num2].animation[carts[num2].animation.clip.name].length - 1f)
+            if (carts[index].animation[carts[index].animation.clip.name].time >= carts[index].animation[carts[index].animation.clip.name].length - 1f)
             {
-                StopCart(carts[num2]);
+                StopCart(carts[index]);
             }
-            num2++;
+            index++;
         }
     }
 }
