@@ -651,9 +651,9 @@ public class LogicAlakzatokKirakasa1: LogicAlakzatokKirakasa
 
 	public virtual void SetCubesOcclusion(bool occlusion)
 	{
-        foreach (GameObject gameObject in cubes.Keys)
+        foreach (GameObject cubeObject in cubes.Keys)
         {
-			CubeHandlerAlakzatokKirakasa cubeHandler = gameObject.GetComponent<CubeHandlerAlakzatokKirakasa>();
+			CubeHandlerAlakzatokKirakasa cubeHandler = cubeObject.GetComponent<CubeHandlerAlakzatokKirakasa>();
 			if (cubeHandler)
 			{
 				cubeHandler.occlusion = occlusion;
@@ -678,9 +678,9 @@ public class LogicAlakzatokKirakasa1: LogicAlakzatokKirakasa
 	
 	public virtual void SetPositionsOcclusion(bool occlusion)
 	{
-        foreach (GameObject gameObject in positions.Keys)
+        foreach (GameObject positionObject in positions.Keys)
         {
-			PositionHandlerAlakzatokKirakasa positionHandler = gameObject.GetComponent<PositionHandlerAlakzatokKirakasa>();
+			PositionHandlerAlakzatokKirakasa positionHandler = positionObject.GetComponent<PositionHandlerAlakzatokKirakasa>();
 			if (positionHandler)
 			{
 				positionHandler.occlusion = occlusion;
@@ -832,9 +832,9 @@ public class LogicAlakzatokKirakasa1: LogicAlakzatokKirakasa
 		}
 	}
 	
-	public virtual void SetTempArray(int num)
+	public virtual void SetTempArray(int cubeNumber)
 	{
-		switch (num)
+		switch (cubeNumber)
 		{
 		case 1:
 			tempArray = CUBE_1;
@@ -937,13 +937,13 @@ public class LogicAlakzatokKirakasa1: LogicAlakzatokKirakasa
 	public virtual GameObject GetPositionOfCube(GameObject cube)
 	{
 		GameObject result = null;
-        foreach (GameObject gameObject in positions.Keys)
+        foreach (GameObject positionObject in positions.Keys)
         {
 			// Matches on x and y only; a column maps to one floor position whatever the height.
-			if (((PositionLogicAlakzatokKirakasa)(positions[gameObject])).index.x == ((CubeLogicAlakzatokKirakasa)(cubes[cube])).index.x
-				&& ((PositionLogicAlakzatokKirakasa)(positions[gameObject])).index.y == ((CubeLogicAlakzatokKirakasa)(cubes[cube])).index.y)
+			if (((PositionLogicAlakzatokKirakasa)(positions[positionObject])).index.x == ((CubeLogicAlakzatokKirakasa)(cubes[cube])).index.x
+				&& ((PositionLogicAlakzatokKirakasa)(positions[positionObject])).index.y == ((CubeLogicAlakzatokKirakasa)(cubes[cube])).index.y)
 			{
-				result = gameObject;
+				result = positionObject;
 				break;
 			}
 		}
@@ -961,11 +961,11 @@ public class LogicAlakzatokKirakasa1: LogicAlakzatokKirakasa
 	public virtual GameObject GetPositionByIndex(int x, int y, int z)
 	{
 		GameObject result = null;
-        foreach (GameObject gameObject in positions.Keys)
+        foreach (GameObject positionObject in positions.Keys)
         {
-			if (((PositionLogicAlakzatokKirakasa)(positions[gameObject])).index.x == x && ((PositionLogicAlakzatokKirakasa)(positions[gameObject])).index.y == y)
+			if (((PositionLogicAlakzatokKirakasa)(positions[positionObject])).index.x == x && ((PositionLogicAlakzatokKirakasa)(positions[positionObject])).index.y == y)
 			{
-				result = gameObject;
+				result = positionObject;
 				break;
 			}
 		}

@@ -289,8 +289,8 @@ public class LogicChess : Logic
         {
             // The base layout is looked up by its hierarchy path, so renaming or moving that
             // object breaks Awake with a null reference.
-            GameObject gameObject = GameObject.Find("jelenet/layouts/layout_basic");
-            logicChessTableLayout = gameObject.GetComponent<LogicChessTableLayout>();
+            GameObject basicLayout = GameObject.Find("jelenet/layouts/layout_basic");
+            logicChessTableLayout = basicLayout.GetComponent<LogicChessTableLayout>();
         }
 
         if (!sakkEvaluate)

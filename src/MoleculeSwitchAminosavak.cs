@@ -18,12 +18,12 @@ public class MoleculeSwitchAminosavak : MonoBehaviour
 
     public virtual void Awake()
     {
-      GameObject gameObject = GameObject.Find("jelenet");
-      if ((bool) gameObject)
+      GameObject sceneRoot = GameObject.Find("jelenet");
+      if ((bool) sceneRoot)
       {
         // Registration is skipped when no object named "jelenet" is in the scene, so button clicks
         // never reach this component then.
-        k.events.AddToReceivers(gameObject, MessageSendingMethod.Broadcast, false);
+        k.events.AddToReceivers(sceneRoot, MessageSendingMethod.Broadcast, false);
       }
       // Checks every child; if both "Kis" and "kis_ion" exist, whichever comes later in sibling
       // order decides isIonType.
