@@ -23,14 +23,14 @@ public class LoaderMenuItem : IComparable {
 	/// type throws ArgumentException.
 	/// </summary>
 	public virtual int CompareTo(System.Object obj) {
-		int flag = 0;
+		int result = 0;
 		if(obj == null)
-			flag = 1;
+			result = 1;
 		LoaderMenuItem compareObject = obj as LoaderMenuItem;
 		if(compareObject != null)
-			flag = string.CompareOrdinal(this.menuText, compareObject.menuText);
+			result = string.CompareOrdinal(this.menuText, compareObject.menuText);
 		else if(obj != null)
 			throw new System.ArgumentException("Object is not a LoaderMenuItem");
-		return (flag);
+		return (result);
 	}
 }

@@ -782,9 +782,9 @@ public class LogicAlakzatokKirakasaKocka : LogicAlakzatokKirakasa
         }
     }
 
-	public virtual void SetTempArray(int num)
+	public virtual void SetTempArray(int cubeNumber)
 	{
-		switch(num)
+		switch(cubeNumber)
 		{
 			case 1:
 				tempArray = CUBE_1;

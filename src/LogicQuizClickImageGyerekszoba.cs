@@ -154,10 +154,10 @@ public class LogicQuizClickImageGyerekszoba : LogicQuiz {
 					if((edit.clickPrefix + meshes[meshIndex].name == clicks[clickIndex].name) && 
 						clicks[clickIndex].GetComponent<Collider>()) {
 						
-						LogicQuizClickObjectDataGyerekszoba val = new LogicQuizClickObjectDataGyerekszoba();
-						val.gameObject = meshes[meshIndex];
-						val.click = clicks[clickIndex].GetComponent<Collider>();
-						clickObjects = clickObjects.Concat(new LogicQuizClickObjectDataGyerekszoba[] { val }).ToArray();
+						LogicQuizClickObjectDataGyerekszoba clickObject = new LogicQuizClickObjectDataGyerekszoba();
+						clickObject.gameObject = meshes[meshIndex];
+						clickObject.click = clicks[clickIndex].GetComponent<Collider>();
+						clickObjects = clickObjects.Concat(new LogicQuizClickObjectDataGyerekszoba[] { clickObject }).ToArray();
 						// First match wins; a duplicate click name is ignored.
 						break;
 					}

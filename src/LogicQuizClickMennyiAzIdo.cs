@@ -328,9 +328,9 @@ public class LogicQuizClickMennyiAzIdo : LogicQuizClick
 							// If several clocks match, only the last is kept here, so only that
 							// one is spared the random time set below.
 							clockIndex = i;
-							GameObject obj = clocks[i].useAltMesh ? clocks[i].altMesh : clocks[i].parent;
+							GameObject visibleMesh = clocks[i].useAltMesh ? clocks[i].altMesh : clocks[i].parent;
 							for (k = 0; k < clickObjects.Length; k++) {
-								if (clickObjects[k].gameObject == obj) {
+								if (clickObjects[k].gameObject == visibleMesh) {
 									rightClickObjects = Enumerable.Concat(rightClickObjects, new LogicQuizClickObjectData[] { clickObjects[k] } ).ToArray();
 								}
 							}

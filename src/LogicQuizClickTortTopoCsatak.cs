@@ -611,11 +611,11 @@ public class LogicQuizClickTortTopoCsatak : LogicQuizClick
 					item.name = item.material.name;
 				}
 
-				foreach (Renderer item2 in item.renderers)
+				foreach (Renderer itemRenderer in item.renderers)
 				{
 					// Builds an inspector label from the material name followed by every renderer
 					// name. This runs every editor frame.
-					item.name = item.name + " " + item2.name;
+					item.name = item.name + " " + itemRenderer.name;
 				}
 			}
 		}

@@ -350,11 +350,11 @@ public class Menu3DCamera : kCameraControl
 		return calculatedInterpolation;
 	}
 
-	public virtual float GetRailSegmentIndex(Vector3 vector)
+	public virtual float GetRailSegmentIndex(Vector3 position)
 	{
 		if (menu3DManager)
 		{
-			return menu3DManager.GetRailSegmentIndex(vector, railCurve);
+			return menu3DManager.GetRailSegmentIndex(position, railCurve);
 		}
 		return -1f;
 	}

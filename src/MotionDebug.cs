@@ -70,11 +70,11 @@ public class MotionDebug : MonoBehaviour
       }
 
       Gizmos.color = pathColor;
-      Vector3 vector3 = Vector3.zero;
+      Vector3 previousPosition = Vector3.zero;
       // When full, starting from the last slot links the end of the array back to index 0.
       if (positions.Length == maxSegmentCount)
       {
-        vector3 = positions[positions.Length - 1];
+        previousPosition = positions[positions.Length - 1];
       }
       if (positions == null || positions.Length == 0)
       {
@@ -84,11 +84,11 @@ public class MotionDebug : MonoBehaviour
       {
         // Skips the line into the oldest slot so the newest and oldest samples stay unjoined; a
         // sample at exactly Vector3.zero also breaks the path.
-        if (vector3 != Vector3.zero && segmentCount % maxSegmentCount != i)
+        if (previousPosition != Vector3.zero && segmentCount % maxSegmentCount != i)
         {
-          Gizmos.DrawLine(vector3, positions[i]);
+          Gizmos.DrawLine(previousPosition, positions[i]);
         }
-        vector3 = positions[i];
+        previousPosition = positions[i];
       }
     }
 }

@@ -89,11 +89,11 @@ public class ObjectPooler : MonoBehaviour
 
         for (int i = 0; i < meteorPoolAmount; i++)
         {
-            GameObject obj = Instantiate(meteor);
+            GameObject pooledMeteor = Instantiate(meteor);
             // Objects start inactive under the pool parent, which marks them free.
-            obj.transform.parent = poolParent;
-            obj.SetActive(false);
-            meteors.Add(obj);
+            pooledMeteor.transform.parent = poolParent;
+            pooledMeteor.SetActive(false);
+            meteors.Add(pooledMeteor);
         }
 
         if(fallenMeteorites.Count > 0)
@@ -107,16 +107,16 @@ public class ObjectPooler : MonoBehaviour
         fallenMeteorites = new List<GameObject>();
         for (int i = 0; i < fallenMeteoritePoolAmount; i++)
         {
-            GameObject obj = Instantiate(fallenMeteorite);
+            GameObject pooledMeteorite = Instantiate(fallenMeteorite);
 
-            obj.transform.parent = poolParent;
-            obj.SetActive(false);
+            pooledMeteorite.transform.parent = poolParent;
+            pooledMeteorite.SetActive(false);
 
-            fallenMeteorites.Add(obj);
+            fallenMeteorites.Add(pooledMeteorite);
             // Each fallen meteorite draws above the previous one, and its cinder one step above
             // that.
-            obj.GetComponent<SpriteRenderer>().sortingOrder = i + 1;
-            obj.GetComponent<TyrannoCollisionDetector>().cinder.GetComponent<SpriteRenderer>().sortingOrder = i + 2;
+            pooledMeteorite.GetComponent<SpriteRenderer>().sortingOrder = i + 1;
+            pooledMeteorite.GetComponent<TyrannoCollisionDetector>().cinder.GetComponent<SpriteRenderer>().sortingOrder = i + 2;
         }
     }
 

@@ -42,8 +42,8 @@ public class RealtimeReflections : MonoBehaviour
         if (oneFacePerFrame)
         {
             // Renders one face per frame in rotation, so the full cube refreshes every 6 frames.
-            int num = Time.frameCount % 6;
-            int faceMask = 1 << num;
+            int face = Time.frameCount % 6;
+            int faceMask = 1 << face;
             UpdateCubemap(faceMask);
         }
         else
@@ -58,11 +58,11 @@ public class RealtimeReflections : MonoBehaviour
         {
             // A hidden, disabled camera is created on demand; it renders only through
             // RenderToCubemap.
-            GameObject obj = new GameObject("CubemapCamera", typeof(Camera));
-            obj.hideFlags = HideFlags.HideAndDontSave;
-            obj.transform.position = base.transform.position;
-            obj.transform.rotation = Quaternion.identity;
-            cam = obj.GetComponent<Camera>();
+            GameObject cameraObject = new GameObject("CubemapCamera", typeof(Camera));
+            cameraObject.hideFlags = HideFlags.HideAndDontSave;
+            cameraObject.transform.position = base.transform.position;
+            cameraObject.transform.rotation = Quaternion.identity;
+            cam = cameraObject.GetComponent<Camera>();
             cam.nearClipPlane = nearClip;
             cam.farClipPlane = farClip;
             cam.enabled = false;
