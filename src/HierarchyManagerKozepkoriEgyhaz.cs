@@ -51,7 +51,7 @@ public class HierarchyManagerKozepkoriEgyhaz : MonoBehaviour
 					// stay in front of the copies.
 					while (j < hierarchy[i].itemCount)
 					{
-						GameObject tempItem = (GameObject)Instantiate(hierarchy[i].referenceObject);
+						GameObject tempItem = Instantiate(hierarchy[i].referenceObject);
 						tempItem.name = hierarchy[i].referenceObject.name + j;
 						tempItem.transform.parent = hierarchy[i].referenceObject.transform.parent;
 						tempItem.transform.localPosition = Vector3.zero;

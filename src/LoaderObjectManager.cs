@@ -153,7 +153,7 @@ public class LoaderObjectManager : MonoBehaviour {
             fromCamera.GetComponent<Camera>().targetTexture = customRenderTexture;
             // ReadPixels reads from RenderTexture.active, so the camera's target must be made
             // active first.
-            RenderTexture.active = (RenderTexture)fromCamera.GetComponent<Camera>().targetTexture;
+            RenderTexture.active = fromCamera.GetComponent<Camera>().targetTexture;
 
             // Render the camera to the custom RenderTexture
             fromCamera.GetComponent<Camera>().Render();

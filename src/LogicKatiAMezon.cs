@@ -355,7 +355,7 @@ public class LogicKatiAMezon : LogicQuiz
 			Component[] _clicks = clickParent.GetComponentsInChildren<Collider>();
 			
 			foreach (Collider c in _clicks) {
-				clicks = (Collider[])clicks.Concat(new Collider[]{c}).ToArray();
+				clicks = clicks.Concat(new Collider[]{c}).ToArray();
 			}
 		}
 		

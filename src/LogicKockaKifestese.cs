@@ -83,7 +83,7 @@ public class LogicKockaKifestese : LogicQuiz
 			
 			// Appends to whatever colors were set in the inspector, so pre-filled entries shift
 			// the originals to later indices.
-			objectColors = (Color[])objectColors.Concat(new Color[]{color}).ToArray();
+			objectColors = objectColors.Concat(new Color[]{color}).ToArray();
 		}
 
 		// solution colors

@@ -97,7 +97,7 @@ public class Menu3DImageCategory : Menu3DImageBase
 			{
 				// One rotating plane is made per category from the shared prototype; without that
 				// prototype the category keeps its own title and picture.
-				rotatingPlane	= (Menu3DImageCategoryRotatingPlane)Instantiate(manager.data.settings.rotatingPlanePrototype);
+				rotatingPlane	= Instantiate(manager.data.settings.rotatingPlanePrototype);
 				
 				manager.SetLayer(rotatingPlane.gameObject, gameObject.layer);
 				

@@ -151,7 +151,7 @@ public class Menu3DImageCategoryRotatingPlane : MonoBehaviour
 			// its material.
 			if(planeData[i].imagePlane == null)
 			{
-				renderer				= (Renderer)Instantiate(_imagePlane);
+				renderer				= Instantiate(_imagePlane);
 				renderer.gameObject.layer	= _imagePlane.gameObject.layer;
 				
 				planeData[i].imagePlane	= renderer;
