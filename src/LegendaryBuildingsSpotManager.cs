@@ -124,7 +124,7 @@ public class LegendaryBuildingsSpotManager : MonoBehaviour
 		int j = 0;
 
 		// Sized here only, so a change to segmentCount takes effect on the next Awake.
-		arcPoints = new Vector3[(int)segmentCount];
+		arcPoints = new Vector3[segmentCount];
 
 		// Spot discovery runs only when no spots are serialized, and includes inactive children
 		// named spotName.
@@ -291,7 +291,7 @@ public class LegendaryBuildingsSpotManager : MonoBehaviour
 				arcPoints[i] = axisReference.position + axisReference.rotation * Quaternion.Euler(((float)i + 0.0f) / ((float)arcPoints.Length) * 180.0f - 90.0f, 0, 0) * Vector3.forward * radius;
 			}
 
-			for (i = 0; i < (int)arcPoints.Length - 1; i++)
+			for (i = 0; i < arcPoints.Length - 1; i++)
 			{
 				Debug.DrawLine(arcPoints[i], arcPoints[i + 1], Color.red);
 			}

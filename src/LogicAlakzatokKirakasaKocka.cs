@@ -980,7 +980,7 @@ public class LogicAlakzatokKirakasaKocka : LogicAlakzatokKirakasa
 			// Checked after every placement, so finishing the puzzle triggers
 			// DoCurrentQuestionDone at once. Empty cells must hold "" in both arrays for the match
 			// to work, and InitArray gives gameArray those blanks.
-			if ((bool)ArrayEqualsWithRotate(gameArray, tempArray) == true)
+			if (ArrayEqualsWithRotate(gameArray, tempArray) == true)
 			{
 				DoCurrentQuestionDone();
 			}
@@ -1012,7 +1012,7 @@ public class LogicAlakzatokKirakasaKocka : LogicAlakzatokKirakasa
 			cube.transform.position = whereTo.transform.position + new Vector3(0.0f, ZOFFSET, 0.0f);
 			Deselect(cube);
 
-			if ((bool)ArrayEqualsWithRotate(gameArray, tempArray) == true)
+			if (ArrayEqualsWithRotate(gameArray, tempArray) == true)
 			{
 				DoCurrentQuestionDone();
 			}
@@ -1039,7 +1039,7 @@ public class LogicAlakzatokKirakasaKocka : LogicAlakzatokKirakasa
 		
 		// The board is checked again after a removal as well, because taking a cube off can make
 		// it match the target.
-		if ((bool)ArrayEqualsWithRotate(gameArray, tempArray) == true)
+		if (ArrayEqualsWithRotate(gameArray, tempArray) == true)
 		{
 			DoCurrentQuestionDone();
 		}
@@ -1251,7 +1251,7 @@ public class LogicAlakzatokKirakasaKocka : LogicAlakzatokKirakasa
         InitArray(gameArray);
 		// Picks the target layout for the puzzle at the current queue slot. The front and back
 		// images below use the same number with "_e" and "_h" added.
-		SetTempArray((int)System.Convert.ToInt32(CUBE_QUEUE[current]));
+		SetTempArray(System.Convert.ToInt32(CUBE_QUEUE[current]));
 		if (selected)
 		{
 			Deselect(selected);
@@ -1270,8 +1270,8 @@ public class LogicAlakzatokKirakasaKocka : LogicAlakzatokKirakasa
 			{
 				// Localized texts are read from the second child of the first node of the language
 				// XML. The labels use the attributes "feladat", "elolnezet" and "hatulnezet".
-				windowFeladat.SetQuestion((string) kData.language.dataXML.children[0].children[1].attributes["feladat"]);
-				windowFeladat.SetLabels(new string[2] { (string) kData.language.dataXML.children[0].children[1].attributes["elolnezet"], (string) kData.language.dataXML.children[0].children[1].attributes["hatulnezet"] });
+				windowFeladat.SetQuestion(kData.language.dataXML.children[0].children[1].attributes["feladat"]);
+				windowFeladat.SetLabels(new string[2] { kData.language.dataXML.children[0].children[1].attributes["elolnezet"], kData.language.dataXML.children[0].children[1].attributes["hatulnezet"] });
 
 				string elol = IMAGE_PREFIX + "" + CUBE_QUEUE[current] + IMAGE_ELOL_POSTFIX;
 				string hatul = IMAGE_PREFIX + "" + CUBE_QUEUE[current] + IMAGE_HATUL_POSTFIX;
@@ -1315,11 +1315,11 @@ public class LogicAlakzatokKirakasaKocka : LogicAlakzatokKirakasa
 		// DoShowCurrentQuestion, this reads the language XML only when it is loaded.
 		if (kData.language.dataXML != null && current < (maxQuestion - 1))
 		{
-			tempString = (string) kData.language.dataXML.children[0].children[1].attributes["kesz"];
+			tempString = kData.language.dataXML.children[0].children[1].attributes["kesz"];
 		}
 		else if (kData.language.dataXML != null)
 		{
-			tempString = (string) kData.language.dataXML.children[0].children[1].attributes["vege"];
+			tempString = kData.language.dataXML.children[0].children[1].attributes["vege"];
 		}
 		if (windowFeladat)
 		{

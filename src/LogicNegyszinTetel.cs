@@ -81,7 +81,7 @@ public class LogicNegyszinTetel : LogicQuiz {
 			
 			Collider[] children = clickParent.GetComponentsInChildren<Collider>();
 			foreach (Collider i in children) {
-				Collider child = (Collider)i;
+				Collider child = i;
 
 				clicks = clicks.Concat(new LogicNegyszinTetelClickStruct[]{new LogicNegyszinTetelClickStruct(child)}).ToArray();
 			}
@@ -168,7 +168,7 @@ public class LogicNegyszinTetel : LogicQuiz {
 	
 	public virtual bool IsClickStructInArray(LogicNegyszinTetelClickStruct cs, LogicNegyszinTetelClickStruct[] array) {
 		foreach (LogicNegyszinTetelClickStruct i in array) {
-			LogicNegyszinTetelClickStruct item = (LogicNegyszinTetelClickStruct)i;
+			LogicNegyszinTetelClickStruct item = i;
 
 			if (item == cs) {
 				return true;
@@ -179,7 +179,7 @@ public class LogicNegyszinTetel : LogicQuiz {
 
 	public virtual bool IsStringInArray(string s, string[] array) {
 		foreach (string i in array) {
-			string item = (string)i;
+			string item = i;
 
 			if (item == s) {
 				return true;
@@ -190,7 +190,7 @@ public class LogicNegyszinTetel : LogicQuiz {
 
 	public override bool IsIntInArray(int i, int[] array) {
 		foreach (int j in array) {
-			int item = (int)j;
+			int item = j;
 
 			if (item == i) {
 				return true;
@@ -402,7 +402,7 @@ public class LogicNegyszinTetel : LogicQuiz {
 			float distance = Mathf.Infinity;
 			int hitId = -1;
 			for (i = 0; i < hit.Length; i++) {
-				RaycastHit h = (RaycastHit)hit[i];
+				RaycastHit h = hit[i];
 				
 				if (h.collider && h.distance < distance) {
 					distance = h.distance;

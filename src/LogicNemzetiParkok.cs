@@ -138,7 +138,7 @@ public class LogicNemzetiParkok : LogicQuiz {
 			Collider coll = GetCollider("click_"+click);
 			
 			if (coll) {
-				clicks = clicks.Concat(new Collider[]{(Collider)coll}).ToArray();
+				clicks = clicks.Concat(new Collider[]{coll}).ToArray();
 			}
 		}
 		
@@ -198,7 +198,7 @@ public class LogicNemzetiParkok : LogicQuiz {
 			float distance = Mathf.Infinity;
 			int hitId = -1;
 			for (i = 0; i < hit.Length; i++) {
-				RaycastHit h = (RaycastHit)hit[i];
+				RaycastHit h = hit[i];
 				
 				if (h.collider && h.distance < distance) {
 					distance = h.distance;
@@ -365,7 +365,7 @@ public class LogicNemzetiParkok : LogicQuiz {
 	
 	public override bool IsIntInArray(int i, int[] array) {
 		foreach (int j in array) {
-			int item = (int)j;
+			int item = j;
 
 			if (item == i) {
 				return true;

@@ -188,7 +188,7 @@ public class NotationWindow : kWindow {
 			title = contentData[contentIndex].title;
 			int xx = 0;
 			yy = 0;
-			yy = Mathf.FloorToInt(yy + (float)thisIconGap * 0.5f);
+			yy = Mathf.FloorToInt(yy + thisIconGap * 0.5f);
 			for (rowCount = 0; rowCount < contentData[contentIndex].rows.Length; rowCount++) {
 				// The icon is scaled to iconSize in height, keeping its aspect ratio. For example,
 				// a 64x32 icon with iconSize 32 and skinSize 1 gives iconW 64.
@@ -198,8 +198,8 @@ public class NotationWindow : kWindow {
 				contentData[contentIndex].rows[rowCount].textSize = labelStyle.CalcSize(new GUIContent(contentData[contentIndex].rows[rowCount].text));
 				// maxIconW holds the widest caption measured on an earlier pass, since textSize is
 				// only filled in below. On the first draw it is 0.
-				float remainingSpace = (rect.width - (iconW + (float)thisIconGap) - maxIconW) * 0.5f;
-				Vector2 tempRemainingSpaceOffset = new Vector2(xx + iconW + (float)thisIconGap + remainingSpace, (thisIconSize - contentData[contentIndex].rows[rowCount].textSize.y) * 0.5f);
+				float remainingSpace = (rect.width - (iconW + thisIconGap) - maxIconW) * 0.5f;
+				Vector2 tempRemainingSpaceOffset = new Vector2(xx + iconW + thisIconGap + remainingSpace, (thisIconSize - contentData[contentIndex].rows[rowCount].textSize.y) * 0.5f);
 				maxW = Mathf.FloorToInt(Mathf.Max(maxW, contentData[contentIndex].rows[rowCount].textSize.x));
 				if (k.data.IsRightToLeft()) {
 					// In right-to-left mode the icon sits flush with the right edge and the
@@ -225,14 +225,14 @@ public class NotationWindow : kWindow {
 				// the last. For example, 2 rows of 32 with gap 4 give 2+32+4+32+2 = 72.
 				yy = Mathf.FloorToInt(yy + thisIconSize);
 				if (rowCount < contentData[contentIndex].rows.Length - 1) {
-					yy = Mathf.FloorToInt(yy + (float)thisIconGap);
+					yy = Mathf.FloorToInt(yy + thisIconGap);
 				} else {
-					yy = Mathf.FloorToInt(yy + (float)thisIconGap * 0.5f);
+					yy = Mathf.FloorToInt(yy + thisIconGap * 0.5f);
 				}
 			}
 			// The width uses the last row's iconW together with the widest caption or title,
 			// whichever is larger.
-			ResizeToContentSize(Mathf.FloorToInt(iconW + (float)thisIconGap + maxW), yy);
+			ResizeToContentSize(Mathf.FloorToInt(iconW + thisIconGap + maxW), yy);
 		}
 		GUI.EndGroup();
 	}

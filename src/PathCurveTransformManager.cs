@@ -202,7 +202,7 @@ public class PathCurveTransformManager : MonoBehaviour{
                     // length or above.
                     if(curveData.toTargetPathCurve.points.Length > 2){
                         for(i=1; i<curveData.toTargetPathCurve.points.Length - 1; i++){
-                            easing = (float)(i + 0f)/((float)curveData.toTargetPathCurve.points.Length - 1f);
+                            easing = (i + 0f)/((float)curveData.toTargetPathCurve.points.Length - 1f);
                             curveData.fromCameraPathCurve.points[i].transform.position = Vector3.Lerp(curveData.fromCameraPathCurve.points[pointTransition].transform.position, curveData.fromCameraPathCurve.points[pointTransitionField].transform.position, easing);
                             curveData.fromCameraPathCurve.points[i].transform.rotation = Quaternion.Lerp(curveData.fromCameraPathCurve.points[pointTransition].transform.rotation, curveData.fromCameraPathCurve.points[pointTransitionField].transform.rotation, easing);
 
@@ -248,7 +248,7 @@ public class PathCurveTransformManager : MonoBehaviour{
                 if(reset && curveData.singleCameraPathCurve.points.Length > 2){
                     for(i=1; i<curveData.singleCameraPathCurve.points.Length - 1; i++){
                         // Example: 5 points gives easing 0.25, 0.5 and 0.75 for i = 1 to 3.
-                        easing = (float)(i + 0f)/((float)curveData.singleCameraPathCurve.points.Length - 1f);
+                        easing = (i + 0f)/((float)curveData.singleCameraPathCurve.points.Length - 1f);
                         curveData.singleCameraPathCurve.points[i].transform.position = Vector3.Lerp(curveData.singleCameraPathCurve.points[pointTransition].transform.position, curveData.singleCameraPathCurve.points[pointTransitionField].transform.position, easing);
                         curveData.singleCameraPathCurve.points[i].transform.rotation = Quaternion.Lerp(curveData.singleCameraPathCurve.points[pointTransition].transform.rotation, curveData.singleCameraPathCurve.points[pointTransitionField].transform.rotation, easing);
                         curveData.singleTargetPathCurve.points[i].transform.position = Vector3.Lerp(curveData.singleTargetPathCurve.points[pointTransition].transform.position, curveData.singleTargetPathCurve.points[pointTransitionFieldTarget].transform.position, easing);
