@@ -80,9 +80,7 @@ public class LogicNegyszinTetel : LogicQuiz {
 			clicks = new LogicNegyszinTetelClickStruct[]{};
 			
 			Collider[] children = clickParent.GetComponentsInChildren<Collider>();
-			foreach (Collider i in children) {
-				Collider child = i;
-
+			foreach (Collider child in children) {
 				clicks = clicks.Concat(new LogicNegyszinTetelClickStruct[]{new LogicNegyszinTetelClickStruct(child)}).ToArray();
 			}
 		}
@@ -167,9 +165,7 @@ public class LogicNegyszinTetel : LogicQuiz {
 	}
 	
 	public virtual bool IsClickStructInArray(LogicNegyszinTetelClickStruct cs, LogicNegyszinTetelClickStruct[] array) {
-		foreach (LogicNegyszinTetelClickStruct i in array) {
-			LogicNegyszinTetelClickStruct item = i;
-
+		foreach (LogicNegyszinTetelClickStruct item in array) {
 			if (item == cs) {
 				return true;
 			}
@@ -178,9 +174,7 @@ public class LogicNegyszinTetel : LogicQuiz {
 	}
 
 	public virtual bool IsStringInArray(string s, string[] array) {
-		foreach (string i in array) {
-			string item = i;
-
+		foreach (string item in array) {
 			if (item == s) {
 				return true;
 			}
@@ -189,9 +183,7 @@ public class LogicNegyszinTetel : LogicQuiz {
 	}
 
 	public override bool IsIntInArray(int i, int[] array) {
-		foreach (int j in array) {
-			int item = j;
-
+		foreach (int item in array) {
 			if (item == i) {
 				return true;
 			}

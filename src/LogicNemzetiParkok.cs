@@ -364,9 +364,7 @@ public class LogicNemzetiParkok : LogicQuiz {
 	}
 	
 	public override bool IsIntInArray(int i, int[] array) {
-		foreach (int j in array) {
-			int item = j;
-
+		foreach (int item in array) {
 			if (item == i) {
 				return true;
 			}
