@@ -274,8 +274,7 @@ public class LogicKifesto : Logic
 			Transform[] transforms = parent.GetComponentsInChildren<Transform>(); 
 			foreach(Transform trans in transforms)
 			{
-				Component transComp = trans;
-				ClickHandlerKifesto clickHandlerKifesto = transComp.GetComponent<ClickHandlerKifesto>();
+				ClickHandlerKifesto clickHandlerKifesto = trans.GetComponent<ClickHandlerKifesto>();
 				if(clickHandlerKifesto)
 					clickHandlerKifesto.occlusion = true;
 			}

@@ -404,8 +404,7 @@ public class Menu3DCamera : kCameraControl
 			depthIndex = Vector3.Distance(transform.position, railTarget.position);
 		}
 
-		Vector3 depthPosition = GetComponent<Camera>().ScreenToWorldPoint(new Vector3(mousePosition.x, mousePosition.y, depthIndex));
-		return depthPosition;
+		return GetComponent<Camera>().ScreenToWorldPoint(new Vector3(mousePosition.x, mousePosition.y, depthIndex));
 	}
 
 	public virtual float GetCenterRailSegmentIndex()

@@ -196,9 +196,7 @@ public class NonPlayerCharacterController : MonoBehaviour
 		if (headBiped == null) {
 			Component[] components = gameObject.GetComponentsInChildren<Transform>();
 
-			var searchlist = components;
-			
-			foreach (Transform component in searchlist)
+			foreach (Transform component in components)
 			{
 				if(component.name.ToLower().IndexOf("head") > -1){
 					headBiped = component;
@@ -211,10 +209,9 @@ public class NonPlayerCharacterController : MonoBehaviour
 
 			Component[] mySlaves = gameObject.GetComponentsInChildren<LookAtTheCamera>();
 			
-			Component[] mySearchList = mySlaves;
 			LookAtTheCamera[] foundEyes = new LookAtTheCamera[0];
 			
-			foreach (LookAtTheCamera mySlave in mySearchList)
+			foreach (LookAtTheCamera mySlave in mySlaves)
 			{
 				mySlave.enabled = false;
 				
