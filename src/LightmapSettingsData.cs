@@ -116,12 +116,12 @@ public class LightmapSettingsData : MonoBehaviour {
                 this.lightmapsMode = LightmapSettings.lightmapsMode;
                 this.lightProbes = LightmapSettings.lightProbes;
                 this.bakedColorSpace = LightmapSettings.bakedColorSpace;
-                Renderer[] foundRenderers_1 = FindObjectsOfType<Renderer>();
-                foreach (Renderer element_1 in foundRenderers_1) {
-                    if (!element_1.gameObject.GetComponent<RendererLightmapHolder>()) {
-                        element_1.gameObject.AddComponent<RendererLightmapHolder>();
+                Renderer[] foundRenderers = FindObjectsOfType<Renderer>();
+                foreach (Renderer element in foundRenderers) {
+                    if (!element.gameObject.GetComponent<RendererLightmapHolder>()) {
+                        element.gameObject.AddComponent<RendererLightmapHolder>();
                     }
-                    element_1.gameObject.GetComponent<RendererLightmapHolder>().StoreValues();
+                    element.gameObject.GetComponent<RendererLightmapHolder>().StoreValues();
                 }
             }
         }
