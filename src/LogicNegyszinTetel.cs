@@ -80,9 +80,7 @@ public class LogicNegyszinTetel : LogicQuiz {
 			clicks = new LogicNegyszinTetelClickStruct[]{};
 			
 			Collider[] children = clickParent.GetComponentsInChildren<Collider>();
-			foreach (Collider i in children) {
-				Collider child = (Collider)i;
-
+			foreach (Collider child in children) {
 				clicks = clicks.Concat(new LogicNegyszinTetelClickStruct[]{new LogicNegyszinTetelClickStruct(child)}).ToArray();
 			}
 		}
@@ -167,9 +165,7 @@ public class LogicNegyszinTetel : LogicQuiz {
 	}
 	
 	public virtual bool IsClickStructInArray(LogicNegyszinTetelClickStruct cs, LogicNegyszinTetelClickStruct[] array) {
-		foreach (LogicNegyszinTetelClickStruct i in array) {
-			LogicNegyszinTetelClickStruct item = (LogicNegyszinTetelClickStruct)i;
-
+		foreach (LogicNegyszinTetelClickStruct item in array) {
 			if (item == cs) {
 				return true;
 			}
@@ -178,9 +174,7 @@ public class LogicNegyszinTetel : LogicQuiz {
 	}
 
 	public virtual bool IsStringInArray(string s, string[] array) {
-		foreach (string i in array) {
-			string item = (string)i;
-
+		foreach (string item in array) {
 			if (item == s) {
 				return true;
 			}
@@ -189,9 +183,7 @@ public class LogicNegyszinTetel : LogicQuiz {
 	}
 
 	public override bool IsIntInArray(int i, int[] array) {
-		foreach (int j in array) {
-			int item = (int)j;
-
+		foreach (int item in array) {
 			if (item == i) {
 				return true;
 			}
@@ -402,7 +394,7 @@ public class LogicNegyszinTetel : LogicQuiz {
 			float distance = Mathf.Infinity;
 			int hitId = -1;
 			for (i = 0; i < hit.Length; i++) {
-				RaycastHit h = (RaycastHit)hit[i];
+				RaycastHit h = hit[i];
 				
 				if (h.collider && h.distance < distance) {
 					distance = h.distance;

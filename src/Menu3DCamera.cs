@@ -350,11 +350,11 @@ public class Menu3DCamera : kCameraControl
 		return calculatedInterpolation;
 	}
 
-	public virtual float GetRailSegmentIndex(Vector3 vector)
+	public virtual float GetRailSegmentIndex(Vector3 position)
 	{
 		if (menu3DManager)
 		{
-			return menu3DManager.GetRailSegmentIndex(vector, railCurve);
+			return menu3DManager.GetRailSegmentIndex(position, railCurve);
 		}
 		return -1f;
 	}
@@ -404,8 +404,7 @@ public class Menu3DCamera : kCameraControl
 			depthIndex = Vector3.Distance(transform.position, railTarget.position);
 		}
 
-		Vector3 depthPosition = GetComponent<Camera>().ScreenToWorldPoint(new Vector3(mousePosition.x, mousePosition.y, depthIndex));
-		return depthPosition;
+		return GetComponent<Camera>().ScreenToWorldPoint(new Vector3(mousePosition.x, mousePosition.y, depthIndex));
 	}
 
 	public virtual float GetCenterRailSegmentIndex()
