@@ -52,14 +52,12 @@ public class PuzzleFieldData : MonoBehaviour
 			// GetComponentsInChildren returns the parent's own Transform too, so that one is
 			// skipped and only descendants go into the tray.
 			Component[] components = trayLayoutParent.GetComponentsInChildren<Transform>();
-			Component[] array = components;
 			trayLayout = new GameObject[0];
-			Component[] array2 = array;
-			foreach (Transform transform in array2)
+			foreach (Transform child in components)
 			{
-				if (transform != trayLayoutParent.transform)
+				if (child != trayLayoutParent.transform)
 				{
-					trayLayout = trayLayout.Concat(new GameObject[1] { transform.gameObject }).ToArray();
+					trayLayout = trayLayout.Concat(new GameObject[1] { child.gameObject }).ToArray();
 				}
 			}
 		}
@@ -67,8 +65,8 @@ public class PuzzleFieldData : MonoBehaviour
 
 	public virtual void Update()
 	{
-		int num = 0;
-		int num2 = 0;
+		int i = 0;
+		int column = 0;
 		// Size is clamped to at least 1 because it sets array lengths and orthographic size.
 		if (size < 1)
 		{
@@ -82,24 +80,24 @@ public class PuzzleFieldData : MonoBehaviour
 		}
 		if (Application.isPlaying)
 		{
-			num = 0;
-			while (num < cameras.Length)
+			i = 0;
+			while (i < cameras.Length)
 			{
 				// gridObjects is indexed with the camera index, so it must have at least as many
 				// entries as cameras.
-				if ((bool)cameras[num])
+				if ((bool)cameras[i])
 				{
 					// Orthographic size is half the visible height, so a grid of `size` units
 					// fills the camera exactly, e.g. size 10 gives 5.
-					cameras[num].orthographicSize = (float)size * 0.5f;
+					cameras[i].orthographicSize = (float)size * 0.5f;
 				}
-				if ((bool)gridObjects[num])
+				if ((bool)gridObjects[i])
 				{
 					// At play time `.material` gives each renderer its own material instance,
 					// while edit mode uses sharedMaterial so the change is saved with the asset.
-					gridObjects[num].GetComponent<Renderer>().material.SetTextureScale("_MainTex", new Vector2(size, size));
+					gridObjects[i].GetComponent<Renderer>().material.SetTextureScale("_MainTex", new Vector2(size, size));
 				}
-				num++;
+				i++;
 			}
 			if ((bool)logic && (bool)logic.gameCamera)
 			{
@@ -144,18 +142,18 @@ public class PuzzleFieldData : MonoBehaviour
 		}
 		else
 		{
-			num = 0;
-			while (num < cameras.Length)
+			i = 0;
+			while (i < cameras.Length)
 			{
-				if ((bool)cameras[num])
+				if ((bool)cameras[i])
 				{
-					cameras[num].orthographicSize = (float)size * 0.5f;
+					cameras[i].orthographicSize = (float)size * 0.5f;
 				}
-				if ((bool)gridObjects[num])
+				if ((bool)gridObjects[i])
 				{
-					gridObjects[num].GetComponent<Renderer>().sharedMaterial.SetTextureScale("_MainTex", new Vector2(size, size));
+					gridObjects[i].GetComponent<Renderer>().sharedMaterial.SetTextureScale("_MainTex", new Vector2(size, size));
 				}
-				num++;
+				i++;
 			}
 			if ((bool)logic)
 			{
@@ -164,25 +162,25 @@ public class PuzzleFieldData : MonoBehaviour
 				gridPuzzleElementSurface = new ShadowPuzzleElementSurface();
 				gridPuzzleElementSurface.upper = new Vector3[size * size];
 				gridPuzzleElementSurface.upperIsUsed = new bool[size * size];
-				int num3 = 0;
-				float num4 = 0f;
-				float num5 = 0f;
-				num = 0;
-				while (num < size)
+				int cellIndex = 0;
+				float cellX = 0f;
+				float cellZ = 0f;
+				i = 0;
+				while (i < size)
 				{
-					num4 = 0f;
-					num2 = 0;
-					while (num2 < size)
+					cellX = 0f;
+					column = 0;
+					while (column < size)
 					{
-						gridPuzzleElementSurface.upper[num3] = new Vector3(num4, 0f, num5);
+						gridPuzzleElementSurface.upper[cellIndex] = new Vector3(cellX, 0f, cellZ);
 						// Cell spacing is four times the stick distance on both X and Z; Y stays 0
 						// so the surface is flat.
-						num4 += logic.editor.puzzleElementStickDistance * 4f;
-						num3++;
-						num2++;
+						cellX += logic.editor.puzzleElementStickDistance * 4f;
+						cellIndex++;
+						column++;
 					}
-					num5 += logic.editor.puzzleElementStickDistance * 4f;
-					num++;
+					cellZ += logic.editor.puzzleElementStickDistance * 4f;
+					i++;
 				}
 				gridPuzzleElement.surfaces = gridPuzzleElementSurface;
 			}
@@ -243,7 +241,7 @@ public class PuzzleLayoutData : MonoBehaviour
 
 	public virtual void Update()
 	{
-		bool flag = false;
+		bool classFound = false;
 		if (!update || !logic)
 		{
 			return;
@@ -252,9 +250,8 @@ public class PuzzleLayoutData : MonoBehaviour
 		// One slot more than the renderers, kept for the field's grid element, which is always
 		// last.
 		puzzleElements = new PuzzleElement[renderers.Length + 1];
-		int num = 0;
-		Component[] array = renderers;
-		foreach (Renderer renderer in array)
+		int elementIndex = 0;
+		foreach (Renderer renderer in renderers)
 		{
 			compPuzzleElement = renderer.gameObject.GetComponent<PuzzleElement>();
 			if (!compPuzzleElement)
@@ -262,11 +259,11 @@ public class PuzzleLayoutData : MonoBehaviour
 				compPuzzleElement = renderer.gameObject.AddComponent<PuzzleElement>();
 			}
 			compPuzzleElement.puzzleLayoutData = this;
-			puzzleElements[num] = compPuzzleElement;
-			num++;
+			puzzleElements[elementIndex] = compPuzzleElement;
+			elementIndex++;
 		}
 		// The shared grid element is added to every layout so it is grouped like the other pieces.
-		puzzleElements[num] = logic.field.gridPuzzleElement;
+		puzzleElements[elementIndex] = logic.field.gridPuzzleElement;
 		puzzleElementClasses = new LayoutElementClass[0];
 		// Elements are grouped by GameObject name; a name not seen yet starts a new class, so
 		// same-named pieces count as one type.
@@ -274,15 +271,15 @@ public class PuzzleLayoutData : MonoBehaviour
 		{
 			for (int k = 0; k < puzzleElementClasses.Length; k++)
 			{
-				flag = false;
+				classFound = false;
 				if (puzzleElements[j].gameObject.name == puzzleElementClasses[k].name)
 				{
 					puzzleElementClasses[k].puzzleElements = puzzleElementClasses[k].puzzleElements.Concat(new PuzzleElement[1] { puzzleElements[j] }).ToArray();
-					flag = true;
+					classFound = true;
 					break;
 				}
 			}
-			if (!flag)
+			if (!classFound)
 			{
 				LayoutElementClass layoutElementClass = new LayoutElementClass();
 				layoutElementClass.name = puzzleElements[j].gameObject.name;
@@ -349,11 +346,9 @@ public class PuzzlePiecesData : MonoBehaviour
 			layoutParents[i].SetLogic(logic);
 		}
 		Component[] componentsInChildren = base.gameObject.GetComponentsInChildren<Renderer>();
-		Component[] array = componentsInChildren;
-		puzzleElements = new PuzzleElement[array.Length];
-		int num = 0;
-		Component[] array2 = array;
-		foreach (Renderer renderer in array2)
+		puzzleElements = new PuzzleElement[componentsInChildren.Length];
+		int elementIndex = 0;
+		foreach (Renderer renderer in componentsInChildren)
 		{
 			PuzzleElement puzzleElement = renderer.gameObject.GetComponent<PuzzleElement>();
 			if (!puzzleElement)
@@ -369,7 +364,7 @@ public class PuzzlePiecesData : MonoBehaviour
 			{
 				puzzleElement.gameObject.name = puzzleElement.gameObject.name + "_r" + puzzleElement.rotated;
 			}
-			puzzleElements[num] = puzzleElement;
+			puzzleElements[elementIndex] = puzzleElement;
 			// At play time the pieces' PuzzleElement stays disabled, while in edit mode it runs.
 			if (Application.isPlaying)
 			{
@@ -379,14 +374,14 @@ public class PuzzlePiecesData : MonoBehaviour
 			{
 				puzzleElement.enabled = true;
 			}
-			num++;
+			elementIndex++;
 		}
 	}
 
 	public virtual void Update()
 	{
-		int num = 0;
-		int num2 = 0;
+		int elementIndex = 0;
+		int layoutIndex = 0;
 		// The index is clamped into range; with no layouts it ends at -1 and the array access
 		// below fails.
 		if (currentLayoutIndex < 0)
@@ -407,35 +402,35 @@ public class PuzzlePiecesData : MonoBehaviour
 		{
 			logic.desiredGameCameraFOV = gameCameraFOVBySize[layoutParents[currentLayoutIndex].size];
 		}
-		num2 = 0;
-		while (num2 < layoutParents.Length)
+		layoutIndex = 0;
+		while (layoutIndex < layoutParents.Length)
 		{
 			// Only renderers of the chosen layout stay visible, all others are hidden.
-			if (num2 != currentLayoutIndex)
+			if (layoutIndex != currentLayoutIndex)
 			{
-				num = 0;
-				while (num < layoutParents[num2].puzzleElements.Length)
+				elementIndex = 0;
+				while (elementIndex < layoutParents[layoutIndex].puzzleElements.Length)
 				{
-					if ((bool)layoutParents[num2].puzzleElements[num].GetComponent<Renderer>() && layoutParents[num2].puzzleElements[num] != logic.field.gridPuzzleElement)
+					if ((bool)layoutParents[layoutIndex].puzzleElements[elementIndex].GetComponent<Renderer>() && layoutParents[layoutIndex].puzzleElements[elementIndex] != logic.field.gridPuzzleElement)
 					{
-						layoutParents[num2].puzzleElements[num].GetComponent<Renderer>().enabled = false;
+						layoutParents[layoutIndex].puzzleElements[elementIndex].GetComponent<Renderer>().enabled = false;
 					}
-					num++;
+					elementIndex++;
 				}
 			}
 			else
 			{
-				num = 0;
-				while (num < layoutParents[num2].puzzleElements.Length)
+				elementIndex = 0;
+				while (elementIndex < layoutParents[layoutIndex].puzzleElements.Length)
 				{
-					if ((bool)layoutParents[num2].puzzleElements[num].GetComponent<Renderer>())
+					if ((bool)layoutParents[layoutIndex].puzzleElements[elementIndex].GetComponent<Renderer>())
 					{
-						layoutParents[num2].puzzleElements[num].GetComponent<Renderer>().enabled = true;
+						layoutParents[layoutIndex].puzzleElements[elementIndex].GetComponent<Renderer>().enabled = true;
 					}
-					num++;
+					elementIndex++;
 				}
 			}
-			num2++;
+			layoutIndex++;
 		}
 		layoutParents[currentLayoutIndex].index = currentLayoutIndex;
 		layoutParents[currentLayoutIndex].gameObject.name = "layout" + currentLayoutIndex;
@@ -451,9 +446,9 @@ public class PuzzlePiecesData : MonoBehaviour
 		}
 		// The expected file names are size, underscore, layout name, then the axis suffix, e.g.
 		// "10_layout3_render_cam_x.png".
-		string text = layoutParents[currentLayoutIndex].size + "_" + layoutParents[currentLayoutIndex].name + "_render_cam_x.png";
-		string text2 = layoutParents[currentLayoutIndex].size + "_" + layoutParents[currentLayoutIndex].name + "_render_cam_y.png";
-		string text3 = layoutParents[currentLayoutIndex].size + "_" + layoutParents[currentLayoutIndex].name + "_render_cam_z.png";
+		string xFileName = layoutParents[currentLayoutIndex].size + "_" + layoutParents[currentLayoutIndex].name + "_render_cam_x.png";
+		string yFileName = layoutParents[currentLayoutIndex].size + "_" + layoutParents[currentLayoutIndex].name + "_render_cam_y.png";
+		string zFileName = layoutParents[currentLayoutIndex].size + "_" + layoutParents[currentLayoutIndex].name + "_render_cam_z.png";
 		if (layoutProjections[currentLayoutIndex] == null)
 		{
 			layoutProjections[currentLayoutIndex] = new LayoutProjection();
@@ -498,7 +493,7 @@ public class PuzzlePiecesData : MonoBehaviour
 			}
 		}
 		// The projection's name records the three expected file names separated by spaces.
-		layoutProjections[currentLayoutIndex].name = text + " " + text2 + " " + text3;
+		layoutProjections[currentLayoutIndex].name = xFileName + " " + yFileName + " " + zFileName;
 	}
 }
 [Serializable]
@@ -614,9 +609,9 @@ public class SelectionSettingsData
 
 	public virtual void LerpColor()
 	{
-		float num = 0f;
-		int num2 = 0;
-		// num2 counts entries that were not null at the start of the pass; the array is only
+		float fadeLength = 0f;
+		int nonNullCount = 0;
+		// nonNullCount counts entries that were not null at the start of the pass; the array is only
 		// cleared when there were none.
 		for (int i = 0; i < lerpColors.Length; i++)
 		{
@@ -624,29 +619,29 @@ public class SelectionSettingsData
 			{
 				continue;
 			}
-			num2++;
+			nonNullCount++;
 			if (lerpColors[i] != null && (bool)lerpColors[i].gameObject && (bool)lerpColors[i].gameObject.GetComponent<Renderer>() && (bool)lerpColors[i].gameObject.GetComponent<Renderer>().material)
 			{
 				// An object can have only one fade running: earlier entries for the same object
 				// are dropped, so the newest wins.
-				for (int num3 = i; num3 >= 0; num3--)
+				for (int j = i; j >= 0; j--)
 				{
-					if (num3 < i && lerpColors[num3] != null && lerpColors[i].gameObject == lerpColors[num3].gameObject)
+					if (j < i && lerpColors[j] != null && lerpColors[i].gameObject == lerpColors[j].gameObject)
 					{
-						lerpColors[num3] = null;
+						lerpColors[j] = null;
 					}
 				}
 				// Fade length is the time of the last key of the select or deselect curve, so each
 				// curve must have at least one key.
-				num = ((!lerpColors[i].select) ? deselectCurve.keys[deselectCurve.length - 1].time : selectCurve.keys[selectCurve.length - 1].time);
+				fadeLength = ((!lerpColors[i].select) ? deselectCurve.keys[deselectCurve.length - 1].time : selectCurve.keys[selectCurve.length - 1].time);
 				// While the fade runs, the curve is evaluated with seconds since start; an entry
 				// started this very frame waits for the next frame.
-				if (lerpColors[i].startTime + num > Time.time && lerpColors[i].startTime < Time.time)
+				if (lerpColors[i].startTime + fadeLength > Time.time && lerpColors[i].startTime < Time.time)
 				{
 					float t = Time.time - lerpColors[i].startTime;
 					lerpColors[i].gameObject.GetComponent<Renderer>().material.color = Color.Lerp(lerpColors[i].originalColor, lerpColors[i].targetColor, lerpColors[i].select ? selectCurve.Evaluate(t) : deselectCurve.Evaluate(t));
 				}
-				else if (lerpColors[i].startTime + num < Time.time)
+				else if (lerpColors[i].startTime + fadeLength < Time.time)
 				{
 					lerpColors[i].gameObject.GetComponent<Renderer>().material.color = lerpColors[i].targetColor;
 					lerpColors[i] = null;
@@ -657,7 +652,7 @@ public class SelectionSettingsData
 				lerpColors[i] = null;
 			}
 		}
-		if (num2 == 0)
+		if (nonNullCount == 0)
 		{
 			lerpColors = new LerpColorData[0];
 		}
