@@ -699,8 +699,8 @@ public class ShadowPuzzleLogic : Logic
 		
 		gamePoolpuzzleElements = gamePoolsParent.GetComponentsInChildren<PuzzleElement>() as PuzzleElement[];
 
-		int currentIndex1 = 0;
-		int itemCount1 = gamePoolpuzzleElements.Length;
+		int pieceIndex = 0;
+		int poolElementCount = gamePoolpuzzleElements.Length;
 
 		// Shuffling changes which piece takes which tray slot or scatter lane.
 		gamePoolItems = Randomize(gamePoolItems);
@@ -720,9 +720,9 @@ public class ShadowPuzzleLogic : Logic
 			usedTrayLayoutItemIndexes[j] = -1;
 		}
 		
-		foreach (PuzzleElement item1 in gamePoolItems)
+		foreach (PuzzleElement item in gamePoolItems)
 		{
-			puzzleElement = item1;
+			puzzleElement = item;
 			if(puzzleElement)
 			{
 				puzzleElement.enabled = false;
@@ -771,20 +771,20 @@ public class ShadowPuzzleLogic : Logic
 					float tempValueZ = UnityEngine.Random.Range(size * -1, size);
 					// The first half of the pieces spreads along z with random x, and the rest
 					// along x with random z.
-					if(currentIndex1 < itemCount1 / 2)
+					if(pieceIndex < poolElementCount / 2)
 					{
-						puzzleElement.transform.position = new Vector3(field.scatterPoint.transform.position.x + tempValueX, field.scatterPoint.transform.position.y, Mathf.Lerp(field.scatterPoint.transform.position.z + size / 2, field.scatterPoint.transform.position.z - size / 2, (currentIndex1 + 0.0f)/((itemCount1 * 0.5f))));
+						puzzleElement.transform.position = new Vector3(field.scatterPoint.transform.position.x + tempValueX, field.scatterPoint.transform.position.y, Mathf.Lerp(field.scatterPoint.transform.position.z + size / 2, field.scatterPoint.transform.position.z - size / 2, (pieceIndex + 0.0f)/((poolElementCount * 0.5f))));
 					}
 					else
 					{
-						puzzleElement.transform.position = new Vector3(Mathf.Lerp(field.scatterPoint.transform.position.x - size / 2, field.scatterPoint.transform.position.x + size / 2, (currentIndex1 - itemCount1/2 + 0.0f)/((itemCount1 * 0.5f))), field.scatterPoint.transform.position.y, field.scatterPoint.transform.position.z + tempValueZ);
+						puzzleElement.transform.position = new Vector3(Mathf.Lerp(field.scatterPoint.transform.position.x - size / 2, field.scatterPoint.transform.position.x + size / 2, (pieceIndex - poolElementCount/2 + 0.0f)/((poolElementCount * 0.5f))), field.scatterPoint.transform.position.y, field.scatterPoint.transform.position.z + tempValueZ);
 					}
 				}
 
 				puzzleElement.GetComponent<Renderer>().enabled = true;
 				puzzleElement.enabled = true;
 				puzzleElement.SetRandomPosition();
-				++currentIndex1;
+				++pieceIndex;
 				// A short pause between pieces staggers their appearance.
 				yield return new WaitForSeconds(0.01f);
 			}
