@@ -183,7 +183,7 @@ public class SceneStateEventGUI : SceneStateBase
 		{
 			// Each entry of eventGui.menu must be an EventGUIMenuData; otherwise the cast gives
 			// null.
-			menu[i] = new EventGUIStateMenuData(eventGui.menu[i] as EventGUIMenuData);
+			menu[i] = new EventGUIStateMenuData(eventGui.menu[i]);
 		}
 		
 		menuEnabled = eventGui.enabled;

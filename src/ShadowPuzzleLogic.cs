@@ -210,7 +210,7 @@ public class ShadowPuzzleLogic : Logic
 		if(Application.isPlaying)
 		{
 			// Requires a kCameraOrbit on the game camera, whose limits are cached here.
-			kCameraOrbit cameraOrbit = gameCamera.gameObject.GetComponent<kCameraOrbit>() as kCameraOrbit;
+			kCameraOrbit cameraOrbit = gameCamera.gameObject.GetComponent<kCameraOrbit>();
 			gameCamXMinLimit = cameraOrbit.orbitMinimumX;
 			gameCamXMaxLimit = cameraOrbit.orbitMaximumX;
 			gameCamYMinLimit = cameraOrbit.orbitMinimumY;
@@ -222,7 +222,7 @@ public class ShadowPuzzleLogic : Logic
 			}
 		}
 
-		puzzleLogics = FindObjectsOfType<ShadowPuzzleLogic>() as ShadowPuzzleLogic[];
+		puzzleLogics = FindObjectsOfType<ShadowPuzzleLogic>();
 
 		seenLayouts = new int[0];
 	}
@@ -383,7 +383,7 @@ public class ShadowPuzzleLogic : Logic
 		// GetNewlayout skips it next time.
 		seenLayouts = Enumerable.Concat(seenLayouts, new int[] {pieces.currentLayoutIndex}).ToArray();
 		
-		GameObject newGamePool = Instantiate(pieces.layoutParents[pieces.currentLayoutIndex].gameObject) as GameObject;
+		GameObject newGamePool = Instantiate(pieces.layoutParents[pieces.currentLayoutIndex].gameObject);
 		gamePoolItems = new PuzzleElement[0];
 		
 		newGamePool.name = "gamePool" + pieces.currentLayoutIndex;
@@ -395,7 +395,7 @@ public class ShadowPuzzleLogic : Logic
 		Vector3[] allUpperSurfaces;
 
 		Component[] gamePoolpuzzleElements;
-		gamePoolpuzzleElements = newGamePool.GetComponentsInChildren<PuzzleElement>() as PuzzleElement[];
+		gamePoolpuzzleElements = newGamePool.GetComponentsInChildren<PuzzleElement>();
 		
 		foreach (PuzzleElement puzzleElement in gamePoolpuzzleElements)
 		{
@@ -456,7 +456,7 @@ public class ShadowPuzzleLogic : Logic
 		{
 			for (i = 0; i < puzzleElement.surfaces.upper.Length; ++i)
 			{
-				GameObject newSurfaceCollider = Instantiate(surfaceCollider.gameObject) as GameObject;
+				GameObject newSurfaceCollider = Instantiate(surfaceCollider.gameObject);
 				newSurfaceCollider.name = surfaceCollider.gameObject.name + "_" + i;
 				newSurfaceCollider.transform.localRotation = Quaternion.identity;
 				// Each upper surface gets its own hit-plane collider, parented to the piece so it
@@ -489,7 +489,7 @@ public class ShadowPuzzleLogic : Logic
 		
 		// GetComponentsInChildren includes the grid itself, which is why its own transform is
 		// skipped.
-		gridPuzzleElements = field.gridPuzzleElement.GetComponentsInChildren<Transform>() as Transform[];
+		gridPuzzleElements = field.gridPuzzleElement.GetComponentsInChildren<Transform>();
 		foreach (Transform transform in gridPuzzleElements)
 		{
 			if(transform != field.gridPuzzleElement.transform)
@@ -506,7 +506,7 @@ public class ShadowPuzzleLogic : Logic
 
 		for (int j = 0; j < field.gridPuzzleElement.surfaces.upper.Length; ++j)
 		{
-			GameObject newSurfaceCollider = Instantiate(surfaceCollider.gameObject) as GameObject;
+			GameObject newSurfaceCollider = Instantiate(surfaceCollider.gameObject);
 			newSurfaceCollider.name = surfaceCollider.gameObject.name + "_" + j;
 			newSurfaceCollider.transform.localRotation = Quaternion.identity;
 			// Grid hit planes are flattened to a near-zero height.
@@ -656,7 +656,7 @@ public class ShadowPuzzleLogic : Logic
 		else
 		{
 			control.isPlaying = true;
-			gamePoolpuzzleElements = gamePoolsParent.GetComponentsInChildren<PuzzleElement>() as PuzzleElement[];
+			gamePoolpuzzleElements = gamePoolsParent.GetComponentsInChildren<PuzzleElement>();
 			
 			int currentIndex = 0;
 			foreach (PuzzleElement item in gamePoolItems)
@@ -697,7 +697,7 @@ public class ShadowPuzzleLogic : Logic
 			clickHandler.lastSelectedElement = null;
 		}
 		
-		gamePoolpuzzleElements = gamePoolsParent.GetComponentsInChildren<PuzzleElement>() as PuzzleElement[];
+		gamePoolpuzzleElements = gamePoolsParent.GetComponentsInChildren<PuzzleElement>();
 
 		int pieceIndex = 0;
 		int poolElementCount = gamePoolpuzzleElements.Length;
@@ -727,7 +727,7 @@ public class ShadowPuzzleLogic : Logic
 			{
 				puzzleElement.enabled = false;
 
-				Rigidbody compRigidbody = puzzleElement.gameObject.GetComponent<Rigidbody>() as Rigidbody;
+				Rigidbody compRigidbody = puzzleElement.gameObject.GetComponent<Rigidbody>();
 				if(compRigidbody)
 				{
 					SetupRigidbody(compRigidbody, referenceFreeRigidBody);

@@ -58,7 +58,7 @@ public class SomaConstructData: MonoBehaviour {
 			}
 		}
 		if (shapes.Length == 0) {
-			SomaShapeData[] somaShapesDatas = gameObject.GetComponentsInChildren<SomaShapeData>() as SomaShapeData[];
+			SomaShapeData[] somaShapesDatas = gameObject.GetComponentsInChildren<SomaShapeData>();
 			foreach (var shape in somaShapesDatas) {
 				shapes = shapes.Concat(new SomaShapeData[] { shape }).ToArray();
 			}

@@ -343,7 +343,7 @@ public class SomaConstructionManager : MonoBehaviour
 			// one shape leaves the others untouched.
 			if (constructionData [index].pathCurve == null && pathCurve != null) {
 				// Erstellt für das spezifische Shape einen clone der Kurve
-				constructionData [index].pathCurve = Instantiate (pathCurve) as PathCurve;
+				constructionData [index].pathCurve = Instantiate (pathCurve);
 				constructionData [index].pathCurve.gameObject.name = "curve_" + subject.GetShape (index).name;
 				constructionData [index].pathCurve.transform.parent = pathCurve.transform.parent;
 
@@ -380,7 +380,7 @@ public class SomaConstructionManager : MonoBehaviour
 					// On the first call the clone is only created; it is configured from the next
 					// call on.
 					if (constructionData [index].testCubeClone == null) { //initialisiert es falls es noch nicht vorhanden ist
-						constructionData [index].testCubeClone = Instantiate (testCube) as GameObject;
+						constructionData [index].testCubeClone = Instantiate (testCube);
 						constructionData [index].testCubeClone.transform.parent = this.transform;
 					} else {
 						constructionData [index].testCubeClone.name = target.GetShape (index).name + "_clone";

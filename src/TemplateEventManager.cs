@@ -126,7 +126,7 @@ public class TemplateEventManager : MonoBehaviour
 		if (!cameraLinkManager)
 		{
 			gameObject.AddComponent<CameraLinkManager>();
-			cameraLinkManager = GetComponent<CameraLinkManager>() as CameraLinkManager;
+			cameraLinkManager = GetComponent<CameraLinkManager>();
 		}
 		
 		// Create buttons automatically
