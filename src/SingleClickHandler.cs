@@ -187,7 +187,7 @@ public class SingleClickHandler
 			{
 				// Distance is the summed path length while held, not the net move, so a wiggle can
 				// exceed the limit.
-				currentDistance += (float)Vector2.Distance(Input.mousePosition, lastMousePosition);
+				currentDistance += Vector2.Distance(Input.mousePosition, lastMousePosition);
 				lastMousePosition = Input.mousePosition;
 			}
 		}

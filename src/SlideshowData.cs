@@ -150,11 +150,11 @@ public class SlideshowMovementData
     if (Application.isPlaying && k.service.IsInitialized())
     {
       // Width over height: with 1920 by 1080 the ratio is about 1.78.
-      scale.x = (float)manager.screenSize.x / (float)(kScreen.rect.bottom - kScreen.rect.top);
+      scale.x = manager.screenSize.x / (float)(kScreen.rect.bottom - kScreen.rect.top);
     }
     else
     {
-      scale.x = (float)manager.screenSize.x / (float)manager.screenSize.y;
+      scale.x = manager.screenSize.x / manager.screenSize.y;
     }
     
     // Corrects for the aspect ratio of the image quad so horizontal travel matches the screen

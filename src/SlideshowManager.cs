@@ -100,7 +100,7 @@ public class SlideshowManager : MonoBehaviour {
 					// e.g. "a/b/photo.jpg" gives "photo", compared with the current texture name.
 					imagePathChunks = imageLoader.data[i].path.Split("/"[0]);
 					if (imagePathChunks.Length != 0) {
-						imagePathChunks = imagePathChunks[(int)(imagePathChunks.Length - 1)].Split("."[0]);
+						imagePathChunks = imagePathChunks[imagePathChunks.Length - 1].Split("."[0]);
 						if (imagePathChunks.Length != 0) {
 							for (q = 0; q < imageData.Length; q++) {
 								if (!imagesYoinked[q] && (imageData[q].material != null) && (imageData[q].material.mainTexture != null) && (imagePathChunks[0] == imageData[q].material.mainTexture.name) && (imageLoader.data[i].image != null)) {

@@ -227,7 +227,7 @@ public class SoldarelClickGameManager : MonoBehaviour {
 		}
 		commonClickHandler.Update ();
 		if (commonClickHandler.leftButton.click) {
-			activeCamera = (kCameraControl)k.cameraManager.GetCurrentCamera();
+			activeCamera = k.cameraManager.GetCurrentCamera();
 			hits = null;
 			hits = Physics.RaycastAll (activeCamera.GetComponent<Camera> ().ScreenPointToRay (Input.mousePosition), Mathf.Infinity, activeCamera.GetComponent<Camera> ().cullingMask);
 			float minHitDist = Mathf.Infinity;

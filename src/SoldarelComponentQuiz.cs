@@ -345,7 +345,7 @@ public class SoldarelComponentQuiz : MonoBehaviour {
 		int i = 0;
 		commonClickHandler.Update ();
 		if (commonClickHandler.leftButton.click) {
-			kCameraControl activeCamera = (kCameraControl)k.cameraManager.GetCurrentCamera ();
+			kCameraControl activeCamera = k.cameraManager.GetCurrentCamera ();
 			RaycastHit[] hits = null;
 			hits = Physics.RaycastAll (activeCamera.GetComponent<Camera> ().ScreenPointToRay (Input.mousePosition), Mathf.Infinity, activeCamera.GetComponent<Camera> ().cullingMask);
 			float minHitDist = Mathf.Infinity;

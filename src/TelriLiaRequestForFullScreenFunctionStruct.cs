@@ -29,7 +29,7 @@ public class TelriLiaRequestForFullScreenFunctionStruct :TelriLiaRequestFunction
 				// request invalid.
 				if(jsonWrapper.IsInt)
 				{
-					fullScreen=(int)jsonWrapper.GetInt();
+					fullScreen=jsonWrapper.GetInt();
 					// The parsed value is added to name, so PrintResult shows it.
 					name+="(fullScreen="+fullScreen+")";
 					isProcessed=true;

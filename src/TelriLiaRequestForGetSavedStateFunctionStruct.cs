@@ -25,7 +25,7 @@ public class TelriLiaRequestForGetSavedStateFunctionStruct :TelriLiaRequestFunct
 				// A non-string state, such as a number, makes the request invalid.
 				if(jsonWrapper.IsString)
 				{
-					state=(string)jsonWrapper.GetString();
+					state=jsonWrapper.GetString();
 					name+="(state="+state+")";
 					isProcessed=true;
 				}

@@ -282,7 +282,7 @@ public class Text2DStickAreaManagerRectData
 			
 			// Back off by the offset so the label's edge, not its centre, rests on the hit point,
 			// then undo the parent's mirroring to get top-down screen coordinates.
-			Vector3 targetPosition = (Vector3)(hits[closestHit].point - offset) - colliderParent.position;
+			Vector3 targetPosition = (hits[closestHit].point - offset) - colliderParent.position;
 			targetPosition.x = targetPosition.x * -1;
 			targetPosition.y = targetPosition.y * -1;
 			targetPosition.y = Screen.height - targetPosition.y;

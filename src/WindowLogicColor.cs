@@ -582,7 +582,7 @@ public class WindowLogicColor : kWindow
                     // is clicked to flip it; extra entries on either side are ignored.
                     for (i = 0; i < contents[contentIndex].groups[j].items.Length && i < states.Length; i++)
                     {
-                        if ((bool)contents[contentIndex].groups[j].items[i].state != (bool)states[i])
+                        if (contents[contentIndex].groups[j].items[i].state != states[i])
                         {
                             ButtonClick(contents[contentIndex], contents[contentIndex].groups[j], contents[contentIndex].groups[j].items[i]);
                         }

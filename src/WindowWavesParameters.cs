@@ -103,13 +103,13 @@ public class WindowWavesParameters : kWindow
 		// The frequency is rounded to whole hertz for the label; the wave length below is rounded
 		// to three decimals, e.g. 0.34567 becomes 0.346.
 		frequencyTextLabel.SetText (frequencyText + " (" + k.utils.ConvertDecimalPoint((float)Mathf.Round (control.targetFrequency)) +" "+unitHzString+ ")");
-		frequencyTextLabelLeft.SetText (k.utils.ConvertDecimalPoint ((float)control.audioFrequencyMinimum) + " " + unitHzString);
-		frequencyTextLabelRight.SetText (k.utils.ConvertDecimalPoint ((float)control.audioFrequencyMaximum) + " " + unitHzString);
+		frequencyTextLabelLeft.SetText (k.utils.ConvertDecimalPoint (control.audioFrequencyMinimum) + " " + unitHzString);
+		frequencyTextLabelRight.SetText (k.utils.ConvertDecimalPoint (control.audioFrequencyMaximum) + " " + unitHzString);
 
 		waveLengthTextLabel.SetText (waveLengthText + " (" + k.utils.ConvertDecimalPoint((float)Mathf.Round (control.targetWaveLength * 1000) / 1000) + " " + unitMeterString + ")");
-		waveLengthTextLabelLeft.SetText (k.utils.ConvertDecimalPoint ((float)control.waveLengthMaximum) + " " + unitMeterString);
+		waveLengthTextLabelLeft.SetText (k.utils.ConvertDecimalPoint (control.waveLengthMaximum) + " " + unitMeterString);
 		// Wave length labels put the maximum on the left and the minimum on the right.
-		waveLengthTextLabelRight.SetText (k.utils.ConvertDecimalPoint ((float)control.waveLengthMinimum) + " " + unitMeterString);
+		waveLengthTextLabelRight.SetText (k.utils.ConvertDecimalPoint (control.waveLengthMinimum) + " " + unitMeterString);
 
 		// Labels are pushed to the hierarchy window once, only after it reports itself
 		// initialized; the flag stops this from repeating every frame.
