@@ -66,12 +66,12 @@ public class WindowEvszakok : kWindow
 
 	public override void Content(Rect rect, bool isRTL, Event eventReference)
 	{
-		float num = 0f;
+		float labelHeight = 0f;
 		spaceStyle = new GUIStyle("Window Data Content");
 		labelStyle = new GUIStyle("label");
 		labelStyle.alignment = TextAnchor.UpperCenter;
-		num = labelStyle.CalcHeight(new GUIContent(label), rect.width);
-		Rect position = new Rect(0f, spaceStyle.padding.top, rect.width, num);
+		labelHeight = labelStyle.CalcHeight(new GUIContent(label), rect.width);
+		Rect position = new Rect(0f, spaceStyle.padding.top, rect.width, labelHeight);
 		GUI.Label(position, label, labelStyle);
 		// Height is the measured label plus the style's top and bottom padding, so the window fits
 		// the wrapped text.
@@ -110,8 +110,8 @@ public class WindowEvszakok : kWindow
 			{
 				// Before the first Content call contentWidth is 0, so the window width is used
 				// instead.
-				int num = ((contentWidth > 0) ? contentWidth : width) - ((labelStyle != null) ? labelStyle.padding.horizontal : 0);
-				result = kConverter.TextToRTL(node.attributes[attributeName], num, (labelStyle != null) ? labelStyle : new GUIStyle("label"), GetType().Name + node.attributes[attributeName]);
+				int wrapWidth = ((contentWidth > 0) ? contentWidth : width) - ((labelStyle != null) ? labelStyle.padding.horizontal : 0);
+				result = kConverter.TextToRTL(node.attributes[attributeName], wrapWidth, (labelStyle != null) ? labelStyle : new GUIStyle("label"), GetType().Name + node.attributes[attributeName]);
 			}
 			else
 			{
@@ -123,22 +123,22 @@ public class WindowEvszakok : kWindow
 
 	public virtual void LoadXMLData()
 	{
-		int num = 0;
-		int num2 = 0;
+		int contentNodeIndex = 0;
+		int monthIndex = 0;
 		if (kData.language.dataXML != null)
 		{
 			rootNode = kData.language.dataXML;
 			textData = new WindowEvszakokTextData[0];
 			// The language data must hold four content nodes, each with a still and a play child;
 			// fewer throws.
-			for (num = 0; num < 4; num++)
+			for (contentNodeIndex = 0; contentNodeIndex < 4; contentNodeIndex++)
 			{
 				WindowEvszakokTextData windowEvszakokTextData = new WindowEvszakokTextData();
-				XMLNode xMLNode = rootNode.children[xmlChildIndex].children[num];
-				windowEvszakokTextData.stillTitle = GetNodeAttribute(xMLNode.children[0], "cim");
-				windowEvszakokTextData.stillText = GetNodeAttribute(xMLNode.children[0], "text");
-				windowEvszakokTextData.playTitle = GetNodeAttribute(xMLNode.children[1], "cim");
-				windowEvszakokTextData.playText = GetNodeAttribute(xMLNode.children[1], "text");
+				XMLNode contentNode = rootNode.children[xmlChildIndex].children[contentNodeIndex];
+				windowEvszakokTextData.stillTitle = GetNodeAttribute(contentNode.children[0], "cim");
+				windowEvszakokTextData.stillText = GetNodeAttribute(contentNode.children[0], "text");
+				windowEvszakokTextData.playTitle = GetNodeAttribute(contentNode.children[1], "cim");
+				windowEvszakokTextData.playText = GetNodeAttribute(contentNode.children[1], "text");
 				textData = textData.Concat(new WindowEvszakokTextData[1]
 				{
 					windowEvszakokTextData
@@ -146,14 +146,14 @@ public class WindowEvszakok : kWindow
 			}
 			// The fifth child holds the month list; each entry needs a numeric nolang_days or
 			// Convert throws.
-			XMLNode xMLNode2 = rootNode.children[xmlChildIndex].children[4];
-			monthString = GetNodeAttribute(xMLNode2, "text");
+			XMLNode monthsNode = rootNode.children[xmlChildIndex].children[4];
+			monthString = GetNodeAttribute(monthsNode, "text");
 			monthData = new WindowEvszakokMonthData[0];
-			for (num2 = 0; num2 < xMLNode2.children.Length; num2++)
+			for (monthIndex = 0; monthIndex < monthsNode.children.Length; monthIndex++)
 			{
 				WindowEvszakokMonthData windowEvszakokMonthData = new WindowEvszakokMonthData();
-				windowEvszakokMonthData.name = GetNodeAttribute(xMLNode2.children[num2], "month");
-				windowEvszakokMonthData.dayCount = Convert.ToInt32(GetNodeAttribute(xMLNode2.children[num2], "nolang_days"));
+				windowEvszakokMonthData.name = GetNodeAttribute(monthsNode.children[monthIndex], "month");
+				windowEvszakokMonthData.dayCount = Convert.ToInt32(GetNodeAttribute(monthsNode.children[monthIndex], "nolang_days"));
 				monthData = monthData.Concat(new WindowEvszakokMonthData[1]
 				{
 					windowEvszakokMonthData
@@ -176,41 +176,41 @@ public class WindowEvszakok : kWindow
 			stillMode = false;
 			float time = anim[anim.clip.name].time;
 			float length = anim[anim.clip.name].length;
-			int num = getDayByTime(time, length);
+			int day = getDayByTime(time, length);
 			// Shifts the animation's day by 79 and wraps past 365, e.g. day 300 becomes 14.
-			int num2 = 79;
-			if (num + num2 > 365)
+			int dayShift = 79;
+			if (day + dayShift > 365)
 			{
-				num = num + num2 - 365;
+				day = day + dayShift - 365;
 			}
 			else
 			{
-				num += num2;
+				day += dayShift;
 			}
 			// When the animation is paused on one of these days, the still text is shown instead
 			// of the date.
-			if (anim[anim.clip.name].speed == 0f && (num == 79 || num == 80 || num == 173 || num == 266 || num == 356))
+			if (anim[anim.clip.name].speed == 0f && (day == 79 || day == 80 || day == 173 || day == 266 || day == 356))
 			{
 				stillMode = true;
 			}
-			int num3 = 0;
+			int monthEndDay = 0;
 			for (int i = 0; i < monthData.Length; i++)
 			{
 				int dayCount = monthData[i].dayCount;
-				num3 += dayCount;
+				monthEndDay += dayCount;
 				// Finds the month holding the day: with months of 31 and 28 days, day 40 gives the
 				// 9th of the second month.
-				if (num3 >= num)
+				if (monthEndDay >= day)
 				{
-					int num4 = dayCount - (num3 - num);
+					int dayOfMonth = dayCount - (monthEndDay - day);
 					string name = monthData[i].name;
 					if (k.data.IsRightToLeft())
 					{
 						// In RTL the parts are written in reverse order and the dot leads.
-						currentDate = "." + num4 + " " + name + " " + monthString;
+						currentDate = "." + dayOfMonth + " " + name + " " + monthString;
 						break;
 					}
-					currentDate = monthString + " " + name + " " + num4 + ".";
+					currentDate = monthString + " " + name + " " + dayOfMonth + ".";
 					break;
 				}
 			}
@@ -257,8 +257,7 @@ public class WindowEvszakok : kWindow
 		}
 		// The clip length is split into 364 steps; with length 36.4, time 10 gives Ceil(100) =
 		// 100, returning 101.
-		int num = Mathf.CeilToInt(currentTime / (maxTime / 364f));
-		return num + 1;
+		return Mathf.CeilToInt(currentTime / (maxTime / 364f)) + 1;
 	}
 
 	public override void SetGUIHierarchyWindow(GUIHierarchyWindow _guiHierarchyWindow)
