@@ -951,13 +951,13 @@ public class ScreenshotTaker : MonoBehaviour
 
 	public virtual void RotateCamera()
 	{
-		var num = cameraLookAroundSpeed * Input.GetAxis("Mouse X");
-		var num2 = cameraLookAroundSpeed * Input.GetAxis("Mouse Y");
+		var mouseDeltaX = cameraLookAroundSpeed * Input.GetAxis("Mouse X");
+		var mouseDeltaY = cameraLookAroundSpeed * Input.GetAxis("Mouse Y");
 		if (!useTargetDistance)
 		{
 			if (Input.GetMouseButton(1))
 			{
-				plusAngles = new Vector3(-num2, num, 0f);
+				plusAngles = new Vector3(-mouseDeltaY, mouseDeltaX, 0f);
 			}
 			// The mouse delta is held in plusAngles and eased into the rotation. It decays with
 			// damping after the button is released.
@@ -978,8 +978,8 @@ public class ScreenshotTaker : MonoBehaviour
 			currentY = transform.eulerAngles.x;
 			}
 
-			currentX += (num * 0.2f);
-			currentY += (num2 * 0.2f);
+			currentX += (mouseDeltaX * 0.2f);
+			currentY += (mouseDeltaY * 0.2f);
 		}
 	}
 

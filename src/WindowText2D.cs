@@ -26,11 +26,11 @@ public class WindowText2DLabelData
 	/// </summary>
 	public virtual void UpdateRect(GUIStyle labelStyle, int maxWidth, int maxHeight, float backgroundSize)
 	{
-		Vector2 vector = labelStyle.CalcSize(new GUIContent(text.GetText()));
-		Vector2 vector2 = new Vector2((float)maxWidth * position.x, (float)maxHeight * position.y);
-		rect = new Rect(vector2.x - vector.x * 0.5f, vector2.y - vector.y * 0.5f, vector.x, vector.y);
-		float num = (float)labelStyle.fontSize * backgroundSize;
-		backgroundRect = new Rect(rect.center.x - (vector.x + num) * 0.5f, rect.center.y - (vector.y + num) * 0.5f, vector.x + num, vector.y + num);
+		Vector2 textSize = labelStyle.CalcSize(new GUIContent(text.GetText()));
+		Vector2 center = new Vector2((float)maxWidth * position.x, (float)maxHeight * position.y);
+		rect = new Rect(center.x - textSize.x * 0.5f, center.y - textSize.y * 0.5f, textSize.x, textSize.y);
+		float padding = (float)labelStyle.fontSize * backgroundSize;
+		backgroundRect = new Rect(rect.center.x - (textSize.x + padding) * 0.5f, rect.center.y - (textSize.y + padding) * 0.5f, textSize.x + padding, textSize.y + padding);
 		// If the background is wider than maxWidth the upper bound goes negative and Clamp yields
 		// that negative value.
 		backgroundRect.x = Mathf.Clamp(backgroundRect.x, 0f, maxWidth - backgroundRect.width);
@@ -130,11 +130,10 @@ public class WindowText2D : kWindow
 			// The window is resized to the image each frame it is drawn.
 			ResizeToContentSize(Mathf.FloorToInt(backgroundStyle.fixedWidth), Mathf.FloorToInt(backgroundStyle.fixedHeight));
 		}
-		WindowText2DLabelData[] array = labels;
-		foreach (WindowText2DLabelData windowText2DLabelData in array)
+		foreach (WindowText2DLabelData windowText2DLabelData in labels)
 		{
 			windowText2DLabelData.UpdateRect(labelStyle, Mathf.FloorToInt(rect.width), Mathf.FloorToInt(rect.height), backgroundSize);
-			Color color = GUI.color;
+			Color previousColor = GUI.color;
 			// Text colour takes the label's RGB but keeps the style's current alpha, since the
 			// style is shared across labels.
 			Color textColor = new Color(windowText2DLabelData.text.textColor.r, windowText2DLabelData.text.textColor.g, windowText2DLabelData.text.textColor.b, labelStyle.normal.textColor.a);
@@ -151,7 +150,7 @@ public class WindowText2D : kWindow
 			}
 			GUI.Box(windowText2DLabelData.backgroundRect, "", labelBackgroundStyle);
 			// GUI.color is restored before the label so the tint applies only to its background.
-			GUI.color = color;
+			GUI.color = previousColor;
 			GUI.Label(windowText2DLabelData.rect, windowText2DLabelData.text.GetText(), labelStyle);
 			// Clicks are tested against the text rect, not the padded background.
 			if (Event.current.type == EventType.MouseDown && windowText2DLabelData.rect.Contains(Event.current.mousePosition))
@@ -182,38 +181,37 @@ public class WindowText2D : kWindow
 	{
 		int i = 0;
 		int j = 0;
-		GameObject[] array = new GameObject[0];
+		GameObject[] selectedObjects = new GameObject[0];
 		for (i = 0; i < _params.Length; i++)
 		{
 			if (_params[i] != null)
 			{
-				array = array.Concat(new GameObject[1] { _params[i] as GameObject }).ToArray();
+				selectedObjects = selectedObjects.Concat(new GameObject[1] { _params[i] as GameObject }).ToArray();
 			}
 		}
-		int[] array2 = new int[0];
+		int[] selectedIndexes = new int[0];
 		for (i = 0; i < labels.Length; i++)
 		{
-			for (j = 0; j < array.Length; j++)
+			for (j = 0; j < selectedObjects.Length; j++)
 			{
-				if (labels[i].text != null && labels[i].text.gameObject == array[j])
+				if (labels[i].text != null && labels[i].text.gameObject == selectedObjects[j])
 				{
-					array2 = array2.Concat(new int[1] { i }).ToArray();
+					selectedIndexes = selectedIndexes.Concat(new int[1] { i }).ToArray();
 					break;
 				}
 			}
 		}
 		for (i = 0; i < labels.Length; i++)
 		{
-			labels[i].selected = IsIntInArray(i, array2);
+			labels[i].selected = IsIntInArray(i, selectedIndexes);
 		}
 	}
 
 	public virtual bool IsIntInArray(int i, int[] array)
 	{
-		int[] array2 = array;
-		foreach (int num in array2)
+		foreach (int value in array)
 		{
-			if (i == num)
+			if (i == value)
 			{
 				return true;
 			}

@@ -304,10 +304,10 @@ public class WindowWavesParameterControlStruct
 
 	public virtual void SetSinusMeshRenderers(bool _active)
 	{
-		int num = 0;
-		for (num = 0; num < sinusMeshRenderers.Length; num++)
+		int i = 0;
+		for (i = 0; i < sinusMeshRenderers.Length; i++)
 		{
-			sinusMeshRenderers[num].enabled = _active;
+			sinusMeshRenderers[i].enabled = _active;
 		}
 	}
 
@@ -318,18 +318,18 @@ public class WindowWavesParameterControlStruct
 
 	public virtual void DoSetSinusArrowMeshRenderers(bool _active)
 	{
-		int num = 0;
-		int num2 = 0;
-		bool flag = _active;
+		int i = 0;
+		int lineIndex = 0;
+		bool showArrows = _active;
 		// With two wave fronts and offset correction skipped, arrows stay hidden.
 		if (contentSetup.waveFrontCount == 2 && skipOffsetCorrection)
 		{
-			flag = false;
+			showArrows = false;
 		}
-		for (num = 0; num < sinusArrowMeshRenderers.Length; num++)
+		for (i = 0; i < sinusArrowMeshRenderers.Length; i++)
 		{
 			// An arrow shows only inside the line's max X and within the configured front count.
-			sinusArrowMeshRenderers[num].enabled = flag && sinusArrowMeshRenderers[num].transform.position.x < wavesParametersLineManager.GetMaxPositionX() && num < contentSetup.waveFrontCount;
+			sinusArrowMeshRenderers[i].enabled = showArrows && sinusArrowMeshRenderers[i].transform.position.x < wavesParametersLineManager.GetMaxPositionX() && i < contentSetup.waveFrontCount;
 		}
 		// The wavelength arrow needs at least two arrows to span.
 		if (sinusArrowMeshRenderers.Length <= 1 || !(waverLengthArrowMeshRenderer != null))
@@ -337,14 +337,14 @@ public class WindowWavesParameterControlStruct
 			return;
 		}
 		waverLengthArrowMeshRenderer.enabled = sinusArrowMeshRenderers[0].enabled && sinusArrowMeshRenderers[1].enabled && !skipOffsetCorrection;
-		for (num = 0; num < waverLengthArrowText2Ds.Length; num++)
+		for (i = 0; i < waverLengthArrowText2Ds.Length; i++)
 		{
-			waverLengthArrowText2Ds[num].visible = waverLengthArrowMeshRenderer.enabled && waverLengthArrowMeshRenderer.material.color.a > 0f;
-			for (num2 = 0; num2 < waverLengthArrowText2Ds[num].lines.Length; num2++)
+			waverLengthArrowText2Ds[i].visible = waverLengthArrowMeshRenderer.enabled && waverLengthArrowMeshRenderer.material.color.a > 0f;
+			for (lineIndex = 0; lineIndex < waverLengthArrowText2Ds[i].lines.Length; lineIndex++)
 			{
-				if (waverLengthArrowText2Ds[num].lines[num2] != null)
+				if (waverLengthArrowText2Ds[i].lines[lineIndex] != null)
 				{
-					waverLengthArrowText2Ds[num].lines[num2].visible = waverLengthArrowText2Ds[num].visible && flag;
+					waverLengthArrowText2Ds[i].lines[lineIndex].visible = waverLengthArrowText2Ds[i].visible && showArrows;
 				}
 			}
 		}
@@ -381,13 +381,13 @@ public class WindowWavesParameterControlStruct
 
 	public virtual void SetTime(AnimateAnimation animateAnimation, float time)
 	{
-		int num = 0;
+		int i = 0;
 		if (animateAnimation != null)
 		{
 			SetTime(animateAnimation.GetComponent<Animation>(), time);
-			for (num = 0; num < animateAnimation.animations.Length; num++)
+			for (i = 0; i < animateAnimation.animations.Length; i++)
 			{
-				SetTime(animateAnimation.animations[num], time);
+				SetTime(animateAnimation.animations[i], time);
 			}
 		}
 	}
