@@ -241,47 +241,47 @@ public partial class RenderPlayerMenuDataManager : MonoBehaviour
 	{
 		int i=0;
 		
-		RenderPlayerMenuMainCategoryData[]			array1 = new RenderPlayerMenuMainCategoryData[0];
-		RenderPlayerMenuMainCategoryData[]			array1Temp;
+		RenderPlayerMenuMainCategoryData[]			keptMainCategories = new RenderPlayerMenuMainCategoryData[0];
+		RenderPlayerMenuMainCategoryData[]			mainCategoryToAdd;
 
 		for (i=0; i<mainCategories.Length; i++)
 		{
 			if (mainCategories[i] != null)
 			{
-				array1Temp = new RenderPlayerMenuMainCategoryData[]{mainCategories[i]};
-				array1 = array1.Concat(array1Temp).ToArray();
+				mainCategoryToAdd = new RenderPlayerMenuMainCategoryData[]{mainCategories[i]};
+				keptMainCategories = keptMainCategories.Concat(mainCategoryToAdd).ToArray();
 			}
 		}
 
-		mainCategories = array1;
+		mainCategories = keptMainCategories;
 
-		RenderPlayerMenuProjectData[]				array2 = new RenderPlayerMenuProjectData[0];
-		RenderPlayerMenuProjectData[]				array2Temp;
+		RenderPlayerMenuProjectData[]				keptProjects = new RenderPlayerMenuProjectData[0];
+		RenderPlayerMenuProjectData[]				projectToAdd;
 	
 		for (i=0; i<projects.Length; i++)
 		{
 			if (projects[i] != null)
 			{
-				array2Temp = new RenderPlayerMenuProjectData[]{projects[i]};
-				array2 = array2.Concat(array2Temp).ToArray();
+				projectToAdd = new RenderPlayerMenuProjectData[]{projects[i]};
+				keptProjects = keptProjects.Concat(projectToAdd).ToArray();
 			}
 		}
 		
-		projects = array2;
+		projects = keptProjects;
 
-		RenderPlayerMenuSyntheticCategoryData[]		array3 = new RenderPlayerMenuSyntheticCategoryData[0];
-		RenderPlayerMenuSyntheticCategoryData[]		array3Temp;
+		RenderPlayerMenuSyntheticCategoryData[]		keptSyntheticCategories = new RenderPlayerMenuSyntheticCategoryData[0];
+		RenderPlayerMenuSyntheticCategoryData[]		syntheticCategoryToAdd;
 
 		for (i=0; i<syntheticCategories.Length; i++)
 		{
 			if (syntheticCategories[i] != null)
 			{
-				array3Temp = new RenderPlayerMenuSyntheticCategoryData[]{syntheticCategories[i]};
-				array3 = array3.Concat(array3Temp).ToArray();
+				syntheticCategoryToAdd = new RenderPlayerMenuSyntheticCategoryData[]{syntheticCategories[i]};
+				keptSyntheticCategories = keptSyntheticCategories.Concat(syntheticCategoryToAdd).ToArray();
 			}
 		}
 		
-		syntheticCategories = array3;
+		syntheticCategories = keptSyntheticCategories;
 
 		InitSearchTable();
 	}
