@@ -222,8 +222,7 @@ public class SoldarelText2DManager : MonoBehaviour {
 		float greenDistance = Mathf.Abs(color1.g - color2.g) * 255f;
 		float blueDistance = Mathf.Abs(color1.b - color2.b) * 255f;
 		// This is the Euclidean distance of the channel differences on a 0..255 scale.
-		float distance = Mathf.Sqrt(redDistance * redDistance + greenDistance * greenDistance + blueDistance * blueDistance);
-		return distance;
+		return Mathf.Sqrt(redDistance * redDistance + greenDistance * greenDistance + blueDistance * blueDistance);
 	}
 
 	public virtual bool ColorCloseEnough(Color color1, Color color2) {
