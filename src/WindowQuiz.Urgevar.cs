@@ -15,7 +15,7 @@ public class WindowQuizUrgevar : WindowQuiz
 	/// </summary>
 	protected override void Footer(Rect rect, bool isRTL, Event eventReference)
 	{
-		GUIStyle gUIStyle = GUI.skin.GetStyle("Quiz Game Score Label");
+		GUIStyle scoreLabelStyle = GUI.skin.GetStyle("Quiz Game Score Label");
 		// The returned style is not used, so this lookup has no visible effect on layout.
 		GUI.skin.GetStyle("Quiz State Button");
 		GUILayout.BeginArea(rect);
@@ -26,10 +26,10 @@ public class WindowQuizUrgevar : WindowQuiz
 			GUILayout.FlexibleSpace();
 			GUILayout.BeginHorizontal();
 			GUILayout.FlexibleSpace();
-			GUILayout.Label(kConverter.TextToRTL(scoreCorrect.ToString("")) ?? "", gUIStyle);
+			GUILayout.Label(kConverter.TextToRTL(scoreCorrect.ToString("")) ?? "", scoreLabelStyle);
 			GUILayout.Box("", "Quiz Game Score Icon Correct");
 			GUILayout.FlexibleSpace();
-			GUILayout.Label(kConverter.TextToRTL(scoreWrong.ToString("")) ?? "", gUIStyle);
+			GUILayout.Label(kConverter.TextToRTL(scoreWrong.ToString("")) ?? "", scoreLabelStyle);
 			GUILayout.Box("", "Quiz Game Score Icon Wrong");
 			GUILayout.FlexibleSpace();
 			GUILayout.EndHorizontal();
@@ -43,10 +43,10 @@ public class WindowQuizUrgevar : WindowQuiz
 			GUILayout.BeginHorizontal();
 			GUILayout.FlexibleSpace();
 			GUILayout.Box("", "Quiz Game Score Icon Correct");
-			GUILayout.Label("" + scoreCorrect, gUIStyle);
+			GUILayout.Label("" + scoreCorrect, scoreLabelStyle);
 			GUILayout.FlexibleSpace();
 			GUILayout.Box("", "Quiz Game Score Icon Wrong");
-			GUILayout.Label("" + scoreWrong, gUIStyle);
+			GUILayout.Label("" + scoreWrong, scoreLabelStyle);
 			GUILayout.FlexibleSpace();
 			GUILayout.EndHorizontal();
 			GUILayout.FlexibleSpace();

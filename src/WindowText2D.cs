@@ -116,12 +116,12 @@ public class WindowText2D : kWindow
 			if (labels.Length != 0)
 			{
 				// Every label background uses the first label's texture and borders.
-				GUITexture gUIBackgroundComponent = labels[0].text.GetGUIBackgroundComponent();
-				labelBackgroundStyle.normal.background = gUIBackgroundComponent.texture as Texture2D;
-				labelBackgroundStyle.border.top = gUIBackgroundComponent.border.top;
-				labelBackgroundStyle.border.bottom = gUIBackgroundComponent.border.bottom;
-				labelBackgroundStyle.border.left = gUIBackgroundComponent.border.left;
-				labelBackgroundStyle.border.right = gUIBackgroundComponent.border.right;
+				GUITexture labelBackground = labels[0].text.GetGUIBackgroundComponent();
+				labelBackgroundStyle.normal.background = labelBackground.texture as Texture2D;
+				labelBackgroundStyle.border.top = labelBackground.border.top;
+				labelBackgroundStyle.border.bottom = labelBackground.border.bottom;
+				labelBackgroundStyle.border.left = labelBackground.border.left;
+				labelBackgroundStyle.border.right = labelBackground.border.right;
 			}
 		}
 		if (backgroundStyle != null)
@@ -229,11 +229,11 @@ public class WindowText2D : kWindow
 	protected virtual void LoadTexts()
 	{
 		// xmlChildIndex must be a valid index into the language XML children.
-		XMLNode xMLNode = kData.language.dataXML.children[xmlChildIndex];
-		if (xMLNode != null && xMLNode.HasAttribute("cim"))
+		XMLNode windowNode = kData.language.dataXML.children[xmlChildIndex];
+		if (windowNode != null && windowNode.HasAttribute("cim"))
 		{
 			// Only the title is loaded; label texts come from their kText2D objects.
-			title = xMLNode.attributes["cim"];
+			title = windowNode.attributes["cim"];
 			if (k.data.IsRightToLeft())
 			{
 				title = kConverter.TextToRTL(title);
