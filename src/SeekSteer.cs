@@ -101,14 +101,14 @@ public class SeekSteer : MonoBehaviour
     {
         for (int i = 0; i < this.waypoints.Length; i++)
         {
-            string text = "" + i;
+            string indexText = "" + i;
             // Zero-pads to two digits, giving wp_00 to wp_09 before wp_10, so the names sort in
             // order.
             if (i < 10)
             {
-                text = "0" + text;
+                indexText = "0" + indexText;
             }
-            this.waypoints[i].gameObject.name = "wp_" + text;
+            this.waypoints[i].gameObject.name = "wp_" + indexText;
         }
     }
 
@@ -116,18 +116,18 @@ public class SeekSteer : MonoBehaviour
     {
         if (this.waypoints.Length > 0)
         {
-            GameObject gameObject = UnityEngine.Object.Instantiate(
+            GameObject newWaypoint = UnityEngine.Object.Instantiate(
                 this.waypoints[this.waypoints.Length - 1].gameObject);
-            gameObject.transform.parent = this.waypoints[this.waypoints.Length - 1].parent;
+            newWaypoint.transform.parent = this.waypoints[this.waypoints.Length - 1].parent;
             if (this.waypoints.Length > 1)
             {
                 // The copy is placed two of its own X-scales beyond the last waypoint, in the
                 // direction of the last segment; with one waypoint it lands on top of it.
-                gameObject.transform.position = gameObject.transform.position + (this.waypoints[this.waypoints.Length - 1].position - this.waypoints[this.waypoints.Length - 2].position).normalized * gameObject.transform.localScale.x * 2f;
+                newWaypoint.transform.position = newWaypoint.transform.position + (this.waypoints[this.waypoints.Length - 1].position - this.waypoints[this.waypoints.Length - 2].position).normalized * newWaypoint.transform.localScale.x * 2f;
             }
             this.waypoints = this.waypoints.Concat(new[]
             {
-                gameObject.transform
+                newWaypoint.transform
             }).ToArray<Transform>();
         }
         else
@@ -202,35 +202,35 @@ public class SeekSteer : MonoBehaviour
             {
                 this.nextMessageTime += Time.deltaTime;
             }
-            Vector3 a = Vector3.zero;
+            Vector3 step = Vector3.zero;
             if (this.currentWaypoint < this.waypoints.Length)
             {
-                Vector3 vector = this.waypoints[this.currentWaypoint].position - base.transform.position;
+                Vector3 toWaypoint = this.waypoints[this.currentWaypoint].position - base.transform.position;
                 if (this.faceHeading)
                 {
-                    Quaternion b = Quaternion.LookRotation(vector, Vector3.up);
+                    Quaternion targetRotation = Quaternion.LookRotation(toWaypoint, Vector3.up);
                     // Turns faster, by angleRotationSpeed times, when the angle between our
                     // rotation and the waypoint's own rotation, not the heading, is past the
                     // threshold.
                     if (Quaternion.Angle(base.transform.rotation, this.waypoints[this.currentWaypoint].rotation) > this.angleThreshold)
                     {
-                        base.transform.rotation = Quaternion.Slerp(base.transform.rotation, b, Time.deltaTime * this.angleRotationSpeed * this.rotationSpeed);
+                        base.transform.rotation = Quaternion.Slerp(base.transform.rotation, targetRotation, Time.deltaTime * this.angleRotationSpeed * this.rotationSpeed);
                     }
                     else
                     {
-                        base.transform.rotation = Quaternion.Slerp(base.transform.rotation, b, Time.deltaTime * this.rotationSpeed);
+                        base.transform.rotation = Quaternion.Slerp(base.transform.rotation, targetRotation, Time.deltaTime * this.rotationSpeed);
                     }
                 }
                 // Once inside the radius no movement is added that frame, so the next waypoint is
                 // picked up on the following frame.
-                if (vector.magnitude < this.waypointMagnitude)
+                if (toWaypoint.magnitude < this.waypointMagnitude)
                 {
                     this.SendMessage("OnWaypointReached", this.waypoints[this.currentWaypoint], SendMessageOptions.DontRequireReceiver);
                     this.currentWaypoint++;
                 }
                 else
                 {
-                    a = vector.normalized * Time.deltaTime * this.speed;
+                    step = toWaypoint.normalized * Time.deltaTime * this.speed;
                 }
             }
             else if (this.loop)
@@ -240,14 +240,14 @@ public class SeekSteer : MonoBehaviour
             }
             else
             {
-                a = Vector3.zero;
+                step = Vector3.zero;
             }
             // Crossfades only when the Animation component exists and has a state for that clip.
             if (this.animationMove && (bool)base.GetComponent<Animation>() && (bool)base.GetComponent<Animation>()[this.animationMove.name])
             {
                 base.GetComponent<Animation>().CrossFade(this.animationMove.name);
             }
-            base.transform.position = base.transform.position + a;
+            base.transform.position = base.transform.position + step;
         }
         else
         {
@@ -265,31 +265,31 @@ public class SeekSteer : MonoBehaviour
     /// </summary>
     private bool IsBlocked()
     {
-        bool flag = false;
+        bool blocked = false;
         for (int i = 0; i < this.blockObjects.Length; i++)
         {
             if (this.blockObjects[i].transform)
             {
-                Vector3 a = this.blockObjects[i].transform.position;
-                Vector3 b = base.transform.position;
+                Vector3 blockPosition = this.blockObjects[i].transform.position;
+                Vector3 ownPosition = base.transform.position;
                 if (this.blockObjects[i].ignoreYDistance)
                 {
-                    a.y = 0f;
-                    b.y = 0f;
+                    blockPosition.y = 0f;
+                    ownPosition.y = 0f;
                 }
-                flag = (Vector3.Distance(b, a) <= this.blockObjects[i].distance);
+                blocked = (Vector3.Distance(ownPosition, blockPosition) <= this.blockObjects[i].distance);
                 if (this.blockObjects[i].transform.GetComponent<Camera>() && !this.blockObjects[i].transform.GetComponent<Camera>().enabled)
                 {
-                    flag = false;
+                    blocked = false;
                 }
-                if (flag)
+                if (blocked)
                 {
                     this.currentBlockObjectNum = i;
                     break;
                 }
             }
         }
-        return flag;
+        return blocked;
     }
 
     
