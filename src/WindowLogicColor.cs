@@ -211,7 +211,7 @@ public class WindowLogicColor : kWindow
     /// </summary>
     public virtual void ButtonClick (WindowLogicColorContentData content, WindowLogicColorGroupData group, WindowLogicColorItemData clickedItem)
     {
-        bool flag = false;
+        bool stateChanged = false;
 
         if (group.preservedStates)
         {
@@ -224,7 +224,7 @@ public class WindowLogicColor : kWindow
                     if (!GetItemState(item.id) && !group.deselectableStates)
                     {
                         SetItemState(item.id, true);
-                        flag = true;
+                        stateChanged = true;
                     }
                 }
                 else if (GetItemState(item.id))
@@ -239,10 +239,10 @@ public class WindowLogicColor : kWindow
         if (group.deselectableStates)
         {
             clickedItem.state = !clickedItem.state;
-            flag = true;
+            stateChanged = true;
         }
 
-        if (flag)
+        if (stateChanged)
         {
             UpdateEvents(clickedItem);
         }

@@ -76,10 +76,10 @@ public class WindowTable : kWindow
 	/// </summary>
 	public virtual void SetTableIndex(object[] _params)
 	{
-		int num = (int)_params[0];
+		int tableIndex = (int)_params[0];
 		if (guiHierarchyWindowTable != null)
 		{
-			guiHierarchyWindowTable.SetTableIndex(num);
+			guiHierarchyWindowTable.SetTableIndex(tableIndex);
 		}
 	}
 }
