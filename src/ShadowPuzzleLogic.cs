@@ -210,7 +210,7 @@ public class ShadowPuzzleLogic : Logic
 		if(Application.isPlaying)
 		{
 			// Requires a kCameraOrbit on the game camera, whose limits are cached here.
-			kCameraOrbit cameraOrbit = gameCamera.gameObject.GetComponent<kCameraOrbit>() as kCameraOrbit;
+			kCameraOrbit cameraOrbit = gameCamera.gameObject.GetComponent<kCameraOrbit>();
 			gameCamXMinLimit = cameraOrbit.orbitMinimumX;
 			gameCamXMaxLimit = cameraOrbit.orbitMaximumX;
 			gameCamYMinLimit = cameraOrbit.orbitMinimumY;
@@ -222,7 +222,7 @@ public class ShadowPuzzleLogic : Logic
 			}
 		}
 
-		puzzleLogics = FindObjectsOfType<ShadowPuzzleLogic>() as ShadowPuzzleLogic[];
+		puzzleLogics = FindObjectsOfType<ShadowPuzzleLogic>();
 
 		seenLayouts = new int[0];
 	}
@@ -383,7 +383,7 @@ public class ShadowPuzzleLogic : Logic
 		// GetNewlayout skips it next time.
 		seenLayouts = Enumerable.Concat(seenLayouts, new int[] {pieces.currentLayoutIndex}).ToArray();
 		
-		GameObject newGamePool = Instantiate(pieces.layoutParents[pieces.currentLayoutIndex].gameObject) as GameObject;
+		GameObject newGamePool = Instantiate(pieces.layoutParents[pieces.currentLayoutIndex].gameObject);
 		gamePoolItems = new PuzzleElement[0];
 		
 		newGamePool.name = "gamePool" + pieces.currentLayoutIndex;
@@ -395,7 +395,7 @@ public class ShadowPuzzleLogic : Logic
 		Vector3[] allUpperSurfaces;
 
 		Component[] gamePoolpuzzleElements;
-		gamePoolpuzzleElements = newGamePool.GetComponentsInChildren<PuzzleElement>() as PuzzleElement[];
+		gamePoolpuzzleElements = newGamePool.GetComponentsInChildren<PuzzleElement>();
 		
 		foreach (PuzzleElement puzzleElement in gamePoolpuzzleElements)
 		{
@@ -456,7 +456,7 @@ public class ShadowPuzzleLogic : Logic
 		{
 			for (i = 0; i < puzzleElement.surfaces.upper.Length; ++i)
 			{
-				GameObject newSurfaceCollider = Instantiate(surfaceCollider.gameObject) as GameObject;
+				GameObject newSurfaceCollider = Instantiate(surfaceCollider.gameObject);
 				newSurfaceCollider.name = surfaceCollider.gameObject.name + "_" + i;
 				newSurfaceCollider.transform.localRotation = Quaternion.identity;
 				// Each upper surface gets its own hit-plane collider, parented to the piece so it
@@ -489,7 +489,7 @@ public class ShadowPuzzleLogic : Logic
 		
 		// GetComponentsInChildren includes the grid itself, which is why its own transform is
 		// skipped.
-		gridPuzzleElements = field.gridPuzzleElement.GetComponentsInChildren<Transform>() as Transform[];
+		gridPuzzleElements = field.gridPuzzleElement.GetComponentsInChildren<Transform>();
 		foreach (Transform transform in gridPuzzleElements)
 		{
 			if(transform != field.gridPuzzleElement.transform)
@@ -506,7 +506,7 @@ public class ShadowPuzzleLogic : Logic
 
 		for (int j = 0; j < field.gridPuzzleElement.surfaces.upper.Length; ++j)
 		{
-			GameObject newSurfaceCollider = Instantiate(surfaceCollider.gameObject) as GameObject;
+			GameObject newSurfaceCollider = Instantiate(surfaceCollider.gameObject);
 			newSurfaceCollider.name = surfaceCollider.gameObject.name + "_" + j;
 			newSurfaceCollider.transform.localRotation = Quaternion.identity;
 			// Grid hit planes are flattened to a near-zero height.
@@ -656,7 +656,7 @@ public class ShadowPuzzleLogic : Logic
 		else
 		{
 			control.isPlaying = true;
-			gamePoolpuzzleElements = gamePoolsParent.GetComponentsInChildren<PuzzleElement>() as PuzzleElement[];
+			gamePoolpuzzleElements = gamePoolsParent.GetComponentsInChildren<PuzzleElement>();
 			
 			int currentIndex = 0;
 			foreach (PuzzleElement item in gamePoolItems)
@@ -697,10 +697,10 @@ public class ShadowPuzzleLogic : Logic
 			clickHandler.lastSelectedElement = null;
 		}
 		
-		gamePoolpuzzleElements = gamePoolsParent.GetComponentsInChildren<PuzzleElement>() as PuzzleElement[];
+		gamePoolpuzzleElements = gamePoolsParent.GetComponentsInChildren<PuzzleElement>();
 
-		int currentIndex1 = 0;
-		int itemCount1 = gamePoolpuzzleElements.Length;
+		int pieceIndex = 0;
+		int poolElementCount = gamePoolpuzzleElements.Length;
 
 		// Shuffling changes which piece takes which tray slot or scatter lane.
 		gamePoolItems = Randomize(gamePoolItems);
@@ -720,14 +720,14 @@ public class ShadowPuzzleLogic : Logic
 			usedTrayLayoutItemIndexes[j] = -1;
 		}
 		
-		foreach (PuzzleElement item1 in gamePoolItems)
+		foreach (PuzzleElement item in gamePoolItems)
 		{
-			puzzleElement = item1;
+			puzzleElement = item;
 			if(puzzleElement)
 			{
 				puzzleElement.enabled = false;
 
-				Rigidbody compRigidbody = puzzleElement.gameObject.GetComponent<Rigidbody>() as Rigidbody;
+				Rigidbody compRigidbody = puzzleElement.gameObject.GetComponent<Rigidbody>();
 				if(compRigidbody)
 				{
 					SetupRigidbody(compRigidbody, referenceFreeRigidBody);
@@ -771,20 +771,20 @@ public class ShadowPuzzleLogic : Logic
 					float tempValueZ = UnityEngine.Random.Range(size * -1, size);
 					// The first half of the pieces spreads along z with random x, and the rest
 					// along x with random z.
-					if(currentIndex1 < itemCount1 / 2)
+					if(pieceIndex < poolElementCount / 2)
 					{
-						puzzleElement.transform.position = new Vector3(field.scatterPoint.transform.position.x + tempValueX, field.scatterPoint.transform.position.y, Mathf.Lerp(field.scatterPoint.transform.position.z + size / 2, field.scatterPoint.transform.position.z - size / 2, (currentIndex1 + 0.0f)/((itemCount1 * 0.5f))));
+						puzzleElement.transform.position = new Vector3(field.scatterPoint.transform.position.x + tempValueX, field.scatterPoint.transform.position.y, Mathf.Lerp(field.scatterPoint.transform.position.z + size / 2, field.scatterPoint.transform.position.z - size / 2, (pieceIndex + 0.0f)/((poolElementCount * 0.5f))));
 					}
 					else
 					{
-						puzzleElement.transform.position = new Vector3(Mathf.Lerp(field.scatterPoint.transform.position.x - size / 2, field.scatterPoint.transform.position.x + size / 2, (currentIndex1 - itemCount1/2 + 0.0f)/((itemCount1 * 0.5f))), field.scatterPoint.transform.position.y, field.scatterPoint.transform.position.z + tempValueZ);
+						puzzleElement.transform.position = new Vector3(Mathf.Lerp(field.scatterPoint.transform.position.x - size / 2, field.scatterPoint.transform.position.x + size / 2, (pieceIndex - poolElementCount/2 + 0.0f)/((poolElementCount * 0.5f))), field.scatterPoint.transform.position.y, field.scatterPoint.transform.position.z + tempValueZ);
 					}
 				}
 
 				puzzleElement.GetComponent<Renderer>().enabled = true;
 				puzzleElement.enabled = true;
 				puzzleElement.SetRandomPosition();
-				++currentIndex1;
+				++pieceIndex;
 				// A short pause between pieces staggers their appearance.
 				yield return new WaitForSeconds(0.01f);
 			}

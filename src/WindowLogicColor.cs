@@ -211,7 +211,7 @@ public class WindowLogicColor : kWindow
     /// </summary>
     public virtual void ButtonClick (WindowLogicColorContentData content, WindowLogicColorGroupData group, WindowLogicColorItemData clickedItem)
     {
-        bool flag = false;
+        bool stateChanged = false;
 
         if (group.preservedStates)
         {
@@ -224,7 +224,7 @@ public class WindowLogicColor : kWindow
                     if (!GetItemState(item.id) && !group.deselectableStates)
                     {
                         SetItemState(item.id, true);
-                        flag = true;
+                        stateChanged = true;
                     }
                 }
                 else if (GetItemState(item.id))
@@ -239,10 +239,10 @@ public class WindowLogicColor : kWindow
         if (group.deselectableStates)
         {
             clickedItem.state = !clickedItem.state;
-            flag = true;
+            stateChanged = true;
         }
 
-        if (flag)
+        if (stateChanged)
         {
             UpdateEvents(clickedItem);
         }
@@ -582,7 +582,7 @@ public class WindowLogicColor : kWindow
                     // is clicked to flip it; extra entries on either side are ignored.
                     for (i = 0; i < contents[contentIndex].groups[j].items.Length && i < states.Length; i++)
                     {
-                        if ((bool)contents[contentIndex].groups[j].items[i].state != (bool)states[i])
+                        if (contents[contentIndex].groups[j].items[i].state != states[i])
                         {
                             ButtonClick(contents[contentIndex], contents[contentIndex].groups[j], contents[contentIndex].groups[j].items[i]);
                         }
