@@ -366,11 +366,9 @@ public class kScreenshotTool : kAsset
 			// labels themselves stay visible.
 			case ExerciseExportType.Complete:
 			{
-				kText2D[] array3 = array;
-				foreach (kText2D kText2D in array3)
+				foreach (kText2D kText2D in array)
 				{
-					kLine[] lines = kText2D.lines;
-					foreach (kLine kLine in lines)
+					foreach (kLine kLine in kText2D.lines)
 					{
 						// Only lines whose base sits on this label's own object are touched. The
 						// state is stored first, so the restore can bring back each line's own
@@ -382,11 +380,9 @@ public class kScreenshotTool : kAsset
 						}
 					}
 				}
-				kText3D[] array4 = array2;
-				foreach (kText3D kText3D in array4)
+				foreach (kText3D kText3D in array2)
 				{
-					kLine[] lines = kText3D.lines;
-					foreach (kLine kLine in lines)
+					foreach (kLine kLine in kText3D.lines)
 					{
 						if ((bool)(UnityEngine.Object)kLine && kLine.lineBase.gameObject == kText3D.gameObject)
 						{
@@ -399,8 +395,7 @@ public class kScreenshotTool : kAsset
 			}
 			case ExerciseExportType.Place:
 			{
-				kText2D[] array5 = array;
-				foreach (kText2D kText2D2 in array5)
+				foreach (kText2D kText2D2 in array)
 				{
 					// For a placement task, every label is hidden. Its lines are hidden too: only
 					// the anchored ones when the label is on screen, otherwise all of them.
@@ -412,8 +407,7 @@ public class kScreenshotTool : kAsset
 					// SetOriginalColors repeats this exact test, so the two must stay in step.
 					if (!kText2D2.isFixed && kText2D2.GetGUITextComponent().material.color.a > 0.25f && position.x >= 0f && position.x <= 1f && position.y >= 0f && position.y <= 1f)
 					{
-						kLine[] lines = kText2D2.lines;
-						foreach (kLine kLine2 in lines)
+						foreach (kLine kLine2 in kText2D2.lines)
 						{
 							if ((bool)(UnityEngine.Object)kLine2 && kLine2.lineBase.gameObject == kText2D2.gameObject)
 							{
@@ -424,8 +418,7 @@ public class kScreenshotTool : kAsset
 					}
 					else
 					{
-						kLine[] lines = kText2D2.lines;
-						foreach (kLine kLine3 in lines)
+						foreach (kLine kLine3 in kText2D2.lines)
 						{
 							if ((bool)(UnityEngine.Object)kLine3)
 							{
@@ -435,8 +428,7 @@ public class kScreenshotTool : kAsset
 						}
 					}
 				}
-				kText3D[] array6 = array2;
-				foreach (kText3D kText3D2 in array6)
+				foreach (kText3D kText3D2 in array2)
 				{
 					kText3D2.StoreVisible();
 					kText3D2.visible = false;
@@ -444,8 +436,7 @@ public class kScreenshotTool : kAsset
 					// the camera.
 					if (kText3D2.GetTextMesh().color.a > 0.25f && kText3D2.IsVisibleForCamera())
 					{
-						kLine[] lines = kText3D2.lines;
-						foreach (kLine kLine4 in lines)
+						foreach (kLine kLine4 in kText3D2.lines)
 						{
 							if ((bool)(UnityEngine.Object)kLine4 && kLine4.lineBase.gameObject == kText3D2.gameObject)
 							{
@@ -456,8 +447,7 @@ public class kScreenshotTool : kAsset
 					}
 					else
 					{
-						kLine[] lines = kText3D2.lines;
-						foreach (kLine kLine5 in lines)
+						foreach (kLine kLine5 in kText3D2.lines)
 						{
 							if ((bool)(UnityEngine.Object)kLine5)
 							{
@@ -475,8 +465,7 @@ public class kScreenshotTool : kAsset
 				// every other label is hidden. The wrong answers only matter during the restore.
 				kAsset selectedTextRight = k.windowExerciseExport.GetSelectedTextRight();
 				k.windowExerciseExport.GetSelectedTextWrong();
-				kText2D[] array9 = array;
-				foreach (kText2D kText2D3 in array9)
+				foreach (kText2D kText2D3 in array)
 				{
 					if (kText2D3 == selectedTextRight as kText2D)
 					{
@@ -527,8 +516,7 @@ public class kScreenshotTool : kAsset
 						position = kText2D3.GetGUITextComponent().transform.position;
 						if (!kText2D3.isFixed && kText2D3.GetGUITextComponent().material.color.a > 0.25f && position.x >= 0f && position.x <= 1f && position.y >= 0f && position.y <= 1f)
 						{
-							kLine[] lines = kText2D3.lines;
-							foreach (kLine kLine6 in lines)
+							foreach (kLine kLine6 in kText2D3.lines)
 							{
 								if ((bool)(UnityEngine.Object)kLine6 && kLine6.lineBase.gameObject == kText2D3.gameObject)
 								{
@@ -539,8 +527,7 @@ public class kScreenshotTool : kAsset
 						}
 						else
 						{
-							kLine[] lines = kText2D3.lines;
-							foreach (kLine kLine7 in lines)
+							foreach (kLine kLine7 in kText2D3.lines)
 							{
 								if ((bool)(UnityEngine.Object)kLine7)
 								{
@@ -551,8 +538,7 @@ public class kScreenshotTool : kAsset
 						}
 					}
 				}
-				kText3D[] array10 = array2;
-				foreach (kText3D kText3D3 in array10)
+				foreach (kText3D kText3D3 in array2)
 				{
 					if (kText3D3 == selectedTextRight as kText3D)
 					{
@@ -598,8 +584,7 @@ public class kScreenshotTool : kAsset
 						kText3D3.visible = false;
 						if (kText3D3.GetTextMesh().color.a > 0.25f && kText3D3.IsVisibleForCamera())
 						{
-							kLine[] lines = kText3D3.lines;
-							foreach (kLine kLine8 in lines)
+							foreach (kLine kLine8 in kText3D3.lines)
 							{
 								if ((bool)(UnityEngine.Object)kLine8 && kLine8.lineBase.gameObject == kText3D3.gameObject)
 								{
@@ -610,8 +595,7 @@ public class kScreenshotTool : kAsset
 						}
 						else
 						{
-							kLine[] lines = kText3D3.lines;
-							foreach (kLine kLine9 in lines)
+							foreach (kLine kLine9 in kText3D3.lines)
 							{
 								if ((bool)(UnityEngine.Object)kLine9)
 								{
@@ -657,14 +641,12 @@ public class kScreenshotTool : kAsset
 		// managed line gets its colors again from its peak and base endpoints.
 		if (type == ExerciseExportType.None || type == ExerciseExportType.Pair)
 		{
-			kText2D[] array3 = array;
-			foreach (kText2D kText2D in array3)
+			foreach (kText2D kText2D in array)
 			{
 				kText2D.textColor = kText2D.GetOriginalTextColor();
 				kText2D.background = kText2D.GetOriginalBackground();
 			}
-			kLine[] lines = k.textManager.lines;
-			foreach (kLine kLine in lines)
+			foreach (kLine kLine in k.textManager.lines)
 			{
 				LineRenderer component = kLine.GetComponent<LineRenderer>();
 				component.startColor = kLine.linePeak.color;
@@ -676,11 +658,9 @@ public class kScreenshotTool : kAsset
 		{
 			if (type == ExerciseExportType.Complete)
 			{
-				kText2D[] array4 = array;
-				foreach (kText2D kText2D2 in array4)
+				foreach (kText2D kText2D2 in array)
 				{
-					kLine[] lines2 = kText2D2.lines;
-					foreach (kLine kLine2 in lines2)
+					foreach (kLine kLine2 in kText2D2.lines)
 					{
 						if ((bool)(UnityEngine.Object)kLine2 && kLine2.lineBase.gameObject == kText2D2.gameObject)
 						{
@@ -688,11 +668,9 @@ public class kScreenshotTool : kAsset
 						}
 					}
 				}
-				kText3D[] array5 = array2;
-				foreach (kText3D kText3D in array5)
+				foreach (kText3D kText3D in array2)
 				{
-					kLine[] lines2 = kText3D.lines;
-					foreach (kLine kLine3 in lines2)
+					foreach (kLine kLine3 in kText3D.lines)
 					{
 						if ((bool)(UnityEngine.Object)kLine3 && kLine3.lineBase.gameObject == kText3D.gameObject)
 						{
@@ -703,8 +681,7 @@ public class kScreenshotTool : kAsset
 			}
 			if (type == ExerciseExportType.Place)
 			{
-				kText2D[] array6 = array;
-				foreach (kText2D kText2D3 in array6)
+				foreach (kText2D kText2D3 in array)
 				{
 					// A label's visibility is restored before its position and alpha are tested,
 					// the same test SetScreenshotColors used to choose which lines to hide.
@@ -712,8 +689,7 @@ public class kScreenshotTool : kAsset
 					position = kText2D3.GetGUITextComponent().transform.position;
 					if (!kText2D3.isFixed && kText2D3.GetGUITextComponent().material.color.a > 0.25f && position.x >= 0f && position.x <= 1f && position.y >= 0f && position.y <= 1f)
 					{
-						kLine[] lines3 = kText2D3.lines;
-						foreach (kLine kLine4 in lines3)
+						foreach (kLine kLine4 in kText2D3.lines)
 						{
 							if ((bool)(UnityEngine.Object)kLine4 && kLine4.lineBase.gameObject == kText2D3.gameObject)
 							{
@@ -723,8 +699,7 @@ public class kScreenshotTool : kAsset
 					}
 					else
 					{
-						kLine[] lines3 = kText2D3.lines;
-						foreach (kLine kLine5 in lines3)
+						foreach (kLine kLine5 in kText2D3.lines)
 						{
 							if ((bool)(UnityEngine.Object)kLine5)
 							{
@@ -738,8 +713,7 @@ public class kScreenshotTool : kAsset
 					kText3D2.visible = kText3D2.GetStoredVisible();
 					if (kText3D2.GetTextMesh().color.a > 0.25f && kText3D2.IsVisibleForCamera())
 					{
-						kLine[] lines6 = kText3D2.lines;
-						foreach (kLine kLine10 in lines6)
+						foreach (kLine kLine10 in kText3D2.lines)
 						{
 							if ((bool)(UnityEngine.Object)kLine10 && kLine10.lineBase.gameObject == kText3D2.gameObject)
 							{
@@ -749,8 +723,7 @@ public class kScreenshotTool : kAsset
 					}
 					else
 					{
-						kLine[] lines6 = kText3D2.lines;
-						foreach (kLine kLine11 in lines6)
+						foreach (kLine kLine11 in kText3D2.lines)
 						{
 							if ((bool)(UnityEngine.Object)kLine11)
 							{
@@ -764,8 +737,7 @@ public class kScreenshotTool : kAsset
 			{
 				kAsset selectedTextRight = k.windowExerciseExport.GetSelectedTextRight();
 				kAsset[] selectedTextWrong = k.windowExerciseExport.GetSelectedTextWrong();
-				kText2D[] array8 = array;
-				foreach (kText2D kText2D5 in array8)
+				foreach (kText2D kText2D5 in array)
 				{
 					// After the capture, the correct answer is marked with a green
 					// half-transparent background at its normal size.
@@ -814,8 +786,7 @@ public class kScreenshotTool : kAsset
 						position = kText2D5.GetGUITextComponent().transform.position;
 						if (!kText2D5.isFixed && kText2D5.GetGUITextComponent().material.color.a > 0.25f && position.x >= 0f && position.x <= 1f && position.y >= 0f && position.y <= 1f)
 						{
-							kLine[] lines4 = kText2D5.lines;
-							foreach (kLine kLine6 in lines4)
+							foreach (kLine kLine6 in kText2D5.lines)
 							{
 								if ((bool)(UnityEngine.Object)kLine6 && kLine6.lineBase.gameObject == kText2D5.gameObject)
 								{
@@ -825,8 +796,7 @@ public class kScreenshotTool : kAsset
 						}
 						else
 						{
-							kLine[] lines4 = kText2D5.lines;
-							foreach (kLine kLine7 in lines4)
+							foreach (kLine kLine7 in kText2D5.lines)
 							{
 								if ((bool)(UnityEngine.Object)kLine7)
 								{
@@ -836,8 +806,7 @@ public class kScreenshotTool : kAsset
 						}
 					}
 				}
-				kText3D[] array9 = array2;
-				foreach (kText3D kText3D2 in array9)
+				foreach (kText3D kText3D2 in array2)
 				{
 					if (kText3D2 == selectedTextRight as kText3D)
 					{
@@ -882,8 +851,7 @@ public class kScreenshotTool : kAsset
 					kText3D2.visible = kText3D2.GetStoredVisible();
 					if (kText3D2.GetTextMesh().color.a > 0.25f && kText3D2.IsVisibleForCamera())
 					{
-						kLine[] lines5 = kText3D2.lines;
-						foreach (kLine kLine8 in lines5)
+						foreach (kLine kLine8 in kText3D2.lines)
 						{
 							if ((bool)(UnityEngine.Object)kLine8 && kLine8.lineBase.gameObject == kText3D2.gameObject)
 							{
@@ -893,8 +861,7 @@ public class kScreenshotTool : kAsset
 					}
 					else
 					{
-						kLine[] lines5 = kText3D2.lines;
-						foreach (kLine kLine9 in lines5)
+						foreach (kLine kLine9 in kText3D2.lines)
 						{
 							if ((bool)(UnityEngine.Object)kLine9)
 							{
