@@ -42,10 +42,10 @@ public class kScreenshotTool : kAsset
 
 	public virtual void Awake()
 	{
-		TakeScreenshotButton FindObjOfTypeOfScreenshotButton = FindObjectOfType<TakeScreenshotButton>();
-		if (FindObjOfTypeOfScreenshotButton != null)
+		TakeScreenshotButton screenshotButton = FindObjectOfType<TakeScreenshotButton>();
+		if (screenshotButton != null)
 		{
-			screenshotObject = FindObjOfTypeOfScreenshotButton.screenshotPanel;
+			screenshotObject = screenshotButton.screenshotPanel;
 		}
 	}
 
@@ -191,7 +191,7 @@ public class kScreenshotTool : kAsset
 		// back buffer.
 		yield return new WaitForEndOfFrame();
 		kCameraControl currentCamera = k.cameraManager.GetCurrentCamera();
-		Camera component = currentCamera.gameObject.GetComponent<Camera>();
+		Camera cameraComponent = currentCamera.gameObject.GetComponent<Camera>();
 		// The global fog settings are saved so that a camera's own fog is applied only while this
 		// render runs.
 		FogStruct fogStruct = new FogStruct();
@@ -218,10 +218,10 @@ public class kScreenshotTool : kAsset
 			}
 			// The camera is disabled so it renders only through the explicit Render call into the
 			// texture, not to the screen as well.
-			component.enabled = false;
-			component.targetTexture = renderTexture;
+			cameraComponent.enabled = false;
+			cameraComponent.targetTexture = renderTexture;
 			RenderTexture.active = renderTexture;
-			component.Render();
+			cameraComponent.Render();
 		}
 		screenshotTexture = new Texture2D(Mathf.FloorToInt(_cropRect.width), Mathf.FloorToInt(_cropRect.height), TextureFormat.RGB24, true);
 		// ReadPixels copies from RenderTexture.active. That is the offscreen target for exercises
@@ -232,10 +232,10 @@ public class kScreenshotTool : kAsset
 		{
 			// Camera state is put back in reverse order. ResetAspect undoes the aspect taken from
 			// the offscreen target's size.
-			component.enabled = true;
-			component.targetTexture = null;
+			cameraComponent.enabled = true;
+			cameraComponent.targetTexture = null;
 			RenderTexture.active = null;
-			component.ResetAspect();
+			cameraComponent.ResetAspect();
 		}
 		Destroy(screenshotTexture);
 		// The saved values are restored only when they were overridden, matching the condition
@@ -290,8 +290,8 @@ public class kScreenshotTool : kAsset
 		// then pushed as a message. Outside it, the image goes to the clipboard path instead.
 		if (kGlobals.telrilia)
 		{
-			byte[] array = sshot.EncodeToPNG();
-			k.telriLiaJsonInspector.AddImageDropFunction(Convert.ToBase64String(array), k.controlButtons.GetCurrentButton().label.GetText());
+			byte[] pngBytes = sshot.EncodeToPNG();
+			k.telriLiaJsonInspector.AddImageDropFunction(Convert.ToBase64String(pngBytes), k.controlButtons.GetCurrentButton().label.GetText());
 			k.service.SendMsgToTelriLia();
 		}
 		else
@@ -340,20 +340,20 @@ public class kScreenshotTool : kAsset
 			// The labels for the current camera are split into 2D and 3D lists. SetOriginalColors
 			// rebuilds the same lists, so the restore has to happen under the same camera.
 			kAsset[] textsByCurrentCamera = k.windowExerciseExport.GetTextsByCurrentCamera();
-			kText2D[] array = new kText2D[0];
-			kText3D[] array2 = new kText3D[0];
+			kText2D[] texts2D = new kText2D[0];
+			kText3D[] texts3D = new kText3D[0];
 			for (i = 0; i < textsByCurrentCamera.Length; i++)
 			{
 				if ((textsByCurrentCamera[i] as kText2D) != null)
 				{
-					array = array.Concat(new kText2D[]
+					texts2D = texts2D.Concat(new kText2D[]
 					{
 						(textsByCurrentCamera[i] as kText2D)
 					}).ToArray<kText2D>();
 				}
 				if ((textsByCurrentCamera[i] as kText3D) != null)
 				{
-					array2 = array2.Concat(new kText3D[]
+					texts3D = texts3D.Concat(new kText3D[]
 					{
 						(textsByCurrentCamera[i] as kText3D)
 					}).ToArray<kText3D>();
@@ -366,28 +366,28 @@ public class kScreenshotTool : kAsset
 			// labels themselves stay visible.
 			case ExerciseExportType.Complete:
 			{
-				foreach (kText2D kText2D in array)
+				foreach (kText2D text2D in texts2D)
 				{
-					foreach (kLine kLine in kText2D.lines)
+					foreach (kLine line in text2D.lines)
 					{
 						// Only lines whose base sits on this label's own object are touched. The
 						// state is stored first, so the restore can bring back each line's own
 						// earlier visibility.
-						if ((bool)(UnityEngine.Object)kLine && kLine.lineBase.gameObject == kText2D.gameObject)
+						if ((bool)(UnityEngine.Object)line && line.lineBase.gameObject == text2D.gameObject)
 						{
-							kLine.StoreVisible();
-							kLine.SetVisible(false);
+							line.StoreVisible();
+							line.SetVisible(false);
 						}
 					}
 				}
-				foreach (kText3D kText3D in array2)
+				foreach (kText3D text3D in texts3D)
 				{
-					foreach (kLine kLine in kText3D.lines)
+					foreach (kLine line in text3D.lines)
 					{
-						if ((bool)(UnityEngine.Object)kLine && kLine.lineBase.gameObject == kText3D.gameObject)
+						if ((bool)(UnityEngine.Object)line && line.lineBase.gameObject == text3D.gameObject)
 						{
-							kLine.StoreVisible();
-							kLine.SetVisible(false);
+							line.StoreVisible();
+							line.SetVisible(false);
 						}
 					}
 				}
@@ -395,64 +395,64 @@ public class kScreenshotTool : kAsset
 			}
 			case ExerciseExportType.Place:
 			{
-				foreach (kText2D kText2D2 in array)
+				foreach (kText2D text2D in texts2D)
 				{
 					// For a placement task, every label is hidden. Its lines are hidden too: only
 					// the anchored ones when the label is on screen, otherwise all of them.
-					kText2D2.StoreVisible();
-					kText2D2.visible = false;
-					position = kText2D2.GetGUITextComponent().transform.position;
+					text2D.StoreVisible();
+					text2D.visible = false;
+					position = text2D.GetGUITextComponent().transform.position;
 					// A 2D label counts as shown when it is not fixed, its alpha is above 0.25,
 					// and its position lies in the 0..1 viewport range on both axes.
 					// SetOriginalColors repeats this exact test, so the two must stay in step.
-					if (!kText2D2.isFixed && kText2D2.GetGUITextComponent().material.color.a > 0.25f && position.x >= 0f && position.x <= 1f && position.y >= 0f && position.y <= 1f)
+					if (!text2D.isFixed && text2D.GetGUITextComponent().material.color.a > 0.25f && position.x >= 0f && position.x <= 1f && position.y >= 0f && position.y <= 1f)
 					{
-						foreach (kLine kLine2 in kText2D2.lines)
+						foreach (kLine line in text2D.lines)
 						{
-							if ((bool)(UnityEngine.Object)kLine2 && kLine2.lineBase.gameObject == kText2D2.gameObject)
+							if ((bool)(UnityEngine.Object)line && line.lineBase.gameObject == text2D.gameObject)
 							{
-								kLine2.StoreVisible();
-								kLine2.SetVisible(false);
+								line.StoreVisible();
+								line.SetVisible(false);
 							}
 						}
 					}
 					else
 					{
-						foreach (kLine kLine3 in kText2D2.lines)
+						foreach (kLine line in text2D.lines)
 						{
-							if ((bool)(UnityEngine.Object)kLine3)
+							if ((bool)(UnityEngine.Object)line)
 							{
-								kLine3.StoreVisible();
-								kLine3.SetVisible(false);
+								line.StoreVisible();
+								line.SetVisible(false);
 							}
 						}
 					}
 				}
-				foreach (kText3D kText3D2 in array2)
+				foreach (kText3D text3D in texts3D)
 				{
-					kText3D2.StoreVisible();
-					kText3D2.visible = false;
+					text3D.StoreVisible();
+					text3D.visible = false;
 					// A 3D label counts as shown when its alpha is above 0.25 and it is visible to
 					// the camera.
-					if (kText3D2.GetTextMesh().color.a > 0.25f && kText3D2.IsVisibleForCamera())
+					if (text3D.GetTextMesh().color.a > 0.25f && text3D.IsVisibleForCamera())
 					{
-						foreach (kLine kLine4 in kText3D2.lines)
+						foreach (kLine line in text3D.lines)
 						{
-							if ((bool)(UnityEngine.Object)kLine4 && kLine4.lineBase.gameObject == kText3D2.gameObject)
+							if ((bool)(UnityEngine.Object)line && line.lineBase.gameObject == text3D.gameObject)
 							{
-								kLine4.StoreVisible();
-								kLine4.SetVisible(false);
+								line.StoreVisible();
+								line.SetVisible(false);
 							}
 						}
 					}
 					else
 					{
-						foreach (kLine kLine5 in kText3D2.lines)
+						foreach (kLine line in text3D.lines)
 						{
-							if ((bool)(UnityEngine.Object)kLine5)
+							if ((bool)(UnityEngine.Object)line)
 							{
-								kLine5.StoreVisible();
-								kLine5.SetVisible(false);
+								line.StoreVisible();
+								line.SetVisible(false);
 							}
 						}
 					}
@@ -465,9 +465,9 @@ public class kScreenshotTool : kAsset
 				// every other label is hidden. The wrong answers only matter during the restore.
 				kAsset selectedTextRight = k.windowExerciseExport.GetSelectedTextRight();
 				k.windowExerciseExport.GetSelectedTextWrong();
-				foreach (kText2D kText2D3 in array)
+				foreach (kText2D text2D in texts2D)
 				{
-					if (kText2D3 == selectedTextRight as kText2D)
+					if (text2D == selectedTextRight as kText2D)
 					{
 						// A language text can leave this empty, so it falls back to "?".
 						if (string.IsNullOrEmpty(questionMarkChar))
@@ -476,131 +476,131 @@ public class kScreenshotTool : kAsset
 						}
 						// 2D labels are padded with HTML non-breaking spaces, 3D labels with thin
 						// spaces.
-						kText2D3.SetText("&nbsp;" + questionMarkChar + "&nbsp;", false);
-						kText2D3.SetUpdatePosition(false, 1);
-						kText2D3.SetBackgroundTexture(k.textManager.text2DResources.backgroundColored);
-						kText2D3.SetBackgroundAlphaModifier(false);
-						kText2D3.textColor = new Color(0.361f, 0.451f, 0.608f, 1f);
-						kText2D3.backgroundColor = new Color(0.949f, 0.973f, 1f, 1f);
-						kText2D3.background = true;
-						kText2D3.SetHint("");
+						text2D.SetText("&nbsp;" + questionMarkChar + "&nbsp;", false);
+						text2D.SetUpdatePosition(false, 1);
+						text2D.SetBackgroundTexture(k.textManager.text2DResources.backgroundColored);
+						text2D.SetBackgroundAlphaModifier(false);
+						text2D.textColor = new Color(0.361f, 0.451f, 0.608f, 1f);
+						text2D.backgroundColor = new Color(0.949f, 0.973f, 1f, 1f);
+						text2D.background = true;
+						text2D.SetHint("");
 						// The font size is derived from the original size, so it does not
 						// compound. For example, 12 * skinSize 1 * 2.5 = 30. The restore sets 12 *
 						// skinSize again.
-						kText2D3.SetFontSize(Mathf.FloorToInt((float)kText2D3.GetOriginalFontSize() * kGlobals.skinSize * screenshotFontMultiplier));
-						kText2D3.SetNonTextComponentsVisible(false);
-						kText2D3.SetSelectedState(TextSelectedState.None);
-						for (i = 0; i < kText2D3.lines.Length; i++)
+						text2D.SetFontSize(Mathf.FloorToInt((float)text2D.GetOriginalFontSize() * kGlobals.skinSize * screenshotFontMultiplier));
+						text2D.SetNonTextComponentsVisible(false);
+						text2D.SetSelectedState(TextSelectedState.None);
+						for (i = 0; i < text2D.lines.Length; i++)
 						{
-							if (kText2D3.lines[i] != null)
+							if (text2D.lines[i] != null)
 							{
 								// Line widths and symbol scales are multiplied by 3 here and by
 								// 1/3 in SetOriginalColors. For example, a width of 2 becomes 6
 								// and returns to 2.
-								kText2D3.lines[i].lineBase.lineWidth *= screenshotLineMultiplier;
-								kText2D3.lines[i].linePeak.lineWidth *= screenshotLineMultiplier;
-								kText2D3.lines[i].lineBase.symbolScale *= screenshotLineMultiplier;
-								kText2D3.lines[i].linePeak.symbolScale *= screenshotLineMultiplier;
-								kText2D3.lines[i].StoreVisible();
+								text2D.lines[i].lineBase.lineWidth *= screenshotLineMultiplier;
+								text2D.lines[i].linePeak.lineWidth *= screenshotLineMultiplier;
+								text2D.lines[i].lineBase.symbolScale *= screenshotLineMultiplier;
+								text2D.lines[i].linePeak.symbolScale *= screenshotLineMultiplier;
+								text2D.lines[i].StoreVisible();
 							}
 						}
 						// While the capture runs, the box is moved into world space and its
 						// position updates are stopped. The restore moves it back with
 						// TransferToOverlay.
-						kText2D3.TransferToWorldSpace();
+						text2D.TransferToWorldSpace();
 					}
 					else
 					{
-						kText2D3.StoreVisible();
-						kText2D3.visible = false;
-						position = kText2D3.GetGUITextComponent().transform.position;
-						if (!kText2D3.isFixed && kText2D3.GetGUITextComponent().material.color.a > 0.25f && position.x >= 0f && position.x <= 1f && position.y >= 0f && position.y <= 1f)
+						text2D.StoreVisible();
+						text2D.visible = false;
+						position = text2D.GetGUITextComponent().transform.position;
+						if (!text2D.isFixed && text2D.GetGUITextComponent().material.color.a > 0.25f && position.x >= 0f && position.x <= 1f && position.y >= 0f && position.y <= 1f)
 						{
-							foreach (kLine kLine6 in kText2D3.lines)
+							foreach (kLine line in text2D.lines)
 							{
-								if ((bool)(UnityEngine.Object)kLine6 && kLine6.lineBase.gameObject == kText2D3.gameObject)
+								if ((bool)(UnityEngine.Object)line && line.lineBase.gameObject == text2D.gameObject)
 								{
-									kLine6.StoreVisible();
-									kLine6.SetVisible(false);
+									line.StoreVisible();
+									line.SetVisible(false);
 								}
 							}
 						}
 						else
 						{
-							foreach (kLine kLine7 in kText2D3.lines)
+							foreach (kLine line in text2D.lines)
 							{
-								if ((bool)(UnityEngine.Object)kLine7)
+								if ((bool)(UnityEngine.Object)line)
 								{
-									kLine7.StoreVisible();
-									kLine7.SetVisible(false);
+									line.StoreVisible();
+									line.SetVisible(false);
 								}
 							}
 						}
 					}
 				}
-				foreach (kText3D kText3D3 in array2)
+				foreach (kText3D text3D in texts3D)
 				{
-					if (kText3D3 == selectedTextRight as kText3D)
+					if (text3D == selectedTextRight as kText3D)
 					{
 						if (string.IsNullOrEmpty(questionMarkChar))
 						{
 							questionMarkChar = "?";
 						}
-						kText3D3.SetText("\u2009" + questionMarkChar + "\u2009", false);
-						kText3D3.SetBackgroundTexture(k.textManager.text3DResources.backgroundColored);
-						kText3D3.SetBackgroundAlphaModifier(false);
-						kText3D3.textColor = new Color(0.361f, 0.451f, 0.608f, 1f);
-						kText3D3.backgroundColor = new Color(0.949f, 0.973f, 1f, 1f);
-						kText3D3.background = true;
-						kText3D3.SetHint("");
+						text3D.SetText("\u2009" + questionMarkChar + "\u2009", false);
+						text3D.SetBackgroundTexture(k.textManager.text3DResources.backgroundColored);
+						text3D.SetBackgroundAlphaModifier(false);
+						text3D.textColor = new Color(0.361f, 0.451f, 0.608f, 1f);
+						text3D.backgroundColor = new Color(0.949f, 0.973f, 1f, 1f);
+						text3D.background = true;
+						text3D.SetHint("");
 						// For 3D labels, the stored original size itself is changed and later
 						// divided by 2.5. For example, 12 becomes 30 and then 12; because both
 						// steps floor, a size like 13 comes back as 12.
-						kText3D3.SetOriginalFontSize(Mathf.FloorToInt(kText3D3.GetOriginalFontSize() * screenshotFontMultiplier));
-						kText3D3.SetNonTextComponentsVisible(false);
-						kText3D3.SetSelectedState(TextSelectedState.None);
-						if (kText3D3.Has2DBehavior())
+						text3D.SetOriginalFontSize(Mathf.FloorToInt(text3D.GetOriginalFontSize() * screenshotFontMultiplier));
+						text3D.SetNonTextComponentsVisible(false);
+						text3D.SetSelectedState(TextSelectedState.None);
+						if (text3D.Has2DBehavior())
 						{
 							// A 2D-style 3D label is drawn always on top, so geometry can't cover
 							// the question mark.
-							kText3D3.SetShaderType(Text3DShaderType.NormalAlwaysOnTop);
+							text3D.SetShaderType(Text3DShaderType.NormalAlwaysOnTop);
 						}
 						// The collider is resized to match the new text and font size.
-						kText3D3.UpdateCollider();
-						for (i = 0; i < kText3D3.lines.Length; i++)
+						text3D.UpdateCollider();
+						for (i = 0; i < text3D.lines.Length; i++)
 						{
-							if (kText3D3.lines[i] != null)
+							if (text3D.lines[i] != null)
 							{
-								kText3D3.lines[i].lineBase.lineWidth *= screenshotLineMultiplier;
-								kText3D3.lines[i].linePeak.lineWidth *= screenshotLineMultiplier;
-								kText3D3.lines[i].lineBase.symbolScale *= screenshotLineMultiplier;
-								kText3D3.lines[i].linePeak.symbolScale *= screenshotLineMultiplier;
+								text3D.lines[i].lineBase.lineWidth *= screenshotLineMultiplier;
+								text3D.lines[i].linePeak.lineWidth *= screenshotLineMultiplier;
+								text3D.lines[i].lineBase.symbolScale *= screenshotLineMultiplier;
+								text3D.lines[i].linePeak.symbolScale *= screenshotLineMultiplier;
 							}
 						}
 					}
 					else
 					{
-						kText3D3.StoreVisible();
-						kText3D3.visible = false;
-						if (kText3D3.GetTextMesh().color.a > 0.25f && kText3D3.IsVisibleForCamera())
+						text3D.StoreVisible();
+						text3D.visible = false;
+						if (text3D.GetTextMesh().color.a > 0.25f && text3D.IsVisibleForCamera())
 						{
-							foreach (kLine kLine8 in kText3D3.lines)
+							foreach (kLine line in text3D.lines)
 							{
-								if ((bool)(UnityEngine.Object)kLine8 && kLine8.lineBase.gameObject == kText3D3.gameObject)
+								if ((bool)(UnityEngine.Object)line && line.lineBase.gameObject == text3D.gameObject)
 								{
-									kLine8.StoreVisible();
-									kLine8.SetVisible(false);
+									line.StoreVisible();
+									line.SetVisible(false);
 								}
 							}
 						}
 						else
 						{
-							foreach (kLine kLine9 in kText3D3.lines)
+							foreach (kLine line in text3D.lines)
 							{
-								if ((bool)(UnityEngine.Object)kLine9)
+								if ((bool)(UnityEngine.Object)line)
 								{
-									kLine9.StoreVisible();
-									kLine9.SetVisible(false);
+									line.StoreVisible();
+									line.SetVisible(false);
 								}
 							}
 						}
@@ -618,20 +618,20 @@ public class kScreenshotTool : kAsset
 		int i = 0;
 		Vector3 position = default(Vector3);
 		kAsset[] textsByCurrentCamera = k.windowExerciseExport.GetTextsByCurrentCamera();
-		kText2D[] array = new kText2D[0];
-		kText3D[] array2 = new kText3D[0];
+		kText2D[] texts2D = new kText2D[0];
+		kText3D[] texts3D = new kText3D[0];
 		for (i = 0; i < textsByCurrentCamera.Length; i++)
 		{
 			if ((textsByCurrentCamera[i] as kText2D) != null)
 			{
-				array = array.Concat(new kText2D[]
+				texts2D = texts2D.Concat(new kText2D[]
 				{
 					(textsByCurrentCamera[i] as kText2D)
 				}).ToArray<kText2D>();
 			}
 			if ((textsByCurrentCamera[i] as kText3D) != null)
 			{
-				array2 = array2.Concat(new kText3D[]
+				texts3D = texts3D.Concat(new kText3D[]
 				{
 					(textsByCurrentCamera[i] as kText3D)
 				}).ToArray<kText3D>();
@@ -641,93 +641,93 @@ public class kScreenshotTool : kAsset
 		// managed line gets its colors again from its peak and base endpoints.
 		if (type == ExerciseExportType.None || type == ExerciseExportType.Pair)
 		{
-			foreach (kText2D kText2D in array)
+			foreach (kText2D text2D in texts2D)
 			{
-				kText2D.textColor = kText2D.GetOriginalTextColor();
-				kText2D.background = kText2D.GetOriginalBackground();
+				text2D.textColor = text2D.GetOriginalTextColor();
+				text2D.background = text2D.GetOriginalBackground();
 			}
-			foreach (kLine kLine in k.textManager.lines)
+			foreach (kLine line in k.textManager.lines)
 			{
-				LineRenderer component = kLine.GetComponent<LineRenderer>();
-				component.startColor = kLine.linePeak.color;
-				component.endColor = kLine.lineBase.color;
-				kLine.SetSymbolsColor(kLine.linePeak.color, kLine.lineBase.color);
+				LineRenderer lineRenderer = line.GetComponent<LineRenderer>();
+				lineRenderer.startColor = line.linePeak.color;
+				lineRenderer.endColor = line.lineBase.color;
+				line.SetSymbolsColor(line.linePeak.color, line.lineBase.color);
 			}
 		}
 		else
 		{
 			if (type == ExerciseExportType.Complete)
 			{
-				foreach (kText2D kText2D2 in array)
+				foreach (kText2D text2D in texts2D)
 				{
-					foreach (kLine kLine2 in kText2D2.lines)
+					foreach (kLine line in text2D.lines)
 					{
-						if ((bool)(UnityEngine.Object)kLine2 && kLine2.lineBase.gameObject == kText2D2.gameObject)
+						if ((bool)(UnityEngine.Object)line && line.lineBase.gameObject == text2D.gameObject)
 						{
-							kLine2.SetVisible(kLine2.GetStoredVisible());
+							line.SetVisible(line.GetStoredVisible());
 						}
 					}
 				}
-				foreach (kText3D kText3D in array2)
+				foreach (kText3D text3D in texts3D)
 				{
-					foreach (kLine kLine3 in kText3D.lines)
+					foreach (kLine line in text3D.lines)
 					{
-						if ((bool)(UnityEngine.Object)kLine3 && kLine3.lineBase.gameObject == kText3D.gameObject)
+						if ((bool)(UnityEngine.Object)line && line.lineBase.gameObject == text3D.gameObject)
 						{
-							kLine3.SetVisible(kLine3.GetStoredVisible());
+							line.SetVisible(line.GetStoredVisible());
 						}
 					}
 				}
 			}
 			if (type == ExerciseExportType.Place)
 			{
-				foreach (kText2D kText2D3 in array)
+				foreach (kText2D text2D in texts2D)
 				{
 					// A label's visibility is restored before its position and alpha are tested,
 					// the same test SetScreenshotColors used to choose which lines to hide.
-					kText2D3.visible = kText2D3.GetStoredVisible();
-					position = kText2D3.GetGUITextComponent().transform.position;
-					if (!kText2D3.isFixed && kText2D3.GetGUITextComponent().material.color.a > 0.25f && position.x >= 0f && position.x <= 1f && position.y >= 0f && position.y <= 1f)
+					text2D.visible = text2D.GetStoredVisible();
+					position = text2D.GetGUITextComponent().transform.position;
+					if (!text2D.isFixed && text2D.GetGUITextComponent().material.color.a > 0.25f && position.x >= 0f && position.x <= 1f && position.y >= 0f && position.y <= 1f)
 					{
-						foreach (kLine kLine4 in kText2D3.lines)
+						foreach (kLine line in text2D.lines)
 						{
-							if ((bool)(UnityEngine.Object)kLine4 && kLine4.lineBase.gameObject == kText2D3.gameObject)
+							if ((bool)(UnityEngine.Object)line && line.lineBase.gameObject == text2D.gameObject)
 							{
-								kLine4.SetVisible(kLine4.GetStoredVisible());
+								line.SetVisible(line.GetStoredVisible());
 							}
 						}
 					}
 					else
 					{
-						foreach (kLine kLine5 in kText2D3.lines)
+						foreach (kLine line in text2D.lines)
 						{
-							if ((bool)(UnityEngine.Object)kLine5)
+							if ((bool)(UnityEngine.Object)line)
 							{
-								kLine5.SetVisible(kLine5.GetStoredVisible());
+								line.SetVisible(line.GetStoredVisible());
 							}
 						}
 					}
 				}
-				foreach (kText3D kText3D2 in array2)
+				foreach (kText3D text3D in texts3D)
 				{
-					kText3D2.visible = kText3D2.GetStoredVisible();
-					if (kText3D2.GetTextMesh().color.a > 0.25f && kText3D2.IsVisibleForCamera())
+					text3D.visible = text3D.GetStoredVisible();
+					if (text3D.GetTextMesh().color.a > 0.25f && text3D.IsVisibleForCamera())
 					{
-						foreach (kLine kLine10 in kText3D2.lines)
+						foreach (kLine line in text3D.lines)
 						{
-							if ((bool)(UnityEngine.Object)kLine10 && kLine10.lineBase.gameObject == kText3D2.gameObject)
+							if ((bool)(UnityEngine.Object)line && line.lineBase.gameObject == text3D.gameObject)
 							{
-								kLine10.SetVisible(kLine10.GetStoredVisible());
+								line.SetVisible(line.GetStoredVisible());
 							}
 						}
 					}
 					else
 					{
-						foreach (kLine kLine11 in kText3D2.lines)
+						foreach (kLine line in text3D.lines)
 						{
-							if ((bool)(UnityEngine.Object)kLine11)
+							if ((bool)(UnityEngine.Object)line)
 							{
-								kLine11.SetVisible(kLine11.GetStoredVisible());
+								line.SetVisible(line.GetStoredVisible());
 							}
 						}
 					}
@@ -737,135 +737,135 @@ public class kScreenshotTool : kAsset
 			{
 				kAsset selectedTextRight = k.windowExerciseExport.GetSelectedTextRight();
 				kAsset[] selectedTextWrong = k.windowExerciseExport.GetSelectedTextWrong();
-				foreach (kText2D kText2D5 in array)
+				foreach (kText2D text2D in texts2D)
 				{
 					// After the capture, the correct answer is marked with a green
 					// half-transparent background at its normal size.
-					if (kText2D5 == selectedTextRight as kText2D)
+					if (text2D == selectedTextRight as kText2D)
 					{
-						kText2D5.SetFontSize(Mathf.FloorToInt((float)kText2D5.GetOriginalFontSize() * kGlobals.skinSize));
-						kText2D5.SetBackgroundTexture(k.textManager.text2DResources.backgroundGrey);
-						kText2D5.SetBackgroundAlphaModifier(true);
-						kText2D5.textColor = Color.white;
-						kText2D5.backgroundColor = new Color(0.17f, 0.48f, 0.14f, 0.5f);
-						kText2D5.background = true;
-						kText2D5.SetNonTextComponentsVisible(true);
-						kText2D5.SetUpdatePosition(true, 0);
-						for (i = 0; i < kText2D5.lines.Length; i++)
+						text2D.SetFontSize(Mathf.FloorToInt((float)text2D.GetOriginalFontSize() * kGlobals.skinSize));
+						text2D.SetBackgroundTexture(k.textManager.text2DResources.backgroundGrey);
+						text2D.SetBackgroundAlphaModifier(true);
+						text2D.textColor = Color.white;
+						text2D.backgroundColor = new Color(0.17f, 0.48f, 0.14f, 0.5f);
+						text2D.background = true;
+						text2D.SetNonTextComponentsVisible(true);
+						text2D.SetUpdatePosition(true, 0);
+						for (i = 0; i < text2D.lines.Length; i++)
 						{
-							if (kText2D5.lines[i] != null)
+							if (text2D.lines[i] != null)
 							{
-								kText2D5.lines[i].lineBase.lineWidth *= 1f / screenshotLineMultiplier;
-								kText2D5.lines[i].linePeak.lineWidth *= 1f / screenshotLineMultiplier;
-								kText2D5.lines[i].lineBase.symbolScale *= 1f / screenshotLineMultiplier;
-								kText2D5.lines[i].linePeak.symbolScale *= 1f / screenshotLineMultiplier;
-								kText2D5.lines[i].visible = kText2D5.lines[i].GetStoredVisible();
+								text2D.lines[i].lineBase.lineWidth *= 1f / screenshotLineMultiplier;
+								text2D.lines[i].linePeak.lineWidth *= 1f / screenshotLineMultiplier;
+								text2D.lines[i].lineBase.symbolScale *= 1f / screenshotLineMultiplier;
+								text2D.lines[i].linePeak.symbolScale *= 1f / screenshotLineMultiplier;
+								text2D.lines[i].visible = text2D.lines[i].GetStoredVisible();
 							}
 						}
-						kText2D5.TransferToOverlay();
+						text2D.TransferToOverlay();
 					}
 					else
 					{
 						// The labels chosen as wrong answers are marked with a red
 						// half-transparent background. All other labels get their original colors
 						// back.
-						if (Array.IndexOf(selectedTextWrong, kText2D5) < 0)
+						if (Array.IndexOf(selectedTextWrong, text2D) < 0)
 						{
-							kText2D5.textColor = kText2D5.GetOriginalTextColor();
-							kText2D5.backgroundColor = kText2D5.GetOriginalBackgroundColor();
-							kText2D5.background = kText2D5.GetOriginalBackground();
+							text2D.textColor = text2D.GetOriginalTextColor();
+							text2D.backgroundColor = text2D.GetOriginalBackgroundColor();
+							text2D.background = text2D.GetOriginalBackground();
 						}
 						else
 						{
-							kText2D5.textColor = Color.white;
-							kText2D5.backgroundColor = new Color(0.48f, 0.14f, 0.14f, 0.5f);
-							kText2D5.background = true;
+							text2D.textColor = Color.white;
+							text2D.backgroundColor = new Color(0.48f, 0.14f, 0.14f, 0.5f);
+							text2D.background = true;
 						}
-						kText2D5.visible = kText2D5.GetStoredVisible();
-						kText2D5.RestoreVisible();
-						position = kText2D5.GetGUITextComponent().transform.position;
-						if (!kText2D5.isFixed && kText2D5.GetGUITextComponent().material.color.a > 0.25f && position.x >= 0f && position.x <= 1f && position.y >= 0f && position.y <= 1f)
+						text2D.visible = text2D.GetStoredVisible();
+						text2D.RestoreVisible();
+						position = text2D.GetGUITextComponent().transform.position;
+						if (!text2D.isFixed && text2D.GetGUITextComponent().material.color.a > 0.25f && position.x >= 0f && position.x <= 1f && position.y >= 0f && position.y <= 1f)
 						{
-							foreach (kLine kLine6 in kText2D5.lines)
+							foreach (kLine line in text2D.lines)
 							{
-								if ((bool)(UnityEngine.Object)kLine6 && kLine6.lineBase.gameObject == kText2D5.gameObject)
+								if ((bool)(UnityEngine.Object)line && line.lineBase.gameObject == text2D.gameObject)
 								{
-									kLine6.SetVisible(kLine6.GetStoredVisible());
+									line.SetVisible(line.GetStoredVisible());
 								}
 							}
 						}
 						else
 						{
-							foreach (kLine kLine7 in kText2D5.lines)
+							foreach (kLine line in text2D.lines)
 							{
-								if ((bool)(UnityEngine.Object)kLine7)
+								if ((bool)(UnityEngine.Object)line)
 								{
-									kLine7.SetVisible(kLine7.GetStoredVisible());
+									line.SetVisible(line.GetStoredVisible());
 								}
 							}
 						}
 					}
 				}
-				foreach (kText3D kText3D2 in array2)
+				foreach (kText3D text3D in texts3D)
 				{
-					if (kText3D2 == selectedTextRight as kText3D)
+					if (text3D == selectedTextRight as kText3D)
 					{
-						kText3D2.SetOriginalFontSize(Mathf.FloorToInt((float)kText3D2.GetOriginalFontSize() * (1f / screenshotFontMultiplier)));
-						kText3D2.SetBackgroundTexture(k.textManager.text3DResources.backgroundGrey);
-						kText3D2.SetBackgroundAlphaModifier(true);
-						kText3D2.textColor = Color.white;
-						kText3D2.backgroundColor = new Color(0.14f, 0.48f, 0.14f, 0.5f);
-						kText3D2.background = true;
-						kText3D2.SetNonTextComponentsVisible(true);
-						if (kText3D2.Has2DBehavior())
+						text3D.SetOriginalFontSize(Mathf.FloorToInt((float)text3D.GetOriginalFontSize() * (1f / screenshotFontMultiplier)));
+						text3D.SetBackgroundTexture(k.textManager.text3DResources.backgroundGrey);
+						text3D.SetBackgroundAlphaModifier(true);
+						text3D.textColor = Color.white;
+						text3D.backgroundColor = new Color(0.14f, 0.48f, 0.14f, 0.5f);
+						text3D.background = true;
+						text3D.SetNonTextComponentsVisible(true);
+						if (text3D.Has2DBehavior())
 						{
-							kText3D2.SetShadow(false);
+							text3D.SetShadow(false);
 						}
-						kText3D2.UpdateCollider();
-						for (i = 0; i < kText3D2.lines.Length; i++)
+						text3D.UpdateCollider();
+						for (i = 0; i < text3D.lines.Length; i++)
 						{
-							if (kText3D2.lines[i] != null)
+							if (text3D.lines[i] != null)
 							{
-								kText3D2.lines[i].lineBase.lineWidth *= 1f / screenshotLineMultiplier;
-								kText3D2.lines[i].linePeak.lineWidth *= 1f / screenshotLineMultiplier;
-								kText3D2.lines[i].lineBase.symbolScale *= 1f / screenshotLineMultiplier;
-								kText3D2.lines[i].linePeak.symbolScale *= 1f / screenshotLineMultiplier;
+								text3D.lines[i].lineBase.lineWidth *= 1f / screenshotLineMultiplier;
+								text3D.lines[i].linePeak.lineWidth *= 1f / screenshotLineMultiplier;
+								text3D.lines[i].lineBase.symbolScale *= 1f / screenshotLineMultiplier;
+								text3D.lines[i].linePeak.symbolScale *= 1f / screenshotLineMultiplier;
 							}
 						}
 						// The correct 3D answer skips the visibility restore below, because
 						// SetScreenshotColors never hid it.
 						continue;
 					}
-					if (Array.IndexOf(selectedTextWrong, kText3D2) < 0)
+					if (Array.IndexOf(selectedTextWrong, text3D) < 0)
 					{
-						kText3D2.textColor = kText3D2.GetOriginalTextColor();
-						kText3D2.backgroundColor = kText3D2.GetOriginalBackgroundColor();
-						kText3D2.background = kText3D2.GetOriginalBackground();
+						text3D.textColor = text3D.GetOriginalTextColor();
+						text3D.backgroundColor = text3D.GetOriginalBackgroundColor();
+						text3D.background = text3D.GetOriginalBackground();
 					}
 					else
 					{
-						kText3D2.textColor = Color.white;
-						kText3D2.backgroundColor = new Color(0.48f, 0.14f, 0.14f, 0.5f);
-						kText3D2.background = true;
+						text3D.textColor = Color.white;
+						text3D.backgroundColor = new Color(0.48f, 0.14f, 0.14f, 0.5f);
+						text3D.background = true;
 					}
-					kText3D2.visible = kText3D2.GetStoredVisible();
-					if (kText3D2.GetTextMesh().color.a > 0.25f && kText3D2.IsVisibleForCamera())
+					text3D.visible = text3D.GetStoredVisible();
+					if (text3D.GetTextMesh().color.a > 0.25f && text3D.IsVisibleForCamera())
 					{
-						foreach (kLine kLine8 in kText3D2.lines)
+						foreach (kLine line in text3D.lines)
 						{
-							if ((bool)(UnityEngine.Object)kLine8 && kLine8.lineBase.gameObject == kText3D2.gameObject)
+							if ((bool)(UnityEngine.Object)line && line.lineBase.gameObject == text3D.gameObject)
 							{
-								kLine8.SetVisible(kLine8.GetStoredVisible());
+								line.SetVisible(line.GetStoredVisible());
 							}
 						}
 					}
 					else
 					{
-						foreach (kLine kLine9 in kText3D2.lines)
+						foreach (kLine line in text3D.lines)
 						{
-							if ((bool)(UnityEngine.Object)kLine9)
+							if ((bool)(UnityEngine.Object)line)
 							{
-								kLine9.SetVisible(kLine9.GetStoredVisible());
+								line.SetVisible(line.GetStoredVisible());
 							}
 						}
 					}
