@@ -433,15 +433,15 @@ public class kCameraSurface : kCameraControl
 		// Signed swipe speed: the length of this frame's input axes, negative when X is zero or
 		// positive (a rightward swipe) and positive when X is negative. Its size is compared with
 		// the start and stop thresholds, and its sign sets or checks the spin direction.
-		float num = Mathf.Sqrt(Mathf.Pow(this.GetInputAxisX(), 2f) + Mathf.Pow(this.GetInputAxisY(), 2f)) * ((this.GetInputAxisX() >= 0f) ? -1f : 1f);
+		float swipeSpeed = Mathf.Sqrt(Mathf.Pow(this.GetInputAxisX(), 2f) + Mathf.Pow(this.GetInputAxisY(), 2f)) * ((this.GetInputAxisX() >= 0f) ? -1f : 1f);
 		if (this.rotationGesture && this.rotationGestureStarted)
 		{
 			// Stopping needs only rotationGestureStopSpeed, which is lower than the start speed by
 			// default (30 vs 65), but the swipe must oppose the current spin. A swipe with the
 			// spin does nothing here.
-			if (Mathf.Abs(num) > this.rotationGestureStopSpeed && this.rotating)
+			if (Mathf.Abs(swipeSpeed) > this.rotationGestureStopSpeed && this.rotating)
 			{
-				if (this.rotationDirection == RotationDirection.Clockwise && num < 0f)
+				if (this.rotationDirection == RotationDirection.Clockwise && swipeSpeed < 0f)
 				{
 					this.rotating = false;
 					// Clearing the flag means one touch can toggle spinning at most once. It is
@@ -449,20 +449,20 @@ public class kCameraSurface : kCameraControl
 					this.rotationGestureStarted = false;
 					return;
 				}
-				if (this.rotationDirection == RotationDirection.AntiClockwise && num > 0f)
+				if (this.rotationDirection == RotationDirection.AntiClockwise && swipeSpeed > 0f)
 				{
 					this.rotating = false;
 					this.rotationGestureStarted = false;
 					return;
 				}
 			}
-			else if (Mathf.Abs(num) > this.rotationGestureStartSpeed && !this.rotating)
+			else if (Mathf.Abs(swipeSpeed) > this.rotationGestureStartSpeed && !this.rotating)
 			{
 				this.rotating = true;
 				this.rotationGestureStarted = false;
 				// A negative speed (rightward swipe) gives AntiClockwise, the direction that
 				// DoSurface turns into a positive xAxis pan.
-				if (num < 0f)
+				if (swipeSpeed < 0f)
 				{
 					this.rotationDirection = RotationDirection.AntiClockwise;
 					return;
@@ -817,17 +817,17 @@ public class kCameraSurface : kCameraControl
 		{
 			// Only the second parameter is read as the zoom axis. Unlike a pinch, the step is
 			// scaled by deltaTime, so a held axis zooms at a steady rate.
-			float num = Convert.ToSingle(_params[1]);
+			float zoomAxis = Convert.ToSingle(_params[1]);
 			switch (this.zoomMethod)
 			{
 			case ZoomMethod.Position:
-				this.desiredDistance -= num * Time.deltaTime * 0.025f * this.zoomSpeed * Mathf.Abs(this.desiredDistance);
+				this.desiredDistance -= zoomAxis * Time.deltaTime * 0.025f * this.zoomSpeed * Mathf.Abs(this.desiredDistance);
 				break;
 			case ZoomMethod.FieldOfView:
-				this.desiredFieldOfView -= num * Time.deltaTime * 0.015f * this.zoomSpeed * Mathf.Abs(this.desiredFieldOfView);
+				this.desiredFieldOfView -= zoomAxis * Time.deltaTime * 0.015f * this.zoomSpeed * Mathf.Abs(this.desiredFieldOfView);
 				break;
 			case ZoomMethod.Orthographic:
-				this.desiredOrthographicSize -= num * Time.deltaTime * 0.015f * this.zoomSpeed * Mathf.Abs(this.desiredOrthographicSize);
+				this.desiredOrthographicSize -= zoomAxis * Time.deltaTime * 0.015f * this.zoomSpeed * Mathf.Abs(this.desiredOrthographicSize);
 				break;
 			}
 			this.zoomEvent = true;

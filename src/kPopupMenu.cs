@@ -1027,12 +1027,12 @@ public class kPopupMenu : kGUIBase {
 		int iconWidth = Mathf.FloorToInt(iconStyle.fixedWidth + iconStyle.margin.left + iconStyle.margin.right);
 
 		if ((item.iconEnabled && item.iconDisabled) || (item.iconEnabledRTL && item.iconDisabledRTL)) {
-			var rect1 = new Rect((isRTL) ? rect.width - iconStyle.margin.right - iconStyle.fixedWidth : iconStyle.margin.left, rect.y + (rect.height - 2) / (iconStyle.fixedHeight / 2) + (iconStyle.margin.top - iconStyle.margin.bottom), iconStyle.fixedWidth, iconStyle.fixedHeight);
+			var iconRect = new Rect((isRTL) ? rect.width - iconStyle.margin.right - iconStyle.fixedWidth : iconStyle.margin.left, rect.y + (rect.height - 2) / (iconStyle.fixedHeight / 2) + (iconStyle.margin.top - iconStyle.margin.bottom), iconStyle.fixedWidth, iconStyle.fixedHeight);
 
 			var tempIconEnabled = (isRTL && item.iconEnabledRTL != null) ? item.iconEnabledRTL : item.iconEnabled;
 			var tempIconDisabled = (isRTL && item.iconDisabledRTL != null) ? item.iconDisabledRTL : item.iconDisabled;
 
-			GUI.Box(rect1, (item.GetState()) ? tempIconEnabled : tempIconDisabled, iconStyle);
+			GUI.Box(iconRect, (item.GetState()) ? tempIconEnabled : tempIconDisabled, iconStyle);
 		}
 
 		// An item's hit rect is stored once, on its first draw after a reset. UpdateRects clears
@@ -1083,11 +1083,11 @@ public class kPopupMenu : kGUIBase {
 				GUIStyle sliderStyle = GUI.skin.GetStyle("Popup Menu Item Slider");
 				GUIStyle sliderThumbStyle = GUI.skin.GetStyle("Popup Menu Item Slider Thumb");
 
-				Rect rect2 = new Rect((isRTL) ? sliderStyle.margin.left : iconWidth + sliderStyle.margin.left, rect.y + ((rect.height / 2) - (sliderStyle.fixedHeight / 2)), rect.width - (iconWidth) - (sliderStyle.margin.left + sliderStyle.margin.right), sliderStyle.fixedHeight);
+				Rect sliderRect = new Rect((isRTL) ? sliderStyle.margin.left : iconWidth + sliderStyle.margin.left, rect.y + ((rect.height / 2) - (sliderStyle.fixedHeight / 2)), rect.width - (iconWidth) - (sliderStyle.margin.left + sliderStyle.margin.right), sliderStyle.fixedHeight);
 
 				// In right-to-left mode the slider's min and max are swapped, so the slider is
 				// mirrored.
-				item.sliderValue = GUI.HorizontalSlider(rect2, item.sliderValue, (isRTL) ? item.sliderMax : item.sliderMin, (isRTL) ? item.sliderMin : item.sliderMax, sliderStyle, sliderThumbStyle);
+				item.sliderValue = GUI.HorizontalSlider(sliderRect, item.sliderValue, (isRTL) ? item.sliderMax : item.sliderMin, (isRTL) ? item.sliderMin : item.sliderMax, sliderStyle, sliderThumbStyle);
 
 				// Only one slider change is reported per OnGUI pass. guiChangeHandled is cleared
 				// at the start of each pass.
