@@ -624,10 +624,9 @@ public class kControlButtons : kGUIBase
 
 				if (tmpButtonObject.hasPopupButtons)
 				{
-					var test2 = tmpButtonObject.popupButtons;
 					// Popup children are sorted by order as each parent is loaded; the parents are
 					// sorted once all have been added.
-					kUtils.SelectionSort (test2, CompareButtonOrders);
+					kUtils.SelectionSort (tmpButtonObject.popupButtons, CompareButtonOrders);
 				}
 
 				k.guiTextDataManager.controlBar.AddControlButtonStruct (tmpButtonObject);
@@ -647,8 +646,7 @@ public class kControlButtons : kGUIBase
 			{
 				if (buttons.Length != 0)
 				{
-					var test = buttons;
-					kUtils.SelectionSort (test, CompareButtonOrders);
+					kUtils.SelectionSort (buttons, CompareButtonOrders);
 				}
 
 				// Texts and visibility are applied only after the final sort, so order-based

@@ -449,8 +449,7 @@ public class kControlIcons : kGUIBase
 
 		if (icons.Length != 0)
 		{
-			var test = icons;
-			kUtils.SelectionSort (test, CompareIconOrders);
+			kUtils.SelectionSort (icons, CompareIconOrders);
 		}
 	}
 }
