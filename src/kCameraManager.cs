@@ -363,7 +363,7 @@ public class kCameraManager : kAsset
         {
             // The ortho size is taken from the permanent originals, so repeated resizes do not add
             // up.
-            cameraControl.GetComponent<Camera>().orthographicSize = (float)cameraControl.GetPermanentOriginals().orthographicSize * aspectRatioScale;
+            cameraControl.GetComponent<Camera>().orthographicSize = cameraControl.GetPermanentOriginals().orthographicSize * aspectRatioScale;
         }
         else if (cameraOrbit && cameraOrbit.target)
         {
@@ -459,7 +459,7 @@ public class kCameraManager : kAsset
                 // The loader camera is never added to the list.
                 if (cameras[i].name != "Loader Camera")
                 {
-                    this.cameras = this.cameras.Concat(new kCameraControl[] { (kCameraControl)cameras[i] }).ToArray();
+                    this.cameras = this.cameras.Concat(new kCameraControl[] { cameras[i] }).ToArray();
                 }
             }
         }
@@ -1548,14 +1548,14 @@ public class kCameraManager : kAsset
         {
             if (flyingStruct.interpolation == FlyingInterpolation.Linear)
             {
-                finalPosition = Vector3.Lerp((Vector3)flyingStruct.fromCameraPosition, (Vector3)flyingStruct.toCameraPosition, smoothTime);
+                finalPosition = Vector3.Lerp(flyingStruct.fromCameraPosition, flyingStruct.toCameraPosition, smoothTime);
             }
             //If position is set to spherical interpolation
             else
             {
                 // Vector3.Slerp interpolates around the world origin, not around the target. The
                 // arc therefore depends on where the cameras sit relative to the origin.
-                finalPosition = Vector3.Slerp((Vector3)flyingStruct.fromCameraPosition, (Vector3)flyingStruct.toCameraPosition, smoothTime);
+                finalPosition = Vector3.Slerp(flyingStruct.fromCameraPosition, flyingStruct.toCameraPosition, smoothTime);
             }
         }
 
@@ -1563,7 +1563,7 @@ public class kCameraManager : kAsset
         {
             flyingStruct.interpolatedCamera.target.position = GetPathPoistion(flyingStruct.pathPointTargets, flyingStruct.pathPoints, smoothTime);
 
-            tempVector = Vector3.Lerp((Vector3)flyingStruct.fromDirectionUp, (Vector3)flyingStruct.toDirectionUp, smoothTime);
+            tempVector = Vector3.Lerp(flyingStruct.fromDirectionUp, flyingStruct.toDirectionUp, smoothTime);
             finalRotation = Quaternion.LookRotation(flyingStruct.interpolatedCamera.target.position - finalPosition, tempVector);
         }
         else
@@ -1573,25 +1573,25 @@ public class kCameraManager : kAsset
                 case FlyingMethod.Simple:
                     if (flyingStruct.interpolation == FlyingInterpolation.Linear)
                     {
-                        finalRotation = Quaternion.Lerp((Quaternion)flyingStruct.fromCameraRotation, (Quaternion)flyingStruct.toCameraRotation, smoothTime);
+                        finalRotation = Quaternion.Lerp(flyingStruct.fromCameraRotation, flyingStruct.toCameraRotation, smoothTime);
                     }
                     else
                     {
-                        finalRotation = Quaternion.Slerp((Quaternion)flyingStruct.fromCameraRotation, (Quaternion)flyingStruct.toCameraRotation, smoothTime);
+                        finalRotation = Quaternion.Slerp(flyingStruct.fromCameraRotation, flyingStruct.toCameraRotation, smoothTime);
                     }
                     break;
 
                 case FlyingMethod.LookAtTarget:
                     if (flyingStruct.interpolation == FlyingInterpolation.Linear)
                     {
-                        tempVector = Vector3.Lerp((Vector3)flyingStruct.fromTargetPosition, (Vector3)flyingStruct.toTargetPosition, smoothTime);
+                        tempVector = Vector3.Lerp(flyingStruct.fromTargetPosition, flyingStruct.toTargetPosition, smoothTime);
                     }
                     else
                     {
-                        tempVector = Vector3.Slerp((Vector3)flyingStruct.fromTargetPosition, (Vector3)flyingStruct.toTargetPosition, smoothTime);
+                        tempVector = Vector3.Slerp(flyingStruct.fromTargetPosition, flyingStruct.toTargetPosition, smoothTime);
                     }
 
-                    directionUp = Vector3.Lerp((Vector3)flyingStruct.fromDirectionUp, (Vector3)flyingStruct.toDirectionUp, smoothTime);
+                    directionUp = Vector3.Lerp(flyingStruct.fromDirectionUp, flyingStruct.toDirectionUp, smoothTime);
                     finalRotation = Quaternion.LookRotation(tempVector - finalPosition, directionUp);
 
                     // The target is moved along with the look-at point so that orbit cameras

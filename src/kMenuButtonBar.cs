@@ -117,8 +117,8 @@ public class kMenuButtonBar : kGUIBase {
                 GUI.color = tempColor;
 
                 // multibutton background
-                leftRect = new Rect(kScreen.rect.left + _style.margin.left, x, (float) _style.fixedWidth, (float) _style.fixedHeight);
-                rightRect = new Rect(kScreen.rect.right - _style.margin.right - _style.fixedWidth, x, (float) _style.fixedWidth, (float) _style.fixedHeight);
+                leftRect = new Rect(kScreen.rect.left + _style.margin.left, x, _style.fixedWidth, _style.fixedHeight);
+                rightRect = new Rect(kScreen.rect.right - _style.margin.right - _style.fixedWidth, x, _style.fixedWidth, _style.fixedHeight);
 
                 GUI.Box(leftRect, "", _style);
                 GUI.Box(rightRect, "", _style);

@@ -511,8 +511,8 @@ public class kSkinManager : kAsset
 					SkinStruct skin = null;
 					
 					// Iterating each skin
-					string sSkinId = (string)_item.Key;
-					JsonData skinData = (JsonData)_item.Value;
+					string sSkinId = _item.Key;
+					JsonData skinData = _item.Value;
 					
 					// Assigning text for each skin
 					foreach(SkinStruct _item1 in kSkinManager.skins) {
@@ -844,7 +844,7 @@ public class kSkinManager : kAsset
 		foreach (KeyValuePair<string, JsonData> _item in kData.service["skins"]) {
 			// Collects the skin ids
 			try {
-				string itemKey = (string)_item.Key;
+				string itemKey = _item.Key;
 				if(itemKey != "") {
 					skins = skins.Concat (new string[] { itemKey } ).ToArray ();
 				}
@@ -888,7 +888,7 @@ public class kSkinManager : kAsset
 		if(userChangingSkin) {
 			// The saved value has the form "<base id>_<size>", for example "Ocean_150", which
 			// Initialize splits back on '_'.
-			PlayerPrefs.SetString( "user_selected_skin", GetSkinBaseId(skin.id) + "_" + (int)currentSkinSize );
+			PlayerPrefs.SetString( "user_selected_skin", GetSkinBaseId(skin.id) + "_" + currentSkinSize );
 			userChangingSkin = false;
 		}
 	}
@@ -1114,7 +1114,7 @@ public class kSkinManager : kAsset
 	/// </summary>
 	/// <param name="id">Language id.</param>
 	public virtual void UpdateLanguageIcon(string id) {
-		LanguageStruct langStruct = (LanguageStruct)k.data.GetLanguageStruct(id);
+		LanguageStruct langStruct = k.data.GetLanguageStruct(id);
 
 		// The id is swapped for its alternate form before building the flag names, while the
 		// language struct is looked up with the original id.

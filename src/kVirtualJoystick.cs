@@ -138,7 +138,7 @@ public class kVirtualJoystick : kAsset {
 					if(touch.phase == TouchPhase.Moved && isTouched) {
 						// The finger position is clamped to the radius, then converted to viewport
 						// space, which GUITexture positions use.
-						stick.transform.position = cameraToAttach.GetCameraComponent().ScreenToViewportPoint(ClampPositionToCircle((Vector2)touch.position + pxOffset, pxOrigPosition, pixelRadius));
+						stick.transform.position = cameraToAttach.GetCameraComponent().ScreenToViewportPoint(ClampPositionToCircle(touch.position + pxOffset, pxOrigPosition, pixelRadius));
 						tempVec3 = stick.transform.localPosition;
 						// Z 91 keeps the stick drawn in front of the background at 90. Every write
 						// of position resets it.
