@@ -1234,9 +1234,9 @@ public class kControl : kAsset
 		kService.settingsPage.SetGroupVisible ("FontSizeGroup", fontSizeVisible);
 
 		// The Texts popup item has the font-size submenu only while font-size choices are visible.
-		PopupMenuItemStruct text = kService.popupMenu.GetItem ("Texts");
-		if(text != null)
-			text.hasSubmenu = fontSizeVisible;
+		PopupMenuItemStruct textsItem = kService.popupMenu.GetItem ("Texts");
+		if(textsItem != null)
+			textsItem.hasSubmenu = fontSizeVisible;
 	}
 
 	public virtual void SetFontSizeVisible (bool fontSizeVisible)

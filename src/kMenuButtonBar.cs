@@ -98,7 +98,7 @@ public class kMenuButtonBar : kGUIBase {
 
     public virtual void OnGUI() {
         GUIStyle _style;
-        float x;
+        float top;
 
         if (initialized) {
             if (k.service.UsingOnGUI()) {
@@ -108,17 +108,17 @@ public class kMenuButtonBar : kGUIBase {
 
                 // temporary variables
                 _style = GUI.skin.GetStyle("Menu Button");
-                // Despite its name, x is the shared top edge of both boxes, placed above the
-                // screen bottom by the style's height and bottom margin.
-                x = kScreen.rect.bottom - _style.fixedHeight - _style.margin.bottom;
+                // top is the shared top edge of both boxes, placed above the screen bottom by the
+                // style's height and bottom margin.
+                top = kScreen.rect.bottom - _style.fixedHeight - _style.margin.bottom;
 
                 tempColor = GUI.color;
                 tempColor.a = currentAlpha;
                 GUI.color = tempColor;
 
                 // multibutton background
-                leftRect = new Rect(kScreen.rect.left + _style.margin.left, x, _style.fixedWidth, _style.fixedHeight);
-                rightRect = new Rect(kScreen.rect.right - _style.margin.right - _style.fixedWidth, x, _style.fixedWidth, _style.fixedHeight);
+                leftRect = new Rect(kScreen.rect.left + _style.margin.left, top, _style.fixedWidth, _style.fixedHeight);
+                rightRect = new Rect(kScreen.rect.right - _style.margin.right - _style.fixedWidth, top, _style.fixedWidth, _style.fixedHeight);
 
                 GUI.Box(leftRect, "", _style);
                 GUI.Box(rightRect, "", _style);
