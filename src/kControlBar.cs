@@ -942,7 +942,7 @@ public class kControlBar : kGUIBase
 
 			//Change the GUI
 			GUI.skin = lastSkin;
-			GUI.depth = -300;
+			GUI.depth = kConstants.GUI_DEPTH_CONTROLBAR;
 
 			//Change the bar interface
 			barStyle = GUI.skin.GetStyle("Control Bar");

@@ -259,7 +259,7 @@ public class kHint : kGUIBase {
 			bool rtl = k.data.IsRightToLeft(hint.languageMode);
 			GUI.skin = rtl ? kSkinManager.skin.skinRTL : kSkinManager.skin.skinLTR;
 			
-			GUI.depth = 0;
+			GUI.depth = kConstants.GUI_DEPTH_HINT;
 			
 			// Only alpha is changed and reset to 1 afterwards, so the fade does not spill into GUI
 			// drawn later.

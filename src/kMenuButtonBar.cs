@@ -104,7 +104,7 @@ public class kMenuButtonBar : kGUIBase {
             if (k.service.UsingOnGUI()) {
                 // initialization
                 GUI.skin = kService.skinManager.GetCurrentGUISkin();
-                GUI.depth = 302;
+                GUI.depth = kConstants.GUI_DEPTH_MENUBUTTON;
 
                 // temporary variables
                 _style = GUI.skin.GetStyle("Menu Button");

@@ -423,7 +423,7 @@ public class kPage : kGUIBase {
 			// Top level stuff
 			GUI.skin = k.skinManager.GetCurrentGUISkin();
 			// A negative depth draws the page above GUI with a higher depth.
-			GUI.depth = -100;
+			GUI.depth = kConstants.GUI_DEPTH_PAGE;
 
 			GUIStyle pageStyle = this.GetPageStyle();
 			this.pageRect = new Rect(

@@ -930,7 +930,7 @@ public class kPopupMenu : kGUIBase {
 
 				GUI.skin = kService.skinManager.GetCurrentGUISkin();
 
-				GUI.depth = -150;
+				GUI.depth = kConstants.GUI_DEPTH_POPUPMENU;
 
 				tempColor = GUI.color;
 				tempColor.a = currentAlpha;

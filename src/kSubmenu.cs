@@ -684,7 +684,7 @@ public class kSubmenu : kGUIBase
 			GUI.skin = kService.skinManager.GetCurrentGUISkin();
 
 			// Negative depth draws this above GUI code with a higher depth value.
-			GUI.depth = -149;
+			GUI.depth = kConstants.GUI_DEPTH_SUBMENU;
 			tempColor = GUI.color;
 			tempColor.a = currentAlpha;
 			GUI.color = tempColor;

@@ -148,7 +148,7 @@ public class kThumbnail : kGUIBase
 			if (thumbnail.image && thumbnail.parent != null && thumbnail.parentRect != kConstants.NULLRECT)
 			{
 				GUI.skin = k.skinManager.GetCurrentGUISkin();
-				GUI.depth = -200;
+				GUI.depth = kConstants.GUI_DEPTH_THUMBNAIL;
 
 				tempColor = GUI.color;
 				tempColor.a = currentAlpha;

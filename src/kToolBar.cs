@@ -451,7 +451,7 @@ public class kToolBar : kAsset {
 			
 			// gui setup
 			GUI.skin = lastSkin;
-			GUI.depth = Mathf.FloorToInt(-299f);
+			GUI.depth = Mathf.FloorToInt(kConstants.GUI_DEPTH_TOOLBAR);
 
 			barStyle = GUI.skin.GetStyle("Tool Bar");
 

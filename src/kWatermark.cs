@@ -180,7 +180,7 @@ public class kWatermark : kGUIBase
             bool isRTL = kService.data.IsRightToLeft();
             GUI.skin = kService.skinManager.GetCurrentGUISkin();
             // Drawn at depth -148 to sit above GUI with higher depth values.
-            GUI.depth = -148;
+            GUI.depth = kConstants.GUI_DEPTH_WATERMARK;
             tempColor = GUI.color;
             // Fully transparent while a screenshot is taken so the logo is left out of it.
             tempColor.a = kGlobals.screenshot ? 0f : currentAlpha;

@@ -181,7 +181,7 @@ public class kWindowManager : kAsset
 		// ... with no gaps or ties.
 		kUtils.SelectionSort(_array, CompareWindowDepths);
 		
-		depth = 100;
+		depth = kConstants.GUI_DEPTH_WINDOW;
 		for(i = 0; i < windows.Length; i++)
 		{
 			windows[i].depth = Mathf.FloorToInt(depth);

@@ -155,7 +155,7 @@ public class kZoomBar : kGUIBase
 		if(initialized && k.service.UsingOnGUI())
 		{
 			GUI.skin = kService.skinManager.GetCurrentGUISkin();
-			GUI.depth = 300;
+			GUI.depth = kConstants.GUI_DEPTH_ZOOMBAR;
 			
 			GUIStyle zoomBar = GUI.skin.GetStyle("Zoom Bar");
 			GUIStyle thumb = GUI.skin.GetStyle("Zoom Bar Thumb");
