@@ -15,7 +15,7 @@ public class kCameraAnimated : kCameraControl {
 		
 		LookAtTarget();
 		
-		vrFieldOfView = 65f;
+		vrFieldOfView = kConstants.CAMERA_VR_FOV_ANIMATED;
 	}
 	
 	public override void Start() {

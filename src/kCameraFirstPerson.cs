@@ -114,7 +114,7 @@ public class kCameraFirstPerson : kCameraControl
 		
 		AddFlag(CameraFlag.JoystickNavigated);
 		
-		vrFieldOfView = 65.0f;
+		vrFieldOfView = kConstants.CAMERA_VR_FOV_WALKING;
 		
 		// Prevent the camera from flying away
 		if(controller != null && controller.stepOffset > controller.height)
@@ -400,7 +400,7 @@ public class kCameraFirstPerson : kCameraControl
 						{
 							if(((modifiedFloorLayer >> hit.collider.gameObject.layer) & 1) == 1)
 							{
-								finalClickFloorPosition = OffsetVector(hit.point, new Vector3(hit.point.x, hit.point.y + 10000.0f, hit.point.z), clickSettings.floorDistance);
+								finalClickFloorPosition = OffsetVector(hit.point, new Vector3(hit.point.x, hit.point.y + kConstants.CAMERA_FPS_Y_MODIFIER, hit.point.z), clickSettings.floorDistance);
 								
 								kService.fpsClickArrow.MoveTo(finalClickFloorPosition);
 								

@@ -16,7 +16,7 @@ public class kCameraFixed : kCameraControl
 		// the camera already facing the target.
 		LookAtTarget();
 		base.Awake();
-		vrFieldOfView = 65;
+		vrFieldOfView = kConstants.CAMERA_VR_FOV_FIXED;
 	}
 	#endregion
 

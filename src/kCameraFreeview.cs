@@ -72,7 +72,7 @@ public class kCameraFreeview : kCameraControl
 		// Keeps the yaw of the permanent original only, as the heading that the VR headset
 		// rotation is applied to.
 		originalRotationY = Quaternion.Euler(0, permanentOriginals.cameraTransform.rotation.eulerAngles.y, 0);
-		vrFieldOfView = 65;
+		vrFieldOfView = kConstants.CAMERA_VR_FOV_FREEVIEW;
 	}
 	#endregion
 

@@ -294,7 +294,7 @@ public class kCameraOrbit : kCameraControl
 		originalZoomPositionMinimum = zoomPositionMinimum;
 		originalZoomPositionMaximum = zoomPositionMaximum;
 		
-		vrFieldOfView = 60.0f;
+		vrFieldOfView = kConstants.CAMERA_VR_FOV_ORBIT;
 
 		if (zoomTarget != null) lastZoomTargetPosition = zoomTarget.position;
 		if (panTarget != null) originalPanTargetScale = panTarget.localScale;

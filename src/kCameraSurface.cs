@@ -71,8 +71,8 @@ public class kCameraSurface : kCameraControl
 		{
 			// ChangeLayersRecursively only visits children, so the root object's layer is set on
 			// its own first.
-			this.controlObjects[i].layer = 3;
-			this.ChangeLayersRecursively(this.controlObjects[i].transform, 3);
+			this.controlObjects[i].layer = kConstants.CAMERA_SURFACE_LAYER;
+			this.ChangeLayersRecursively(this.controlObjects[i].transform, kConstants.CAMERA_SURFACE_LAYER);
 			i++;
 		}
 		// Layer mask 8 is bit 3, so surface raycasts only see layer 3, the layer the control
@@ -518,9 +518,9 @@ public class kCameraSurface : kCameraControl
 			// turned by 9°·i to one side, then to the other, for i = 1..9, reaching at most 81°
 			// off the original direction. The first tagged hit wins.
 			this.PanningToDegrees();
-			for (int i = 1; i <= 9; i++)
+			for (int i = 1; i <= kConstants.CAMERA_SURFACE_SEARCHTIMES; i++)
 			{
-				this.newAngle = this.angle - (float)(9 * i);
+				this.newAngle = this.angle - (float)(kConstants.CAMERA_SURFACE_SEARCHANGLE * i);
 				this.GetNewAngles();
 				if (i == 1)
 				{
@@ -548,7 +548,7 @@ public class kCameraSurface : kCameraControl
 					// up.
 					this.panningTransform.Translate(-this.horzPan, Space.World);
 					this.panningTransform.Translate(-this.vertPan, Space.World);
-					this.newAngle = this.angle + (float)(9 * i);
+					this.newAngle = this.angle + (float)(kConstants.CAMERA_SURFACE_SEARCHANGLE * i);
 					this.GetNewAngles();
 					this.horzPan.x = this.newA;
 					this.vertPan.y = this.newB;
@@ -565,7 +565,7 @@ public class kCameraSurface : kCameraControl
 							this.panningTransform.LookAt(this.hit3.point);
 							return;
 						}
-						if (i == 9)
+						if (i == kConstants.CAMERA_SURFACE_SEARCHTIMES)
 						{
 							// Every angle up to 81° on both sides has failed, so an automatic spin
 							// reverses direction instead of pushing into the obstacle.
@@ -576,7 +576,7 @@ public class kCameraSurface : kCameraControl
 					}
 					else
 					{
-						if (i == 9)
+						if (i == kConstants.CAMERA_SURFACE_SEARCHTIMES)
 						{
 							this.PingPong();
 						}
@@ -588,7 +588,7 @@ public class kCameraSurface : kCameraControl
 				{
 					this.panningTransform.Translate(-this.horzPan, Space.World);
 					this.panningTransform.Translate(-this.vertPan, Space.World);
-					this.newAngle = this.angle + (float)(9 * i);
+					this.newAngle = this.angle + (float)(kConstants.CAMERA_SURFACE_SEARCHANGLE * i);
 					this.GetNewAngles();
 					this.horzPan.x = this.newA;
 					this.vertPan.y = this.newB;
@@ -605,7 +605,7 @@ public class kCameraSurface : kCameraControl
 							this.panningTransform.LookAt(this.hit3.point);
 							return;
 						}
-						if (i == 9)
+						if (i == kConstants.CAMERA_SURFACE_SEARCHTIMES)
 						{
 							this.PingPong();
 						}
@@ -614,7 +614,7 @@ public class kCameraSurface : kCameraControl
 					}
 					else
 					{
-						if (i == 9)
+						if (i == kConstants.CAMERA_SURFACE_SEARCHTIMES)
 						{
 							this.PingPong();
 						}
@@ -628,9 +628,9 @@ public class kCameraSurface : kCameraControl
 		// This is the same search as above, used when the straight pan hit nothing at all, for
 		// example past the edge of every layer-3 surface.
 		this.PanningToDegrees();
-		for (int j = 1; j <= 9; j++)
+		for (int j = 1; j <= kConstants.CAMERA_SURFACE_SEARCHTIMES; j++)
 		{
-			this.newAngle = this.angle - (float)(9 * j);
+			this.newAngle = this.angle - (float)(kConstants.CAMERA_SURFACE_SEARCHANGLE * j);
 			this.GetNewAngles();
 			if (j == 1)
 			{
@@ -654,7 +654,7 @@ public class kCameraSurface : kCameraControl
 			{
 				this.panningTransform.Translate(-this.horzPan, Space.World);
 				this.panningTransform.Translate(-this.vertPan, Space.World);
-				this.newAngle = this.angle + (float)(9 * j);
+				this.newAngle = this.angle + (float)(kConstants.CAMERA_SURFACE_SEARCHANGLE * j);
 				this.GetNewAngles();
 				this.horzPan.x = this.newA;
 				this.vertPan.y = this.newB;
@@ -673,7 +673,7 @@ public class kCameraSurface : kCameraControl
 					}
 					this.panningTransform.Translate(-this.horzPan, Space.World);
 					this.panningTransform.Translate(-this.vertPan, Space.World);
-					if (j == 9)
+					if (j == kConstants.CAMERA_SURFACE_SEARCHTIMES)
 					{
 						this.PingPong();
 					}
@@ -682,7 +682,7 @@ public class kCameraSurface : kCameraControl
 				{
 					this.panningTransform.Translate(-this.horzPan, Space.World);
 					this.panningTransform.Translate(-this.vertPan, Space.World);
-					if (j == 9)
+					if (j == kConstants.CAMERA_SURFACE_SEARCHTIMES)
 					{
 						this.PingPong();
 					}
