@@ -100,7 +100,7 @@ public class kHint : kGUIBase {
 			
 			// A width of zero means the parent text set none, so 350 px is used.
 			if(maxWidth == 0){
-				maxWidth = 350f;
+				maxWidth = kConstants.HINT_DEFAULT_WIDTH;
 			}
 			
 			_hint.wrappedMaxWidth = maxWidth;

@@ -1063,7 +1063,7 @@ public class kPopupMenu : kGUIBase {
 				// font size and colour are put back right after the label so other items are
 				// unaffected.
 				if (kData.language.id == "ja" || kData.language.id == "zh" || kData.language.id == "ko") {
-					labelStyle.fontSize = Mathf.RoundToInt(kUtils.IncreaseByPercent(labelStyle.fontSize, 15));
+					labelStyle.fontSize = Mathf.RoundToInt(kUtils.IncreaseByPercent(labelStyle.fontSize, kConstants.PM_FONT_PERCENT_JAPAN));
 				}
 
 				GUI.Label(labelRect, item.GetText(), labelStyle);
@@ -1166,7 +1166,7 @@ public class kPopupMenu : kGUIBase {
 		// raises no event.
 		Rect iconRect = new Rect((isRTL) ? item.rect.width - iconStyle.margin.right - iconStyle.fixedHeight : iconStyle.margin.left, item.rect.y, iconStyle.fixedWidth + ((isRTL) ? iconStyle.margin.left : iconStyle.margin.right), item.rect.height);
 		Rect labelRect = new Rect((isRTL) ? 0 : iconWidth, item.rect.y, item.rect.width - iconWidth + ((isRTL) ? iconStyle.margin.left : 0), item.rect.height);
-		Rect submenuRect = new Rect((isRTL) ? 0 : item.rect.width - 25, item.rect.y, 25, item.rect.height);
+		Rect submenuRect = new Rect((isRTL) ? 0 : item.rect.width - kConstants.PM_SUBMENU_CLICK_WIDTH, item.rect.y, kConstants.PM_SUBMENU_CLICK_WIDTH, item.rect.height);
 
 		if (iconRect.Contains(_position)) {
 			region = PopupMenuItemRegion.Icon;

@@ -859,7 +859,7 @@ public class kSubmenu : kGUIBase
 		if (item.data != null)
 			if (item.data as LanguageStruct != null)
 				if ((item.data as LanguageStruct).id == "ja" || (item.data as LanguageStruct).id == "zh" || (item.data as LanguageStruct).id == "ko")
-					submenuItemLabelStyle.fontSize = Mathf.RoundToInt(kUtils.IncreaseByPercent(submenuItemLabelStyle.fontSize, 15f));
+					submenuItemLabelStyle.fontSize = Mathf.RoundToInt(kUtils.IncreaseByPercent(submenuItemLabelStyle.fontSize, kConstants.SM_FONT_PERCENT_JAPAN));
 				
 		GUI.Label(itemLabelRect, item.GetText(), submenuItemLabelStyle);
 		

@@ -131,7 +131,7 @@ public class kText2D : kAsset
                 }
                 // With no texture, a 20 pixel border scaled by skin size is used. The texture
                 // comes from the colored or grey resource depending on the background color.
-                SetBorder(guiBackgroundComponent, new RectSideOffset(Mathf.FloorToInt(20 * kGlobals.skinSize), Mathf.FloorToInt(20 * kGlobals.skinSize), Mathf.FloorToInt(20 * kGlobals.skinSize), Mathf.FloorToInt(20 * kGlobals.skinSize)));
+                SetBorder(guiBackgroundComponent, new RectSideOffset(Mathf.FloorToInt(kConstants.TEXT2D_BG_BORDER_LEFT * kGlobals.skinSize), Mathf.FloorToInt(kConstants.TEXT2D_BG_BORDER_RIGHT * kGlobals.skinSize), Mathf.FloorToInt(kConstants.TEXT2D_BG_BORDER_TOP * kGlobals.skinSize), Mathf.FloorToInt(kConstants.TEXT2D_BG_BORDER_BOTTOM * kGlobals.skinSize)));
             }
             SetTextColor(textColor);
             SetHintColor(new Color(0.92156863f, 0.92156863f, 0.92156863f, 1));
@@ -930,7 +930,7 @@ public class kText2D : kAsset
             padding.right = Mathf.FloorToInt(originalPadding.right * kGlobals.skinSize);
             padding.top = Mathf.FloorToInt(originalPadding.top * kGlobals.skinSize);
             padding.bottom = Mathf.FloorToInt(originalPadding.bottom * kGlobals.skinSize);
-            SetBorder(guiBackgroundComponent, new RectSideOffset(Mathf.FloorToInt(20 * kGlobals.skinSize), Mathf.FloorToInt(20 * kGlobals.skinSize), Mathf.FloorToInt(20 * kGlobals.skinSize), Mathf.FloorToInt(20 * kGlobals.skinSize)));
+            SetBorder(guiBackgroundComponent, new RectSideOffset(Mathf.FloorToInt(kConstants.TEXT2D_BG_BORDER_LEFT * kGlobals.skinSize), Mathf.FloorToInt(kConstants.TEXT2D_BG_BORDER_RIGHT * kGlobals.skinSize), Mathf.FloorToInt(kConstants.TEXT2D_BG_BORDER_TOP * kGlobals.skinSize), Mathf.FloorToInt(kConstants.TEXT2D_BG_BORDER_BOTTOM * kGlobals.skinSize)));
         }
     }
 
@@ -1043,8 +1043,8 @@ public class kText2D : kAsset
             // text size.
             if (hidden != TextHiddenState.Visible)
             {
-                textRect.width = 60 * kGlobals.skinSize;
-                textRect.height = 45 * kGlobals.skinSize;
+                textRect.width = kConstants.TEXTGAME_HIDDEN_TEXT_WIDTH * kGlobals.skinSize;
+                textRect.height = kConstants.TEXTGAME_HIDDEN_TEXT_HEIGHT * kGlobals.skinSize;
                 textRect.x = -(textRect.width * 0.5f) + 1;
                 textRect.y = -(textRect.height * 0.5f) - 1;
             }
@@ -1265,16 +1265,16 @@ public class kText2D : kAsset
                 // link widths are reserved between them. Icons are lowered 2 pixels times
                 // skinSize.
                 guiFlagComponent.transform.position = currentCamera.GetComponent<Camera>().ScreenToViewportPoint(new Vector2(screenPosition.x + (textRect.width * 0.5f + (hasLink ? guiLinkComponent.pixelInset.width * 1.2f : 0f) + guiFlagComponent.pixelInset.width * 0.5f), screenPosition.y - 2f * kGlobals.skinSize));
-                guiHintComponent.transform.position = currentCamera.GetComponent<Camera>().ScreenToViewportPoint(new Vector2(screenPosition.x - ((hidden == TextHiddenState.Hidden ? 60f * kGlobals.skinSize : textRect.width) * 0.5f + (guiHintComponent.pixelInset.width * 0.5f + 4f * kGlobals.skinSize)), screenPosition.y - 2f * kGlobals.skinSize));
+                guiHintComponent.transform.position = currentCamera.GetComponent<Camera>().ScreenToViewportPoint(new Vector2(screenPosition.x - ((hidden == TextHiddenState.Hidden ? kConstants.TEXTGAME_HIDDEN_TEXT_WIDTH * kGlobals.skinSize : textRect.width) * 0.5f + (guiHintComponent.pixelInset.width * 0.5f + 4f * kGlobals.skinSize)), screenPosition.y - 2f * kGlobals.skinSize));
                 // The link sits closer to the text (half its width) when a background or selection
                 // frame is drawn, and further (0.75) when the text is bare.
-                guiLinkComponent.transform.position = currentCamera.GetComponent<Camera>().ScreenToViewportPoint(new Vector2(screenPosition.x + ((hidden == TextHiddenState.Hidden ? 60f * kGlobals.skinSize : textRect.width) * 0.5f + guiLinkComponent.pixelInset.width * (background || selected != TextSelectedState.None ? 0.5f : 0.75f)), screenPosition.y - 2f * kGlobals.skinSize));
+                guiLinkComponent.transform.position = currentCamera.GetComponent<Camera>().ScreenToViewportPoint(new Vector2(screenPosition.x + ((hidden == TextHiddenState.Hidden ? kConstants.TEXTGAME_HIDDEN_TEXT_WIDTH * kGlobals.skinSize : textRect.width) * 0.5f + guiLinkComponent.pixelInset.width * (background || selected != TextSelectedState.None ? 0.5f : 0.75f)), screenPosition.y - 2f * kGlobals.skinSize));
             }
             else
             {
                 guiFlagComponent.transform.position = currentCamera.GetComponent<Camera>().ScreenToViewportPoint(new Vector2(screenPosition.x - (textRect.width * 0.5f + (hasLink ? guiLinkComponent.pixelInset.width * 1.2f : 0f) + guiFlagComponent.pixelInset.width * 0.5f), screenPosition.y - 2f * kGlobals.skinSize));
-                guiHintComponent.transform.position = currentCamera.GetComponent<Camera>().ScreenToViewportPoint(new Vector2(screenPosition.x + ((hidden == TextHiddenState.Hidden ? 60f * kGlobals.skinSize : textRect.width) * 0.5f + (guiHintComponent.pixelInset.width - 4f * kGlobals.skinSize)), screenPosition.y - 2f * kGlobals.skinSize));
-                guiLinkComponent.transform.position = currentCamera.GetComponent<Camera>().ScreenToViewportPoint(new Vector2(screenPosition.x - ((hidden == TextHiddenState.Hidden ? 60f * kGlobals.skinSize : textRect.width) * 0.5f + guiLinkComponent.pixelInset.width * (background || selected != TextSelectedState.None ? 0.5f : 0.75f)), screenPosition.y - 2f * kGlobals.skinSize));
+                guiHintComponent.transform.position = currentCamera.GetComponent<Camera>().ScreenToViewportPoint(new Vector2(screenPosition.x + ((hidden == TextHiddenState.Hidden ? kConstants.TEXTGAME_HIDDEN_TEXT_WIDTH * kGlobals.skinSize : textRect.width) * 0.5f + (guiHintComponent.pixelInset.width - 4f * kGlobals.skinSize)), screenPosition.y - 2f * kGlobals.skinSize));
+                guiLinkComponent.transform.position = currentCamera.GetComponent<Camera>().ScreenToViewportPoint(new Vector2(screenPosition.x - ((hidden == TextHiddenState.Hidden ? kConstants.TEXTGAME_HIDDEN_TEXT_WIDTH * kGlobals.skinSize : textRect.width) * 0.5f + guiLinkComponent.pixelInset.width * (background || selected != TextSelectedState.None ? 0.5f : 0.75f)), screenPosition.y - 2f * kGlobals.skinSize));
             }
 
             // Depth of the label is the camera distance; a fixed label uses a tiny constant so it

@@ -823,7 +823,7 @@ public class kText3D : kAsset
             this.flagObject.transform.localPosition = Vector3.zero;
             this.flagObject.transform.localRotation = Quaternion.identity;
             // Flag size follows the text size, as characterSize * fontSize / 12.
-            this.flagObject.transform.localScale = this.flagObject.transform.localScale * (this.textMesh.characterSize * this.textMesh.fontSize / 12f);
+            this.flagObject.transform.localScale = this.flagObject.transform.localScale * (this.textMesh.characterSize * this.textMesh.fontSize / kConstants.TEXT3D_FLAG_SCALE_MODIFIER);
             if (transform.parent)
             {
                 // Dividing by this transform's local scale and then multiplying by its y scale

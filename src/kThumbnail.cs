@@ -155,8 +155,8 @@ public class kThumbnail : kGUIBase
 				GUI.color = tempColor;
 
 				GUIStyle boxStyle = GUI.skin.GetStyle("Thumbnail");
-				int imageWidth = Mathf.FloorToInt(110f * kGlobals.skinSize);
-				int imageHeight = Mathf.FloorToInt(68f * kGlobals.skinSize);
+				int imageWidth = Mathf.FloorToInt(kConstants.THUMBNAIL_WIDTH * kGlobals.skinSize);
+				int imageHeight = Mathf.FloorToInt(kConstants.THUMBNAIL_HEIGHT * kGlobals.skinSize);
 
 				// The box is centred horizontally on the parent. Vertically it sits just above it,
 				// with the parent's y measured from the bottom and flipped here. The image is 110

@@ -142,7 +142,7 @@ public class kVirtualJoystick : kAsset {
 						tempVec3 = stick.transform.localPosition;
 						// Z 91 keeps the stick drawn in front of the background at 90. Every write
 						// of position resets it.
-						tempVec3.z = 91;
+						tempVec3.z = kConstants.JOYSTICK_STICK_DEPTH;
 						stick.transform.localPosition = tempVec3;
 						
 						// turn...
@@ -161,7 +161,7 @@ public class kVirtualJoystick : kAsset {
 				// stick lands at once.
 				stick.transform.position = Vector3.Lerp(stick.transform.position, originals.position, Time.deltaTime * 35);
 				tempVec3 = stick.transform.localPosition;
-				tempVec3.z = 91;
+				tempVec3.z = kConstants.JOYSTICK_STICK_DEPTH;
 				stick.transform.localPosition = tempVec3;
 				
 				if(Vector3.Distance(stick.transform.position, originals.position) < 0.01f) {
@@ -193,7 +193,7 @@ public class kVirtualJoystick : kAsset {
 				Transform stickTransform = objectReference.transform.Find("Stick");
 				if(stickTransform) {
 					tempVec3 = stickTransform.localPosition;
-					tempVec3.z = 91;
+					tempVec3.z = kConstants.JOYSTICK_STICK_DEPTH;
 					stickTransform.localPosition = tempVec3;
 
 					stick = stickTransform.GetComponent<GUITexture>();
@@ -202,7 +202,7 @@ public class kVirtualJoystick : kAsset {
 				Transform backgroundTransform = objectReference.transform.Find("Background");
 				if(backgroundTransform) {
 					tempVec3 = backgroundTransform.localPosition;
-					tempVec3.z = 90;
+					tempVec3.z = kConstants.JOYSTICK_BG_DEPTH;
 					backgroundTransform.localPosition = tempVec3;
 
 					background = backgroundTransform.GetComponent<GUITexture>();
@@ -545,10 +545,10 @@ public class kVirtualJoystick : kAsset {
 			
 			// update z properties...
 			tempVec3 = stick.transform.localPosition;
-			tempVec3.z = 91;
+			tempVec3.z = kConstants.JOYSTICK_STICK_DEPTH;
 			stick.transform.localPosition = tempVec3;
 			tempVec3 = background.transform.localPosition;
-			tempVec3.z = 90;
+			tempVec3.z = kConstants.JOYSTICK_BG_DEPTH;
 			background.transform.localPosition = tempVec3;
 		}
 	}
