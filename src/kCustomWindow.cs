@@ -427,12 +427,12 @@ public class kCustomWindow: kGUIBase {
   
   public virtual void SetSize(int newWidth, int newHeight) {
     // make sure it is big enough
-    if (newWidth < 40) {
-      newWidth = 40;
+    if (newWidth < kConstants.WINDOW_MINIMUM_WIDTH) {
+      newWidth = kConstants.WINDOW_MINIMUM_WIDTH;
     }
     
-    if (newHeight < 40) {
-      newHeight = 40;
+    if (newHeight < kConstants.WINDOW_MINIMUM_HEIGHT) {
+      newHeight = kConstants.WINDOW_MINIMUM_HEIGHT;
     }
     
     // make sure it fits on screen

@@ -436,7 +436,7 @@ public class kInfoPage : kPage {
 
         if (exportableTexts.Length > 1) {
             for (int exportableTextIndex = 0; exportableTextIndex < exportableTexts.Length; exportableTextIndex++) {
-                if (exportableTexts[exportableTextIndex].Length <= 20) {
+                if (exportableTexts[exportableTextIndex].Length <= kConstants.EXERCISE_INFOPAGE_BOLD_CHARACTER_LIMIT) {
                     validTexts++;
                 }
             }

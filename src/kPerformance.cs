@@ -127,9 +127,9 @@ public class kPerformance : kAsset
         // This check runs on every call, including calls that changed nothing. A display of at
         // least 3200x1800 ends with anti-aliasing off, after the level routine has restored
         // origAA.
-        if (Screen.currentResolution.width >= 3200)
+        if (Screen.currentResolution.width >= kConstants.PERFORMANCE_AA_DISABLE_MIN_WIDTH)
         {
-            if (Screen.currentResolution.height >= 1800)
+            if (Screen.currentResolution.height >= kConstants.PERFORMANCE_AA_DISABLE_MIN_HEIGHT)
             {
                 QualitySettings.antiAliasing = 0;
             }

@@ -400,7 +400,7 @@ public class kScreen : kAsset
   {
     // The size is the diagonal in pixels divided by dots per inch, so a value of 7 or more is a
     // diagonal of at least 7 inches.
-    return GetScreenPhysicalSize() >= 7 ? true : false;
+    return GetScreenPhysicalSize() >= kConstants.TABLET_MINIMUM_PHYSICAL_SCREEN_SIZE ? true : false;
   }
 
   public virtual float GetScreenPhysicalSize ()
