@@ -405,7 +405,7 @@ public class kScreenshotTool : kAsset
 					// A 2D label counts as shown when it is not fixed, its alpha is above 0.25,
 					// and its position lies in the 0..1 viewport range on both axes.
 					// SetOriginalColors repeats this exact test, so the two must stay in step.
-					if (!text2D.isFixed && text2D.GetGUITextComponent().material.color.a > 0.25f && position.x >= 0f && position.x <= 1f && position.y >= 0f && position.y <= 1f)
+					if (!text2D.isFixed && text2D.GetGUITextComponent().material.color.a > kConstants.TEXT2D_SCREENSHOT_FADE_MINIMUM_ALPHA_THRESHOLD && position.x >= 0f && position.x <= 1f && position.y >= 0f && position.y <= 1f)
 					{
 						foreach (kLine line in text2D.lines)
 						{
@@ -514,7 +514,7 @@ public class kScreenshotTool : kAsset
 						text2D.StoreVisible();
 						text2D.visible = false;
 						position = text2D.GetGUITextComponent().transform.position;
-						if (!text2D.isFixed && text2D.GetGUITextComponent().material.color.a > 0.25f && position.x >= 0f && position.x <= 1f && position.y >= 0f && position.y <= 1f)
+						if (!text2D.isFixed && text2D.GetGUITextComponent().material.color.a > kConstants.TEXT2D_SCREENSHOT_FADE_MINIMUM_ALPHA_THRESHOLD && position.x >= 0f && position.x <= 1f && position.y >= 0f && position.y <= 1f)
 						{
 							foreach (kLine line in text2D.lines)
 							{
@@ -687,7 +687,7 @@ public class kScreenshotTool : kAsset
 					// the same test SetScreenshotColors used to choose which lines to hide.
 					text2D.visible = text2D.GetStoredVisible();
 					position = text2D.GetGUITextComponent().transform.position;
-					if (!text2D.isFixed && text2D.GetGUITextComponent().material.color.a > 0.25f && position.x >= 0f && position.x <= 1f && position.y >= 0f && position.y <= 1f)
+					if (!text2D.isFixed && text2D.GetGUITextComponent().material.color.a > kConstants.TEXT2D_SCREENSHOT_FADE_MINIMUM_ALPHA_THRESHOLD && position.x >= 0f && position.x <= 1f && position.y >= 0f && position.y <= 1f)
 					{
 						foreach (kLine line in text2D.lines)
 						{
@@ -784,7 +784,7 @@ public class kScreenshotTool : kAsset
 						text2D.visible = text2D.GetStoredVisible();
 						text2D.RestoreVisible();
 						position = text2D.GetGUITextComponent().transform.position;
-						if (!text2D.isFixed && text2D.GetGUITextComponent().material.color.a > 0.25f && position.x >= 0f && position.x <= 1f && position.y >= 0f && position.y <= 1f)
+						if (!text2D.isFixed && text2D.GetGUITextComponent().material.color.a > kConstants.TEXT2D_SCREENSHOT_FADE_MINIMUM_ALPHA_THRESHOLD && position.x >= 0f && position.x <= 1f && position.y >= 0f && position.y <= 1f)
 						{
 							foreach (kLine line in text2D.lines)
 							{
