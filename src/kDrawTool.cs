@@ -121,8 +121,7 @@ public class kDrawTool : kGUIBase {
 	public virtual bool IsDrawingInsideScreenRect()
 	{
 		var screenRect = new Rect(0, 0, Screen.width, Screen.height);
-		bool res = screenRect.Contains(Input.mousePosition);
-		return res;
+		return screenRect.Contains(Input.mousePosition);
 	}
 
 	/// <summary>
