@@ -683,12 +683,12 @@ public class kUtils : kAsset {
 	public static int StringCompare(object _s1, object _s2) {
 		int res = 0;
 		
-		string str2 = System.Convert.ToString(_s1);
-		string str1 = System.Convert.ToString(_s2);
+		string first = System.Convert.ToString(_s1);
+		string second = System.Convert.ToString(_s2);
 		
 		// The comparison is lexicographic and culture-sensitive, not numeric, so "10" sorts before
 		// "9".
-		res = String.Compare(str2, str1);
+		res = String.Compare(first, second);
 		
 		return res;
 	}
