@@ -71,8 +71,8 @@ public class kCameraSurface : kCameraControl
 		{
 			// ChangeLayersRecursively only visits children, so the root object's layer is set on
 			// its own first.
-			this.controlObjects[i].layer = 3;
-			this.ChangeLayersRecursively(this.controlObjects[i].transform, 3);
+			this.controlObjects[i].layer = kConstants.CAMERA_SURFACE_LAYER;
+			this.ChangeLayersRecursively(this.controlObjects[i].transform, kConstants.CAMERA_SURFACE_LAYER);
 			i++;
 		}
 		// Layer mask 8 is bit 3, so surface raycasts only see layer 3, the layer the control
@@ -433,15 +433,15 @@ public class kCameraSurface : kCameraControl
 		// Signed swipe speed: the length of this frame's input axes, negative when X is zero or
 		// positive (a rightward swipe) and positive when X is negative. Its size is compared with
 		// the start and stop thresholds, and its sign sets or checks the spin direction.
-		float num = Mathf.Sqrt(Mathf.Pow(this.GetInputAxisX(), 2f) + Mathf.Pow(this.GetInputAxisY(), 2f)) * ((this.GetInputAxisX() >= 0f) ? -1f : 1f);
+		float swipeSpeed = Mathf.Sqrt(Mathf.Pow(this.GetInputAxisX(), 2f) + Mathf.Pow(this.GetInputAxisY(), 2f)) * ((this.GetInputAxisX() >= 0f) ? -1f : 1f);
 		if (this.rotationGesture && this.rotationGestureStarted)
 		{
 			// Stopping needs only rotationGestureStopSpeed, which is lower than the start speed by
 			// default (30 vs 65), but the swipe must oppose the current spin. A swipe with the
 			// spin does nothing here.
-			if (Mathf.Abs(num) > this.rotationGestureStopSpeed && this.rotating)
+			if (Mathf.Abs(swipeSpeed) > this.rotationGestureStopSpeed && this.rotating)
 			{
-				if (this.rotationDirection == RotationDirection.Clockwise && num < 0f)
+				if (this.rotationDirection == RotationDirection.Clockwise && swipeSpeed < 0f)
 				{
 					this.rotating = false;
 					// Clearing the flag means one touch can toggle spinning at most once. It is
@@ -449,20 +449,20 @@ public class kCameraSurface : kCameraControl
 					this.rotationGestureStarted = false;
 					return;
 				}
-				if (this.rotationDirection == RotationDirection.AntiClockwise && num > 0f)
+				if (this.rotationDirection == RotationDirection.AntiClockwise && swipeSpeed > 0f)
 				{
 					this.rotating = false;
 					this.rotationGestureStarted = false;
 					return;
 				}
 			}
-			else if (Mathf.Abs(num) > this.rotationGestureStartSpeed && !this.rotating)
+			else if (Mathf.Abs(swipeSpeed) > this.rotationGestureStartSpeed && !this.rotating)
 			{
 				this.rotating = true;
 				this.rotationGestureStarted = false;
 				// A negative speed (rightward swipe) gives AntiClockwise, the direction that
 				// DoSurface turns into a positive xAxis pan.
-				if (num < 0f)
+				if (swipeSpeed < 0f)
 				{
 					this.rotationDirection = RotationDirection.AntiClockwise;
 					return;
@@ -518,9 +518,9 @@ public class kCameraSurface : kCameraControl
 			// turned by 9°·i to one side, then to the other, for i = 1..9, reaching at most 81°
 			// off the original direction. The first tagged hit wins.
 			this.PanningToDegrees();
-			for (int i = 1; i <= 9; i++)
+			for (int i = 1; i <= kConstants.CAMERA_SURFACE_SEARCHTIMES; i++)
 			{
-				this.newAngle = this.angle - (float)(9 * i);
+				this.newAngle = this.angle - (float)(kConstants.CAMERA_SURFACE_SEARCHANGLE * i);
 				this.GetNewAngles();
 				if (i == 1)
 				{
@@ -548,7 +548,7 @@ public class kCameraSurface : kCameraControl
 					// up.
 					this.panningTransform.Translate(-this.horzPan, Space.World);
 					this.panningTransform.Translate(-this.vertPan, Space.World);
-					this.newAngle = this.angle + (float)(9 * i);
+					this.newAngle = this.angle + (float)(kConstants.CAMERA_SURFACE_SEARCHANGLE * i);
 					this.GetNewAngles();
 					this.horzPan.x = this.newA;
 					this.vertPan.y = this.newB;
@@ -565,7 +565,7 @@ public class kCameraSurface : kCameraControl
 							this.panningTransform.LookAt(this.hit3.point);
 							return;
 						}
-						if (i == 9)
+						if (i == kConstants.CAMERA_SURFACE_SEARCHTIMES)
 						{
 							// Every angle up to 81° on both sides has failed, so an automatic spin
 							// reverses direction instead of pushing into the obstacle.
@@ -576,7 +576,7 @@ public class kCameraSurface : kCameraControl
 					}
 					else
 					{
-						if (i == 9)
+						if (i == kConstants.CAMERA_SURFACE_SEARCHTIMES)
 						{
 							this.PingPong();
 						}
@@ -588,7 +588,7 @@ public class kCameraSurface : kCameraControl
 				{
 					this.panningTransform.Translate(-this.horzPan, Space.World);
 					this.panningTransform.Translate(-this.vertPan, Space.World);
-					this.newAngle = this.angle + (float)(9 * i);
+					this.newAngle = this.angle + (float)(kConstants.CAMERA_SURFACE_SEARCHANGLE * i);
 					this.GetNewAngles();
 					this.horzPan.x = this.newA;
 					this.vertPan.y = this.newB;
@@ -605,7 +605,7 @@ public class kCameraSurface : kCameraControl
 							this.panningTransform.LookAt(this.hit3.point);
 							return;
 						}
-						if (i == 9)
+						if (i == kConstants.CAMERA_SURFACE_SEARCHTIMES)
 						{
 							this.PingPong();
 						}
@@ -614,7 +614,7 @@ public class kCameraSurface : kCameraControl
 					}
 					else
 					{
-						if (i == 9)
+						if (i == kConstants.CAMERA_SURFACE_SEARCHTIMES)
 						{
 							this.PingPong();
 						}
@@ -628,9 +628,9 @@ public class kCameraSurface : kCameraControl
 		// This is the same search as above, used when the straight pan hit nothing at all, for
 		// example past the edge of every layer-3 surface.
 		this.PanningToDegrees();
-		for (int j = 1; j <= 9; j++)
+		for (int j = 1; j <= kConstants.CAMERA_SURFACE_SEARCHTIMES; j++)
 		{
-			this.newAngle = this.angle - (float)(9 * j);
+			this.newAngle = this.angle - (float)(kConstants.CAMERA_SURFACE_SEARCHANGLE * j);
 			this.GetNewAngles();
 			if (j == 1)
 			{
@@ -654,7 +654,7 @@ public class kCameraSurface : kCameraControl
 			{
 				this.panningTransform.Translate(-this.horzPan, Space.World);
 				this.panningTransform.Translate(-this.vertPan, Space.World);
-				this.newAngle = this.angle + (float)(9 * j);
+				this.newAngle = this.angle + (float)(kConstants.CAMERA_SURFACE_SEARCHANGLE * j);
 				this.GetNewAngles();
 				this.horzPan.x = this.newA;
 				this.vertPan.y = this.newB;
@@ -673,7 +673,7 @@ public class kCameraSurface : kCameraControl
 					}
 					this.panningTransform.Translate(-this.horzPan, Space.World);
 					this.panningTransform.Translate(-this.vertPan, Space.World);
-					if (j == 9)
+					if (j == kConstants.CAMERA_SURFACE_SEARCHTIMES)
 					{
 						this.PingPong();
 					}
@@ -682,7 +682,7 @@ public class kCameraSurface : kCameraControl
 				{
 					this.panningTransform.Translate(-this.horzPan, Space.World);
 					this.panningTransform.Translate(-this.vertPan, Space.World);
-					if (j == 9)
+					if (j == kConstants.CAMERA_SURFACE_SEARCHTIMES)
 					{
 						this.PingPong();
 					}
@@ -817,17 +817,17 @@ public class kCameraSurface : kCameraControl
 		{
 			// Only the second parameter is read as the zoom axis. Unlike a pinch, the step is
 			// scaled by deltaTime, so a held axis zooms at a steady rate.
-			float num = Convert.ToSingle(_params[1]);
+			float zoomAxis = Convert.ToSingle(_params[1]);
 			switch (this.zoomMethod)
 			{
 			case ZoomMethod.Position:
-				this.desiredDistance -= num * Time.deltaTime * 0.025f * this.zoomSpeed * Mathf.Abs(this.desiredDistance);
+				this.desiredDistance -= zoomAxis * Time.deltaTime * 0.025f * this.zoomSpeed * Mathf.Abs(this.desiredDistance);
 				break;
 			case ZoomMethod.FieldOfView:
-				this.desiredFieldOfView -= num * Time.deltaTime * 0.015f * this.zoomSpeed * Mathf.Abs(this.desiredFieldOfView);
+				this.desiredFieldOfView -= zoomAxis * Time.deltaTime * 0.015f * this.zoomSpeed * Mathf.Abs(this.desiredFieldOfView);
 				break;
 			case ZoomMethod.Orthographic:
-				this.desiredOrthographicSize -= num * Time.deltaTime * 0.015f * this.zoomSpeed * Mathf.Abs(this.desiredOrthographicSize);
+				this.desiredOrthographicSize -= zoomAxis * Time.deltaTime * 0.015f * this.zoomSpeed * Mathf.Abs(this.desiredOrthographicSize);
 				break;
 			}
 			this.zoomEvent = true;

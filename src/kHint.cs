@@ -100,7 +100,7 @@ public class kHint : kGUIBase {
 			
 			// A width of zero means the parent text set none, so 350 px is used.
 			if(maxWidth == 0){
-				maxWidth = 350f;
+				maxWidth = kConstants.HINT_DEFAULT_WIDTH;
 			}
 			
 			_hint.wrappedMaxWidth = maxWidth;
@@ -259,7 +259,7 @@ public class kHint : kGUIBase {
 			bool rtl = k.data.IsRightToLeft(hint.languageMode);
 			GUI.skin = rtl ? kSkinManager.skin.skinRTL : kSkinManager.skin.skinLTR;
 			
-			GUI.depth = 0;
+			GUI.depth = kConstants.GUI_DEPTH_HINT;
 			
 			// Only alpha is changed and reset to 1 afterwards, so the fade does not spill into GUI
 			// drawn later.

@@ -684,7 +684,7 @@ public class kSubmenu : kGUIBase
 			GUI.skin = kService.skinManager.GetCurrentGUISkin();
 
 			// Negative depth draws this above GUI code with a higher depth value.
-			GUI.depth = -149;
+			GUI.depth = kConstants.GUI_DEPTH_SUBMENU;
 			tempColor = GUI.color;
 			tempColor.a = currentAlpha;
 			GUI.color = tempColor;
@@ -859,7 +859,7 @@ public class kSubmenu : kGUIBase
 		if (item.data != null)
 			if (item.data as LanguageStruct != null)
 				if ((item.data as LanguageStruct).id == "ja" || (item.data as LanguageStruct).id == "zh" || (item.data as LanguageStruct).id == "ko")
-					submenuItemLabelStyle.fontSize = Mathf.RoundToInt(kUtils.IncreaseByPercent(submenuItemLabelStyle.fontSize, 15f));
+					submenuItemLabelStyle.fontSize = Mathf.RoundToInt(kUtils.IncreaseByPercent(submenuItemLabelStyle.fontSize, kConstants.SM_FONT_PERCENT_JAPAN));
 				
 		GUI.Label(itemLabelRect, item.GetText(), submenuItemLabelStyle);
 		
