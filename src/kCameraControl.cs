@@ -42,9 +42,9 @@ public class kCameraControl : kModifiedInput
     protected float lastShadowDistance = 300f;
     protected float lastOrthographicSize;
     protected Texture2D lastBackgroundTexture;
-    protected bool ul = false;
-    protected bool um = false;
-    protected bool un = false;
+    protected bool freeTouch = false;
+    protected bool freeTouchBegan = false;
+    protected bool lastClickOrTouch = false;
     protected Quaternion lastRotation = Quaternion.identity;
     protected bool clickOrTouch = false;
 

@@ -266,18 +266,18 @@ public class kCameraFirstPerson : kCameraControl
 
 				freeInput=k.input.IsTouchFree(FreeExclude.GUIElement, FreeExclude.Text2D, FreeExclude.Text3D) && !k.input.IsTouchOverGUI();
 
-				ul=clickOrTouch && freeInput;
+				freeTouch=clickOrTouch && freeInput;
 
-				if(!un &&  ul)
+				if(!lastClickOrTouch &&  freeTouch)
 				{
-					um=true;
+					freeTouchBegan=true;
 				}
-				else if(um && !un)
+				else if(freeTouchBegan && !lastClickOrTouch)
 				{
-					um=false;
+					freeTouchBegan=false;
 				}
 
-				un=clickOrTouch;
+				lastClickOrTouch=clickOrTouch;
 
 
 				if(clickSettings.enabled)
@@ -577,7 +577,7 @@ public class kCameraFirstPerson : kCameraControl
 							unconstrainedDesiredRotationY += externalTurn.y * turnSpeed * Time.deltaTime * 15.0f;
 						}
 					}
-					else if(Input.touchCount == 1 && ul && um && !kGlobals.vr)
+					else if(Input.touchCount == 1 && freeTouch && freeTouchBegan && !kGlobals.vr)
 					{
 						Vector2 touchRotation = GetTouchRotation(Input.touches[0], true);
 						

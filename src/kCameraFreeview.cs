@@ -89,11 +89,11 @@ public class kCameraFreeview : kCameraControl
 			UpdateCameraInputTransform();
 			clickOrTouch=Input.touchCount>0;
 			freeInput=k.input.IsTouchFree(new FreeExclude[]{FreeExclude.GUIElement,FreeExclude.Text2D,FreeExclude.Text3D})&&!k.input.IsTouchOverGUI();
-			ul=clickOrTouch&&freeInput;
-			// um becomes true only on the frame a free touch begins and is cleared on a later
+			freeTouch=clickOrTouch&&freeInput;
+			// freeTouchBegan becomes true only on the frame a free touch begins and is cleared on a later
 			// frame while nothing is touching.
-			if (!un&&ul) um=true; else if (um&&!un) um=false;
-			un=clickOrTouch;
+			if (!lastClickOrTouch&&freeTouch) freeTouchBegan=true; else if (freeTouchBegan&&!lastClickOrTouch) freeTouchBegan=false;
+			lastClickOrTouch=clickOrTouch;
 			if (!isFlying&&!freezed) {
 				// Picks up a change made straight to the rotating field, such as in the Inspector,
 				// and passes it on as if SetRotating had been called.
