@@ -1389,7 +1389,7 @@ using UnityEngine.SceneManagement;
 		for (m=0; m<menu.Length; m++){
 			if (m == menuIndex){
 				title = menu[m].name;
-				uo = menu[m].rawName;
+				rawTitle = menu[m].rawName;
 				Vector2 size = DrawMenuContent(m, rect, windowRect);
 
 				//update size regarding to content to dynamic sizing

@@ -30,7 +30,7 @@ public class EventGUIPanel : kWindow {
 	public override void Content(Rect rect, bool isRTL, Event eventReference) {
 		if (eventGUI && menuIndex >= 0 && menuIndex < eventGUI.menu.Length) {
 			title = eventGUI.menu[menuIndex].name;
-			uo = eventGUI.menu[menuIndex].rawName;
+			rawTitle = eventGUI.menu[menuIndex].rawName;
 
 			GUI.BeginGroup(rect);
 			Vector2 size = eventGUI.DrawMenuContent(menuIndex, rect, windowRect);

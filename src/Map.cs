@@ -228,16 +228,16 @@ public class Map : kWindow {
 	/// Gets the window title.
 	/// </summary>
 	private void GetWindowTitle () {
-		// "..." stays as the title if no source supplies one. uo keeps the unconverted text, while
+		// "..." stays as the title if no source supplies one. rawTitle keeps the unconverted text, while
 		// title may be converted for right-to-left display.
 		title = "...";
-		uo = title;
+		rawTitle = title;
 		// XML is used whenever xmlChildNum is set. A missing attribute gives an empty title, and a
 		// bad index or name is logged.
 		if (xmlChildNum > -1) {
 			try {
 				title = kData.language.dataXML.children[xmlChildNum].attributes[xmlTitleAttribute] ?? "";
-				uo = title;
+				rawTitle = title;
 				if (k.data.IsRightToLeft()) {
 					title = kConverter.TextToRTL (title);
 				}
@@ -249,7 +249,7 @@ public class Map : kWindow {
 		else if (kJson.JsonContainsKey(kData.language.service, "windows/map")) {
 			try {
 				title = kJson.JsonToString(kData.language.service["windows"]["map"]["title"]);
-				uo = title;
+				rawTitle = title;
 				if (k.data.IsRightToLeft()) {
 					title = kConverter.TextToRTL (title);
 				}	
@@ -283,7 +283,7 @@ public class Map : kWindow {
 				guiHierarchyWindowMap.AddMap(maps[i]);
 			}
 			guiHierarchyWindowMap.SetGlobalMapSettings(pointerVisible, zoomValue, zoomMin, zoomMax, zoomBarWidth, zoomBarBottomOffset, zoomBarVisible);
-			guiHierarchyWindowMap.SetTitle(title, uo);
+			guiHierarchyWindowMap.SetTitle(title, rawTitle);
 		}
 	}
 

@@ -92,7 +92,7 @@ public class NotationWindow : kWindow {
 		if (notationNode != null && notationNode.children.Length > 0) {
 			if (notationNode.HasAttribute(ATTRIBUTE_TITLE)) {
 				title = notationNode.attributes[ATTRIBUTE_TITLE];
-				uo = title;
+				rawTitle = title;
 				if (k.service.UsingOnGUI() && k.data.IsRightToLeft()) {
 					title = kConverter.TextToRTL(title);
 				}

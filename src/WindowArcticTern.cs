@@ -246,7 +246,7 @@ public class WindowArcticTern : kWindow
             var dataNode = rootNode.children[xmlChildIndex];
             title = GetNodeAttribute(dataNode, "title");
             // The raw title is kept unconverted, separate from the possibly RTL-converted title.
-            uo = dataNode.attributes["title"];
+            rawTitle = dataNode.attributes["title"];
             if (guiHierarchyWindowArcticTern != null)
             {
                 guiHierarchyWindowArcticTern.SetTitle(title);

@@ -454,7 +454,7 @@ public class WindowData : kWindow
 
             // Keeps the unconverted title for the hierarchy window before right-to-left
             // conversion.
-            this.uo = this.title;
+            this.rawTitle = this.title;
 
             if (k.data.IsRightToLeft() == true)
             {
@@ -471,7 +471,7 @@ public class WindowData : kWindow
 
             this.title = node.attributes["cim"] ?? "";
 
-            this.uo = this.title;
+            this.rawTitle = this.title;
 
             if (k.data.IsRightToLeft() == true)
             {
@@ -827,7 +827,7 @@ public class WindowData : kWindow
     {
         if (this.guiHierarchyWindowData != null)
         {
-            this.guiHierarchyWindowData.AddContentData(this.contentIndex, this.title, this.uo, this.data);
+            this.guiHierarchyWindowData.AddContentData(this.contentIndex, this.title, this.rawTitle, this.data);
         }
     }
 

@@ -101,9 +101,9 @@ public class WindowEvaluateScale : WindowEvaluate
 	{
 		title = "...";
 		title = kData.language.dataXML.children[xmlChildIndex].attributes["cim"];
-		// uo keeps the unconverted title, since the RTL conversion below rewrites the displayed
+		// rawTitle keeps the unconverted title, since the RTL conversion below rewrites the displayed
 		// one.
-		uo = title;
+		rawTitle = title;
 		if (kService.data.IsRightToLeft())
 		{
 			title = kConverter.TextToRTL(title);

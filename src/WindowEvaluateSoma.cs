@@ -62,7 +62,7 @@ public class WindowEvaluateSoma : WindowEvaluate
 	{
 		title = "...";
 		title = kData.language.dataXML.children[xmlChildIndex].attributes["cim"];
-		uo = title;
+		rawTitle = title;
 		if (k.data.IsRightToLeft())
 		{
 			title = kConverter.TextToRTL(title);

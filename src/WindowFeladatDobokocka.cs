@@ -72,13 +72,13 @@ public class WindowFeladatDobokocka : kWindow
 		// Guards against a language file that has no title entry for this window.
 		if (node.children[CHILDNUM].children.Length >= 4)
 		{
-			uo = node.children[CHILDNUM].children[3].attributes["cim"];
+			rawTitle = node.children[CHILDNUM].children[3].attributes["cim"];
 			if (k.data.IsRightToLeft())
 			{
-				title = kConverter.TextToRTL (uo);
+				title = kConverter.TextToRTL (rawTitle);
 				return;
 			}
-			title = uo;
+			title = rawTitle;
 		}		
 	}
 
@@ -95,7 +95,7 @@ public class WindowFeladatDobokocka : kWindow
 		// ready, so an early call is not lost but is retried on a later frame.
 		if(lastTitle != title && title != "" && guiHierarchyWindowQuizDobokocka && guiHierarchyWindowQuizDobokocka.IsInitialized())
 		{
-			guiHierarchyWindowQuizDobokocka.SetTitle(title, uo);
+			guiHierarchyWindowQuizDobokocka.SetTitle(title, rawTitle);
 			lastTitle = title;
 		}
 

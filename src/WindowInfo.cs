@@ -108,7 +108,7 @@ public class WindowInfo : WindowBase
 		if(contentData.title != null)
 		{
 			title = contentData.title.GetText(0, null);
-			uo = contentData.title.GetRawText();
+			rawTitle = contentData.title.GetRawText();
 		}
 
 		bool drawingSuccess = true;

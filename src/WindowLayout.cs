@@ -488,7 +488,7 @@ public class WindowLayout : WindowBase {
 	public override void Content(Rect rect, bool isRTL, Event eventReference){
 		if(data.Length > contentIndex){
 			title = data[contentIndex].titleData.GetText(0, null);
-			uo = data[contentIndex].titleData.GetRawText();
+			rawTitle = data[contentIndex].titleData.GetRawText();
 
 			usedContentRect = data[contentIndex].Render(rect, isRTL, eventReference, this);
 		}

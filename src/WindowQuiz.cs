@@ -1207,7 +1207,7 @@ public class WindowQuiz : kWindow {
 			try {
 				title = kJson.JsonToString(kData.language.service["windows"][windowDataType]["title"]);
 
-				uo = title;
+				rawTitle = title;
 
 				if (k.data.IsRightToLeft()) {
 					title = kConverter.TextToRTL(title);
@@ -1219,7 +1219,7 @@ public class WindowQuiz : kWindow {
 		}
 
 		if (guiHierarchyWindowQuiz) {
-			guiHierarchyWindowQuiz.SetTitle(uo);
+			guiHierarchyWindowQuiz.SetTitle(rawTitle);
 		}
 	}
 	

@@ -131,7 +131,7 @@ public class WindowQuizScale : WindowQuiz
 		// index out of range throws here.
 		title = kData.language.dataXML.children[xmlChildIndex].attributes["cim"];
 		// The raw title is kept before any right-to-left conversion.
-		uo = title;
+		rawTitle = title;
 		if (k.data.IsRightToLeft())
 		{
 			title = kConverter.TextToRTL(title);

@@ -493,8 +493,8 @@ public class kTextGameWindow : kWindow
 			{
 				var textGameData = kData.language.service["windows"]["textGame"];
 				title = kJson.JsonToString(textGameData["title"]);
-				// uo is assigned the untranslated title before any right-to-left conversion.
-				uo = title;
+				// rawTitle is assigned the untranslated title before any right-to-left conversion.
+				rawTitle = title;
 				restartButtonText = kJson.JsonToString(textGameData["restartButton"]);
 
 				evaluationTexts = new string[] { };

@@ -160,10 +160,10 @@ public class kWindow : kCustomWindow {
 				if (IsMouseOverTitle()) {
 					// With no raw title set, the shown title is spoken and kept as the raw title
 					// from then on.
-					if (kUtils.StringEmpty(uo)) {
-						uo = title;
+					if (kUtils.StringEmpty(rawTitle)) {
+						rawTitle = title;
 					}
-					k.textToSpeech.GetSpeechByType(uo, "WindowTitle");
+					k.textToSpeech.GetSpeechByType(rawTitle, "WindowTitle");
 				}
 				titleClicked = false;
 			}
@@ -472,16 +472,16 @@ public class kWindow : kCustomWindow {
 	// Set the window title and raw title.
 	public virtual void SetTitle(string _title, string _rawTitle) {
 		title = _title;
-		uo = _rawTitle;
+		rawTitle = _rawTitle;
 		
 		if (guiHierarchyWindow) { 
-			guiHierarchyWindow.SetTitle(title, uo);
+			guiHierarchyWindow.SetTitle(title, rawTitle);
 		}
 	}
 	
 	// Set the raw window title.
 	public virtual void SetRawTitle(string _rawTitle) {
-		uo = _rawTitle;
+		rawTitle = _rawTitle;
 	}
 	
 	// Return the window title.
@@ -491,7 +491,7 @@ public class kWindow : kCustomWindow {
 	
 	// Return the raw window title.
 	public virtual string GetRawTitle() {
-		return uo;
+		return rawTitle;
 	}
 	
 	public bool closable = true; // Whether to use the close button or not.
@@ -501,8 +501,7 @@ public class kWindow : kCustomWindow {
 	public WindowType windowType = WindowType.Header;
 	
 	protected string title = ""; // The title.
-	protected string uo = ""; // The raw title.
-	protected string rawTitle { get { return uo; } set { uo = value; } } // The raw title, under its other name.
+	protected string rawTitle = ""; // The raw title.
 	
 	protected GUIStyle headerStyle = null;
 	protected GUIStyle contentStyle = null;
