@@ -155,7 +155,7 @@ public class GUIHierarchyBattleTitle : GUIHierarchyImage
 
 		if(parentAspectRatio > labelAspectRatio)
 		{
-			parentHeight     = parent.rectTransform.rect.height - 8f * uq.skinSize;
+			parentHeight     = parent.rectTransform.rect.height - 8f * manager.skinSize;
 			labelHeight      = label.text.preferredHeight;   
 			// Zero preferredHeight (empty text) gives infinity or NaN here; Clamp handles infinity
 			// by capping it at 300.
@@ -163,7 +163,7 @@ public class GUIHierarchyBattleTitle : GUIHierarchyImage
 		}
 		else
 		{			
-			parentWidth      = parent.rectTransform.rect.width  - 8f * uq.skinSize;
+			parentWidth      = parent.rectTransform.rect.width  - 8f * manager.skinSize;
 			labelWidth       = label.text.preferredWidth;    
 			calculatedFontSize = Mathf.Floor((parentWidth / labelWidth) * label.text.fontSize);
 		}
@@ -206,7 +206,7 @@ public class GUIHierarchyBattleTitle : GUIHierarchyImage
 			if(battleTitle.titleTexture != null)
 			{
 				if (image != null && image.sprite == null) {							
-					uq.SetupImage (this, battleTitle.titleTexture);				
+					manager.SetupImage (this, battleTitle.titleTexture);				
 				}
 			
 				// Height over width, so the product with the screen's width/height ratio gives the
@@ -229,7 +229,7 @@ public class GUIHierarchyBattleTitle : GUIHierarchyImage
 			}
 		}
 
-		panelCenter = uq.CreateGUIHierarchyElement ("panelCenter", this.rectTransform);
+		panelCenter = manager.CreateGUIHierarchyElement ("panelCenter", this.rectTransform);
 		panelCenter.rectTransform.anchoredPosition    = new Vector2 (0f, 0f);
 		panelCenter.rectTransform.anchoredPosition3D  = new Vector3 (0f, 0f, 0f);
 		// Centre caption sits at 32% of the banner height, 480 by 48.1 units; the offsets and
@@ -255,7 +255,7 @@ public class GUIHierarchyBattleTitle : GUIHierarchyImage
 		panelCenter.contentSizeFitter.verticalFit   = ContentSizeFitter.FitMode.PreferredSize;
 		panelCenter.contentSizeFitter.horizontalFit = ContentSizeFitter.FitMode.PreferredSize;
 
-		labelCenter = uq.CreateGUIHierarchyLabel("labelCenter", panelCenter.rectTransform, "Battle Title Label");
+		labelCenter = manager.CreateGUIHierarchyLabel("labelCenter", panelCenter.rectTransform, "Battle Title Label");
 		// battleTitle is dereferenced from here on without a null check, so the label setup needs
 		// a title even where the texture block was skipped.
 		labelCenter.label = battleTitle.titleCenter.GetLabel ();
@@ -268,7 +268,7 @@ public class GUIHierarchyBattleTitle : GUIHierarchyImage
 		labelCenter.UseCustomFontData ();
 		labelCenter.SetTextUpdateCallbackElement (this);
 
-		panelLeft = uq.CreateGUIHierarchyElement ("panelLeft", this.rectTransform);
+		panelLeft = manager.CreateGUIHierarchyElement ("panelLeft", this.rectTransform);
 		panelLeft.rectTransform.anchoredPosition    = new Vector2 (0f, 0f);
 		panelLeft.rectTransform.anchoredPosition3D  = new Vector3 (0f, 0f, 0f);
 		// Side panels are mirrored at 15.5% and 84.5% across, and at 20.5% up, each 190 by 46.85
@@ -294,7 +294,7 @@ public class GUIHierarchyBattleTitle : GUIHierarchyImage
 		panelLeft.contentSizeFitter.verticalFit   = ContentSizeFitter.FitMode.PreferredSize;
 		panelLeft.contentSizeFitter.horizontalFit = ContentSizeFitter.FitMode.PreferredSize;
 
-		labelLeft = uq.CreateGUIHierarchyLabel("labelLeft", panelLeft.rectTransform, "Battle Title Label");
+		labelLeft = manager.CreateGUIHierarchyLabel("labelLeft", panelLeft.rectTransform, "Battle Title Label");
 		labelLeft.label = battleTitle.titleLeft.GetLabel ();
 		labelLeft.Initialize ();
 		labelLeft.SetTextUpdateCallbackElement (this);
@@ -303,7 +303,7 @@ public class GUIHierarchyBattleTitle : GUIHierarchyImage
 		labelLeft.UpdateVisibility ();
 		labelLeft.UseCustomFontData ();
 
-		panelRight = uq.CreateGUIHierarchyElement ("panelRight", this.rectTransform);
+		panelRight = manager.CreateGUIHierarchyElement ("panelRight", this.rectTransform);
 		panelRight.rectTransform.anchoredPosition    = new Vector2 (0f, 0f);
 		panelRight.rectTransform.anchoredPosition3D  = new Vector3 (0f, 0f, 0f);
 		panelRight.rectTransform.anchorMin = new Vector2 (0.845f, 0.205f);
@@ -327,7 +327,7 @@ public class GUIHierarchyBattleTitle : GUIHierarchyImage
 		panelRight.contentSizeFitter.verticalFit   = ContentSizeFitter.FitMode.PreferredSize;
 		panelRight.contentSizeFitter.horizontalFit = ContentSizeFitter.FitMode.PreferredSize;
 
-		labelRight = uq.CreateGUIHierarchyLabel("labelRight", panelRight.rectTransform, "Battle Title Label");
+		labelRight = manager.CreateGUIHierarchyLabel("labelRight", panelRight.rectTransform, "Battle Title Label");
 		labelRight.label = battleTitle.titleRight.GetLabel ();
 		labelRight.Initialize ();
 		labelRight.SetTextUpdateCallbackElement (this);
@@ -355,7 +355,7 @@ public class GUIHierarchyBattleTitle : GUIHierarchyImage
 	/// </summary>
 	public override void SetManager(GUIHierarchyManager _manager)
 	{	
-		uq = _manager;
+		manager = _manager;
 
 		SetManager ();
 	}

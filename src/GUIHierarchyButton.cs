@@ -160,13 +160,13 @@ public class GUIHierarchyButton : GUIHierarchyImage, IPointerDownHandler, IPoint
   }
 
   /// <summary>
-  /// Does nothing when uq or its font database is null, leaving any earlier font data in place.
+  /// Does nothing when manager or its font database is null, leaving any earlier font data in place.
   /// </summary>
   public virtual void SetActiveStateFontData(string _fontId)
   {
-    if (uq != null && uq.guiFontDatabase != null)
+    if (manager != null && manager.guiFontDatabase != null)
     {
-      activeStateFontData = new GUIFontDatabaseItem(uq.guiFontDatabase.GetFontData(_fontId));
+      activeStateFontData = new GUIFontDatabaseItem(manager.guiFontDatabase.GetFontData(_fontId));
     }
   }
 
@@ -271,7 +271,7 @@ public class GUIHierarchyButton : GUIHierarchyImage, IPointerDownHandler, IPoint
 
   virtual public void OnPointerClick(PointerEventData eventData)
   {
-    // Clicks on hidden buttons (visibility 0 or less) reach neither listeners nor uq.
+    // Clicks on hidden buttons (visibility 0 or less) reach neither listeners nor manager.
     if (this.visibility > 0)
     {
       int i = 0;
@@ -285,7 +285,7 @@ public class GUIHierarchyButton : GUIHierarchyImage, IPointerDownHandler, IPoint
         if (eventData.pointerId == -1 || eventData.pointerId == 0)
         {
           // Listeners and the animation fire only for pointer id -1 or 0; other touches still
-          // reach uq below.
+          // reach manager below.
           for (i = 0; i < this.clickCallbackObjects.Length; i++)
           {
             this.clickCallbackObjects[i].SendMessage("OnButtonClick", GetClickCallbackParameters(eventData), SendMessageOptions.DontRequireReceiver);
@@ -295,11 +295,11 @@ public class GUIHierarchyButton : GUIHierarchyImage, IPointerDownHandler, IPoint
           {
             // The animation plays on the label, not the button, and only when the asset database
             // has a click clip.
-            if (uq.assetDatabase.animationClips.buttonClick != null)
+            if (manager.assetDatabase.animationClips.buttonClick != null)
             {
               if (label != null)
               {
-                label.PlayAnimationClip(uq.assetDatabase.animationClips.buttonClick);
+                label.PlayAnimationClip(manager.assetDatabase.animationClips.buttonClick);
               }
             }
           }
@@ -308,9 +308,9 @@ public class GUIHierarchyButton : GUIHierarchyImage, IPointerDownHandler, IPoint
 
       // Runs for every visible click, including a null eventData and pointer ids the listeners
       // skipped.
-      if (uq != null)
+      if (manager != null)
       {
-        uq.RegisterPointerClick(this, eventData);
+        manager.RegisterPointerClick(this, eventData);
       }
     }
   }
@@ -320,10 +320,10 @@ public class GUIHierarchyButton : GUIHierarchyImage, IPointerDownHandler, IPoint
     if (this.visibility > 0)
     {
       int i = 0;
-      // uq is skipped when unset, as in OnPointerClick, so listeners still receive the press.
-      if (this.uq != null)
+      // manager is skipped when unset, as in OnPointerClick, so listeners still receive the press.
+      if (this.manager != null)
       {
-        this.uq.RegisterPointerDown(this, eventData);
+        this.manager.RegisterPointerDown(this, eventData);
       }
       for (i = 0; i < this.pointerDownCallbackObjects.Length; i++)
       {

@@ -207,7 +207,7 @@ public class GUIHierarchyControlBar : GUIHierarchyElement, IPointerDownHandler, 
     {
         // Initialization waits for the manager and both the control-icon and control-button
         // sources to report they are initialized, and it happens only once.
-        return !initialized && uq != null && k.controlIcons != null && k.controlIcons.IsInitialized() && k.controlButtons != null && k.controlButtons.IsInitialized();
+        return !initialized && manager != null && k.controlIcons != null && k.controlIcons.IsInitialized() && k.controlButtons != null && k.controlButtons.IsInitialized();
     }
 
     public override bool ReadyToInitialize()
@@ -267,18 +267,18 @@ public class GUIHierarchyControlBar : GUIHierarchyElement, IPointerDownHandler, 
 
     public virtual void GetAnimationClips ()
     {
-        if(uq && uq.assetDatabase && uq.assetDatabase.animationClips != null)
+        if(manager && manager.assetDatabase && manager.assetDatabase.animationClips != null)
         {
             // Clips assigned in the inspector are kept, and only empty slots take the defaults
             // from the asset database.
             if(!animationClipClose)
             {
-                animationClipClose = uq.assetDatabase.animationClips.controlBarClose;
+                animationClipClose = manager.assetDatabase.animationClips.controlBarClose;
             }
             
             if(!animationClipOpen)
             {
-                animationClipOpen = uq.assetDatabase.animationClips.controlBarOpen;
+                animationClipOpen = manager.assetDatabase.animationClips.controlBarOpen;
             }
         }
     }
@@ -303,7 +303,7 @@ public class GUIHierarchyControlBar : GUIHierarchyElement, IPointerDownHandler, 
         
         if(!contentLeft)
         {
-            contentLeft = uq.CreateGUIHierarchyElement("left", transform);
+            contentLeft = manager.CreateGUIHierarchyElement("left", transform);
         }
 
         // - Left
@@ -318,7 +318,7 @@ public class GUIHierarchyControlBar : GUIHierarchyElement, IPointerDownHandler, 
         
         if(!contentRight)
         {
-            contentRight = uq.CreateGUIHierarchyElement("right", transform);
+            contentRight = manager.CreateGUIHierarchyElement("right", transform);
         }
 
         // - Right
@@ -344,7 +344,7 @@ public class GUIHierarchyControlBar : GUIHierarchyElement, IPointerDownHandler, 
 
         if(!controlButtonsWrapper)
         {
-            controlButtonsWrapper = uq.CreateGUIHierarchyElement("controlButtonsWrapper", controlButtonsScrollRect.transform);
+            controlButtonsWrapper = manager.CreateGUIHierarchyElement("controlButtonsWrapper", controlButtonsScrollRect.transform);
         }
         
         if(controlButtonsWrapper)
@@ -363,7 +363,7 @@ public class GUIHierarchyControlBar : GUIHierarchyElement, IPointerDownHandler, 
 
         if(!controlIconsWrapper)
         {
-            controlIconsWrapper = uq.CreateGUIHierarchyElement("controlIconsWrapper", contentRight.transform);
+            controlIconsWrapper = manager.CreateGUIHierarchyElement("controlIconsWrapper", contentRight.transform);
         }
         
         if(controlIconsWrapper)
@@ -380,7 +380,7 @@ public class GUIHierarchyControlBar : GUIHierarchyElement, IPointerDownHandler, 
 
         if(!iconSeparator)
         {
-            iconSeparator = uq.CreateGUIHierarchyImage("iconSeparator", controlIconsWrapper.transform, "GUI Control Bar Flexible Space Without Line");
+            iconSeparator = manager.CreateGUIHierarchyImage("iconSeparator", controlIconsWrapper.transform, "GUI Control Bar Flexible Space Without Line");
         }
 
         iconSeparator.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -394,11 +394,11 @@ public class GUIHierarchyControlBar : GUIHierarchyElement, IPointerDownHandler, 
             // An empty kControlButtons.buttons throws here.
             if(kControlButtons.buttons[kControlButtons.buttons.Length - 1].type == ControlButtonType.Image)
             {
-                flexibleSpace = uq.CreateGUIHierarchyImage("flexibleSpace", controlButtonsWrapper.transform, "GUI Control Bar Flexible Space Without Line");
+                flexibleSpace = manager.CreateGUIHierarchyImage("flexibleSpace", controlButtonsWrapper.transform, "GUI Control Bar Flexible Space Without Line");
             }
             else
             {
-                flexibleSpace = uq.CreateGUIHierarchyImage("flexibleSpace", controlButtonsWrapper.transform, "GUI Control Bar Flexible Space");
+                flexibleSpace = manager.CreateGUIHierarchyImage("flexibleSpace", controlButtonsWrapper.transform, "GUI Control Bar Flexible Space");
             }
         }
 
@@ -409,7 +409,7 @@ public class GUIHierarchyControlBar : GUIHierarchyElement, IPointerDownHandler, 
 
         if(!scrollSpaceLeft)
         {
-            scrollSpaceLeft = uq.CreateGUIHierarchyImage("scrollSpaceLeft", controlButtonsWrapper.transform, "GUI Control Bar Scroll Space Left");
+            scrollSpaceLeft = manager.CreateGUIHierarchyImage("scrollSpaceLeft", controlButtonsWrapper.transform, "GUI Control Bar Scroll Space Left");
         }
 
         layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -418,7 +418,7 @@ public class GUIHierarchyControlBar : GUIHierarchyElement, IPointerDownHandler, 
         
         if(!scrollSpaceRight)
         {
-            scrollSpaceRight = uq.CreateGUIHierarchyImage("scrollSpaceRight", controlButtonsWrapper.transform, "GUI Control Bar Scroll Space Right");
+            scrollSpaceRight = manager.CreateGUIHierarchyImage("scrollSpaceRight", controlButtonsWrapper.transform, "GUI Control Bar Scroll Space Right");
         }
 
         layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -439,7 +439,7 @@ public class GUIHierarchyControlBar : GUIHierarchyElement, IPointerDownHandler, 
     
     public virtual GUIHierarchyControlBarScrollRect CreateGUIHierarchyControlBarScrollRect(string name, Transform parent)
     {
-        RectTransform childRectTransform = uq.CreateUIElement(name, parent);
+        RectTransform childRectTransform = manager.CreateUIElement(name, parent);
 
         GUIHierarchyControlBarScrollRect controlBarScrollRect = childRectTransform.gameObject.AddComponent<GUIHierarchyControlBarScrollRect>();
 
@@ -451,7 +451,7 @@ public class GUIHierarchyControlBar : GUIHierarchyElement, IPointerDownHandler, 
         // The mask graphic is hidden so the Image serves only to define the clipping area.
         controlBarScrollRect.mask.showMaskGraphic = false;
 
-        controlBarScrollRect.SetManager(uq);
+        controlBarScrollRect.SetManager(manager);
         controlBarScrollRect.SetControlBar(this);
 
         return controlBarScrollRect;
@@ -466,12 +466,12 @@ public class GUIHierarchyControlBar : GUIHierarchyElement, IPointerDownHandler, 
     {
         base.SetManager ();
 
-        if(uq)
+        if(manager)
         {
             // Buttons
             for(int i = 0; i < buttons.Length; i ++)
             {
-                buttons[i].SetManager(uq);
+                buttons[i].SetManager(manager);
             }
         }
     }
@@ -567,14 +567,14 @@ public class GUIHierarchyControlBar : GUIHierarchyElement, IPointerDownHandler, 
     {
         // The name uses the current count before the new button is appended, giving zero-based
         // indices padded through GetIndex with 2.
-        return CreateButton("button_"+uq.GetIndex(buttons.Length, 2)+"("+_controlButtonStruct.id+")", controlButtonsWrapper.transform, _controlButtonStruct);
+        return CreateButton("button_"+manager.GetIndex(buttons.Length, 2)+"("+_controlButtonStruct.id+")", controlButtonsWrapper.transform, _controlButtonStruct);
     }
 
     public virtual GUIHierarchyControlButton CreateButton(string name, Transform parent, ControlButtonStruct _controlButtonStruct)
     {
-        if(uq)
+        if(manager)
         {
-            GUIHierarchyControlButton button = uq.CreateUIElement(name, parent).gameObject.AddComponent<GUIHierarchyControlButton>();
+            GUIHierarchyControlButton button = manager.CreateUIElement(name, parent).gameObject.AddComponent<GUIHierarchyControlButton>();
 
             button.controlButtonStruct = _controlButtonStruct;
 
@@ -629,19 +629,19 @@ public class GUIHierarchyControlBar : GUIHierarchyElement, IPointerDownHandler, 
             if(button.controlButtonStruct.type == ControlButtonType.Image)
             {
                 imageAssetName = "GUI Control Button Icon " + button.controlButtonStruct.id;
-                uq.imageDataManager.AddImageData(button.controlButtonStruct, imageAssetName);
+                manager.imageDataManager.AddImageData(button.controlButtonStruct, imageAssetName);
             }
 
 
-            button = (GUIHierarchyControlButton)uq.SetupGUIHierarchyButton(button, clickableAssetName, imageAssetName);
-            button.SetManager(uq);
+            button = (GUIHierarchyControlButton)manager.SetupGUIHierarchyButton(button, clickableAssetName, imageAssetName);
+            button.SetManager(manager);
             button.SetControlBar(this);
             
             // A label is created only when the prefab setup did not already supply one and the
             // type uses labels; Separator never gets one.
             if(!button.label && useLabel)
             {
-                button.label = uq.CreateGUIHierarchyLabel("buttonLabel", button.transform, "Control Button Label");
+                button.label = manager.CreateGUIHierarchyLabel("buttonLabel", button.transform, "Control Button Label");
                 // The label text is looked up by the button id from the shared text data manager.
                 button.label.label = k.guiTextDataManager.controlBar.GetControlButtonLabel(button.controlButtonStruct.id);
                 button.label.MakeLengthEven();
@@ -677,7 +677,7 @@ public class GUIHierarchyControlBar : GUIHierarchyElement, IPointerDownHandler, 
 
             if(button.controlButtonStruct.expandable)
             {
-                button.expandButton = uq.CreateGUIHierarchyButton("expandButton", button.transform, "", "GUI Control Button Expand");
+                button.expandButton = manager.CreateGUIHierarchyButton("expandButton", button.transform, "", "GUI Control Button Expand");
                 button.expandButton.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
                 button.expandButton.SetHorizontalLayoutGroup(button.expandButton.layoutGroupSettings);
                 button.expandButton.SetClickCallbackObject(button.gameObject);
@@ -819,9 +819,9 @@ public class GUIHierarchyControlBar : GUIHierarchyElement, IPointerDownHandler, 
 
     public virtual GUIHierarchyControlIcon CreateControlBarLogo()
     {
-        GUIHierarchyControlIcon icon = uq.CreateUIElement("controlBarLogo", controlIconsWrapper.transform).gameObject.AddComponent<GUIHierarchyControlIcon>();
-        icon = (GUIHierarchyControlIcon)uq.SetupGUIHierarchyButton(icon, "GUI Control Bar Flexible Space Without Line", "GUI Control Bar Logo");
-        icon.SetManager(uq);
+        GUIHierarchyControlIcon icon = manager.CreateUIElement("controlBarLogo", controlIconsWrapper.transform).gameObject.AddComponent<GUIHierarchyControlIcon>();
+        icon = (GUIHierarchyControlIcon)manager.SetupGUIHierarchyButton(icon, "GUI Control Bar Flexible Space Without Line", "GUI Control Bar Logo");
+        icon.SetManager(manager);
         icon.controlIconStruct = new ControlIconStruct();
         icon.controlIconStruct.id = "ControlBarLogo";
         icon.controlIconStruct.visible = true;
@@ -851,9 +851,9 @@ public class GUIHierarchyControlBar : GUIHierarchyElement, IPointerDownHandler, 
 
     public virtual GUIHierarchyControlIcon CreateIcon(ControlIconStruct _controlIconStruct)
     {
-        if(uq)
+        if(manager)
         {
-            GUIHierarchyControlIcon icon = uq.CreateUIElement("icon_" + uq.GetIndex(icons.Length, 2) + "(" + _controlIconStruct.id + ")", controlIconsWrapper.transform).gameObject.AddComponent<GUIHierarchyControlIcon>();
+            GUIHierarchyControlIcon icon = manager.CreateUIElement("icon_" + manager.GetIndex(icons.Length, 2) + "(" + _controlIconStruct.id + ")", controlIconsWrapper.transform).gameObject.AddComponent<GUIHierarchyControlIcon>();
 
             icon.controlIconStruct = _controlIconStruct;
             icon.iconId = _controlIconStruct.id;
@@ -863,15 +863,15 @@ public class GUIHierarchyControlBar : GUIHierarchyElement, IPointerDownHandler, 
             if(_controlIconStruct.style == ControlIconStyle.Custom)
             {
                 imageAssetName = "GUI Control Icon " + _controlIconStruct.id;
-                uq.imageDataManager.AddImageData(_controlIconStruct, imageAssetName);
+                manager.imageDataManager.AddImageData(_controlIconStruct, imageAssetName);
             }
             else
             {
                 imageAssetName = "GUI Control Icon " + _controlIconStruct.style.ToString();
             }
 
-            icon = (GUIHierarchyControlIcon)uq.SetupGUIHierarchyButton(icon, "GUI Control Bar Flexible Space Without Line", imageAssetName);
-            icon.SetManager(uq);
+            icon = (GUIHierarchyControlIcon)manager.SetupGUIHierarchyButton(icon, "GUI Control Bar Flexible Space Without Line", imageAssetName);
+            icon.SetManager(manager);
             icon.SetControlBar(this);
 
             icon.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -908,7 +908,7 @@ public class GUIHierarchyControlBar : GUIHierarchyElement, IPointerDownHandler, 
     {
         if(eventData != null)
         {
-            uq.LeftMouseButtonDown();
+            manager.LeftMouseButtonDown();
         }
     }
 
@@ -916,9 +916,9 @@ public class GUIHierarchyControlBar : GUIHierarchyElement, IPointerDownHandler, 
     {
         SetHoverState(true);
 
-        if(uq != null)
+        if(manager != null)
         {
-            uq.RegisterPointerEnter(this, eventData);
+            manager.RegisterPointerEnter(this, eventData);
         }
     }
 
@@ -926,24 +926,24 @@ public class GUIHierarchyControlBar : GUIHierarchyElement, IPointerDownHandler, 
     {
         SetHoverState(false);
 
-        if(uq != null)
+        if(manager != null)
         {
-            uq.RegisterPointerExit(this, eventData);
+            manager.RegisterPointerExit(this, eventData);
         }
     }
 
     public virtual void OnPointerClick (PointerEventData eventData)
     {
-        if(uq != null)
+        if(manager != null)
         {
-            uq.RegisterPointerClick(this, eventData);
+            manager.RegisterPointerClick(this, eventData);
         }
     }
 	
 	public virtual void OnPointerDown (PointerEventData eventData)
 	{
-		// Unlike the other handlers, this one does not check uq for null before calling it.
-		uq.RegisterPointerDown(this, eventData);
+		// Unlike the other handlers, this one does not check manager for null before calling it.
+		manager.RegisterPointerDown(this, eventData);
 	}
 
     public virtual float GetButtonsWidthSum ()
@@ -1054,7 +1054,7 @@ public class GUIHierarchyControlBar : GUIHierarchyElement, IPointerDownHandler, 
                 // The stored settings hold the width divided by skinSize while the live
                 // LayoutElement gets raw pixels. Example: a maskWidth of 800 with a skinSize of 2
                 // stores 400 in the settings and 800 in the component.
-                controlButtonsScrollRect.layoutElementSettings.preferredWidth = maskWidth / uq.skinSize;
+                controlButtonsScrollRect.layoutElementSettings.preferredWidth = maskWidth / manager.skinSize;
                 controlButtonsScrollRect.layoutElement.preferredWidth = maskWidth;
                 
                 if(flexibleSpaceLayoutElement == null)
@@ -1089,14 +1089,14 @@ public class GUIHierarchyControlBar : GUIHierarchyElement, IPointerDownHandler, 
                     // Compares the current flexible width in pixels with the gap still free inside
                     // the mask; the layout element is only rewritten when the two differ, which
                     // avoids a layout rebuild every frame.
-                    if(flexibleSpaceLayoutElement.preferredWidth * uq.skinSize != maskWidth - buttonsWidthSum)
+                    if(flexibleSpaceLayoutElement.preferredWidth * manager.skinSize != maskWidth - buttonsWidthSum)
                     {
                         // The new width is computed from the whole bar width, not from maskWidth,
                         // so the flexible space also spans the area behind the icons. The value is
                         // divided by skinSize because layout settings are kept in unscaled units.
                         // Example: with a 1000 px bar, 600 px of buttons and a skinSize of 2, it
                         // becomes (1000 - 600) / 2 = 200.
-                        flexibleSpaceLayoutElement.preferredWidth = (rectTransform.rect.width - buttonsWidthSum) / uq.skinSize;
+                        flexibleSpaceLayoutElement.preferredWidth = (rectTransform.rect.width - buttonsWidthSum) / manager.skinSize;
                         flexibleSpace.UpdateLayoutElement();
                     }
 

@@ -130,7 +130,7 @@ public class GUIHierarchyControlBarScrollRect : GUIHierarchyMask, IDragHandler, 
 			// 500 + 20 + 96 = 616.
 			this.wrapperWidth = this.buttonsWidthSum + this.controlBar.flexibleSpaceLayoutElementComponent.preferredWidth + ((!this.scrollRectShadow) ? 0f : (this.scrollClampOffset * 2f));
 			this.maskWidth = this.rectTransform.rect.width;
-			if (this.uq.isRTL)
+			if (this.manager.isRTL)
 			{
 				// With RTL the limits are mirrored but keep the same span as LTR. Example: wrapper
 				// 616, mask 300, margin 48 gives min -268 and max -48.
@@ -194,7 +194,7 @@ public class GUIHierarchyControlBarScrollRect : GUIHierarchyMask, IDragHandler, 
 				else
 				{
 					this.tmpV3 = this.wrapper.rectTransform.localPosition;
-					if (this.uq.isRTL)
+					if (this.manager.isRTL)
 					{
 						// Without shadows the content is pinned: 0 in LTR, and the mirrored start
 						// min + max in RTL.
@@ -284,7 +284,7 @@ public class GUIHierarchyControlBarScrollRect : GUIHierarchyMask, IDragHandler, 
 			}
 		}
 		// Dragging stays set until the left button is released, even after OnDrag stops firing.
-		if (!this.uq.LeftMouseButtonDown())
+		if (!this.manager.LeftMouseButtonDown())
 		{
 			this.dragging = false;
 		}
@@ -340,7 +340,7 @@ public class GUIHierarchyControlBarScrollRect : GUIHierarchyMask, IDragHandler, 
 		}
 		if (!this.scrollShadowLeft)
 		{
-			this.scrollShadowLeft = this.uq.CreateGUIHierarchyImage("shadowLeft", base.transform, "GUI Control Bar Shadow Left");
+			this.scrollShadowLeft = this.manager.CreateGUIHierarchyImage("shadowLeft", base.transform, "GUI Control Bar Shadow Left");
 		}
 		// Shadows always sit on the physical left and right edges, whatever the RTL setting.
 		this.scrollShadowLeft.UseRTLPivot(false);
@@ -358,7 +358,7 @@ public class GUIHierarchyControlBarScrollRect : GUIHierarchyMask, IDragHandler, 
 		this.scrollShadowLeft.canvasGroup.alpha = 1f;
 		if (!this.scrollShadowRight)
 		{
-			this.scrollShadowRight = this.uq.CreateGUIHierarchyImage("shadowRight", base.transform, "GUI Control Bar Shadow Right");
+			this.scrollShadowRight = this.manager.CreateGUIHierarchyImage("shadowRight", base.transform, "GUI Control Bar Shadow Right");
 		}
 		this.scrollShadowRight.UseRTLPivot(false);
 		this.scrollShadowRight.UseRTLAnchor(false);
@@ -380,7 +380,7 @@ public class GUIHierarchyControlBarScrollRect : GUIHierarchyMask, IDragHandler, 
 
 	public override void SetManager(GUIHierarchyManager _manager)
 	{
-		this.uq = _manager;
+		this.manager = _manager;
 		this.SetManager();
 	}
 

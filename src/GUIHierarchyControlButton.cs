@@ -116,7 +116,7 @@ public class GUIHierarchyControlButton : GUIHierarchyButton, IPointerClickHandle
 	{
 		if (this.thumbnail != null)
 		{
-			if (this.uq != null && this.uq.LeftMouseButtonDown())
+			if (this.manager != null && this.manager.LeftMouseButtonDown())
 			{
 				this.thumbnailShowTime = 0f;
 			}

@@ -73,26 +73,26 @@ public class GUIHierarchyCornerButton : GUIHierarchyButton, IPointerEnterHandler
 	{
 		base.InitializeHierarchy ();
 
-		uq.SetupGUIHierarchyButton (this, "", "");
+		manager.SetupGUIHierarchyButton (this, "", "");
 
 		if (cornerButton != null) {
 
 			// Scalable textures are preferred when present; otherwise the plain ones are used.
 			if (cornerButton.textureDisabledScalable != null) {			
-				spriteDisabled = uq.CreateSprite (cornerButton.textureDisabledScalable);
+				spriteDisabled = manager.CreateSprite (cornerButton.textureDisabledScalable);
 			} else {			
-				spriteDisabled = uq.CreateSprite (cornerButton.textureDisabled);
+				spriteDisabled = manager.CreateSprite (cornerButton.textureDisabled);
 			}
 
 			if (cornerButton.textureEnabledScalable != null) {			
-				spriteEnabled  = uq.CreateSprite (cornerButton.textureEnabledScalable);
+				spriteEnabled  = manager.CreateSprite (cornerButton.textureEnabledScalable);
 			} else {			
-				spriteEnabled  = uq.CreateSprite (cornerButton.textureEnabled);
+				spriteEnabled  = manager.CreateSprite (cornerButton.textureEnabled);
 			}
 			// Sprite data is registered under the id, so corner buttons with the same id share an
 			// entry.
 			imageDataId = "CornerButton" + cornerButton.id;
-			SetImageData (uq.universalImageDataManager.AddNewSprite (imageDataId, spriteDisabled, spriteEnabled));
+			SetImageData (manager.universalImageDataManager.AddNewSprite (imageDataId, spriteDisabled, spriteEnabled));
 		}
 
 		// Anchoring must be set before the LayoutElement so the preferred size applies to the
@@ -211,7 +211,7 @@ public class GUIHierarchyCornerButton : GUIHierarchyButton, IPointerEnterHandler
 
 	public override void SetManager(GUIHierarchyManager _manager)
 	{	
-		uq = _manager;
+		manager = _manager;
 
 		SetManager ();
 	}
@@ -253,15 +253,15 @@ public class GUIHierarchyCornerButton : GUIHierarchyButton, IPointerEnterHandler
 
 	public override void OnPointerEnter (PointerEventData eventData)
 	{
-		if (uq != null) {
-			uq.RegisterPointerEnter (this, eventData);
+		if (manager != null) {
+			manager.RegisterPointerEnter (this, eventData);
 		}
 	}
 
 	public override void OnPointerExit (PointerEventData eventData)
 	{
-		if (uq != null) {
-			uq.RegisterPointerExit (this, eventData);
+		if (manager != null) {
+			manager.RegisterPointerExit (this, eventData);
 		}
 	}
 

@@ -155,7 +155,7 @@ public class GUIHierarchyCornerCameraHandler : GUIHierarchyElement {
     CreateRectTransformData (TextAnchor.MiddleCenter, new Vector2 (0, 0));
 
     if (imagePivot == null) {
-      imagePivot = uq.CreateGUIHierarchyElement ("imagePivot", transform);
+      imagePivot = manager.CreateGUIHierarchyElement ("imagePivot", transform);
     }
     imagePivot.CreateRectTransformData (TextAnchor.MiddleCenter, Vector2.zero);
 
@@ -204,7 +204,7 @@ public class GUIHierarchyCornerCameraHandler : GUIHierarchyElement {
       if (cornerCameraHandler.cameras[a].renderCamera != null) {
         newData = new GUIHierarchyCornerCameraHandlerData ();
         if (newData.imageWrapper == null) {
-          newData.imageWrapper = uq.CreateGUIHierarchyElement ("imageWrapper_" + a, imagePivot.transform);
+          newData.imageWrapper = manager.CreateGUIHierarchyElement ("imageWrapper_" + a, imagePivot.transform);
         }
 
         newData.imageWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings ();
@@ -215,7 +215,7 @@ public class GUIHierarchyCornerCameraHandler : GUIHierarchyElement {
         newData.imageWrapper.SetVerticalLayoutGroup (newData.imageWrapper.layoutGroupSettings);
 
         if (newData.cornerCameraRenderImageTop == null) {
-          newData.cornerCameraRenderImageTop = uq.CreateGUIHierarchyImage ("cornerCameraRenderImageTop", newData.imageWrapper.transform, "EMPTY");
+          newData.cornerCameraRenderImageTop = manager.CreateGUIHierarchyImage ("cornerCameraRenderImageTop", newData.imageWrapper.transform, "EMPTY");
         }
         newData.cornerCameraRenderImageTop.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings ();
         // The preferred sizes are set only when a target texture exists. Without one, the strips
@@ -227,19 +227,19 @@ public class GUIHierarchyCornerCameraHandler : GUIHierarchyElement {
           newData.cornerCameraRenderImageTop.layoutElementSettings.preferredHeight = cornerCameraHandler.borderSize;
         }
         newData.cornerCameraRenderImageTop.SetLayoutElement (newData.cornerCameraRenderImageTop.layoutElementSettings);
-        uq.SetupImage (newData.cornerCameraRenderImageTop, bgTexture);
+        manager.SetupImage (newData.cornerCameraRenderImageTop, bgTexture);
         newData.cornerCameraRenderImageTop.image.color = cornerCameraHandler.borderColor;
 
         // The middle row lays out left border, image and right border horizontally, in the order
         // they are created. That creation order is what fixes their positions.
         if (newData.cornerCameraRenderImageMiddle == null) {
-          newData.cornerCameraRenderImageMiddle = uq.CreateGUIHierarchyElement ("cornerCameraRenderImageMiddle", newData.imageWrapper.transform);
+          newData.cornerCameraRenderImageMiddle = manager.CreateGUIHierarchyElement ("cornerCameraRenderImageMiddle", newData.imageWrapper.transform);
         }
         newData.cornerCameraRenderImageMiddle.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings ();
         newData.cornerCameraRenderImageMiddle.SetHorizontalLayoutGroup (newData.cornerCameraRenderImageMiddle.layoutGroupSettings);
 
         if (newData.cornerCameraRenderImageLeft == null) {
-          newData.cornerCameraRenderImageLeft = uq.CreateGUIHierarchyImage ("cornerCameraRenderImageLeft", newData.cornerCameraRenderImageMiddle.transform, "EMPTY");
+          newData.cornerCameraRenderImageLeft = manager.CreateGUIHierarchyImage ("cornerCameraRenderImageLeft", newData.cornerCameraRenderImageMiddle.transform, "EMPTY");
         }
         newData.cornerCameraRenderImageLeft.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings ();
         if (cameraTargetTexture != null) {
@@ -247,12 +247,12 @@ public class GUIHierarchyCornerCameraHandler : GUIHierarchyElement {
           newData.cornerCameraRenderImageLeft.layoutElementSettings.preferredHeight = cameraTargetTexture.height;
         }
         newData.cornerCameraRenderImageLeft.SetLayoutElement (newData.cornerCameraRenderImageLeft.layoutElementSettings);
-        uq.SetupImage (newData.cornerCameraRenderImageLeft, bgTexture);
+        manager.SetupImage (newData.cornerCameraRenderImageLeft, bgTexture);
         newData.cornerCameraRenderImageLeft.image.color = cornerCameraHandler.borderColor;
 
         if (newData.cornerCameraRenderImage == null) {
           // The camera image is created with the extra true argument, unlike the border strips.
-          newData.cornerCameraRenderImage = uq.CreateGUIHierarchyImage ("cornerCameraRenderImage", newData.cornerCameraRenderImageMiddle.transform, "EMPTY", true);
+          newData.cornerCameraRenderImage = manager.CreateGUIHierarchyImage ("cornerCameraRenderImage", newData.cornerCameraRenderImageMiddle.transform, "EMPTY", true);
         }
         newData.cornerCameraRenderImage.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings ();
         if (cameraTargetTexture != null) {
@@ -261,11 +261,11 @@ public class GUIHierarchyCornerCameraHandler : GUIHierarchyElement {
         }
         newData.cornerCameraRenderImage.SetLayoutElement (newData.cornerCameraRenderImage.layoutElementSettings);
         if (cameraTargetTexture != null) {
-          uq.SetupImage (newData.cornerCameraRenderImage, cameraTargetTexture);
+          manager.SetupImage (newData.cornerCameraRenderImage, cameraTargetTexture);
         }
 
         if (newData.cornerCameraRenderImageRight == null) {
-          newData.cornerCameraRenderImageRight = uq.CreateGUIHierarchyImage ("cornerCameraRenderImageRight", newData.cornerCameraRenderImageMiddle.transform, "EMPTY");
+          newData.cornerCameraRenderImageRight = manager.CreateGUIHierarchyImage ("cornerCameraRenderImageRight", newData.cornerCameraRenderImageMiddle.transform, "EMPTY");
         }
         newData.cornerCameraRenderImageRight.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings ();
         if (cameraTargetTexture != null) {
@@ -273,11 +273,11 @@ public class GUIHierarchyCornerCameraHandler : GUIHierarchyElement {
           newData.cornerCameraRenderImageRight.layoutElementSettings.preferredHeight = cornerCameraHandler.cameras[a].renderCamera.targetTexture.height;
         }
         newData.cornerCameraRenderImageRight.SetLayoutElement (newData.cornerCameraRenderImageRight.layoutElementSettings);
-        uq.SetupImage (newData.cornerCameraRenderImageRight, bgTexture);
+        manager.SetupImage (newData.cornerCameraRenderImageRight, bgTexture);
         newData.cornerCameraRenderImageRight.image.color = cornerCameraHandler.borderColor;
 
         if (newData.cornerCameraRenderImageBottom == null) {
-          newData.cornerCameraRenderImageBottom = uq.CreateGUIHierarchyImage ("cornerCameraRenderImageBottom", newData.imageWrapper.transform, "EMPTY");
+          newData.cornerCameraRenderImageBottom = manager.CreateGUIHierarchyImage ("cornerCameraRenderImageBottom", newData.imageWrapper.transform, "EMPTY");
         }
         newData.cornerCameraRenderImageBottom.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings ();
         if (cameraTargetTexture != null) {
@@ -285,7 +285,7 @@ public class GUIHierarchyCornerCameraHandler : GUIHierarchyElement {
           newData.cornerCameraRenderImageBottom.layoutElementSettings.preferredHeight = cornerCameraHandler.borderSize;
         }
         newData.cornerCameraRenderImageBottom.SetLayoutElement (newData.cornerCameraRenderImageBottom.layoutElementSettings);
-        uq.SetupImage (newData.cornerCameraRenderImageBottom, bgTexture);
+        manager.SetupImage (newData.cornerCameraRenderImageBottom, bgTexture);
         newData.cornerCameraRenderImageBottom.image.color = cornerCameraHandler.borderColor;
 
         // usedLayer is copied once here. A later change on the handler's camera entry is not
@@ -326,7 +326,7 @@ public class GUIHierarchyCornerCameraHandler : GUIHierarchyElement {
         data[a].cornerCameraRenderImage.SetLayoutElement (data[a].cornerCameraRenderImage.layoutElementSettings);
         // The texture is assigned again because the camera may now render into a new texture
         // object, not just a resized one.
-        uq.SetupImage (data[a].cornerCameraRenderImage, cornerCameraHandler.cameras[a].renderCamera.targetTexture);
+        manager.SetupImage (data[a].cornerCameraRenderImage, cornerCameraHandler.cameras[a].renderCamera.targetTexture);
 
         data[a].cornerCameraRenderImageBottom.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings ();
         data[a].cornerCameraRenderImageBottom.layoutElementSettings.preferredWidth = cornerCameraHandler.cameras[a].renderCamera.targetTexture.width + cornerCameraHandler.borderSize * 2;
@@ -353,7 +353,7 @@ public class GUIHierarchyCornerCameraHandler : GUIHierarchyElement {
   
   public override void SetManager (GUIHierarchyManager _manager) {
     // The manager is stored before the base setup runs, so that setup already sees it.
-    uq = _manager;
+    manager = _manager;
     SetManager ();
   }
   

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Base of every element of the GUI hierarchy. An element gets its manager (uq) through SetManager,
+/// Base of every element of the GUI hierarchy. An element gets its manager through SetManager,
 /// which puts it in the manager's initialization queue; once the queue lets it (InitializationAllowed)
 /// and its own requirements are met, Update runs Initialize, which builds the hierarchy
 /// (InitializeHierarchy) and sets up the layout. Layout values are kept unscaled in the settings
@@ -13,7 +13,7 @@ using UnityEngine.UI;
 [System.Serializable]
 public class GUIHierarchyElement : MonoBehaviour
 {
-	public GUIHierarchyManager uq;
+	public GUIHierarchyManager manager;
 
 	public RectTransform rectTransform;
 	public CanvasGroup canvasGroup;
@@ -111,18 +111,12 @@ public class GUIHierarchyElement : MonoBehaviour
 	private bool rectTransformRTL;
 
 	/// <summary>
-	/// Other names under which the subclasses read and write the manager.
+	/// Another name under which the subclasses read and write the manager.
 	/// </summary>
-	public GUIHierarchyManager manager
-	{
-		get { return uq; }
-		set { uq = value; }
-	}
-
 	public GUIHierarchyManager guiManager
 	{
-		get { return uq; }
-		set { uq = value; }
+		get { return manager; }
+		set { manager = value; }
 	}
 
 	public virtual void Awake()
@@ -223,12 +217,12 @@ public class GUIHierarchyElement : MonoBehaviour
 
 	public virtual GUIHierarchyManager GetManager()
 	{
-		return uq;
+		return manager;
 	}
 
 	public virtual void SetManager( GUIHierarchyManager _manager )
 	{
-		uq = _manager;
+		manager = _manager;
 
 		SetManager();
 	}
@@ -238,12 +232,12 @@ public class GUIHierarchyElement : MonoBehaviour
 	/// </summary>
 	public virtual void SetManager()
 	{
-		if( uq != null
+		if( manager != null
 			&& !addedToInitializationQueue )
 		{
 			addedToInitializationQueue = true;
 
-			uq.AddToInitializationQueue( this );
+			manager.AddToInitializationQueue( this );
 		}
 	}
 
@@ -262,7 +256,7 @@ public class GUIHierarchyElement : MonoBehaviour
 
 	public virtual bool InitializationRequirementsMet()
 	{
-		return !initialized && uq != null;
+		return !initialized && manager != null;
 	}
 
 	public virtual bool ReadyToInitialize()
@@ -647,10 +641,10 @@ public class GUIHierarchyElement : MonoBehaviour
 
 	protected virtual float GetSkinSize()
 	{
-		if( uq != null
-			&& uq.skinSize > 0 )
+		if( manager != null
+			&& manager.skinSize > 0 )
 		{
-			return uq.skinSize;
+			return manager.skinSize;
 		}
 
 		return 1.0f;
@@ -658,7 +652,7 @@ public class GUIHierarchyElement : MonoBehaviour
 
 	protected virtual bool IsRTL()
 	{
-		return uq != null && uq.isRTL;
+		return manager != null && manager.isRTL;
 	}
 
 	/// <summary>
@@ -1448,7 +1442,7 @@ public class GUIHierarchyElement : MonoBehaviour
 			{
 				if( animationState.enabled )
 				{
-					animationState.time += uq.GetAnimationDeltaTime() * animationState.speed;
+					animationState.time += manager.GetAnimationDeltaTime() * animationState.speed;
 				}
 			}
 		}

@@ -118,7 +118,7 @@ public class GUIHierarchyEventGUI : GUIHierarchyWindow
 
 	public override void SetManager (GUIHierarchyManager _manager)
 	{
-		uq = _manager;
+		manager = _manager;
 		SetManager ();
 	}
 
@@ -213,8 +213,8 @@ public class GUIHierarchyEventGUI : GUIHierarchyWindow
 
 	public virtual GUIHierarchyEventGUIMenu CreateMenu (string name, Transform parent, EventGUIMenuData menuData)
 	{
-		GUIHierarchyEventGUIMenu menu = uq.CreateUIElement (name, parent).gameObject.AddComponent<GUIHierarchyEventGUIMenu> ();
-		menu.SetManager (uq);
+		GUIHierarchyEventGUIMenu menu = manager.CreateUIElement (name, parent).gameObject.AddComponent<GUIHierarchyEventGUIMenu> ();
+		menu.SetManager (manager);
 		menu.menuData = menuData;
 		menu.SetGUIHierarchyEventGUI (this);
 		AddHierarchyElement (menu);
@@ -227,7 +227,7 @@ public class GUIHierarchyEventGUI : GUIHierarchyWindow
 		// Parented to this window's parent, so the submenu is positioned as its own window rather
 		// than inside this layout. It starts concealed, and the menu with index
 		// subMenuSettings.index supplies its data.
-		GUIHierarchyEventGUI subMenu = uq.CreateUIElement (gameObject.name + "_subMenu_" + menuItem.menuItemData.id, transform.parent).gameObject.AddComponent<GUIHierarchyEventGUI> ();
+		GUIHierarchyEventGUI subMenu = manager.CreateUIElement (gameObject.name + "_subMenu_" + menuItem.menuItemData.id, transform.parent).gameObject.AddComponent<GUIHierarchyEventGUI> ();
 		subMenu.width = 200;
 		subMenu.widthReference = GUIHierarchyWindowSizeReference.Window;
 		subMenu.height = 10;
@@ -237,7 +237,7 @@ public class GUIHierarchyEventGUI : GUIHierarchyWindow
 		subMenu.windowType = WindowType.Panel;
 		subMenu.parentEventGUI = this;
 		subMenu.parentEventGUIItem = menuItem;
-		subMenu.SetManager (uq);
+		subMenu.SetManager (manager);
 		subMenu.ConcealHierarchy ();
 		subMenu.SetVirtualScreen (virtualScreen);
 		subMenu.CreatePositionAnchor ();
@@ -249,7 +249,7 @@ public class GUIHierarchyEventGUI : GUIHierarchyWindow
 		// Registered for events and with the window list, so it receives messages and is managed
 		// like any other window.
 		k.events.AddToReceivers (subMenu.gameObject, MessageSendingMethod.Send, false);
-		ur.AddGUIHierarchyWindow (subMenu);
+		layoutDefault.AddGUIHierarchyWindow (subMenu);
 		return subMenu;
 	}
 

@@ -119,12 +119,12 @@ public class GUIHierarchyEventGUIMenu : GUIHierarchyWindowContent
 		
 		for (i = 0; i < menuData.menuItems.Length && i < menuData.menuItemsOrder.Length; i++)
 		{
-			menuItemRectTransform = uq.CreateUIElement("button_" + i + "_" + menuData.menuItems[menuData.menuItemsOrder[i]].id, rectTransform, null);
+			menuItemRectTransform = manager.CreateUIElement("button_" + i + "_" + menuData.menuItems[menuData.menuItemsOrder[i]].id, rectTransform, null);
 			menuItem = menuItemRectTransform.gameObject.AddComponent<GUIHierarchyEventGUIMenuItem>();
 			menuItem.menuItemData = menuData.menuItems[menuData.menuItemsOrder[i]];
 			menuItem.useSeparator = menuData.settings.useSeparator;
 			menuItem.buttonGap = menuData.settings.buttonGap;
-			menuItem.SetManager(uq);
+			menuItem.SetManager(manager);
 			menuItem.SetEmptyImage(true);
 			menuItem.SetGUIHierarchyEventGUI(guiHierarchyEventGUI);
 			menuItem.SetGUIHierarchyEventGUIMenu(this);
@@ -145,7 +145,7 @@ public class GUIHierarchyEventGUIMenu : GUIHierarchyWindowContent
 	
 	public override void SetManager(GUIHierarchyManager _manager)
 	{
-		uq = _manager;
+		manager = _manager;
 		
 		SetManager();
 	}

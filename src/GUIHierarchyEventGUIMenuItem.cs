@@ -133,7 +133,7 @@ public class GUIHierarchyEventGUIMenuItem : GUIHierarchyImage
 	{
 		base.Initialize();
 		
-		uq.SetSkinSizeChangeCallbackObject(this);
+		manager.SetSkinSizeChangeCallbackObject(this);
 
 		AddHierarchyElement(iconButton);
 		AddHierarchyElement(labelButton);
@@ -164,7 +164,7 @@ public class GUIHierarchyEventGUIMenuItem : GUIHierarchyImage
 		{
 			if (endSeparator == null)
 			{
-				endSeparator = uq.CreateGUIHierarchyImage("endSeparator", rectTransform.parent, "GUI Help Link");
+				endSeparator = manager.CreateGUIHierarchyImage("endSeparator", rectTransform.parent, "GUI Help Link");
 			}
 			
 			endSeparator.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -180,7 +180,7 @@ public class GUIHierarchyEventGUIMenuItem : GUIHierarchyImage
 
 		if (menuItemData.settings.icon != null)
 		{
-			iconButton = uq.CreateGUIHierarchyButton("iconButton", rectTransform, "", "EMPTY");
+			iconButton = manager.CreateGUIHierarchyButton("iconButton", rectTransform, "", "EMPTY");
 			iconButton.SetClickCallbackObject(guiHierarchyEventGUIMenu.gameObject);
 			iconButton.icon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 			iconButton.icon.layoutElementSettings.minWidth = Mathf.Min(24, menuItemData.settings.icon.width);
@@ -203,7 +203,7 @@ public class GUIHierarchyEventGUIMenuItem : GUIHierarchyImage
 			
 			iconButton.iconPadding.SetHorizontalLayoutGroup(iconButton.iconPadding.layoutGroupSettings);
 
-			uq.SetupImage(iconButton.icon, menuItemData.settings.icon);
+			manager.SetupImage(iconButton.icon, menuItemData.settings.icon);
 		}
 		
 		for (i = 0; i < menuItemData.GetSecondaryFunctionsLength(); i++)
@@ -211,9 +211,9 @@ public class GUIHierarchyEventGUIMenuItem : GUIHierarchyImage
 			AddSecondaryFunction(menuItemData.GetSecondaryFunction(i), HorizontalAlign.Left);
 		}
 		
-		labelButton = uq.CreateGUIHierarchyButton("labelButton", rectTransform, "", "");
+		labelButton = manager.CreateGUIHierarchyButton("labelButton", rectTransform, "", "");
 		labelButton.SetClickCallbackObject(guiHierarchyEventGUIMenu.gameObject);
-		labelButton.label = uq.CreateGUIHierarchyLabel("label_" + menuItemData.id, labelButton.rectTransform, "EventGUI Button");
+		labelButton.label = manager.CreateGUIHierarchyLabel("label_" + menuItemData.id, labelButton.rectTransform, "EventGUI Button");
 		labelButton.label.label = menuItemData.GetLabel();
 
 		for (i = 0; i < menuItemData.GetSecondaryFunctionsLength(); i++)
@@ -266,7 +266,7 @@ public class GUIHierarchyEventGUIMenuItem : GUIHierarchyImage
 
 		if (menuItemData.settings.subMenuSettings.enabled)
 		{
-			subMenuButton = uq.CreateGUIHierarchyButton("subMenuButton", rectTransform, "", "GUI Panel Window Submenu Icon");
+			subMenuButton = manager.CreateGUIHierarchyButton("subMenuButton", rectTransform, "", "GUI Panel Window Submenu Icon");
 			subMenuButton.SetClickCallbackObject(guiHierarchyEventGUIMenu.gameObject);
 			subMenuButton.SetEmptyImage(true);
 			subMenuButton.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -314,7 +314,7 @@ public class GUIHierarchyEventGUIMenuItem : GUIHierarchyImage
 	{
 		if (alignment == secondaryFunction.align)
 		{
-			GUIHierarchyButton _secondaryFunctionIcon = uq.CreateGUIHierarchyButton("newSecondaryFunctionIcon_" + secondaryFunctionIcons.Length, rectTransform, "", "EMPTY");
+			GUIHierarchyButton _secondaryFunctionIcon = manager.CreateGUIHierarchyButton("newSecondaryFunctionIcon_" + secondaryFunctionIcons.Length, rectTransform, "", "EMPTY");
 			_secondaryFunctionIcon.SetClickCallbackObject(guiHierarchyEventGUIMenu.gameObject);
 			_secondaryFunctionIcon.icon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 			_secondaryFunctionIcon.icon.layoutElementSettings.minWidth = Mathf.Min(24, secondaryFunction.enabledIcon.width);
@@ -326,7 +326,7 @@ public class GUIHierarchyEventGUIMenuItem : GUIHierarchyImage
 
 			_secondaryFunctionIcon.SetHorizontalLayoutGroup(_secondaryFunctionIcon.layoutGroupSettings);
 			
-			_secondaryFunctionIcon.icon.imageData = uq.imageDataManager.AddImageData(secondaryFunction.enabledIcon, secondaryFunction.disabledIcon, "EventGUIMenuItemIcon_" + name);
+			_secondaryFunctionIcon.icon.imageData = manager.imageDataManager.AddImageData(secondaryFunction.enabledIcon, secondaryFunction.disabledIcon, "EventGUIMenuItemIcon_" + name);
 			
 			secondaryFunctionIcons = secondaryFunctionIcons.Concat(new GUIHierarchyButton[]{_secondaryFunctionIcon}).ToArray();
 		}
@@ -334,7 +334,7 @@ public class GUIHierarchyEventGUIMenuItem : GUIHierarchyImage
 		
 	public override void SetManager(GUIHierarchyManager _manager)
 	{
-		uq = _manager;
+		manager = _manager;
 		
 		SetManager();
 	}

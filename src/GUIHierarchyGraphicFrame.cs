@@ -216,7 +216,7 @@ public class GUIHierarchyGraphicFrame : GUIHierarchyGraphic
 
         // In right-to-left layouts the x origin moves left by the page offset; for example, with a
         // parent 1200 wide and a screen 1000 wide, x is reduced by 200.
-        if (uq.isRTL)
+        if (manager.isRTL)
         {
             // Changes local position from pivot-relative to bottom-left-relative; for example,
             // with a screen 1000 wide and pivot 0.5, local x 100 gives 600.

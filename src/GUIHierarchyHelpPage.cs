@@ -101,7 +101,7 @@ public class GUIHierarchyHelpPage : GUIHierarchyPage, IDragHandler
     {
         // Waits until the help data source reports itself initialized, since Initialize and
         // CreateContent read its title and entries.
-        return (!initialized && uq != null && k.helpPage.IsInitialized());
+        return (!initialized && manager != null && k.helpPage.IsInitialized());
     }
 
     public override bool ReadyToInitialize()
@@ -138,9 +138,9 @@ public class GUIHierarchyHelpPage : GUIHierarchyPage, IDragHandler
         if (icon)
         {
             icon.id = "GUI Tool Button Icon Help";
-            if (uq.imageDataManager)
+            if (manager.imageDataManager)
             {
-                icon.SetImageData(uq.GetImageData(icon.id));
+                icon.SetImageData(manager.GetImageData(icon.id));
             }
         }
 
@@ -148,7 +148,7 @@ public class GUIHierarchyHelpPage : GUIHierarchyPage, IDragHandler
         {
             // Reuses an existing wrapper, but the layout and fitter setup below always runs, so
             // the fitter is added again on each call.
-            contentWrapper = uq.CreateGUIHierarchyElement("contentWrapper", scrollPanel.scrollContentRect.contentWrapper.transform);
+            contentWrapper = manager.CreateGUIHierarchyElement("contentWrapper", scrollPanel.scrollContentRect.contentWrapper.transform);
         }
         contentWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         // 6 units of right padding, swapped to the left side when the layout is mirrored for
@@ -266,14 +266,14 @@ public class GUIHierarchyHelpPage : GUIHierarchyPage, IDragHandler
     /// </summary>
     public virtual GUIHierarchyHelpPageContent CreateContent(HelpContent helpContent, string name, Transform parent)
     {
-        GUIHierarchyHelpPageContent hierarchyElement = uq.CreateUIElement(name, parent, null).gameObject.AddComponent<GUIHierarchyHelpPageContent>();
+        GUIHierarchyHelpPageContent hierarchyElement = manager.CreateUIElement(name, parent, null).gameObject.AddComponent<GUIHierarchyHelpPageContent>();
 
         hierarchyElement.CreateRectTransformData(TextAnchor.UpperCenter, Vector2.zero);
 
         // helpContent, the manager and the page are assigned before Initialize because Initialize
         // and InitializeHierarchy read them.
         hierarchyElement.helpContent = helpContent;
-        hierarchyElement.SetManager(uq);
+        hierarchyElement.SetManager(manager);
         hierarchyElement.SetHelpPage(this);
 
         hierarchyElement.Initialize();

@@ -81,8 +81,8 @@ public class GUIHierarchyHelpPageContent : GUIHierarchyElement
         // then driven by the skin size.
         if (imageSize.y == 1)
         {
-            uq.SetSkinSizeChangeCallbackObject(this);
-            OnSkinSizeChange(uq.desiredSkinSize);
+            manager.SetSkinSizeChangeCallbackObject(this);
+            OnSkinSizeChange(manager.desiredSkinSize);
         }
     }
 
@@ -110,7 +110,7 @@ public class GUIHierarchyHelpPageContent : GUIHierarchyElement
             {
                 if (iconWrapper == null)
                 {
-                    iconWrapper = uq.CreateGUIHierarchyElement("iconWrapper", rectTransform);
+                    iconWrapper = manager.CreateGUIHierarchyElement("iconWrapper", rectTransform);
                 }
                 iconWrapper.contentSizeFitter = iconWrapper.gameObject.AddComponent<ContentSizeFitter>();
                 iconWrapper.contentSizeFitter.verticalFit = ContentSizeFitter.FitMode.PreferredSize;
@@ -122,12 +122,12 @@ public class GUIHierarchyHelpPageContent : GUIHierarchyElement
         {
             if (imageId != "")
             {
-                icon = uq.CreateGUIHierarchyImage("icon", iconWrapper != null ? iconWrapper.rectTransform : rectTransform, imageId);
+                icon = manager.CreateGUIHierarchyImage("icon", iconWrapper != null ? iconWrapper.rectTransform : rectTransform, imageId);
             }
         }
         if (icon != null)
         {
-            imageSize = uq.imageDataManager.GetImageSize(icon.id);
+            imageSize = manager.imageDataManager.GetImageSize(icon.id);
             icon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
             icon.layoutElementSettings.preferredWidth = imageSize.x;
             icon.layoutElementSettings.preferredHeight = imageSize.y;
@@ -157,14 +157,14 @@ public class GUIHierarchyHelpPageContent : GUIHierarchyElement
 
         if (styleId != "")
         {
-            label = uq.CreateGUIHierarchyLabel("label", rectTransform, styleId);
+            label = manager.CreateGUIHierarchyLabel("label", rectTransform, styleId);
             label.SetMaxWidth(-1f);
             label.label = helpContent.label;
             if (icon != null)
             {
                 if (styleId == "Help Link")
                 {
-                    button = uq.CreateGUIHierarchyButton("link", rectTransform, "", "");
+                    button = manager.CreateGUIHierarchyButton("link", rectTransform, "", "");
                     button.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
                     button.SetHorizontalLayoutGroup(button.layoutGroupSettings);
                     // For links, the label sits inside the button and the icon sits inside the
@@ -278,7 +278,7 @@ public class GUIHierarchyHelpPageContent : GUIHierarchyElement
 
     public override void SetManager(GUIHierarchyManager _manager)
     {
-        uq = _manager;
+        manager = _manager;
         SetManager();
     }
 

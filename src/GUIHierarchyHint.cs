@@ -104,8 +104,8 @@ public class GUIHierarchyHint : GUIHierarchyGraphic, IPointerClickHandler, IPoin
             // The rect is worked out in screen pixels and divided back by the same scale factor
             // below. For example, width 100, scale 2 and border x 10 give 200 + 40 = 240 pixels
             // with x moved left by 20, which is 120 units after dividing.
-            rect.width                  = width * uq.GetScaleFactor();
-            rect.height                 = height * uq.GetScaleFactor();
+            rect.width                  = width * manager.GetScaleFactor();
+            rect.height                 = height * manager.GetScaleFactor();
 
             if (_hint != null && _hint.parent != null)
             {
@@ -130,16 +130,16 @@ public class GUIHierarchyHint : GUIHierarchyGraphic, IPointerClickHandler, IPoin
                 Debug.Log("FAIL (_hint != null && _hint.parent != null)");
             }
 
-            rect.x                      = rect.x - hintBorder.x * uq.GetScaleFactor();
-            rect.width                  = rect.width + (hintBorder.x * 2) * uq.GetScaleFactor();
-            rect.y                      = rect.y - hintBorder.y * uq.GetScaleFactor();
-            rect.height                 = rect.height + (hintBorder.y * 2) * uq.GetScaleFactor();
+            rect.x                      = rect.x - hintBorder.x * manager.GetScaleFactor();
+            rect.width                  = rect.width + (hintBorder.x * 2) * manager.GetScaleFactor();
+            rect.y                      = rect.y - hintBorder.y * manager.GetScaleFactor();
+            rect.height                 = rect.height + (hintBorder.y * 2) * manager.GetScaleFactor();
             rect                        = k.textHint.CalcRect(rect, k.data.IsRightToLeft(), textRect, hasBackground, Vector2.zero, true);
 
-            rect.x                      = rect.x / uq.GetScaleFactor();
-            rect.y                      = rect.y / uq.GetScaleFactor();
-            rect.width                  = rect.width / uq.GetScaleFactor();
-            rect.height                 = rect.height / uq.GetScaleFactor();
+            rect.x                      = rect.x / manager.GetScaleFactor();
+            rect.y                      = rect.y / manager.GetScaleFactor();
+            rect.width                  = rect.width / manager.GetScaleFactor();
+            rect.height                 = rect.height / manager.GetScaleFactor();
 
             layoutDefault.RemoveDebugRect(this, Color.green);
             layoutDefault.AddDebugRect(this, rect, Color.green, 0f);
@@ -172,7 +172,7 @@ public class GUIHierarchyHint : GUIHierarchyGraphic, IPointerClickHandler, IPoin
             layoutElement.minHeight = rect.height;
             return;
         }
-        layoutElement.minHeight = height + 10f * uq.skinSize;
+        layoutElement.minHeight = height + 10f * manager.skinSize;
     }
 
     public override void Update()
@@ -183,9 +183,9 @@ public class GUIHierarchyHint : GUIHierarchyGraphic, IPointerClickHandler, IPoin
         {
             relativePositionVector3 = new Vector3(screenPosition.x, screenPosition.y, 0f);
 
-            if (uq.canvas.renderMode == RenderMode.WorldSpace)
+            if (manager.canvas.renderMode == RenderMode.WorldSpace)
             {
-                RectTransformUtility.ScreenPointToWorldPointInRectangle(rectTransform, new Vector2(screenPosition.x, screenPosition.y), uq.canvas.worldCamera, out relativePositionVector3);
+                RectTransformUtility.ScreenPointToWorldPointInRectangle(rectTransform, new Vector2(screenPosition.x, screenPosition.y), manager.canvas.worldCamera, out relativePositionVector3);
                 relativePositionVector3.z = 0f;
             }
 
@@ -300,7 +300,7 @@ public class GUIHierarchyHint : GUIHierarchyGraphic, IPointerClickHandler, IPoin
     public override bool InitializationRequirementsMet()
     {
         // This returns false once initialized is set, so initialization runs only once.
-        if (!initialized && uq != null && uq.imageDataManager != null)
+        if (!initialized && manager != null && manager.imageDataManager != null)
         {
             return true;
         }
@@ -334,16 +334,16 @@ public class GUIHierarchyHint : GUIHierarchyGraphic, IPointerClickHandler, IPoin
     {
         // Clips already assigned are kept. animationClipsGot is set only when the asset database
         // was reachable, so callers try again later otherwise.
-        if (uq && uq.assetDatabase && uq.assetDatabase.animationClips != null)
+        if (manager && manager.assetDatabase && manager.assetDatabase.animationClips != null)
         {
             if (!animationClipClose)
             {
-                animationClipClose = uq.assetDatabase.animationClips.hintClose;
+                animationClipClose = manager.assetDatabase.animationClips.hintClose;
             }
 
             if (!animationClipOpen)
             {
-                animationClipOpen = uq.assetDatabase.animationClips.hintOpen;
+                animationClipOpen = manager.assetDatabase.animationClips.hintOpen;
             }
 
             animationClipsGot = true;
@@ -383,7 +383,7 @@ public class GUIHierarchyHint : GUIHierarchyGraphic, IPointerClickHandler, IPoin
         {
             if (background == null)
             {
-                background = uq.CreateGUIHierarchyImage("background", transform, "GUI Hint");
+                background = manager.CreateGUIHierarchyImage("background", transform, "GUI Hint");
             }
 
             background.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
@@ -414,7 +414,7 @@ public class GUIHierarchyHint : GUIHierarchyGraphic, IPointerClickHandler, IPoin
         {
             if (!scrollPanel)
             {
-                scrollPanel = uq.CreateGUIHierarchyScrollPanel("scrollPanel", background.transform, GUIHierarchyScrollPanelOrientation.Vertical);
+                scrollPanel = manager.CreateGUIHierarchyScrollPanel("scrollPanel", background.transform, GUIHierarchyScrollPanelOrientation.Vertical);
             }
             scrollPanel.CreateRectTransformData(TextAnchor.MiddleCenter, new Vector2(0f, 0f));
 
@@ -457,7 +457,7 @@ public class GUIHierarchyHint : GUIHierarchyGraphic, IPointerClickHandler, IPoin
         {
             if (label == null)
             {
-                label = uq.CreateGUIHierarchyLabel("label", scrollPanel.scrollContentRect.contentWrapper.transform, "Hint");
+                label = manager.CreateGUIHierarchyLabel("label", scrollPanel.scrollContentRect.contentWrapper.transform, "Hint");
                 label.SetTextUpdateCallbackElement(this);
             }
         }
@@ -490,11 +490,11 @@ public class GUIHierarchyHint : GUIHierarchyGraphic, IPointerClickHandler, IPoin
                 rectTransform.localPosition = new Vector3(-10000f, -10000f, 0f);
                 screenPosition              = rectTransform.localPosition;
 
-                if (uq != null)
+                if (manager != null)
                 {
                     // A pointer exit is reported with no event data, because the pointer does not
                     // leave the panel through a normal event when it is moved away.
-                    uq.RegisterPointerExit(this, null);
+                    manager.RegisterPointerExit(this, null);
                 }
             }
         }
@@ -993,25 +993,25 @@ public class GUIHierarchyHint : GUIHierarchyGraphic, IPointerClickHandler, IPoin
     public virtual void OnPointerClick(PointerEventData eventData)
     {
         // Pointer events are passed on only while the panel is at least partly visible.
-        if (uq != null && visibility > 0f)
+        if (manager != null && visibility > 0f)
         {
-            uq.RegisterPointerClick(this, eventData);
+            manager.RegisterPointerClick(this, eventData);
         }
     }
 
     public virtual void OnPointerEnter(PointerEventData eventData)
     {
-        if (uq != null && visibility > 0f)
+        if (manager != null && visibility > 0f)
         {
-            uq.RegisterPointerEnter(this, eventData);
+            manager.RegisterPointerEnter(this, eventData);
         }
     }
 
     public virtual void OnPointerExit(PointerEventData eventData)
     {
-        if (uq != null && visibility > 0f)
+        if (manager != null && visibility > 0f)
         {
-            uq.RegisterPointerExit(this, eventData);
+            manager.RegisterPointerExit(this, eventData);
         }
     }
 

@@ -62,7 +62,7 @@ public class GUIHierarchyImage : GUIHierarchyGraphic {
     public override bool InitializationRequirementsMet() {
         // True only before initialization and once the manager and its image data manager exist;
         // after initialization this always returns false.
-        if (!initialized && uq != null && uq.imageDataManager != null) {
+        if (!initialized && manager != null && manager.imageDataManager != null) {
             return true;
         }
         return false;
@@ -77,8 +77,8 @@ public class GUIHierarchyImage : GUIHierarchyGraphic {
 
         // An explicitly assigned imageData takes priority; the id lookup only fills it when it is
         // still null.
-        if (imageData == null && id != "" && uq != null && uq.imageDataManager != null && uq.GetImageData(id) != null) {
-            imageData = uq.GetImageData(id);
+        if (imageData == null && id != "" && manager != null && manager.imageDataManager != null && manager.GetImageData(id) != null) {
+            imageData = manager.GetImageData(id);
         }
         
         // Empty images keep alpha 0 from SetEmptyImage, so visibility must not be copied into
@@ -142,22 +142,22 @@ public class GUIHierarchyImage : GUIHierarchyGraphic {
     }
 
     public virtual void UpdateImageData() {
-        if (uq != null && uq.imageDataManager != null) {
+        if (manager != null && manager.imageDataManager != null) {
             if (imageData != null) {
                 // Re-fetches by the current data's id, so a manager that replaced its data object
                 // is picked up. If the lookup misses, the old reference is kept.
-                if(uq.GetImageData(imageData.id) != null) {
-                    imageData = uq.GetImageData(imageData.id);
+                if(manager.GetImageData(imageData.id) != null) {
+                    imageData = manager.GetImageData(imageData.id);
                 }
             }
-            else if(uq.GetImageData(id) != null) {
-                imageData = uq.GetImageData(id);
+            else if(manager.GetImageData(id) != null) {
+                imageData = manager.GetImageData(id);
             }
         }
-        else if (uq == null) {
+        else if (manager == null) {
             RenderSharp.Debug.Log(GetObjectPath(this.transform) + " - manager == null");
         }
-        else if (uq.imageDataManager == null) {
+        else if (manager.imageDataManager == null) {
             RenderSharp.Debug.Log(GetObjectPath(this.transform) + " - manager.imageDataManager == null");
         }
 
@@ -190,8 +190,8 @@ public class GUIHierarchyImage : GUIHierarchyGraphic {
             if (!HasSprite()) {
                 image.material = null;
             }
-            else if (uq != null) {
-                image.material = uq.imageMaterial;
+            else if (manager != null) {
+                image.material = manager.imageMaterial;
             }
         }
     }

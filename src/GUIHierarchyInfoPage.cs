@@ -187,7 +187,7 @@ public class GUIHierarchyInfoPage : GUIHierarchyPage, IDragHandler
 
     public override bool InitializationRequirementsMet()
     {
-        return (!initialized && uq != null && k.infos.IsInitialized());
+        return (!initialized && manager != null && k.infos.IsInitialized());
     }
 
     public override bool ReadyToInitialize()
@@ -216,9 +216,9 @@ public class GUIHierarchyInfoPage : GUIHierarchyPage, IDragHandler
         if (icon)
         {
             icon.id = "GUI Tool Button Icon Info";
-            if (uq.imageDataManager)
+            if (manager.imageDataManager)
             {
-                icon.SetImageData(uq.GetImageData(icon.id));
+                icon.SetImageData(manager.GetImageData(icon.id));
             }
         }
 
@@ -248,11 +248,11 @@ public class GUIHierarchyInfoPage : GUIHierarchyPage, IDragHandler
 
     public virtual GUIHierarchyInfoPageContent CreateContent(string name, Transform parent, InfoStruct infoStruct)
     {
-        GUIHierarchyInfoPageContent hierarchyElement = uq.CreateUIElement(name, parent).gameObject.AddComponent<GUIHierarchyInfoPageContent>();
+        GUIHierarchyInfoPageContent hierarchyElement = manager.CreateUIElement(name, parent).gameObject.AddComponent<GUIHierarchyInfoPageContent>();
 
         hierarchyElement.infoStructData = k.guiTextDataManager.infoPage.GetInfoStructData(new InfoStruct(infoStruct));
         hierarchyElement.SetPage(this);
-        hierarchyElement.SetManager(uq);
+        hierarchyElement.SetManager(manager);
 
         return hierarchyElement;
     }

@@ -159,7 +159,7 @@ public class GUIHierarchyInfoPageContent : GUIHierarchyWindowContent
 
         // The padding element is parented to this element, not to the block object, so the
         // vertical layout group positions it.
-        pageContent.labelPadding = uq.CreateGUIHierarchyElement("labelPadding", transform);
+        pageContent.labelPadding = manager.CreateGUIHierarchyElement("labelPadding", transform);
         pageContent.labelPadding.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         pageContent.labelPadding.layoutGroupSettings.padding = new RectOffset(4, 4, 10, 10);
         pageContent.labelPadding.layoutGroupSettings.childAlignment = TextAnchor.MiddleLeft;
@@ -170,7 +170,7 @@ public class GUIHierarchyInfoPageContent : GUIHierarchyWindowContent
         pageContent.labelPadding.layoutElementSettings.flexibleWidth = 1.0f;
         pageContent.labelPadding.SetLayoutElement(pageContent.labelPadding.layoutElementSettings);
 
-        pageContent.labelReference = uq.CreateGUIHierarchyLabel("label", pageContent.labelPadding.rectTransform, "HTML h" + pageContent.level);
+        pageContent.labelReference = manager.CreateGUIHierarchyLabel("label", pageContent.labelPadding.rectTransform, "HTML h" + pageContent.level);
         pageContent.labelReference.label.text = pageContent.text;
 
         if (page)
@@ -193,7 +193,7 @@ public class GUIHierarchyInfoPageContent : GUIHierarchyWindowContent
 
         // Paragraphs are wrapped in a button so a click can select them; its clicks are sent to
         // this object's OnButtonClick.
-        pageContent.labelPadding = uq.CreateGUIHierarchyButton("labelPadding", transform, "GUI Help Link");
+        pageContent.labelPadding = manager.CreateGUIHierarchyButton("labelPadding", transform, "GUI Help Link");
 
         pageContent.labelPadding.SetClickCallbackObject(gameObject);
         // Kept just above zero so the button stays near invisible but still counts as visible; it
@@ -210,7 +210,7 @@ public class GUIHierarchyInfoPageContent : GUIHierarchyWindowContent
         pageContent.labelPadding.layoutElementSettings.flexibleWidth = 1.0f;
         pageContent.labelPadding.SetLayoutElement(pageContent.labelPadding.layoutElementSettings);
 
-        pageContent.labelReference = uq.CreateGUIHierarchyLabel("label", pageContent.labelPadding.rectTransform, "HTML p");
+        pageContent.labelReference = manager.CreateGUIHierarchyLabel("label", pageContent.labelPadding.rectTransform, "HTML p");
         pageContent.labelReference.label.text = pageContent.text;
 
         if (page)
@@ -236,11 +236,11 @@ public class GUIHierarchyInfoPageContent : GUIHierarchyWindowContent
         pageContent.htmlBlock = htmlBlock;
 
         // The image block needs the manager to set up its sprite in UpdateSprite.
-        pageContent.SetManager(uq);
+        pageContent.SetManager(manager);
 
         htmlBlocks = htmlBlocks.Concat(new GUIHierarchyInfoPageContentBase[] {pageContent} ).ToArray();
 
-        pageContent.imagePadding = uq.CreateGUIHierarchyElement("imagePadding", transform);
+        pageContent.imagePadding = manager.CreateGUIHierarchyElement("imagePadding", transform);
         pageContent.imagePadding.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         pageContent.imagePadding.layoutGroupSettings.padding = new RectOffset(4, 4, 10, 10);
         pageContent.imagePadding.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
@@ -249,7 +249,7 @@ public class GUIHierarchyInfoPageContent : GUIHierarchyWindowContent
         pageContent.imagePadding.layoutElementSettings.flexibleWidth = 1.0f;
         pageContent.imagePadding.SetLayoutElement(pageContent.imagePadding.layoutElementSettings);
 
-        pageContent.imageReference = uq.CreateGUIHierarchyImage("image", pageContent.imagePadding.rectTransform, "");
+        pageContent.imageReference = manager.CreateGUIHierarchyImage("image", pageContent.imagePadding.rectTransform, "");
 
         if (page)
         {
@@ -272,7 +272,7 @@ public class GUIHierarchyInfoPageContent : GUIHierarchyWindowContent
 
         htmlBlocks = htmlBlocks.Concat(new GUIHierarchyInfoPageContentBase[] {pageContent} ).ToArray();
 
-        pageContent.labelPadding = uq.CreateGUIHierarchyButton("labelPadding", transform, "GUI Help Link");
+        pageContent.labelPadding = manager.CreateGUIHierarchyButton("labelPadding", transform, "GUI Help Link");
 
         pageContent.labelPadding.SetClickCallbackObject(gameObject);
         pageContent.labelPadding.visibility = 0.0001f;
@@ -286,7 +286,7 @@ public class GUIHierarchyInfoPageContent : GUIHierarchyWindowContent
         pageContent.labelPadding.layoutElementSettings.flexibleWidth = 1.0f;
         pageContent.labelPadding.SetLayoutElement(pageContent.labelPadding.layoutElementSettings);
 
-        pageContent.labelReference = uq.CreateGUIHierarchyLabel("label", pageContent.labelPadding.rectTransform, "HTML p lex-kep");
+        pageContent.labelReference = manager.CreateGUIHierarchyLabel("label", pageContent.labelPadding.rectTransform, "HTML p lex-kep");
         pageContent.labelReference.label.text = pageContent.text;
 
         if (page)
@@ -424,7 +424,7 @@ public class GUIHierarchyInfoPageContent : GUIHierarchyWindowContent
 
     public override void SetManager(GUIHierarchyManager _manager)
     {
-        uq = _manager;
+        manager = _manager;
         SetManager();
     }
 

@@ -45,12 +45,12 @@ public class GUIHierarchyInputField : GUIHierarchyImage {
 	}
 
 	/// <summary>
-	/// Cannot initialise until uq and its image data manager exist, and only does so once.
+	/// Cannot initialise until manager and its image data manager exist, and only does so once.
 	/// </summary>
 	public override bool InitializationRequirementsMet(){
 		if(initialized == false 
-			&& uq != null 
-			&& uq.imageDataManager != null){
+			&& manager != null 
+			&& manager.imageDataManager != null){
 			return true;
 		}
 		return false;
@@ -68,10 +68,10 @@ public class GUIHierarchyInputField : GUIHierarchyImage {
 
 		// An image that was already assigned wins. Otherwise one is looked up by id.
 		if(!imageData && id != ""){
-			if(uq != null 
-				&& uq.imageDataManager != null 
-				&& uq.GetImageData(id) != null){
-				imageData = uq.GetImageData(id);
+			if(manager != null 
+				&& manager.imageDataManager != null 
+				&& manager.GetImageData(id) != null){
+				imageData = manager.GetImageData(id);
 			}
 		}
 		AddHierarchyElement(inputFieldWrapper);
@@ -96,7 +96,7 @@ public class GUIHierarchyInputField : GUIHierarchyImage {
 		SetLayoutElement(layoutElementSettings);
 		
 		if(!inputFieldElement){
-			inputFieldElement = uq.CreateGUIHierarchyElement("inputFieldElement", transform);
+			inputFieldElement = manager.CreateGUIHierarchyElement("inputFieldElement", transform);
 		}
 		inputFieldElement.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		// The negative bottom padding moves the text area down by 5 units and lets it grow by the
@@ -113,18 +113,18 @@ public class GUIHierarchyInputField : GUIHierarchyImage {
 		inputFieldElement.SetLayoutElement(inputFieldElement.layoutElementSettings);
 
 		if(inputFieldWrapper == null){
-			inputFieldWrapper = uq.CreateGUIHierarchyElement("inputFieldWrapper", inputFieldElement.transform);
+			inputFieldWrapper = manager.CreateGUIHierarchyElement("inputFieldWrapper", inputFieldElement.transform);
 		}
 
 		if(!placeholderLabel){
-			placeholderLabel = uq.CreateGUIHierarchyLabel("placeholderLabel", inputFieldWrapper.transform, "InputField");
+			placeholderLabel = manager.CreateGUIHierarchyLabel("placeholderLabel", inputFieldWrapper.transform, "InputField");
 		}
 		// The placeholder is created before the input label, so it sits behind the typed text in
 		// the same wrapper.
 		placeholderLabel.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
 
 		if(!inputLabel){
-			inputLabel = uq.CreateGUIHierarchyLabel("inputLabel", inputFieldWrapper.transform, "InputField");
+			inputLabel = manager.CreateGUIHierarchyLabel("inputLabel", inputFieldWrapper.transform, "InputField");
 		}
 		inputLabel.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
 
@@ -138,7 +138,7 @@ public class GUIHierarchyInputField : GUIHierarchyImage {
 		}
 
 		if(!clearButtonWrapper){
-			clearButtonWrapper = uq.CreateGUIHierarchyElement("clearButtonWrapper", rectTransform);
+			clearButtonWrapper = manager.CreateGUIHierarchyElement("clearButtonWrapper", rectTransform);
 		}
 		clearButtonWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		clearButtonWrapper.layoutGroupSettings.padding = new RectOffset(0, 10, 0, 0);
@@ -155,7 +155,7 @@ public class GUIHierarchyInputField : GUIHierarchyImage {
 		clearButtonWrapper.contentSizeFitter.horizontalFit = ContentSizeFitter.FitMode.PreferredSize;
 
 		if(!clearButton){
-			clearButton = uq.CreateGUIHierarchyButton("clearButton", clearButtonWrapper.transform, "GUI Window Close Button");
+			clearButton = manager.CreateGUIHierarchyButton("clearButton", clearButtonWrapper.transform, "GUI Window Close Button");
 		} else {
 			clearButton.SetParent((RectTransform)clearButtonWrapper.transform);
 		}

@@ -84,7 +84,7 @@ public class GUIHierarchyJoystick : GUIHierarchyGraphicFrame, IPointerEnterHandl
     if (visibility != desiredVisibility) {
       // Frame-rate-scaled lerp. At speed 8 and 1/60 s, each frame closes about 13% of the gap, so
       // visibility approaches the target but may take many frames to equal it exactly.
-      visibility = Mathf.Lerp(visibility, desiredVisibility, uq.GetAnimationDeltaTime() * visibilityLerpSpeed);
+      visibility = Mathf.Lerp(visibility, desiredVisibility, manager.GetAnimationDeltaTime() * visibilityLerpSpeed);
     }
   }
 
@@ -137,7 +137,7 @@ public class GUIHierarchyJoystick : GUIHierarchyGraphicFrame, IPointerEnterHandl
     contentSizeFitter.horizontalFit  = ContentSizeFitter.FitMode.Unconstrained;
     
     if (joystickPadding == null) {
-      joystickPadding = uq.CreateGUIHierarchyElement("joystickPadding", transform);
+      joystickPadding = manager.CreateGUIHierarchyElement("joystickPadding", transform);
     }
     
     joystickPadding.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -150,7 +150,7 @@ public class GUIHierarchyJoystick : GUIHierarchyGraphicFrame, IPointerEnterHandl
     joystickPadding.contentSizeFitter.horizontalFit = ContentSizeFitter.FitMode.PreferredSize;
     
     if (joystickBackground == null) {
-      joystickBackground = uq.CreateGUIHierarchyImage("joystickBackground", joystickPadding.transform, "Virtual Joystick Background");
+      joystickBackground = manager.CreateGUIHierarchyImage("joystickBackground", joystickPadding.transform, "Virtual Joystick Background");
     }
     
     joystickBackground.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -159,7 +159,7 @@ public class GUIHierarchyJoystick : GUIHierarchyGraphicFrame, IPointerEnterHandl
     joystickBackground.SetLayoutElement(joystickBackground.layoutElementSettings);
     
     if (joystickStick == null) {
-      joystickStick = uq.CreateGUIHierarchyImage("joystickStick",  joystickBackground.transform, "Virtual Joystick Stick");
+      joystickStick = manager.CreateGUIHierarchyImage("joystickStick",  joystickBackground.transform, "Virtual Joystick Stick");
     }
 
     joystickStick.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -177,7 +177,7 @@ public class GUIHierarchyJoystick : GUIHierarchyGraphicFrame, IPointerEnterHandl
   }
 
   public override void SetManager(GUIHierarchyManager _manager) {
-    uq = _manager;
+    manager = _manager;
     SetManager();
   }
 
@@ -410,10 +410,10 @@ public class GUIHierarchyJoystickManager : GUIHierarchyElement {
 
   public virtual GUIHierarchyJoystick CreateJoystick(GUIHierarchyJoystickMode joystickMode, TextAnchor alignment) {
     // Without a manager, nothing is created and null is returned. Callers leave that slot empty.
-    if (uq) {
-      GUIHierarchyJoystick returnValue = uq.CreateUIElement("joystick_" + joystickMode.ToString(), virtualScreen.transform, null).gameObject.AddComponent<GUIHierarchyJoystick>();
+    if (manager) {
+      GUIHierarchyJoystick returnValue = manager.CreateUIElement("joystick_" + joystickMode.ToString(), virtualScreen.transform, null).gameObject.AddComponent<GUIHierarchyJoystick>();
 
-      returnValue.SetManager(uq);
+      returnValue.SetManager(manager);
       returnValue.SetJoystickManager(this);
       returnValue.SetVirtualScreen(virtualScreen);
       returnValue.SetLayoutDefault(layoutDefault);
@@ -432,7 +432,7 @@ public class GUIHierarchyJoystickManager : GUIHierarchyElement {
   }
   
   public override void SetManager(GUIHierarchyManager _manager) {
-    uq = _manager;
+    manager = _manager;
     SetManager();
   }
   

@@ -123,7 +123,7 @@ public class GUIHierarchyLabel : GUIHierarchyGraphic {
 		if(fontData != null && originalFontData == null){
 
 			if(fontData.font != null){
-				this.text.material = uq.fontMaterial;
+				this.text.material = manager.fontMaterial;
 			}
 			SetOriginalFontData();
 		}
@@ -211,15 +211,15 @@ public class GUIHierarchyLabel : GUIHierarchyGraphic {
 
 					// Reloads the database entry by id, which discards any edits made to fontData
 					// through its properties.
-					this.fontData = new GUIFontDatabaseItem(uq.guiFontDatabase.GetFontData(fontData.id));
+					this.fontData = new GUIFontDatabaseItem(manager.guiFontDatabase.GetFontData(fontData.id));
 					
 					if(fontData != null){
 
 						if(fixedLanguageId == ""){
-							this.fontData.font = uq.guiFontDatabase.GetFont(this.fontData.fontStyle, kGlobals.languageId);
+							this.fontData.font = manager.guiFontDatabase.GetFont(this.fontData.fontStyle, kGlobals.languageId);
 						}
 						else{
-							this.fontData.font = uq.guiFontDatabase.GetFont(this.fontData.fontStyle, fixedLanguageId);
+							this.fontData.font = manager.guiFontDatabase.GetFont(this.fontData.fontStyle, fixedLanguageId);
 						}
 
 						if(this.originalFontData != null){
@@ -331,7 +331,7 @@ public class GUIHierarchyLabel : GUIHierarchyGraphic {
 
 	public virtual void UpdateText(){
 
-		if(text != null && this.uq != null && this.fontData != null && this.label != null){
+		if(text != null && this.manager != null && this.fontData != null && this.label != null){
 			text.text = label.GetText();
 
 			if(text.text != null && text.text != ""){
@@ -346,7 +346,7 @@ public class GUIHierarchyLabel : GUIHierarchyGraphic {
 
 			// The font size is scaled by skinSize and truncated. Example: 15 × 1.5 = 22.5 becomes
 			// 22.
-			text.fontSize = (int) (fontData.fontSize * uq.skinSize);
+			text.fontSize = (int) (fontData.fontSize * manager.skinSize);
 
 			// Only RGB is copied, so alpha set on the Text elsewhere, for example by fades, is
 			// kept.
@@ -364,7 +364,7 @@ public class GUIHierarchyLabel : GUIHierarchyGraphic {
 			text.verticalOverflow = fontData.verticalOverflow;
 			text.supportRichText = fontData.supportRichText;
 
-			if(uq.isRTL){
+			if(manager.isRTL){
 				text.alignment = MirrorTextAnchor(fontData.alignment);
 			}
 			else{

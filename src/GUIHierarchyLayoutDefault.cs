@@ -194,7 +194,7 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
 
         if(text2DCanvas)
         {    
-            uq.AddCanvasData(text2DCanvas, "text2D");
+            manager.AddCanvasData(text2DCanvas, "text2D");
         }
         
         k.events.AddToReceivers(gameObject);
@@ -446,7 +446,7 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
         if(k.service != null && k.service.IsInitialized() && !layoutInitialized)
         {
             InitializeLayout();
-            uq.SetSkinIndex(kSkinManager.skinId);
+            manager.SetSkinIndex(kSkinManager.skinId);
             layoutInitialized = true;
         }
     }
@@ -456,8 +456,8 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
             // A 4-frame delay lets the bars finish their own setup before being hidden.
             SetFullScreen(false, 4);
         }
-        if (uq.isRTL != kService.data.IsRightToLeft()) {
-            uq.isRTL = kService.data.IsRightToLeft();
+        if (manager.isRTL != kService.data.IsRightToLeft()) {
+            manager.isRTL = kService.data.IsRightToLeft();
         }
         if (sideBarLeft != null) {
             sideBarLeft.Show();
@@ -583,16 +583,16 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
     /// </summary>
     public virtual GUIHierarchyCanvasData CreateCanvasData(string _id, GUIHierarchyElement [] _transferedElements)
     {
-        GUIHierarchyCanvasData mouseCanvasData = uq.GetCanvasData(uq.canvas);
+        GUIHierarchyCanvasData mouseCanvasData = manager.GetCanvasData(manager.canvas);
         // The main canvas is pinned to order 1, and each new canvas gets the current canvas count
         // plus one. Canvases created later therefore draw above earlier ones, and creation order
         // in InitializeHierarchy sets the layer order.
-        uq.canvas.sortingOrder = 1;
+        manager.canvas.sortingOrder = 1;
                 
 
         // The canvas count prefixes the name, so objects sort in creation order in the hierarchy.
-        GameObject newCanvasGO = new GameObject(uq.canvasData.Length + "_canvas_" + _id);
-        newCanvasGO.transform.parent = uq.transform.parent;
+        GameObject newCanvasGO = new GameObject(manager.canvasData.Length + "_canvas_" + _id);
+        newCanvasGO.transform.parent = manager.transform.parent;
         newCanvasGO.transform.localPosition = Vector3.zero;
         newCanvasGO.transform.localRotation = Quaternion.identity;
         newCanvasGO.layer = constructionLayer;
@@ -602,7 +602,7 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
         Canvas newCanvas = newCanvasGO.AddComponent<Canvas>();
         newCanvas.renderMode = mouseCanvasData.canvas.renderMode;
         newCanvas.pixelPerfect = mouseCanvasData.canvas.pixelPerfect;
-        newCanvas.sortingOrder = uq.canvasData.Length + 1;
+        newCanvas.sortingOrder = manager.canvasData.Length + 1;
 
         GraphicRaycaster newCanvasGraphicRaycaster = newCanvasGO.AddComponent<GraphicRaycaster>();
         newCanvasGraphicRaycaster.ignoreReversedGraphics = mouseCanvasData.graphicRaycaster.ignoreReversedGraphics;
@@ -613,26 +613,26 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
         newCanvasCanvasScaler.scaleFactor = mouseCanvasData.canvasScaler.scaleFactor;
         newCanvasCanvasScaler.referencePixelsPerUnit = mouseCanvasData.canvasScaler.referencePixelsPerUnit;
 
-        GUIHierarchyElement newVirtualScreenBase = uq.CreateGUIHierarchyElement("virtualScreenBase_" + _id, newCanvas.transform);
+        GUIHierarchyElement newVirtualScreenBase = manager.CreateGUIHierarchyElement("virtualScreenBase_" + _id, newCanvas.transform);
         newVirtualScreenBase.CreateRectTransformData(TextAnchor.MiddleCenter, TextAnchor.LowerLeft, Vector2.zero);
 
-        GUIHierarchyElement newVirtualScreen = uq.CreateGUIHierarchyElement("virtualScreen_" + _id, newVirtualScreenBase.transform);
+        GUIHierarchyElement newVirtualScreen = manager.CreateGUIHierarchyElement("virtualScreen_" + _id, newVirtualScreenBase.transform);
         newVirtualScreen.CreateRectTransformData(TextAnchor.MiddleCenter, TextAnchor.LowerLeft, Vector2.zero);
 
-        newCanvasData = uq.AddCanvasData(newCanvas, _id, newVirtualScreenBase, newVirtualScreen);
+        newCanvasData = manager.AddCanvasData(newCanvas, _id, newVirtualScreenBase, newVirtualScreen);
         
         switch(k.performance.level)
         {
             case(PerformanceLevel.High):
                 // Pixel-perfect rendering is used only at high performance and only at skin size
                 // 1, where UI pixels map 1:1 to the screen.
-                uq.SetPixelPerfect(newCanvasData, uq.desiredSkinSize == 1.0f);
+                manager.SetPixelPerfect(newCanvasData, manager.desiredSkinSize == 1.0f);
                 break;
             case(PerformanceLevel.Medium):
-                uq.SetPixelPerfect(newCanvasData, false);
+                manager.SetPixelPerfect(newCanvasData, false);
                 break;
             case(PerformanceLevel.Low):
-                uq.SetPixelPerfect(newCanvasData, false);
+                manager.SetPixelPerfect(newCanvasData, false);
                 break;
         }
 
@@ -694,49 +694,49 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
     {
         int i = 0;
 
-        for(i = 0; i < uq.canvasData.Length; i++)
+        for(i = 0; i < manager.canvasData.Length; i++)
         {
-            if(uq.canvasData[i] != null)
+            if(manager.canvasData[i] != null)
             {
-                if(uq.canvasData[i].virtualScreenBase != null)
+                if(manager.canvasData[i].virtualScreenBase != null)
                 {
-                    tempVec2 = uq.canvasData[i].virtualScreenBase.rectTransform.offsetMin;
+                    tempVec2 = manager.canvasData[i].virtualScreenBase.rectTransform.offsetMin;
                     tempVec2.y = virtualScreenBase.rectTransform.offsetMin.y;
-                    uq.canvasData[i].virtualScreenBase.rectTransform.offsetMin = tempVec2;
+                    manager.canvasData[i].virtualScreenBase.rectTransform.offsetMin = tempVec2;
 
-                    tempVec2 = uq.canvasData[i].virtualScreenBase.rectTransform.offsetMax;
+                    tempVec2 = manager.canvasData[i].virtualScreenBase.rectTransform.offsetMax;
                     tempVec2.y = virtualScreenBase.rectTransform.offsetMax.y;
-                    uq.canvasData[i].virtualScreenBase.rectTransform.offsetMax = tempVec2;
+                    manager.canvasData[i].virtualScreenBase.rectTransform.offsetMax = tempVec2;
 
-                    tempVec2 = uq.canvasData[i].virtualScreenBase.rectTransform.sizeDelta;
+                    tempVec2 = manager.canvasData[i].virtualScreenBase.rectTransform.sizeDelta;
                     tempVec2.y = virtualScreenBase.rectTransform.sizeDelta.y;
-                    uq.canvasData[i].virtualScreenBase.rectTransform.sizeDelta = tempVec2;
+                    manager.canvasData[i].virtualScreenBase.rectTransform.sizeDelta = tempVec2;
 
-                    tempVec2 = uq.canvasData[i].virtualScreenBase.rectTransform.pivot;
+                    tempVec2 = manager.canvasData[i].virtualScreenBase.rectTransform.pivot;
                     tempVec2.x = virtualScreenBase.rectTransform.pivot.x;
-                    uq.canvasData[i].virtualScreenBase.rectTransform.pivot = tempVec2;
+                    manager.canvasData[i].virtualScreenBase.rectTransform.pivot = tempVec2;
                 }
-                if(uq.canvasData[i].virtualScreen != null)
+                if(manager.canvasData[i].virtualScreen != null)
                 {
-                    tempVec2 = uq.canvasData[i].virtualScreen.rectTransform.anchoredPosition;
+                    tempVec2 = manager.canvasData[i].virtualScreen.rectTransform.anchoredPosition;
                     tempVec2.x = virtualScreen.rectTransform.anchoredPosition.x;
-                    uq.canvasData[i].virtualScreen.rectTransform.anchoredPosition = tempVec2;
+                    manager.canvasData[i].virtualScreen.rectTransform.anchoredPosition = tempVec2;
 
-                    tempVec2 = uq.canvasData[i].virtualScreen.rectTransform.offsetMin;
+                    tempVec2 = manager.canvasData[i].virtualScreen.rectTransform.offsetMin;
                     tempVec2.x = virtualScreen.rectTransform.offsetMin.x;
-                    uq.canvasData[i].virtualScreen.rectTransform.offsetMin = tempVec2;
+                    manager.canvasData[i].virtualScreen.rectTransform.offsetMin = tempVec2;
 
-                    tempVec2 = uq.canvasData[i].virtualScreen.rectTransform.offsetMax;
+                    tempVec2 = manager.canvasData[i].virtualScreen.rectTransform.offsetMax;
                     tempVec2.x = virtualScreen.rectTransform.offsetMax.x;
-                    uq.canvasData[i].virtualScreen.rectTransform.offsetMax = tempVec2;
+                    manager.canvasData[i].virtualScreen.rectTransform.offsetMax = tempVec2;
 
-                    tempVec2 = uq.canvasData[i].virtualScreen.rectTransform.pivot;
+                    tempVec2 = manager.canvasData[i].virtualScreen.rectTransform.pivot;
                     tempVec2.x = virtualScreen.rectTransform.pivot.x;
-                    uq.canvasData[i].virtualScreen.rectTransform.pivot = tempVec2;
+                    manager.canvasData[i].virtualScreen.rectTransform.pivot = tempVec2;
 
-                    tempVec2 = uq.canvasData[i].virtualScreen.rectTransform.sizeDelta;
+                    tempVec2 = manager.canvasData[i].virtualScreen.rectTransform.sizeDelta;
                     tempVec2.x = virtualScreen.rectTransform.sizeDelta.x;
-                    uq.canvasData[i].virtualScreen.rectTransform.sizeDelta = tempVec2;
+                    manager.canvasData[i].virtualScreen.rectTransform.sizeDelta = tempVec2;
                 }
             }
         }
@@ -771,7 +771,7 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
 
             // On an odd canvas height the base is shifted up by half a pixel, so the centred rect
             // lands on whole pixels. For example, a height of 1081 gets +0.5.
-            if(uq.GetCanvasRectTransform().rect.height % 2 > 0)
+            if(manager.GetCanvasRectTransform().rect.height % 2 > 0)
 			{
 				tempVec2 = virtualScreenBase.rectTransform.anchoredPosition;
 				tempVec2.y = virtualScreenBase.rectTransform.anchoredPosition.y - -0.5f;
@@ -811,7 +811,7 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
             
             pageOffsetSize = 0;
             float screenPivotX = 0;
-            if (uq.isRTL) {
+            if (manager.isRTL) {
                 screenPivotX = 1;
             }
             else {
@@ -830,12 +830,12 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
                     // The 4 px overlap is subtracted on each qualifying page, not once. Two open
                     // pages therefore reduce the reserved width by 8 px times the skin size in
                     // total.
-                    pageOffsetSize -= 4 * uq.skinSize;
+                    pageOffsetSize -= 4 * manager.skinSize;
                 }
             }
             // In RTL, pages sit on the left, so the screen is pushed right by the page width. In
             // LTR, its right edge is pulled in instead. Both cases keep the x pivot at 0.
-            if(uq.isRTL) {
+            if(manager.isRTL) {
                 tempVec2 = virtualScreen.rectTransform.anchoredPosition;
                 tempVec2.x = pageOffsetSize;
                 tempVec2.y = 0;
@@ -1140,7 +1140,7 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
     {
         // The skin size must be set before base initialization, so elements built during hierarchy
         // creation use the configured size.
-        uq.desiredSkinSize = kGlobals.skinSize;
+        manager.desiredSkinSize = kGlobals.skinSize;
         UpdateLayoutAppearanceSettings();
 
         base.Initialize();
@@ -1191,7 +1191,7 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
             sideBarRight.SetNeighbour(sideBarLeft);
         }
         if(!pagesWrapper) {
-            pagesWrapper = uq.CreateGUIHierarchyElement("pagesWrapper", virtualScreenBase.transform);
+            pagesWrapper = manager.CreateGUIHierarchyElement("pagesWrapper", virtualScreenBase.transform);
         }
 		// Pages are anchored to the right. The pivot is kept fixed in RTL, since the page offset
 		// logic handles mirroring itself.
@@ -1200,20 +1200,20 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
         
         if(!text2DWrapper)
         {
-            text2DWrapper = uq.CreateGUIHierarchyElement("text2DWrapper", text2DCanvas != null ? text2DCanvas.transform : transform);
+            text2DWrapper = manager.CreateGUIHierarchyElement("text2DWrapper", text2DCanvas != null ? text2DCanvas.transform : transform);
         }
         text2DWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, TextAnchor.LowerLeft, new Vector2(0,0));
 		text2DWrapper.UseRTLPivot(false);
 
         if(!text2DWorldSpaceWrapper) {
-            text2DWorldSpaceWrapper = uq.CreateGUIHierarchyElement("text2DWorldSpaceWrapper", worldSpaceCanvasData != null ? worldSpaceCanvasData.canvas.transform : transform);
+            text2DWorldSpaceWrapper = manager.CreateGUIHierarchyElement("text2DWorldSpaceWrapper", worldSpaceCanvasData != null ? worldSpaceCanvasData.canvas.transform : transform);
         }
         text2DWorldSpaceWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, TextAnchor.LowerLeft, new Vector2(0,0));
         text2DWorldSpaceWrapper.UseRTLPivot(false);
         
         if(!inactiveText2DWrapper)
         {
-            inactiveText2DWrapper = uq.CreateGUIHierarchyElement("inactiveText2DWrapper", text2DCanvas != null ? text2DCanvas.transform : transform);
+            inactiveText2DWrapper = manager.CreateGUIHierarchyElement("inactiveText2DWrapper", text2DCanvas != null ? text2DCanvas.transform : transform);
         }
         inactiveText2DWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, TextAnchor.LowerLeft, new Vector2(0,0));
         inactiveText2DWrapper.UseRTLPivot(false);
@@ -1227,7 +1227,7 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
         
         if(!hintWrapper)
         {
-            hintWrapper = uq.CreateGUIHierarchyElement("hintWrapper", text2DCanvas != null ? text2DCanvas.transform : transform);
+            hintWrapper = manager.CreateGUIHierarchyElement("hintWrapper", text2DCanvas != null ? text2DCanvas.transform : transform);
         }
         hintWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, TextAnchor.LowerLeft, new Vector2(0,0));
         hintWrapper.UseRTLPivot(false);
@@ -1235,14 +1235,14 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
 
         if(!text2DMirrorWrapper)
         {
-            text2DMirrorWrapper = uq.CreateGUIHierarchyElement("text2DMirrorWrapper", text2DCanvas != null ? text2DCanvas.transform : transform);
+            text2DMirrorWrapper = manager.CreateGUIHierarchyElement("text2DMirrorWrapper", text2DCanvas != null ? text2DCanvas.transform : transform);
         }
         text2DMirrorWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, TextAnchor.LowerLeft, new Vector2(0,0));
         text2DMirrorWrapper.UseRTLPivot(false);
         
         if(!customUIWrapper)
         {
-            customUIWrapper = uq.CreateGUIHierarchyElement("customUIWrapper", virtualScreenBase.transform);
+            customUIWrapper = manager.CreateGUIHierarchyElement("customUIWrapper", virtualScreenBase.transform);
         }
         customUIWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, TextAnchor.LowerLeft, new Vector2(0,0));
         customUIWrapper.UseRTLPivot(false);
@@ -1254,7 +1254,7 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
         if(appearanceSettings.popupMenuButton)
         {
 		    if(!popupMenuWrapper) {
-                popupMenuWrapper = uq.CreateGUIHierarchyElement("popupMenuWrapper", virtualScreenBase.transform);
+                popupMenuWrapper = manager.CreateGUIHierarchyElement("popupMenuWrapper", virtualScreenBase.transform);
             }
 		    popupMenuWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, TextAnchor.LowerLeft, new Vector2(0,0));
 		    popupMenuWrapper.UseRTLPivot(false);
@@ -1264,14 +1264,14 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
 
 		if(!drawToolImageWrapper)
         {
-            drawToolImageWrapper = uq.CreateGUIHierarchyElement("drawToolImageWrapper", transform);
+            drawToolImageWrapper = manager.CreateGUIHierarchyElement("drawToolImageWrapper", transform);
         }
         drawToolImageWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, TextAnchor.LowerLeft, new Vector2(0,0));
         drawToolImageWrapper.UseRTLPivot(false);
         
         if(!overlayUIWrapper)
         {
-            overlayUIWrapper = uq.CreateGUIHierarchyElement("overlayUIWrapper", transform);
+            overlayUIWrapper = manager.CreateGUIHierarchyElement("overlayUIWrapper", transform);
         }
         overlayUIWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, TextAnchor.LowerLeft, new Vector2(0,0));
         overlayUIWrapper.UseRTLPivot(false);
@@ -1287,7 +1287,7 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
 
         if(!drawToolImage)
         {
-            drawToolImage = uq.CreateGUIHierarchyImage("drawToolImage", drawToolImageWrapper.rectTransform, "???");
+            drawToolImage = manager.CreateGUIHierarchyImage("drawToolImage", drawToolImageWrapper.rectTransform, "???");
         }
         drawToolImage.CreateRectTransformData(TextAnchor.MiddleCenter, TextAnchor.LowerLeft, new Vector2(0,0));
         drawToolImage.UseRTLPivot(false);
@@ -1334,7 +1334,7 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
         }
         
 
-        uq.UpdateVirtualScreenBaseOffset();
+        manager.UpdateVirtualScreenBaseOffset();
         
         if(k.imageDrop != null)
         {
@@ -1369,7 +1369,7 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
                     break;
             }
             GUIHierarchyElement newHierarchyElement = newElement.gameObject.AddComponent<GUIHierarchyElement>();
-            newHierarchyElement.SetManager(uq);
+            newHierarchyElement.SetManager(manager);
             newHierarchyElement.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
         }
     }
@@ -1397,7 +1397,7 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
     {
         if(text2DWrapper != null)
         {
-            guiHierarchyText2D.SetReferenceCanvas(uq.canvas);
+            guiHierarchyText2D.SetReferenceCanvas(manager.canvas);
             guiHierarchyText2D.transform.SetParent(text2DWrapper.transform);
             guiHierarchyText2D.transform.localEulerAngles = Vector3.zero;
             guiHierarchyText2D.transform.localScale = Vector3.one; 
@@ -1417,22 +1417,22 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
 
 		if(virtualScreen)
 		{
-			virtualScreen.SetManager(uq);
+			virtualScreen.SetManager(manager);
 		}
 
         if(controlBar)
 		{
-			controlBar.SetManager(uq);
+			controlBar.SetManager(manager);
 		}
 
         if(toolBar)
 		{
-			toolBar.SetManager(uq);
+			toolBar.SetManager(manager);
 		}
 
         for(i = 0; i < guiHierarchyWindows.Length; i++)
         {
-            guiHierarchyWindows[i].SetManager(uq);
+            guiHierarchyWindows[i].SetManager(manager);
         }
 
     }
@@ -1587,15 +1587,15 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
     }
 
     public virtual GUIHierarchyText2D CreateGUIHierarchyText2D(kText2D text2D, bool isMirror) {
-        if(uq) {
+        if(manager) {
             // Mirrors go to the mirror wrapper and normal labels start in the inactive wrapper.
             // Both start concealed until activation.
-            GUIHierarchyText2D newElement = uq.CreateUIElement( text2D.name + (isMirror ? "_mirror" : "") , ( isMirror ? text2DMirrorWrapper : inactiveText2DWrapper).transform).gameObject.AddComponent<GUIHierarchyText2D>();
+            GUIHierarchyText2D newElement = manager.CreateUIElement( text2D.name + (isMirror ? "_mirror" : "") , ( isMirror ? text2DMirrorWrapper : inactiveText2DWrapper).transform).gameObject.AddComponent<GUIHierarchyText2D>();
             if(isMirror)
             {
                 newElement.SetMirrorGUIHierarchyText2D();
             }
-            newElement.SetManager(uq);
+            newElement.SetManager(manager);
             newElement.SetLayoutDefault(this);
             newElement.SetText2D(text2D);
             newElement.SetText2DReference();
@@ -1607,9 +1607,9 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
     }
 
     public virtual GUIHierarchyHint CreateGUIHierarchyHint() {
-        if(uq) {
-            GUIHierarchyHint newElement = uq.CreateUIElement( "hint" , hintWrapper.transform).gameObject.AddComponent<GUIHierarchyHint>();
-            newElement.SetManager(uq);
+        if(manager) {
+            GUIHierarchyHint newElement = manager.CreateUIElement( "hint" , hintWrapper.transform).gameObject.AddComponent<GUIHierarchyHint>();
+            newElement.SetManager(manager);
             newElement.SetLayoutDefault(this);
             k.textHint.SetGUIHierarchyHint(newElement);
 
@@ -1712,17 +1712,17 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
 		string typeName = customWindow.GetType().ToString();
 
 
-	    if(uq != null && customWindow != null) {
+	    if(manager != null && customWindow != null) {
             // A window is created only when a parent exists: the window canvas base or the main
             // virtual screen base.
             if(windowCanvas != null && windowCanvas.virtualScreenBase != null || virtualScreenBase != null) {
-                Component comp = (Component) uq.CreateUIElement("window[" + customWindow.name + "](" + typeName + ")", windowCanvas != null ? windowCanvas.virtualScreenBase.rectTransform : virtualScreenBase.transform);
+                Component comp = (Component) manager.CreateUIElement("window[" + customWindow.name + "](" + typeName + ")", windowCanvas != null ? windowCanvas.virtualScreenBase.rectTransform : virtualScreenBase.transform);
 
                 // The component type comes from the custom window, so subclasses are added. It is
                 // then looked up again as the base type.
                 GUIHierarchyWindow newGUIHierarchyWindow = (GUIHierarchyWindow)comp.gameObject.AddComponent(customWindow.GetGUIHierarchyWindowType());
                 newGUIHierarchyWindow = comp.gameObject.GetComponent<GUIHierarchyWindow>();
-                newGUIHierarchyWindow.SetManager(uq);
+                newGUIHierarchyWindow.SetManager(manager);
                 // This checks this object's rectTransform but passes the virtual screen base's. A
                 // window can be added to the missing list more than once, and each entry is
                 // re-wired separately.
@@ -1794,37 +1794,37 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
     public virtual GUIHierarchyVirtualScreen CreateVirtualScreen()
     {
         if(virtualScreenBase == null) {
-            virtualScreenBase = uq.CreateGUIHierarchyElement("virtualScreenBase", transform);
+            virtualScreenBase = manager.CreateGUIHierarchyElement("virtualScreenBase", transform);
         }
         virtualScreenBase.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
 
-		RectTransform virtualScreenGO = uq.CreateUIElement("virtualScreen", virtualScreenBase.transform);
+		RectTransform virtualScreenGO = manager.CreateUIElement("virtualScreen", virtualScreenBase.transform);
         
         GUIHierarchyVirtualScreen newVirtualScreen = virtualScreenGO.gameObject.AddComponent<GUIHierarchyVirtualScreen>();
         newVirtualScreen.rectTransform = virtualScreenGO;
-        newVirtualScreen.CreateRectTransformData(TextAnchor.MiddleCenter, uq.isRTL ? TextAnchor.LowerRight : TextAnchor.LowerLeft, Vector2.zero);
+        newVirtualScreen.CreateRectTransformData(TextAnchor.MiddleCenter, manager.isRTL ? TextAnchor.LowerRight : TextAnchor.LowerLeft, Vector2.zero);
         newVirtualScreen.SetDynamicRectTransform(true);
         newVirtualScreen.Initialize();
         newVirtualScreen.SetEmptyImage(true);
         newVirtualScreen.visibility = 0.0f;
         newVirtualScreen.image.color = Color.clear;
-        newVirtualScreen.SetManager(uq);
-        uq.UpdateVirtualScreen(uq.canvas, virtualScreenBase, newVirtualScreen);
+        newVirtualScreen.SetManager(manager);
+        manager.UpdateVirtualScreen(manager.canvas, virtualScreenBase, newVirtualScreen);
         return newVirtualScreen;
     }
 
     public virtual GUIHierarchyToolBar CreateToolBar()
     {
         if(controlAndToolBarWrapper == null) {
-            controlAndToolBarWrapper = uq.CreateGUIHierarchyElement("controlAndToolBarWrapper", transform);
+            controlAndToolBarWrapper = manager.CreateGUIHierarchyElement("controlAndToolBarWrapper", transform);
             controlAndToolBarWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
         }
 
-        RectTransform toolBarGO = uq.CreateUIElement("toolBar", controlAndToolBarWrapper.transform);
+        RectTransform toolBarGO = manager.CreateUIElement("toolBar", controlAndToolBarWrapper.transform);
 		GUIHierarchyToolBar newGUIHierarchyToolBar = toolBarGO.gameObject.AddComponent<GUIHierarchyToolBar>();
         newGUIHierarchyToolBar.rectTransform = toolBarGO;
         newGUIHierarchyToolBar.CreateRectTransformData(TextAnchor.UpperCenter, TextAnchor.LowerCenter, new Vector2(0, 48));
-		newGUIHierarchyToolBar.SetManager(uq);
+		newGUIHierarchyToolBar.SetManager(manager);
 
 		newGUIHierarchyToolBar.SetLayoutDefault(this);
         
@@ -1834,15 +1834,15 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
     
     public virtual GUIHierarchySettingsPage CreateSettingsPage()
     {
-        if(uq)
+        if(manager)
         {
-		    GUIHierarchySettingsPage newGUIHierarchyPage = uq.CreateUIElement("page[Settings]",  pagesWrapper.transform).gameObject.AddComponent<GUIHierarchySettingsPage>();
+		    GUIHierarchySettingsPage newGUIHierarchyPage = manager.CreateUIElement("page[Settings]",  pagesWrapper.transform).gameObject.AddComponent<GUIHierarchySettingsPage>();
             newGUIHierarchyPage.scrollableContent = false;
             newGUIHierarchyPage.titleAlign = WindowTitleAlign.Side;
             newGUIHierarchyPage.windowType = WindowType.Header;
             newGUIHierarchyPage.style = PageStyle.Dark;
 		    newGUIHierarchyPage.pageWidth = 300;
-		    newGUIHierarchyPage.SetManager(uq);
+		    newGUIHierarchyPage.SetManager(manager);
 	        
             newGUIHierarchyPage.SetLayoutDefault(this);
 
@@ -1864,15 +1864,15 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
 
     public virtual GUIHierarchyRelatedPage CreateRelatedPage()
     {
-        if(uq)
+        if(manager)
         {
-		    GUIHierarchyRelatedPage newGUIHierarchyPage = uq.CreateUIElement("page[Related]",  pagesWrapper.transform).gameObject.AddComponent<GUIHierarchyRelatedPage>();
+		    GUIHierarchyRelatedPage newGUIHierarchyPage = manager.CreateUIElement("page[Related]",  pagesWrapper.transform).gameObject.AddComponent<GUIHierarchyRelatedPage>();
             newGUIHierarchyPage.scrollableContent = false;
             newGUIHierarchyPage.titleAlign = WindowTitleAlign.Side;
             newGUIHierarchyPage.windowType = WindowType.Header;
             newGUIHierarchyPage.style = PageStyle.Light;
 		    newGUIHierarchyPage.pageWidth = 325;
-		    newGUIHierarchyPage.SetManager(uq);
+		    newGUIHierarchyPage.SetManager(manager);
 	        
             newGUIHierarchyPage.SetLayoutDefault(this);
 
@@ -1891,15 +1891,15 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
     
     public virtual GUIHierarchyInfoPage CreateInfoPage()
     {
-		if(uq)
+		if(manager)
         {
-		    GUIHierarchyInfoPage newGUIHierarchyPage = uq.CreateUIElement("page[Info]",  pagesWrapper.transform).gameObject.AddComponent<GUIHierarchyInfoPage>();
+		    GUIHierarchyInfoPage newGUIHierarchyPage = manager.CreateUIElement("page[Info]",  pagesWrapper.transform).gameObject.AddComponent<GUIHierarchyInfoPage>();
             newGUIHierarchyPage.scrollableContent = false;
             newGUIHierarchyPage.titleAlign = WindowTitleAlign.Side;
             newGUIHierarchyPage.windowType = WindowType.Header;
             newGUIHierarchyPage.style = PageStyle.Light;
 		    newGUIHierarchyPage.pageWidth = 300;
-		    newGUIHierarchyPage.SetManager(uq);
+		    newGUIHierarchyPage.SetManager(manager);
 	        
             newGUIHierarchyPage.SetLayoutDefault(this);
 
@@ -1919,15 +1919,15 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
     
     public virtual GUIHierarchyHelpPage CreateHelpPage()
     {
-        if(uq)
+        if(manager)
         {
-		    GUIHierarchyHelpPage newGUIHierarchyPage = uq.CreateUIElement("page[Help]",  pagesWrapper.transform).gameObject.AddComponent<GUIHierarchyHelpPage>();
+		    GUIHierarchyHelpPage newGUIHierarchyPage = manager.CreateUIElement("page[Help]",  pagesWrapper.transform).gameObject.AddComponent<GUIHierarchyHelpPage>();
             newGUIHierarchyPage.scrollableContent = false;
             newGUIHierarchyPage.titleAlign = WindowTitleAlign.Side;
             newGUIHierarchyPage.windowType = WindowType.Header;
             newGUIHierarchyPage.style = PageStyle.Light;
 		    newGUIHierarchyPage.pageWidth = 300;
-		    newGUIHierarchyPage.SetManager(uq);
+		    newGUIHierarchyPage.SetManager(manager);
 	        
             newGUIHierarchyPage.SetLayoutDefault(this);
 
@@ -1946,15 +1946,15 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
     
     public virtual GUIHierarchyMenu3DSearchPage CreateMenu3DSearchPage(Menu3DSearchPage _menu3DSearchPage)
     {
-        if(uq)
+        if(manager)
         {
-		    GUIHierarchyMenu3DSearchPage newGUIHierarchyPage = uq.CreateUIElement("page[Menu3DSearch]",  pagesWrapper.transform).gameObject.AddComponent<GUIHierarchyMenu3DSearchPage>();
+		    GUIHierarchyMenu3DSearchPage newGUIHierarchyPage = manager.CreateUIElement("page[Menu3DSearch]",  pagesWrapper.transform).gameObject.AddComponent<GUIHierarchyMenu3DSearchPage>();
             newGUIHierarchyPage.scrollableContent = false;
             newGUIHierarchyPage.titleAlign = WindowTitleAlign.Side;
             newGUIHierarchyPage.windowType = WindowType.Header;
             newGUIHierarchyPage.style = PageStyle.Light;
 		    newGUIHierarchyPage.pageWidth = 370;
-		    newGUIHierarchyPage.SetManager(uq);
+		    newGUIHierarchyPage.SetManager(manager);
 	        
             newGUIHierarchyPage.SetLayoutDefault(this);
 
@@ -1974,14 +1974,14 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
 
     public virtual GUIHierarchyWindowDrawTool CreateDrawTool()
     {
-        if(uq)
+        if(manager)
         {
-            GUIHierarchyWindowDrawTool newGUIHierarchyDrawTool = uq.CreateUIElement("drawTool",  virtualScreen.transform).gameObject.AddComponent<GUIHierarchyWindowDrawTool>();
+            GUIHierarchyWindowDrawTool newGUIHierarchyDrawTool = manager.CreateUIElement("drawTool",  virtualScreen.transform).gameObject.AddComponent<GUIHierarchyWindowDrawTool>();
 
             newGUIHierarchyDrawTool.draggable = false;
             newGUIHierarchyDrawTool.closable = false;
             newGUIHierarchyDrawTool.windowType = WindowType.Panel;
-            newGUIHierarchyDrawTool.SetManager(uq);
+            newGUIHierarchyDrawTool.SetManager(manager);
 
             newGUIHierarchyDrawTool.SetVirtualScreen(virtualScreen);
  	        
@@ -2010,15 +2010,15 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
 
     public virtual GUIHierarchyWindowDrawToolPanel CreateDrawToolPanel(GUIHierarchyWindowDrawTool newGUIHierarchyDrawTool, GUIHierarchyWindowDrawToolPanelType type)
     {
-        if(uq)
+        if(manager)
         {
-            GUIHierarchyWindowDrawToolPanel newGUIHierarchyDrawToolPanel = uq.CreateUIElement("drawToolPanel_" + type,  newGUIHierarchyDrawTool.panelWrapper.transform).gameObject.AddComponent<GUIHierarchyWindowDrawToolPanel>();
+            GUIHierarchyWindowDrawToolPanel newGUIHierarchyDrawToolPanel = manager.CreateUIElement("drawToolPanel_" + type,  newGUIHierarchyDrawTool.panelWrapper.transform).gameObject.AddComponent<GUIHierarchyWindowDrawToolPanel>();
 
             newGUIHierarchyDrawToolPanel.guiHierarchyDrawTool = newGUIHierarchyDrawTool;
             newGUIHierarchyDrawToolPanel.draggable = false;
             newGUIHierarchyDrawToolPanel.closable = false;
             newGUIHierarchyDrawToolPanel.windowType = WindowType.Panel;
-            newGUIHierarchyDrawToolPanel.SetManager(uq);
+            newGUIHierarchyDrawToolPanel.SetManager(manager);
 
             newGUIHierarchyDrawToolPanel.SetVirtualScreen(virtualScreen);
 
@@ -2036,14 +2036,14 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
 
     public virtual GUIHierarchyPopupMenu CreatePopupMenu()
     {
-        if(uq)
+        if(manager)
         {
-            GUIHierarchyPopupMenu newGUIHierarchyPopupMenu = uq.CreateUIElement("popupMenu",  popupMenuWrapper != null ? popupMenuWrapper.transform : virtualScreenBase.transform).gameObject.AddComponent<GUIHierarchyPopupMenu>();
+            GUIHierarchyPopupMenu newGUIHierarchyPopupMenu = manager.CreateUIElement("popupMenu",  popupMenuWrapper != null ? popupMenuWrapper.transform : virtualScreenBase.transform).gameObject.AddComponent<GUIHierarchyPopupMenu>();
 
             newGUIHierarchyPopupMenu.draggable = false;
             newGUIHierarchyPopupMenu.closable = false;
             newGUIHierarchyPopupMenu.windowType = WindowType.Panel;
-            newGUIHierarchyPopupMenu.SetManager(uq);
+            newGUIHierarchyPopupMenu.SetManager(manager);
 
             newGUIHierarchyPopupMenu.SetVirtualScreen(virtualScreen);
 
@@ -2062,15 +2062,15 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
     
     public virtual GUIHierarchyWindowEventPopupMenu CreateEventPopupMenu(EventPopupMenu _eventPopupMenu)
     {
-        if(uq && virtualScreenBase)
+        if(manager && virtualScreenBase)
         {
             Transform parentTransform = popupMenuWrapper != null ? popupMenuWrapper.transform : virtualScreenBase.transform;
-            GUIHierarchyWindowEventPopupMenu newGUIHierarchyEventPopupMenu = uq.CreateUIElement("eventpopupMenu",  parentTransform).gameObject.AddComponent<GUIHierarchyWindowEventPopupMenu>();
+            GUIHierarchyWindowEventPopupMenu newGUIHierarchyEventPopupMenu = manager.CreateUIElement("eventpopupMenu",  parentTransform).gameObject.AddComponent<GUIHierarchyWindowEventPopupMenu>();
 
             newGUIHierarchyEventPopupMenu.draggable = false;
             newGUIHierarchyEventPopupMenu.closable = false;
             newGUIHierarchyEventPopupMenu.windowType = WindowType.Panel;
-            newGUIHierarchyEventPopupMenu.SetManager(uq);
+            newGUIHierarchyEventPopupMenu.SetManager(manager);
 
             newGUIHierarchyEventPopupMenu.SetVirtualScreen(virtualScreen);
 
@@ -2095,15 +2095,15 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
     
     public virtual GUIHierarchyWindowDataFilterPopupMenu CreateDataFilterPopupMenu(DataFilterPopupMenu _dataFilterPopupMenu)
     {
-        if(uq && virtualScreenBase)
+        if(manager && virtualScreenBase)
         {
             Transform parentTransform = popupMenuWrapper != null ? popupMenuWrapper.transform : virtualScreenBase.transform;
-            GUIHierarchyWindowDataFilterPopupMenu newGUIHierarchyDataFilterPopupMenu = uq.CreateUIElement("dataFilterPopupMenu",  parentTransform).gameObject.AddComponent<GUIHierarchyWindowDataFilterPopupMenu>();
+            GUIHierarchyWindowDataFilterPopupMenu newGUIHierarchyDataFilterPopupMenu = manager.CreateUIElement("dataFilterPopupMenu",  parentTransform).gameObject.AddComponent<GUIHierarchyWindowDataFilterPopupMenu>();
 
             newGUIHierarchyDataFilterPopupMenu.draggable = false;
             newGUIHierarchyDataFilterPopupMenu.closable = false;
             newGUIHierarchyDataFilterPopupMenu.windowType = WindowType.Panel;
-            newGUIHierarchyDataFilterPopupMenu.SetManager(uq);
+            newGUIHierarchyDataFilterPopupMenu.SetManager(manager);
 
             newGUIHierarchyDataFilterPopupMenu.SetVirtualScreen(virtualScreen);
 
@@ -2129,11 +2129,11 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
 
     public virtual GUIHierarchyJoystickManager CreateJoystickManager()
     {
-        if(uq)
+        if(manager)
         {
-            GUIHierarchyJoystickManager newGUIHierarchyJoystickManager = uq.CreateUIElement("joystickManager",  virtualScreenBase.transform).gameObject.AddComponent<GUIHierarchyJoystickManager>();
+            GUIHierarchyJoystickManager newGUIHierarchyJoystickManager = manager.CreateUIElement("joystickManager",  virtualScreenBase.transform).gameObject.AddComponent<GUIHierarchyJoystickManager>();
 
-            newGUIHierarchyJoystickManager.SetManager(uq);
+            newGUIHierarchyJoystickManager.SetManager(manager);
 
             newGUIHierarchyJoystickManager.SetVirtualScreen(virtualScreen);
 
@@ -2149,11 +2149,11 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
     
     public virtual GUIHierarchyThumbnailManager CreateThumbnailManager()
     {
-        if(uq)
+        if(manager)
         {
-            GUIHierarchyThumbnailManager newGUIHierarchyThumbnailManager = uq.CreateUIElement("thumbnailManager",  virtualScreenBase.transform).gameObject.AddComponent<GUIHierarchyThumbnailManager>();
+            GUIHierarchyThumbnailManager newGUIHierarchyThumbnailManager = manager.CreateUIElement("thumbnailManager",  virtualScreenBase.transform).gameObject.AddComponent<GUIHierarchyThumbnailManager>();
 
-            newGUIHierarchyThumbnailManager.SetManager(uq);
+            newGUIHierarchyThumbnailManager.SetManager(manager);
 
             newGUIHierarchyThumbnailManager.SetVirtualScreen(virtualScreen);
 
@@ -2169,10 +2169,10 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
 
     public virtual GUIHierarchySideBar CreateSideBar(string name)
     {
-        if(uq)
+        if(manager)
         {
-            GUIHierarchySideBar newGUIHierarchySideBar = uq.CreateUIElement(name,  virtualScreen.transform).gameObject.AddComponent<GUIHierarchySideBar>();
-            newGUIHierarchySideBar.SetManager(uq);
+            GUIHierarchySideBar newGUIHierarchySideBar = manager.CreateUIElement(name,  virtualScreen.transform).gameObject.AddComponent<GUIHierarchySideBar>();
+            newGUIHierarchySideBar.SetManager(manager);
 
             newGUIHierarchySideBar.horizontalOffset = -1;
             newGUIHierarchySideBar.verticalOffset = -1;
@@ -2191,7 +2191,7 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
     }
 
     public virtual GUIHierarchyWaterMarkWrapper CreateWaterMarkWrapper() {
-        GUIHierarchyWaterMarkWrapper element = uq.CreateUIElement("waterMarkWrapper", transform).gameObject.AddComponent<GUIHierarchyWaterMarkWrapper>();
+        GUIHierarchyWaterMarkWrapper element = manager.CreateUIElement("waterMarkWrapper", transform).gameObject.AddComponent<GUIHierarchyWaterMarkWrapper>();
         element.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
         
         element.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -2199,7 +2199,7 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
         element.layoutGroupSettings.childAlignmentMirror = true;
         element.SetHorizontalLayoutGroup(element.layoutGroupSettings);
 
-        element.SetManager(uq);
+        element.SetManager(manager);
         element.horizontalOffset = -1;
         element.verticalOffset = 0;
         element.SetVerticalClamp(false);
@@ -2211,9 +2211,9 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
         waterMarkWrapper = CreateWaterMarkWrapper();
         waterMarkWrapper.horizontalAlign = HorizontalAlign.Right;
         
-        GUIHierarchyControlIcon element = uq.CreateUIElement("waterMarkLogo", waterMarkWrapper.transform).gameObject.AddComponent<GUIHierarchyControlIcon>(); 
-        element = (GUIHierarchyControlIcon) uq.SetupGUIHierarchyButton(element, "", "GUI Control Bar Logo");
-        element.SetManager(uq);
+        GUIHierarchyControlIcon element = manager.CreateUIElement("waterMarkLogo", waterMarkWrapper.transform).gameObject.AddComponent<GUIHierarchyControlIcon>(); 
+        element = (GUIHierarchyControlIcon) manager.SetupGUIHierarchyButton(element, "", "GUI Control Bar Logo");
+        element.SetManager(manager);
         element.controlIconStruct = new ControlIconStruct();
         element.controlIconStruct.id = "WaterMarkLogo";
         element.controlIconStruct.visible = true;
@@ -2247,15 +2247,15 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
     public virtual GUIHierarchyControlBar CreateControlBar()
     {
         if(controlAndToolBarWrapper == null) {
-            controlAndToolBarWrapper = uq.CreateGUIHierarchyElement("controlAndToolBarWrapper", transform);
+            controlAndToolBarWrapper = manager.CreateGUIHierarchyElement("controlAndToolBarWrapper", transform);
             controlAndToolBarWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
         }
 
-        RectTransform controlBarGO = uq.CreateUIElement("controlBar", controlAndToolBarWrapper.transform);
+        RectTransform controlBarGO = manager.CreateUIElement("controlBar", controlAndToolBarWrapper.transform);
 		GUIHierarchyControlBar newGUIHierarchyControlBar = controlBarGO.gameObject.AddComponent<GUIHierarchyControlBar>();
         newGUIHierarchyControlBar.rectTransform = controlBarGO;
         newGUIHierarchyControlBar.CreateRectTransformData(TextAnchor.LowerCenter, TextAnchor.UpperCenter, new Vector2(0, 44));
-		newGUIHierarchyControlBar.SetManager(uq);
+		newGUIHierarchyControlBar.SetManager(manager);
 		
 		newGUIHierarchyControlBar.SetLayoutDefault(this);
         newGUIHierarchyControlBar.waterMarkLogo = waterMarkLogo;
@@ -2497,7 +2497,7 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
         if(drawToolImageCanvasGroup != null)
         {
             // This eases 3× per animation second toward visible while paused and hidden otherwise.
-            drawToolImageCanvasGroup.alpha = Mathf.Lerp(drawToolImageCanvasGroup.alpha, Time.timeScale == 0.0f ? 1.0f : 0.0f, uq.GetAnimationDeltaTime() * 3);
+            drawToolImageCanvasGroup.alpha = Mathf.Lerp(drawToolImageCanvasGroup.alpha, Time.timeScale == 0.0f ? 1.0f : 0.0f, manager.GetAnimationDeltaTime() * 3);
         }
     }
 
@@ -3605,7 +3605,7 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
                     {
                         // The selected entry is derived from the current skin size and id, for
                         // example "SkinSize_1.5".
-                        if(settingsPage.groups[i].settingsGroupStruct.settings[j].id == "SkinSize_" + uq.GetSkinSize())
+                        if(settingsPage.groups[i].settingsGroupStruct.settings[j].id == "SkinSize_" + manager.GetSkinSize())
                         {
                             settingsPage.groups[i].settingsGroupStruct.settings[j].state = true;
                         }
@@ -3619,7 +3619,7 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
                 {
                     for(j = 0; j < settingsPage.groups[i].settingsGroupStruct.settings.Length; j++)
                     {
-                        if(settingsPage.groups[i].settingsGroupStruct.settings[j].id == "Skins_" + uq.GetSkinId())
+                        if(settingsPage.groups[i].settingsGroupStruct.settings[j].id == "Skins_" + manager.GetSkinId())
                         {
                             settingsPage.groups[i].settingsGroupStruct.settings[j].state = true;
                         }
@@ -3716,12 +3716,12 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
                 if(kUtils.StringContains(newSettingStruct.id, "Skins_", true))
                 {
                     string skinType = (string)newSettingStruct.data;
-					uq.SetSkinIndex(skinType);
+					manager.SetSkinIndex(skinType);
                 }
                 else if(kUtils.StringContains(newSettingStruct.id, "SkinSize_", true))
                 {
                     float skinSize = Convert.ToSingle(newSettingStruct.data);
-                    uq.SetSkinSize(skinSize);
+                    manager.SetSkinSize(skinSize);
                 }
             }
 			if(settingsPage != null)

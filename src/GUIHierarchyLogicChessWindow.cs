@@ -169,7 +169,7 @@ public class GUIHierarchyLogicChessWindow : GUIHierarchyWindowQuiz {
 		// Elements are only created when they are not already assigned, for example in the
 		// inspector. Their layout settings are rebuilt and reapplied on every call either way.
 		if (chessControlWrapper == null) {
-			chessControlWrapper = uq.CreateGUIHierarchyElement("chessControlWrapper", quizWrapper.transform);
+			chessControlWrapper = manager.CreateGUIHierarchyElement("chessControlWrapper", quizWrapper.transform);
 		}
 
 		// This is a vertical stack: step counter row, separator, minimum step row, separator,
@@ -180,7 +180,7 @@ public class GUIHierarchyLogicChessWindow : GUIHierarchyWindowQuiz {
 		chessControlWrapper.SetVerticalLayoutGroup(chessControlWrapper.layoutGroupSettings);
 
 		if (stepCounterWrapper == null) {
-			stepCounterWrapper = uq.CreateGUIHierarchyElement("stepCounterWrapper", chessControlWrapper.transform);
+			stepCounterWrapper = manager.CreateGUIHierarchyElement("stepCounterWrapper", chessControlWrapper.transform);
 		}
 
 		stepCounterWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -193,7 +193,7 @@ public class GUIHierarchyLogicChessWindow : GUIHierarchyWindowQuiz {
 		stepCounterWrapper.SetLayoutElement(stepCounterWrapper.layoutElementSettings);
 
 		if (stepCounterLeft == null) {
-			stepCounterLeft = uq.CreateGUIHierarchyElement("stepCounterLeft", stepCounterWrapper.transform);
+			stepCounterLeft = manager.CreateGUIHierarchyElement("stepCounterLeft", stepCounterWrapper.transform);
 		}
 
 		// This uses a middle-centre anchor with a zero size; the horizontal layout group of the
@@ -207,7 +207,7 @@ public class GUIHierarchyLogicChessWindow : GUIHierarchyWindowQuiz {
 		stepCounterLeft.SetHorizontalLayoutGroup(stepCounterLeft.layoutGroupSettings);
 
 		if (stepCountLabel == null) {
-			stepCountLabel = uq.CreateGUIHierarchyLabel("stepCountLabel", stepCounterLeft.transform, "label");
+			stepCountLabel = manager.CreateGUIHierarchyLabel("stepCountLabel", stepCounterLeft.transform, "label");
 			// The descriptive label is capped at 160 units wide. The number sits in the right
 			// element, which is excluded from the row layout.
 			stepCountLabel.SetMaxWidth(160f);
@@ -216,7 +216,7 @@ public class GUIHierarchyLogicChessWindow : GUIHierarchyWindowQuiz {
 		}
 
 		if (stepCounterRight == null) {
-			stepCounterRight = uq.CreateGUIHierarchyElement("stepCounterRight", stepCounterWrapper.transform);
+			stepCounterRight = manager.CreateGUIHierarchyElement("stepCounterRight", stepCounterWrapper.transform);
 		}
 
 		stepCounterRight.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
@@ -235,13 +235,13 @@ public class GUIHierarchyLogicChessWindow : GUIHierarchyWindowQuiz {
 		stepCounterRight.SetLayoutElement(stepCounterRight.layoutElementSettings);
 
 		if (stepCountNumberLabel == null) {
-			stepCountNumberLabel = uq.CreateGUIHierarchyLabel("stepCountNumberLabel", stepCounterRight.transform, "label");
+			stepCountNumberLabel = manager.CreateGUIHierarchyLabel("stepCountNumberLabel", stepCounterRight.transform, "label");
 			stepCountNumberLabel.Initialize();
 			stepCountNumberLabel.label = stepCountNumber;
 		}
 
 		if (stepCounterSeparator == null) {
-			stepCounterSeparator = uq.CreateGUIHierarchyImage("stepCounterSeparator", chessControlWrapper.transform, "GUI Quiz Game Button Separator");
+			stepCounterSeparator = manager.CreateGUIHierarchyImage("stepCounterSeparator", chessControlWrapper.transform, "GUI Quiz Game Button Separator");
 		}
 
 		stepCounterSeparator.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -250,7 +250,7 @@ public class GUIHierarchyLogicChessWindow : GUIHierarchyWindowQuiz {
 		stepCounterSeparator.SetLayoutElement(stepCounterSeparator.layoutElementSettings);
 
 		if (minStepCounterWrapper == null) {
-			minStepCounterWrapper = uq.CreateGUIHierarchyElement("minStepCounterWrapper", chessControlWrapper.transform);
+			minStepCounterWrapper = manager.CreateGUIHierarchyElement("minStepCounterWrapper", chessControlWrapper.transform);
 		}
 
 		minStepCounterWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -262,7 +262,7 @@ public class GUIHierarchyLogicChessWindow : GUIHierarchyWindowQuiz {
 		minStepCounterWrapper.SetLayoutElement(minStepCounterWrapper.layoutElementSettings);
 
 		if (minStepLeft == null) {
-			minStepLeft = uq.CreateGUIHierarchyElement("minStepLeft", minStepCounterWrapper.transform);
+			minStepLeft = manager.CreateGUIHierarchyElement("minStepLeft", minStepCounterWrapper.transform);
 		}
 
 		minStepLeft.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
@@ -274,14 +274,14 @@ public class GUIHierarchyLogicChessWindow : GUIHierarchyWindowQuiz {
 		minStepLeft.SetHorizontalLayoutGroup(minStepLeft.layoutGroupSettings);
 
 		if (minStepCountLabel == null) {
-			minStepCountLabel = uq.CreateGUIHierarchyLabel("minStepCountLabel", minStepLeft.transform, "label");
+			minStepCountLabel = manager.CreateGUIHierarchyLabel("minStepCountLabel", minStepLeft.transform, "label");
 			minStepCountLabel.SetMaxWidth(160f);
 			minStepCountLabel.Initialize();
 			minStepCountLabel.label = minStepCount;
 		}
 
 		if (minStepRight == null) {
-			minStepRight = uq.CreateGUIHierarchyElement("minStepRight", minStepCounterWrapper.transform);
+			minStepRight = manager.CreateGUIHierarchyElement("minStepRight", minStepCounterWrapper.transform);
 		}
 
 		minStepRight.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
@@ -298,13 +298,13 @@ public class GUIHierarchyLogicChessWindow : GUIHierarchyWindowQuiz {
 		minStepRight.SetLayoutElement(minStepRight.layoutElementSettings);
 
 		if (minStepCountNumberLabel == null) {
-			minStepCountNumberLabel = uq.CreateGUIHierarchyLabel("minStepCountNumberLabel", minStepRight.transform, "label");
+			minStepCountNumberLabel = manager.CreateGUIHierarchyLabel("minStepCountNumberLabel", minStepRight.transform, "label");
 			minStepCountNumberLabel.Initialize();
 			minStepCountNumberLabel.label = minStepCountNumber;
 		}
 
 		if (minStepSeparator == null) {
-			minStepSeparator = uq.CreateGUIHierarchyImage("minStepSeparator", chessControlWrapper.transform, "GUI Quiz Game Button Separator");
+			minStepSeparator = manager.CreateGUIHierarchyImage("minStepSeparator", chessControlWrapper.transform, "GUI Quiz Game Button Separator");
 		}
 
 		minStepSeparator.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -313,7 +313,7 @@ public class GUIHierarchyLogicChessWindow : GUIHierarchyWindowQuiz {
 
 
 		if (controlButtonsWrapper == null) {
-			controlButtonsWrapper = uq.CreateGUIHierarchyElement("controlButtonsWrapper", chessControlWrapper.transform);
+			controlButtonsWrapper = manager.CreateGUIHierarchyElement("controlButtonsWrapper", chessControlWrapper.transform);
 		}
 
 		controlButtonsWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -329,7 +329,7 @@ public class GUIHierarchyLogicChessWindow : GUIHierarchyWindowQuiz {
 
 
 		if (restartButton == null) {
-			restartButton = uq.CreateGUIHierarchyButton("restartButton", controlButtonsWrapper.transform, "GUI Button", "");
+			restartButton = manager.CreateGUIHierarchyButton("restartButton", controlButtonsWrapper.transform, "GUI Button", "");
 		}
 
 		restartButton.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -348,13 +348,13 @@ public class GUIHierarchyLogicChessWindow : GUIHierarchyWindowQuiz {
 		restartButton.SetClickCallbackObject(gameObject);
 
 		// The label is created on every call, whether or not the button already existed.
-		restartButton.label = uq.CreateGUIHierarchyLabel("restartButtonLabel", restartButton.transform, "label");
+		restartButton.label = manager.CreateGUIHierarchyLabel("restartButtonLabel", restartButton.transform, "label");
 		restartButton.label.Initialize();
 		restartButton.label.label = buttonRestart;
 
 
 		if (stepBackButton == null) {
-			stepBackButton = uq.CreateGUIHierarchyButton("stepBackButton", controlButtonsWrapper.transform, "GUI Button", "");
+			stepBackButton = manager.CreateGUIHierarchyButton("stepBackButton", controlButtonsWrapper.transform, "GUI Button", "");
 		}
 
 		stepBackButton.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -370,13 +370,13 @@ public class GUIHierarchyLogicChessWindow : GUIHierarchyWindowQuiz {
 		stepBackButton.SetLayoutElement(stepBackButton.layoutElementSettings);
 		stepBackButton.SetClickCallbackObject(gameObject);
 
-		stepBackButton.label = uq.CreateGUIHierarchyLabel("stepBackButtonLabel", stepBackButton.transform, "label");
+		stepBackButton.label = manager.CreateGUIHierarchyLabel("stepBackButtonLabel", stepBackButton.transform, "label");
 		stepBackButton.label.Initialize();
 		stepBackButton.label.label = buttonBack;
 
 
 		if (solutionButtonWrapper == null) {
-			solutionButtonWrapper = uq.CreateGUIHierarchyElement("solutionButtonWrapper", chessControlWrapper.transform);
+			solutionButtonWrapper = manager.CreateGUIHierarchyElement("solutionButtonWrapper", chessControlWrapper.transform);
 		}
 
 		solutionButtonWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -390,7 +390,7 @@ public class GUIHierarchyLogicChessWindow : GUIHierarchyWindowQuiz {
 
 
 		if (solutionButton == null) {
-			solutionButton = uq.CreateGUIHierarchyButton("solutionButton", solutionButtonWrapper.transform, "GUI Button", "");
+			solutionButton = manager.CreateGUIHierarchyButton("solutionButton", solutionButtonWrapper.transform, "GUI Button", "");
 		}
 
 		solutionButton.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -406,7 +406,7 @@ public class GUIHierarchyLogicChessWindow : GUIHierarchyWindowQuiz {
 		solutionButton.SetLayoutElement(solutionButton.layoutElementSettings);
 		solutionButton.SetClickCallbackObject(gameObject);
 
-		solutionButton.label = uq.CreateGUIHierarchyLabel("solutionButtonLabel", solutionButton.transform, "label");
+		solutionButton.label = manager.CreateGUIHierarchyLabel("solutionButtonLabel", solutionButton.transform, "label");
 		solutionButton.label.Initialize();
 		solutionButton.label.label = buttonSolution;
 	}
@@ -500,8 +500,8 @@ public class GUIHierarchyLogicChessWindow : GUIHierarchyWindowQuiz {
 	}
 
 	public override void SetManager(GUIHierarchyManager _manager) {
-		// The manager is stored before the base setup runs, so uq is available to it.
-		uq = _manager;
+		// The manager is stored before the base setup runs, so manager is available to it.
+		manager = _manager;
 		SetManager();
 	}
 

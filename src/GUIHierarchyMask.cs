@@ -86,8 +86,8 @@ public class GUIHierarchyMask : GUIHierarchyElement {
 				image = gameObject.AddComponent<Image>();
 			}
 		}
-		// Requires the manager to be set first, since uq is read here.
-		image.material = uq.imageMaterial;
+		// Requires the manager to be set first, since manager is read here.
+		image.material = manager.imageMaterial;
 
 	}
 
@@ -100,7 +100,7 @@ public class GUIHierarchyMask : GUIHierarchyElement {
 	public override void SetManager(GUIHierarchyManager _manager) 
 	{
 		// Stores the manager before the parameterless overload runs, so the base sees it.
-		uq = _manager;
+		manager = _manager;
 		
 		SetManager();
 	}

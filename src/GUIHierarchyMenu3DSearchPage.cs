@@ -272,7 +272,7 @@ public class GUIHierarchyMenu3DSearchPage : GUIHierarchyPage, IDragHandler
 	public override bool InitializationRequirementsMet ()
 	{
 		// Waits until the help page has initialized as well as until the manager is set.
-		return !initialized && uq != null && k.helpPage.IsInitialized ();
+		return !initialized && manager != null && k.helpPage.IsInitialized ();
 	}
 
 	public override bool ReadyToInitialize ()
@@ -310,13 +310,13 @@ public class GUIHierarchyMenu3DSearchPage : GUIHierarchyPage, IDragHandler
 		if (icon)
 		{
 			icon.id = "GUI Tool Button Icon Help";
-			if (uq.imageDataManager)
-				{ icon.SetImageData (uq.imageDataManager.GetImageData (icon.id)); }
+			if (manager.imageDataManager)
+				{ icon.SetImageData (manager.imageDataManager.GetImageData (icon.id)); }
 		}
 
 		if (!contentWrapper)
 		{
-			contentWrapper = uq.CreateGUIHierarchyElement ("contentWrapper", scrollPanel.scrollContentRect.contentWrapper.transform);
+			contentWrapper = manager.CreateGUIHierarchyElement ("contentWrapper", scrollPanel.scrollContentRect.contentWrapper.transform);
 		}
 		contentWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings ();
 		contentWrapper.layoutGroupSettings.padding = new RectOffset (0, 6, 0, 0);
@@ -331,7 +331,7 @@ public class GUIHierarchyMenu3DSearchPage : GUIHierarchyPage, IDragHandler
 
 		if (!inputFieldWrapper)
 		{
-			inputFieldWrapper = uq.CreateGUIHierarchyElement ("inputFieldWrapper", bodyContent.transform);
+			inputFieldWrapper = manager.CreateGUIHierarchyElement ("inputFieldWrapper", bodyContent.transform);
 		}
 		inputFieldWrapper.CreateRectTransformData (TextAnchor.UpperCenter, new Vector2 (0, 70));
 		inputFieldWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings ();
@@ -341,11 +341,11 @@ public class GUIHierarchyMenu3DSearchPage : GUIHierarchyPage, IDragHandler
 		inputFieldWrapper.layoutGroupSettings.childForceExpandHeight = true;
 		inputFieldWrapper.SetHorizontalLayoutGroup (inputFieldWrapper.layoutGroupSettings);
 
-		inputField = uq.CreateGUIHierarchyInputField ("inputField", inputFieldWrapper.transform, "GUI Input Field");
+		inputField = manager.CreateGUIHierarchyInputField ("inputField", inputFieldWrapper.transform, "GUI Input Field");
 
 		if (!projectsWrapper)
 		{
-			projectsWrapper = uq.CreateGUIHierarchyElement ("projectsWrapper", scrollPanel.scrollContentRect.contentWrapper.transform);
+			projectsWrapper = manager.CreateGUIHierarchyElement ("projectsWrapper", scrollPanel.scrollContentRect.contentWrapper.transform);
 		}
 		layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings ();
 		layoutGroupSettings.childForceExpandWidth = true;
@@ -393,11 +393,11 @@ public class GUIHierarchyMenu3DSearchPage : GUIHierarchyPage, IDragHandler
 
 	public virtual GUIHierarchyRelatedPageProject CreateProject (GUIRelatedPageProjectData relatedPageProjectData, string name, Transform parent)
 	{
-		GUIHierarchyRelatedPageProject relatedPageProject = uq.CreateUIElement (name, parent).gameObject.AddComponent<GUIHierarchyRelatedPageProject> ();
+		GUIHierarchyRelatedPageProject relatedPageProject = manager.CreateUIElement (name, parent).gameObject.AddComponent<GUIHierarchyRelatedPageProject> ();
 		relatedPageProject.relatedPageProjectData = relatedPageProjectData;
 		relatedPageProject.guiHierarchyRelatedPageProjectData = new GUIHierarchyRelatedPageProjectData (relatedPageProjectData);
-		relatedPageProject = uq.SetupGUIHierarchyButton (relatedPageProject, "", "") as GUIHierarchyRelatedPageProject;
-		relatedPageProject.SetManager (uq);
+		relatedPageProject = manager.SetupGUIHierarchyButton (relatedPageProject, "", "") as GUIHierarchyRelatedPageProject;
+		relatedPageProject.SetManager (manager);
 		relatedPageProject.SetClickCallbackObject (gameObject);
 		relatedPageProject.Initialize ();
 		return relatedPageProject;
@@ -433,9 +433,9 @@ public class GUIHierarchyMenu3DSearchPage : GUIHierarchyPage, IDragHandler
 
 	public virtual GUIHierarchyHelpPageContent CreateContent (HelpContent helpContent, string name, Transform parent)
 	{
-		GUIHierarchyHelpPageContent pageContent = uq.CreateUIElement (name, parent).gameObject.AddComponent<GUIHierarchyHelpPageContent> ();
+		GUIHierarchyHelpPageContent pageContent = manager.CreateUIElement (name, parent).gameObject.AddComponent<GUIHierarchyHelpPageContent> ();
 		pageContent.helpContent = helpContent;
-		pageContent.SetManager (uq);
+		pageContent.SetManager (manager);
 		AddHierarchyElement (pageContent);
 		return pageContent;
 	}

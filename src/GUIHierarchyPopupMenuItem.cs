@@ -128,10 +128,10 @@ public class GUIHierarchyPopupMenuItem : GUIHierarchyGraphic
         AddHierarchyElement(separator);
         AddHierarchyElement(buttonWrapper);
 
-        uq.SetSkinSizeChangeCallbackObject(this);
+        manager.SetSkinSizeChangeCallbackObject(this);
         // Applies the current desired skin size once, right after registering for callbacks, so
         // the separator is sized before the first change notification arrives.
-        OnSkinSizeChange(uq.desiredSkinSize);
+        OnSkinSizeChange(manager.desiredSkinSize);
     }
     public override void InitializeHierarchy()
     {
@@ -148,7 +148,7 @@ public class GUIHierarchyPopupMenuItem : GUIHierarchyGraphic
 
         if (state != 0)
         {
-            if (!buttonWrapper) { buttonWrapper = uq.CreateGUIHierarchyElement("buttonWrapper", transform); }
+            if (!buttonWrapper) { buttonWrapper = manager.CreateGUIHierarchyElement("buttonWrapper", transform); }
             buttonWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
             // popupMenuTextItemData and its struct are read here without a null check, so both
             // must be assigned before InitializeHierarchy runs. Without a submenu arrow, 4 units
@@ -231,7 +231,7 @@ public class GUIHierarchyPopupMenuItem : GUIHierarchyGraphic
             // The separator is a child of this item, not of buttonWrapper. It sits in the vertical
             // layout below the row, stretches to the full width, and is 1 unit tall until
             // OnSkinSizeChange rescales it.
-            separator = uq.CreateGUIHierarchyImage("separator", transform, "GUI Popup Menu Separator");
+            separator = manager.CreateGUIHierarchyImage("separator", transform, "GUI Popup Menu Separator");
             separator.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
             separator.layoutElementSettings.minHeight = 1;
             separator.layoutElementSettings.preferredHeight = 1;
@@ -303,7 +303,7 @@ public class GUIHierarchyPopupMenuItem : GUIHierarchyGraphic
 
     public virtual GUIHierarchyPopupMenuItemButton CreateButton(GUIHierarchyPopupMenuItemButtonType type, string postFix)
     {
-        GUIHierarchyPopupMenuItemButton result = uq.CreateUIElement
+        GUIHierarchyPopupMenuItemButton result = manager.CreateUIElement
         (
             "button" + postFix,
             buttonWrapper != null ? buttonWrapper.transform : transform,
@@ -327,13 +327,13 @@ public class GUIHierarchyPopupMenuItem : GUIHierarchyGraphic
         }
         result.SetItem(this);
         result.type = type;
-        result.SetManager(uq);
+        result.SetManager(manager);
         result.SetEmptyImage(true);
         return result;
     }
     public virtual GUIHierarchyPopupMenuItemSlider CreateSlider()
     {
-        GUIHierarchyPopupMenuItemSlider result = uq.CreateUIElement(
+        GUIHierarchyPopupMenuItemSlider result = manager.CreateUIElement(
             "slider",
             buttonWrapper != null ? buttonWrapper.transform : transform,
             null
@@ -343,7 +343,7 @@ public class GUIHierarchyPopupMenuItem : GUIHierarchyGraphic
         result.size.y = 20;
         result.handleWidth = 10;
         result.SetItem(this);
-        result.SetManager(uq);
+        result.SetManager(manager);
         return result;
     }
     public virtual void SetParentPopupMenuItem(GUIHierarchyPopupMenuItem _parentPopupMenuItem)

@@ -127,7 +127,7 @@ public class GUIHierarchyPopupMenuItemButton : GUIHierarchyButton, IPointerClick
     // 4 for IconRight, 0 otherwise.
     if (type != GUIHierarchyPopupMenuItemButtonType.Label) {
       if (!iconPadding) {
-        iconPadding = uq.CreateGUIHierarchyElement("iconPadding", transform);
+        iconPadding = manager.CreateGUIHierarchyElement("iconPadding", transform);
       }
 
       switch (type) {
@@ -168,7 +168,7 @@ public class GUIHierarchyPopupMenuItemButton : GUIHierarchyButton, IPointerClick
       if (!icon) {
         switch (type) {
           case GUIHierarchyPopupMenuItemButtonType.SubmenuIcon:
-            icon = uq.CreateGUIHierarchyImage("icon", iconPadding.transform, "GUI Popup Menu Submenu Icon");
+            icon = manager.CreateGUIHierarchyImage("icon", iconPadding.transform, "GUI Popup Menu Submenu Icon");
             icon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
             icon.layoutElementSettings.preferredWidth = 6f;
             icon.layoutElementSettings.preferredHeight = 10f;
@@ -225,7 +225,7 @@ public class GUIHierarchyPopupMenuItemButton : GUIHierarchyButton, IPointerClick
                 }
               }
             }
-            icon = uq.CreateGUIHierarchyImage("icon", iconPadding.transform, iconId);
+            icon = manager.CreateGUIHierarchyImage("icon", iconPadding.transform, iconId);
             layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
             layoutElementSettings.preferredWidth = 25f;
             layoutElementSettings.preferredHeight = 25f;
@@ -236,7 +236,7 @@ public class GUIHierarchyPopupMenuItemButton : GUIHierarchyButton, IPointerClick
     } else {
       // Only if wanting to control the label by item data
       if (!label && popupMenuItem) {
-        label = uq.CreateGUIHierarchyLabel("popupMenuItemLabel", transform, "Popup Menu Item Label");
+        label = manager.CreateGUIHierarchyLabel("popupMenuItemLabel", transform, "Popup Menu Item Label");
         label.fontData.horizontalOverflow = HorizontalWrapMode.Wrap;
         SetLabelWidth(75f);
         label.contentSizeFitter = label.gameObject.AddComponent<ContentSizeFitter>();

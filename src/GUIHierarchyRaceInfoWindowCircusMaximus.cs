@@ -148,7 +148,7 @@ public class GUIHierarchyRaceInfoWindowCircusMaximus : GUIHierarchyWindow
 
 		if (labelWrapper == null)
 		{
-			labelWrapper = uq.CreateGUIHierarchyElement("labelWrapper", contentWrapper.transform);
+			labelWrapper = manager.CreateGUIHierarchyElement("labelWrapper", contentWrapper.transform);
 		}
 		labelWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		labelWrapper.layoutGroupSettings.padding = new RectOffset(5, 5, 5, 5);
@@ -158,7 +158,7 @@ public class GUIHierarchyRaceInfoWindowCircusMaximus : GUIHierarchyWindow
 		labelWrapper.SetHorizontalLayoutGroup(labelWrapper.layoutGroupSettings);
 			if (buttonWrapper == null)
 		{
-			buttonWrapper = uq.CreateGUIHierarchyElement("buttonWrapper", contentWrapper.transform);
+			buttonWrapper = manager.CreateGUIHierarchyElement("buttonWrapper", contentWrapper.transform);
 		}
 		buttonWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		buttonWrapper.layoutGroupSettings.padding = new RectOffset(5, 5, 5, 5);
@@ -169,7 +169,7 @@ public class GUIHierarchyRaceInfoWindowCircusMaximus : GUIHierarchyWindow
 		buttonWrapper.SetHorizontalLayoutGroup(buttonWrapper.layoutGroupSettings);
 			if (labelText == null)
 		{
-			labelText = uq.CreateGUIHierarchyLabel("labelText", labelWrapper.transform, "label");
+			labelText = manager.CreateGUIHierarchyLabel("labelText", labelWrapper.transform, "label");
 		}
 		labelText.fontData.alignment = TextAnchor.MiddleCenter;
 		// Shares the serialized GUITextData, so SetMessage updates this label through
@@ -177,7 +177,7 @@ public class GUIHierarchyRaceInfoWindowCircusMaximus : GUIHierarchyWindow
 		labelText.label = labelTextLabel;
 			if (difficulty1Button == null)
 		{
-			difficulty1Button = uq.CreateGUIHierarchyButton("difficulty1Button", buttonWrapper.transform, "GUI Button", "");
+			difficulty1Button = manager.CreateGUIHierarchyButton("difficulty1Button", buttonWrapper.transform, "GUI Button", "");
 		}
 		difficulty1Button.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		difficulty1Button.layoutGroupSettings.padding = new RectOffset(5, 5, 0, 0);
@@ -192,14 +192,14 @@ public class GUIHierarchyRaceInfoWindowCircusMaximus : GUIHierarchyWindow
 		difficulty1Button.layoutElementSettings.flexibleWidth = 1;
 		difficulty1Button.SetLayoutElement(difficulty1Button.layoutElementSettings);
 		// A new label is created on every call, whether the button was reused or newly created.
-		difficulty1Button.label = uq.CreateGUIHierarchyLabel("difficulty1ButtonLabel", difficulty1Button.transform, "label");
+		difficulty1Button.label = manager.CreateGUIHierarchyLabel("difficulty1ButtonLabel", difficulty1Button.transform, "label");
 		difficulty1Button.label.Initialize();
 		difficulty1Button.label.label = difficulty1ButtonLabel;
 		// Clicks are routed to this object and end up in OnButtonClick.
 		difficulty1Button.SetClickCallbackObject(this.gameObject);
 			if (difficulty2Button == null)
 		{
-			difficulty2Button = uq.CreateGUIHierarchyButton("difficulty2Button", buttonWrapper.transform, "GUI Button", "");
+			difficulty2Button = manager.CreateGUIHierarchyButton("difficulty2Button", buttonWrapper.transform, "GUI Button", "");
 		}
 		difficulty2Button.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		difficulty2Button.layoutGroupSettings.padding = new RectOffset(5, 5, 0, 0);
@@ -211,13 +211,13 @@ public class GUIHierarchyRaceInfoWindowCircusMaximus : GUIHierarchyWindow
 		difficulty2Button.layoutElementSettings.preferredHeight = 40;
 		difficulty2Button.layoutElementSettings.flexibleWidth = 1;
 		difficulty2Button.SetLayoutElement(difficulty2Button.layoutElementSettings);
-		difficulty2Button.label = uq.CreateGUIHierarchyLabel("difficulty2ButtonLabel", difficulty2Button.transform, "label");
+		difficulty2Button.label = manager.CreateGUIHierarchyLabel("difficulty2ButtonLabel", difficulty2Button.transform, "label");
 		difficulty2Button.label.Initialize();
 		difficulty2Button.label.label = difficulty2ButtonLabel;
 		difficulty2Button.SetClickCallbackObject(this.gameObject);
 			if (difficulty3Button == null)
 		{
-			difficulty3Button = uq.CreateGUIHierarchyButton("difficulty3Button", buttonWrapper.transform, "GUI Button", "");
+			difficulty3Button = manager.CreateGUIHierarchyButton("difficulty3Button", buttonWrapper.transform, "GUI Button", "");
 		}
 		difficulty3Button.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		difficulty3Button.layoutGroupSettings.padding = new RectOffset(5, 5, 0, 0);
@@ -229,7 +229,7 @@ public class GUIHierarchyRaceInfoWindowCircusMaximus : GUIHierarchyWindow
 		difficulty3Button.layoutElementSettings.preferredHeight = 40;
 		difficulty3Button.layoutElementSettings.flexibleWidth = 1;
 		difficulty3Button.SetLayoutElement(difficulty3Button.layoutElementSettings);
-		difficulty3Button.label = uq.CreateGUIHierarchyLabel("difficulty3ButtonLabel", difficulty3Button.transform, "label");
+		difficulty3Button.label = manager.CreateGUIHierarchyLabel("difficulty3ButtonLabel", difficulty3Button.transform, "label");
 		difficulty3Button.label.Initialize();
 		difficulty3Button.label.label = difficulty3ButtonLabel;
 		difficulty3Button.SetClickCallbackObject(this.gameObject);
@@ -264,11 +264,11 @@ public class GUIHierarchyRaceInfoWindowCircusMaximus : GUIHierarchyWindow
 	}
 
 	/// <summary>
-	/// The manager has to be stored in uq before the base setup runs.
+	/// The manager has to be stored in manager before the base setup runs.
 	/// </summary>
 	public override void SetManager(GUIHierarchyManager _manager)
 	{
-		uq = _manager;
+		manager = _manager;
 		SetManager();
 	}
 	public override void SetManager()

@@ -53,7 +53,7 @@ public class GUIHierarchyRelatedPage : GUIHierarchyPage , IDragHandler {
 	public override bool InitializationRequirementsMet () {
     // Waits until the manager exists and the related page data is initialized, since the project
     // list is built from that data.
-    return !initialized && uq != null && k.relatedPage.IsInitialized();
+    return !initialized && manager != null && k.relatedPage.IsInitialized();
   }
 
   public override bool ReadyToInitialize () {
@@ -84,13 +84,13 @@ public class GUIHierarchyRelatedPage : GUIHierarchyPage , IDragHandler {
 
     if (icon) {
       icon.id = "GUI Tool Button Icon Related";
-      if (uq.imageDataManager) {
-        icon.SetImageData(uq.GetImageData(icon.id));
+      if (manager.imageDataManager) {
+        icon.SetImageData(manager.GetImageData(icon.id));
       }
     }
 
     if (!projectsWrapper) {
-      projectsWrapper = uq.CreateGUIHierarchyElement("projectsWrapper", scrollPanel.scrollContentRect.contentWrapper.transform);
+      projectsWrapper = manager.CreateGUIHierarchyElement("projectsWrapper", scrollPanel.scrollContentRect.contentWrapper.transform);
     }
 
     layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -125,10 +125,10 @@ public class GUIHierarchyRelatedPage : GUIHierarchyPage , IDragHandler {
   /// routed back to this page.
   /// </summary>
   public virtual GUIHierarchyRelatedPageProject CreateProject(GUIRelatedPageProjectData relatedPageProjectData, string name, Transform parent) {
-    GUIHierarchyRelatedPageProject project = uq.CreateUIElement(name, parent).gameObject.AddComponent<GUIHierarchyRelatedPageProject>();
+    GUIHierarchyRelatedPageProject project = manager.CreateUIElement(name, parent).gameObject.AddComponent<GUIHierarchyRelatedPageProject>();
     project.relatedPageProjectData = relatedPageProjectData;
-    project = (GUIHierarchyRelatedPageProject) uq.SetupGUIHierarchyButton(project, "", "");
-    project.SetManager(uq);
+    project = (GUIHierarchyRelatedPageProject) manager.SetupGUIHierarchyButton(project, "", "");
+    project.SetManager(manager);
     project.SetClickCallbackObject(gameObject);
     project.Initialize();
     if (scrollPanel != null) {

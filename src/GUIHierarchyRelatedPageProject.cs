@@ -106,7 +106,7 @@ public class GUIHierarchyRelatedPageProject : GUIHierarchyButton, IPointerClickH
 		// once a texture is set this does nothing.
 		if(guiHierarchyRelatedPageProjectData != null && initialized && relatedPageProjectData.relatedStruct.image != null){
 			if(projectThumbnail && projectThumbnail.rawImage && projectThumbnail.rawImage.texture == null){
-				uq.SetupImage(projectThumbnail, relatedPageProjectData.relatedStruct.image);
+				manager.SetupImage(projectThumbnail, relatedPageProjectData.relatedStruct.image);
 				SetImageAspectRatio();
 			}
 		}
@@ -149,8 +149,8 @@ public class GUIHierarchyRelatedPageProject : GUIHierarchyButton, IPointerClickH
 
 		// Registers for skin size changes and applies the current size right away so the separator
 		// thickness is correct from the start.
-		uq.SetSkinSizeChangeCallbackObject(this);
-		OnSkinSizeChange(uq.desiredSkinSize);
+		manager.SetSkinSizeChangeCallbackObject(this);
+		OnSkinSizeChange(manager.desiredSkinSize);
 	}
 
 	/// <summary>
@@ -178,7 +178,7 @@ public class GUIHierarchyRelatedPageProject : GUIHierarchyButton, IPointerClickH
 		contentSizeFitter.verticalFit = ContentSizeFitter.FitMode.Unconstrained;
 
 		if(!projectThumbnailBackground){
-			projectThumbnailBackground = uq.CreateGUIHierarchyImage("projectThumbnailBackground", rectTransform, "GUI Related Image");
+			projectThumbnailBackground = manager.CreateGUIHierarchyImage("projectThumbnailBackground", rectTransform, "GUI Related Image");
 		}
 		layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		// The one-unit padding on each side is why the background is sized 2 larger than the
@@ -187,14 +187,14 @@ public class GUIHierarchyRelatedPageProject : GUIHierarchyButton, IPointerClickH
 		projectThumbnailBackground.SetHorizontalLayoutGroup(layoutGroupSettings);
 
 		if(!projectThumbnail){
-			projectThumbnail = uq.CreateGUIHierarchyImage("projectThumbnail", projectThumbnailBackground.rectTransform, "", true);
+			projectThumbnail = manager.CreateGUIHierarchyImage("projectThumbnail", projectThumbnailBackground.rectTransform, "", true);
 
 		}
 		// Sizes the thumbnail with the current ratio, 1 until a ratio is given.
 		SetImageAspectRatio();
 
 		if(!titlePadding){
-			titlePadding = uq.CreateGUIHierarchyElement("titlePadding", rectTransform);
+			titlePadding = manager.CreateGUIHierarchyElement("titlePadding", rectTransform);
 		}
 		titlePadding.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		titlePadding.layoutGroupSettings.padding = new RectOffset(11, 0, 0, 5);
@@ -209,7 +209,7 @@ public class GUIHierarchyRelatedPageProject : GUIHierarchyButton, IPointerClickH
 		titlePadding.SetLayoutElement(titlePadding.layoutElementSettings);
 
 		if(!title){
-			title = uq.CreateGUIHierarchyLabel("title", titlePadding.rectTransform, "Related Label");
+			title = manager.CreateGUIHierarchyLabel("title", titlePadding.rectTransform, "Related Label");
 		}
 
 		// The data wrapper is built from the item data here and again before the description label
@@ -220,7 +220,7 @@ public class GUIHierarchyRelatedPageProject : GUIHierarchyButton, IPointerClickH
 		title.SetMaxWidth(200f);
 
 		if(descriptionPadding == null){
-			descriptionPadding = uq.CreateGUIHierarchyElement("descriptionPadding", titlePadding.transform);
+			descriptionPadding = manager.CreateGUIHierarchyElement("descriptionPadding", titlePadding.transform);
 		}
 		descriptionPadding.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		descriptionPadding.layoutGroupSettings.padding = new RectOffset(0, 0, 4, 0);
@@ -228,7 +228,7 @@ public class GUIHierarchyRelatedPageProject : GUIHierarchyButton, IPointerClickH
 		descriptionPadding.SetHorizontalLayoutGroup(descriptionPadding.layoutGroupSettings);
 
 		if(!description){
-			description = uq.CreateGUIHierarchyLabel("description", descriptionPadding.rectTransform, "Related Label Description");
+			description = manager.CreateGUIHierarchyLabel("description", descriptionPadding.rectTransform, "Related Label Description");
 		}
 		layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		description.SetLayoutElement(layoutElementSettings);
@@ -246,7 +246,7 @@ public class GUIHierarchyRelatedPageProject : GUIHierarchyButton, IPointerClickH
 		AddRectTransformOrder(order);
 
 		if(endSeparatorWrapper == null){
-			endSeparatorWrapper = uq.CreateGUIHierarchyElement("endSeparatorWrapper", titlePadding.transform);
+			endSeparatorWrapper = manager.CreateGUIHierarchyElement("endSeparatorWrapper", titlePadding.transform);
 		}
 		endSeparatorWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
 		endSeparatorWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -263,14 +263,14 @@ public class GUIHierarchyRelatedPageProject : GUIHierarchyButton, IPointerClickH
 		endSeparatorWrapper.SetLayoutElement(endSeparatorWrapper.layoutElementSettings);
 
 		if(!endSeparator){
-			endSeparator = uq.CreateGUIHierarchyImage("endSeparator", endSeparatorWrapper.rectTransform, "GUI Related Separator");
+			endSeparator = manager.CreateGUIHierarchyImage("endSeparator", endSeparatorWrapper.rectTransform, "GUI Related Separator");
 		}
 		endSeparator.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		endSeparator.layoutElementSettings.preferredHeight = 1;
 		endSeparator.SetLayoutElement(endSeparator.layoutElementSettings);
 
 		if(cornerIconWrapper == null){
-			cornerIconWrapper = uq.CreateGUIHierarchyElement("cornerIconWrapper", projectThumbnail.transform);
+			cornerIconWrapper = manager.CreateGUIHierarchyElement("cornerIconWrapper", projectThumbnail.transform);
 		}
 		cornerIconWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
 		cornerIconWrapper.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -279,7 +279,7 @@ public class GUIHierarchyRelatedPageProject : GUIHierarchyButton, IPointerClickH
 		cornerIconWrapper.SetLayoutElement(cornerIconWrapper.layoutElementSettings);
 
 		if(cornerIconBackground == null){
-			cornerIconBackground = uq.CreateGUIHierarchyImage("cornerIconBackground", cornerIconWrapper.transform, "GUI Related Type Background");
+			cornerIconBackground = manager.CreateGUIHierarchyImage("cornerIconBackground", cornerIconWrapper.transform, "GUI Related Type Background");
 		}
 		cornerIconBackground.CreateRectTransformData(TextAnchor.LowerLeft, TextAnchor.LowerLeft, new Vector2(28, 28));
 		// The corner icon keeps its left-corner pivot in right-to-left layouts.
@@ -288,7 +288,7 @@ public class GUIHierarchyRelatedPageProject : GUIHierarchyButton, IPointerClickH
 		if(cornerIcon == null){
 			// The sprite is picked from the content type once, when the icon is created; an
 			// unmatched type gives an empty sprite name.
-			cornerIcon = uq.CreateGUIHierarchyImage("cornerIcon", cornerIconWrapper.transform, GetSpriteNameByRelatedType(relatedPageProjectData.relatedStruct.type));
+			cornerIcon = manager.CreateGUIHierarchyImage("cornerIcon", cornerIconWrapper.transform, GetSpriteNameByRelatedType(relatedPageProjectData.relatedStruct.type));
 		}
 		cornerIcon.CreateRectTransformData(TextAnchor.LowerLeft, TextAnchor.LowerLeft, new Vector2(28, 28));
 		cornerIcon.UseRTLPivot(false);
@@ -390,7 +390,7 @@ public class GUIHierarchyRelatedPageProject : GUIHierarchyButton, IPointerClickH
 	/// Sets the manager for this instance.
 	/// </summary>
 	public override void SetManager(GUIHierarchyManager _manager){
-		uq = _manager;
+		manager = _manager;
 
 		SetManager();
 	}

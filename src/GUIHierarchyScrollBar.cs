@@ -144,7 +144,7 @@ public class GUIHierarchyScrollBar : GUIHierarchyGraphic {
 		SetHorizontalLayoutGroup(layoutGroupSettings);
 		
 		if (!wrapper) {
-			wrapper = uq.CreateGUIHierarchyImage("wrapper", rectTransform, barImageId);
+			wrapper = manager.CreateGUIHierarchyImage("wrapper", rectTransform, barImageId);
 		}
 		
 		layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -190,7 +190,7 @@ public class GUIHierarchyScrollBar : GUIHierarchyGraphic {
 		}
 		
 		if (!slidingArea) {
-			slidingArea = uq.CreateGUIHierarchyElement("slidingArea", wrapper.transform);
+			slidingArea = manager.CreateGUIHierarchyElement("slidingArea", wrapper.transform);
 		}
 		
 		// Created under the wrapper before this call, so slidingArea is not null here.
@@ -198,7 +198,7 @@ public class GUIHierarchyScrollBar : GUIHierarchyGraphic {
 		
 		if (slidingArea) {
 			if (!handle) {
-				handle = uq.CreateGUIHierarchyImage("handle", slidingArea.transform, handleImageId);
+				handle = manager.CreateGUIHierarchyImage("handle", slidingArea.transform, handleImageId);
 			}
 			// Zeroed offsets make the handle fill the sliding area, and the Scrollbar then sizes
 			// it through its anchors.

@@ -77,7 +77,7 @@ public class GUIHierarchyScrollPanel : GUIHierarchyGraphic {
 	{
 
 		// Always makes a new bar object, so calling this twice leaves two bars.
-		RectTransform scrollBarRectTransform = uq.CreateUIElement("scrollBar", rectTransform, null);
+		RectTransform scrollBarRectTransform = manager.CreateUIElement("scrollBar", rectTransform, null);
 		scrollBar = scrollBarRectTransform.gameObject.AddComponent<GUIHierarchyScrollBar>();
 		
 		scrollBar.orientation = orientation;
@@ -85,9 +85,9 @@ public class GUIHierarchyScrollPanel : GUIHierarchyGraphic {
 		scrollBar.barImageId = scrollBarImageId;
 		scrollBar.handleImageId = scrollBarHandleImageId;
 		
-		// The manager must be set before Initialize, because the bar's InitializeHierarchy uses uq
+		// The manager must be set before Initialize, because the bar's InitializeHierarchy uses manager
 		// to build its parts.
-		scrollBar.SetManager(uq);
+		scrollBar.SetManager(manager);
 
 		// Copied before Initialize, because the scroll bar's SetupScrollRect links to it during
 		// initialization.
@@ -103,7 +103,7 @@ public class GUIHierarchyScrollPanel : GUIHierarchyGraphic {
 	{
 		
 		if (!scrollContentRect) {
-			scrollContentRect = uq.CreateGUIHierarchyScrollRect("scrollContentRect", transform);
+			scrollContentRect = manager.CreateGUIHierarchyScrollRect("scrollContentRect", transform);
 		}
 		
 		// Applies a delegate that was set before the content existed.

@@ -332,7 +332,7 @@ public class GUIHierarchyScrollRect : GUIHierarchyMask, IBeginDragHandler, IDrag
         {
             // An existing wrapper is reused, so a second initialisation does not add a duplicate
             // child.
-            contentWrapper = uq.CreateGUIHierarchyElement("contentWrapper", this.rectTransform);
+            contentWrapper = manager.CreateGUIHierarchyElement("contentWrapper", this.rectTransform);
         }
         contentWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, TextAnchor.UpperCenter, new Vector2(0, 0));
         contentWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -381,7 +381,7 @@ public class GUIHierarchyScrollRect : GUIHierarchyMask, IBeginDragHandler, IDrag
             {
                 // The shadow is placed in the body when a header exists, so it sits under the
                 // header and not over it.
-                scrollShadowTop = uq.CreateGUIHierarchyImage("shadowTop", parentWindow.HasHeader() ? parentWindow.body.transform : parentWindow.layoutContainer.transform, scrollShadowTopImageId);
+                scrollShadowTop = manager.CreateGUIHierarchyImage("shadowTop", parentWindow.HasHeader() ? parentWindow.body.transform : parentWindow.layoutContainer.transform, scrollShadowTopImageId);
             }
             scrollShadowTop.CreateRectTransformData(TextAnchor.UpperCenter, new Vector2(0, 25));
             layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -399,7 +399,7 @@ public class GUIHierarchyScrollRect : GUIHierarchyMask, IBeginDragHandler, IDrag
             scrollShadowTop.canvasGroup.alpha = 1;
             if (!scrollShadowBottom)
             {
-                scrollShadowBottom = uq.CreateGUIHierarchyImage("shadowBottom", parentWindow.HasFooter() ? parentWindow.body.transform : parentWindow.layoutContainer.transform, scrollShadowBottomImageId);
+                scrollShadowBottom = manager.CreateGUIHierarchyImage("shadowBottom", parentWindow.HasFooter() ? parentWindow.body.transform : parentWindow.layoutContainer.transform, scrollShadowBottomImageId);
             }
             scrollShadowBottom.CreateRectTransformData(TextAnchor.LowerCenter, new Vector2(0, 25));
             layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -474,7 +474,7 @@ public class GUIHierarchyScrollRect : GUIHierarchyMask, IBeginDragHandler, IDrag
     }
     public virtual void OnDrag(PointerEventData eventData)
     {
-        if (uq.LeftMouseButtonDown())
+        if (manager.LeftMouseButtonDown())
         {
             // Scrolling is enabled only while the left button is held, so other buttons cannot
             // drag the content.
@@ -486,7 +486,7 @@ public class GUIHierarchyScrollRect : GUIHierarchyMask, IBeginDragHandler, IDrag
         }
         if (eventData != null)
         {
-            if (uq.LeftMouseButtonDown())
+            if (manager.LeftMouseButtonDown())
             {
                 if (dragDelegateObject != null)
                 {
@@ -504,7 +504,7 @@ public class GUIHierarchyScrollRect : GUIHierarchyMask, IBeginDragHandler, IDrag
     {
         if (eventData != null)
         {
-            if (uq.LeftMouseButtonDown())
+            if (manager.LeftMouseButtonDown())
             {
                 if (dragDelegateObject != null)
                 {
@@ -520,7 +520,7 @@ public class GUIHierarchyScrollRect : GUIHierarchyMask, IBeginDragHandler, IDrag
     {
         if (eventData != null)
         {
-            if (uq.LeftMouseButtonDown())
+            if (manager.LeftMouseButtonDown())
             {
                 if (dragDelegateObject != null)
                 {

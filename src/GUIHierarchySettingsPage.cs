@@ -79,7 +79,7 @@ public class GUIHierarchySettingsPage : GUIHierarchyPage, IDragHandler {
 	public override bool InitializationRequirementsMet(){
 		// Waits until the manager is set and the settings data reports itself initialized; the
 		// settings page object must not be null when this runs.
-		return !initialized && uq != null && k.settingsPage.IsInitialized();
+		return !initialized && manager != null && k.settingsPage.IsInitialized();
 	}
 
 	/// <summary>
@@ -111,7 +111,7 @@ public class GUIHierarchySettingsPage : GUIHierarchyPage, IDragHandler {
 		// every group.
 		UpdateAutoLayout();
 
-		ur.UpdateSettingsPageState();
+		layoutDefault.UpdateSettingsPageState();
 	}
 
 	/// <summary>
@@ -147,13 +147,13 @@ public class GUIHierarchySettingsPage : GUIHierarchyPage, IDragHandler {
 
 		if(icon){
 			icon.id = "GUI Tool Button Icon Settings";
-			if(uq.imageDataManager){
-				icon.SetImageData(uq.GetImageData(icon.id));
+			if(manager.imageDataManager){
+				icon.SetImageData(manager.GetImageData(icon.id));
 			}
 		}
 
 		if(!groupsWrapper){
-			groupsWrapper = uq.CreateGUIHierarchyElement("groupsWrapper", scrollPanel.scrollContentRect.contentWrapper.transform);
+			groupsWrapper = manager.CreateGUIHierarchyElement("groupsWrapper", scrollPanel.scrollContentRect.contentWrapper.transform);
 		}
 		layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		layoutGroupSettings.childForceExpandWidth = true;
@@ -178,9 +178,9 @@ public class GUIHierarchySettingsPage : GUIHierarchyPage, IDragHandler {
 	}
 
 	public virtual GUIHierarchySettingsPageGroup CreateGroup(SettingsGroupStruct settingsGroupStruct, string name, Transform parent){
-		RectTransform groupRect = uq.CreateUIElement(name, parent, null);
+		RectTransform groupRect = manager.CreateUIElement(name, parent, null);
 		GUIHierarchySettingsPageGroup groupUI = groupRect.gameObject.AddComponent<GUIHierarchySettingsPageGroup>();
-		groupUI.title = uq.CreateGUIHierarchyLabel("title", groupRect, "Settings Group Title");
+		groupUI.title = manager.CreateGUIHierarchyLabel("title", groupRect, "Settings Group Title");
 		groupUI.title.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		groupUI.title.layoutElementSettings.preferredHeight = 18;
 		groupUI.title.SetLayoutElement(groupUI.title.layoutElementSettings);
@@ -188,7 +188,7 @@ public class GUIHierarchySettingsPage : GUIHierarchyPage, IDragHandler {
 		// The group data and manager are set before Initialize so the group sees them while it
 		// builds.
 		groupUI.settingsGroupStruct = settingsGroupStruct;
-		groupUI.SetManager(uq);
+		groupUI.SetManager(manager);
 		groupUI.Initialize();
 
 		if(scrollPanel != null){
@@ -368,16 +368,16 @@ public class GUIHierarchySettingsPage : GUIHierarchyPage, IDragHandler {
 			if(IsChildOf(hierarchyElement, this, true)){
 				closeButtonClick = false;
 			}
-			if(IsChildOf(hierarchyElement, ur.controlBar, true)){
+			if(IsChildOf(hierarchyElement, layoutDefault.controlBar, true)){
 				closeButtonClick = false;
 			}
-			if(IsChildOf(hierarchyElement, ur.toolBar, true)){
+			if(IsChildOf(hierarchyElement, layoutDefault.toolBar, true)){
 				closeButtonClick = false;
 			}
-			if(IsChildOf(hierarchyElement, ur.popupMenuWrapper, true)){
+			if(IsChildOf(hierarchyElement, layoutDefault.popupMenuWrapper, true)){
 				closeButtonClick = false;
 			}
-			if(IsChildOf(hierarchyElement, ur.text2DWrapper, true)){
+			if(IsChildOf(hierarchyElement, layoutDefault.text2DWrapper, true)){
 				closeButtonClick = false;
 			}
 			if(closeButtonClick){

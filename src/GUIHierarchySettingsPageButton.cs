@@ -83,7 +83,7 @@ public class GUIHierarchySettingsPageButton : GUIHierarchyButton, IPointerClickH
 
         if (labelWrapper == null)
         {
-            labelWrapper = uq.CreateGUIHierarchyElement("labelWrapper", transform);
+            labelWrapper = manager.CreateGUIHierarchyElement("labelWrapper", transform);
         }
 
         labelWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -110,7 +110,7 @@ public class GUIHierarchySettingsPageButton : GUIHierarchyButton, IPointerClickH
 
             if (flagIconPadding == null)
             {
-                flagIconPadding = uq.CreateGUIHierarchyElement("flagIconPadding", transform);
+                flagIconPadding = manager.CreateGUIHierarchyElement("flagIconPadding", transform);
             }
 
             flagIconPadding.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -126,7 +126,7 @@ public class GUIHierarchySettingsPageButton : GUIHierarchyButton, IPointerClickH
 
             if (flagIcon == null)
             {
-                flagIcon = uq.CreateGUIHierarchyImage("flagIcon", flagIconPadding.transform, flagIconName);
+                flagIcon = manager.CreateGUIHierarchyImage("flagIcon", flagIconPadding.transform, flagIconName);
             }
 
             layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();

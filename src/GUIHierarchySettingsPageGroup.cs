@@ -71,8 +71,8 @@ public class GUIHierarchySettingsPageGroup : GUIHierarchyElement
 
         // This registers for skin-size changes and applies the current size right away, so the
         // separator is correct before the first change arrives.
-        uq.SetSkinSizeChangeCallbackObject(this);
-        OnSkinSizeChange(uq.desiredSkinSize);
+        manager.SetSkinSizeChangeCallbackObject(this);
+        OnSkinSizeChange(manager.desiredSkinSize);
     }
 
     public override void InitializeHierarchy()
@@ -94,7 +94,7 @@ public class GUIHierarchySettingsPageGroup : GUIHierarchyElement
 
         if (!settingsWrapper)
         {
-            settingsWrapper = uq.CreateGUIHierarchyElement("settingsWrapper", transform);
+            settingsWrapper = manager.CreateGUIHierarchyElement("settingsWrapper", transform);
         }
         layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         layoutGroupSettings.childForceExpandWidth = true;
@@ -107,7 +107,7 @@ public class GUIHierarchySettingsPageGroup : GUIHierarchyElement
 
         if (!titleSeparator)
         {
-            titleSeparator = uq.CreateGUIHierarchyElement("titleSeparator", settingsWrapper.rectTransform);
+            titleSeparator = manager.CreateGUIHierarchyElement("titleSeparator", settingsWrapper.rectTransform);
         }
         layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
         layoutElementSettings.preferredHeight = 5;
@@ -133,7 +133,7 @@ public class GUIHierarchySettingsPageGroup : GUIHierarchyElement
 
         if (!endSeparatorPadding)
         {
-            endSeparatorPadding = uq.CreateGUIHierarchyElement("endSeparatorPadding", settingsWrapper.rectTransform);
+            endSeparatorPadding = manager.CreateGUIHierarchyElement("endSeparatorPadding", settingsWrapper.rectTransform);
         }
         layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         layoutGroupSettings.padding = new RectOffset(0, 6, 6, 6);
@@ -143,7 +143,7 @@ public class GUIHierarchySettingsPageGroup : GUIHierarchyElement
 
         if (!endSeparator)
         {
-            endSeparator = uq.CreateGUIHierarchyImage("endSeparator", endSeparatorPadding.rectTransform, "GUI Settings Group Separator");
+            endSeparator = manager.CreateGUIHierarchyImage("endSeparator", endSeparatorPadding.rectTransform, "GUI Settings Group Separator");
         }
         endSeparator.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
         endSeparator.layoutElementSettings.preferredHeight = 1;
@@ -159,17 +159,17 @@ public class GUIHierarchySettingsPageGroup : GUIHierarchyElement
     /// </summary>
     public virtual GUIHierarchySettingsPageSlider CreateSettingSlider(SettingStruct settingStruct, string name, Transform parent)
     {
-        GUIHierarchySettingsPageSlider result = uq.CreateUIElement(name, parent, null).gameObject.AddComponent<GUIHierarchySettingsPageSlider>();
+        GUIHierarchySettingsPageSlider result = manager.CreateUIElement(name, parent, null).gameObject.AddComponent<GUIHierarchySettingsPageSlider>();
 
-        result.size = new Vector2(86, uq.GetImageData("GUI Tool Bar Slider Thumb").GetHeight());
-        result.handleWidth = uq.GetImageData("GUI Tool Bar Slider Thumb").GetWidth();
+        result.size = new Vector2(86, manager.GetImageData("GUI Tool Bar Slider Thumb").GetHeight());
+        result.handleWidth = manager.GetImageData("GUI Tool Bar Slider Thumb").GetWidth();
 
         result.settingsGroupStruct = settingsGroupStruct;
         result.settingStruct = settingStruct;
 
         // The manager is set before the padding element is fetched, since that element may rely on
         // it.
-        result.SetManager(uq);
+        result.SetManager(manager);
 
         GUIHierarchyElement sliderWrapper = result.GetSliderPaddingElement();
 
@@ -187,7 +187,7 @@ public class GUIHierarchySettingsPageGroup : GUIHierarchyElement
 
     public virtual GUIHierarchySettingsPageButton CreateSettingButton(SettingStruct settingStruct, string name, Transform parent)
     {
-        GUIHierarchySettingsPageButton result = uq.CreateUIElement(name, parent, null).gameObject.AddComponent<GUIHierarchySettingsPageButton>();
+        GUIHierarchySettingsPageButton result = manager.CreateUIElement(name, parent, null).gameObject.AddComponent<GUIHierarchySettingsPageButton>();
 
         result.settingsGroupStruct = settingsGroupStruct;
         result.settingStruct = settingStruct;
@@ -211,9 +211,9 @@ public class GUIHierarchySettingsPageGroup : GUIHierarchyElement
         }
 
         // The cast depends on SetupGUIHierarchyButton returning the same component it was given.
-        result = (GUIHierarchySettingsPageButton) uq.SetupGUIHierarchyButton(result, "", labelImage);
+        result = (GUIHierarchySettingsPageButton) manager.SetupGUIHierarchyButton(result, "", labelImage);
 
-        result.label = uq.CreateGUIHierarchyLabel("label", result.rectTransform, "Settings Toggle Label");
+        result.label = manager.CreateGUIHierarchyLabel("label", result.rectTransform, "Settings Toggle Label");
         result.label.label = settingStruct.label;
 
         // Each language label is fixed to its own language, so a language's name renders in its
@@ -252,7 +252,7 @@ public class GUIHierarchySettingsPageGroup : GUIHierarchyElement
 
     public override void SetManager(GUIHierarchyManager _manager)
     {
-        uq = _manager;
+        manager = _manager;
 
         SetManager();
     }

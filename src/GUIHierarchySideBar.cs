@@ -188,7 +188,7 @@ public class GUIHierarchySideBar : GUIHierarchyGraphicFrame, IPointerDownHandler
     SetVerticalLayoutGroup(layoutGroupSettings);
     // Wrappers assigned in the inspector are reused; only missing ones are created.
     if (!barWrapper) {
-      barWrapper = uq.CreateGUIHierarchyElement("barWrapper", transform);
+      barWrapper = manager.CreateGUIHierarchyElement("barWrapper", transform);
     }
     barWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
     barWrapper.layoutGroupSettings.childForceExpandWidth = true;
@@ -198,7 +198,7 @@ public class GUIHierarchySideBar : GUIHierarchyGraphicFrame, IPointerDownHandler
     barWrapper.SetLayoutElement(barWrapper.layoutElementSettings);
 
     if (!contrastBarWrapper) {
-        contrastBarWrapper = uq.CreateGUIHierarchyElement("contrastBarWrapper", barWrapper.transform);
+        contrastBarWrapper = manager.CreateGUIHierarchyElement("contrastBarWrapper", barWrapper.transform);
     }
     contrastBarWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
     contrastBarWrapper.layoutGroupSettings.childAlignmentMirror = true;
@@ -222,7 +222,7 @@ public class GUIHierarchySideBar : GUIHierarchyGraphicFrame, IPointerDownHandler
     contrastBarWrapper.SetLayoutElement(contrastBarWrapper.layoutElementSettings);
 
     if (!zoomBarWrapper) {
-        zoomBarWrapper = uq.CreateGUIHierarchyElement("zoomBarWrapper", barWrapper.transform);
+        zoomBarWrapper = manager.CreateGUIHierarchyElement("zoomBarWrapper", barWrapper.transform);
     }
     zoomBarWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
     zoomBarWrapper.layoutGroupSettings.childAlignmentMirror = true;
@@ -244,7 +244,7 @@ public class GUIHierarchySideBar : GUIHierarchyGraphicFrame, IPointerDownHandler
     zoomBarWrapper.SetLayoutElement(zoomBarWrapper.layoutElementSettings);
 
     if (!menuButtonWrapper) {
-        menuButtonWrapper = uq.CreateGUIHierarchyElement("menuButtonWrapper", transform);
+        menuButtonWrapper = manager.CreateGUIHierarchyElement("menuButtonWrapper", transform);
     }
     menuButtonWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
     menuButtonWrapper.layoutGroupSettings.childAlignmentMirror = true;
@@ -283,9 +283,9 @@ public class GUIHierarchySideBar : GUIHierarchyGraphicFrame, IPointerDownHandler
   }
 
   public virtual GUIHierarchyPopupMenuButton CreateGUIHierarchyPopupMenuButton() {
-    GUIHierarchyPopupMenuButton target = uq.CreateUIElement("popupMenuButton", menuButtonWrapper.transform).gameObject.AddComponent<GUIHierarchyPopupMenuButton>();
+    GUIHierarchyPopupMenuButton target = manager.CreateUIElement("popupMenuButton", menuButtonWrapper.transform).gameObject.AddComponent<GUIHierarchyPopupMenuButton>();
     target.SetLayoutDefault(layoutDefault);
-    target = (GUIHierarchyPopupMenuButton) uq.SetupGUIHierarchyButton(target, "", "GUI Menu Button");
+    target = (GUIHierarchyPopupMenuButton) manager.SetupGUIHierarchyButton(target, "", "GUI Menu Button");
     target.SetEmptyImage(true);
     GUIHierarchyElementLayoutGroupSettings layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
     if (horizontalAlign == HorizontalAlign.Right) {
@@ -317,9 +317,9 @@ public class GUIHierarchySideBar : GUIHierarchyGraphicFrame, IPointerDownHandler
   /// at the screen edge.
   /// </summary>
   public virtual GUIHierarchySideBarScrollPanel CreateBar(string name, Transform parent, float size) {
-    GUIHierarchySideBarScrollPanel target = uq.CreateUIElement(name, parent).gameObject.AddComponent<GUIHierarchySideBarScrollPanel>();
+    GUIHierarchySideBarScrollPanel target = manager.CreateUIElement(name, parent).gameObject.AddComponent<GUIHierarchySideBarScrollPanel>();
     target.orientation = GUIHierarchyScrollPanelOrientation.Vertical;
-    target.SetManager(uq);
+    target.SetManager(manager);
     target.SetLayoutDefault(layoutDefault);
     if (horizontalAlign == HorizontalAlign.Right) {
       target.CreateRectTransformData(TextAnchor.MiddleRight, new Vector2(0, 0));
@@ -402,7 +402,7 @@ public class GUIHierarchySideBar : GUIHierarchyGraphicFrame, IPointerDownHandler
   }
 
   public override void SetManager(GUIHierarchyManager _manager) {
-    uq = _manager;
+    manager = _manager;
     SetManager();
   }
 
@@ -452,7 +452,7 @@ public class GUIHierarchySideBar : GUIHierarchyGraphicFrame, IPointerDownHandler
   }
 
   public virtual void OnPointerDown(PointerEventData eventData) {
-    uq.RegisterPointerDown(this, eventData);
+    manager.RegisterPointerDown(this, eventData);
   }
 
   /// <summary>

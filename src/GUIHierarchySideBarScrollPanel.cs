@@ -60,7 +60,7 @@ public class GUIHierarchySideBarScrollPanel : GUIHierarchyScrollPanel, IBeginDra
         isUpdatingCounter = 3;
     }
     if (onDrag || simulateScrollControl) {
-      if (uq.LeftMouseButtonDown()) {
+      if (manager.LeftMouseButtonDown()) {
         // A mirrored bar snaps to the value its neighbour sent, rather than keeping its own.
         if (simulateScrollControl) {
           targetScrollValue = desiredValue;
@@ -274,45 +274,45 @@ public class GUIHierarchySideBarScrollPanel : GUIHierarchyScrollPanel, IBeginDra
         }
         ResetUptimeTimer();
       }
-      if (uq != null) {
-        uq.RegisterPointerClick(this, eventData);
+      if (manager != null) {
+        manager.RegisterPointerClick(this, eventData);
       }
     }
   }
 
   public virtual void OnPointerEnter(PointerEventData eventData) {
-    if (visible && uq != null) {
-      uq.RegisterPointerEnter(this, eventData);
+    if (visible && manager != null) {
+      manager.RegisterPointerEnter(this, eventData);
     }
   }
 
   public virtual void OnPointerExit (PointerEventData eventData) {
-    if (visible && uq != null) {
-      uq.RegisterPointerExit(this, eventData);
+    if (visible && manager != null) {
+      manager.RegisterPointerExit(this, eventData);
     }
   }
 
   public virtual void OnBeginDrag(PointerEventData eventData) {
-    if (visible && uq != null) {
-      uq.RegisterPointerBeginDrag(this, eventData);
+    if (visible && manager != null) {
+      manager.RegisterPointerBeginDrag(this, eventData);
     }
   }
 
   public virtual void OnEndDrag(PointerEventData eventData) {
-    if (visible && uq != null) {
-      uq.RegisterPointerEndDrag(this, eventData);
+    if (visible && manager != null) {
+      manager.RegisterPointerEndDrag(this, eventData);
     }
   }
 
   public virtual void OnDrag(PointerEventData eventData) {
     if (visible) {
         onDrag = true;
-        if (eventData != null && uq.LeftMouseButtonDown()) {
+        if (eventData != null && manager.LeftMouseButtonDown()) {
           isUpdatingCounter = 3;
           if (scrollBar) {
             Show();
             // Drag delta is scaled to slider units by rect height and the UI scale factor.
-            scrollBar.scrollBar.value += eventData.delta.y / rectTransform.rect.height / uq.GetScaleFactor();
+            scrollBar.scrollBar.value += eventData.delta.y / rectTransform.rect.height / manager.GetScaleFactor();
           }
           UpdateValue();
         }

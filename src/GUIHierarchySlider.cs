@@ -167,7 +167,7 @@ public class GUIHierarchySlider : GUIHierarchyGraphic
 
 		// Records the direction the stored slider.value was set under, so GetSliderValue can
 		// notice a later direction change.
-		wasRTL = uq.isRTL;
+		wasRTL = manager.isRTL;
 
 		UpdateSlider();
 	}
@@ -176,7 +176,7 @@ public class GUIHierarchySlider : GUIHierarchyGraphic
 	{
 		// In right-to-left mode the value is mirrored. A logical 0.2 is stored as 0.8, so the
 		// handle sits the same distance from the reading start.
-		if(useRTLDirection && uq.isRTL)
+		if(useRTLDirection && manager.isRTL)
 		{
 			slider.value = 1 - _sliderValue;
 		}
@@ -191,17 +191,17 @@ public class GUIHierarchySlider : GUIHierarchyGraphic
 		// When the layout direction has flipped since the last read, the stored value is mirrored
 		// once so the logical value stays the same. wasRTL is then updated so the flip is not
 		// applied twice.
-		if(uq.isRTL != wasRTL)
+		if(manager.isRTL != wasRTL)
 		{
 			if(useRTLDirection)
 			{
 				slider.value = 1 - slider.value;
 			}
 
-			wasRTL = uq.isRTL;
+			wasRTL = manager.isRTL;
 		}
 
-		if(useRTLDirection && uq.isRTL)
+		if(useRTLDirection && manager.isRTL)
 		{
 			return 1 - slider.value;
 		}
@@ -233,14 +233,14 @@ public class GUIHierarchySlider : GUIHierarchyGraphic
 
 		if(background == null)
 		{
-			background = uq.CreateGUIHierarchyImage("background", transform, sliderId);
+			background = manager.CreateGUIHierarchyImage("background", transform, sliderId);
 		}
 
 		background.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
 
 		if(fillArea == null)
 		{
-			fillArea = uq.CreateGUIHierarchyElement("fillArea", transform);
+			fillArea = manager.CreateGUIHierarchyElement("fillArea", transform);
 		}
 
 		fillArea.rectTransform.anchoredPosition = new Vector2(0, 0);
@@ -258,7 +258,7 @@ public class GUIHierarchySlider : GUIHierarchyGraphic
 
 		if(fill == null)
 		{
-			fill = uq.CreateGUIHierarchyImage("fill", fillArea.transform, sliderId);
+			fill = manager.CreateGUIHierarchyImage("fill", fillArea.transform, sliderId);
 		}
 
 		fill.rectTransform.anchoredPosition = new Vector2(0, 0);
@@ -274,7 +274,7 @@ public class GUIHierarchySlider : GUIHierarchyGraphic
 
 		if(handleSlideAreaWrapper == null)
 		{
-			handleSlideAreaWrapper = uq.CreateGUIHierarchyElement("handleSlideAreaWrapper", transform);
+			handleSlideAreaWrapper = manager.CreateGUIHierarchyElement("handleSlideAreaWrapper", transform);
 		}
 
 		handleSlideAreaWrapper.rectTransform.anchoredPosition = new Vector2(0, 0);
@@ -288,7 +288,7 @@ public class GUIHierarchySlider : GUIHierarchyGraphic
 
 		if(handleSlideArea == null)
 		{
-			handleSlideArea = uq.CreateGUIHierarchyElement("handleSlideArea", handleSlideAreaWrapper.transform);
+			handleSlideArea = manager.CreateGUIHierarchyElement("handleSlideArea", handleSlideAreaWrapper.transform);
 		}
 
 		handleSlideArea.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -298,7 +298,7 @@ public class GUIHierarchySlider : GUIHierarchyGraphic
 
 		if(handle == null)
 		{
-			handle = uq.CreateGUIHierarchyImage("handle", handleSlideArea.transform, sliderThumbId);
+			handle = manager.CreateGUIHierarchyImage("handle", handleSlideArea.transform, sliderThumbId);
 		}
 
 		handle.SetDynamicRectTransform(true);
@@ -343,7 +343,7 @@ public class GUIHierarchySlider : GUIHierarchyGraphic
 		if(size.y > 0)
 		{
 			// Only the sign of size.y is used. The height itself comes from the image data.
-			layoutElementSettings.preferredHeight = uq.GetImageData("GUI Tool Bar Slider").GetHeight();
+			layoutElementSettings.preferredHeight = manager.GetImageData("GUI Tool Bar Slider").GetHeight();
 		}
 		else
 		{
@@ -358,7 +358,7 @@ public class GUIHierarchySlider : GUIHierarchyGraphic
 	{
 		if(sliderPadding == null)
 		{
-			sliderPadding = uq.CreateGUIHierarchyElement("sliderPadding", transform.parent);
+			sliderPadding = manager.CreateGUIHierarchyElement("sliderPadding", transform.parent);
 			// Moves this slider under a new padding element that is created under its former
 			// parent.
 			SetParent((RectTransform)sliderPadding.transform);

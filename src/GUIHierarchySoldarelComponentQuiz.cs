@@ -21,12 +21,12 @@ public class GUIHierarchySoldarelComponentQuiz : GUIHierarchyElement
 		base.Update();
 
 		// The manager is looked up until one is found, since initialization needs it.
-		if( uq == null )
+		if( manager == null )
 		{
-			uq = GameObject.FindObjectOfType< GUIHierarchyManager >();
+			manager = GameObject.FindObjectOfType< GUIHierarchyManager >();
 		}
 
-		if( !initialized && uq != null )
+		if( !initialized && manager != null )
 		{
 			Initialize();
 		}

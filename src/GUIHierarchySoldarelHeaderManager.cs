@@ -96,9 +96,9 @@ public class GUIHierarchySoldarelHeaderManager : GUIHierarchyElement
 
 		// The manager is looked up until found; Initialize below needs it through
 		// InitializationRequirementsMet.
-		if(uq == null)
+		if(manager == null)
 		{
-			uq = GameObject.FindObjectOfType<GUIHierarchyManager>();
+			manager = GameObject.FindObjectOfType<GUIHierarchyManager>();
 		}
 
 		if(initialized == false)
@@ -116,7 +116,7 @@ public class GUIHierarchySoldarelHeaderManager : GUIHierarchyElement
 				// The title is a copy of the text's label; the original label is then pointed at
 				// the copy's label so text changes reach the copy, and the source text is hidden.
 				titleLeft = GameObject.Instantiate(textLeft.GetGUIHierarchyText2D().textButton.label);
-				titleLeft.SetManager(uq);
+				titleLeft.SetManager(manager);
 				titleLeft.fontData.horizontalOverflow = HorizontalWrapMode.Wrap;
 				// Wrap with a max width of the whole header keeps a long left title from growing
 				// past the bar.
@@ -124,7 +124,7 @@ public class GUIHierarchySoldarelHeaderManager : GUIHierarchyElement
 
 				if(buttonLeft == null)
 				{
-					buttonLeft = uq.CreateGUIHierarchyButton("buttonLeft", titleMask.rectTransform, "", "Soldarel Logo");
+					buttonLeft = manager.CreateGUIHierarchyButton("buttonLeft", titleMask.rectTransform, "", "Soldarel Logo");
 					buttonLeft.SetClickCallbackObject(this.gameObject);
 					buttonLeft.Initialize();
 					buttonLeft.icon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -157,7 +157,7 @@ public class GUIHierarchySoldarelHeaderManager : GUIHierarchyElement
 			if(textRightCaptured == false && textRight != null && textRight.GetGUIHierarchyText2D() != null && textRight.GetGUIHierarchyText2D().IsInitialized() == true)
 			{
 				titleRight = GameObject.Instantiate(textRight.GetGUIHierarchyText2D().textButton.label);
-				titleRight.SetManager(uq);
+				titleRight.SetManager(manager);
 
 				titleRight.rectTransform.SetParent(contentRight.rectTransform);
 				titleRight.rectTransform.localScale = Vector3.one;
@@ -171,7 +171,7 @@ public class GUIHierarchySoldarelHeaderManager : GUIHierarchyElement
 
 				if(!titleMask)
 				{
-					titleMask = uq.CreateGUIHierarchyMask("titleMask", contentLeft.transform);
+					titleMask = manager.CreateGUIHierarchyMask("titleMask", contentLeft.transform);
 				}
 
 				// This replaces the header's own layoutGroupSettings object, which is then applied
@@ -188,7 +188,7 @@ public class GUIHierarchySoldarelHeaderManager : GUIHierarchyElement
 
 				if(!titleShadow)
 				{
-					titleShadow = uq.CreateGUIHierarchyImage("titleShadow", titleMask.transform, "GUI Tool Bar Shadow");
+					titleShadow = manager.CreateGUIHierarchyImage("titleShadow", titleMask.transform, "GUI Tool Bar Shadow");
 				}
 
 				// Shadow sits on the mask's right edge at 48 wide and ignores layout so it
@@ -207,7 +207,7 @@ public class GUIHierarchySoldarelHeaderManager : GUIHierarchyElement
 
 				if(buttonText == null)
 				{
-					buttonText = uq.CreateGUIHierarchyButton("buttonText", contentRight.rectTransform, "", "GUI Tool Button Icon Texts");
+					buttonText = manager.CreateGUIHierarchyButton("buttonText", contentRight.rectTransform, "", "GUI Tool Button Icon Texts");
 					buttonText.SetClickCallbackObject(this.gameObject);
 					buttonText.Initialize();
 					buttonText.icon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -229,7 +229,7 @@ public class GUIHierarchySoldarelHeaderManager : GUIHierarchyElement
 
 				if(buttonReplay == null)
 				{
-					buttonReplay = uq.CreateGUIHierarchyButton("buttonReplay", contentRight.rectTransform, "", "Soldarel Replay");
+					buttonReplay = manager.CreateGUIHierarchyButton("buttonReplay", contentRight.rectTransform, "", "Soldarel Replay");
 					buttonReplay.SetClickCallbackObject(this.gameObject);
 					buttonReplay.Initialize();
 					buttonReplay.icon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -247,7 +247,7 @@ public class GUIHierarchySoldarelHeaderManager : GUIHierarchyElement
 
 				if(buttonExit == null)
 				{
-					buttonExit = uq.CreateGUIHierarchyButton("buttonExit", contentRight.rectTransform, "", "Soldarel Exit");
+					buttonExit = manager.CreateGUIHierarchyButton("buttonExit", contentRight.rectTransform, "", "Soldarel Exit");
 					buttonExit.SetClickCallbackObject(this.gameObject);
 					buttonExit.Initialize();
 					buttonExit.icon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -265,7 +265,7 @@ public class GUIHierarchySoldarelHeaderManager : GUIHierarchyElement
 
 				if(buttonMenuWrapper == null)
 				{
-					buttonMenuWrapper = uq.CreateGUIHierarchyElement("buttonMenuWrapper", contentRight.transform);
+					buttonMenuWrapper = manager.CreateGUIHierarchyElement("buttonMenuWrapper", contentRight.transform);
 				}
 				
 				buttonMenuWrapper.CreateRectTransformData(TextAnchor.MiddleRight, new Vector2(65, 0));
@@ -284,7 +284,7 @@ public class GUIHierarchySoldarelHeaderManager : GUIHierarchyElement
 				// and click code both check for it.
 				if(buttonMenu == null && vehicleSelectEventGUI != null)
 				{
-					buttonMenu = uq.CreateGUIHierarchyButton("buttonMenu", buttonMenuWrapper.rectTransform, "", "Soldarel Menu");
+					buttonMenu = manager.CreateGUIHierarchyButton("buttonMenu", buttonMenuWrapper.rectTransform, "", "Soldarel Menu");
 					buttonMenu.SetClickCallbackObject(this.gameObject);
 					buttonMenu.Initialize();
 					buttonMenu.icon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -439,7 +439,7 @@ public class GUIHierarchySoldarelHeaderManager : GUIHierarchyElement
 	public override bool InitializationRequirementsMet()
 	{
 		// Requires the manager, so Initialize is skipped until it is found or set.
-		return (!initialized && uq != null);
+		return (!initialized && manager != null);
 	}
 
 	public override bool ReadyToInitialize()
@@ -472,11 +472,11 @@ public class GUIHierarchySoldarelHeaderManager : GUIHierarchyElement
 	{
 		base.InitializeHierarchy();
 
-		if(uq != null)
+		if(manager != null)
 		{
 			if(wrapper == null)
 			{
-				wrapper = uq.CreateGUIHierarchyElement("wrapper", this.transform);
+				wrapper = manager.CreateGUIHierarchyElement("wrapper", this.transform);
 			}
 			
 			wrapper.CreateRectTransformData(TextAnchor.UpperCenter, new Vector2(0, height));
@@ -488,7 +488,7 @@ public class GUIHierarchySoldarelHeaderManager : GUIHierarchyElement
 
 			if(background == null)
 			{
-				background = uq.CreateGUIHierarchyImage("background", wrapper.transform, "GUI Tool Bar");
+				background = manager.CreateGUIHierarchyImage("background", wrapper.transform, "GUI Tool Bar");
 			}
 
 			background.CreateRectTransformData(TextAnchor.MiddleCenter, new Vector2(0, 0));
@@ -498,7 +498,7 @@ public class GUIHierarchySoldarelHeaderManager : GUIHierarchyElement
 			
 			if(contentLeft == null)
 			{
-				contentLeft = uq.CreateGUIHierarchyElement("contentLeft", wrapper.transform);
+				contentLeft = manager.CreateGUIHierarchyElement("contentLeft", wrapper.transform);
 			}
 			
 			contentLeft.CreateRectTransformData(TextAnchor.MiddleCenter, new Vector2(0, 0));
@@ -514,7 +514,7 @@ public class GUIHierarchySoldarelHeaderManager : GUIHierarchyElement
 			
 			if(contentRight == null)
 			{
-				contentRight = uq.CreateGUIHierarchyElement("contentRight", wrapper.transform);
+				contentRight = manager.CreateGUIHierarchyElement("contentRight", wrapper.transform);
 			}
 			
 			contentRight.CreateRectTransformData(TextAnchor.MiddleCenter, new Vector2(0, 0));
@@ -536,7 +536,7 @@ public class GUIHierarchySoldarelHeaderManager : GUIHierarchyElement
 
 	public override void SetManager(GUIHierarchyManager _manager)
 	{
-		uq = _manager;
+		manager = _manager;
 		SetManager();
 	}
 

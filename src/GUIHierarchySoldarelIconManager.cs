@@ -107,10 +107,10 @@ public class GUIHierarchySoldarelIconManager : GUIHierarchyElement
 
         // hierarchy manager
 
-        if (uq == null)
+        if (manager == null)
         {
 
-            uq = FindObjectOfType<GUIHierarchyManager>();
+            manager = FindObjectOfType<GUIHierarchyManager>();
 
         }
 
@@ -237,7 +237,7 @@ public class GUIHierarchySoldarelIconManager : GUIHierarchyElement
     {
 
         // Initialization waits until a hierarchy manager has been found or assigned.
-        return initialized == false && uq != null;
+        return initialized == false && manager != null;
 
     }
 
@@ -273,13 +273,13 @@ public class GUIHierarchySoldarelIconManager : GUIHierarchyElement
 
         // create assets in hierarchy
 
-        if (uq != null)
+        if (manager != null)
         {
 
             if (wrapper == null)
             {
 
-                wrapper = uq.CreateGUIHierarchyElement("wrapper", transform);
+                wrapper = manager.CreateGUIHierarchyElement("wrapper", transform);
 
             }
 
@@ -296,7 +296,7 @@ public class GUIHierarchySoldarelIconManager : GUIHierarchyElement
 
             // zoom
 
-            imageZoom = uq.CreateGUIHierarchyImage("image_zoom", wrapper.rectTransform, "Soldarel Icon Zoom");
+            imageZoom = manager.CreateGUIHierarchyImage("image_zoom", wrapper.rectTransform, "Soldarel Icon Zoom");
             imageZoom.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
             imageZoom.layoutElementSettings.minWidth = 48f;
             imageZoom.layoutElementSettings.minHeight = 48f;
@@ -308,7 +308,7 @@ public class GUIHierarchySoldarelIconManager : GUIHierarchyElement
 
             // rotate 
 
-            imageRotate = uq.CreateGUIHierarchyImage("image_rotate", wrapper.rectTransform, "Soldarel Icon Rotate");
+            imageRotate = manager.CreateGUIHierarchyImage("image_rotate", wrapper.rectTransform, "Soldarel Icon Rotate");
             imageRotate.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
             imageRotate.layoutElementSettings.minWidth = 48f;
             imageRotate.layoutElementSettings.minHeight = 48f;
@@ -318,7 +318,7 @@ public class GUIHierarchySoldarelIconManager : GUIHierarchyElement
 
             // sound
 
-            imageSound = uq.CreateGUIHierarchyImage("image_sound", wrapper.rectTransform, "Soldarel Icon Sound");
+            imageSound = manager.CreateGUIHierarchyImage("image_sound", wrapper.rectTransform, "Soldarel Icon Sound");
             imageSound.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
             imageSound.layoutElementSettings.minWidth = 48f;
             imageSound.layoutElementSettings.minHeight = 48f;
@@ -334,7 +334,7 @@ public class GUIHierarchySoldarelIconManager : GUIHierarchyElement
     {
 
         // Stores the manager before the base call so the base sees it.
-        uq = _manager;
+        manager = _manager;
 
         SetManager();
 

@@ -29,11 +29,11 @@ public class GUIHierarchySoldarelViewManager : GUIHierarchyElement, IPointerEnte
     public override void Update()
     {
         base.Update();
-        // The manager is looked up lazily because InitializationRequirementsMet needs uq, so
+        // The manager is looked up lazily because InitializationRequirementsMet needs manager, so
         // Initialize cannot run until one is found.
-        if (uq == null)
+        if (manager == null)
         {
-            uq = GameObject.FindObjectOfType<GUIHierarchyManager>();
+            manager = GameObject.FindObjectOfType<GUIHierarchyManager>();
         }
         if (!initialized)
         {
@@ -84,7 +84,7 @@ public class GUIHierarchySoldarelViewManager : GUIHierarchyElement, IPointerEnte
 
     public override bool InitializationRequirementsMet()
     {
-        return !initialized && uq != null;
+        return !initialized && manager != null;
     }
 
     public override bool ReadyToInitialize()
@@ -110,11 +110,11 @@ public class GUIHierarchySoldarelViewManager : GUIHierarchyElement, IPointerEnte
     {
         base.InitializeHierarchy();
 
-        if (uq != null)
+        if (manager != null)
         {
             if (wrapper == null)
             {
-                wrapper = uq.CreateGUIHierarchyElement("wrapper", this.transform);
+                wrapper = manager.CreateGUIHierarchyElement("wrapper", this.transform);
             }
             // Anchored to the bottom centre with a height of 40.
             wrapper.CreateRectTransformData(TextAnchor.LowerCenter, new Vector2(0, 40));
@@ -146,7 +146,7 @@ public class GUIHierarchySoldarelViewManager : GUIHierarchyElement, IPointerEnte
     /// </summary>
     public virtual void AddButton()
     {
-        soldarelViewButton = uq.CreateGUIHierarchyButton("soldarelViewButton_" + buttons.Length, wrapper.transform, "", "Soldarel View Button");
+        soldarelViewButton = manager.CreateGUIHierarchyButton("soldarelViewButton_" + buttons.Length, wrapper.transform, "", "Soldarel View Button");
         soldarelViewButton.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         soldarelViewButton.layoutGroupSettings.padding = new RectOffset(20, 5, 10, 10);
         soldarelViewButton.layoutGroupSettings.paddingMirror = true;
@@ -200,7 +200,7 @@ public class GUIHierarchySoldarelViewManager : GUIHierarchyElement, IPointerEnte
 
     public override void SetManager(GUIHierarchyManager _manager)
     {
-        uq = _manager;
+        manager = _manager;
         SetManager();
     }
 
@@ -236,17 +236,17 @@ public class GUIHierarchySoldarelViewManager : GUIHierarchyElement, IPointerEnte
 
     public virtual void OnPointerEnter(PointerEventData eventData)
     {
-        if (uq != null)
+        if (manager != null)
         {
-            uq.RegisterPointerEnter(this, eventData);
+            manager.RegisterPointerEnter(this, eventData);
         }
     }
 
     public virtual void OnPointerExit(PointerEventData eventData)
     {
-        if (uq != null)
+        if (manager != null)
         {
-            uq.RegisterPointerExit(this, eventData);
+            manager.RegisterPointerExit(this, eventData);
         }
     }
 }

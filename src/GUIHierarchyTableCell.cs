@@ -77,7 +77,7 @@ public class GUIHierarchyTableCell : GUIHierarchyTableElement
         node = GetNodeByIndex(_node, xmlIndexes);
 
         if (label != null && label.label != null) {
-            label.SetManager(uq);
+            label.SetManager(manager);
             table.SetFontData(this);
             if (constantLabel != "") {
                 label.label.SetText(constantLabel);
@@ -117,7 +117,7 @@ public class GUIHierarchyTableCell : GUIHierarchyTableElement
     public virtual void UpdateEdit()
     {
         // EDIT
-        if (uq != null) {
+        if (manager != null) {
             if (edit.addSubRow) {
                 AddSubRow();
                 edit.addSubRow = false;
@@ -129,7 +129,7 @@ public class GUIHierarchyTableCell : GUIHierarchyTableElement
             }
         } else {
             if (!Application.isPlaying) {
-                uq = FindObjectOfType<GUIHierarchyManager>();
+                manager = FindObjectOfType<GUIHierarchyManager>();
             }
         }
 
@@ -312,7 +312,7 @@ public class GUIHierarchyTableCell : GUIHierarchyTableElement
     }
 
     public virtual void AddSubRow() {
-        RectTransform tmpRT = uq.CreateUIElement("row_" + subRows.Length, transform);
+        RectTransform tmpRT = manager.CreateUIElement("row_" + subRows.Length, transform);
         GUIHierarchyTableRow row = tmpRT.gameObject.AddComponent<GUIHierarchyTableRow>();
         if (rectTransform == null) {
             rectTransform = this.gameObject.GetComponent<RectTransform>();
@@ -320,7 +320,7 @@ public class GUIHierarchyTableCell : GUIHierarchyTableElement
 
         tmpRT.SetParent(rectTransform);
         row.parent = this;
-        row.SetManager(uq);
+        row.SetManager(manager);
 
         row.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         row.SetHorizontalLayoutGroup(row.layoutGroupSettings);
@@ -332,7 +332,7 @@ public class GUIHierarchyTableCell : GUIHierarchyTableElement
         AddHierarchyElement(row);
 
         if (subRows.Length != 0) {
-            row.SetManager(uq);
+            row.SetManager(manager);
             if (!Application.isPlaying) {
                 row.AddCell(subRows[subRows.Length - 1].cells.Length);
             }
@@ -378,7 +378,7 @@ public class GUIHierarchyTableCell : GUIHierarchyTableElement
 
         for (i = 0; i < draft.children.Length; i++) {
             AddSubRow();
-            subRows[i].SetManager(uq);
+            subRows[i].SetManager(manager);
             subRows[i].UseDraft(draft.children[i]);
         }
     } // UseDraft
@@ -422,10 +422,10 @@ public class GUIHierarchyTableCell : GUIHierarchyTableElement
 
     public override void UpdateResources() {
         base.UpdateResources();
-        if (uq != null) {
+        if (manager != null) {
             if (useDraftCounter <= -1) {
                 if (backgroundImageElement == null) {
-                    backgroundImageElement = uq.CreateGUIHierarchyImage("backgroundImage", this.transform, "GUI Table Background");
+                    backgroundImageElement = manager.CreateGUIHierarchyImage("backgroundImage", this.transform, "GUI Table Background");
                     backgroundImageElement.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
                     backgroundImageElement.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
                     backgroundImageElement.layoutElementSettings.ignoreLayout = true;
@@ -443,7 +443,7 @@ public class GUIHierarchyTableCell : GUIHierarchyTableElement
                 }
 
                 if (label == null) {
-                    label = uq.CreateGUIHierarchyLabel("label", this.transform, "label");
+                    label = manager.CreateGUIHierarchyLabel("label", this.transform, "label");
                     label.Initialize();
                     if (pendingLabelString != "") {
                         SetupLabel(pendingLabelString);
@@ -461,7 +461,7 @@ public class GUIHierarchyTableCell : GUIHierarchyTableElement
                 }
 
                 if (gridImageElement == null) {
-                    gridImageElement = uq.CreateGUIHierarchyImage("gridImage", this.transform, "GUI Table Grid");
+                    gridImageElement = manager.CreateGUIHierarchyImage("gridImage", this.transform, "GUI Table Grid");
                     gridImageElement.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
                     gridImageElement.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
                     gridImageElement.layoutElementSettings.ignoreLayout = true;
@@ -574,7 +574,7 @@ public class GUIHierarchyTableCell : GUIHierarchyTableElement
 
     public override void SetManager(GUIHierarchyManager _manager)
     {
-        this.uq = _manager;
+        this.manager = _manager;
         SetManager();
     }
 
@@ -584,7 +584,7 @@ public class GUIHierarchyTableCell : GUIHierarchyTableElement
 
         base.SetManager();
         for (i = 0;i < subRows.Length; i++) {
-            subRows[i].SetManager(uq);
+            subRows[i].SetManager(manager);
         }
     }
 

@@ -308,7 +308,7 @@ public class GUIHierarchyTableElement : GUIHierarchyElement
 
     public override void SetManager(GUIHierarchyManager _manager)
     {
-        this.uq = _manager;
+        this.manager = _manager;
         SetManager();
     }
 

@@ -60,7 +60,7 @@ public class GUIHierarchyTableRow : GUIHierarchyTableElement
 	{
 		// Edit requests wait until a manager is found, because cells can only be created through
 		// it.
-		if (uq != null) {
+		if (manager != null) {
 			if (edit.addCell) {
 				cells = cells.Concat (new GUIHierarchyTableCell[]{ CreateCell () }).ToArray ();
 				edit.addCell = false;
@@ -73,7 +73,7 @@ public class GUIHierarchyTableRow : GUIHierarchyTableElement
 		} else {
 			if (Application.isPlaying == false) {
 				// Outside play mode the manager is looked up once per update until one is found.
-				uq = GameObject.FindObjectOfType<GUIHierarchyManager> ();
+				manager = GameObject.FindObjectOfType<GUIHierarchyManager> ();
 			}
 		}
 
@@ -141,10 +141,10 @@ public class GUIHierarchyTableRow : GUIHierarchyTableElement
 	public virtual GUIHierarchyTableCell CreateCell ()
 	{
 		GUIHierarchyTableCell returnValue = null;
-		if (uq) {
+		if (manager) {
 			// Named from the current count, so it must be called before the new cell is appended
 			// to keep names in order.
-			RectTransform cell_elem = uq.CreateUIElement ("cell_" + cells.Length, this.transform);
+			RectTransform cell_elem = manager.CreateUIElement ("cell_" + cells.Length, this.transform);
 			GUIHierarchyTableCell thisCell = cell_elem.gameObject.AddComponent<GUIHierarchyTableCell> ();
 
 			if (rectTransform == null) {
@@ -153,7 +153,7 @@ public class GUIHierarchyTableRow : GUIHierarchyTableElement
 			cell_elem.SetParent (rectTransform);
 
 			thisCell.parent = this;
-			thisCell.SetManager (uq);
+			thisCell.SetManager (manager);
 
 			thisCell.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings ();
 			// Padding of 6 left and right, 4 top and bottom.
@@ -229,7 +229,7 @@ public class GUIHierarchyTableRow : GUIHierarchyTableElement
 		// the new ones.
 		for (int i = 0; i < draft.children.Length; i++) {
 			cells = cells.Concat (new GUIHierarchyTableCell[]{ CreateCell () }).ToArray ();
-			cells [i].SetManager (uq);
+			cells [i].SetManager (manager);
 			cells [i].UseDraft (draft.children [i]);
 		}
 
@@ -243,7 +243,7 @@ public class GUIHierarchyTableRow : GUIHierarchyTableElement
 	{
 		base.UpdateResources ();
 		if (backgroundSprite != null && backgroundImageElement == null) {
-			backgroundImageElement = uq.CreateGUIHierarchyImage ("backgroundImage", this.transform, "???");
+			backgroundImageElement = manager.CreateGUIHierarchyImage ("backgroundImage", this.transform, "???");
 
 			backgroundImageElement.CreateRectTransformData (TextAnchor.MiddleCenter, Vector2.zero);
 
@@ -393,7 +393,7 @@ public class GUIHierarchyTableRow : GUIHierarchyTableElement
 
 	public override void SetManager (GUIHierarchyManager _manager)
 	{
-		uq = _manager;
+		manager = _manager;
 		SetManager ();
 	}
 
@@ -401,7 +401,7 @@ public class GUIHierarchyTableRow : GUIHierarchyTableElement
 	{
 		base.SetManager ();
 		for (int i = 0; i < cells.Length; i++) {
-			cells [i].SetManager (uq);
+			cells [i].SetManager (manager);
 		}
 	}
 

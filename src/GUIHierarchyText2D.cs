@@ -121,13 +121,13 @@ public class GUIHierarchyText2D : GUIHierarchyElement, IPointerEnterHandler, IPo
 		// Converts screen pixels into canvas units. For example, x 800 at scale factor 2 becomes
 		// 400.
 		relativePositionVector3 = new Vector3(
-			screenPosition.x/uq.GetScaleFactor(),
-			screenPosition.y/uq.GetScaleFactor(),
+			screenPosition.x/manager.GetScaleFactor(),
+			screenPosition.y/manager.GetScaleFactor(),
 			0.0f
 		);
 
 		if(referenceCanvas == null) {
-			referenceCanvas = uq.canvas;
+			referenceCanvas = manager.canvas;
 		}
 
 		// A world-space canvas needs the camera to map the point onto the canvas plane. z is
@@ -139,7 +139,7 @@ public class GUIHierarchyText2D : GUIHierarchyElement, IPointerEnterHandler, IPo
 					screenPosition.x,
 					screenPosition.y
 				),
-				uq.canvas.worldCamera,
+				manager.canvas.worldCamera,
 				out relativePositionVector3
 			);
 			relativePositionVector3.z = 0;
@@ -312,11 +312,11 @@ public class GUIHierarchyText2D : GUIHierarchyElement, IPointerEnterHandler, IPo
 		// every call.
 		scaleFactorChanged = false;
 
-		if(lastScaleFactor != uq.GetScaleFactor()) {
+		if(lastScaleFactor != manager.GetScaleFactor()) {
 			scaleFactorChanged = true;
 		}
 
-		lastScaleFactor = uq.GetScaleFactor();
+		lastScaleFactor = manager.GetScaleFactor();
 		
 		return scaleFactorChanged;
 	}
@@ -434,7 +434,7 @@ public class GUIHierarchyText2D : GUIHierarchyElement, IPointerEnterHandler, IPo
 	{
 		// Initialization happens only once, and only after the manager and its image data manager
 		// exist.
-		if(!initialized && uq != null && uq.imageDataManager != null) {
+		if(!initialized && manager != null && manager.imageDataManager != null) {
 			return true;
 		} else {
 			return false;
@@ -567,7 +567,7 @@ public class GUIHierarchyText2D : GUIHierarchyElement, IPointerEnterHandler, IPo
 
 		if(flag == null) {
 			// The flag starts with the primary-language icon. SetLanguageMode swaps it later.
-			flag = uq.CreateGUIHierarchyButton("flag", transform, "Icon flag_hu");
+			flag = manager.CreateGUIHierarchyButton("flag", transform, "Icon flag_hu");
 			flag.SetSiblingIndex(currentSiblingIndex);
 			currentSiblingIndex++;
 		}
@@ -582,7 +582,7 @@ public class GUIHierarchyText2D : GUIHierarchyElement, IPointerEnterHandler, IPo
 		// A link button is created only when the links table has an entry for this translation id.
 		if(k.links.HasLink(text2D.GetTranslationId())) {
 			if(link == null) {
-				link = uq.CreateGUIHierarchyButton("link", transform, "Text2D Link");
+				link = manager.CreateGUIHierarchyButton("link", transform, "Text2D Link");
 				link.SetSiblingIndex(currentSiblingIndex);
 				currentSiblingIndex++;
 			}
@@ -602,7 +602,7 @@ public class GUIHierarchyText2D : GUIHierarchyElement, IPointerEnterHandler, IPo
 				text2DBackgroundImageData = "Text2D Bg Colored";
 			}
 
-			textButton = uq.CreateGUIHierarchyButton("textButton", transform, text2DBackgroundImageData);
+			textButton = manager.CreateGUIHierarchyButton("textButton", transform, text2DBackgroundImageData);
 			textButton.SetClickCallbackObject(gameObject);
 			textButton.SetPointerEnterCallbackObject(gameObject);
 			textButton.SetPointerExitCallbackObject(gameObject);
@@ -653,7 +653,7 @@ public class GUIHierarchyText2D : GUIHierarchyElement, IPointerEnterHandler, IPo
 
 		if(textButton.label == null) {
 			// The label takes sibling 0 so the selection image at index 1 draws above it.
-			textButton.label = uq.CreateGUIHierarchyLabel("label", textButton.transform, "Window Title Label");
+			textButton.label = manager.CreateGUIHierarchyLabel("label", textButton.transform, "Window Title Label");
 			textButton.label.SetSiblingIndex(0);
 		}
 
@@ -661,7 +661,7 @@ public class GUIHierarchyText2D : GUIHierarchyElement, IPointerEnterHandler, IPo
 		textButton.label.label = text2D.label;
 
 		textButton.label.fontData = new GUIFontDatabaseItem();
-		textButton.label.fontData.font = uq.guiFontDatabase.GetFont(text2D.fontStyle);
+		textButton.label.fontData.font = manager.guiFontDatabase.GetFont(text2D.fontStyle);
 		textButton.label.fontData.fontSize = text2D.GetOriginalFontSize();
 		textButton.label.fontData.color = text2D.textColor;
 		textButton.label.fontData.fontStyle = text2D.fontStyle;
@@ -692,13 +692,13 @@ public class GUIHierarchyText2D : GUIHierarchyElement, IPointerEnterHandler, IPo
 			textButton.id = "";
 			// Replaces the image with the custom texture. The existing sprite border is kept, so a
 			// sprite must already be assigned.
-			uq.SetupImage(textButton, text2D.backgroundTexture, textButton.image.sprite.border);
+			manager.SetupImage(textButton, text2D.backgroundTexture, textButton.image.sprite.border);
 		}
 		
 		hintImageData = "Text2D Hint";
 
 		if(hint == null) {
-			hint = uq.CreateGUIHierarchyButton("hint", transform, hintImageData);
+			hint = manager.CreateGUIHierarchyButton("hint", transform, hintImageData);
 			hint.SetSiblingIndex(currentSiblingIndex);
 			currentSiblingIndex++;
 		}
@@ -738,7 +738,7 @@ public class GUIHierarchyText2D : GUIHierarchyElement, IPointerEnterHandler, IPo
 		if(selection == null) {
 			// The selection is a child of the text button and ignores layout, so it overlays the
 			// button instead of widening it.
-			selection = uq.CreateGUIHierarchyImage("selection", textButton.transform, "");
+			selection = manager.CreateGUIHierarchyImage("selection", textButton.transform, "");
 			selection.SetSiblingIndex(1);
 		}
 		selection.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
@@ -749,7 +749,7 @@ public class GUIHierarchyText2D : GUIHierarchyElement, IPointerEnterHandler, IPo
 
 	public virtual void AddSecondaryFunction(Texture2D enabledIcon, Texture2D disabledIcon, HorizontalAlign align, GameObject callbackGameObject)
 	{
-		GUIHierarchyButton newSecondaryFunctionIcon = uq.CreateGUIHierarchyButton("newSecondaryFunctionIcon_"+secondaryFunctionIcons.Length, rectTransform, "", "EMPTY");
+		GUIHierarchyButton newSecondaryFunctionIcon = manager.CreateGUIHierarchyButton("newSecondaryFunctionIcon_"+secondaryFunctionIcons.Length, rectTransform, "", "EMPTY");
 		newSecondaryFunctionIcon.SetClickCallbackObject(callbackGameObject);
 		newSecondaryFunctionIcon.icon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		newSecondaryFunctionIcon.icon.layoutElementSettings.minWidth = Mathf.Min(24, enabledIcon.width);
@@ -761,7 +761,7 @@ public class GUIHierarchyText2D : GUIHierarchyElement, IPointerEnterHandler, IPo
 		newSecondaryFunctionIcon.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		newSecondaryFunctionIcon.SetHorizontalLayoutGroup(newSecondaryFunctionIcon.layoutGroupSettings);
 
-		newSecondaryFunctionIcon.icon.imageData = uq.imageDataManager.AddImageData(enabledIcon, disabledIcon, "EventGUIMenuItemIcon_"+name);
+		newSecondaryFunctionIcon.icon.imageData = manager.imageDataManager.AddImageData(enabledIcon, disabledIcon, "EventGUIMenuItemIcon_"+name);
 
 		secondaryFunctionIcons = secondaryFunctionIcons.Concat(new GUIHierarchyButton[] {newSecondaryFunctionIcon}).ToArray();
 
@@ -775,7 +775,7 @@ public class GUIHierarchyText2D : GUIHierarchyElement, IPointerEnterHandler, IPo
 
 	public override void SetManager(GUIHierarchyManager _manager)
 	{
-		uq = _manager;
+		manager = _manager;
 		SetManager();
 
 		// The manager is passed from the original to the mirror only.
@@ -965,7 +965,7 @@ public class GUIHierarchyText2D : GUIHierarchyElement, IPointerEnterHandler, IPo
 			if(kService.textManager.IsBackgroundColored(color)) {
 				imageDataItemName = "Text2D Bg Colored";
 			}
-			textButton.SetImageData(uq.GetImageData(imageDataItemName));
+			textButton.SetImageData(manager.GetImageData(imageDataItemName));
 		}
 
 		// With a custom texture the tint is forced to white, so the texture shows its own colours.
@@ -1257,11 +1257,11 @@ public class GUIHierarchyText2D : GUIHierarchyElement, IPointerEnterHandler, IPo
 			switch(_languageMode) {
 				case TextLanguageMode.Primary:									
 					// The flag image is looked up as "Icon flag_" plus the language id.
-					imageData = uq.GetImageData("Icon flag_"+kData.language.id);
+					imageData = manager.GetImageData("Icon flag_"+kData.language.id);
 					flag.SetImageData(imageData);
 					break;
 				case TextLanguageMode.Secondary:
-					imageData = uq.GetImageData("Icon flag_"+kData.secondaryLanguage.id);
+					imageData = manager.GetImageData("Icon flag_"+kData.secondaryLanguage.id);
 					flag.SetImageData(imageData);
 					break;
 			}
@@ -1397,12 +1397,12 @@ public class GUIHierarchyText2D : GUIHierarchyElement, IPointerEnterHandler, IPo
 					break;
 				case TextSelectedState.Normal:
 					selection.SetEmptyImage(false);
-					selection.SetImageData(uq.GetImageData("Text2D Bg Selected Normal"));
+					selection.SetImageData(manager.GetImageData("Text2D Bg Selected Normal"));
 					selectionVisibility = 1;
 					break;
 				case TextSelectedState.Wrong:
 					selection.SetEmptyImage(false);
-					selection.SetImageData(uq.GetImageData("Text2D Bg Selected Wrong"));
+					selection.SetImageData(manager.GetImageData("Text2D Bg Selected Wrong"));
 					selectionVisibility = 1;
 					break;
 			}
@@ -1513,8 +1513,8 @@ public class GUIHierarchyText2D : GUIHierarchyElement, IPointerEnterHandler, IPo
 		// A mirror reports pointer events only in VR mode. Otherwise only the original reports
 		// them.
 		if(layoutDefault.GetVRMode() == true || isMirrorGUIHierarchyText2D == false) {
-			if(uq != null) {
-				uq.RegisterPointerEnter(this, eventData);
+			if(manager != null) {
+				manager.RegisterPointerEnter(this, eventData);
 			}
 		}
 	}
@@ -1522,8 +1522,8 @@ public class GUIHierarchyText2D : GUIHierarchyElement, IPointerEnterHandler, IPo
 	public virtual void OnPointerExit(PointerEventData eventData)
 	{
 		if(layoutDefault.GetVRMode() == true || isMirrorGUIHierarchyText2D == false) {
-			if(uq != null) {
-				uq.RegisterPointerExit(this, eventData);
+			if(manager != null) {
+				manager.RegisterPointerExit(this, eventData);
 			}
 		}
 	}

@@ -76,7 +76,7 @@ public class GUIHierarchyThumbnail : GUIHierarchyGraphic
 
 			if(thumbnail != null && thumbnailImage.rawImage.texture == null)
 			{
-				uq.SetupImage(thumbnailImage, thumbnail);
+				manager.SetupImage(thumbnailImage, thumbnail);
 			}
 		}
 	}
@@ -204,16 +204,16 @@ public class GUIHierarchyThumbnail : GUIHierarchyGraphic
 	{
 		// Clips set on the component are kept; only missing ones are filled from the asset
 		// database. The flag stays false if the database is not ready, so Show and Hide retry.
-		if(uq && uq.assetDatabase && uq.assetDatabase.animationClips != null)
+		if(manager && manager.assetDatabase && manager.assetDatabase.animationClips != null)
 		{
 			if(!animationClipClose)
 			{
-				animationClipClose = uq.assetDatabase.animationClips.thumbnailClose;
+				animationClipClose = manager.assetDatabase.animationClips.thumbnailClose;
 			}
 
 			if(!animationClipOpen)
 			{
-				animationClipOpen = uq.assetDatabase.animationClips.thumbnailOpen;
+				animationClipOpen = manager.assetDatabase.animationClips.thumbnailOpen;
 			}
 
 			animationClipsGot = true;
@@ -253,7 +253,7 @@ public class GUIHierarchyThumbnail : GUIHierarchyGraphic
 		// children get the same layout.
 		if(thumbnailBase == null)
 		{
-			thumbnailBase = uq.CreateGUIHierarchyElement("thumbnailBase", this.transform);
+			thumbnailBase = manager.CreateGUIHierarchyElement("thumbnailBase", this.transform);
 		}
 
 		thumbnailBase.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -277,7 +277,7 @@ public class GUIHierarchyThumbnail : GUIHierarchyGraphic
 
 		if(thumbnailBackground == null)
 		{
-			thumbnailBackground = uq.CreateGUIHierarchyImage("thumbnailBackground", thumbnailBase.transform, "GUI Thumbnail");
+			thumbnailBackground = manager.CreateGUIHierarchyImage("thumbnailBackground", thumbnailBase.transform, "GUI Thumbnail");
 		}
 
 		thumbnailBackground.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -298,7 +298,7 @@ public class GUIHierarchyThumbnail : GUIHierarchyGraphic
 
 		if(thumbnailImage == null)
 		{
-			thumbnailImage = uq.CreateGUIHierarchyImage("thumbnailImage", thumbnailBackground.transform, "", true);
+			thumbnailImage = manager.CreateGUIHierarchyImage("thumbnailImage", thumbnailBackground.transform, "", true);
 		}
 
 		thumbnailImage.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -318,7 +318,7 @@ public class GUIHierarchyThumbnail : GUIHierarchyGraphic
 	override public void SetManager(GUIHierarchyManager _manager)
 	{
 		// The manager is stored before the base call, which may need it.
-		uq = _manager;
+		manager = _manager;
 
 		SetManager();
 	}
@@ -402,7 +402,7 @@ public class GUIHierarchyThumbnail : GUIHierarchyGraphic
 		// 0 and 2 the side edges.
 		if(worldCorners.Length == 4)
 		{
-			if(uq.isRTL)
+			if(manager.isRTL)
 			{
 				tmpVector2.x = worldCorners[2].x - thumbnailBackground.rectTransform.rect.width;
 			}

@@ -79,14 +79,14 @@ public class GUIHierarchyThumbnailManager : GUIHierarchyElement
 
 	virtual public GUIHierarchyThumbnail CreateThumbnail(ControlButtonStruct controlButtonStruct)
 	{
-		if(uq)
+		if(manager)
 		{
 			// Parented to the control bar so sibling order above places it; the name uses the
 			// button id.
-			GUIHierarchyThumbnail hierarchyThumbnail = uq.CreateUIElement("thumbnail_" + controlButtonStruct.id, layoutDefault.controlBar.transform, null).gameObject.AddComponent<GUIHierarchyThumbnail>();
+			GUIHierarchyThumbnail hierarchyThumbnail = manager.CreateUIElement("thumbnail_" + controlButtonStruct.id, layoutDefault.controlBar.transform, null).gameObject.AddComponent<GUIHierarchyThumbnail>();
 	
 			// The manager goes first since the other setters and later initialization rely on it.
-			hierarchyThumbnail.SetManager(uq);
+			hierarchyThumbnail.SetManager(manager);
 			hierarchyThumbnail.SetThumbnailManager(this);
 			hierarchyThumbnail.SetVirtualScreen(virtualScreen);
 			hierarchyThumbnail.SetLayoutDefault(layoutDefault);
@@ -102,7 +102,7 @@ public class GUIHierarchyThumbnailManager : GUIHierarchyElement
 
 	override public void SetManager(GUIHierarchyManager _manager)
 	{
-		uq = _manager;
+		manager = _manager;
 		
 		SetManager();
 	}

@@ -148,7 +148,7 @@ using UnityEngine.EventSystems;
         {
             iconWrapperWidth = toolIconsWrapper.rectTransform.rect.width;
             // layoutWidth is computed here but is not read anywhere else in this class.
-            layoutWidth = (float)Screen.width / uq.desiredSkinSize;
+            layoutWidth = (float)Screen.width / manager.desiredSkinSize;
             if(titleMask != null && closeButton != null && toolIconsWrapper != null)
             {
                 // The title is allowed to shrink to half the width of the close button.
@@ -238,17 +238,17 @@ InitializeAnimationStateData();
     }
     public virtual void GetAnimationClips()
     {
-        if(uq && uq.assetDatabase && uq.assetDatabase.animationClips != null)
+        if(manager && manager.assetDatabase && manager.assetDatabase.animationClips != null)
         {
             // Clips assigned in the inspector take precedence. Only empty slots are filled from
             // the asset database.
             if(!animationClipClose)
             {
-                animationClipClose = uq.assetDatabase.animationClips.toolBarClose;
+                animationClipClose = manager.assetDatabase.animationClips.toolBarClose;
             }
             if(!animationClipOpen)
             {
-                animationClipOpen = uq.assetDatabase.animationClips.toolBarOpen;
+                animationClipOpen = manager.assetDatabase.animationClips.toolBarOpen;
             }
         }
     }
@@ -266,7 +266,7 @@ InitializeAnimationStateData();
         contentSizeFitter.horizontalFit = UnityEngine.UI.ContentSizeFitter.FitMode.Unconstrained;
         if(!background)
         {
-            background = uq.CreateGUIHierarchyImage("background", transform, "GUI Tool Bar");
+            background = manager.CreateGUIHierarchyImage("background", transform, "GUI Tool Bar");
         }
         background.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
         background.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -276,7 +276,7 @@ InitializeAnimationStateData();
         background.SetLayoutElement(background.layoutElementSettings);
         if(!contentLeft)
         {
-            contentLeft = uq.CreateGUIHierarchyElement("contentLeft", transform);
+            contentLeft = manager.CreateGUIHierarchyElement("contentLeft", transform);
         }
         contentLeft.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         contentLeft.layoutGroupSettings.childAlignment = TextAnchor.MiddleLeft;
@@ -289,7 +289,7 @@ InitializeAnimationStateData();
         contentLeft.CreateRectTransformData(TextAnchor.MiddleCenter, new Vector2(0f, 0f));
         if(!contentRight)
         {
-            contentRight = uq.CreateGUIHierarchyElement("contentRight", transform);
+            contentRight = manager.CreateGUIHierarchyElement("contentRight", transform);
         }
         contentRight.CreateRectTransformData(TextAnchor.MiddleCenter, new Vector2(0f, 0f));
         contentRight.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -300,7 +300,7 @@ InitializeAnimationStateData();
         contentRight.SetHorizontalLayoutGroup(contentRight.layoutGroupSettings);
         if(!toolIconsWrapper)
         {
-            toolIconsWrapper = uq.CreateGUIHierarchyElement("toolIconsWrapper", contentRight.transform);
+            toolIconsWrapper = manager.CreateGUIHierarchyElement("toolIconsWrapper", contentRight.transform);
         }
         toolIconsWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, TextAnchor.MiddleLeft, Vector2.zero);
         toolIconsWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -316,7 +316,7 @@ InitializeAnimationStateData();
         contentSizeFitter.horizontalFit = UnityEngine.UI.ContentSizeFitter.FitMode.PreferredSize;
         if(!closeButton)
         {
-            closeButton = uq.CreateGUIHierarchyButton("closeButton", contentLeft.transform, "", "GUI Title Icon");
+            closeButton = manager.CreateGUIHierarchyButton("closeButton", contentLeft.transform, "", "GUI Title Icon");
         }
         // Clicks are routed back to this object, where OnButtonClick tells the buttons apart by
         // reference.
@@ -341,7 +341,7 @@ InitializeAnimationStateData();
         {
             if(!bundleButtonBack)
             {
-                bundleButtonBack = uq.CreateGUIHierarchyButton("bundleButtonBack", contentLeft.transform, "", "GUI Tool Bar Button Back");
+                bundleButtonBack = manager.CreateGUIHierarchyButton("bundleButtonBack", contentLeft.transform, "", "GUI Tool Bar Button Back");
             }
             bundleButtonBack.SetClickCallbackObject(gameObject);
             bundleButtonBack.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -360,7 +360,7 @@ InitializeAnimationStateData();
             bundleButtonBack.icon.SetLayoutElement(bundleButtonBack.icon.layoutElementSettings);
             if(!bundleButtonForward)
             {
-                bundleButtonForward = uq.CreateGUIHierarchyButton("bundleButtonForward", contentLeft.transform, "", "GUI Tool Bar Button Forward");
+                bundleButtonForward = manager.CreateGUIHierarchyButton("bundleButtonForward", contentLeft.transform, "", "GUI Tool Bar Button Forward");
             }
             bundleButtonForward.SetClickCallbackObject(gameObject);
             bundleButtonForward.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -380,7 +380,7 @@ InitializeAnimationStateData();
         }
         if(!titleMask)
         {
-            titleMask = uq.CreateGUIHierarchyMask("titleMask", contentLeft.transform);
+            titleMask = manager.CreateGUIHierarchyMask("titleMask", contentLeft.transform);
         }
         titleMask.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         titleMask.layoutGroupSettings.childAlignment = TextAnchor.MiddleLeft;
@@ -400,7 +400,7 @@ InitializeAnimationStateData();
         titleMask.contentSizeFitter.horizontalFit = UnityEngine.UI.ContentSizeFitter.FitMode.PreferredSize;
         if(!titleShadow)
         {
-            titleShadow = uq.CreateGUIHierarchyImage("titleShadow", titleMask.transform, "GUI Tool Bar Shadow");
+            titleShadow = manager.CreateGUIHierarchyImage("titleShadow", titleMask.transform, "GUI Tool Bar Shadow");
         }
         // The shadow is a 48 wide strip anchored to the right edge of the mask, and it sits over
         // the part where the title is clipped.
@@ -415,7 +415,7 @@ InitializeAnimationStateData();
         }
         if(titleWrapper == null)
         {
-            titleWrapper = uq.CreateGUIHierarchyElement("titleWrapper", titleMask.transform);
+            titleWrapper = manager.CreateGUIHierarchyElement("titleWrapper", titleMask.transform);
         }
         titleWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
         titleWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -430,7 +430,7 @@ InitializeAnimationStateData();
         titleWrapper.SetLayoutElement(titleWrapper.layoutElementSettings);
         if(!title)
         {
-            title = uq.CreateGUIHierarchyLabel("title", titleWrapper.transform, "Tool Bar Title Label");
+            title = manager.CreateGUIHierarchyLabel("title", titleWrapper.transform, "Tool Bar Title Label");
         }
         title.label = k.guiTextDataManager.toolBar.title;
         if(closeButton && title)
@@ -452,7 +452,7 @@ InitializeAnimationStateData();
     }
     public override void SetManager(GUIHierarchyManager _manager)
     {
-        uq = _manager;
+        manager = _manager;
         SetManager();
     }
     public virtual bool GetHoverState()
@@ -466,11 +466,11 @@ InitializeAnimationStateData();
     public override void SetManager()
     {
         base.SetManager();
-        if(uq)
+        if(manager)
         {
             for(int q1 = 0; q1 < buttons.Length; q1++)
             {
-                buttons[q1].SetManager(uq);
+                buttons[q1].SetManager(manager);
             }
         }
     }
@@ -547,19 +547,19 @@ InitializeAnimationStateData();
     public virtual GUIHierarchyToolButton CreateButton(ToolButtonStruct _toolButtonStruct)
     {
         // Names take the form "button_<index>(<id>)". The index is the current count, formatted by
-        // uq.GetIndex with the argument 2.
-        return(CreateButton(("button_" + uq.GetIndex(buttons.Length, 2) + "(" + _toolButtonStruct.id + ")"), toolIconsWrapper.transform, _toolButtonStruct));
+        // manager.GetIndex with the argument 2.
+        return(CreateButton(("button_" + manager.GetIndex(buttons.Length, 2) + "(" + _toolButtonStruct.id + ")"), toolIconsWrapper.transform, _toolButtonStruct));
     }
     public virtual GUIHierarchyToolButton CreateButton(string name, Transform parent, ToolButtonStruct _toolButtonStruct)
     {
-        if(uq)
+        if(manager)
         {
-            GUIHierarchyToolButton guiHierarchyToolButton = uq.CreateUIElement(name, parent).gameObject.AddComponent<GUIHierarchyToolButton>();
+            GUIHierarchyToolButton guiHierarchyToolButton = manager.CreateUIElement(name, parent).gameObject.AddComponent<GUIHierarchyToolButton>();
             guiHierarchyToolButton.toolButtonStruct = _toolButtonStruct;
             guiHierarchyToolButton.iconId = _toolButtonStruct.id;
             guiHierarchyToolButton.iconOrder = _toolButtonStruct.order;
-            guiHierarchyToolButton = (GUIHierarchyToolButton)(uq.SetupGUIHierarchyButton(guiHierarchyToolButton, "GUI Tool Button", ("GUI Tool Button Icon " + guiHierarchyToolButton.toolButtonStruct.id)));
-            guiHierarchyToolButton.SetManager(uq);
+            guiHierarchyToolButton = (GUIHierarchyToolButton)(manager.SetupGUIHierarchyButton(guiHierarchyToolButton, "GUI Tool Button", ("GUI Tool Button Icon " + guiHierarchyToolButton.toolButtonStruct.id)));
+            guiHierarchyToolButton.SetManager(manager);
             // This writes into the toolbar's own layoutGroupSettings field, which is also used for
             // the button's icon padding, so the field is overwritten each time a button is
             // created.
@@ -581,7 +581,7 @@ InitializeAnimationStateData();
                 }
                 if(addSliders)
                 {
-                    guiHierarchyToolButton.slider = uq.CreateGUIHierarchySlider(("toolButtonSlider" + guiHierarchyToolButton.toolButtonStruct.id), guiHierarchyToolButton.transform, new Vector2(86, uq.GetImageData("GUI Tool Bar Slider Thumb").GetHeight()), uq.GetImageData("GUI Tool Bar Slider Thumb").GetWidth());
+                    guiHierarchyToolButton.slider = manager.CreateGUIHierarchySlider(("toolButtonSlider" + guiHierarchyToolButton.toolButtonStruct.id), guiHierarchyToolButton.transform, new Vector2(86, manager.GetImageData("GUI Tool Bar Slider Thumb").GetHeight()), manager.GetImageData("GUI Tool Bar Slider Thumb").GetWidth());
                     if(guiHierarchyToolButton.toolButtonStruct.id == "Volume")
                     {
                         guiHierarchyToolButton.slider.useRTLDirection = true;
@@ -796,30 +796,30 @@ guiHierarchyElementLayoutGroupSettings.childAlignment                       = Te
     public virtual void OnPointerEnter(PointerEventData eventData)
     {
         SetHoverState(true);
-        if(uq != null)
+        if(manager != null)
         {
-            uq.RegisterPointerEnter(this, eventData);
+            manager.RegisterPointerEnter(this, eventData);
         }
     }
     public virtual void OnPointerExit(PointerEventData eventData)
     {
         SetHoverState(false);
-        if(uq != null)
+        if(manager != null)
         {
-            uq.RegisterPointerExit(this, eventData);
+            manager.RegisterPointerExit(this, eventData);
         }
     }
     public virtual void OnPointerClick(PointerEventData eventData)
     {
-        if(uq != null)
+        if(manager != null)
         {
-            uq.RegisterPointerClick(this, eventData);
+            manager.RegisterPointerClick(this, eventData);
         }
     }
     public virtual void OnPointerDown(PointerEventData eventData)
     {
-        // Unlike the other pointer handlers, this one does not check uq for null.
-        uq.RegisterPointerDown(this, eventData);
+        // Unlike the other pointer handlers, this one does not check manager for null.
+        manager.RegisterPointerDown(this, eventData);
     }
     public virtual void OnButtonClick(object[] _params)
     {

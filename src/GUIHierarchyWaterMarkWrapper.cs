@@ -43,7 +43,7 @@ public class GUIHierarchyWaterMarkWrapper : GUIHierarchyGraphicFrame
     public override void SetManager(GUIHierarchyManager _manager)
     {
         // The manager must be stored before the base SetManager runs.
-        uq = _manager;
+        manager = _manager;
         SetManager();
     }
 

@@ -156,7 +156,6 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 	protected int doStartContentChangeMax = 2;
 
 	protected GUIHierarchyLayoutDefault layoutDefault;
-	protected GUIHierarchyLayoutDefault ur { get { return layoutDefault; } set { layoutDefault = value; } }
 
 	private Vector2 tmpV2;
 	private Vector3 tmpV3;
@@ -401,7 +400,7 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 					// In right-to-left layouts the x offset adds half the window width instead of
 					// subtracting it, because the anchor is mirrored. Example: a 1000 wide layout
 					// with a 200 wide window gives 600 in RTL and 400 in LTR.
-					if ( uq.isRTL ) {
+					if ( manager.isRTL ) {
 						position.x = layoutDefaultRectTransform.rect.width * 0.5f + this.rectTransform.rect.width * 0.5f;
 					} else {
 						position.x = layoutDefaultRectTransform.rect.width * 0.5f - this.rectTransform.rect.width * 0.5f;
@@ -550,7 +549,7 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 
 			// The window takes focus and is marked shown even when there is no open clip, so a
 			// second Show is ignored.
-			uq.FocusWindow( this );
+			manager.FocusWindow( this );
 
 			windowShown = true;
 		}
@@ -614,10 +613,10 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 	}
 
 	/// <summary>
-	/// Initializes once, and only after a manager (uq) is set.
+	/// Initializes once, and only after a manager (manager) is set.
 	/// </summary>
 	public override bool InitializationRequirementsMet () {
-		return !initialized && uq != null;
+		return !initialized && manager != null;
 	}
 
 	public override bool ReadyToInitialize () {
@@ -665,10 +664,10 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 		AddHierarchyElement( iconVisualBorder );
 		AddHierarchyElement( title );
 
-		if ( uq ) {
+		if ( manager ) {
 			for ( i = 0; i < hierarchyElements.Length; i++ ) {
 				if ( hierarchyElements[i] ) {
-					hierarchyElements[i].SetManager( uq );
+					hierarchyElements[i].SetManager( manager );
 				}
 			}
 		}
@@ -743,7 +742,7 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 
 		if ( useGUIHierarchyExtendedLayoutElement && this.guiHierarchyExtendedLayoutElement == null ) {
 			this.guiHierarchyExtendedLayoutElement = this.gameObject.AddComponent<GUIHierarchyExtendedLayoutElement>();
-			this.guiHierarchyExtendedLayoutElement.SetManager( this.uq );
+			this.guiHierarchyExtendedLayoutElement.SetManager( this.manager );
 		}
 	}
 
@@ -986,21 +985,21 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 	}
 
 	public virtual void GetAnimationClips () {
-		if ( uq != null && uq.assetDatabase != null && uq.assetDatabase.animationClips != null ) {
+		if ( manager != null && manager.assetDatabase != null && manager.assetDatabase.animationClips != null ) {
 			if ( !animationClipClose ) {
-				this.animationClipClose = this.uq.assetDatabase.animationClips.windowClose;
+				this.animationClipClose = this.manager.assetDatabase.animationClips.windowClose;
 			}
 
 			if ( !animationClipOpen ) {
-				this.animationClipOpen = this.uq.assetDatabase.animationClips.windowOpen;
+				this.animationClipOpen = this.manager.assetDatabase.animationClips.windowOpen;
 			}
 
 			if ( !animationClipContentFadeOut ) {
-				this.animationClipContentFadeOut = this.uq.assetDatabase.animationClips.windowContentFadeOut;
+				this.animationClipContentFadeOut = this.manager.assetDatabase.animationClips.windowContentFadeOut;
 			}
 
 			if ( !animationClipContentFadeIn ) {
-				this.animationClipContentFadeIn = this.uq.assetDatabase.animationClips.windowContentFadeIn;
+				this.animationClipContentFadeIn = this.manager.assetDatabase.animationClips.windowContentFadeIn;
 			}
 
 			this.animationClipsGot = true;
@@ -1016,7 +1015,7 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 
 		GetAnimationClips();
 
-		if ( uq ) {
+		if ( manager ) {
 			layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 			// The minimum width is capped at 100 but never exceeds the configured width. Example:
 			// width 80 gives a min of 80, and width 300 gives a min of 100.
@@ -1033,7 +1032,7 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 			contentSizeFitter.horizontalFit = ContentSizeFitter.FitMode.PreferredSize;
 
 			if ( !layoutContainer ) {
-				layoutContainer = uq.CreateGUIHierarchyElement( "layoutContainer", transform );
+				layoutContainer = manager.CreateGUIHierarchyElement( "layoutContainer", transform );
 			}
 
 			layoutContainer.CreateRectTransformData( TextAnchor.MiddleCenter, Vector2.zero );
@@ -1044,7 +1043,7 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 			layoutContainer.SetVerticalLayoutGroup( this.layoutGroupSettings );
 
 			if ( !header ) {
-				header = uq.CreateGUIHierarchyImage( "header", layoutContainer.transform, headerImageId );
+				header = manager.CreateGUIHierarchyImage( "header", layoutContainer.transform, headerImageId );
 			}
 
 			header.SetHorizontalLayoutGroup( this.headerLayoutGroupSettings );
@@ -1059,7 +1058,7 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 			header.SetSiblingIndex( 0 );
 
 			if ( !headerContent ) {
-				headerContent = uq.CreateGUIHierarchyElement( "headerContent", header.transform );
+				headerContent = manager.CreateGUIHierarchyElement( "headerContent", header.transform );
 			}
 
 			layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -1075,7 +1074,7 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 
 			if ( this.windowType != WindowType.Panel ) {
 				if ( !headerContentLeft ) {
-					headerContentLeft = uq.CreateGUIHierarchyElement( "left", headerContent.transform );
+					headerContentLeft = manager.CreateGUIHierarchyElement( "left", headerContent.transform );
 				}
 
 				layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -1094,7 +1093,7 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 				this.headerContentLeft.CreateRectTransformData( TextAnchor.MiddleCenter, Vector2.zero );
 
 				if ( !headerContentCenter ) {
-					headerContentCenter = uq.CreateGUIHierarchyElement( "center", headerContent.transform );
+					headerContentCenter = manager.CreateGUIHierarchyElement( "center", headerContent.transform );
 				}
 
 				layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -1129,7 +1128,7 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 				}
 
 				if ( titleWrapper == null ) {
-					titleWrapper = uq.CreateGUIHierarchyElement( "titleWrapper", this.labelParent );
+					titleWrapper = manager.CreateGUIHierarchyElement( "titleWrapper", this.labelParent );
 
 					// The title wrapper is recorded under the zone it was placed in so that the
 					// header width calculation counts it.
@@ -1149,7 +1148,7 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 				titleWrapper.contentSizeFitter.horizontalFit = ContentSizeFitter.FitMode.PreferredSize;
 
 				if ( !title ) {
-					title = uq.CreateGUIHierarchyLabel( "title", titleWrapper.rectTransform, titleId );
+					title = manager.CreateGUIHierarchyLabel( "title", titleWrapper.rectTransform, titleId );
 
 					title.SetTextUpdateCallbackElement( this );
 
@@ -1172,7 +1171,7 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 				}
 
 				if ( !headerContentRight ) {
-					headerContentRight = uq.CreateGUIHierarchyElement( "right", headerContent.transform );
+					headerContentRight = manager.CreateGUIHierarchyElement( "right", headerContent.transform );
 				}
 
 				layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -1189,7 +1188,7 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 				headerContentRight.CreateRectTransformData( TextAnchor.MiddleCenter, Vector2.zero );
 
 				if ( !closeButtonPadding ) {
-					closeButtonPadding = uq.CreateGUIHierarchyElement( "closeButtonPadding", headerContentRight.rectTransform );
+					closeButtonPadding = manager.CreateGUIHierarchyElement( "closeButtonPadding", headerContentRight.rectTransform );
 					headerContentRightChildren = headerContentRightChildren.Concat( new GUIHierarchyElement [ ] { closeButtonPadding } ).ToArray();
 				}
 
@@ -1204,7 +1203,7 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 				contentSizeFitter.horizontalFit = ContentSizeFitter.FitMode.PreferredSize;
 
 				if ( !closeButton ) {
-					closeButton = uq.CreateGUIHierarchyButton( "closeButton", closeButtonPadding.transform, "", "GUI Window Close Button" );
+					closeButton = manager.CreateGUIHierarchyButton( "closeButton", closeButtonPadding.transform, "", "GUI Window Close Button" );
 				} else {
 					closeButton.SetParent( ( RectTransform ) closeButtonPadding.transform );
 				}
@@ -1232,7 +1231,7 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 			}
 
 			if ( !body ) {
-				body = uq.CreateGUIHierarchyImage( "body", layoutContainer.transform, bodyImageId );
+				body = manager.CreateGUIHierarchyImage( "body", layoutContainer.transform, bodyImageId );
 			}
 
 			if ( scrollableContent ) {
@@ -1256,7 +1255,7 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 			body.SetLayoutElement( body.layoutElementSettings );
 
 			if ( !footer ) {
-				footer = uq.CreateGUIHierarchyImage( "footer", layoutContainer.transform, footerImageId );
+				footer = manager.CreateGUIHierarchyImage( "footer", layoutContainer.transform, footerImageId );
 			}
 
 			footer.SetVerticalLayoutGroup( this.footerLayoutGroupSettings );
@@ -1269,7 +1268,7 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 			footer.SetSiblingIndex( 2 );
 
 			if ( !bodyContent ) {
-				bodyContent = uq.CreateGUIHierarchyElement( "bodyContent", body.transform );
+				bodyContent = manager.CreateGUIHierarchyElement( "bodyContent", body.transform );
 			}
 
 			bodyContent.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -1283,7 +1282,7 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 			bodyContent.SetLayoutElement( bodyContent.layoutElementSettings );
 
 			if ( !footerContent ) {
-				footerContent = uq.CreateGUIHierarchyElement( "footerContent", footer.transform );
+				footerContent = manager.CreateGUIHierarchyElement( "footerContent", footer.transform );
 			}
 
 			layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -1314,7 +1313,7 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 			}
 
 			if ( !contentWrapper ) {
-				contentWrapper = uq.CreateGUIHierarchyElement( "contentWrapper", GetBodyContentTransform() );
+				contentWrapper = manager.CreateGUIHierarchyElement( "contentWrapper", GetBodyContentTransform() );
 			}
 
 			contentWrapper.CreateRectTransformData( TextAnchor.MiddleCenter, Vector2.zero );
@@ -1340,7 +1339,7 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 			contentWrapper.contentSizeFitter.horizontalFit = ContentSizeFitter.FitMode.PreferredSize;
 
 			if ( this.contentContainer == null ) {
-				contentContainer = uq.CreateGUIHierarchyElement( "contentContainer", contentWrapper.rectTransform );
+				contentContainer = manager.CreateGUIHierarchyElement( "contentContainer", contentWrapper.rectTransform );
 			}
 
 			contentContainer.CreateRectTransformData( TextAnchor.MiddleCenter, Vector2.zero );
@@ -1366,7 +1365,7 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 	}
 
 	public virtual GUIHierarchyScrollRect CreateGUIHierarchyScrollRect ( string name, Transform parent ) {
-		RectTransform rectTransform = uq.CreateUIElement( name, parent );
+		RectTransform rectTransform = manager.CreateUIElement( name, parent );
 		GUIHierarchyScrollRect guiHierarchyScrollRect = rectTransform.gameObject.AddComponent<GUIHierarchyScrollRect>();
 
 		guiHierarchyScrollRect.image = rectTransform.gameObject.AddComponent<Image>();
@@ -1375,7 +1374,7 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 
 		guiHierarchyScrollRect.mask.showMaskGraphic = false;
 
-		guiHierarchyScrollRect.SetManager( uq );
+		guiHierarchyScrollRect.SetManager( manager );
 		guiHierarchyScrollRect.parentWindow = this;
 
 		if ( this.HasHeader() ) {
@@ -1397,7 +1396,7 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 		// An empty id means no icon: nothing is created and no header child is recorded.
 		if ( iconImageId != "" ) {
 			if ( !iconPadding ) {
-				iconPadding = uq.CreateGUIHierarchyElement( "iconPadding", iconParent );
+				iconPadding = manager.CreateGUIHierarchyElement( "iconPadding", iconParent );
 			}
 
 			layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -1411,7 +1410,7 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 			contentSizeFitter.horizontalFit = ContentSizeFitter.FitMode.PreferredSize;
 
 			if ( !icon ) {
-				icon = uq.CreateGUIHierarchyImage( "icon", iconPadding.transform, iconImageId );
+				icon = manager.CreateGUIHierarchyImage( "icon", iconPadding.transform, iconImageId );
 			}
 
 			icon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -1428,7 +1427,7 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 					rectOffset = icon.GetImageData().GetVisualBorder();
 
 					if ( rectOffset.left != 0 || rectOffset.right != 0 ) {
-						iconVisualBorder = uq.CreateGUIHierarchyElement( "iconVisualBorder", iconParent );
+						iconVisualBorder = manager.CreateGUIHierarchyElement( "iconVisualBorder", iconParent );
 						iconPadding.SetParent( ( RectTransform ) iconVisualBorder.transform );
 
 						// If the total horizontal border is odd, one is added to the left so that
@@ -1581,15 +1580,15 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 		}
 
 		if ( leftContentWidth > 0 ) {
-			leftContentWidth += ( fixedPaddingOffset * uq.skinSize ) * 2;
+			leftContentWidth += ( fixedPaddingOffset * manager.skinSize ) * 2;
 		}
 
 		if ( centerContentWidth > 0 ) {
-			centerContentWidth += ( fixedPaddingOffset * uq.skinSize ) * 2;
+			centerContentWidth += ( fixedPaddingOffset * manager.skinSize ) * 2;
 		}
 
 		if ( rightContentWidth > 0 ) {
-			rightContentWidth += ( fixedPaddingOffset * uq.skinSize ) * 2;
+			rightContentWidth += ( fixedPaddingOffset * manager.skinSize ) * 2;
 		}
 
 		headerPaddingOffset = 0;
@@ -1598,22 +1597,22 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 			this.headerPaddingOffset = this.header.horizontalLayoutGroup.padding.left + this.header.horizontalLayoutGroup.padding.right;
 		}
 
-		return ( centerContentWidth + Mathf.Max( leftContentWidth, rightContentWidth ) + headerPaddingOffset ) / uq.skinSize + GetContentOuterWidth();
+		return ( centerContentWidth + Mathf.Max( leftContentWidth, rightContentWidth ) + headerPaddingOffset ) / manager.skinSize + GetContentOuterWidth();
 	}
 
 	public virtual void UpdateHeaderSize () {
 		if ( this.headerContent != null ) {
-			float minimumWidth = GetMinimumHeaderWidth() * uq.skinSize;
+			float minimumWidth = GetMinimumHeaderWidth() * manager.skinSize;
 			// The width field is unscaled, so it is multiplied by skinSize here and divided back
 			// when set as the preferred width.
-			minimumWidth = Mathf.Max( this.width * uq.skinSize, minimumWidth );
+			minimumWidth = Mathf.Max( this.width * manager.skinSize, minimumWidth );
 
 			this.layoutElementSettings = GetBaseLayoutElement();
 
 			// A preferred width of -1 or less means no layout element is in use, so the sizeDelta
 			// is set instead, in scaled units.
 			if ( layoutElementSettings != null && layoutElementSettings.preferredWidth > -1 ) {
-				layoutElementSettings.preferredWidth = Mathf.Max( layoutElementSettings.preferredWidth, minimumWidth / uq.skinSize );
+				layoutElementSettings.preferredWidth = Mathf.Max( layoutElementSettings.preferredWidth, minimumWidth / manager.skinSize );
 
 				SetLayoutElement( this.layoutElementSettings );
 			} else {
@@ -1700,8 +1699,8 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 
 				// A closed window reports pointer exit, since it will get no OnPointerExit once it
 				// is hidden.
-				if ( uq != null ) {
-					uq.RegisterPointerExit( this, null );
+				if ( manager != null ) {
+					manager.RegisterPointerExit( this, null );
 				}
 			}
 		}
@@ -2037,10 +2036,10 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 
 			// The footer's fixPadding is a visual margin; taking it off the measured size and
 			// moving the centre keeps the relative position on the visible frame.
-			this.itemRectTransformWidth -= this.footerLayoutGroupSettings.fixPadding.right * uq.skinSize;
+			this.itemRectTransformWidth -= this.footerLayoutGroupSettings.fixPadding.right * manager.skinSize;
 			this.relativePosition.x -= ( itemRectTransform.rect.width - this.itemRectTransformWidth ) * 0.5f;
 
-			this.itemRectTransformHeight -= this.footerLayoutGroupSettings.fixPadding.bottom * uq.skinSize;
+			this.itemRectTransformHeight -= this.footerLayoutGroupSettings.fixPadding.bottom * manager.skinSize;
 			this.relativePosition.y += ( itemRectTransform.rect.height - this.itemRectTransformHeight ) * 0.5f;
 		}
 	}
@@ -2054,8 +2053,8 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 			Debug.Log( "CreatePositionAnchor " + name + " (" + gameObject.name + ")" );
 		}
 
-		if ( this.positionAnchor == null && uq != null && windowCanvas != null ) {
-			positionAnchor = uq.CreateGUIHierarchyElement( name, windowCanvas.transform );
+		if ( this.positionAnchor == null && manager != null && windowCanvas != null ) {
+			positionAnchor = manager.CreateGUIHierarchyElement( name, windowCanvas.transform );
 			positionAnchor.rectTransform.anchorMin = new Vector2( 0.5f, 0.5f );
 			positionAnchor.rectTransform.anchorMax = new Vector2( 0.5f, 0.5f );
 
@@ -2127,7 +2126,7 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 		}
 
 		if ( positionAnchor != null ) {
-			SetPositionByAnchor( rectTransform, positionAnchor.rectTransform, uq.isRTL );
+			SetPositionByAnchor( rectTransform, positionAnchor.rectTransform, manager.isRTL );
 			GetPositionOverflow( rectTransform );
 
 			if ( this.overflow != null ) {
@@ -2136,7 +2135,7 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 				// on.
 				if ( ( this.overflow.right > 0 || this.overflow.left > 0 ) ) {
 					if ( positionAnchor.rectTransform.rect.width > 0 && updatePosition ) {
-						this.SetPositionByAnchor( rectTransform, positionAnchor.rectTransform, !uq.isRTL );
+						this.SetPositionByAnchor( rectTransform, positionAnchor.rectTransform, !manager.isRTL );
 					}
 				}
 			}
@@ -2219,7 +2218,7 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 			desiredWidth = availableWidth;
 		}
 
-		desiredWidth /= uq.skinSize;
+		desiredWidth /= manager.skinSize;
 
 		return desiredWidth;
 	}
@@ -2230,9 +2229,9 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 		if ( this.scrollContentWrapper != null ) {
 			// Header and footer heights are unscaled, so they are multiplied by skinSize to match
 			// the measured content height.
-			desiredHeight = this.scrollContentWrapper.rectTransform.rect.height + headerHeight * uq.skinSize + footerHeight * uq.skinSize;
+			desiredHeight = this.scrollContentWrapper.rectTransform.rect.height + headerHeight * manager.skinSize + footerHeight * manager.skinSize;
 		} else if ( this.bodyContent != null ) {
-			desiredHeight = this.bodyContent.rectTransform.rect.height + headerHeight * uq.skinSize + footerHeight * uq.skinSize;
+			desiredHeight = this.bodyContent.rectTransform.rect.height + headerHeight * manager.skinSize + footerHeight * manager.skinSize;
 		} else {
 			desiredHeight = this.rectTransform.rect.height;
 		}
@@ -2250,7 +2249,7 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 			desiredHeight = availableHeight;
 		}
 
-		desiredHeight /= uq.skinSize;
+		desiredHeight /= manager.skinSize;
 
 		return desiredHeight;
 	}
@@ -2296,8 +2295,8 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 		// unset scale.
 		usedSkinSize = 1;
 
-		if ( uq != null ) {
-			usedSkinSize = uq.skinSize;
+		if ( manager != null ) {
+			usedSkinSize = manager.skinSize;
 		}
 
 		float outerWidth = 0;
@@ -2364,17 +2363,17 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 	}
 
 	public virtual void OnDrag ( PointerEventData eventData ) {
-		uq.FocusWindow( this );
+		manager.FocusWindow( this );
 
 		if ( draggable && eventData != null ) {
-			if ( uq.LeftMouseButtonDown() && PointerOverHeader( eventData ) ) {
+			if ( manager.LeftMouseButtonDown() && PointerOverHeader( eventData ) ) {
 				if ( dragging ) {
 					Vector3 localPosition = this.rectTransform.localPosition;
 
 					// Deltas are divided by the canvas scale factor so that the window follows the
 					// pointer at any UI scale.
-					dragDeltaPosition.x += eventData.delta.x / uq.GetScaleFactor();
-					dragDeltaPosition.y += eventData.delta.y / uq.GetScaleFactor();
+					dragDeltaPosition.x += eventData.delta.x / manager.GetScaleFactor();
+					dragDeltaPosition.y += eventData.delta.y / manager.GetScaleFactor();
 
 					localPosition.x = dragOriginPosition.x + dragDeltaPosition.x;
 					localPosition.y = dragOriginPosition.y + dragDeltaPosition.y;
@@ -2383,8 +2382,8 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 
 					RoundAnchoredPosition();
 
-					if ( uq != null ) {
-						uq.RegisterPointerEnter( this, eventData );
+					if ( manager != null ) {
+						manager.RegisterPointerEnter( this, eventData );
 					}
 				}
 			}
@@ -2451,25 +2450,25 @@ public class GUIHierarchyWindow : GUIHierarchyGraphicFrame, IDragHandler, IPoint
 	public virtual void OnPointerEnter ( PointerEventData eventData ) {
 		this.SetHoverState( true );
 
-		if ( uq != null && visibility > 0 ) {
-			uq.RegisterPointerEnter( this, eventData );
+		if ( manager != null && visibility > 0 ) {
+			manager.RegisterPointerEnter( this, eventData );
 		}
 	}
 
 	public virtual void OnPointerExit ( PointerEventData eventData ) {
 		this.SetHoverState( false );
 
-		if ( uq != null && visibility > 0 ) {
-			uq.RegisterPointerExit( this, eventData );
+		if ( manager != null && visibility > 0 ) {
+			manager.RegisterPointerExit( this, eventData );
 		}
 	}
 
 	public virtual void OnPointerClick ( PointerEventData eventData ) {
-		// uq is used here before the null check below it.
-		uq.FocusWindow( this );
+		// manager is used here before the null check below it.
+		manager.FocusWindow( this );
 
-		if ( uq != null ) {
-			uq.RegisterPointerClick( this, eventData );
+		if ( manager != null ) {
+			manager.RegisterPointerClick( this, eventData );
 		}
 	}
 }

@@ -58,7 +58,7 @@ public class GUIHierarchyWindowArcticTern : GUIHierarchyWindow
 
 			if (labelText == null)
 		{
-			labelText = uq.CreateGUIHierarchyLabel("labelText", contentWrapper.transform, "label");
+			labelText = manager.CreateGUIHierarchyLabel("labelText", contentWrapper.transform, "label");
 		}
 		labelText.fontData.alignment = TextAnchor.MiddleCenter;
 		// Fills the label with whatever monthString holds at this point. A value set earlier
@@ -66,7 +66,7 @@ public class GUIHierarchyWindowArcticTern : GUIHierarchyWindow
 		labelText.label.SetText(monthString, "");
 			if (labelDate == null)
 		{
-			labelDate = uq.CreateGUIHierarchyLabel("labelDate", contentWrapper.transform, "label");
+			labelDate = manager.CreateGUIHierarchyLabel("labelDate", contentWrapper.transform, "label");
 		}
 		labelDate.fontData.alignment = TextAnchor.MiddleCenter;
 		labelDate.label.SetText(currentDate, "");
@@ -102,12 +102,12 @@ public class GUIHierarchyWindowArcticTern : GUIHierarchyWindow
 
 
 	/// <summary>
-	/// The manager is stored in uq before the base setup, and InitializeHierarchy later uses uq to
+	/// The manager is stored in manager before the base setup, and InitializeHierarchy later uses manager to
 	/// create the labels.
 	/// </summary>
 	public override void SetManager(GUIHierarchyManager _manager)
 	{
-		uq = _manager;
+		manager = _manager;
 		SetManager();
 	}
 	public override void SetManager()

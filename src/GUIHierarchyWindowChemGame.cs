@@ -133,11 +133,11 @@ public class GUIHierarchyWindowChemGame : GUIHierarchyWindow
 		{
 			if(index == a)
 			{
-				buttons[a].label.fontData.font = uq.guiFontDatabase.GetFont(FontStyle.Bold);
+				buttons[a].label.fontData.font = manager.guiFontDatabase.GetFont(FontStyle.Bold);
 			}
 			else
 			{
-				buttons[a].label.fontData.font = uq.guiFontDatabase.GetFont(FontStyle.Normal);
+				buttons[a].label.fontData.font = manager.guiFontDatabase.GetFont(FontStyle.Normal);
 			}
 			buttons[a].label.UpdateText();
 		}
@@ -209,7 +209,7 @@ public class GUIHierarchyWindowChemGame : GUIHierarchyWindow
 			iconVisualBorder.transform.SetParent(headerContentCenter.transform);
 		}
 
-		correctIconWrapper = uq.CreateGUIHierarchyElement("correctIconWrapper", footerContent.transform);
+		correctIconWrapper = manager.CreateGUIHierarchyElement("correctIconWrapper", footerContent.transform);
 		correctIconWrapper.CreateRectTransformData();
 		correctIconWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		correctIconWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
@@ -222,7 +222,7 @@ public class GUIHierarchyWindowChemGame : GUIHierarchyWindow
 		correctIconWrapper.SetLayoutElement(correctIconWrapper.layoutElementSettings);
 		
 
-		correctIcon = uq.CreateGUIHierarchyImage("correctIcon", correctIconWrapper.transform, "GUI Quiz Game Score Icon Correct");
+		correctIcon = manager.CreateGUIHierarchyImage("correctIcon", correctIconWrapper.transform, "GUI Quiz Game Score Icon Correct");
 		correctIcon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		correctIcon.layoutElementSettings.preferredWidth = 26f;
 		correctIcon.layoutElementSettings.preferredHeight = 26f;
@@ -230,7 +230,7 @@ public class GUIHierarchyWindowChemGame : GUIHierarchyWindow
 		// Both result icons start hidden until ShowRight or ShowWrong runs.
 		correctIcon.gameObject.SetActive(false);
 
-		wrongIconWrapper = uq.CreateGUIHierarchyElement("wrongIconWrapper", footerContent.transform);
+		wrongIconWrapper = manager.CreateGUIHierarchyElement("wrongIconWrapper", footerContent.transform);
 		wrongIconWrapper.CreateRectTransformData();
 		wrongIconWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		wrongIconWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
@@ -240,7 +240,7 @@ public class GUIHierarchyWindowChemGame : GUIHierarchyWindow
 		wrongIconWrapper.layoutElementSettings.ignoreLayout = true;
 		wrongIconWrapper.SetLayoutElement(wrongIconWrapper.layoutElementSettings);
 
-		wrongIcon = uq.CreateGUIHierarchyImage("wrongIcon", wrongIconWrapper.transform, "GUI Quiz Game Score Icon Wrong");
+		wrongIcon = manager.CreateGUIHierarchyImage("wrongIcon", wrongIconWrapper.transform, "GUI Quiz Game Score Icon Wrong");
 		wrongIcon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		wrongIcon.layoutElementSettings.preferredWidth = 26f;
 		wrongIcon.layoutElementSettings.preferredHeight = 26f;
@@ -268,7 +268,7 @@ public class GUIHierarchyWindowChemGame : GUIHierarchyWindow
 	{
 		// Names use the current buttons.Length, so they run button_0, button_1 in item order,
 		// matching the index DoClickButton uses.
-		GUIHierarchyButton button = uq.CreateGUIHierarchyButton("button_" + buttons.Length, contentWrapper.transform, "", "EMPTY");
+		GUIHierarchyButton button = manager.CreateGUIHierarchyButton("button_" + buttons.Length, contentWrapper.transform, "", "EMPTY");
 		button.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		button.layoutGroupSettings.padding = new RectOffset(0, 0, 2, 2);
 		button.layoutGroupSettings.paddingMirror = true;
@@ -298,11 +298,11 @@ public class GUIHierarchyWindowChemGame : GUIHierarchyWindow
 		button.icon.layoutElementSettings.preferredWidth = 40f;
 		button.icon.layoutElementSettings.preferredHeight = 40f;
 		button.icon.SetLayoutElement(button.icon.layoutElementSettings);
-		uq.SetupImage(button.icon, item.GetIconTexture());
+		manager.SetupImage(button.icon, item.GetIconTexture());
 
-		button.label = uq.CreateGUIHierarchyLabel("label_" + buttons.Length, button.transform, "HTML h4");
+		button.label = manager.CreateGUIHierarchyLabel("label_" + buttons.Length, button.transform, "HTML h4");
 		button.label.UseCustomFontData();
-		button.label.fontData.font = uq.guiFontDatabase.GetFont(FontStyle.Normal);
+		button.label.fontData.font = manager.guiFontDatabase.GetFont(FontStyle.Normal);
 		button.label.label = item.GetLabelGUITextData();
 
 		// Arrays are grown by one per button, copying each time; fine for a short menu.
@@ -315,13 +315,13 @@ public class GUIHierarchyWindowChemGame : GUIHierarchyWindow
 		{
 			// The brush sits two levels above this window so it is not clipped or laid out with
 			// the window content.
-			chemGameBrushWrapper = uq.CreateGUIHierarchyElement("chemGameBrushWrapper", transform.parent.parent);
+			chemGameBrushWrapper = manager.CreateGUIHierarchyElement("chemGameBrushWrapper", transform.parent.parent);
 		}
 		chemGameBrushWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, TextAnchor.LowerCenter);
 
 		if(chemGameBrush == null)
 		{
-			chemGameBrush = uq.CreateGUIHierarchyImage("chemGameBrush", chemGameBrushWrapper.transform, "GUI Chem Game Brush");
+			chemGameBrush = manager.CreateGUIHierarchyImage("chemGameBrush", chemGameBrushWrapper.transform, "GUI Chem Game Brush");
 		}
 		// The brush and its head ignore raycasts so the brush under the cursor never swallows
 		// clicks meant for the buttons or scene.
@@ -329,7 +329,7 @@ public class GUIHierarchyWindowChemGame : GUIHierarchyWindow
 
 		if(chemGameBrushHead == null)
 		{
-			chemGameBrushHead = uq.CreateGUIHierarchyImage("chemGameBrushHead", chemGameBrush.transform, "GUI Chem Game Brush Color");
+			chemGameBrushHead = manager.CreateGUIHierarchyImage("chemGameBrushHead", chemGameBrush.transform, "GUI Chem Game Brush Color");
 		}
 		chemGameBrushHead.CreateRectTransformData();
 		chemGameBrushHead.image.raycastTarget = false;
@@ -342,7 +342,7 @@ public class GUIHierarchyWindowChemGame : GUIHierarchyWindow
 
 	public override void SetManager(GUIHierarchyManager _manager)
 	{
-		uq = _manager;
+		manager = _manager;
 		SetManager();
 	}
 

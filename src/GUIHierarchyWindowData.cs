@@ -254,8 +254,8 @@ public class GUIHierarchyWindowData : GUIHierarchyWindow
 
 	public virtual GUIHierarchyWindowDataContent CreateContent(string name, Transform parent, GUIHierarchyWindowContentStruct contentData, int contentIndex)
 	{
-		GUIHierarchyWindowDataContent content = uq.CreateUIElement(name, parent, null).gameObject.AddComponent<GUIHierarchyWindowDataContent>();
-		content.SetManager(uq);
+		GUIHierarchyWindowDataContent content = manager.CreateUIElement(name, parent, null).gameObject.AddComponent<GUIHierarchyWindowDataContent>();
+		content.SetManager(manager);
 		content.SetGUIHierarchyWindowData(this);
 		content.contentData = contentData;
 		RegisterContent(content, contentIndex);
@@ -315,7 +315,7 @@ public class GUIHierarchyWindowData : GUIHierarchyWindow
 
 	public override void SetManager(GUIHierarchyManager _manager)
 	{
-		uq = _manager;
+		manager = _manager;
 		SetManager();
 	}
 

@@ -170,8 +170,8 @@ public class GUIHierarchyWindowDataContent : GUIHierarchyWindowContent {
     rows = rows.Concat(new GUIHierarchyWindowDataRow[] { CreateRow("row_" + index, rectTransform, index) }).ToArray();
   }
   public virtual GUIHierarchyWindowDataRow CreateRow(string name, Transform parent, int index) {
-    GUIHierarchyWindowDataRow guiHierarchyWindowDataRow = uq.CreateUIElement(name, parent, null).gameObject.AddComponent<GUIHierarchyWindowDataRow>();
-    guiHierarchyWindowDataRow.SetManager(uq);
+    GUIHierarchyWindowDataRow guiHierarchyWindowDataRow = manager.CreateUIElement(name, parent, null).gameObject.AddComponent<GUIHierarchyWindowDataRow>();
+    guiHierarchyWindowDataRow.SetManager(manager);
     guiHierarchyWindowDataRow.SetGUIHierarchyWindowData(guiHierarchyWindowData);
     guiHierarchyWindowDataRow.SetGUIHierarchyWindowDataContent(this);
     guiHierarchyWindowDataRow.data = contentData.data[index];
@@ -180,7 +180,7 @@ public class GUIHierarchyWindowDataContent : GUIHierarchyWindowContent {
     return guiHierarchyWindowDataRow;
   }
   public override void SetManager(GUIHierarchyManager _manager) {
-    uq = _manager;
+    manager = _manager;
     SetManager();
   }
   public override void SetManager() {

@@ -61,14 +61,14 @@ public class GUIHierarchyWindowDataContent : GUIHierarchyHorizontalLayoutGroup
     {
         // Looks the row up again by name through the manager, so the result is whatever element is
         // currently registered under that name. The index must be within lines.
-        return (GUIHierarchyWindowDataRow)uq.FindElementByName(lines[_index].name);
+        return (GUIHierarchyWindowDataRow)manager.FindElementByName(lines[_index].name);
     }
     public virtual int GetLineIndex(GUIHierarchyWindowDataRow _guiHierarchyWindowDataRow)
     {
         // The argument is resolved by name in the same way, so the comparison uses the same
         // instances that GetLine returns. Returns -1 when the row is not among the first
         // totalLines rows.
-        _guiHierarchyWindowDataRow = (GUIHierarchyWindowDataRow)uq.FindElementByName(_guiHierarchyWindowDataRow.name);
+        _guiHierarchyWindowDataRow = (GUIHierarchyWindowDataRow)manager.FindElementByName(_guiHierarchyWindowDataRow.name);
         for (int i = 0; i < GetTotalLines(); i++)
         {
             GUIHierarchyWindowDataRow line = GetLine(i);
@@ -109,7 +109,7 @@ public class GUIHierarchyWindowDataContent : GUIHierarchyHorizontalLayoutGroup
     }
     public virtual bool IsInContent()
     {
-        foreach (RaycastResult hit in uq.MultiCast())
+        foreach (RaycastResult hit in manager.MultiCast())
         {
             if (hit.gameObject == base.gameObject)
             {
@@ -315,7 +315,7 @@ public class GUIHierarchyWindowDataContentScrollbarManager : GUIHierarchyHorizon
     {
         // Lookup order: "CORE_" plus the type when the core tab exists, otherwise the plain type.
         // Either way it falls back to "NONE", then to null.
-        if(uq.CoreTabExists(hierarchyWindowDataType))
+        if(manager.CoreTabExists(hierarchyWindowDataType))
         {
             GUIHierarchyWindowDataContentScrollbarManagerKeyValuePairs keyValuePair = SearchKeyValuePairsByKeyExact("CORE_" + hierarchyWindowDataType);
             if (keyValuePair != null)

@@ -15,8 +15,8 @@ public class GUIHierarchyWindowDataFilterPopupMenu : GUIHierarchyWindow {
   protected float itemHeight;
   protected float menuOffset;
   public virtual void SetLayoutDefault(GUIHierarchyLayoutDefault _layoutDefault) {
-    ur = _layoutDefault;
-    ur.AddMissingReferenceGUIHierarchyWindow(this);
+    layoutDefault = _layoutDefault;
+    layoutDefault.AddMissingReferenceGUIHierarchyWindow(this);
   }
   public override void Awake() {
     base.Awake();
@@ -49,7 +49,7 @@ public class GUIHierarchyWindowDataFilterPopupMenu : GUIHierarchyWindow {
   public override void Show() {
   	// The menu anchors to the left edge in right-to-left layouts and to the right edge otherwise.
   	// This must be set before base.Show positions the window.
-  	if (uq.isRTL == true) {
+  	if (manager.isRTL == true) {
   		horizontalAlign = HorizontalAlign.Left;
   	} else {
 		horizontalAlign = HorizontalAlign.Right;
@@ -92,7 +92,7 @@ public class GUIHierarchyWindowDataFilterPopupMenu : GUIHierarchyWindow {
         if (items[i].iconButton != null) {
           if (items[i].iconButton.icon != null) {
             if (items[i].iconButton.icon.image != null) {
-              uq.SetupImage(items[i].iconButton.icon, iconTexture);
+              manager.SetupImage(items[i].iconButton.icon, iconTexture);
             }
           }
         }
@@ -131,7 +131,7 @@ public class GUIHierarchyWindowDataFilterPopupMenu : GUIHierarchyWindow {
     dataFilterPopupMenu.ClickItem(hierarchyPopupMenuItem.popupMenuTextItemData.popupMenuItemStruct);
   }
   public virtual GUIHierarchyWindowDataFilterPopupMenuItem CreateItem(PopupMenuItemStruct popupMenuItemStruct, string name, Transform parent, bool createSeparator) {
-    GUIHierarchyWindowDataFilterPopupMenuItem guiHierarchyWindowDataFilterPopupMenuItem = uq.CreateUIElement(name, parent, null).gameObject.AddComponent<GUIHierarchyWindowDataFilterPopupMenuItem>();
+    GUIHierarchyWindowDataFilterPopupMenuItem guiHierarchyWindowDataFilterPopupMenuItem = manager.CreateUIElement(name, parent, null).gameObject.AddComponent<GUIHierarchyWindowDataFilterPopupMenuItem>();
     items = items.Concat(new GUIHierarchyWindowDataFilterPopupMenuItem[] { guiHierarchyWindowDataFilterPopupMenuItem }).ToArray();
     AddHierarchyGraphic(guiHierarchyWindowDataFilterPopupMenuItem);
     guiHierarchyWindowDataFilterPopupMenuItem.popupMenuTextItemData = new GUIPopupMenuTextItemData(popupMenuItemStruct);
@@ -140,8 +140,8 @@ public class GUIHierarchyWindowDataFilterPopupMenu : GUIHierarchyWindow {
       guiHierarchyWindowDataFilterPopupMenuItem.gameObject.SetActive(false);
     }
     guiHierarchyWindowDataFilterPopupMenuItem.createSeparator = createSeparator;
-    guiHierarchyWindowDataFilterPopupMenuItem.SetManager(uq);
-    guiHierarchyWindowDataFilterPopupMenuItem.SetLayoutDefault(ur);
+    guiHierarchyWindowDataFilterPopupMenuItem.SetManager(manager);
+    guiHierarchyWindowDataFilterPopupMenuItem.SetLayoutDefault(layoutDefault);
     guiHierarchyWindowDataFilterPopupMenuItem.iconId = "GUI Control Button Icon " + popupMenuItemStruct.id;
     return guiHierarchyWindowDataFilterPopupMenuItem;
   }
@@ -227,7 +227,7 @@ public class GUIHierarchyWindowDataFilterPopupMenu : GUIHierarchyWindow {
     int i = 0;
     float menuHeight = 0;
     // Uses the virtual screen height minus the vertical offset at the top and bottom.
-    float maximumHeight = ur.virtualScreen.rectTransform.rect.height - verticalOffset * 2;
+    float maximumHeight = layoutDefault.virtualScreen.rectTransform.rect.height - verticalOffset * 2;
     menuOffset = footerHeight + headerHeight + bodyPaddingTop + bodyPaddingBottom;
     int visibleItems = 0;
     for (i = 0; i < items.Length; i++) {
@@ -240,7 +240,7 @@ public class GUIHierarchyWindowDataFilterPopupMenu : GUIHierarchyWindow {
     // Removes whole items until the scaled height fits. For example, with itemHeight 30, offset
     // 20, 10 items, skinSize 1 and a maximum of 250, the height goes 320 → 290 → 260 → 230. The
     // itemHeight > 0 guard prevents an endless loop before the sizes are known.
-    while (itemHeight > 0 && menuHeight * uq.skinSize > maximumHeight) {
+    while (itemHeight > 0 && menuHeight * manager.skinSize > maximumHeight) {
         menuHeight -= itemHeight;
     }
     menuHeight = guiHierarchyExtendedLayoutElement.MakeEven(menuHeight);
@@ -250,7 +250,7 @@ public class GUIHierarchyWindowDataFilterPopupMenu : GUIHierarchyWindow {
     base.UpdateSprite();
   }
   public override void SetManager(GUIHierarchyManager _manager) {
-    uq = _manager;
+    manager = _manager;
     SetManager();
   }
   public override void SetManager() {

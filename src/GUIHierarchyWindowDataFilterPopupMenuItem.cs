@@ -73,12 +73,12 @@ public class GUIHierarchyWindowDataFilterPopupMenuItem : GUIHierarchyPopupMenuIt
         // wrappers.
         if (!buttonWrapper)
         {
-            buttonWrapper = uq.CreateGUIHierarchyElement("buttonWrapper", transform);
+            buttonWrapper = manager.CreateGUIHierarchyElement("buttonWrapper", transform);
         }
 
-        RectTransform toggleButtonRect = uq.CreateUIElement("toggleButton", buttonWrapper.transform);
+        RectTransform toggleButtonRect = manager.CreateUIElement("toggleButton", buttonWrapper.transform);
         toggleButton = toggleButtonRect.gameObject.AddComponent<GUIHierarchyButton>();
-        toggleButton = uq.SetupGUIHierarchyButton(toggleButton, "", "GUI Settings Toggle Icon");
+        toggleButton = manager.SetupGUIHierarchyButton(toggleButton, "", "GUI Settings Toggle Icon");
         toggleButton.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         // Padding is 5 on the left and 2 on the right. With mirroring on, the sides and the
         // alignment swap for right-to-left layouts.

@@ -276,7 +276,7 @@ public class GUIHierarchyWindowDataRow : GUIHierarchyElement
 
         if (itemLeftElement == null)
         {
-            itemLeftElement = uq.CreateGUIHierarchyElement("itemLeftElement", rectTransform);
+            itemLeftElement = manager.CreateGUIHierarchyElement("itemLeftElement", rectTransform);
             itemLeftElement.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
             itemLeftElement.layoutGroupSettings.padding = new RectOffset(4, 4, 0, 0);
             itemLeftElement.layoutGroupSettings.paddingMirror = true;
@@ -291,7 +291,7 @@ public class GUIHierarchyWindowDataRow : GUIHierarchyElement
         }
         if (itemLeftLabel == null)
         {
-            itemLeftLabel = uq.CreateGUIHierarchyLabel("itemLeftLabel", itemLeftElement.rectTransform, "label");
+            itemLeftLabel = manager.CreateGUIHierarchyLabel("itemLeftLabel", itemLeftElement.rectTransform, "label");
             itemLeftLabel.fontData.SetAlignment(TextAnchor.UpperRight);
             itemLeftLabel.SetOriginalFontData();
             itemLeftLabel.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
@@ -317,7 +317,7 @@ public class GUIHierarchyWindowDataRow : GUIHierarchyElement
 
         if (itemRightElement == null)
         {
-            itemRightElement = uq.CreateGUIHierarchyElement("itemRightElement", rectTransform);
+            itemRightElement = manager.CreateGUIHierarchyElement("itemRightElement", rectTransform);
             itemRightElement.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
             itemRightElement.layoutGroupSettings.padding = new RectOffset(4, 4, 0, 0);
             itemRightElement.layoutGroupSettings.paddingMirror = true;
@@ -329,7 +329,7 @@ public class GUIHierarchyWindowDataRow : GUIHierarchyElement
         }
         if (itemRightLabel == null)
         {
-            itemRightLabel = uq.CreateGUIHierarchyLabel("itemRightLabel", itemRightElement.rectTransform, "label");
+            itemRightLabel = manager.CreateGUIHierarchyLabel("itemRightLabel", itemRightElement.rectTransform, "label");
             itemRightLabel.fontData.SetAlignment(TextAnchor.UpperLeft);
             itemRightLabel.SetOriginalFontData();
             itemRightLabel.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
@@ -358,7 +358,7 @@ public class GUIHierarchyWindowDataRow : GUIHierarchyElement
     public override void SetManager(GUIHierarchyManager _manager)
     {
         // The manager is stored before the base call so the base logic sees it.
-        uq = _manager;
+        manager = _manager;
         SetManager();
     }
     public override void SetManager()

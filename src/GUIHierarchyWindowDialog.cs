@@ -122,7 +122,7 @@ public class GUIHierarchyWindowDialog : GUIHierarchyWindow
 
         if (horizontalSeparatorWrapper == null)
         {
-            horizontalSeparatorWrapper = uq.CreateGUIHierarchyElement("horizontalSeparatorWrapper", contentWrapper.rectTransform);
+            horizontalSeparatorWrapper = manager.CreateGUIHierarchyElement("horizontalSeparatorWrapper", contentWrapper.rectTransform);
         }
         horizontalSeparatorWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         // 5 units above and below the line; the preferred-size fitter makes the wrapper about 11
@@ -140,7 +140,7 @@ public class GUIHierarchyWindowDialog : GUIHierarchyWindow
 
         if (horizontalSeparator == null)
         {
-            horizontalSeparator = uq.CreateGUIHierarchyImage("horizontalSeparator", horizontalSeparatorWrapper.transform, "GUI Help Link");
+            horizontalSeparator = manager.CreateGUIHierarchyImage("horizontalSeparator", horizontalSeparatorWrapper.transform, "GUI Help Link");
         }
         horizontalSeparator.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
         horizontalSeparator.layoutElementSettings.preferredHeight = 1;
@@ -153,7 +153,7 @@ public class GUIHierarchyWindowDialog : GUIHierarchyWindow
     public virtual GUIHierarchyImage AddVerticalSeparator()
     {
 
-        GUIHierarchyImage vs = uq.CreateGUIHierarchyImage("verticalSeparator", buttonWrapper.transform, "GUI Help Link");
+        GUIHierarchyImage vs = manager.CreateGUIHierarchyImage("verticalSeparator", buttonWrapper.transform, "GUI Help Link");
         vs.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
         vs.layoutElementSettings.minWidth = 1;
         vs.SetLayoutElement(vs.layoutElementSettings);
@@ -225,7 +225,7 @@ public class GUIHierarchyWindowDialog : GUIHierarchyWindow
         // layout settings applied again.
         if (dialogLabelWrapper == null)
         {
-            dialogLabelWrapper = uq.CreateGUIHierarchyElement("dialogLabelWrapper", contentWrapper.rectTransform);
+            dialogLabelWrapper = manager.CreateGUIHierarchyElement("dialogLabelWrapper", contentWrapper.rectTransform);
         }
         dialogLabelWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         // More padding below the label than above, separating the text from the line and buttons.
@@ -244,7 +244,7 @@ public class GUIHierarchyWindowDialog : GUIHierarchyWindow
 
         if (dialogLabel == null)
         {
-            dialogLabel = uq.CreateGUIHierarchyLabel("dialogLabel", dialogLabelWrapper.transform, "Window Dialog Label");
+            dialogLabel = manager.CreateGUIHierarchyLabel("dialogLabel", dialogLabelWrapper.transform, "Window Dialog Label");
             dialogLabel.label.SetText("[dialog msg]");
             dialogLabel.SetMaxWidth(400);
         }
@@ -256,7 +256,7 @@ public class GUIHierarchyWindowDialog : GUIHierarchyWindow
 
         if (buttonWrapper == null)
         {
-            buttonWrapper = uq.CreateGUIHierarchyElement("buttonWrapper", contentWrapper.rectTransform);
+            buttonWrapper = manager.CreateGUIHierarchyElement("buttonWrapper", contentWrapper.rectTransform);
         }
         buttonWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         buttonWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
@@ -277,10 +277,10 @@ public class GUIHierarchyWindowDialog : GUIHierarchyWindow
 
         if (yesButton == null)
         {
-            yesButton = uq.CreateGUIHierarchyButton("yesButton", buttonWrapper.transform);
-            yesButton.label = uq.CreateGUIHierarchyLabel("yeslabel", yesButton.transform, "Window Dialog Button");
+            yesButton = manager.CreateGUIHierarchyButton("yesButton", buttonWrapper.transform);
+            yesButton.label = manager.CreateGUIHierarchyLabel("yeslabel", yesButton.transform, "Window Dialog Button");
             yesButton.label.label.SetText("[YES]");
-            yesButton.label.AddAnimationStateData(uq.assetDatabase.animationClips.buttonClick);
+            yesButton.label.AddAnimationStateData(manager.assetDatabase.animationClips.buttonClick);
             rto.elements = rto.elements.Concat(new GUIHierarchyElement[] { yesButton }).ToArray();
         }
 
@@ -290,10 +290,10 @@ public class GUIHierarchyWindowDialog : GUIHierarchyWindow
 
         if (noButton == null)
         {
-            noButton = uq.CreateGUIHierarchyButton("noButton", buttonWrapper.transform);
-            noButton.label = uq.CreateGUIHierarchyLabel("nolabel", noButton.transform, "Window Dialog Button");
+            noButton = manager.CreateGUIHierarchyButton("noButton", buttonWrapper.transform);
+            noButton.label = manager.CreateGUIHierarchyLabel("nolabel", noButton.transform, "Window Dialog Button");
             noButton.label.label.SetText("[NO]");
-            noButton.label.AddAnimationStateData(uq.assetDatabase.animationClips.buttonClick);
+            noButton.label.AddAnimationStateData(manager.assetDatabase.animationClips.buttonClick);
             rto.elements = rto.elements.Concat(new GUIHierarchyElement[] { noButton }).ToArray();
         }
 
@@ -301,10 +301,10 @@ public class GUIHierarchyWindowDialog : GUIHierarchyWindow
 
         if (cancelButton == null)
         {
-            cancelButton = uq.CreateGUIHierarchyButton("cancelButton", buttonWrapper.transform);
-            cancelButton.label = uq.CreateGUIHierarchyLabel("cancellabel", cancelButton.transform, "Window Dialog Button");
+            cancelButton = manager.CreateGUIHierarchyButton("cancelButton", buttonWrapper.transform);
+            cancelButton.label = manager.CreateGUIHierarchyLabel("cancellabel", cancelButton.transform, "Window Dialog Button");
             cancelButton.label.label.SetText("[Cancel]");
-            cancelButton.label.AddAnimationStateData(uq.assetDatabase.animationClips.buttonClick);
+            cancelButton.label.AddAnimationStateData(manager.assetDatabase.animationClips.buttonClick);
 
             rto.elements = rto.elements.Concat(new GUIHierarchyElement[] { cancelButton }).ToArray();
         }
@@ -363,7 +363,7 @@ public class GUIHierarchyWindowDialog : GUIHierarchyWindow
 
     public override void SetManager(GUIHierarchyManager _manager)
     {
-        uq = _manager;
+        manager = _manager;
         SetManager();
     }
 

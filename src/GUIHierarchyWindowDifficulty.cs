@@ -145,16 +145,16 @@ public class GUIHierarchyWindowDifficulty : GUIHierarchyWindow {
         this.contentWrapper.layoutGroupSettings.childForceExpandWidth = true;
         this.contentWrapper.SetVerticalLayoutGroup(this.contentWrapper.layoutGroupSettings);
         // Easy/Fácil
-        this.difficultyButton1 = this.uq.CreateGUIHierarchyButton("difficultyButton1", this.contentWrapper.rectTransform, "");
+        this.difficultyButton1 = this.manager.CreateGUIHierarchyButton("difficultyButton1", this.contentWrapper.rectTransform, "");
         this.difficultyButton1.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
         // Each button asks for a height of 30 in the vertical layout, so the three buttons are the
         // same height.
         this.difficultyButton1.layoutElementSettings.preferredHeight = 30;
         this.difficultyButton1.SetLayoutElement(this.difficultyButton1.layoutElementSettings);
-        this.difficultyButton1.label = this.uq.CreateGUIHierarchyLabel("difficultyLabel1", this.difficultyButton1.transform, "EventGUI Button");
+        this.difficultyButton1.label = this.manager.CreateGUIHierarchyLabel("difficultyLabel1", this.difficultyButton1.transform, "EventGUI Button");
         // Each label gets the shared buttonClick clip. clickAnimation set below enables it on
         // press.
-        this.difficultyButton1.label.AddAnimationStateData(this.uq.assetDatabase.animationClips.buttonClick, null);
+        this.difficultyButton1.label.AddAnimationStateData(this.manager.assetDatabase.animationClips.buttonClick, null);
         this.difficultyButton1.label.fontData.alignment = TextAnchor.MiddleCenter;
         this.difficultyButton1.label.UseCustomFontData();
         this.difficultyButton1.clickAnimation = true;
@@ -167,7 +167,7 @@ public class GUIHierarchyWindowDifficulty : GUIHierarchyWindow {
             this.difficultyButton1.label.label.SetNewText(this.difficultyText1);
         }
         // End Separator 1
-        this.endSeparator1 = this.uq.CreateGUIHierarchyImage("endSeparator1", this.contentWrapper.rectTransform, "GUI Help Link");
+        this.endSeparator1 = this.manager.CreateGUIHierarchyImage("endSeparator1", this.contentWrapper.rectTransform, "GUI Help Link");
         this.endSeparator1.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
         // A minimum height of 1 with the MinSize fit makes a 1-unit divider between buttons. Only
         // two separators exist, so none follows the last button.
@@ -178,12 +178,12 @@ public class GUIHierarchyWindowDifficulty : GUIHierarchyWindow {
         this.endSeparator1.contentSizeFitter.verticalFit = ContentSizeFitter.FitMode.MinSize;
         this.endSeparator1.contentSizeFitter.horizontalFit = ContentSizeFitter.FitMode.Unconstrained;
         // Medium
-        this.difficultyButton2 = this.uq.CreateGUIHierarchyButton("difficultyButton2", this.contentWrapper.rectTransform, "");
+        this.difficultyButton2 = this.manager.CreateGUIHierarchyButton("difficultyButton2", this.contentWrapper.rectTransform, "");
         this.difficultyButton2.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
         this.difficultyButton2.layoutElementSettings.preferredHeight = 30;
         this.difficultyButton2.SetLayoutElement(this.difficultyButton2.layoutElementSettings);
-        this.difficultyButton2.label = this.uq.CreateGUIHierarchyLabel("difficultyLabel2", this.difficultyButton2.transform, "EventGUI Button");
-        this.difficultyButton2.label.AddAnimationStateData(this.uq.assetDatabase.animationClips.buttonClick, null);
+        this.difficultyButton2.label = this.manager.CreateGUIHierarchyLabel("difficultyLabel2", this.difficultyButton2.transform, "EventGUI Button");
+        this.difficultyButton2.label.AddAnimationStateData(this.manager.assetDatabase.animationClips.buttonClick, null);
         this.difficultyButton2.label.fontData.alignment = TextAnchor.MiddleCenter;
         this.difficultyButton2.label.UseCustomFontData();
         this.difficultyButton2.clickAnimation = true;
@@ -192,7 +192,7 @@ public class GUIHierarchyWindowDifficulty : GUIHierarchyWindow {
             this.difficultyButton2.label.label.SetNewText(this.difficultyText2);
         }
         // End Separator 2
-        this.endSeparator2 = this.uq.CreateGUIHierarchyImage("endSeparator2", this.contentWrapper.rectTransform, "GUI Help Link");
+        this.endSeparator2 = this.manager.CreateGUIHierarchyImage("endSeparator2", this.contentWrapper.rectTransform, "GUI Help Link");
         this.endSeparator2.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
         this.endSeparator2.layoutElementSettings.minHeight = 1;
         this.endSeparator2.layoutElementSettings.flexibleWidth = 1f;
@@ -201,12 +201,12 @@ public class GUIHierarchyWindowDifficulty : GUIHierarchyWindow {
         this.endSeparator2.contentSizeFitter.verticalFit = ContentSizeFitter.FitMode.MinSize;
         this.endSeparator2.contentSizeFitter.horizontalFit = ContentSizeFitter.FitMode.Unconstrained;
         // Hard
-        this.difficultyButton3 = this.uq.CreateGUIHierarchyButton("difficultyButton3", this.contentWrapper.rectTransform, "");
+        this.difficultyButton3 = this.manager.CreateGUIHierarchyButton("difficultyButton3", this.contentWrapper.rectTransform, "");
         this.difficultyButton3.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
         this.difficultyButton3.layoutElementSettings.preferredHeight = 30;
         this.difficultyButton3.SetLayoutElement(this.difficultyButton3.layoutElementSettings);
-        this.difficultyButton3.label = this.uq.CreateGUIHierarchyLabel("difficultyLabel3", this.difficultyButton3.transform, "EventGUI Button");
-        this.difficultyButton3.label.AddAnimationStateData(this.uq.assetDatabase.animationClips.buttonClick, null);
+        this.difficultyButton3.label = this.manager.CreateGUIHierarchyLabel("difficultyLabel3", this.difficultyButton3.transform, "EventGUI Button");
+        this.difficultyButton3.label.AddAnimationStateData(this.manager.assetDatabase.animationClips.buttonClick, null);
         this.difficultyButton3.label.fontData.alignment = TextAnchor.MiddleCenter;
         this.difficultyButton3.label.UseCustomFontData();
         this.difficultyButton3.clickAnimation = true;
@@ -302,8 +302,8 @@ public class GUIHierarchyWindowDifficulty : GUIHierarchyWindow {
     /// <param name="_manager">Reference to the GUIHierarchyManager instance that should be manager of this object</param>
     public override void SetManager(GUIHierarchyManager _manager) {
         // The manager is stored before the base SetManager runs, so InitializeHierarchy can create
-        // elements through uq.
-        this.uq = _manager;
+        // elements through manager.
+        this.manager = _manager;
         this.SetManager();
     }
     /// <summary>

@@ -142,16 +142,16 @@ public class GUIHierarchyWindowDragAndDrop : GUIHierarchyWindowQuiz
         // assigned. Otherwise the expand button, separators and help label stay unset.
         if (windowDragAndDrop.itemLabelBackground != null && windowDragAndDrop.helpIcon != null)
         {
-            separator1 = uq.CreateGUIHierarchyImage("separator1", quizWrapper.transform, "GUI Text Game Button Separator");
+            separator1 = manager.CreateGUIHierarchyImage("separator1", quizWrapper.transform, "GUI Text Game Button Separator");
             separator1.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
             separator1.layoutElementSettings.preferredHeight = 1;
             separator1.SetLayoutElement(separator1.layoutElementSettings);
 
             // The "???" texts are only initial values. The label text is replaced further down
             // with GetExpandButtonLabel.
-            expandButton = uq.CreateGUIHierarchyButton("expandButton", quizWrapper.transform, "???", "???");
+            expandButton = manager.CreateGUIHierarchyButton("expandButton", quizWrapper.transform, "???", "???");
 
-            separator2 = uq.CreateGUIHierarchyImage("separator2", quizWrapper.transform, "GUI Text Game Button Separator");
+            separator2 = manager.CreateGUIHierarchyImage("separator2", quizWrapper.transform, "GUI Text Game Button Separator");
             separator2.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
             separator2.layoutElementSettings.preferredHeight = 1;
             separator2.SetLayoutElement(separator2.layoutElementSettings);
@@ -160,7 +160,7 @@ public class GUIHierarchyWindowDragAndDrop : GUIHierarchyWindowQuiz
             // not duplicate them. The expand button and separators are always created anew.
             if (helpLabelWrapper == null)
             {
-                helpLabelWrapper = uq.CreateGUIHierarchyElement("helpLabelWrapper", quizWrapper.transform);
+                helpLabelWrapper = manager.CreateGUIHierarchyElement("helpLabelWrapper", quizWrapper.transform);
             }
 
             helpLabelWrapper.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -176,7 +176,7 @@ public class GUIHierarchyWindowDragAndDrop : GUIHierarchyWindowQuiz
 
             if (helpLabel == null)
             {
-                helpLabel = uq.CreateGUIHierarchyLabel("helpLabel", helpLabelWrapper.transform, "Quiz Game Answer Label Normal");
+                helpLabel = manager.CreateGUIHierarchyLabel("helpLabel", helpLabelWrapper.transform, "Quiz Game Answer Label Normal");
             }
 
             // The hint text comes from the game component, not from a style or asset.
@@ -202,14 +202,14 @@ public class GUIHierarchyWindowDragAndDrop : GUIHierarchyWindowQuiz
 
             if (expandButton.label == null)
             {
-                expandButton.label = uq.CreateGUIHierarchyLabel("label", expandButton.transform, "Quiz Game Answer Label Normal");
+                expandButton.label = manager.CreateGUIHierarchyLabel("label", expandButton.transform, "Quiz Game Answer Label Normal");
             }
 
             expandButton.label.label = windowDragAndDrop.GetExpandButtonLabel();
 
             if (expandButtonIconWrapper == null)
             {
-                expandButtonIconWrapper = uq.CreateGUIHierarchyElement("expandButtonIconWrapper", expandButton.transform);
+                expandButtonIconWrapper = manager.CreateGUIHierarchyElement("expandButtonIconWrapper", expandButton.transform);
             }
 
             expandButtonIconWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
@@ -227,7 +227,7 @@ public class GUIHierarchyWindowDragAndDrop : GUIHierarchyWindowQuiz
 
             if (expandButton.image != null)
             {
-                uq.SetupImage(expandButton, windowDragAndDrop.itemLabelBackground);
+                manager.SetupImage(expandButton, windowDragAndDrop.itemLabelBackground);
             }
 
             if (expandButton.icon != null)
@@ -244,7 +244,7 @@ public class GUIHierarchyWindowDragAndDrop : GUIHierarchyWindowQuiz
 
                 expandButton.icon.SetLayoutElement(expandButton.icon.layoutElementSettings);
 
-                uq.SetupImage(expandButton.icon, windowDragAndDrop.helpIcon);
+                manager.SetupImage(expandButton.icon, windowDragAndDrop.helpIcon);
             }
         }
     }
@@ -256,7 +256,7 @@ public class GUIHierarchyWindowDragAndDrop : GUIHierarchyWindowQuiz
     /// </summary>
     public override void InitializeFooterHierarchy()
     {
-        iconsWrapper = uq.CreateGUIHierarchyElement("iconsWrapper", footerContent.transform);
+        iconsWrapper = manager.CreateGUIHierarchyElement("iconsWrapper", footerContent.transform);
         iconsWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
 
         iconsWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -265,7 +265,7 @@ public class GUIHierarchyWindowDragAndDrop : GUIHierarchyWindowQuiz
         iconsWrapper.layoutGroupSettings.childForceExpandHeight = true;
         iconsWrapper.SetHorizontalLayoutGroup(iconsWrapper.layoutGroupSettings);
 
-        sumWrapper = uq.CreateGUIHierarchyElement("sumWrapper", iconsWrapper.transform);
+        sumWrapper = manager.CreateGUIHierarchyElement("sumWrapper", iconsWrapper.transform);
 
         sumWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         sumWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
@@ -275,22 +275,22 @@ public class GUIHierarchyWindowDragAndDrop : GUIHierarchyWindowQuiz
         sumWrapper.layoutElementSettings.flexibleWidth = 1f;
         sumWrapper.SetLayoutElement(sumWrapper.layoutElementSettings);
 
-        sumIconWrapper = uq.CreateGUIHierarchyElement("sumIconWrapper", sumWrapper.transform);
+        sumIconWrapper = manager.CreateGUIHierarchyElement("sumIconWrapper", sumWrapper.transform);
 
         sumIconWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         sumIconWrapper.layoutGroupSettings.padding = new RectOffset(0, 5, 0, 0);
         sumIconWrapper.layoutGroupSettings.paddingMirror = true;
         sumIconWrapper.SetHorizontalLayoutGroup(sumIconWrapper.layoutGroupSettings);
 
-        sumIcon = uq.CreateGUIHierarchyImage("sumIcon", sumIconWrapper.transform, "GUI Quiz Game Score Icon All");
+        sumIcon = manager.CreateGUIHierarchyImage("sumIcon", sumIconWrapper.transform, "GUI Quiz Game Score Icon All");
         sumIcon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
         sumIcon.layoutElementSettings.preferredWidth = 26;
         sumIcon.layoutElementSettings.preferredHeight = 26;
         sumIcon.SetLayoutElement(sumIcon.layoutElementSettings);
 
-        sumLabel = uq.CreateGUIHierarchyLabel("sumLabel", sumWrapper.transform, "Quiz Game Score Label");
+        sumLabel = manager.CreateGUIHierarchyLabel("sumLabel", sumWrapper.transform, "Quiz Game Score Label");
 
-        correctWrapper = uq.CreateGUIHierarchyElement("correctWrapper", iconsWrapper.transform);
+        correctWrapper = manager.CreateGUIHierarchyElement("correctWrapper", iconsWrapper.transform);
 
         correctWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         correctWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
@@ -300,20 +300,20 @@ public class GUIHierarchyWindowDragAndDrop : GUIHierarchyWindowQuiz
         correctWrapper.layoutElementSettings.flexibleWidth = 1f;
         correctWrapper.SetLayoutElement(correctWrapper.layoutElementSettings);
 
-        correctIconWrapper = uq.CreateGUIHierarchyElement("correctIconWrapper", correctWrapper.transform);
+        correctIconWrapper = manager.CreateGUIHierarchyElement("correctIconWrapper", correctWrapper.transform);
 
         correctIconWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         correctIconWrapper.layoutGroupSettings.padding = new RectOffset(0, 5, 0, 0);
         correctIconWrapper.layoutGroupSettings.paddingMirror = true;
         correctIconWrapper.SetHorizontalLayoutGroup(correctIconWrapper.layoutGroupSettings);
 
-        correctIcon = uq.CreateGUIHierarchyImage("correctIcon", correctIconWrapper.transform, "GUI Quiz Game Score Icon Correct");
+        correctIcon = manager.CreateGUIHierarchyImage("correctIcon", correctIconWrapper.transform, "GUI Quiz Game Score Icon Correct");
         correctIcon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
         correctIcon.layoutElementSettings.preferredWidth = 26;
         correctIcon.layoutElementSettings.preferredHeight = 26;
         correctIcon.SetLayoutElement(correctIcon.layoutElementSettings);
 
-        correctLabel = uq.CreateGUIHierarchyLabel("correctLabel", correctWrapper.transform, "Quiz Game Score Label");
+        correctLabel = manager.CreateGUIHierarchyLabel("correctLabel", correctWrapper.transform, "Quiz Game Score Label");
     }
 
     public override void UpdateSprite()
@@ -344,9 +344,9 @@ public class GUIHierarchyWindowDragAndDrop : GUIHierarchyWindowQuiz
 
     public override void SetManager(GUIHierarchyManager _manager)
     {
-        // uq must be set before the parameterless SetManager runs, because the base setup and all
-        // the uq.Create calls depend on it.
-        uq = _manager;
+        // manager must be set before the parameterless SetManager runs, because the base setup and all
+        // the manager.Create calls depend on it.
+        manager = _manager;
         SetManager();
     }
 

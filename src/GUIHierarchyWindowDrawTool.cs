@@ -60,8 +60,8 @@ public class GUIHierarchyWindowDrawTool : GUIHierarchyWindow, IDragHandler, IPoi
 
 		#region Custom Defaults
 		public virtual void ResetDrawToolImage(){
-			if(ur != null){
-				ur.ResetDrawToolImage();
+			if(layoutDefault != null){
+				layoutDefault.ResetDrawToolImage();
 			}
 		}
 		#endregion
@@ -109,13 +109,13 @@ public class GUIHierarchyWindowDrawTool : GUIHierarchyWindow, IDragHandler, IPoi
 			// Reset each frame, so the panel drops back down as soon as no player window is
 			// showing.
 			playerWindowVisible = false;
-			for(i = 0; i < ur.guiHierarchyWindows.Length; i++){
-				temporaryPlayerWindow = ur.guiHierarchyWindows[i].gameObject.GetComponent<GUIHierarchyWindowPlayer>();
+			for(i = 0; i < layoutDefault.guiHierarchyWindows.Length; i++){
+				temporaryPlayerWindow = layoutDefault.guiHierarchyWindows[i].gameObject.GetComponent<GUIHierarchyWindowPlayer>();
 				if(temporaryPlayerWindow != null && temporaryPlayerWindow.IsWindowShown()){
 					// A player window counts only if it is shown, its visibility is above 0.001
 					// and the shared window wrapper is not fully transparent; the loop stops at
 					// the first one that qualifies.
-					playerWindowVisible |= temporaryPlayerWindow.visibility > 0.001f && ur.windowWrapperCanvasGroup.alpha > 0f;
+					playerWindowVisible |= temporaryPlayerWindow.visibility > 0.001f && layoutDefault.windowWrapperCanvasGroup.alpha > 0f;
 					if(playerWindowVisible){
 						break;
 					}
@@ -177,9 +177,9 @@ public class GUIHierarchyWindowDrawTool : GUIHierarchyWindow, IDragHandler, IPoi
 		}
 
 		public override bool InitializationRequirementsMet(){
-			// Initialization waits until uq exists, because the hierarchy builds its elements
-			// through uq, and it runs only once.
-			return !initialized && uq != null;
+			// Initialization waits until manager exists, because the hierarchy builds its elements
+			// through manager, and it runs only once.
+			return !initialized && manager != null;
 		}
 		public override bool ReadyToInitialize(){
 			return InitializationAllowed() && InitializationRequirementsMet();
@@ -278,10 +278,10 @@ public class GUIHierarchyWindowDrawTool : GUIHierarchyWindow, IDragHandler, IPoi
 		#region Hierarchy
 
 		public virtual void SetLayoutDefault(GUIHierarchyLayoutDefault _layoutDefault){
-			ur = _layoutDefault;
+			layoutDefault = _layoutDefault;
 		}
 		public virtual GUIHierarchyLayoutDefault GetLayoutDefault(){
-			return ur;
+			return layoutDefault;
 		}
 
 		/// <summary>
@@ -323,7 +323,7 @@ public class GUIHierarchyWindowDrawTool : GUIHierarchyWindow, IDragHandler, IPoi
 			bodyContent.SetVerticalLayoutGroup(bodyContent.layoutGroupSettings);
 			
 			if(horizontalWrapper == null){
-				horizontalWrapper               = uq.CreateGUIHierarchyElement("horizontalWrapper", contentWrapper.rectTransform);
+				horizontalWrapper               = manager.CreateGUIHierarchyElement("horizontalWrapper", contentWrapper.rectTransform);
 			}
 			horizontalWrapper.layoutGroupSettings                   = new GUIHierarchyElementLayoutGroupSettings();
 			horizontalWrapper.layoutGroupSettings.childAlignment    = TextAnchor.MiddleCenter;
@@ -337,7 +337,7 @@ public class GUIHierarchyWindowDrawTool : GUIHierarchyWindow, IDragHandler, IPoi
 			if(panelWrapper == null){
 				// panelWrapper is parented to the window itself, not the horizontal row. It
 				// ignores layout, so the pop-up panels do not change the toolbar's size.
-				panelWrapper                    = uq.CreateGUIHierarchyElement("panelWrapper", rectTransform);
+				panelWrapper                    = manager.CreateGUIHierarchyElement("panelWrapper", rectTransform);
 			}
 			panelWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, TextAnchor.UpperLeft, Vector2.zero);
 			panelWrapper.layoutElementSettings                      = new GUIHierarchyElementLayoutElementSettings();
@@ -376,7 +376,7 @@ public class GUIHierarchyWindowDrawTool : GUIHierarchyWindow, IDragHandler, IPoi
 		public virtual GUIHierarchyButton CreateDrawToolButton(string name, string imageId, Transform parent, Vector2 size){
 			GUIHierarchyButton button                               = null;
 			
-			button                                                  = uq.CreateGUIHierarchyButton(name, parent, "", imageId);
+			button                                                  = manager.CreateGUIHierarchyButton(name, parent, "", imageId);
 			// Clicks are routed back to this window's OnButtonClick.
 			button.SetClickCallbackObject(gameObject);
 			
@@ -396,7 +396,7 @@ public class GUIHierarchyWindowDrawTool : GUIHierarchyWindow, IDragHandler, IPoi
 			return button;
 		}
 		public virtual GUIHierarchyImage CreateDrawToolSeparator(string name, string imageId){
-			GUIHierarchyImage separator                             = uq.CreateGUIHierarchyImage(name, horizontalWrapper.transform, imageId);
+			GUIHierarchyImage separator                             = manager.CreateGUIHierarchyImage(name, horizontalWrapper.transform, imageId);
 			separator.layoutGroupSettings                           = new GUIHierarchyElementLayoutGroupSettings();
 			separator.SetHorizontalLayoutGroup(separator.layoutGroupSettings);
 			separator.layoutElementSettings                         = new GUIHierarchyElementLayoutElementSettings();
@@ -424,8 +424,8 @@ public class GUIHierarchyWindowDrawTool : GUIHierarchyWindow, IDragHandler, IPoi
 		{
 			base.UpdateAutoLayout ();
 			// The layout default's draw tool image is reset after every auto-layout pass.
-			if(ur != null){
-				ur.ResetDrawToolImage();
+			if(layoutDefault != null){
+				layoutDefault.ResetDrawToolImage();
 			}
 		}
 		public override void LateUpdateAutoLayout ()
@@ -496,7 +496,7 @@ public class GUIHierarchyWindowDrawTool : GUIHierarchyWindow, IDragHandler, IPoi
 				imageDataId                 += "100";
 				break;
 			}
-			lineButton.icon.SetImageData(uq.GetImageData(imageDataId));
+			lineButton.icon.SetImageData(manager.GetImageData(imageDataId));
 			lineButton.SetActiveState(true);
 		}
 		

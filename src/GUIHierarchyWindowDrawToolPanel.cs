@@ -68,9 +68,9 @@ public class GUIHierarchyWindowDrawToolPanel : GUIHierarchyWindow, IDragHandler,
 
     public override bool InitializationRequirementsMet()
     {
-        // Initialization happens at most once, and only after uq is available, because wrapper
+        // Initialization happens at most once, and only after manager is available, because wrapper
         // creation depends on it.
-        return !initialized && uq != null;
+        return !initialized && manager != null;
     }
 
     public override bool ReadyToInitialize()
@@ -236,7 +236,7 @@ public class GUIHierarchyWindowDrawToolPanel : GUIHierarchyWindow, IDragHandler,
     {
         // The wrapper name uses the current wrapper count, so rows are numbered in order. The
         // caller appends the wrapper to the array only after this returns.
-        GUIHierarchyElement wrapper = uq.CreateGUIHierarchyElement("horizontalWrapper_" + horizontalWrappers.Length, contentWrapper.rectTransform);
+        GUIHierarchyElement wrapper = manager.CreateGUIHierarchyElement("horizontalWrapper_" + horizontalWrappers.Length, contentWrapper.rectTransform);
         wrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         wrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleLeft;
         wrapper.layoutGroupSettings.childAlignmentMirror = true;

@@ -107,12 +107,12 @@ public class GUIHierarchyWindowEvaluate : GUIHierarchyWindow
 		int columnWidth1 = 150;
 		int columnWidth2 = 30;
 
-		this.doneLabel = this.uq.CreateGUIHierarchyLabel ("doneLabel", this.contentWrapper.transform, "label");
+		this.doneLabel = this.manager.CreateGUIHierarchyLabel ("doneLabel", this.contentWrapper.transform, "label");
 		this.doneLabel.fontData.alignment = TextAnchor.MiddleCenter;
 		this.SetText (this.doneLabel, this.doneText);
 		
 		if (this.imagesWrapper == null) {
-			this.imagesWrapper = this.uq.CreateGUIHierarchyElement ("imagesWrapper", this.contentWrapper.transform);
+			this.imagesWrapper = this.manager.CreateGUIHierarchyElement ("imagesWrapper", this.contentWrapper.transform);
 		}
 		this.imagesWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings ();
 		this.imagesWrapper.layoutGroupSettings.padding = new RectOffset (0, 0, 10, 10);
@@ -123,7 +123,7 @@ public class GUIHierarchyWindowEvaluate : GUIHierarchyWindow
 		this.imagesWrapper.SetHorizontalLayoutGroup (this.imagesWrapper.layoutGroupSettings);
 
 			if (this.imageLeftWrapper == null) {
-				this.imageLeftWrapper = this.uq.CreateGUIHierarchyElement ("imageLeftWrapper", this.imagesWrapper.transform);
+				this.imageLeftWrapper = this.manager.CreateGUIHierarchyElement ("imageLeftWrapper", this.imagesWrapper.transform);
 			}
 			this.imageLeftWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings ();
 			this.imageLeftWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
@@ -131,7 +131,7 @@ public class GUIHierarchyWindowEvaluate : GUIHierarchyWindow
 			this.imageLeftWrapper.SetHorizontalLayoutGroup (this.imageLeftWrapper.layoutGroupSettings);
 
 				if (this.imageLeft == null) {
-					this.imageLeft = this.uq.CreateGUIHierarchyImage ("imageLeft", this.imageLeftWrapper.transform, "???");
+					this.imageLeft = this.manager.CreateGUIHierarchyImage ("imageLeft", this.imageLeftWrapper.transform, "???");
 				}
 				this.imageLeft.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings ();
 				this.imageLeft.layoutElementSettings.preferredWidth = 65f;
@@ -139,13 +139,13 @@ public class GUIHierarchyWindowEvaluate : GUIHierarchyWindow
 				this.imageLeft.SetLayoutElement (this.imageLeft.layoutElementSettings);
 
 			if (this.centerWrapper == null) {
-				this.centerWrapper = this.uq.CreateGUIHierarchyElement ("centerWrapper", this.imagesWrapper.transform);
+				this.centerWrapper = this.manager.CreateGUIHierarchyElement ("centerWrapper", this.imagesWrapper.transform);
 			}
 			this.centerWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings ();
 			this.centerWrapper.SetVerticalLayoutGroup (this.centerWrapper.layoutGroupSettings);
 
 			if (this.imageRightWrapper == null) {
-				this.imageRightWrapper = this.uq.CreateGUIHierarchyElement ("imageRightWrapper", this.imagesWrapper.transform);
+				this.imageRightWrapper = this.manager.CreateGUIHierarchyElement ("imageRightWrapper", this.imagesWrapper.transform);
 			}
 			this.imageRightWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings ();
 			this.imageRightWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
@@ -153,7 +153,7 @@ public class GUIHierarchyWindowEvaluate : GUIHierarchyWindow
 			this.imageRightWrapper.SetHorizontalLayoutGroup (this.imageRightWrapper.layoutGroupSettings);
 
 				if (this.imageRight == null) {
-					this.imageRight = this.uq.CreateGUIHierarchyImage ("imageRight", this.imageRightWrapper.transform, "???");
+					this.imageRight = this.manager.CreateGUIHierarchyImage ("imageRight", this.imageRightWrapper.transform, "???");
 				}
 				this.imageRight.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings ();
 				this.imageRight.layoutElementSettings.preferredWidth = 65f;
@@ -168,7 +168,7 @@ public class GUIHierarchyWindowEvaluate : GUIHierarchyWindow
 				this.imageRight.rectTransform.localScale = this.tempVec3;
 
 			if (this.allWrapper == null) {
-				this.allWrapper = this.uq.CreateGUIHierarchyElement ("allWrapper", this.centerWrapper.transform);
+				this.allWrapper = this.manager.CreateGUIHierarchyElement ("allWrapper", this.centerWrapper.transform);
 			}
 			this.allWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings ();
 			this.allWrapper.layoutGroupSettings.padding = new RectOffset (10, 10, 5, 0);
@@ -176,13 +176,13 @@ public class GUIHierarchyWindowEvaluate : GUIHierarchyWindow
 			this.allWrapper.layoutGroupSettings.childForceExpandWidth = true;
 			this.allWrapper.SetHorizontalLayoutGroup (this.allWrapper.layoutGroupSettings);
 
-				this.allLabel = this.uq.CreateGUIHierarchyLabel ("allLabel", this.allWrapper.transform, "label");
+				this.allLabel = this.manager.CreateGUIHierarchyLabel ("allLabel", this.allWrapper.transform, "label");
 				this.allLabel.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings ();
 				this.allLabel.layoutElementSettings.minWidth = columnWidth1;
 				this.allLabel.SetLayoutElement (this.allLabel.layoutElementSettings);
 				this.SetText (this.allLabel, this.allText);
 
-				this.allScoreLabel = this.uq.CreateGUIHierarchyLabel ("allScoreLabel", this.allWrapper.transform, "Label Black");
+				this.allScoreLabel = this.manager.CreateGUIHierarchyLabel ("allScoreLabel", this.allWrapper.transform, "Label Black");
 				this.allScoreLabel.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings ();
 				this.allScoreLabel.layoutElementSettings.minWidth = columnWidth2;
 				this.allScoreLabel.SetLayoutElement (this.allScoreLabel.layoutElementSettings);
@@ -191,7 +191,7 @@ public class GUIHierarchyWindowEvaluate : GUIHierarchyWindow
 				this.SetText (this.allScoreLabel, "" + this.maxQuestion);
 
 			if (this.correctWrapper == null) {
-				this.correctWrapper = this.uq.CreateGUIHierarchyElement ("correctWrapper", this.centerWrapper.transform);
+				this.correctWrapper = this.manager.CreateGUIHierarchyElement ("correctWrapper", this.centerWrapper.transform);
 			}
 			this.correctWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings ();
 			this.correctWrapper.layoutGroupSettings.padding = new RectOffset (10, 10, 5, 0);
@@ -199,20 +199,20 @@ public class GUIHierarchyWindowEvaluate : GUIHierarchyWindow
 			this.correctWrapper.layoutGroupSettings.childForceExpandWidth = true;
 			this.correctWrapper.SetHorizontalLayoutGroup (this.correctWrapper.layoutGroupSettings);
 
-				this.correctLabel = this.uq.CreateGUIHierarchyLabel ("correctLabel", this.correctWrapper.transform, "label");
+				this.correctLabel = this.manager.CreateGUIHierarchyLabel ("correctLabel", this.correctWrapper.transform, "label");
 				this.correctLabel.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings ();
 				this.correctLabel.layoutElementSettings.minWidth = columnWidth1;
 				this.correctLabel.SetLayoutElement (this.correctLabel.layoutElementSettings);
 				this.SetText (this.correctLabel, this.correctText);
 
-				this.correctScoreLabel = this.uq.CreateGUIHierarchyLabel ("correctScoreLabel", this.correctWrapper.transform, "Label Green");
+				this.correctScoreLabel = this.manager.CreateGUIHierarchyLabel ("correctScoreLabel", this.correctWrapper.transform, "Label Green");
 				this.correctScoreLabel.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings ();
 				this.correctScoreLabel.layoutElementSettings.minWidth = columnWidth2;
 				this.correctScoreLabel.SetLayoutElement (this.correctScoreLabel.layoutElementSettings);
 				this.SetText (this.correctScoreLabel, "" + this.scoreCorrect);
 
 			if (this.wrongWrapper == null) {
-				this.wrongWrapper = this.uq.CreateGUIHierarchyElement ("wrongWrapper", this.centerWrapper.transform);
+				this.wrongWrapper = this.manager.CreateGUIHierarchyElement ("wrongWrapper", this.centerWrapper.transform);
 			}
 			this.wrongWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings ();
 			this.wrongWrapper.layoutGroupSettings.padding = new RectOffset (10, 10, 5, 0);
@@ -220,20 +220,20 @@ public class GUIHierarchyWindowEvaluate : GUIHierarchyWindow
 			this.wrongWrapper.layoutGroupSettings.childForceExpandWidth = true;
 			this.wrongWrapper.SetHorizontalLayoutGroup (this.wrongWrapper.layoutGroupSettings);
 
-				this.wrongLabel = this.uq.CreateGUIHierarchyLabel ("wrongLabel", this.wrongWrapper.transform, "label");
+				this.wrongLabel = this.manager.CreateGUIHierarchyLabel ("wrongLabel", this.wrongWrapper.transform, "label");
 				this.wrongLabel.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings ();
 				this.wrongLabel.layoutElementSettings.minWidth = columnWidth1;
 				this.wrongLabel.SetLayoutElement (this.wrongLabel.layoutElementSettings);
 				this.SetText (this.wrongLabel, this.wrongText);
 
-				this.wrongScoreLabel = this.uq.CreateGUIHierarchyLabel ("wrongScoreLabel", this.wrongWrapper.transform, "Label Red");
+				this.wrongScoreLabel = this.manager.CreateGUIHierarchyLabel ("wrongScoreLabel", this.wrongWrapper.transform, "Label Red");
 				this.wrongScoreLabel.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings ();
 				this.wrongScoreLabel.layoutElementSettings.minWidth = columnWidth2;
 				this.wrongScoreLabel.SetLayoutElement (this.wrongScoreLabel.layoutElementSettings);
 				this.SetText (this.wrongScoreLabel, "" + this.scoreWrong);
 
 			if (this.evaluationWrapper == null) {
-				this.evaluationWrapper = this.uq.CreateGUIHierarchyElement ("evaluationWrapper", this.centerWrapper.transform);
+				this.evaluationWrapper = this.manager.CreateGUIHierarchyElement ("evaluationWrapper", this.centerWrapper.transform);
 			}
 			this.evaluationWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings ();
 			this.evaluationWrapper.layoutGroupSettings.padding = new RectOffset (10, 10, 5, 0);
@@ -241,13 +241,13 @@ public class GUIHierarchyWindowEvaluate : GUIHierarchyWindow
 			this.evaluationWrapper.layoutGroupSettings.childForceExpandWidth = true;
 			this.evaluationWrapper.SetHorizontalLayoutGroup (this.evaluationWrapper.layoutGroupSettings);
 
-				this.evaluationLabel = this.uq.CreateGUIHierarchyLabel ("evaluationLabel", this.evaluationWrapper.transform, "label");
+				this.evaluationLabel = this.manager.CreateGUIHierarchyLabel ("evaluationLabel", this.evaluationWrapper.transform, "label");
 				this.evaluationLabel.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings ();
 				this.evaluationLabel.layoutElementSettings.minWidth = columnWidth1;
 				this.evaluationLabel.SetLayoutElement (this.evaluationLabel.layoutElementSettings);
 				this.SetText (this.evaluationLabel, this.evaluationText);
 
-				this.evaluationScoreLabel = this.uq.CreateGUIHierarchyLabel ("evaluationScoreLabel", this.evaluationWrapper.transform, "Label Black");
+				this.evaluationScoreLabel = this.manager.CreateGUIHierarchyLabel ("evaluationScoreLabel", this.evaluationWrapper.transform, "Label Black");
 				this.evaluationScoreLabel.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings ();
 				this.evaluationScoreLabel.layoutElementSettings.minWidth = columnWidth2;
 				this.evaluationScoreLabel.SetLayoutElement (this.evaluationScoreLabel.layoutElementSettings);
@@ -260,7 +260,7 @@ public class GUIHierarchyWindowEvaluate : GUIHierarchyWindow
 				}
 
 			if (this.evaluationFinalWrapper == null) {
-				this.evaluationFinalWrapper = this.uq.CreateGUIHierarchyElement ("evaluationFinalWrapper", this.contentWrapper.transform);
+				this.evaluationFinalWrapper = this.manager.CreateGUIHierarchyElement ("evaluationFinalWrapper", this.contentWrapper.transform);
 			}
 			this.evaluationFinalWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings ();
 			this.evaluationFinalWrapper.layoutGroupSettings.padding = new RectOffset (0, 0, 10, 20);
@@ -269,7 +269,7 @@ public class GUIHierarchyWindowEvaluate : GUIHierarchyWindow
 			this.evaluationFinalWrapper.layoutGroupSettings.childForceExpandHeight = true;
 			this.evaluationFinalWrapper.SetHorizontalLayoutGroup (this.evaluationFinalWrapper.layoutGroupSettings);
 
-				this.evaluationFinalLabel = this.uq.CreateGUIHierarchyLabel ("evaluationFinalLabel", this.evaluationFinalWrapper.transform, "label");
+				this.evaluationFinalLabel = this.manager.CreateGUIHierarchyLabel ("evaluationFinalLabel", this.evaluationFinalWrapper.transform, "label");
 				this.SetText (this.evaluationFinalLabel, this.evaluationFinalLabelText);
 
 				// The threshold is strict: 81 and above is green, and exactly 80 is red. The same
@@ -278,28 +278,28 @@ public class GUIHierarchyWindowEvaluate : GUIHierarchyWindow
 					if (this.percent > 80) {
 						// Assigning fontData replaces the whole font object, so the centred
 						// alignment has to be set again after the swap.
-						this.evaluationFinalLabel.fontData = this.uq.guiFontDatabase.GetFontData ("Label Green Bold");
+						this.evaluationFinalLabel.fontData = this.manager.guiFontDatabase.GetFontData ("Label Green Bold");
 					} else {
-						this.evaluationFinalLabel.fontData = this.uq.guiFontDatabase.GetFontData ("Label Red Bold");
+						this.evaluationFinalLabel.fontData = this.manager.guiFontDatabase.GetFontData ("Label Red Bold");
 					}
 					this.evaluationFinalLabel.fontData.alignment = TextAnchor.MiddleCenter;
 				}
 
 		// The restart button is a vertical stack: a 1-pixel separator line on top, then the
 		// 30-unit-high caption.
-		this.restartButton = this.uq.CreateGUIHierarchyButton ("restartButton", this.contentWrapper.transform, "", "");
+		this.restartButton = this.manager.CreateGUIHierarchyButton ("restartButton", this.contentWrapper.transform, "", "");
 		this.restartButton.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings ();
 		this.restartButton.layoutGroupSettings.childAlignment = TextAnchor.UpperCenter;
 		this.restartButton.layoutGroupSettings.childAlignmentMirror = true;
 		this.restartButton.layoutGroupSettings.childForceExpandWidth = true;
 		this.restartButton.SetVerticalLayoutGroup (this.restartButton.layoutGroupSettings);
 
-			this.separator = this.uq.CreateGUIHierarchyImage ("separator", this.restartButton.transform, "GUI Quiz State Button Separator");
+			this.separator = this.manager.CreateGUIHierarchyImage ("separator", this.restartButton.transform, "GUI Quiz State Button Separator");
 			this.separator.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings ();
 			this.separator.layoutElementSettings.preferredHeight = 1f;
 			this.separator.SetLayoutElement (this.separator.layoutElementSettings);
 
-			this.restartButton.label = this.uq.CreateGUIHierarchyLabel ("restartButtonLabel", this.restartButton.transform, "Evaluate Button Restart");
+			this.restartButton.label = this.manager.CreateGUIHierarchyLabel ("restartButtonLabel", this.restartButton.transform, "Evaluate Button Restart");
 			this.restartButton.label.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings ();
 			this.restartButton.label.layoutGroupSettings.childAlignment = TextAnchor.UpperCenter;
 			this.restartButton.label.layoutGroupSettings.childAlignmentMirror = true;
@@ -313,7 +313,7 @@ public class GUIHierarchyWindowEvaluate : GUIHierarchyWindow
 			// Clicks are routed back to this window's GameObject, where OnButtonClick handles
 			// them.
 			this.restartButton.SetClickCallbackObject (this.gameObject);
-			this.restartButton.label.AddAnimationStateData (this.uq.assetDatabase.animationClips.buttonClick, null);
+			this.restartButton.label.AddAnimationStateData (this.manager.assetDatabase.animationClips.buttonClick, null);
 			this.restartButton.clickAnimation = true;
 			this.SetText (this.restartButton.label, this.restartButtonText);
 
@@ -369,11 +369,11 @@ public class GUIHierarchyWindowEvaluate : GUIHierarchyWindow
 		this.texture = _texture;
 		if (_texture != null) {
 			if (this.imageLeft != null && this.imageLeft.image != null) {
-				this.uq.SetupImage (this.imageLeft, _texture);
+				this.manager.SetupImage (this.imageLeft, _texture);
 				this.imageLeft.image.enabled = true;
 			}
 			if (this.imageRight != null && this.imageRight.image != null) {
-				this.uq.SetupImage (this.imageRight, _texture);
+				this.manager.SetupImage (this.imageRight, _texture);
 				this.imageRight.image.enabled = true;
 			}
 		}
@@ -418,9 +418,9 @@ public class GUIHierarchyWindowEvaluate : GUIHierarchyWindow
 
 		if (this.evaluationFinalLabel != null && this.evaluationFinalLabel.fontData != null) {
 			if (this.percent > 80) {
-				this.evaluationFinalLabel.fontData = this.uq.guiFontDatabase.GetFontData ("Label Green Bold");
+				this.evaluationFinalLabel.fontData = this.manager.guiFontDatabase.GetFontData ("Label Green Bold");
 			} else {
-				this.evaluationFinalLabel.fontData = this.uq.guiFontDatabase.GetFontData ("Label Red Bold");
+				this.evaluationFinalLabel.fontData = this.manager.guiFontDatabase.GetFontData ("Label Red Bold");
 			}
 			this.evaluationFinalLabel.fontData.alignment = TextAnchor.MiddleCenter;
 		}
@@ -501,11 +501,11 @@ public class GUIHierarchyWindowEvaluate : GUIHierarchyWindow
 	}
 
 	/// <summary>
-	/// The manager is assigned before the base setup runs, so the base code sees it in uq.
+	/// The manager is assigned before the base setup runs, so the base code sees it in manager.
 	/// </summary>
 	public override void SetManager (GUIHierarchyManager _manager)
 	{
-		this.uq = _manager;
+		this.manager = _manager;
 		this.SetManager ();
 	}
 

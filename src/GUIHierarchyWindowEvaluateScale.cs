@@ -98,32 +98,32 @@ public class GUIHierarchyWindowEvaluateScale : GUIHierarchyWindow
    
         // Every label is created and given its stored text before SetResult runs. SetResult then
         // hides all of them except the one for the result.
-        restartLabel = uq.CreateGUIHierarchyLabel("restartLabel",contentWrapper.transform,"Quiz Game Question Label");
+        restartLabel = manager.CreateGUIHierarchyLabel("restartLabel",contentWrapper.transform,"Quiz Game Question Label");
         SetText(restartLabel,restartLabelString);
 
-        measure1Label = uq.CreateGUIHierarchyLabel("measure1Label",contentWrapper.transform,"Quiz Game Question Label");
+        measure1Label = manager.CreateGUIHierarchyLabel("measure1Label",contentWrapper.transform,"Quiz Game Question Label");
         SetText(measure1Label,measure1LabelString);
     
-        measure2Label = uq.CreateGUIHierarchyLabel("measure2Label",contentWrapper.transform,"Quiz Game Question Label");
+        measure2Label = manager.CreateGUIHierarchyLabel("measure2Label",contentWrapper.transform,"Quiz Game Question Label");
         SetText(measure2Label,measure2LabelString);
     
-        flawlessLabel = uq.CreateGUIHierarchyLabel("flawlessLabel",contentWrapper.transform,"Quiz Game Question Label");
+        flawlessLabel = manager.CreateGUIHierarchyLabel("flawlessLabel",contentWrapper.transform,"Quiz Game Question Label");
         SetText(flawlessLabel,flawlessLabelString);
     
-        goodLabel = uq.CreateGUIHierarchyLabel("goodLabel",contentWrapper.transform,"Quiz Game Question Label");
+        goodLabel = manager.CreateGUIHierarchyLabel("goodLabel",contentWrapper.transform,"Quiz Game Question Label");
         SetText(goodLabel,goodLabelString);
     
-        wrongLabel = uq.CreateGUIHierarchyLabel("wrongLabel",contentWrapper.transform,"Quiz Game Question Label");
+        wrongLabel = manager.CreateGUIHierarchyLabel("wrongLabel",contentWrapper.transform,"Quiz Game Question Label");
         SetText(wrongLabel,wrongLabelString);
     
-        luckyLabel = uq.CreateGUIHierarchyLabel("luckyLabel",contentWrapper.transform,"Quiz Game Question Label");
+        luckyLabel = manager.CreateGUIHierarchyLabel("luckyLabel",contentWrapper.transform,"Quiz Game Question Label");
         SetText(luckyLabel,luckyLabelString);
    
         // Called before the restart button is created, so the button is always placed after the
         // result labels.
         SetResult(result);
 
-        restartButton = uq.CreateGUIHierarchyButton("restartButton",contentWrapper.transform,"","");
+        restartButton = manager.CreateGUIHierarchyButton("restartButton",contentWrapper.transform,"","");
         restartButton.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		restartButton.layoutGroupSettings.padding = new RectOffset(0,0,15,0);
         restartButton.layoutGroupSettings.paddingMirror = true;
@@ -134,12 +134,12 @@ public class GUIHierarchyWindowEvaluateScale : GUIHierarchyWindow
         restartButton.SetVerticalLayoutGroup(restartButton.layoutGroupSettings);
 
         // A 1 px line at the top of the button, above its label.
-        separator = uq.CreateGUIHierarchyImage("separator",restartButton.transform,"GUI Help Link");
+        separator = manager.CreateGUIHierarchyImage("separator",restartButton.transform,"GUI Help Link");
         separator.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
         separator.layoutElementSettings.preferredHeight = 1;
         separator.SetLayoutElement(separator.layoutElementSettings);
 
-        restartButton.label = uq.CreateGUIHierarchyLabel("restartButtonLabel",restartButton.transform,"Evaluate Button Restart");
+        restartButton.label = manager.CreateGUIHierarchyLabel("restartButtonLabel",restartButton.transform,"Evaluate Button Restart");
         restartButton.label.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         restartButton.label.layoutGroupSettings.childAlignment = TextAnchor.UpperCenter;
         restartButton.label.layoutGroupSettings.childAlignmentMirror = true;
@@ -151,7 +151,7 @@ public class GUIHierarchyWindowEvaluateScale : GUIHierarchyWindow
 
         restartButton.SetClickCallbackObject(gameObject);
         // The click animation plays on the label, not on the button.
-        restartButton.label.AddAnimationStateData(uq.assetDatabase.animationClips.buttonClick,null);
+        restartButton.label.AddAnimationStateData(manager.assetDatabase.animationClips.buttonClick,null);
         restartButton.clickAnimation = true;
 
         // Uses restartButtonText, not restartLabelString. AddText("restart") writes to
@@ -339,7 +339,7 @@ public class GUIHierarchyWindowEvaluateScale : GUIHierarchyWindow
 
     public override void SetManager(GUIHierarchyManager _manager)
     {
-        uq = _manager;
+        manager = _manager;
         SetManager();
     }
 

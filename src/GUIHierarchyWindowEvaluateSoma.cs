@@ -73,10 +73,10 @@ public class GUIHierarchyWindowEvaluateSoma : GUIHierarchyWindow
 
     // Label text is applied from goodLabelString right away, so text given to AddText before the
     // hierarchy exists still shows.
-    goodLabel = uq.CreateGUIHierarchyLabel("goodLabel", contentWrapper.transform, "Quiz Game Question Label");
+    goodLabel = manager.CreateGUIHierarchyLabel("goodLabel", contentWrapper.transform, "Quiz Game Question Label");
     SetText(goodLabel, goodLabelString);
 
-    restartButton = uq.CreateGUIHierarchyButton("restartButton", contentWrapper.transform, "", "");
+    restartButton = manager.CreateGUIHierarchyButton("restartButton", contentWrapper.transform, "", "");
     restartButton.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
     restartButton.layoutGroupSettings.padding = new RectOffset(0, 0, 15, 0);
     restartButton.layoutGroupSettings.paddingMirror = true;
@@ -88,12 +88,12 @@ public class GUIHierarchyWindowEvaluateSoma : GUIHierarchyWindow
 
     // The separator is a child of the button itself, so it sits above the label inside the same
     // vertical layout.
-    separator = uq.CreateGUIHierarchyImage("separator", restartButton.transform, "GUI Help Link");
+    separator = manager.CreateGUIHierarchyImage("separator", restartButton.transform, "GUI Help Link");
     separator.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
     separator.layoutElementSettings.preferredHeight = 1;
     separator.SetLayoutElement(separator.layoutElementSettings);
 
-    restartButton.label = uq.CreateGUIHierarchyLabel("restartButtonLabel", restartButton.transform, "Evaluate Button Restart");
+    restartButton.label = manager.CreateGUIHierarchyLabel("restartButtonLabel", restartButton.transform, "Evaluate Button Restart");
     restartButton.label.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
     restartButton.label.layoutGroupSettings.childAlignment = TextAnchor.UpperCenter;
     restartButton.label.layoutGroupSettings.childAlignmentMirror = true;
@@ -104,7 +104,7 @@ public class GUIHierarchyWindowEvaluateSoma : GUIHierarchyWindow
     restartButton.label.SetLayoutElement(restartButton.label.layoutElementSettings);
     // Clicks are routed to this window's OnButtonClick rather than handled by the button.
     restartButton.SetClickCallbackObject(gameObject);
-    restartButton.label.AddAnimationStateData(uq.assetDatabase.animationClips.buttonClick, null);
+    restartButton.label.AddAnimationStateData(manager.assetDatabase.animationClips.buttonClick, null);
     restartButton.clickAnimation = true;
 
     SetText(restartButton.label, restartButtonText);
@@ -187,7 +187,7 @@ public class GUIHierarchyWindowEvaluateSoma : GUIHierarchyWindow
 
   public override void SetManager(GUIHierarchyManager _manager)
   {
-    uq = _manager;
+    manager = _manager;
     SetManager();
   } // SetManager
 

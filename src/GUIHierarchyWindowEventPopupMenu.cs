@@ -209,9 +209,9 @@ public class GUIHierarchyWindowEventPopupMenu : GUIHierarchyWindow
   {
     // The name joins the current item count and the item id, e.g. "button_2_save" for the third
     // item.
-    var itemObject = uq.CreateUIElement("button_" + menuItems.Length + "_" + itemData.id, contentWrapper.rectTransform, null).gameObject.AddComponent<GUIHierarchyWindowEventPopupMenuItem>();
+    var itemObject = manager.CreateUIElement("button_" + menuItems.Length + "_" + itemData.id, contentWrapper.rectTransform, null).gameObject.AddComponent<GUIHierarchyWindowEventPopupMenuItem>();
     itemObject.itemData = itemData;
-    itemObject.SetManager(uq); // Set GUIHierarchyManager
+    itemObject.SetManager(manager); // Set GUIHierarchyManager
     itemObject.SetEmptyImage(true);
     itemObject.SetGUIHierarchyWindowEventPopupMenu(this);
     // Marked as an exception before Initialize so no image is attached to the item itself.
@@ -233,7 +233,7 @@ public class GUIHierarchyWindowEventPopupMenu : GUIHierarchyWindow
 
   public override void SetManager(GUIHierarchyManager _manager)
   {
-    uq = _manager;
+    manager = _manager;
     SetManager();
   } // SetManager
 

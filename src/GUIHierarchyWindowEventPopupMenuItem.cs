@@ -78,7 +78,7 @@ public class GUIHierarchyWindowEventPopupMenuItem : GUIHierarchyImage
     {
       // Created under the parent rather than the item, so it lays out as the next row below the
       // item.
-      endSeparator = uq.CreateGUIHierarchyImage("endSeparator", rectTransform.parent, "GUI Settings Group Separator");
+      endSeparator = manager.CreateGUIHierarchyImage("endSeparator", rectTransform.parent, "GUI Settings Group Separator");
     } // if
     endSeparator.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
     endSeparator.layoutElementSettings.minHeight = 1;
@@ -89,12 +89,12 @@ public class GUIHierarchyWindowEventPopupMenuItem : GUIHierarchyImage
     endSeparator.contentSizeFitter.horizontalFit = UnityEngine.UI.ContentSizeFitter.FitMode.Unconstrained;
 
     // IconButton
-    labelButton = uq.CreateGUIHierarchyButton("labelButton", rectTransform, "", "GUI Settings Toggle Icon");
+    labelButton = manager.CreateGUIHierarchyButton("labelButton", rectTransform, "", "GUI Settings Toggle Icon");
     // SetGUIHierarchyWindowEventPopupMenu must run before this, or the reference here is null;
     // clicks go to the menu window.
     labelButton.SetClickCallbackObject(guiHierarchyWindowEventPopupMenu.gameObject);
     // LabelButtonText
-    labelButton.label = uq.CreateGUIHierarchyLabel("label_" + itemData.id, labelButton.rectTransform, "Settings Toggle Label");
+    labelButton.label = manager.CreateGUIHierarchyLabel("label_" + itemData.id, labelButton.rectTransform, "Settings Toggle Label");
     // Labels wider than 300 wrap onto more lines instead of widening the menu.
     labelButton.label.SetMaxWidth(300);
     labelButton.label.label = itemData.controlButton.label;
@@ -138,7 +138,7 @@ public class GUIHierarchyWindowEventPopupMenuItem : GUIHierarchyImage
 
   public override void SetManager(GUIHierarchyManager _manager)
   {
-    uq = _manager;
+    manager = _manager;
     SetManager();
   } // SetManager
 

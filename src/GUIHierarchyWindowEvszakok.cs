@@ -62,7 +62,7 @@ public class GUIHierarchyWindowEvszakok : GUIHierarchyWindow
     // Labels already assigned are reused; only missing ones are created.
     if (labelText == null)
     {
-      labelText = uq.CreateGUIHierarchyLabel("labelText", contentWrapper.transform, "label");
+      labelText = manager.CreateGUIHierarchyLabel("labelText", contentWrapper.transform, "label");
     } // if
     labelText.fontData.alignment = TextAnchor.MiddleCenter;
     // Shows values stored by the setters before the hierarchy was built.
@@ -70,7 +70,7 @@ public class GUIHierarchyWindowEvszakok : GUIHierarchyWindow
 
     if (labelDate == null)
     {
-      labelDate = uq.CreateGUIHierarchyLabel("labelDate", contentWrapper.transform, "label");
+      labelDate = manager.CreateGUIHierarchyLabel("labelDate", contentWrapper.transform, "label");
     } // if
     labelDate.fontData.alignment = TextAnchor.MiddleCenter;
     labelDate.label.SetText(currentDate, ""); 
@@ -104,7 +104,7 @@ public class GUIHierarchyWindowEvszakok : GUIHierarchyWindow
 
   public override void SetManager(GUIHierarchyManager _manager)
   {
-    uq = _manager;
+    manager = _manager;
     SetManager();
   } // SetManager
 

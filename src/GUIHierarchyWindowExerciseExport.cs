@@ -288,8 +288,8 @@ public class GUIHierarchyWindowExerciseExport : GUIHierarchyWindow
 	{
 		// The menu is added to the hierarchy and excluded from window graphics here; Initialize
 		// adds it again.
-		GUIHierarchyWindowExerciseExportMenu menu = uq.CreateUIElement(name, parent).gameObject.AddComponent<GUIHierarchyWindowExerciseExportMenu>();
-		menu.SetManager(uq);
+		GUIHierarchyWindowExerciseExportMenu menu = manager.CreateUIElement(name, parent).gameObject.AddComponent<GUIHierarchyWindowExerciseExportMenu>();
+		menu.SetManager(manager);
 		menu.SetGUIHierarchyWindowExerciseExport(this);
 		AddHierarchyElement(menu);
 		AddGraphicException(menu);
@@ -303,7 +303,7 @@ public class GUIHierarchyWindowExerciseExport : GUIHierarchyWindow
 		
 	public override void SetManager(GUIHierarchyManager _manager)
 	{
-		uq = _manager;
+		manager = _manager;
 		SetManager();
 	}
 
@@ -410,7 +410,7 @@ public class GUIHierarchyWindowExerciseExport : GUIHierarchyWindow
 	{
 		// The submenu is a sibling of this window, not a child, so it lays out and moves
 		// separately; its name includes the item type.
-		GUIHierarchyWindowExerciseExport subMenu = uq.CreateUIElement(this.gameObject.name + "_subMenu_" + menuItem.type.ToString(), this.transform.parent)
+		GUIHierarchyWindowExerciseExport subMenu = manager.CreateUIElement(this.gameObject.name + "_subMenu_" + menuItem.type.ToString(), this.transform.parent)
 		.gameObject.AddComponent<GUIHierarchyWindowExerciseExport>();
 		subMenu.width = 200;
 		subMenu.widthReference = GUIHierarchyWindowSizeReference.Window;
@@ -426,7 +426,7 @@ public class GUIHierarchyWindowExerciseExport : GUIHierarchyWindow
 		// The submenu shares this window's export logic, manager, screen and canvas instead of
 		// linking its own.
 		subMenu.SetWindowExerciseExport(windowExerciseExport);
-		subMenu.SetManager(uq);
+		subMenu.SetManager(manager);
 		subMenu.SetVirtualScreen(virtualScreen);
 		subMenu.CreatePositionAnchor();
 		subMenu.UpdatePositionAnchor();
@@ -435,7 +435,7 @@ public class GUIHierarchyWindowExerciseExport : GUIHierarchyWindow
 		// window list.
 		subMenus = subMenus.Concat(new GUIHierarchyWindowExerciseExport[]{subMenu}).ToArray();
 		k.events.AddToReceivers(subMenu.gameObject, MessageSendingMethod.Send);
-		ur.AddGUIHierarchyWindow(subMenu);
+		layoutDefault.AddGUIHierarchyWindow(subMenu);
 		return subMenu;
 	}
 	public virtual void ShowSubMenu(GUIHierarchyWindowExerciseExportMenuItem menuItem)

@@ -248,7 +248,7 @@ public class GUIHierarchyWindowExerciseExportMenu : GUIHierarchyWindowContent
 
 	public virtual void SetupMenuItem(GUIHierarchyWindowExerciseExportMenuItem menuItem)
 	{
-		menuItem.SetManager(uq);
+		menuItem.SetManager(manager);
 		menuItem.SetGUIHierarchyWindowExerciseExport(guiHierarchyWindowExerciseExport);
 		menuItem.SetGUIHierarchyWindowExerciseExportMenu(this);
 		// The graphic exception is added before and after Initialize.
@@ -265,7 +265,7 @@ public class GUIHierarchyWindowExerciseExportMenu : GUIHierarchyWindowContent
 
 	public virtual void CreateMenuItem(ControlButtonStruct controlButton)
 	{	
-		menuItemRectTransform = uq.CreateUIElement("button_" + controlButton.id, rectTransform);
+		menuItemRectTransform = manager.CreateUIElement("button_" + controlButton.id, rectTransform);
 		menuItem = menuItemRectTransform.gameObject.AddComponent<GUIHierarchyWindowExerciseExportMenuItem>();
 		menuItem.type = GUIHierarchyWindowExerciseExportMenuItemType.ControlButton;
 		menuItem.controlButtonStruct = controlButton;
@@ -282,15 +282,15 @@ public class GUIHierarchyWindowExerciseExportMenu : GUIHierarchyWindowContent
 
 	public virtual void CreateMenuItem(GUIHierarchyWindowExerciseExportMenuItemType type)
 	{	
-		menuItemRectTransform = uq.CreateUIElement("button_" + type.ToString(), rectTransform);
+		menuItemRectTransform = manager.CreateUIElement("button_" + type.ToString(), rectTransform);
 		menuItem = menuItemRectTransform.gameObject.AddComponent<GUIHierarchyWindowExerciseExportMenuItem>();
 		menuItem.type = type;
 		menuItem.exerciseExportItem = guiHierarchyWindowExerciseExport.GetExerciseExportItem(type.ToString());
 
 		menuItem.id = "GUI Window Exercise Export Item";
-		if(uq.imageDataManager)
+		if(manager.imageDataManager)
 		{
-			menuItem.SetImageData(uq.GetImageData(menuItem.id));
+			menuItem.SetImageData(manager.GetImageData(menuItem.id));
 		}
 		SetupMenuItem(menuItem);
 		// Generate is moved into a padded horizontal wrapper (5, 5, 2, 0), which sets it apart
@@ -299,7 +299,7 @@ public class GUIHierarchyWindowExerciseExportMenu : GUIHierarchyWindowContent
 		{
 			if(menuItem.menuItemWrapper == null)
 			{
-				menuItem.menuItemWrapper = uq.CreateGUIHierarchyElement("menuItemWrapper", rectTransform);
+				menuItem.menuItemWrapper = manager.CreateGUIHierarchyElement("menuItemWrapper", rectTransform);
 			}
 			menuItem.menuItemWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 			menuItem.menuItemWrapper.layoutGroupSettings.padding = new RectOffset(5, 5, 2, 0);
@@ -311,7 +311,7 @@ public class GUIHierarchyWindowExerciseExportMenu : GUIHierarchyWindowContent
 	
 	public override void SetManager(GUIHierarchyManager _manager)
 	{
-		uq = _manager;
+		manager = _manager;
 		SetManager();
 	}
 

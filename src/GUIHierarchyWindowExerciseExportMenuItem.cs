@@ -154,8 +154,8 @@ public class GUIHierarchyWindowExerciseExportMenuItem : GUIHierarchyImage
         if (type == GUIHierarchyWindowExerciseExportMenuItemType.Generate) 
         {
             id = "GUI Window Exercise Export Button Generate";
-            uq.SetupGUIHierarchyImage(this);
-            SetImageData(uq.GetImageData(id));
+            manager.SetupGUIHierarchyImage(this);
+            SetImageData(manager.GetImageData(id));
             Color imageColor = image.color;
             imageColor.a = 1f;
             image.color = imageColor;
@@ -178,7 +178,7 @@ public class GUIHierarchyWindowExerciseExportMenuItem : GUIHierarchyImage
         // If end separator wrapper is null, create new end separator wrapper
         if (endSeparatorWrapper == null)
         {
-            endSeparatorWrapper = uq.CreateGUIHierarchyElement("endSeparatorWrapper", rectTransform.parent);
+            endSeparatorWrapper = manager.CreateGUIHierarchyElement("endSeparatorWrapper", rectTransform.parent);
         }
 
         endSeparatorWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -189,7 +189,7 @@ public class GUIHierarchyWindowExerciseExportMenuItem : GUIHierarchyImage
         // If end separator is null, create new end separator
         if (endSeparator == null)
         {
-            endSeparator = uq.CreateGUIHierarchyImage("endSeparator", endSeparatorWrapper.rectTransform, "GUI Help Link");
+            endSeparator = manager.CreateGUIHierarchyImage("endSeparator", endSeparatorWrapper.rectTransform, "GUI Help Link");
         }
         endSeparator.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
         endSeparator.layoutElementSettings.minHeight = 1;
@@ -207,7 +207,7 @@ public class GUIHierarchyWindowExerciseExportMenuItem : GUIHierarchyImage
         // Creates icon button
         if (type != GUIHierarchyWindowExerciseExportMenuItemType.ControlButton && type != GUIHierarchyWindowExerciseExportMenuItemType.Generate)
         {
-            iconButton = uq.CreateGUIHierarchyButton("iconButton", rectTransform, "", "GUI Window Exercise Export Item Icon " + type.ToString());
+            iconButton = manager.CreateGUIHierarchyButton("iconButton", rectTransform, "", "GUI Window Exercise Export Item Icon " + type.ToString());
             // Clicks are routed to the menu's game object, so the menu decides what a press on any
             // part of the entry means.
             iconButton.SetClickCallbackObject(guiHierarchyWindowExerciseExport.menu.gameObject);
@@ -227,7 +227,7 @@ public class GUIHierarchyWindowExerciseExportMenuItem : GUIHierarchyImage
         }
 
         // Creates label button
-        labelButton = uq.CreateGUIHierarchyButton("labelButton", rectTransform, "", "");
+        labelButton = manager.CreateGUIHierarchyButton("labelButton", rectTransform, "", "");
         labelButton.SetClickCallbackObject(guiHierarchyWindowExerciseExport.menu.gameObject);
         fontData = "";
         // Generate uses the button font and has no separate active font. The other types switch to
@@ -248,7 +248,7 @@ public class GUIHierarchyWindowExerciseExportMenuItem : GUIHierarchyImage
             }
             labelButton.SetActiveStateFontData("Exercise Export Item Active");    
         }
-        labelButton.label = uq.CreateGUIHierarchyLabel("label_" + type.ToString(), labelButton.rectTransform, fontData);
+        labelButton.label = manager.CreateGUIHierarchyLabel("label_" + type.ToString(), labelButton.rectTransform, fontData);
         labelButton.label.UseCustomFontData();
 
         labelButton.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -277,7 +277,7 @@ public class GUIHierarchyWindowExerciseExportMenuItem : GUIHierarchyImage
         // Creates submenu button
         if (type != GUIHierarchyWindowExerciseExportMenuItemType.ControlButton && type != GUIHierarchyWindowExerciseExportMenuItemType.Generate && type != GUIHierarchyWindowExerciseExportMenuItemType.Quiz)
         {
-            subMenuButton = uq.CreateGUIHierarchyButton("subMenuButton", rectTransform, "", "GUI Window Exercise Export Submenu Icon");
+            subMenuButton = manager.CreateGUIHierarchyButton("subMenuButton", rectTransform, "", "GUI Window Exercise Export Submenu Icon");
             subMenuButton.SetClickCallbackObject(guiHierarchyWindowExerciseExport.menu.gameObject);
             subMenuButton.SetEmptyImage(true);
 
@@ -351,7 +351,7 @@ public class GUIHierarchyWindowExerciseExportMenuItem : GUIHierarchyImage
     {
         base.Initialize();
 
-        uq.SetSkinSizeChangeCallbackObject(this);
+        manager.SetSkinSizeChangeCallbackObject(this);
 
         AddHierarchyElement(iconButton);
         AddHierarchyElement(labelButton);
@@ -385,7 +385,7 @@ public class GUIHierarchyWindowExerciseExportMenuItem : GUIHierarchyImage
     /// </summary>
     public override void SetManager(GUIHierarchyManager _manager)
     {
-        uq = _manager;
+        manager = _manager;
         SetManager();
     }
 

@@ -81,7 +81,7 @@ public class GUIHierarchyWindowHearthGUI : GUIHierarchyWindow
 		base.InitializeHierarchy();
 
 		if(image == null){
-            image = uq.CreateGUIHierarchyImage(
+            image = manager.CreateGUIHierarchyImage(
    			    "image",
                  this.contentWrapper.transform,
                 "???"
@@ -99,11 +99,11 @@ public class GUIHierarchyWindowHearthGUI : GUIHierarchyWindow
 		image.SetLayoutElement(image.layoutElementSettings);
 
 		image.SetRawImage(texture);
-        // The material is taken from the manager, so uq must be set before the hierarchy is built.
-        image.rawImage.material = uq.imageMaterial;
+        // The material is taken from the manager, so manager must be set before the hierarchy is built.
+        image.rawImage.material = manager.imageMaterial;
 
 		if(buttonWrapper == null){
-            buttonWrapper = uq.CreateGUIHierarchyElement(
+            buttonWrapper = manager.CreateGUIHierarchyElement(
    			    "buttonWrapper",
                  this.contentWrapper.transform
             );
@@ -126,7 +126,7 @@ public class GUIHierarchyWindowHearthGUI : GUIHierarchyWindow
 		// The separators are created on every run, with no null check unlike the buttons. They are
 		// created in sibling order between the buttons, so the order of these create calls decides
 		// the stacking: separator, button1, separator, button2.
-		separator1 = uq.CreateGUIHierarchyImage(
+		separator1 = manager.CreateGUIHierarchyImage(
   			    "separator1",
                  buttonWrapper.transform,
                 "GUI Quiz Game Button Separator"
@@ -139,7 +139,7 @@ public class GUIHierarchyWindowHearthGUI : GUIHierarchyWindow
 
 		if(button1 == null){
 	        // Create the button object.
-	        button1 = uq.CreateGUIHierarchyButton(
+	        button1 = manager.CreateGUIHierarchyButton(
 	        	"button1",
 	            buttonWrapper.transform,
 	            "???",
@@ -173,7 +173,7 @@ public class GUIHierarchyWindowHearthGUI : GUIHierarchyWindow
         
 		// Setup the button's label.
         if(button1.label == null){
-            button1.label = uq.CreateGUIHierarchyLabel(
+            button1.label = manager.CreateGUIHierarchyLabel(
                 "label1",
                 button1.transform,
                 "Label Black"
@@ -185,7 +185,7 @@ public class GUIHierarchyWindowHearthGUI : GUIHierarchyWindow
             }
         }
 
-		separator2 = uq.CreateGUIHierarchyImage(
+		separator2 = manager.CreateGUIHierarchyImage(
   			    "separator2",
                  buttonWrapper.transform,
                 "GUI Quiz Game Button Separator"
@@ -197,7 +197,7 @@ public class GUIHierarchyWindowHearthGUI : GUIHierarchyWindow
 
 		if(button2 == null){
 	        // Create the button object.
-	        button2 = uq.CreateGUIHierarchyButton(
+	        button2 = manager.CreateGUIHierarchyButton(
 	        	"button2",
 	            buttonWrapper.transform,
 	            "???",
@@ -231,7 +231,7 @@ public class GUIHierarchyWindowHearthGUI : GUIHierarchyWindow
         
 		// Setup the button's label.
         if(button2.label == null){
-            button2.label = uq.CreateGUIHierarchyLabel(
+            button2.label = manager.CreateGUIHierarchyLabel(
                 "label2",
                 button2.transform,
                 "Label Black"
@@ -269,8 +269,8 @@ public class GUIHierarchyWindowHearthGUI : GUIHierarchyWindow
      
 	public override void SetManager(GUIHierarchyManager _manager){
 	    // The manager is stored before the parameterless overload runs, so base code there already
-	    // sees uq.
-	    uq = _manager;
+	    // sees manager.
+	    manager = _manager;
 	    SetManager();
 	}
      

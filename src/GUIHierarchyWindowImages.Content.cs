@@ -109,10 +109,10 @@ public class GUIHierarchyWindowImagesContent: GUIHierarchyWindowContent{
             // A RenderTexture cannot be cast to Texture2D, so it is shown as a raw image with the
             // manager's image material.
             if(contentData.image.GetType() != typeof(RenderTexture)){
-                uq.SetupImage(image, (Texture2D)contentData.image);
+                manager.SetupImage(image, (Texture2D)contentData.image);
             }else{
                 image.SetRawImage(contentData.image);
-                image.rawImage.material = uq.imageMaterial;
+                image.rawImage.material = manager.imageMaterial;
             }
 
             image.DoUpdateSprite();
@@ -152,7 +152,7 @@ public class GUIHierarchyWindowImagesContent: GUIHierarchyWindowContent{
 
         if(image == null){
             // An image assigned beforehand is reused; one is created only when none exists.
-            image = uq.CreateGUIHierarchyImage("image", rectTransform, "");
+            image = manager.CreateGUIHierarchyImage("image", rectTransform, "");
         }
 
 		image.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -164,7 +164,7 @@ public class GUIHierarchyWindowImagesContent: GUIHierarchyWindowContent{
 	}
 	
 	public override void SetManager(GUIHierarchyManager _manager){
-		uq = _manager;
+		manager = _manager;
 		SetManager();
 	}
 	

@@ -94,9 +94,9 @@ public class GUIHierarchyWindowImagesGroup: GUIHierarchyElement{
 	}
 
 	public virtual GUIHierarchyWindowImagesContent CreateContent(string name, Transform parent, WindowImageStruct contentData){
-		GUIHierarchyWindowImagesContent content = uq.CreateUIElement(name, parent).gameObject.AddComponent<GUIHierarchyWindowImagesContent>();
+		GUIHierarchyWindowImagesContent content = manager.CreateUIElement(name, parent).gameObject.AddComponent<GUIHierarchyWindowImagesContent>();
 
-		content.SetManager(uq);
+		content.SetManager(manager);
 		content.contentData = contentData;
 
 		// Without an owning window set first, the page is neither linked nor registered, and its
@@ -128,7 +128,7 @@ public class GUIHierarchyWindowImagesGroup: GUIHierarchyElement{
     }
 	
 	public override void SetManager(GUIHierarchyManager _manager){
-		uq = _manager;
+		manager = _manager;
 		SetManager();
 	}
 	

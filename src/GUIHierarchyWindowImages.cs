@@ -184,7 +184,7 @@ public class GUIHierarchyWindowImages : GUIHierarchyWindow
 		// Each element is created only when no existing one was assigned, such as from a prefab.
 		// Its layout settings are rebuilt every time.
 		if((UnityEngine.Object)this.wrapper == (UnityEngine.Object)null){
-			this.wrapper = uq.CreateGUIHierarchyElement("wrapper", this.contentWrapper.transform);
+			this.wrapper = manager.CreateGUIHierarchyElement("wrapper", this.contentWrapper.transform);
 		}
 		this.wrapper.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
 		this.wrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -192,7 +192,7 @@ public class GUIHierarchyWindowImages : GUIHierarchyWindow
 		this.wrapper.SetVerticalLayoutGroup(this.wrapper.layoutGroupSettings);
 
 		if((UnityEngine.Object)this.groupWrapper == (UnityEngine.Object)null){
-			this.groupWrapper = uq.CreateGUIHierarchyElement("groupWrapper", this.wrapper.transform);
+			this.groupWrapper = manager.CreateGUIHierarchyElement("groupWrapper", this.wrapper.transform);
 		}
 		this.groupWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		this.groupWrapper.layoutGroupSettings.childForceExpandWidth = true;
@@ -205,7 +205,7 @@ public class GUIHierarchyWindowImages : GUIHierarchyWindow
 		this.groupWrapper.SetLayoutElement(this.groupWrapper.layoutElementSettings);
 
 		if((UnityEngine.Object)this.buttonWrapper == (UnityEngine.Object)null){
-			this.buttonWrapper = uq.CreateGUIHierarchyElement("buttonWrapper", this.wrapper.transform);
+			this.buttonWrapper = manager.CreateGUIHierarchyElement("buttonWrapper", this.wrapper.transform);
 		}
 		this.buttonWrapper.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		this.buttonWrapper.layoutElementSettings.preferredHeight = this.buttonWrapperHeight;
@@ -217,7 +217,7 @@ public class GUIHierarchyWindowImages : GUIHierarchyWindow
 		this.buttonWrapper.contentSizeFitter.horizontalFit = ContentSizeFitter.FitMode.Unconstrained;
 
 		if((UnityEngine.Object)this.buttonWrapperLeft == (UnityEngine.Object)null){
-			this.buttonWrapperLeft = uq.CreateGUIHierarchyElement("buttonWrapperLeft", this.buttonWrapper.transform);
+			this.buttonWrapperLeft = manager.CreateGUIHierarchyElement("buttonWrapperLeft", this.buttonWrapper.transform);
 		}
 		this.buttonWrapperLeft.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
 		this.buttonWrapperLeft.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -229,7 +229,7 @@ public class GUIHierarchyWindowImages : GUIHierarchyWindow
 		this.buttonWrapperLeft.SetHorizontalLayoutGroup(this.buttonWrapperLeft.layoutGroupSettings);
 
 		if((UnityEngine.Object)this.buttonWrapperCenter == (UnityEngine.Object)null){
-			this.buttonWrapperCenter = uq.CreateGUIHierarchyElement("buttonWrapperCenter", this.buttonWrapper.transform);
+			this.buttonWrapperCenter = manager.CreateGUIHierarchyElement("buttonWrapperCenter", this.buttonWrapper.transform);
 		}
 		this.buttonWrapperCenter.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
 		this.buttonWrapperCenter.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -240,7 +240,7 @@ public class GUIHierarchyWindowImages : GUIHierarchyWindow
 		this.buttonWrapperCenter.SetHorizontalLayoutGroup(this.buttonWrapperCenter.layoutGroupSettings);
 
 		if((UnityEngine.Object)this.buttonWrapperRight == (UnityEngine.Object)null){
-			this.buttonWrapperRight = uq.CreateGUIHierarchyElement("buttonWrapperRight", this.buttonWrapper.transform);
+			this.buttonWrapperRight = manager.CreateGUIHierarchyElement("buttonWrapperRight", this.buttonWrapper.transform);
 		}
 		this.buttonWrapperRight.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
 		this.buttonWrapperRight.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -252,13 +252,13 @@ public class GUIHierarchyWindowImages : GUIHierarchyWindow
 		this.buttonWrapperRight.SetHorizontalLayoutGroup(this.buttonWrapperRight.layoutGroupSettings);
 
 		if((UnityEngine.Object)this.buttonLeft == (UnityEngine.Object)null){
-			this.buttonLeft = uq.CreateGUIHierarchyButton("buttonLeft", this.buttonWrapperLeft.transform,"GUI Button","");
+			this.buttonLeft = manager.CreateGUIHierarchyButton("buttonLeft", this.buttonWrapperLeft.transform,"GUI Button","");
 		}
 
 		// A label is built only when the button has none. Its text is then the current
 		// buttonLeftText.
 		if(!this.buttonLeft.label){
-			this.buttonLeft.label = uq.CreateGUIHierarchyLabel("buttonLabel",this.buttonLeft.transform,"Help Label Center");
+			this.buttonLeft.label = manager.CreateGUIHierarchyLabel("buttonLabel",this.buttonLeft.transform,"Help Label Center");
 			this.buttonLeft.label.label = new GUITextData();
 			this.buttonLeft.label.label.SetText(this.buttonLeftText);
 			this.buttonLeft.label.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -277,11 +277,11 @@ public class GUIHierarchyWindowImages : GUIHierarchyWindow
 		this.buttonLeft.SetClickCallbackObject(this.gameObject);
 
 		if((UnityEngine.Object)this.buttonRight == (UnityEngine.Object)null){
-			this.buttonRight = uq.CreateGUIHierarchyButton("buttonRight", this.buttonWrapperRight.transform,"GUI Button","");
+			this.buttonRight = manager.CreateGUIHierarchyButton("buttonRight", this.buttonWrapperRight.transform,"GUI Button","");
 		}
 
 		if(!this.buttonRight.label){
-			this.buttonRight.label = uq.CreateGUIHierarchyLabel("buttonLabel",this.buttonRight.transform,"Help Label Center");
+			this.buttonRight.label = manager.CreateGUIHierarchyLabel("buttonLabel",this.buttonRight.transform,"Help Label Center");
 			this.buttonRight.label.label = new GUITextData();
 			this.buttonRight.label.label.SetText(this.buttonRightText);
 			this.buttonRight.label.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -309,7 +309,7 @@ public class GUIHierarchyWindowImages : GUIHierarchyWindow
 		}
 
 		if((UnityEngine.Object)this.centerLabel == (UnityEngine.Object)null){
-			this.centerLabel = uq.CreateGUIHierarchyLabel("centerLabel", this.buttonWrapperCenter.transform,"label");
+			this.centerLabel = manager.CreateGUIHierarchyLabel("centerLabel", this.buttonWrapperCenter.transform,"label");
 		}
 	
 		this.centerLabel.SetMaxWidth(200f);
@@ -372,8 +372,8 @@ public class GUIHierarchyWindowImages : GUIHierarchyWindow
 	}
 
 	public virtual GUIHierarchyWindowImagesGroup CreateGroup(string name, Transform parent, WindowImageGroupStruct groupData ){
-		GUIHierarchyWindowImagesGroup returnObject = uq.CreateUIElement( name, parent ).gameObject.AddComponent<GUIHierarchyWindowImagesGroup>();
-		returnObject.SetManager(uq);
+		GUIHierarchyWindowImagesGroup returnObject = manager.CreateUIElement( name, parent ).gameObject.AddComponent<GUIHierarchyWindowImagesGroup>();
+		returnObject.SetManager(manager);
 		returnObject.groupData = groupData;
 		returnObject.SetGUIHierarchyWindowImages(this);
 		return returnObject;
@@ -447,7 +447,7 @@ public class GUIHierarchyWindowImages : GUIHierarchyWindow
 				minimumButtonBarWidth += (this.buttonRight.rectTransform.rect.width);
 				minimumButtonBarWidth += (this.centerLabel.rectTransform.rect.width);
 			}
-			minimumButtonBarWidth += (fixedPaddingOffset*uq.skinSize*6);
+			minimumButtonBarWidth += (fixedPaddingOffset*manager.skinSize*6);
 			minimumButtonBarWidth += headerPaddingOffset;
 		}
 		return minimumButtonBarWidth;
@@ -470,8 +470,8 @@ public class GUIHierarchyWindowImages : GUIHierarchyWindow
 			// footer, button bar and content padding. The next check caps it by the available
 			// width over the aspect ratio. For example, with 800 available width and an aspect
 			// ratio of 2, the height is capped at 400.
-			maxImageHeight = virtualScreenRectTransform.rect.height*uq.skinSize - verticalOffset*2f - headerHeight - footerHeight - buttonWrapperHeight - contentWrapperPadding.top - contentWrapperPadding.bottom;
-			maxImageWidth = ((virtualScreenRectTransform.rect.width/uq.skinSize - horizontalOffset*2 - GetContentOuterWidth()));
+			maxImageHeight = virtualScreenRectTransform.rect.height*manager.skinSize - verticalOffset*2f - headerHeight - footerHeight - buttonWrapperHeight - contentWrapperPadding.top - contentWrapperPadding.bottom;
+			maxImageWidth = ((virtualScreenRectTransform.rect.width/manager.skinSize - horizontalOffset*2 - GetContentOuterWidth()));
 
 			if(maxImageHeight > (maxImageWidth/this.groups[this.groupIndex].contents[this.contentIndex].imageAspectRatio)){
 				maxImageHeight =  (maxImageWidth/this.groups[this.groupIndex].contents[this.contentIndex].imageAspectRatio);
@@ -545,7 +545,7 @@ public class GUIHierarchyWindowImages : GUIHierarchyWindow
 	}
 		
 	public override void SetManager(GUIHierarchyManager _manager){
-		this.uq = _manager;
+		this.manager = _manager;
 		this.SetManager();
 	}
 

@@ -134,9 +134,9 @@ public class GUIHierarchyWindowInfo: GUIHierarchyWindow{
 	public virtual GUIHierarchyWindowContent CreateDataContent(GUIHierarchyWindowInfoDataSheet dataSheet){
 		// The content is placed under the sheet's current parent, and the sheet is then moved into
 		// it.
-		GUIHierarchyWindowContent content = uq.CreateUIElement("content_"+dataSheet.name, dataSheet.rectTransform.parent).gameObject.AddComponent<GUIHierarchyWindowContent>();
+		GUIHierarchyWindowContent content = manager.CreateUIElement("content_"+dataSheet.name, dataSheet.rectTransform.parent).gameObject.AddComponent<GUIHierarchyWindowContent>();
 		content.title = dataSheet.data.title.label;
-		content.SetManager(uq);
+		content.SetManager(manager);
 
 		dataSheet.SetParent(content.rectTransform);
 		dataSheet.SetWindowContent(content);
@@ -152,8 +152,8 @@ public class GUIHierarchyWindowInfo: GUIHierarchyWindow{
 	}
 
 	public virtual GUIHierarchyWindowInfoDataSheet CreateDataItem(string name, Transform parent, WindowInfoContentData data){
-		GUIHierarchyWindowInfoDataSheet dataSheet = uq.CreateUIElement(name, parent).gameObject.AddComponent<GUIHierarchyWindowInfoDataSheet>();
-		dataSheet.SetManager(uq);
+		GUIHierarchyWindowInfoDataSheet dataSheet = manager.CreateUIElement(name, parent).gameObject.AddComponent<GUIHierarchyWindowInfoDataSheet>();
+		dataSheet.SetManager(manager);
 		dataSheet.data = data;
         dataSheet.SetGUIHierarchyWindowInfo(this);
 
@@ -178,7 +178,7 @@ public class GUIHierarchyWindowInfo: GUIHierarchyWindow{
 	}
 	
 	public override void SetManager(GUIHierarchyManager _manager){
-		uq = _manager;
+		manager = _manager;
 		SetManager();
 	}
 	

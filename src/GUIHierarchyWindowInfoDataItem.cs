@@ -85,7 +85,7 @@ public class GUIHierarchyWindowInfoDataItem : GUIHierarchyElement
     {
       // An existing separator is reused, but a new ContentSizeFitter is still added to it below.
       if ((Object) this.upperSeparator == (Object) null)
-        this.upperSeparator = this.uq.CreateGUIHierarchyImage("upperSeparator", this.transform, "GUI Help Link");
+        this.upperSeparator = this.manager.CreateGUIHierarchyImage("upperSeparator", this.transform, "GUI Help Link");
       this.upperSeparator.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
       this.upperSeparator.layoutElementSettings.minHeight = 1f;
       this.upperSeparator.layoutElementSettings.flexibleWidth = 1f;
@@ -95,7 +95,7 @@ public class GUIHierarchyWindowInfoDataItem : GUIHierarchyElement
       // the full width.
       this.upperSeparator.contentSizeFitter.verticalFit = ContentSizeFitter.FitMode.MinSize;
       this.upperSeparator.contentSizeFitter.horizontalFit = ContentSizeFitter.FitMode.Unconstrained;
-      this.headerButton = this.uq.CreateGUIHierarchyButton("headerButton", (Transform) this.rectTransform, "GUI Window Button Highlight", "GUI Text Game Window Button Compact");
+      this.headerButton = this.manager.CreateGUIHierarchyButton("headerButton", (Transform) this.rectTransform, "GUI Window Button Highlight", "GUI Text Game Window Button Compact");
       this.headerButton.icon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
       this.headerButton.icon.layoutElementSettings.preferredWidth = 26f;
       this.headerButton.icon.layoutElementSettings.preferredHeight = 26f;
@@ -126,7 +126,7 @@ public class GUIHierarchyWindowInfoDataItem : GUIHierarchyElement
       }
       // Clicks are routed to this object, which is where OnButtonClick receives them.
       this.headerButton.SetClickCallbackObject(this.gameObject);
-      this.headerButton.label = this.uq.CreateGUIHierarchyLabel("textLabel_" + this.itemData.headerData.label.GetText(), (Transform) this.headerButton.rectTransform, "label");
+      this.headerButton.label = this.manager.CreateGUIHierarchyLabel("textLabel_" + this.itemData.headerData.label.GetText(), (Transform) this.headerButton.rectTransform, "label");
       this.headerButton.label.label = this.itemData.headerData.label;
       this.headerButton.label.fontData.alignment = TextAnchor.MiddleCenter;
       this.headerButton.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -136,7 +136,7 @@ public class GUIHierarchyWindowInfoDataItem : GUIHierarchyElement
       this.headerButton.layoutGroupSettings.childAlignmentMirror = true;
       this.headerButton.SetHorizontalLayoutGroup(this.headerButton.layoutGroupSettings);
       if ((Object) this.lowerSeparator == (Object) null)
-        this.lowerSeparator = this.uq.CreateGUIHierarchyImage("lowerSeparator", this.transform, "GUI Help Link");
+        this.lowerSeparator = this.manager.CreateGUIHierarchyImage("lowerSeparator", this.transform, "GUI Help Link");
       this.lowerSeparator.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
       this.lowerSeparator.layoutElementSettings.minHeight = 1f;
       this.lowerSeparator.layoutElementSettings.flexibleWidth = 1f;
@@ -161,7 +161,7 @@ public class GUIHierarchyWindowInfoDataItem : GUIHierarchyElement
     // created and maxWidth keeps whatever the image step set.
     if (this.itemData.textData == null || this.itemData.textData.label == null)
       return;
-    this.textLabelWrapper = this.uq.CreateGUIHierarchyElement("textLabelWrapper", this.transform);
+    this.textLabelWrapper = this.manager.CreateGUIHierarchyElement("textLabelWrapper", this.transform);
     this.textLabelWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
     this.textLabelWrapper.layoutGroupSettings.padding = new RectOffset(4, 4, 5, 5);
     this.textLabelWrapper.layoutGroupSettings.paddingMirror = true;
@@ -169,7 +169,7 @@ public class GUIHierarchyWindowInfoDataItem : GUIHierarchyElement
     this.textLabelWrapper.layoutGroupSettings.childAlignmentMirror = true;
     this.textLabelWrapper.SetHorizontalLayoutGroup(this.textLabelWrapper.layoutGroupSettings);
     ((Component) this.textLabelWrapper).gameObject.SetActive(!this.itemData.closed);
-    this.textLabel = this.uq.CreateGUIHierarchyLabel("textLabel_" + this.itemData.textData.label.GetText(), (Transform) this.textLabelWrapper.rectTransform, "label");
+    this.textLabel = this.manager.CreateGUIHierarchyLabel("textLabel_" + this.itemData.textData.label.GetText(), (Transform) this.textLabelWrapper.rectTransform, "label");
     if ((Object) this.hierarchyWindowContent != (Object) null)
       this.hierarchyWindowContent.AddHierarchyGraphic((GUIHierarchyGraphic) this.textLabel);
     if ((Object) this.guiHierarchyWindowInfo != (Object) null && (Object) this.guiHierarchyWindowInfo.body != (Object) null && (Object) this.guiHierarchyWindowInfo.body != (Object) null)
@@ -180,14 +180,14 @@ public class GUIHierarchyWindowInfoDataItem : GUIHierarchyElement
 
   public void CreateImageElement()
   {
-    this.imageElementWrapper = this.uq.CreateGUIHierarchyElement("imageElementWrapper", this.rectTransform);
+    this.imageElementWrapper = this.manager.CreateGUIHierarchyElement("imageElementWrapper", this.rectTransform);
     this.imageElementWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
     this.imageElementWrapper.layoutGroupSettings.padding = new RectOffset(4, 4, 4, 4);
     this.imageElementWrapper.layoutGroupSettings.paddingMirror = true;
     this.imageElementWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
     this.imageElementWrapper.layoutGroupSettings.childAlignmentMirror = true;
     this.imageElementWrapper.SetHorizontalLayoutGroup(this.imageElementWrapper.layoutGroupSettings);
-    this.imageElement = this.uq.CreateGUIHierarchyImage("imageElement", (Transform) this.imageElementWrapper.rectTransform, "");
+    this.imageElement = this.manager.CreateGUIHierarchyImage("imageElement", (Transform) this.imageElementWrapper.rectTransform, "");
     if ((Object) this.hierarchyWindowContent != (Object) null)
       this.hierarchyWindowContent.AddHierarchyGraphic((GUIHierarchyGraphic) this.imageElement);
     // The same sum is used with the image wrapper padding of 4 on each side. If there is no window
@@ -205,7 +205,7 @@ public class GUIHierarchyWindowInfoDataItem : GUIHierarchyElement
     // A RenderTexture cannot be turned into a sprite, so it is shown as a raw image; any other
     // texture is cast to Texture2D.
     if (this.itemData.imageData.image.GetType() != typeof (RenderTexture))
-      this.imageElement.image.sprite = this.uq.CreateSprite((Texture2D) this.itemData.imageData.image);
+      this.imageElement.image.sprite = this.manager.CreateSprite((Texture2D) this.itemData.imageData.image);
     else
       this.imageElement.SetRawImage(this.itemData.imageData.image);
     this.imageElement.DoUpdateSprite();
@@ -246,7 +246,7 @@ public class GUIHierarchyWindowInfoDataItem : GUIHierarchyElement
     if (!((Object) this.imageElement != (Object) null))
       return;
     if (this.itemData.imageData.image.GetType() != typeof (RenderTexture))
-      this.imageElement.image.sprite = this.uq.CreateSprite((Texture2D) this.itemData.imageData.image);
+      this.imageElement.image.sprite = this.manager.CreateSprite((Texture2D) this.itemData.imageData.image);
     else
       this.imageElement.SetRawImage(this.itemData.imageData.image);
     // The width cap applies only after a panel width is known; otherwise the full scaled image
@@ -267,7 +267,7 @@ public class GUIHierarchyWindowInfoDataItem : GUIHierarchyElement
 
   public override void SetManager(GUIHierarchyManager _manager)
   {
-    this.uq = _manager;
+    this.manager = _manager;
     this.SetManager();
   }
 
@@ -330,10 +330,10 @@ public class GUIHierarchyWindowInfoDataItem : GUIHierarchyElement
     if (this.itemData.closed)
     {
       if ((Object) this.headerButton.icon != (Object) null)
-        this.headerButton.icon.SetImageData(this.uq.imageDataManager.GetImageData("GUI Text Game Window Button Full"));
+        this.headerButton.icon.SetImageData(this.manager.imageDataManager.GetImageData("GUI Text Game Window Button Full"));
     }
     else if ((Object) this.headerButton.icon != (Object) null)
-      this.headerButton.icon.SetImageData(this.uq.imageDataManager.GetImageData("GUI Text Game Window Button Compact"));
+      this.headerButton.icon.SetImageData(this.manager.imageDataManager.GetImageData("GUI Text Game Window Button Compact"));
     // A closed entry hides its text and image. An open entry shows each part only if it has
     // content.
     if (this.itemData.closed)

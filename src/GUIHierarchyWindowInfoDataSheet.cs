@@ -110,8 +110,8 @@ public class GUIHierarchyWindowInfoDataSheet : GUIHierarchyElement
   {
     // The name is numbered from the current array length, so items are named dataItem_0,
     // dataItem_1 and so on.
-    GUIHierarchyWindowInfoDataItem itemDataItem = this.uq.CreateUIElement("dataItem_" + (object) this.dataItems.Length, (Transform) this.rectTransform).gameObject.AddComponent<GUIHierarchyWindowInfoDataItem>();
-    itemDataItem.SetManager(this.uq);
+    GUIHierarchyWindowInfoDataItem itemDataItem = this.manager.CreateUIElement("dataItem_" + (object) this.dataItems.Length, (Transform) this.rectTransform).gameObject.AddComponent<GUIHierarchyWindowInfoDataItem>();
+    itemDataItem.SetManager(this.manager);
     itemDataItem.itemData = itemData;
     itemDataItem.SetGUIHierarchyWindowInfo(this.guiHierarchyWindowInfo);
     this.AddHierarchyElement((GUIHierarchyElement) itemDataItem);
@@ -137,7 +137,7 @@ public class GUIHierarchyWindowInfoDataSheet : GUIHierarchyElement
 
   public override void SetManager(GUIHierarchyManager _manager)
   {
-    this.uq = _manager;
+    this.manager = _manager;
     this.SetManager();
   }
 

@@ -86,7 +86,7 @@ public class GUIHierarchyWindowKockaKifestese : GUIHierarchyWindowQuiz
         base.InitializeHierarchy();
         if (colorButtonWrapper == null)
         {
-            colorButtonWrapper = uq.CreateGUIHierarchyElement("colorButtonWrapper", quizWrapper.transform);
+            colorButtonWrapper = manager.CreateGUIHierarchyElement("colorButtonWrapper", quizWrapper.transform);
         }
         colorButtonWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         colorButtonWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
@@ -95,7 +95,7 @@ public class GUIHierarchyWindowKockaKifestese : GUIHierarchyWindowQuiz
 
         if (colorButtonRow1 == null)
         {
-            colorButtonRow1 = uq.CreateGUIHierarchyElement("colorButtonRow1", colorButtonWrapper.transform);
+            colorButtonRow1 = manager.CreateGUIHierarchyElement("colorButtonRow1", colorButtonWrapper.transform);
         }
         colorButtonRow1.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         // The horizontal layout group is applied twice; the second call replaces the settings with
@@ -108,7 +108,7 @@ public class GUIHierarchyWindowKockaKifestese : GUIHierarchyWindowQuiz
 
         if (colorButtonRow2 == null)
         {
-            colorButtonRow2 = uq.CreateGUIHierarchyElement("colorButtonRow2", colorButtonWrapper.transform);
+            colorButtonRow2 = manager.CreateGUIHierarchyElement("colorButtonRow2", colorButtonWrapper.transform);
         }
         colorButtonRow2.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         colorButtonRow2.SetHorizontalLayoutGroup(colorButtonRow2.layoutGroupSettings);
@@ -130,12 +130,12 @@ public class GUIHierarchyWindowKockaKifestese : GUIHierarchyWindowQuiz
         {
             // Starts on the first colour button, so at least one brush colour is required or
             // colorButtons[0] is out of range.
-            brushImage = uq.CreateGUIHierarchyImage("brushImage", colorButtons[0].icon.transform, "???");
+            brushImage = manager.CreateGUIHierarchyImage("brushImage", colorButtons[0].icon.transform, "???");
         }
 
         brushImage.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
         brushImage.Initialize();
-        brushImage.image.sprite = uq.CreateSprite(windowKockaKifestese.brushTexture);
+        brushImage.image.sprite = manager.CreateSprite(windowKockaKifestese.brushTexture);
     }
 
     /// <summary>
@@ -150,7 +150,7 @@ public class GUIHierarchyWindowKockaKifestese : GUIHierarchyWindowQuiz
 
         if (colorButtonPadding == null)
         {
-            colorButtonPadding = uq.CreateGUIHierarchyElement("colorButtonPadding_"+index, parent.transform);
+            colorButtonPadding = manager.CreateGUIHierarchyElement("colorButtonPadding_"+index, parent.transform);
         }
         colorButtonPadding.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         colorButtonPadding.layoutGroupSettings.padding = new RectOffset(10, 10, 2, 2);
@@ -159,7 +159,7 @@ public class GUIHierarchyWindowKockaKifestese : GUIHierarchyWindowQuiz
 
         if (colorButton == null)
         {
-            colorButton = uq.CreateGUIHierarchyButton("colorButton_" + index, colorButtonPadding.transform, "???", "???");
+            colorButton = manager.CreateGUIHierarchyButton("colorButton_" + index, colorButtonPadding.transform, "???", "???");
         }
 
         colorButton.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -175,7 +175,7 @@ public class GUIHierarchyWindowKockaKifestese : GUIHierarchyWindowQuiz
         colorButton.SetClickCallbackObject(this.gameObject);
         colorButton.Initialize();
         // The icon exists only after Initialize, so the sprite is assigned after that call.
-        colorButton.icon.image.sprite = uq.CreateSprite(windowKockaKifestese.brushColors[index].texture);
+        colorButton.icon.image.sprite = manager.CreateSprite(windowKockaKifestese.brushColors[index].texture);
         colorButton.icon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
         colorButton.icon.layoutElementSettings.minWidth = 22;
         colorButton.icon.layoutElementSettings.minHeight = 22;
@@ -187,10 +187,10 @@ public class GUIHierarchyWindowKockaKifestese : GUIHierarchyWindowQuiz
         {
             // Border is a child of the icon so it draws over the colour swatch and is centred on
             // it.
-            buttonBorder = uq.CreateGUIHierarchyImage("buttonBorder", colorButton.icon.transform, "???");
+            buttonBorder = manager.CreateGUIHierarchyImage("buttonBorder", colorButton.icon.transform, "???");
         }
         buttonBorder.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
-        buttonBorder.image.sprite = uq.CreateSprite(windowKockaKifestese.borderTexture);
+        buttonBorder.image.sprite = manager.CreateSprite(windowKockaKifestese.borderTexture);
 
 
         AddHierarchyElement(colorButtonPadding);
@@ -232,8 +232,8 @@ public class GUIHierarchyWindowKockaKifestese : GUIHierarchyWindowQuiz
 
     public override void SetManager(GUIHierarchyManager _manager)
     {
-        // Manager is stored before the base SetManager runs so the base can use uq.
-        uq = _manager;
+        // Manager is stored before the base SetManager runs so the base can use manager.
+        manager = _manager;
         SetManager();
     }
 

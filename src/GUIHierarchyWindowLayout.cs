@@ -102,7 +102,7 @@ public class GUIHierarchyWindowLayout : GUIHierarchyWindow
 
     public override void SetManager(GUIHierarchyManager _manager)
     {
-        uq = _manager;
+        manager = _manager;
         SetManager();
     }
 
@@ -203,9 +203,9 @@ public class GUIHierarchyWindowLayout : GUIHierarchyWindow
     {
         // The page is created beside the item, under the same parent, before the item is moved
         // into it.
-        GUIHierarchyWindowContent _dataContent = uq.CreateUIElement("content_"+dataItem.name, dataItem.rectTransform.parent).gameObject.AddComponent<GUIHierarchyWindowContent>();
+        GUIHierarchyWindowContent _dataContent = manager.CreateUIElement("content_"+dataItem.name, dataItem.rectTransform.parent).gameObject.AddComponent<GUIHierarchyWindowContent>();
         _dataContent.title = dataItem.data.titleData.label;
-        _dataContent.SetManager(uq);
+        _dataContent.SetManager(manager);
         dataItem.SetParent(_dataContent.rectTransform);
         dataItem.SetWindowContent(_dataContent);
         // Registered with the window before Initialize so it takes part in the window's page
@@ -220,8 +220,8 @@ public class GUIHierarchyWindowLayout : GUIHierarchyWindow
 
     public virtual GUIHierarchyWindowLayoutDataItem CreateDataItem(string name, Transform parent, WindowLayoutDataItemStruct data)
     {
-        GUIHierarchyWindowLayoutDataItem dataItem = uq.CreateUIElement(name, parent).gameObject.AddComponent<GUIHierarchyWindowLayoutDataItem>();
-        dataItem.SetManager(uq);
+        GUIHierarchyWindowLayoutDataItem dataItem = manager.CreateUIElement(name, parent).gameObject.AddComponent<GUIHierarchyWindowLayoutDataItem>();
+        dataItem.SetManager(manager);
         dataItem.data = data;
         dataItem.SetGUIHierarchyWindowLayout(this);
         return dataItem;

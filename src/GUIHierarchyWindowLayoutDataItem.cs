@@ -114,7 +114,7 @@ public class GUIHierarchyWindowLayoutDataItem : GUIHierarchyElement
                 {
                     layoutGroupSettings.padding.top = 4;
                     layoutGroupSettings.padding.bottom = 4;
-                    image = uq.CreateGUIHierarchyImage("image", rectTransform);
+                    image = manager.CreateGUIHierarchyImage("image", rectTransform);
                     if (hierarchWindowContent != null)
                     {
                         hierarchWindowContent.AddHierarchyGraphic(image);
@@ -126,12 +126,12 @@ public class GUIHierarchyWindowLayoutDataItem : GUIHierarchyElement
                         // with the manager's image material.
                         if (data.imageData.image.GetType() != typeof(RenderTexture))
                         {
-                            uq.SetupImage(image, (Texture2D)data.imageData.image);
+                            manager.SetupImage(image, (Texture2D)data.imageData.image);
                         }
                         else
                         {
                             image.SetRawImage(data.imageData.image);
-                            image.rawImage.material = uq.imageMaterial;
+                            image.rawImage.material = manager.imageMaterial;
                         }
                         image.DoUpdateSprite();
                     }
@@ -141,7 +141,7 @@ public class GUIHierarchyWindowLayoutDataItem : GUIHierarchyElement
                 {
                     layoutGroupSettings.padding.top = 2;
                     layoutGroupSettings.padding.bottom = 2;
-                    label = uq.CreateGUIHierarchyLabel("label_" + data.labelData.label.GetText(), rectTransform, "label");
+                    label = manager.CreateGUIHierarchyLabel("label_" + data.labelData.label.GetText(), rectTransform, "label");
                     if(hierarchWindowContent != null)
                     {
                         hierarchWindowContent.AddHierarchyGraphic(label);
@@ -182,8 +182,8 @@ public class GUIHierarchyWindowLayoutDataItem : GUIHierarchyElement
     public virtual GUIHierarchyWindowLayoutDataRow CreateRow(WindowLayoutDataRowStruct row)
     {
         // Rows are named by how many rows exist so far, giving row_0, row_1 and so on.
-        GUIHierarchyWindowLayoutDataRow rowItem = uq.CreateUIElement("row_"+rowItems.Length, rectTransform).gameObject.AddComponent<GUIHierarchyWindowLayoutDataRow>();
-        rowItem.SetManager(uq);
+        GUIHierarchyWindowLayoutDataRow rowItem = manager.CreateUIElement("row_"+rowItems.Length, rectTransform).gameObject.AddComponent<GUIHierarchyWindowLayoutDataRow>();
+        rowItem.SetManager(manager);
         rowItem.row = row;
         rowItem.SetGUIHierarchyWindowLayout(guiHierarchyWindowLayout);
         AddHierarchyElement(rowItem);
@@ -205,7 +205,7 @@ public class GUIHierarchyWindowLayoutDataItem : GUIHierarchyElement
                     {
                         if (data.imageData.image.GetType() != typeof(RenderTexture))
                         {
-                            uq.SetupImage(image, (Texture2D)data.imageData.image);
+                            manager.SetupImage(image, (Texture2D)data.imageData.image);
                         }
                         else
                         {
@@ -288,7 +288,7 @@ public class GUIHierarchyWindowLayoutDataItem : GUIHierarchyElement
 
     public override void SetManager(GUIHierarchyManager _manager)
     {
-        uq = _manager;
+        manager = _manager;
         SetManager();
     }
 

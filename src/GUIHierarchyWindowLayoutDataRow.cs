@@ -123,7 +123,7 @@ public class GUIHierarchyWindowLayoutDataRow : GUIHierarchyElement
 
     public override void SetManager(GUIHierarchyManager _manager)
     {
-        uq = _manager;
+        manager = _manager;
         SetManager();
     }
 

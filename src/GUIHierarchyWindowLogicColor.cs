@@ -147,12 +147,12 @@ public class GUIHierarchyWindowLogicColor : GUIHierarchyWindowQuiz {
 	/// the page ends up between the content wrapper and the item.
 	/// </summary>
 	public virtual GUIHierarchyWindowContent CreateDataContent( GUIHierarchyWindowLogicColorContentData dataItem ){
-		GUIHierarchyWindowContent gUIHierarchyWindowLogicColorContent = uq.CreateUIElement( "content_"+dataItem.name , dataItem.rectTransform.parent , null ).gameObject.AddComponent<GUIHierarchyWindowContent>();
+		GUIHierarchyWindowContent gUIHierarchyWindowLogicColorContent = manager.CreateUIElement( "content_"+dataItem.name , dataItem.rectTransform.parent , null ).gameObject.AddComponent<GUIHierarchyWindowContent>();
 
 		gUIHierarchyWindowLogicColorContent.title = new GUITextData();
 		gUIHierarchyWindowLogicColorContent.title.SetText( dataItem.data.title );
 
-		gUIHierarchyWindowLogicColorContent.SetManager( uq );
+		gUIHierarchyWindowLogicColorContent.SetManager( manager );
 		
 		dataItem.SetParent( gUIHierarchyWindowLogicColorContent.rectTransform );
 
@@ -169,9 +169,9 @@ public class GUIHierarchyWindowLogicColor : GUIHierarchyWindowQuiz {
 	}
 
 	public virtual GUIHierarchyWindowLogicColorContentData CreateDataItem( string name , Transform parent , WindowLogicColorContentData data ){
-		GUIHierarchyWindowLogicColorContentData gUIHierarchyWindowLogicColorContentData = uq.CreateUIElement( name , parent , null ).gameObject.AddComponent<GUIHierarchyWindowLogicColorContentData>();
+		GUIHierarchyWindowLogicColorContentData gUIHierarchyWindowLogicColorContentData = manager.CreateUIElement( name , parent , null ).gameObject.AddComponent<GUIHierarchyWindowLogicColorContentData>();
 
-		gUIHierarchyWindowLogicColorContentData.SetManager( uq );
+		gUIHierarchyWindowLogicColorContentData.SetManager( manager );
 		gUIHierarchyWindowLogicColorContentData.SetData( data );
 		gUIHierarchyWindowLogicColorContentData.SetGUIHierarchyWindowLogicColor( this );
 
@@ -220,7 +220,7 @@ public class GUIHierarchyWindowLogicColor : GUIHierarchyWindowQuiz {
 		EXTERNAL VALUES GET SET
 	*/
 	public override void SetManager( GUIHierarchyManager _manager ){
-		uq = _manager;
+		manager = _manager;
 		SetManager();
 	}
 	

@@ -72,9 +72,9 @@ public class GUIHierarchyWindowLogicColorContentData : GUIHierarchyElement {
 	}
 
 	public virtual GUIHierarchyWindowLogicColorGroup CreateGroup( string name , Transform parent , WindowLogicColorGroupData data ){
-		GUIHierarchyWindowLogicColorGroup guiHierarchyWindowLogicColorGroup = uq.CreateUIElement( name , parent , null ).gameObject.AddComponent<GUIHierarchyWindowLogicColorGroup>();
+		GUIHierarchyWindowLogicColorGroup guiHierarchyWindowLogicColorGroup = manager.CreateUIElement( name , parent , null ).gameObject.AddComponent<GUIHierarchyWindowLogicColorGroup>();
 
-		guiHierarchyWindowLogicColorGroup.SetManager( uq );
+		guiHierarchyWindowLogicColorGroup.SetManager( manager );
 		guiHierarchyWindowLogicColorGroup.SetData( data );
 		// Passes the current window reference; groups made before SetGUIHierarchyWindowLogicColor
 		// get it later through that method's loop.
@@ -113,7 +113,7 @@ public class GUIHierarchyWindowLogicColorContentData : GUIHierarchyElement {
 		EXTERNAL VALUES GET SET
 	*/
 	public override void SetManager( GUIHierarchyManager _manager ){
-		uq = _manager;
+		manager = _manager;
 		SetManager();
 	}
 	

@@ -69,7 +69,7 @@ public class GUIHierarchyWindowLogicColorGroup : GUIHierarchyElement {
 		// Keeps a separator already set, but always re-applies its layout and adds another
 		// ContentSizeFitter.
 		if( upperSeparator == null ){
-			upperSeparator = uq.CreateGUIHierarchyImage( "upperSeparator" , transform , "GUI Help Link" );
+			upperSeparator = manager.CreateGUIHierarchyImage( "upperSeparator" , transform , "GUI Help Link" );
 		}
 		
 		
@@ -89,11 +89,11 @@ public class GUIHierarchyWindowLogicColorGroup : GUIHierarchyElement {
 
 		// Created after CreateItems may have run from SetData, so sibling indices are set
 		// explicitly rather than by creation order.
-		headerButton = uq.CreateGUIHierarchyButton( "headerButton" , rectTransform , "GUI Window Button Highlight"  , "" );
+		headerButton = manager.CreateGUIHierarchyButton( "headerButton" , rectTransform , "GUI Window Button Highlight"  , "" );
 		headerButton.SetClickCallbackObject( gameObject );
 		
 		// groupData must already be set here; a null groupData throws.
-		headerButton.label = uq.CreateGUIHierarchyLabel( "textLabel_"+groupData.title , headerButton.rectTransform , "label" );
+		headerButton.label = manager.CreateGUIHierarchyLabel( "textLabel_"+groupData.title , headerButton.rectTransform , "label" );
 		headerButton.label.fontData.alignment = TextAnchor.MiddleCenter;
 		headerButton.label.SetOriginalFontData();
 		headerButton.label.UseCustomFontData();
@@ -149,7 +149,7 @@ public class GUIHierarchyWindowLogicColorGroup : GUIHierarchyElement {
 		// itemsek kozott mindig legyen egy items elejen es utan egy separator
 		// ezt csak itt tudjuk letrehozni es megmondani, hogy ki fele rajzolodjon
 		// a legelejen van egy nulladik, utana egy darab s utana mindig van egy plusz
-		newItemSeparator = uq.CreateGUIHierarchyImage( "itemSeparator" , transform , "GUI Help Link" );
+		newItemSeparator = manager.CreateGUIHierarchyImage( "itemSeparator" , transform , "GUI Help Link" );
 		
 		newItemSeparator.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		newItemSeparator.layoutElementSettings.minHeight = 1; 
@@ -167,8 +167,8 @@ public class GUIHierarchyWindowLogicColorGroup : GUIHierarchyElement {
 		itemSeparators = itemSeparators.Concat( new GUIHierarchyImage[]{ 
 				newItemSeparator } ).ToArray();
 
-		GUIHierarchyWindowLogicColorItem gUIHierarchyWindowLogicColorItem = uq.CreateUIElement( name , parent , null ).gameObject.AddComponent<GUIHierarchyWindowLogicColorItem>();
-		gUIHierarchyWindowLogicColorItem.SetManager( uq );
+		GUIHierarchyWindowLogicColorItem gUIHierarchyWindowLogicColorItem = manager.CreateUIElement( name , parent , null ).gameObject.AddComponent<GUIHierarchyWindowLogicColorItem>();
+		gUIHierarchyWindowLogicColorItem.SetManager( manager );
 		// Both overloads are called: the item keeps the group so a click can report which group it
 		// came from.
 		gUIHierarchyWindowLogicColorItem.SetData( groupData );
@@ -207,7 +207,7 @@ public class GUIHierarchyWindowLogicColorGroup : GUIHierarchyElement {
 		EXTERNAL VALUES GET SET
 	*/
 	public override void SetManager( GUIHierarchyManager _manager ){
-		uq = _manager;
+		manager = _manager;
 		SetManager();
 	}
 	

@@ -113,10 +113,10 @@ public class GUIHierarchyWindowLogicColorItem : GUIHierarchyElement {
 		}
 		
 		if( itemData.type == WindowLogicColorItemType.Button ){
-			itemButton = uq.CreateGUIHierarchyButton( "itemButton" , rectTransform , "" , "" );
+			itemButton = manager.CreateGUIHierarchyButton( "itemButton" , rectTransform , "" , "" );
 			itemButton.SetClickCallbackObject( gameObject );
 			
-			itemButton.label = uq.CreateGUIHierarchyLabel( "textLabel_"+itemData.label , itemButton.rectTransform , "label" );
+			itemButton.label = manager.CreateGUIHierarchyLabel( "textLabel_"+itemData.label , itemButton.rectTransform , "label" );
 			itemButton.label.fontData.alignment = TextAnchor.MiddleCenter;
 			itemButton.label.SetOriginalFontData();
 			itemButton.label.UseCustomFontData();
@@ -132,7 +132,7 @@ public class GUIHierarchyWindowLogicColorItem : GUIHierarchyElement {
 		}
 
 		if( itemData.type == WindowLogicColorItemType.Image ){
-			itemImage = uq.CreateGUIHierarchyImage( "itemImage" , rectTransform , "GUI Window Button Highlight" );
+			itemImage = manager.CreateGUIHierarchyImage( "itemImage" , rectTransform , "GUI Window Button Highlight" );
 			
 			itemImage.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 			itemImage.layoutElementSettings.minWidth = 100; 
@@ -143,7 +143,7 @@ public class GUIHierarchyWindowLogicColorItem : GUIHierarchyElement {
 			// with its default sprite.
 			itemTexture = guiHierarchyWindowLogicColor.GetImageTexture();
 			if( itemTexture != null ){
-				uq.SetupImage( itemImage, itemTexture );
+				manager.SetupImage( itemImage, itemTexture );
 			}
 		}
 	}
@@ -155,7 +155,7 @@ public class GUIHierarchyWindowLogicColorItem : GUIHierarchyElement {
 	public virtual void UpdateImage(){
 		itemTexture = guiHierarchyWindowLogicColor.GetImageTexture();
 		if( itemTexture != null && itemImage != null ){
-			uq.SetupImage( itemImage, itemTexture );
+			manager.SetupImage( itemImage, itemTexture );
 			itemSprite = itemImage.image.sprite;
 		}
 	}
@@ -196,7 +196,7 @@ public class GUIHierarchyWindowLogicColorItem : GUIHierarchyElement {
 		EXTERNAL VALUES GET SET
 	*/
 	public override void SetManager( GUIHierarchyManager _manager ){
-		uq = _manager;
+		manager = _manager;
 		SetManager();
 	}
 	

@@ -120,14 +120,14 @@ public class GUIHierarchyWindowMap : GUIHierarchyWindow
 		{
 			// The tallest the map may be: the virtual screen height in skin units, minus the
 			// vertical offsets on both sides, the header and the footer.
-			float layoutMaxHeight = virtualScreenRectTransform.rect.height / uq.skinSize - verticalOffset*2f - headerHeight - footerHeight;
+			float layoutMaxHeight = virtualScreenRectTransform.rect.height / manager.skinSize - verticalOffset*2f - headerHeight - footerHeight;
 
 			mapWrapper.layoutElementSettings = mapWrapper.GetBaseLayoutElement();
 
 			// The height is the map texture height at minimum zoom in screen units, capped by
 			// layoutMaxHeight. maps must be non-empty and mapIndex in range, because this indexes
 			// without a bounds check.
-			mapWrapperHeight = Mathf.Clamp(maps[mapIndex].textureRect.height * zoomMin * uq.skinSize, 0, layoutMaxHeight);
+			mapWrapperHeight = Mathf.Clamp(maps[mapIndex].textureRect.height * zoomMin * manager.skinSize, 0, layoutMaxHeight);
 			// The width keeps mapImage's preferred aspect ratio at the clamped height. For
 			// example, a 400x200 image at height 150 gives width 300.
 			mapWrapperWidth = (mapImage.layoutElementSettings.preferredWidth + 0)/mapImage.layoutElementSettings.preferredHeight * mapWrapperHeight;
@@ -138,8 +138,8 @@ public class GUIHierarchyWindowMap : GUIHierarchyWindow
 			// Content padding top and bottom is taken off the height only, after the width was
 			// derived from the full height, so the wrapper becomes slightly wider than the image
 			// aspect ratio.
-			mapWrapper.layoutElementSettings.preferredHeight -= contentWrapper.layoutGroupSettings.padding.top * uq.skinSize;
-			mapWrapper.layoutElementSettings.preferredHeight -= contentWrapper.layoutGroupSettings.padding.bottom * uq.skinSize;
+			mapWrapper.layoutElementSettings.preferredHeight -= contentWrapper.layoutGroupSettings.padding.top * manager.skinSize;
+			mapWrapper.layoutElementSettings.preferredHeight -= contentWrapper.layoutGroupSettings.padding.bottom * manager.skinSize;
 			
 			// The ratio comes from the unpadded width and height. It is used below to keep the
 			// shape when the width is widened.
@@ -205,7 +205,7 @@ public class GUIHierarchyWindowMap : GUIHierarchyWindow
 	{
 		// The cast to Texture2D throws for any other Texture subtype. Each call reallocates the
 		// array, so adding n maps copies O(n^2) items in total.
-		maps = maps.Concat( new Sprite[] { uq.CreateSprite((Texture2D)_map) } ).ToArray();
+		maps = maps.Concat( new Sprite[] { manager.CreateSprite((Texture2D)_map) } ).ToArray();
 	}
 
 	/// <summary>
@@ -299,7 +299,7 @@ public class GUIHierarchyWindowMap : GUIHierarchyWindow
 		
 		if(!mapWrapper)
 		{
-			mapWrapper = uq.CreateGUIHierarchyMask("mapWrapper", contentWrapper.rectTransform);
+			mapWrapper = manager.CreateGUIHierarchyMask("mapWrapper", contentWrapper.rectTransform);
 		}
 		
 		mapWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
@@ -318,7 +318,7 @@ public class GUIHierarchyWindowMap : GUIHierarchyWindow
 		
 		if(mapImage == null)
 		{
-			mapImage = uq.CreateGUIHierarchyImage("mapImage", mapWrapper.rectTransform, "map");
+			mapImage = manager.CreateGUIHierarchyImage("mapImage", mapWrapper.rectTransform, "map");
 			mapImage.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
 			
 			if(maps.Length > mapIndex)
@@ -343,7 +343,7 @@ public class GUIHierarchyWindowMap : GUIHierarchyWindow
 		
 		if(mapBorder == null)
 		{
-			mapBorder = uq.CreateGUIHierarchyImage("mapBorder", mapWrapper.transform, "GUI Map Border");
+			mapBorder = manager.CreateGUIHierarchyImage("mapBorder", mapWrapper.transform, "GUI Map Border");
 			mapBorder.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
 			
 			mapBorder.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -356,7 +356,7 @@ public class GUIHierarchyWindowMap : GUIHierarchyWindow
 		
 		if(!crosshairWrapper)
 		{
-			crosshairWrapper = uq.CreateGUIHierarchyElement("crosshairWrapper", contentWrapper.rectTransform);
+			crosshairWrapper = manager.CreateGUIHierarchyElement("crosshairWrapper", contentWrapper.rectTransform);
 		}
 		
 		crosshairWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
@@ -373,7 +373,7 @@ public class GUIHierarchyWindowMap : GUIHierarchyWindow
 
 		if(crosshair == null)
 		{
-			crosshair = uq.CreateGUIHierarchyImage("crosshair", crosshairWrapper.transform, "GUI Map Pointer");
+			crosshair = manager.CreateGUIHierarchyImage("crosshair", crosshairWrapper.transform, "GUI Map Pointer");
 			layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 			layoutElementSettings.minWidth = 32;
 			layoutElementSettings.minHeight = 32;
@@ -385,7 +385,7 @@ public class GUIHierarchyWindowMap : GUIHierarchyWindow
 		
 		if(!zoomBarWrapper)
 		{
-			zoomBarWrapper = uq.CreateGUIHierarchyElement("zoomBarWrapper", contentWrapper.rectTransform);
+			zoomBarWrapper = manager.CreateGUIHierarchyElement("zoomBarWrapper", contentWrapper.rectTransform);
 		}
 		
 		zoomBarWrapper.CreateRectTransformData(TextAnchor.LowerCenter, new Vector2(0f, 30f));
@@ -406,7 +406,7 @@ public class GUIHierarchyWindowMap : GUIHierarchyWindow
 		{
 			// The slider width is the map image width minus one thumb width. This reads mapImage,
 			// so mapImage must be created above first.
-			zoomBar = uq.CreateGUIHierarchySlider("zoomBar", zoomBarWrapper.transform, new Vector2( mapImage.rectTransform.sizeDelta.x - uq.GetImageData("GUI Tool Bar Slider Thumb").GetWidth(), uq.GetImageData("GUI Tool Bar Slider Thumb").GetHeight()), uq.GetImageData("GUI Tool Bar Slider Thumb").GetWidth());
+			zoomBar = manager.CreateGUIHierarchySlider("zoomBar", zoomBarWrapper.transform, new Vector2( mapImage.rectTransform.sizeDelta.x - manager.GetImageData("GUI Tool Bar Slider Thumb").GetWidth(), manager.GetImageData("GUI Tool Bar Slider Thumb").GetHeight()), manager.GetImageData("GUI Tool Bar Slider Thumb").GetWidth());
 			zoomBar.handleWidth = 24;
 			zoomBar.sliderId = "GUI Map Zoom Slider";
 			zoomBar.sliderThumbId = "GUI Map Zoom Slider Thumb";
@@ -436,7 +436,7 @@ public class GUIHierarchyWindowMap : GUIHierarchyWindow
 	
 	public override void SetManager (GUIHierarchyManager _manager)
 	{	
-		uq = _manager;
+		manager = _manager;
 		
 		SetManager ();
 	}

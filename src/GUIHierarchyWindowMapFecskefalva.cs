@@ -51,7 +51,7 @@ public class GUIHierarchyWindowMapFecskefalva : GUIHierarchyWindow {
 		if( texture ){
 			// SetRawImage, hogy ne kelljen spritetal torodni
 			imageElement.SetRawImage( texture );
-			imageElement.rawImage.material = uq.imageMaterial;
+			imageElement.rawImage.material = manager.imageMaterial;
 			imageElement.DoUpdateSprite();
 
 			// imageWidth beallitasa, amit kulso szintrol volna szep befolyasolni
@@ -69,7 +69,7 @@ public class GUIHierarchyWindowMapFecskefalva : GUIHierarchyWindow {
 		base.InitializeHierarchy();
 
 		// The image must exist before SetImage, which writes to it without a null check.
-		imageElement = uq.CreateGUIHierarchyImage( "imageElement" , contentWrapper.rectTransform , "EMPTY" );
+		imageElement = manager.CreateGUIHierarchyImage( "imageElement" , contentWrapper.rectTransform , "EMPTY" );
 		SetImage();
 	}
 
@@ -84,7 +84,7 @@ public class GUIHierarchyWindowMapFecskefalva : GUIHierarchyWindow {
 		EXTERNAL VALUES GET SET
 	*/
 	public override void SetManager( GUIHierarchyManager _manager ){
-		uq = _manager;
+		manager = _manager;
 		SetManager();
 	}
 	

@@ -125,8 +125,8 @@ public class GUIHierarchyWindowNotation : GUIHierarchyWindow
     {
         // Manager, data and back-reference are set before Initialize so the content's hierarchy
         // setup can read contentData and pass the window on to its rows.
-        GUIHierarchyWindowNotationContent _GUIHierarchyWindowNotationContent = uq.CreateUIElement(name, parent).gameObject.AddComponent<GUIHierarchyWindowNotationContent>();
-        _GUIHierarchyWindowNotationContent.SetManager(uq);
+        GUIHierarchyWindowNotationContent _GUIHierarchyWindowNotationContent = manager.CreateUIElement(name, parent).gameObject.AddComponent<GUIHierarchyWindowNotationContent>();
+        _GUIHierarchyWindowNotationContent.SetManager(manager);
         _GUIHierarchyWindowNotationContent.contentData = contentData;
         _GUIHierarchyWindowNotationContent.SetGUIHierarchyWindowNotation(this);
 
@@ -144,7 +144,7 @@ public class GUIHierarchyWindowNotation : GUIHierarchyWindow
 
     public override void SetManager(GUIHierarchyManager _manager)
     {
-        uq = _manager;
+        manager = _manager;
         SetManager();
     }
 

@@ -76,8 +76,8 @@ public class GUIHierarchyWindowNotationContent : GUIHierarchyWindowContent
 
     public virtual GUIHierarchyWindowNotationContentRow CreateRow(string name, Transform parent, NotationWindowDataRow rowData)
     {
-        GUIHierarchyWindowNotationContentRow _GUIHierarchyWindowNotationContentRow = uq.CreateUIElement(name, parent).gameObject.AddComponent<GUIHierarchyWindowNotationContentRow>();
-        _GUIHierarchyWindowNotationContentRow.SetManager(uq);
+        GUIHierarchyWindowNotationContentRow _GUIHierarchyWindowNotationContentRow = manager.CreateUIElement(name, parent).gameObject.AddComponent<GUIHierarchyWindowNotationContentRow>();
+        _GUIHierarchyWindowNotationContentRow.SetManager(manager);
         _GUIHierarchyWindowNotationContentRow.rowData = rowData;
         // Rows get the owning window, not this section, since they read iconSize from its
         // notationWindow.
@@ -94,7 +94,7 @@ public class GUIHierarchyWindowNotationContent : GUIHierarchyWindowContent
 
     public override void SetManager(GUIHierarchyManager _manager)
     {
-        uq = _manager;
+        manager = _manager;
         SetManager();
     }
 

@@ -74,7 +74,7 @@ public class GUIHierarchyWindowNotationContentRow : GUIHierarchyElement {
         //-------------------------------
         if (imageWrapper == null)
         {
-            imageWrapper = uq.CreateGUIHierarchyElement("imageWrapper", transform);
+            imageWrapper = manager.CreateGUIHierarchyElement("imageWrapper", transform);
         }
 
         imageWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -86,7 +86,7 @@ public class GUIHierarchyWindowNotationContentRow : GUIHierarchyElement {
         //-------------------------------
         if (!image)
         {
-            image = uq.CreateGUIHierarchyImage("image", imageWrapper.rectTransform, "");
+            image = manager.CreateGUIHierarchyImage("image", imageWrapper.rectTransform, "");
         }
 
         image.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -96,7 +96,7 @@ public class GUIHierarchyWindowNotationContentRow : GUIHierarchyElement {
         //-------------------------------
         if (labelWrapper == null)
         {
-            labelWrapper = uq.CreateGUIHierarchyElement("labelWrapper", transform);
+            labelWrapper = manager.CreateGUIHierarchyElement("labelWrapper", transform);
         }
 
         labelWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -106,7 +106,7 @@ public class GUIHierarchyWindowNotationContentRow : GUIHierarchyElement {
         //-------------------------------
         if (!label)
         {
-            label = uq.CreateGUIHierarchyLabel("label", labelWrapper.transform, "label");
+            label = manager.CreateGUIHierarchyLabel("label", labelWrapper.transform, "label");
         }
 
         label.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -147,7 +147,7 @@ public class GUIHierarchyWindowNotationContentRow : GUIHierarchyElement {
 
             if(rowData.icon.GetType() != typeof(RenderTexture))
             {
-                uq.SetupImage(image, rowData.icon);
+                manager.SetupImage(image, rowData.icon);
             }
             else
             {
@@ -171,7 +171,7 @@ public class GUIHierarchyWindowNotationContentRow : GUIHierarchyElement {
 
     public override void SetManager(GUIHierarchyManager _manager)
     {
-        uq = _manager;
+        manager = _manager;
         SetManager();
     }
 

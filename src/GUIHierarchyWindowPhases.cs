@@ -168,7 +168,7 @@ public class GUIHierarchyWindowPhases : GUIHierarchyWindowData {
             //------------------------------------------
             if (buttonLeftWrapper == null)
             {
-                buttonLeftWrapper = uq.CreateGUIHierarchyElement("buttonLeftWrapper", footerContent.transform);
+                buttonLeftWrapper = manager.CreateGUIHierarchyElement("buttonLeftWrapper", footerContent.transform);
             }
             
             buttonLeftWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
@@ -185,7 +185,7 @@ public class GUIHierarchyWindowPhases : GUIHierarchyWindowData {
             //------------------------------------------
             if (buttonLeft == null)
             {
-                buttonLeft = uq.CreateGUIHierarchyButton("buttonLeft", buttonLeftWrapper.transform, "GUI Button", "");
+                buttonLeft = manager.CreateGUIHierarchyButton("buttonLeft", buttonLeftWrapper.transform, "GUI Button", "");
             }
             
             buttonLeft.CreateRectTransformData(TextAnchor.UpperLeft, new Vector2(85, 0f));
@@ -204,7 +204,7 @@ public class GUIHierarchyWindowPhases : GUIHierarchyWindowData {
             buttonLeft.SetHorizontalLayoutGroup(buttonLeft.layoutGroupSettings);
 
             // A new label is created on every call, even when the button already existed.
-            buttonLeft.label = uq.CreateGUIHierarchyLabel("buttonLeftLabel", buttonLeft.transform, "label");
+            buttonLeft.label = manager.CreateGUIHierarchyLabel("buttonLeftLabel", buttonLeft.transform, "label");
 
             buttonLeft.Initialize();
 
@@ -215,7 +215,7 @@ public class GUIHierarchyWindowPhases : GUIHierarchyWindowData {
 			//------------------------------------------
 			if (buttonRightWrapper == null)
             {
-                buttonRightWrapper = uq.CreateGUIHierarchyElement("buttonRightWrapper", footerContent.transform);
+                buttonRightWrapper = manager.CreateGUIHierarchyElement("buttonRightWrapper", footerContent.transform);
             }
             
             buttonRightWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
@@ -231,7 +231,7 @@ public class GUIHierarchyWindowPhases : GUIHierarchyWindowData {
             //------------------------------------------
             if (buttonRight == null)
             {
-                buttonRight = uq.CreateGUIHierarchyButton("buttonRight", buttonRightWrapper.transform, "GUI Button", "");
+                buttonRight = manager.CreateGUIHierarchyButton("buttonRight", buttonRightWrapper.transform, "GUI Button", "");
             }
             
             buttonRight.CreateRectTransformData(TextAnchor.UpperRight, new Vector2(85f, 0f));
@@ -249,7 +249,7 @@ public class GUIHierarchyWindowPhases : GUIHierarchyWindowData {
 
             buttonRight.SetHorizontalLayoutGroup(buttonRight.layoutGroupSettings);
 
-            buttonRight.label = uq.CreateGUIHierarchyLabel("buttonRightLabel", buttonRight.transform, "label");
+            buttonRight.label = manager.CreateGUIHierarchyLabel("buttonRightLabel", buttonRight.transform, "label");
 
             buttonRight.Initialize();
 
@@ -300,7 +300,7 @@ public class GUIHierarchyWindowPhases : GUIHierarchyWindowData {
 
     public override void SetManager(GUIHierarchyManager _manager)
     {
-        uq = _manager;
+        manager = _manager;
         SetManager();
     }
 

@@ -201,9 +201,9 @@ public class GUIHierarchyWindowPlayer : GUIHierarchyWindow, IDragHandler, IEvent
 	}
 	
 	public override bool InitializationRequirementsMet() {
-		// Initialization happens once, and only after uq is available, because building the
+		// Initialization happens once, and only after manager is available, because building the
 		// hierarchy depends on it.
-		return !initialized && uq != null;
+		return !initialized && manager != null;
 	}
 	
 	public override bool ReadyToInitialize() {
@@ -281,7 +281,7 @@ public class GUIHierarchyWindowPlayer : GUIHierarchyWindow, IDragHandler, IEvent
 		header.SetLayoutElement(header.layoutElementSettings);
 
 		if (horizontalWrapper == null) {
-			horizontalWrapper = uq.CreateGUIHierarchyElement("horizontalWrapper", contentWrapper.rectTransform);
+			horizontalWrapper = manager.CreateGUIHierarchyElement("horizontalWrapper", contentWrapper.rectTransform);
 		}
 		horizontalWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		horizontalWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
@@ -293,7 +293,7 @@ public class GUIHierarchyWindowPlayer : GUIHierarchyWindow, IDragHandler, IEvent
 		
 		// START PLAY BUTTON
 		if (playButtonWrapper == null) {
-			playButtonWrapper = uq.CreateGUIHierarchyElement("playButtonWrapper", horizontalWrapper.rectTransform);
+			playButtonWrapper = manager.CreateGUIHierarchyElement("playButtonWrapper", horizontalWrapper.rectTransform);
 		}
 		playButtonWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		playButtonWrapper.layoutGroupSettings.padding = new RectOffset(4, 0, 0, 0);
@@ -304,7 +304,7 @@ public class GUIHierarchyWindowPlayer : GUIHierarchyWindow, IDragHandler, IEvent
 		playButtonWrapper.contentSizeFitter.horizontalFit = UnityEngine.UI.ContentSizeFitter.FitMode.PreferredSize;
 
 		if (playButton == null) {
-			playButton = uq.CreateGUIHierarchyButton("playButton", playButtonWrapper.transform, "", "GUI Player Button Play");
+			playButton = manager.CreateGUIHierarchyButton("playButton", playButtonWrapper.transform, "", "GUI Player Button Play");
 		}
 		playButton.SetClickCallbackObject(gameObject);
 		playButton.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -316,7 +316,7 @@ public class GUIHierarchyWindowPlayer : GUIHierarchyWindow, IDragHandler, IEvent
 		
 		// START TIME LABEL
 		if (timeLabelWrapper == null) {
-			timeLabelWrapper = uq.CreateGUIHierarchyElement("timeLabelWrapper", horizontalWrapper.rectTransform);
+			timeLabelWrapper = manager.CreateGUIHierarchyElement("timeLabelWrapper", horizontalWrapper.rectTransform);
 		}
 		timeLabelWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		timeLabelWrapper.layoutGroupSettings.padding = new RectOffset(5, 10, 0, 0);
@@ -327,22 +327,22 @@ public class GUIHierarchyWindowPlayer : GUIHierarchyWindow, IDragHandler, IEvent
 		timeLabelWrapper.contentSizeFitter.verticalFit = UnityEngine.UI.ContentSizeFitter.FitMode.Unconstrained;
 		timeLabelWrapper.contentSizeFitter.horizontalFit = UnityEngine.UI.ContentSizeFitter.FitMode.PreferredSize;
 		if (timeLabelTime == null) {
-			timeLabelTime = uq.CreateGUIHierarchyLabel("timeLabelTime", timeLabelWrapper.transform, "Player Label Time");
+			timeLabelTime = manager.CreateGUIHierarchyLabel("timeLabelTime", timeLabelWrapper.transform, "Player Label Time");
 			timeLabelTime.label.SetText ("0:00");
 		}
 		if (timeLabelSlash == null) {
-			timeLabelSlash = uq.CreateGUIHierarchyLabel("timeLabelSlash", timeLabelWrapper.transform, "Player Label Slash");
+			timeLabelSlash = manager.CreateGUIHierarchyLabel("timeLabelSlash", timeLabelWrapper.transform, "Player Label Slash");
 			timeLabelSlash.label.SetText (" /");
 		}
 		if (timeLabelLength == null) {
-			timeLabelLength = uq.CreateGUIHierarchyLabel("timeLabelLength", timeLabelWrapper.transform, "Player Label Length");
+			timeLabelLength = manager.CreateGUIHierarchyLabel("timeLabelLength", timeLabelWrapper.transform, "Player Label Length");
 			timeLabelLength.label.SetText (" 0:00");
 		}
 
 		// START SLIDER
 
 		if (sliderWrapper == null) {
-			sliderWrapper = uq.CreateGUIHierarchyElement("sliderWrapper", horizontalWrapper.rectTransform);
+			sliderWrapper = manager.CreateGUIHierarchyElement("sliderWrapper", horizontalWrapper.rectTransform);
 		}
 		sliderWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		sliderWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
@@ -353,7 +353,7 @@ public class GUIHierarchyWindowPlayer : GUIHierarchyWindow, IDragHandler, IEvent
 		sliderWrapper.SetHorizontalLayoutGroup(sliderWrapper.layoutGroupSettings);
 
 		if (slider == null) {
-			slider = uq.CreateGUIHierarchySlider("slider", sliderWrapper.transform, new Vector2(200, uq.GetImageData("GUI Tool Bar Slider Thumb").GetHeight()), uq.GetImageData("GUI Tool Bar Slider Thumb").GetWidth());
+			slider = manager.CreateGUIHierarchySlider("slider", sliderWrapper.transform, new Vector2(200, manager.GetImageData("GUI Tool Bar Slider Thumb").GetHeight()), manager.GetImageData("GUI Tool Bar Slider Thumb").GetWidth());
 		}
 		slider.SetSliderChangeCallbackObject(gameObject);
 		slider.Initialize();
@@ -370,7 +370,7 @@ public class GUIHierarchyWindowPlayer : GUIHierarchyWindow, IDragHandler, IEvent
 		if (clickBlock == null) {
 			// The click block is placed on the layout container and ignores layout. Its alpha is
 			// zero, so it catches clicks without being seen.
-			clickBlock = uq.CreateGUIHierarchyButton("clickBlock", layoutContainer.transform, "GUI Player Button Play");
+			clickBlock = manager.CreateGUIHierarchyButton("clickBlock", layoutContainer.transform, "GUI Player Button Play");
 			tempColor = clickBlock.image.color;
 			tempColor.a = 0;
 			clickBlock.image.color = tempColor;
@@ -504,13 +504,13 @@ public class GUIHierarchyWindowPlayer : GUIHierarchyWindow, IDragHandler, IEvent
 			// States with no case here leave the current icon in place.
 			switch (playerState) {
 				case PlayerState.Downloading:
-					playButton.icon.SetImageData(uq.GetImageData("GUI Player Button Download"));
+					playButton.icon.SetImageData(manager.GetImageData("GUI Player Button Download"));
 					break;
 				case PlayerState.Paused:
-					playButton.icon.SetImageData(uq.GetImageData("GUI Player Button Play"));
+					playButton.icon.SetImageData(manager.GetImageData("GUI Player Button Play"));
 					break;
 				case PlayerState.Playing:
-					playButton.icon.SetImageData(uq.GetImageData("GUI Player Button Pause"));
+					playButton.icon.SetImageData(manager.GetImageData("GUI Player Button Pause"));
 					break;
 			}
 		}

@@ -232,7 +232,7 @@ public class GUIHierarchyWindowQuiz : GUIHierarchyWindowQuizBase
 
 				if(questionWrapper == null)
 				{
-						questionWrapper = uq.CreateGUIHierarchyElement("questionWrapper", quizWrapper.transform);
+						questionWrapper = manager.CreateGUIHierarchyElement("questionWrapper", quizWrapper.transform);
 				}
 
 				questionWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -247,7 +247,7 @@ public class GUIHierarchyWindowQuiz : GUIHierarchyWindowQuizBase
 
 				if(buttonsWrapper == null)
 				{
-						buttonsWrapper = uq.CreateGUIHierarchyElement("buttonsWrapper", quizWrapper.transform);
+						buttonsWrapper = manager.CreateGUIHierarchyElement("buttonsWrapper", quizWrapper.transform);
 				}
 
 				buttonsWrapper.contentSizeFitter = buttonsWrapper.gameObject.AddComponent<ContentSizeFitter>();
@@ -260,7 +260,7 @@ public class GUIHierarchyWindowQuiz : GUIHierarchyWindowQuizBase
 
 				if(questionLabel == null)
 				{
-						questionLabel = uq.CreateGUIHierarchyLabel("questionLabel", questionWrapper.transform, "Quiz Game Question Label");
+						questionLabel = manager.CreateGUIHierarchyLabel("questionLabel", questionWrapper.transform, "Quiz Game Question Label");
 				}
 
 				quizWrapper.AddHierarchyElement(questionLabel);
@@ -271,12 +271,12 @@ public class GUIHierarchyWindowQuiz : GUIHierarchyWindowQuizBase
 				// toggles evaluation.
 				if(iconsWrapper != null)
 				{
-						footerSeparator = uq.CreateGUIHierarchyImage("footerSeparator", footerContent.transform, "GUI Quiz State Button Separator");
+						footerSeparator = manager.CreateGUIHierarchyImage("footerSeparator", footerContent.transform, "GUI Quiz State Button Separator");
 						footerSeparator.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 						footerSeparator.layoutElementSettings.preferredWidth = 1f;
 						footerSeparator.layoutElementSettings.preferredHeight = 40f;
 						footerSeparator.SetLayoutElement(footerSeparator.layoutElementSettings);
-						footerStateButton = uq.CreateGUIHierarchyButton("footerStateButton", footerContent.transform, "GUI Quiz State Button Waiting");
+						footerStateButton = manager.CreateGUIHierarchyButton("footerStateButton", footerContent.transform, "GUI Quiz State Button Waiting");
 						footerStateButton.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 						footerStateButton.layoutElementSettings.preferredWidth = 40f;
 						footerStateButton.layoutElementSettings.preferredHeight = 40f;
@@ -310,7 +310,7 @@ public class GUIHierarchyWindowQuiz : GUIHierarchyWindowQuizBase
 
 		public override void SetManager(GUIHierarchyManager _manager)
 		{
-				uq = _manager;
+				manager = _manager;
 				SetManager();
 		}
 
@@ -412,11 +412,11 @@ public class GUIHierarchyWindowQuiz : GUIHierarchyWindowQuizBase
 				{
 						if(buttons[i].icon != null)
 						{
-								buttons[i].icon.SetImageData(uq.GetImageData("GUI Quiz Game Letter"));
+								buttons[i].icon.SetImageData(manager.GetImageData("GUI Quiz Game Letter"));
 						}
 						if(buttons[i].label != null)
 						{
-								buttons[i].label.fontData = new GUIFontDatabaseItem(uq.guiFontDatabase.GetFontData("Quiz Game Answer Label Normal"));
+								buttons[i].label.fontData = new GUIFontDatabaseItem(manager.guiFontDatabase.GetFontData("Quiz Game Answer Label Normal"));
 						}
 						// Every button is hidden here and only as many as there are answers are
 						// shown again. Buttons beyond newAnswers.Length stay hidden.
@@ -589,19 +589,19 @@ public class GUIHierarchyWindowQuiz : GUIHierarchyWindowQuizBase
 						switch(_buttonState)
 						{
 								case QuizButtonState.Waiting:
-										footerStateButton.SetImageData(uq.GetImageData("GUI Quiz State Button Waiting"));
+										footerStateButton.SetImageData(manager.GetImageData("GUI Quiz State Button Waiting"));
 										break;
 								case QuizButtonState.Correct:
-										footerStateButton.SetImageData(uq.GetImageData("GUI Quiz State Button Correct"));
+										footerStateButton.SetImageData(manager.GetImageData("GUI Quiz State Button Correct"));
 										break;
 								case QuizButtonState.Wrong:
-										footerStateButton.SetImageData(uq.GetImageData("GUI Quiz State Button Wrong"));
+										footerStateButton.SetImageData(manager.GetImageData("GUI Quiz State Button Wrong"));
 										break;
 								case QuizButtonState.Evaluate:
-										footerStateButton.SetImageData(uq.GetImageData("GUI Quiz State Button Restart"));
+										footerStateButton.SetImageData(manager.GetImageData("GUI Quiz State Button Restart"));
 										break;
 								case QuizButtonState.Next:
-										footerStateButton.SetImageData(uq.GetImageData("GUI Quiz State Button Next"));
+										footerStateButton.SetImageData(manager.GetImageData("GUI Quiz State Button Next"));
 										break;
 						}
 				}
@@ -835,7 +835,7 @@ public class GUIHierarchyWindowQuiz : GUIHierarchyWindowQuizBase
 				}
 				else
 				{
-						GUIHierarchyElement buttonWrapper = uq.CreateGUIHierarchyElement("buttonWrapper", buttonsWrapper.transform);
+						GUIHierarchyElement buttonWrapper = manager.CreateGUIHierarchyElement("buttonWrapper", buttonsWrapper.transform);
 						buttonWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 						buttonWrapper.layoutGroupSettings.childForceExpandWidth = true;
 						buttonWrapper.SetVerticalLayoutGroup(buttonWrapper.layoutGroupSettings);
@@ -844,10 +844,10 @@ public class GUIHierarchyWindowQuiz : GUIHierarchyWindowQuizBase
 						buttonWrapper.contentSizeFitter.verticalFit = ContentSizeFitter.FitMode.PreferredSize;
 						buttonWrapper.contentSizeFitter.horizontalFit = ContentSizeFitter.FitMode.Unconstrained;
 
-						GUIHierarchyWindowQuizButton button = uq.CreateUIElement("button_" + buttons.Length, buttonWrapper.transform).gameObject.AddComponent<GUIHierarchyWindowQuizButton>();
-						uq.SetupGUIHierarchyButton(button, "", "GUI Quiz Game Letter");
+						GUIHierarchyWindowQuizButton button = manager.CreateUIElement("button_" + buttons.Length, buttonWrapper.transform).gameObject.AddComponent<GUIHierarchyWindowQuizButton>();
+						manager.SetupGUIHierarchyButton(button, "", "GUI Quiz Game Letter");
 
-						GUIHierarchyElement buttonContentWrapper = uq.CreateGUIHierarchyElement("buttonContentWrapper", button.transform);
+						GUIHierarchyElement buttonContentWrapper = manager.CreateGUIHierarchyElement("buttonContentWrapper", button.transform);
 						buttonContentWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 						buttonContentWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleLeft;
 						buttonContentWrapper.layoutGroupSettings.childAlignmentMirror = true;
@@ -859,7 +859,7 @@ public class GUIHierarchyWindowQuiz : GUIHierarchyWindowQuizBase
 
 						if(button.label == null)
 						{
-								button.label = uq.CreateGUIHierarchyLabel("buttonLabel_" + buttons.Length, buttonContentWrapper.transform, "Quiz Game Answer Label Normal");
+								button.label = manager.CreateGUIHierarchyLabel("buttonLabel_" + buttons.Length, buttonContentWrapper.transform, "Quiz Game Answer Label Normal");
 						}
 
 						button.iconPadding.SetParent((RectTransform)buttonContentWrapper.transform);
@@ -906,12 +906,12 @@ public class GUIHierarchyWindowQuiz : GUIHierarchyWindowQuizBase
 						button.contentSizeFitter.verticalFit = ContentSizeFitter.FitMode.PreferredSize;
 						button.contentSizeFitter.horizontalFit = ContentSizeFitter.FitMode.Unconstrained;
 
-						button.iconLabel = uq.CreateGUIHierarchyLabel("iconLabel", button.icon.transform, "Quiz Game Letter Normal");
+						button.iconLabel = manager.CreateGUIHierarchyLabel("iconLabel", button.icon.transform, "Quiz Game Letter Normal");
 						// The letter comes from the count before this button is appended. For
 						// example, the fourth button gets "D".
 						button.iconLabel.label.SetText("ABCDEFGHIJKLMNOPQRSTUVWXYZ"[buttons.Length] + "");
 
-						button.separator = uq.CreateGUIHierarchyImage(button.name + "_separator", buttonWrapper.transform, "GUI Quiz Game Button Separator");
+						button.separator = manager.CreateGUIHierarchyImage(button.name + "_separator", buttonWrapper.transform, "GUI Quiz Game Button Separator");
 						button.separator.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 						button.separator.layoutElementSettings.preferredHeight = 1;
 						button.separator.SetLayoutElement(button.separator.layoutElementSettings);
@@ -937,11 +937,11 @@ public class GUIHierarchyWindowQuiz : GUIHierarchyWindowQuizBase
 		{
 				if(buttons[index].icon != null)
 				{
-						buttons[index].icon.SetImageData(uq.GetImageData("GUI Quiz Game Letter Correct"));
+						buttons[index].icon.SetImageData(manager.GetImageData("GUI Quiz Game Letter Correct"));
 				}
 				if(buttons[index].label != null)
 				{
-						buttons[index].label.fontData = new GUIFontDatabaseItem(uq.guiFontDatabase.GetFontData("Quiz Game Answer Label Correct"));
+						buttons[index].label.fontData = new GUIFontDatabaseItem(manager.guiFontDatabase.GetFontData("Quiz Game Answer Label Correct"));
 						buttons[index].label.UpdateText();
 				}
 
@@ -954,20 +954,20 @@ public class GUIHierarchyWindowQuiz : GUIHierarchyWindowQuizBase
 				// the chosen one.
 				if(buttons[correctAnswer].icon != null)
 				{
-						buttons[correctAnswer].icon.SetImageData(uq.GetImageData("GUI Quiz Game Letter Correct"));
+						buttons[correctAnswer].icon.SetImageData(manager.GetImageData("GUI Quiz Game Letter Correct"));
 				}
 				if(buttons[index].icon != null)
 				{
-						buttons[index].icon.SetImageData(uq.GetImageData("GUI Quiz Game Letter Wrong"));
+						buttons[index].icon.SetImageData(manager.GetImageData("GUI Quiz Game Letter Wrong"));
 				}
 				if(buttons[correctAnswer].label != null)
 				{
-						buttons[correctAnswer].label.fontData = new GUIFontDatabaseItem(uq.guiFontDatabase.GetFontData("Quiz Game Answer Label Correct"));
+						buttons[correctAnswer].label.fontData = new GUIFontDatabaseItem(manager.guiFontDatabase.GetFontData("Quiz Game Answer Label Correct"));
 						buttons[correctAnswer].label.UpdateText();
 				}
 				if(buttons[index].label != null)
 				{
-						buttons[index].label.fontData = new GUIFontDatabaseItem(uq.guiFontDatabase.GetFontData("Quiz Game Answer Label Wrong"));
+						buttons[index].label.fontData = new GUIFontDatabaseItem(manager.guiFontDatabase.GetFontData("Quiz Game Answer Label Wrong"));
 						buttons[index].label.UpdateText();
 				}
 

@@ -89,7 +89,7 @@ public class GUIHierarchyWindowQuizAlakzatokKirakasa : GUIHierarchyWindowQuiz
 
         // An assigned wrapper is reused. A new one is created only when none exists.
         if (listWrapper == null) {
-            listWrapper = uq.CreateGUIHierarchyElement("listWrapper", quizWrapper.transform);
+            listWrapper = manager.CreateGUIHierarchyElement("listWrapper", quizWrapper.transform);
         }
 
         listWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -106,17 +106,17 @@ public class GUIHierarchyWindowQuizAlakzatokKirakasa : GUIHierarchyWindowQuiz
                 // The name suffix comes from imageElements.Length, which grows every pass.
                 // Repeated calls therefore keep adding new, distinctly named wrappers, e.g.
                 // imageWrapper_0, imageWrapper_1.
-                newImageWrapper = uq.CreateGUIHierarchyElement("imageWrapper_" + imageElements.Length, listWrapper.transform);
+                newImageWrapper = manager.CreateGUIHierarchyElement("imageWrapper_" + imageElements.Length, listWrapper.transform);
 
                 newImageWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
                 newImageWrapper.layoutGroupSettings.padding = new RectOffset(0, 0, 10, 5);
                 newImageWrapper.layoutGroupSettings.paddingMirror = true;
                 newImageWrapper.SetHorizontalLayoutGroup(newImageWrapper.layoutGroupSettings);
 
-                newImage = uq.CreateGUIHierarchyImage("image_" + imageElements.Length, newImageWrapper.transform, "");
+                newImage = manager.CreateGUIHierarchyImage("image_" + imageElements.Length, newImageWrapper.transform, "");
 
                 if (images[_i].GetType() != typeof(RenderTexture)) {
-                    uq.SetupImage(newImage, images[_i]);
+                    manager.SetupImage(newImage, images[_i]);
                 } else {
                     newImage.SetRawImage(images[_i]);
                 }
@@ -147,7 +147,7 @@ public class GUIHierarchyWindowQuizAlakzatokKirakasa : GUIHierarchyWindowQuiz
         } else {
 
             if (singleImageWrapper == null) {
-                singleImageWrapper = uq.CreateGUIHierarchyElement("singleImageWrapper", quizWrapper.transform);
+                singleImageWrapper = manager.CreateGUIHierarchyElement("singleImageWrapper", quizWrapper.transform);
             }
 
             singleImageWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -158,7 +158,7 @@ public class GUIHierarchyWindowQuizAlakzatokKirakasa : GUIHierarchyWindowQuiz
             singleImageWrapper.SetVerticalLayoutGroup(singleImageWrapper.layoutGroupSettings);
 
             if (singleImage == null) {
-                singleImage = uq.CreateGUIHierarchyImage("singleImage", singleImageWrapper.transform, "???");
+                singleImage = manager.CreateGUIHierarchyImage("singleImage", singleImageWrapper.transform, "???");
             }
 
             singleImage.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -173,7 +173,7 @@ public class GUIHierarchyWindowQuizAlakzatokKirakasa : GUIHierarchyWindowQuiz
 
             if (labelWrapper == null)
             {
-                labelWrapper = uq.CreateGUIHierarchyElement("labelWrapper", singleImageWrapper.transform);
+                labelWrapper = manager.CreateGUIHierarchyElement("labelWrapper", singleImageWrapper.transform);
             }
 
             labelWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
@@ -194,7 +194,7 @@ public class GUIHierarchyWindowQuizAlakzatokKirakasa : GUIHierarchyWindowQuiz
 
         if (images.Length > 0) {
             for (_i = 0; _i < labels.Length; _i++) {
-                newLabel = uq.CreateGUIHierarchyLabel("label_" + labelElements.Length, listWrapper.transform, "label");
+                newLabel = manager.CreateGUIHierarchyLabel("label_" + labelElements.Length, listWrapper.transform, "label");
 
                 newLabel.label.SetText(labels[_i]);
 
@@ -219,7 +219,7 @@ public class GUIHierarchyWindowQuizAlakzatokKirakasa : GUIHierarchyWindowQuiz
             };
 
             for (_i = 0; _i < labels.Length; _i++) {
-                labelSpace = uq.CreateGUIHierarchyElement("labelSpace_" + _i, labelWrapper.transform);
+                labelSpace = manager.CreateGUIHierarchyElement("labelSpace_" + _i, labelWrapper.transform);
                 labelSpace.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 
                 labelSpace.layoutElementSettings.minHeight = _space[_i];
@@ -229,7 +229,7 @@ public class GUIHierarchyWindowQuizAlakzatokKirakasa : GUIHierarchyWindowQuiz
 
             // The label is created with placeholder text. The real text is written by SetLabels at
             // the end of this method.
-            newLabel = uq.CreateGUIHierarchyLabel("label_" + _i, labelWrapper.transform, "label");
+            newLabel = manager.CreateGUIHierarchyLabel("label_" + _i, labelWrapper.transform, "label");
 
                 labelElements = ArrayExtensions.Add(labelElements, newLabel);
 
@@ -297,7 +297,7 @@ public class GUIHierarchyWindowQuizAlakzatokKirakasa : GUIHierarchyWindowQuiz
                 for (_i = 0; _i < images.Length && _i < imageElements.Length; _i ++) {
 
                     if (images[_i].GetType() != typeof(RenderTexture)) {
-                        uq.SetupImage(imageElements[_i], images[_i]);
+                        manager.SetupImage(imageElements[_i], images[_i]);
                     } else {
                         imageElements[_i].SetRawImage(images[_i]);
                     }
@@ -323,7 +323,7 @@ public class GUIHierarchyWindowQuizAlakzatokKirakasa : GUIHierarchyWindowQuiz
         if (singleImage != null) {
 
             if (image.GetType() != typeof(RenderTexture)) {
-                uq.SetupImage(singleImage, image);
+                manager.SetupImage(singleImage, image);
             } else {
                 singleImage.SetRawImage(image);
             }
@@ -361,7 +361,7 @@ public class GUIHierarchyWindowQuizAlakzatokKirakasa : GUIHierarchyWindowQuiz
     
     public override void SetManager(GUIHierarchyManager _manager)
     {
-        uq = _manager;
+        manager = _manager;
         SetManager();
     }
 

@@ -78,7 +78,7 @@ public class GUIHierarchyWindowQuizAlphabet : GUIHierarchyWindowQuiz
 
         // The picture is placed inside buttonsWrapper, so it is laid out with the buttons rather
         // than in the question area. A new element is created on every call.
-        imageElement = uq.CreateGUIHierarchyImage("imageElement", buttonsWrapper.rectTransform, "EMPTY");
+        imageElement = manager.CreateGUIHierarchyImage("imageElement", buttonsWrapper.rectTransform, "EMPTY");
 
         // If texture is still null, SetImage changes nothing and the placeholder image stays.
         SetImage(texture);
@@ -109,7 +109,7 @@ public class GUIHierarchyWindowQuizAlphabet : GUIHierarchyWindowQuiz
             _imageElement.imageData = null;
             _imageElement.SetRawImage(texture);
             // The manager's shared material is applied to every picture set through this method.
-            _imageElement.rawImage.material = uq.imageMaterial;
+            _imageElement.rawImage.material = manager.imageMaterial;
 
             _imageElement.DoUpdateSprite();
 
@@ -131,7 +131,7 @@ public class GUIHierarchyWindowQuizAlphabet : GUIHierarchyWindowQuiz
     {
         //FOOTER
         if (!footerShowQuestionsContent) {
-            footerShowQuestionsContent = uq.CreateGUIHierarchyElement("footerShowQuestionsContent", footer.transform);
+            footerShowQuestionsContent = manager.CreateGUIHierarchyElement("footerShowQuestionsContent", footer.transform);
         }
 
         footerShowQuestionsContent.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -149,7 +149,7 @@ public class GUIHierarchyWindowQuizAlphabet : GUIHierarchyWindowQuiz
 
         //STATS
 
-        showQuestionsSumWrapper = uq.CreateGUIHierarchyElement("showQuestionsSumWrapper", footerShowQuestionsContent.transform);
+        showQuestionsSumWrapper = manager.CreateGUIHierarchyElement("showQuestionsSumWrapper", footerShowQuestionsContent.transform);
         showQuestionsSumWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         showQuestionsSumWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
         showQuestionsSumWrapper.layoutGroupSettings.padding = new RectOffset(0, 0, 0, 1);
@@ -160,26 +160,26 @@ public class GUIHierarchyWindowQuizAlphabet : GUIHierarchyWindowQuiz
         showQuestionsSumWrapper.layoutElementSettings.flexibleWidth = 1.0f;
         showQuestionsSumWrapper.SetLayoutElement(showQuestionsSumWrapper.layoutElementSettings);
 
-        showQuestionsSumIconWrapper = uq.CreateGUIHierarchyElement("showQuestionsSumIconWrapper", showQuestionsSumWrapper.transform);
+        showQuestionsSumIconWrapper = manager.CreateGUIHierarchyElement("showQuestionsSumIconWrapper", showQuestionsSumWrapper.transform);
         showQuestionsSumIconWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         showQuestionsSumIconWrapper.layoutGroupSettings.padding = new RectOffset(0, 5, 0, 0);
         showQuestionsSumIconWrapper.layoutGroupSettings.paddingMirror = true;
         showQuestionsSumIconWrapper.SetHorizontalLayoutGroup(showQuestionsSumIconWrapper.layoutGroupSettings);
 
-        showQuestionsSumIcon = uq.CreateGUIHierarchyImage("showQuestionsSumIcon", showQuestionsSumIconWrapper.transform, "GUI Quiz Game Score Icon All");
+        showQuestionsSumIcon = manager.CreateGUIHierarchyImage("showQuestionsSumIcon", showQuestionsSumIconWrapper.transform, "GUI Quiz Game Score Icon All");
         showQuestionsSumIcon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
         showQuestionsSumIcon.layoutElementSettings.preferredWidth = 26.0f;
         showQuestionsSumIcon.layoutElementSettings.preferredHeight = 26.0f;
         showQuestionsSumIcon.SetLayoutElement(showQuestionsSumIcon.layoutElementSettings);
 
-        showQuestionsSumLabel = uq.CreateGUIHierarchyLabel("showQuestionsSumLabel", showQuestionsSumWrapper.transform, "Quiz Game Score Label");
+        showQuestionsSumLabel = manager.CreateGUIHierarchyLabel("showQuestionsSumLabel", showQuestionsSumWrapper.transform, "Quiz Game Score Label");
 
         #region STEP_BUTTONS
 
         //NEXT PREVIOUS
         if (!showQuestionsStepButtonWrapper)
         {
-            showQuestionsStepButtonWrapper = uq.CreateGUIHierarchyElement("showQuestionsStepButtonWrapper", footerShowQuestionsContent.transform);
+            showQuestionsStepButtonWrapper = manager.CreateGUIHierarchyElement("showQuestionsStepButtonWrapper", footerShowQuestionsContent.transform);
         }
 
         showQuestionsStepButtonWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -190,7 +190,7 @@ public class GUIHierarchyWindowQuizAlphabet : GUIHierarchyWindowQuiz
 
         if (!stepButtonSeparator1)
         {
-            stepButtonSeparator1 = uq.CreateGUIHierarchyImage("stepButtonSeparator1", showQuestionsStepButtonWrapper.transform, "GUI Quiz Game Button Separator");
+            stepButtonSeparator1 = manager.CreateGUIHierarchyImage("stepButtonSeparator1", showQuestionsStepButtonWrapper.transform, "GUI Quiz Game Button Separator");
         }
 
         stepButtonSeparator1.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -200,7 +200,7 @@ public class GUIHierarchyWindowQuizAlphabet : GUIHierarchyWindowQuiz
         
         if (!showQuestionsPreviousButton)
         {
-            showQuestionsPreviousButton = uq.CreateGUIHierarchyButton("showQuestionsPreviousButton", showQuestionsStepButtonWrapper.transform, "GUI Tool Bar Button Back", "");
+            showQuestionsPreviousButton = manager.CreateGUIHierarchyButton("showQuestionsPreviousButton", showQuestionsStepButtonWrapper.transform, "GUI Tool Bar Button Back", "");
         }
 
         showQuestionsPreviousButton.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -211,7 +211,7 @@ public class GUIHierarchyWindowQuizAlphabet : GUIHierarchyWindowQuiz
         showQuestionsPreviousButton.SetClickCallbackObject(this.gameObject);
 
         if (!stepButtonSeparator2) {
-            stepButtonSeparator2 = uq.CreateGUIHierarchyImage("stepButtonSeparator2", showQuestionsStepButtonWrapper.transform, "GUI Quiz Game Button Separator");
+            stepButtonSeparator2 = manager.CreateGUIHierarchyImage("stepButtonSeparator2", showQuestionsStepButtonWrapper.transform, "GUI Quiz Game Button Separator");
         }
 
         stepButtonSeparator2.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -220,7 +220,7 @@ public class GUIHierarchyWindowQuizAlphabet : GUIHierarchyWindowQuiz
         stepButtonSeparator2.SetLayoutElement(stepButtonSeparator2.layoutElementSettings);
 
         if (!showQuestionsNextButton) {
-            showQuestionsNextButton = uq.CreateGUIHierarchyButton("showQuestionsNextButton", showQuestionsStepButtonWrapper.transform, "GUI Tool Bar Button Forward", "");
+            showQuestionsNextButton = manager.CreateGUIHierarchyButton("showQuestionsNextButton", showQuestionsStepButtonWrapper.transform, "GUI Tool Bar Button Forward", "");
         }
 
         showQuestionsNextButton.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -245,14 +245,14 @@ public class GUIHierarchyWindowQuizAlphabet : GUIHierarchyWindowQuiz
 
         // This second score row sits under footerContent, separate from
         // footerShowQuestionsContent. It is created anew on every call.
-        iconsWrapper = uq.CreateGUIHierarchyElement("iconsWrapper", footerContent.transform);
+        iconsWrapper = manager.CreateGUIHierarchyElement("iconsWrapper", footerContent.transform);
         iconsWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
         iconsWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         iconsWrapper.layoutGroupSettings.padding = new RectOffset(0, 0, 4, 0);
         iconsWrapper.layoutGroupSettings.childForceExpandHeight = true;
         iconsWrapper.SetHorizontalLayoutGroup(iconsWrapper.layoutGroupSettings);
 
-        sumWrapper = uq.CreateGUIHierarchyElement("sumWrapper", iconsWrapper.transform);
+        sumWrapper = manager.CreateGUIHierarchyElement("sumWrapper", iconsWrapper.transform);
         sumWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         sumWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
         sumWrapper.layoutGroupSettings.padding = new RectOffset(0, 0, 0, 1);
@@ -263,19 +263,19 @@ public class GUIHierarchyWindowQuizAlphabet : GUIHierarchyWindowQuiz
         sumWrapper.layoutElementSettings.flexibleWidth = 1.0f;
         sumWrapper.SetLayoutElement(sumWrapper.layoutElementSettings);
 
-        sumIconWrapper = uq.CreateGUIHierarchyElement("sumIconWrapper", sumWrapper.transform);
+        sumIconWrapper = manager.CreateGUIHierarchyElement("sumIconWrapper", sumWrapper.transform);
         sumIconWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         sumIconWrapper.layoutGroupSettings.padding = new RectOffset(0, 5, 0, 0);
         sumIconWrapper.layoutGroupSettings.paddingMirror = true;
         sumIconWrapper.SetHorizontalLayoutGroup(sumIconWrapper.layoutGroupSettings);
 
-        sumIcon = uq.CreateGUIHierarchyImage("sumIcon", sumIconWrapper.transform, "GUI Quiz Game Score Icon All");
+        sumIcon = manager.CreateGUIHierarchyImage("sumIcon", sumIconWrapper.transform, "GUI Quiz Game Score Icon All");
         sumIcon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
         sumIcon.layoutElementSettings.preferredWidth = 26.0f;
         sumIcon.layoutElementSettings.preferredHeight = 26.0f;
         sumIcon.SetLayoutElement(sumIcon.layoutElementSettings);
         
-        sumLabel = uq.CreateGUIHierarchyLabel("sumLabel", sumWrapper.transform, "Quiz Game Score Label");
+        sumLabel = manager.CreateGUIHierarchyLabel("sumLabel", sumWrapper.transform, "Quiz Game Score Label");
     }
 
     public override void SetButtonState(QuizButtonState _buttonState)
@@ -290,7 +290,7 @@ public class GUIHierarchyWindowQuizAlphabet : GUIHierarchyWindowQuiz
 
     public override void SetManager(GUIHierarchyManager _manager)
     {
-        uq = _manager;
+        manager = _manager;
         SetManager();
     }
 

@@ -167,8 +167,8 @@ public class GUIHierarchyWindowQuizBase : GUIHierarchyWindow {
 		// frame. It waits while content is fading out, so a score change during a fade takes
 		// effect after the fade.
 		if (this.evaluateLabelStyle != "" && this.contentAnimationState != GUIHierarchyContentAnimationState.FadingOut) {
-			if (this.uq.guiFontDatabase != null && this.evaluateLabel != null) {
-				this.evaluateLabel.SetFontData(new GUIFontDatabaseItem(this.uq.guiFontDatabase.GetFontData(this.evaluateLabelStyle)));
+			if (this.manager.guiFontDatabase != null && this.evaluateLabel != null) {
+				this.evaluateLabel.SetFontData(new GUIFontDatabaseItem(this.manager.guiFontDatabase.GetFontData(this.evaluateLabelStyle)));
 			}
 
 			this.evaluateLabelStyle = "";
@@ -308,8 +308,8 @@ public class GUIHierarchyWindowQuizBase : GUIHierarchyWindow {
 	}
 
 	public virtual GUIHierarchyWindowContent CreateContentWrapper(string name, Transform parent) {
-		GUIHierarchyWindowContent output = this.uq.CreateUIElement(name, parent, null).gameObject.AddComponent<GUIHierarchyWindowContent>();
-		output.SetManager(this.uq);
+		GUIHierarchyWindowContent output = this.manager.CreateUIElement(name, parent, null).gameObject.AddComponent<GUIHierarchyWindowContent>();
+		output.SetManager(this.manager);
 
 		return output;
 	}
@@ -366,7 +366,7 @@ public class GUIHierarchyWindowQuizBase : GUIHierarchyWindow {
 		// Reused objects from the scene are kept but always reconfigured. The image wrapper starts
 		// hidden and only SetTextures or a passing score can show it.
 		if (this.evaluateImageWrapper == null) {
-			this.evaluateImageWrapper = this.uq.CreateGUIHierarchyElement("evaluateImageWrapper", this.evaluateWrapper.transform);
+			this.evaluateImageWrapper = this.manager.CreateGUIHierarchyElement("evaluateImageWrapper", this.evaluateWrapper.transform);
 		}
 		this.evaluateImageWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		this.evaluateImageWrapper.layoutGroupSettings.padding = new RectOffset(0, 0, 15, 0);
@@ -376,7 +376,7 @@ public class GUIHierarchyWindowQuizBase : GUIHierarchyWindow {
 		this.evaluateImageWrapper.SetHorizontalLayoutGroup(this.evaluateImageWrapper.layoutGroupSettings);
 		this.evaluateImageWrapper.gameObject.SetActive(false);
 		if (this.evaluateImage == null) {
-			this.evaluateImage = this.uq.CreateGUIHierarchyImage("evaluateImage", this.evaluateImageWrapper.transform, "???");
+			this.evaluateImage = this.manager.CreateGUIHierarchyImage("evaluateImage", this.evaluateImageWrapper.transform, "???");
 		}
 		this.evaluateImage.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		this.evaluateImage.layoutElementSettings.preferredWidth = 100f;
@@ -392,7 +392,7 @@ public class GUIHierarchyWindowQuizBase : GUIHierarchyWindow {
 		// These evaluate parts are always created new, unlike the reused parts above. Text set
 		// earlier through SetEvaluateText or SetRestartButtonText was buffered and is applied
 		// here.
-		this.evaluateLabelWrapper = this.uq.CreateGUIHierarchyElement("evaluateLabelWrapper", this.evaluateWrapper.transform);
+		this.evaluateLabelWrapper = this.manager.CreateGUIHierarchyElement("evaluateLabelWrapper", this.evaluateWrapper.transform);
 		this.evaluateLabelWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		this.evaluateLabelWrapper.layoutGroupSettings.padding = new RectOffset(0, 0, 20, 20);
 		this.evaluateLabelWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
@@ -401,23 +401,23 @@ public class GUIHierarchyWindowQuizBase : GUIHierarchyWindow {
 		// The label is built with the pending style, which is normally empty at this point, and
 		// then given green bold as its start style. Leaving the field set also makes Update apply
 		// it again later.
-		this.evaluateLabel = this.uq.CreateGUIHierarchyLabel("evaluateLabel", this.evaluateLabelWrapper.transform, this.evaluateLabelStyle);
+		this.evaluateLabel = this.manager.CreateGUIHierarchyLabel("evaluateLabel", this.evaluateLabelWrapper.transform, this.evaluateLabelStyle);
 		if (this.evaluateLabelText != "") {
 			this.evaluateLabel.label.SetNewText(this.evaluateLabelText);
 		}
 		this.evaluateLabelStyle = "Label Green Bold";
-		if (this.uq.guiFontDatabase != null) {
-			this.evaluateLabel.fontData = new GUIFontDatabaseItem(this.uq.guiFontDatabase.GetFontData(this.evaluateLabelStyle));
+		if (this.manager.guiFontDatabase != null) {
+			this.evaluateLabel.fontData = new GUIFontDatabaseItem(this.manager.guiFontDatabase.GetFontData(this.evaluateLabelStyle));
 		}
 
-		this.evaluateSeparator = this.uq.CreateGUIHierarchyImage("evaluateSeparator", this.evaluateWrapper.transform, "GUI Quiz Game Button Separator");
+		this.evaluateSeparator = this.manager.CreateGUIHierarchyImage("evaluateSeparator", this.evaluateWrapper.transform, "GUI Quiz Game Button Separator");
 		this.evaluateSeparator.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		this.evaluateSeparator.layoutElementSettings.preferredHeight = 1f;
 		this.evaluateSeparator.SetLayoutElement(this.evaluateSeparator.layoutElementSettings);
 
-		this.evaluateRestartButton = this.uq.CreateGUIHierarchyButton("evaluateRestartButton", this.evaluateWrapper.transform, "");
+		this.evaluateRestartButton = this.manager.CreateGUIHierarchyButton("evaluateRestartButton", this.evaluateWrapper.transform, "");
 		this.evaluateRestartButton.SetClickCallbackObject(this.gameObject);
-		this.evaluateRestartButton.label = this.uq.CreateGUIHierarchyLabel("label", this.evaluateRestartButton.transform, this.restartLabelStyle);
+		this.evaluateRestartButton.label = this.manager.CreateGUIHierarchyLabel("label", this.evaluateRestartButton.transform, this.restartLabelStyle);
 		if (this.evaluateRestartButtonText != "") {
 			this.evaluateRestartButton.label.label.SetNewText(this.evaluateRestartButtonText);
 		}
@@ -455,7 +455,7 @@ public class GUIHierarchyWindowQuizBase : GUIHierarchyWindow {
 		this.AddRectTransformOrder(rectTransformOrder);
 
 		if (this.showQuestionsButtonPadding == null) {
-			this.showQuestionsButtonPadding = this.uq.CreateGUIHierarchyElement("showQuestionsButtonPadding", this.headerContentRight.transform);
+			this.showQuestionsButtonPadding = this.manager.CreateGUIHierarchyElement("showQuestionsButtonPadding", this.headerContentRight.transform);
 		}
 
 		this.showQuestionsButtonPadding.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -468,7 +468,7 @@ public class GUIHierarchyWindowQuizBase : GUIHierarchyWindow {
 		this.showQuestionsButtonPadding.contentSizeFitter.horizontalFit = ContentSizeFitter.FitMode.PreferredSize;
 
 		if (this.showQuestionsButton == null) {
-			this.showQuestionsButton = this.uq.CreateGUIHierarchyButton("showQuestionsButton", this.showQuestionsButtonPadding.transform, "GUI Window Icon Eye", "");
+			this.showQuestionsButton = this.manager.CreateGUIHierarchyButton("showQuestionsButton", this.showQuestionsButtonPadding.transform, "GUI Window Icon Eye", "");
 		}
 
 		this.showQuestionsButton.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -500,7 +500,7 @@ public class GUIHierarchyWindowQuizBase : GUIHierarchyWindow {
 		// This uses Unity's object bool conversion, so an object that has been destroyed also
 		// counts as missing.
 		if (!footerShowQuestionsContent) {
-			this.footerShowQuestionsContent = this.uq.CreateGUIHierarchyElement("footerShowQuestionsContent", footer.transform);
+			this.footerShowQuestionsContent = this.manager.CreateGUIHierarchyElement("footerShowQuestionsContent", footer.transform);
 		}
 
 		this.footerShowQuestionsContent.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -515,7 +515,7 @@ public class GUIHierarchyWindowQuizBase : GUIHierarchyWindow {
 		this.footerShowQuestionsContent.layoutGroupSettings.childForceExpandHeight = true;
 		this.footerShowQuestionsContent.SetHorizontalLayoutGroup(this.footerShowQuestionsContent.layoutGroupSettings);
 
-		this.showQuestionsSumWrapper = this.uq.CreateGUIHierarchyElement("showQuestionsSumWrapper", this.footerShowQuestionsContent.transform);
+		this.showQuestionsSumWrapper = this.manager.CreateGUIHierarchyElement("showQuestionsSumWrapper", this.footerShowQuestionsContent.transform);
 		this.showQuestionsSumWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		this.showQuestionsSumWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
 		this.showQuestionsSumWrapper.layoutGroupSettings.padding = new RectOffset(0, 0, 0, 1);
@@ -525,22 +525,22 @@ public class GUIHierarchyWindowQuizBase : GUIHierarchyWindow {
 		this.showQuestionsSumWrapper.layoutElementSettings.flexibleWidth = 1;
 		this.showQuestionsSumWrapper.SetLayoutElement(this.showQuestionsSumWrapper.layoutElementSettings);
 
-		this.showQuestionsSumIconWrapper = this.uq.CreateGUIHierarchyElement("showQuestionsSumIconWrapper", this.showQuestionsSumWrapper.transform);
+		this.showQuestionsSumIconWrapper = this.manager.CreateGUIHierarchyElement("showQuestionsSumIconWrapper", this.showQuestionsSumWrapper.transform);
 		this.showQuestionsSumIconWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		this.showQuestionsSumIconWrapper.layoutGroupSettings.padding = new RectOffset(0, 5, 0, 0);
 		this.showQuestionsSumIconWrapper.layoutGroupSettings.paddingMirror = true;
 		this.showQuestionsSumIconWrapper.SetHorizontalLayoutGroup(this.showQuestionsSumIconWrapper.layoutGroupSettings);
 
-		this.showQuestionsSumIcon = this.uq.CreateGUIHierarchyImage("showQuestionsSumIcon", this.showQuestionsSumIconWrapper.transform, "GUI Quiz Game Score Icon All");
+		this.showQuestionsSumIcon = this.manager.CreateGUIHierarchyImage("showQuestionsSumIcon", this.showQuestionsSumIconWrapper.transform, "GUI Quiz Game Score Icon All");
 		this.showQuestionsSumIcon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		this.showQuestionsSumIcon.layoutElementSettings.preferredWidth = 26f;
 		this.showQuestionsSumIcon.layoutElementSettings.preferredHeight = 26f;
 		this.showQuestionsSumIcon.SetLayoutElement(this.showQuestionsSumIcon.layoutElementSettings);
 
-		this.showQuestionsSumLabel = this.uq.CreateGUIHierarchyLabel("showQuestionsSumLabel", this.showQuestionsSumWrapper.transform, "Quiz Game Score Label");
+		this.showQuestionsSumLabel = this.manager.CreateGUIHierarchyLabel("showQuestionsSumLabel", this.showQuestionsSumWrapper.transform, "Quiz Game Score Label");
 
 		if (this.showQuestionsStepButtonWrapper == null) {
-			this.showQuestionsStepButtonWrapper = this.uq.CreateGUIHierarchyElement("showQuestionsStepButtonWrapper", footerShowQuestionsContent.transform);
+			this.showQuestionsStepButtonWrapper = this.manager.CreateGUIHierarchyElement("showQuestionsStepButtonWrapper", footerShowQuestionsContent.transform);
 		}
 		this.showQuestionsStepButtonWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		this.showQuestionsStepButtonWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
@@ -549,7 +549,7 @@ public class GUIHierarchyWindowQuizBase : GUIHierarchyWindow {
 		this.showQuestionsStepButtonWrapper.SetHorizontalLayoutGroup(this.showQuestionsStepButtonWrapper.layoutGroupSettings);
 
 		if (this.stepButtonSeparator1 == null) {
-			this.stepButtonSeparator1 = this.uq.CreateGUIHierarchyImage("stepButtonSeparator1", this.showQuestionsStepButtonWrapper.transform, "GUI Quiz Game Button Separator");
+			this.stepButtonSeparator1 = this.manager.CreateGUIHierarchyImage("stepButtonSeparator1", this.showQuestionsStepButtonWrapper.transform, "GUI Quiz Game Button Separator");
 		}
 		this.stepButtonSeparator1.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		this.stepButtonSeparator1.layoutElementSettings.preferredWidth = 1f;
@@ -557,7 +557,7 @@ public class GUIHierarchyWindowQuizBase : GUIHierarchyWindow {
 		this.stepButtonSeparator1.SetLayoutElement(this.stepButtonSeparator1.layoutElementSettings);
 
 		if (this.showQuestionsPreviousButton == null) {
-			this.showQuestionsPreviousButton = this.uq.CreateGUIHierarchyButton("showQuestionsPreviousButton", this.showQuestionsStepButtonWrapper.transform, "GUI Tool Bar Button Back", "");
+			this.showQuestionsPreviousButton = this.manager.CreateGUIHierarchyButton("showQuestionsPreviousButton", this.showQuestionsStepButtonWrapper.transform, "GUI Tool Bar Button Back", "");
 		}
 		this.showQuestionsPreviousButton.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		this.showQuestionsPreviousButton.layoutElementSettings.preferredWidth = 26f;
@@ -566,7 +566,7 @@ public class GUIHierarchyWindowQuizBase : GUIHierarchyWindow {
 		this.showQuestionsPreviousButton.SetClickCallbackObject(this.gameObject);
 
 		if (this.stepButtonSeparator2 == null) {
-			this.stepButtonSeparator2 = this.uq.CreateGUIHierarchyImage("stepButtonSeparator2", this.showQuestionsStepButtonWrapper.transform, "GUI Quiz Game Button Separator");
+			this.stepButtonSeparator2 = this.manager.CreateGUIHierarchyImage("stepButtonSeparator2", this.showQuestionsStepButtonWrapper.transform, "GUI Quiz Game Button Separator");
 		}
 		this.stepButtonSeparator2.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		this.stepButtonSeparator2.layoutElementSettings.preferredWidth = 1f;
@@ -574,7 +574,7 @@ public class GUIHierarchyWindowQuizBase : GUIHierarchyWindow {
 		this.stepButtonSeparator2.SetLayoutElement(this.stepButtonSeparator2.layoutElementSettings);
 
 		if (this.showQuestionsNextButton == null) {
-			this.showQuestionsNextButton = this.uq.CreateGUIHierarchyButton("showQuestionsNextButton", this.showQuestionsStepButtonWrapper.transform, "GUI Tool Bar Button Forward", "");
+			this.showQuestionsNextButton = this.manager.CreateGUIHierarchyButton("showQuestionsNextButton", this.showQuestionsStepButtonWrapper.transform, "GUI Tool Bar Button Forward", "");
 		}
 		this.showQuestionsNextButton.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		this.showQuestionsNextButton.layoutElementSettings.preferredWidth = 26f;
@@ -593,14 +593,14 @@ public class GUIHierarchyWindowQuizBase : GUIHierarchyWindow {
 
 		// The counter row sits in the normal footer, which is hidden while question browsing is
 		// active.
-		this.iconsWrapper = this.uq.CreateGUIHierarchyElement("iconsWrapper", footerContent.transform);
+		this.iconsWrapper = this.manager.CreateGUIHierarchyElement("iconsWrapper", footerContent.transform);
 		this.iconsWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
 		this.iconsWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		this.iconsWrapper.layoutGroupSettings.padding = new RectOffset(0, 0, 4, 0);
 		this.iconsWrapper.layoutGroupSettings.childForceExpandHeight = true;
 		this.iconsWrapper.SetHorizontalLayoutGroup(this.iconsWrapper.layoutGroupSettings);
 
-		this.sumWrapper = this.uq.CreateGUIHierarchyElement("sumWrapper", this.iconsWrapper.transform);
+		this.sumWrapper = this.manager.CreateGUIHierarchyElement("sumWrapper", this.iconsWrapper.transform);
 		this.sumWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		this.sumWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
 		this.sumWrapper.layoutGroupSettings.padding = new RectOffset(0, 0, 0, 1);
@@ -610,21 +610,21 @@ public class GUIHierarchyWindowQuizBase : GUIHierarchyWindow {
 		this.sumWrapper.layoutElementSettings.flexibleWidth = 1;
 		this.sumWrapper.SetLayoutElement(this.sumWrapper.layoutElementSettings);
 
-		this.sumIconWrapper = this.uq.CreateGUIHierarchyElement("sumIconWrapper", this.sumWrapper.transform);
+		this.sumIconWrapper = this.manager.CreateGUIHierarchyElement("sumIconWrapper", this.sumWrapper.transform);
 		this.sumIconWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		this.sumIconWrapper.layoutGroupSettings.padding = new RectOffset(0, 5, 0, 0);
 		this.sumIconWrapper.layoutGroupSettings.paddingMirror = true;
 		this.sumIconWrapper.SetHorizontalLayoutGroup(this.sumIconWrapper.layoutGroupSettings);
 
-		this.sumIcon = this.uq.CreateGUIHierarchyImage("sumIcon", this.sumIconWrapper.transform, "GUI Quiz Game Score Icon All");
+		this.sumIcon = this.manager.CreateGUIHierarchyImage("sumIcon", this.sumIconWrapper.transform, "GUI Quiz Game Score Icon All");
 		this.sumIcon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		this.sumIcon.layoutElementSettings.preferredWidth = 26f;
 		this.sumIcon.layoutElementSettings.preferredHeight = 26f;
 		this.sumIcon.SetLayoutElement(this.sumIcon.layoutElementSettings);
 
-		this.sumLabel = this.uq.CreateGUIHierarchyLabel("sumLabel", this.sumWrapper.transform, "Quiz Game Score Label");
+		this.sumLabel = this.manager.CreateGUIHierarchyLabel("sumLabel", this.sumWrapper.transform, "Quiz Game Score Label");
 
-		this.correctWrapper = this.uq.CreateGUIHierarchyElement("correctWrapper", this.iconsWrapper.transform);
+		this.correctWrapper = this.manager.CreateGUIHierarchyElement("correctWrapper", this.iconsWrapper.transform);
 		this.correctWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		this.correctWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
 		this.correctWrapper.layoutGroupSettings.padding = new RectOffset(0, 0, 0, 1);
@@ -634,21 +634,21 @@ public class GUIHierarchyWindowQuizBase : GUIHierarchyWindow {
 		this.correctWrapper.layoutElementSettings.flexibleWidth = 1;
 		this.correctWrapper.SetLayoutElement(this.correctWrapper.layoutElementSettings);
 
-		this.correctIconWrapper = this.uq.CreateGUIHierarchyElement("correctIconWrapper", this.correctWrapper.transform);
+		this.correctIconWrapper = this.manager.CreateGUIHierarchyElement("correctIconWrapper", this.correctWrapper.transform);
 		this.correctIconWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		this.correctIconWrapper.layoutGroupSettings.padding = new RectOffset(0, 5, 0, 0);
 		this.correctIconWrapper.layoutGroupSettings.paddingMirror = true;
 		this.correctIconWrapper.SetHorizontalLayoutGroup(this.correctIconWrapper.layoutGroupSettings);
 
-		this.correctIcon = this.uq.CreateGUIHierarchyImage("correctIcon", this.correctIconWrapper.transform, "GUI Quiz Game Score Icon Correct");
+		this.correctIcon = this.manager.CreateGUIHierarchyImage("correctIcon", this.correctIconWrapper.transform, "GUI Quiz Game Score Icon Correct");
 		this.correctIcon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		this.correctIcon.layoutElementSettings.preferredWidth = 26f;
 		this.correctIcon.layoutElementSettings.preferredHeight = 26f;
 		this.correctIcon.SetLayoutElement(this.correctIcon.layoutElementSettings);
 
-		this.correctLabel = this.uq.CreateGUIHierarchyLabel("correctLabel", this.correctWrapper.transform, "Quiz Game Score Label");
+		this.correctLabel = this.manager.CreateGUIHierarchyLabel("correctLabel", this.correctWrapper.transform, "Quiz Game Score Label");
 
-		this.wrongWrapper = this.uq.CreateGUIHierarchyElement("wrongWrapper", this.iconsWrapper.transform);
+		this.wrongWrapper = this.manager.CreateGUIHierarchyElement("wrongWrapper", this.iconsWrapper.transform);
 		this.wrongWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		this.wrongWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
 		this.wrongWrapper.layoutGroupSettings.padding = new RectOffset(0, 0, 0, 1);
@@ -658,19 +658,19 @@ public class GUIHierarchyWindowQuizBase : GUIHierarchyWindow {
 		this.wrongWrapper.layoutElementSettings.flexibleWidth = 1;
 		this.wrongWrapper.SetLayoutElement(this.wrongWrapper.layoutElementSettings);
 
-		this.wrongIconWrapper = this.uq.CreateGUIHierarchyElement("wrongIconWrapper", this.wrongWrapper.transform);
+		this.wrongIconWrapper = this.manager.CreateGUIHierarchyElement("wrongIconWrapper", this.wrongWrapper.transform);
 		this.wrongIconWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		this.wrongIconWrapper.layoutGroupSettings.padding = new RectOffset(0, 5, 0, 0);
 		this.wrongIconWrapper.layoutGroupSettings.paddingMirror = true;
 		this.wrongIconWrapper.SetHorizontalLayoutGroup(this.wrongIconWrapper.layoutGroupSettings);
 
-		this.wrongIcon = this.uq.CreateGUIHierarchyImage("wrongIcon", this.wrongIconWrapper.transform, "GUI Quiz Game Score Icon Wrong");
+		this.wrongIcon = this.manager.CreateGUIHierarchyImage("wrongIcon", this.wrongIconWrapper.transform, "GUI Quiz Game Score Icon Wrong");
 		this.wrongIcon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		this.wrongIcon.layoutElementSettings.preferredWidth = 26f;
 		this.wrongIcon.layoutElementSettings.preferredHeight = 26f;
 		this.wrongIcon.SetLayoutElement(this.wrongIcon.layoutElementSettings);
 
-		this.wrongLabel = this.uq.CreateGUIHierarchyLabel("wrongLabel", this.wrongWrapper.transform, "Quiz Game Score Label");
+		this.wrongLabel = this.manager.CreateGUIHierarchyLabel("wrongLabel", this.wrongWrapper.transform, "Quiz Game Score Label");
 	}
 
 	public override void Show() {
@@ -685,7 +685,7 @@ public class GUIHierarchyWindowQuizBase : GUIHierarchyWindow {
 	/// The manager is stored before the base setup runs so that the setup can use it.
 	/// </summary>
 	public override void SetManager(GUIHierarchyManager _manager) {
-		this.uq = _manager;
+		this.manager = _manager;
 		this.SetManager();
 	}
 
@@ -701,7 +701,7 @@ public class GUIHierarchyWindowQuizBase : GUIHierarchyWindow {
 		this.evaluateTexture = _texture;
 
 		if (this.evaluateImage != null && this.evaluateImage.image != null) {
-			this.uq.SetupImage(this.evaluateImage, _texture);
+			this.manager.SetupImage(this.evaluateImage, _texture);
 			this.evaluateImage.DoUpdateSprite();
 		}
 
@@ -827,8 +827,8 @@ public class GUIHierarchyWindowQuizBase : GUIHierarchyWindow {
 
 		// The font is assigned directly here, while the style string kept above is also applied
 		// again by Update on a later frame unless content is fading out.
-		if (this.evaluateLabel != null && this.uq.guiFontDatabase != null) {
-			this.evaluateLabel.fontData = new GUIFontDatabaseItem(this.uq.guiFontDatabase.GetFontData(this.evaluateLabelStyle));
+		if (this.evaluateLabel != null && this.manager.guiFontDatabase != null) {
+			this.evaluateLabel.fontData = new GUIFontDatabaseItem(this.manager.guiFontDatabase.GetFontData(this.evaluateLabelStyle));
 		}
 
 		this.SetScores();

@@ -94,7 +94,7 @@ public class GUIHierarchyWindowQuizBetuKereso : GUIHierarchyWindowQuiz
 
 		// The picture is a button rather than a plain image so it can receive clicks; the element
 		// name differs from the variable name.
-		buttonElement = uq.CreateGUIHierarchyButton("imageElement", buttonsWrapper.rectTransform, "");
+		buttonElement = manager.CreateGUIHierarchyButton("imageElement", buttonsWrapper.rectTransform, "");
 		// Routes clicks to this object's OnButtonClick, where the button is matched by its
 		// rectTransform.
 		buttonElement.SetClickCallbackObject(gameObject);
@@ -120,7 +120,7 @@ public class GUIHierarchyWindowQuizBetuKereso : GUIHierarchyWindowQuiz
 			// Clears imageData so the raw texture is used in place of any earlier sprite data.
 			_imageElement.imageData = null;
 			_imageElement.SetRawImage(texture);
-			_imageElement.rawImage.material = uq.imageMaterial;
+			_imageElement.rawImage.material = manager.imageMaterial;
 			_imageElement.DoUpdateSprite();
 
 			_imageElement.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -138,7 +138,7 @@ public class GUIHierarchyWindowQuizBetuKereso : GUIHierarchyWindowQuiz
 		// settings are reapplied every time.
 		if(!footerShowQuestionsContent)
 		{
-			footerShowQuestionsContent = uq.CreateGUIHierarchyElement("footerShowQuestionsContent", footer.transform);
+			footerShowQuestionsContent = manager.CreateGUIHierarchyElement("footerShowQuestionsContent", footer.transform);
 		}
 		footerShowQuestionsContent.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		footerShowQuestionsContent.layoutElementSettings.flexibleWidth = 1;
@@ -152,7 +152,7 @@ public class GUIHierarchyWindowQuizBetuKereso : GUIHierarchyWindowQuiz
 		footerShowQuestionsContent.layoutGroupSettings.childForceExpandHeight = true;
 		footerShowQuestionsContent.SetHorizontalLayoutGroup(footerShowQuestionsContent.layoutGroupSettings);
 		{
-			showQuestionsSumWrapper = uq.CreateGUIHierarchyElement("showQuestionsSumWrapper", footerShowQuestionsContent.transform);
+			showQuestionsSumWrapper = manager.CreateGUIHierarchyElement("showQuestionsSumWrapper", footerShowQuestionsContent.transform);
 			showQuestionsSumWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 			showQuestionsSumWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
 			showQuestionsSumWrapper.layoutGroupSettings.padding = new RectOffset(0, 0, 0, 1);
@@ -163,27 +163,27 @@ public class GUIHierarchyWindowQuizBetuKereso : GUIHierarchyWindowQuiz
 			showQuestionsSumWrapper.layoutElementSettings.flexibleWidth = 1;
 			showQuestionsSumWrapper.SetLayoutElement(showQuestionsSumWrapper.layoutElementSettings);
 			{
-				showQuestionsSumIconWrapper = uq.CreateGUIHierarchyElement("showQuestionsSumIconWrapper", showQuestionsSumWrapper.transform);
+				showQuestionsSumIconWrapper = manager.CreateGUIHierarchyElement("showQuestionsSumIconWrapper", showQuestionsSumWrapper.transform);
 				showQuestionsSumIconWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 				showQuestionsSumIconWrapper.layoutGroupSettings.padding = new RectOffset(0, 5, 0, 0);
 				showQuestionsSumIconWrapper.layoutGroupSettings.paddingMirror = true;
 				showQuestionsSumIconWrapper.SetHorizontalLayoutGroup(showQuestionsSumIconWrapper.layoutGroupSettings);
 				{
-					showQuestionsSumIcon = uq.CreateGUIHierarchyImage("showQuestionsSumIcon", showQuestionsSumIconWrapper.transform, "GUI Quiz Game Score Icon All");
+					showQuestionsSumIcon = manager.CreateGUIHierarchyImage("showQuestionsSumIcon", showQuestionsSumIconWrapper.transform, "GUI Quiz Game Score Icon All");
 					showQuestionsSumIcon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 					showQuestionsSumIcon.layoutElementSettings.preferredWidth = 26;
 					showQuestionsSumIcon.layoutElementSettings.preferredHeight = 26;
 					showQuestionsSumIcon.SetLayoutElement(showQuestionsSumIcon.layoutElementSettings);
 				}
 
-				showQuestionsSumLabel = uq.CreateGUIHierarchyLabel("showQuestionsSumLabel", showQuestionsSumWrapper.transform, "Quiz Game Score Label");
+				showQuestionsSumLabel = manager.CreateGUIHierarchyLabel("showQuestionsSumLabel", showQuestionsSumWrapper.transform, "Quiz Game Score Label");
 			}
 
 			// The step button wrapper and its children are also reused if they already exist,
 			// unlike the score wrapper, which is created anew each call.
 			if(showQuestionsStepButtonWrapper == null)
 			{
-				showQuestionsStepButtonWrapper = uq.CreateGUIHierarchyElement("showQuestionsStepButtonWrapper", footerShowQuestionsContent.transform);
+				showQuestionsStepButtonWrapper = manager.CreateGUIHierarchyElement("showQuestionsStepButtonWrapper", footerShowQuestionsContent.transform);
 			}
 			showQuestionsStepButtonWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 			showQuestionsStepButtonWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
@@ -193,7 +193,7 @@ public class GUIHierarchyWindowQuizBetuKereso : GUIHierarchyWindowQuiz
 			{
 				if(stepButtonSeparator1 == null)
 				{
-					stepButtonSeparator1 = uq.CreateGUIHierarchyImage("stepButtonSeparator1", showQuestionsStepButtonWrapper.transform, "GUI Quiz Game Button Separator");
+					stepButtonSeparator1 = manager.CreateGUIHierarchyImage("stepButtonSeparator1", showQuestionsStepButtonWrapper.transform, "GUI Quiz Game Button Separator");
 				}
 				stepButtonSeparator1.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 				stepButtonSeparator1.layoutElementSettings.preferredWidth = 1;
@@ -202,7 +202,7 @@ public class GUIHierarchyWindowQuizBetuKereso : GUIHierarchyWindowQuiz
 
 				if(showQuestionsPreviousButton == null)
 				{
-					showQuestionsPreviousButton = uq.CreateGUIHierarchyButton("showQuestionsPreviousButton", showQuestionsStepButtonWrapper.transform, "GUI Tool Bar Button Back");
+					showQuestionsPreviousButton = manager.CreateGUIHierarchyButton("showQuestionsPreviousButton", showQuestionsStepButtonWrapper.transform, "GUI Tool Bar Button Back");
 				}
 				showQuestionsPreviousButton.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 				showQuestionsPreviousButton.layoutElementSettings.preferredWidth = 26;
@@ -212,7 +212,7 @@ public class GUIHierarchyWindowQuizBetuKereso : GUIHierarchyWindowQuiz
 
 				if(stepButtonSeparator2 == null)
 				{
-					stepButtonSeparator2 = uq.CreateGUIHierarchyImage("stepButtonSeparator2", showQuestionsStepButtonWrapper.transform, "GUI Quiz Game Button Separator");
+					stepButtonSeparator2 = manager.CreateGUIHierarchyImage("stepButtonSeparator2", showQuestionsStepButtonWrapper.transform, "GUI Quiz Game Button Separator");
 				}
 				stepButtonSeparator2.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 				stepButtonSeparator2.layoutElementSettings.preferredWidth = 1;
@@ -221,7 +221,7 @@ public class GUIHierarchyWindowQuizBetuKereso : GUIHierarchyWindowQuiz
 
 				if(showQuestionsNextButton == null)
 				{
-					showQuestionsNextButton = uq.CreateGUIHierarchyButton("showQuestionsNextButton", showQuestionsStepButtonWrapper.transform, "GUI Tool Bar Button Forward");
+					showQuestionsNextButton = manager.CreateGUIHierarchyButton("showQuestionsNextButton", showQuestionsStepButtonWrapper.transform, "GUI Tool Bar Button Forward");
 				}
 				showQuestionsNextButton.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 				showQuestionsNextButton.layoutElementSettings.preferredWidth = 26;
@@ -245,14 +245,14 @@ public class GUIHierarchyWindowQuizBetuKereso : GUIHierarchyWindowQuiz
 
 		// iconsWrapper and the sum elements are created unconditionally, so each call adds another
 		// set to footerContent.
-		iconsWrapper = uq.CreateGUIHierarchyElement("iconsWrapper", footerContent.transform);
+		iconsWrapper = manager.CreateGUIHierarchyElement("iconsWrapper", footerContent.transform);
 		iconsWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
 		iconsWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		iconsWrapper.layoutGroupSettings.padding = new RectOffset(0, 0, 4, 0);
 		iconsWrapper.layoutGroupSettings.childForceExpandHeight = true;
 		iconsWrapper.SetHorizontalLayoutGroup(iconsWrapper.layoutGroupSettings);
 		{
-			sumWrapper = uq.CreateGUIHierarchyElement("sumWrapper", iconsWrapper.transform);
+			sumWrapper = manager.CreateGUIHierarchyElement("sumWrapper", iconsWrapper.transform);
 			sumWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 			sumWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
 			sumWrapper.layoutGroupSettings.padding = new RectOffset(0, 0, 0, 1);
@@ -263,20 +263,20 @@ public class GUIHierarchyWindowQuizBetuKereso : GUIHierarchyWindowQuiz
 			sumWrapper.layoutElementSettings.flexibleWidth = 1;
 			sumWrapper.SetLayoutElement(sumWrapper.layoutElementSettings);
 			{
-				sumIconWrapper = uq.CreateGUIHierarchyElement("sumIconWrapper", sumWrapper.transform);
+				sumIconWrapper = manager.CreateGUIHierarchyElement("sumIconWrapper", sumWrapper.transform);
 				sumIconWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 				sumIconWrapper.layoutGroupSettings.padding = new RectOffset(0, 5, 0, 0);
 				sumIconWrapper.layoutGroupSettings.paddingMirror = true;
 				sumIconWrapper.SetHorizontalLayoutGroup(sumIconWrapper.layoutGroupSettings);
 				{
-					sumIcon = uq.CreateGUIHierarchyImage("sumIcon", sumIconWrapper.transform, "GUI Quiz Game Score Icon All");
+					sumIcon = manager.CreateGUIHierarchyImage("sumIcon", sumIconWrapper.transform, "GUI Quiz Game Score Icon All");
 					sumIcon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 					sumIcon.layoutElementSettings.preferredWidth = 26;
 					sumIcon.layoutElementSettings.preferredHeight = 26;
 					sumIcon.SetLayoutElement(sumIcon.layoutElementSettings);
 				}
 
-				sumLabel = uq.CreateGUIHierarchyLabel("sumLabel", sumWrapper.transform, "Quiz Game Score Label");
+				sumLabel = manager.CreateGUIHierarchyLabel("sumLabel", sumWrapper.transform, "Quiz Game Score Label");
 			}
 		}
 	}
@@ -288,7 +288,7 @@ public class GUIHierarchyWindowQuizBetuKereso : GUIHierarchyWindowQuiz
 
 	public override void SetManager(GUIHierarchyManager _manager)
 	{
-		uq = _manager;
+		manager = _manager;
 		SetManager();
 	}
 

@@ -70,7 +70,7 @@ public class GUIHierarchyWindowQuizClickImage : GUIHierarchyWindowQuiz
 
 		if(imageBackground == null)
 		{
-			imageBackground = uq.CreateGUIHierarchyImage("imageBackground", quizWrapper.transform);
+			imageBackground = manager.CreateGUIHierarchyImage("imageBackground", quizWrapper.transform);
 		}
 		imageBackground.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		imageBackground.SetLayoutElement(imageBackground.layoutElementSettings);
@@ -79,7 +79,7 @@ public class GUIHierarchyWindowQuizClickImage : GUIHierarchyWindowQuiz
 		{
 			// The overlay is a child of the background and ignores layout, so it is positioned by
 			// its rect transform, not by the layout group.
-			image = uq.CreateGUIHierarchyImage("image", imageBackground.transform);
+			image = manager.CreateGUIHierarchyImage("image", imageBackground.transform);
 		}
 		image.CreateRectTransformData();
 		image.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -131,7 +131,7 @@ public class GUIHierarchyWindowQuizClickImage : GUIHierarchyWindowQuiz
 			// setup.
 			if(questionTexture[0].GetType() != typeof(RenderTexture))
 			{
-				uq.SetupImage(imageBackground, questionTexture[0]);
+				manager.SetupImage(imageBackground, questionTexture[0]);
 			}
 			else
 			{
@@ -144,7 +144,7 @@ public class GUIHierarchyWindowQuizClickImage : GUIHierarchyWindowQuiz
 			{
 				if(questionTexture[1].GetType() != typeof(RenderTexture))
 				{
-					uq.SetupImage(image, questionTexture[1]);
+					manager.SetupImage(image, questionTexture[1]);
 				}
 				else
 				{
@@ -162,7 +162,7 @@ public class GUIHierarchyWindowQuizClickImage : GUIHierarchyWindowQuiz
 
 	public override void SetManager(GUIHierarchyManager _manager)
 	{
-		uq = _manager;
+		manager = _manager;
 		SetManager();
 	}
 

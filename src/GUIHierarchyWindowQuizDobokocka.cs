@@ -118,7 +118,7 @@ public class GUIHierarchyWindowQuizDobokocka : GUIHierarchyWindow
 
 		if( tableWrapper == null )
 		{
-			tableWrapper = uq.CreateGUIHierarchyElement( "tableWrapper", contentWrapper.transform );
+			tableWrapper = manager.CreateGUIHierarchyElement( "tableWrapper", contentWrapper.transform );
 		}
 
 		tableWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -137,7 +137,7 @@ public class GUIHierarchyWindowQuizDobokocka : GUIHierarchyWindow
 
 			for( i = 0; i < rows.Length; i ++ )
 			{
-				rows[ i ] = uq.CreateGUIHierarchyElement( "row_" + i, tableWrapper.transform );
+				rows[ i ] = manager.CreateGUIHierarchyElement( "row_" + i, tableWrapper.transform );
 
 				rows[ i ].layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 				rows[ i ].layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
@@ -153,7 +153,7 @@ public class GUIHierarchyWindowQuizDobokocka : GUIHierarchyWindow
 
 				for( j = 0; j < columnCount; j ++ )
 				{
-					cells[ i * columnCount + j ] = uq.CreateGUIHierarchyLabel( "cell_" + i + "_" + j, rows[ i ].transform, "label" );
+					cells[ i * columnCount + j ] = manager.CreateGUIHierarchyLabel( "cell_" + i + "_" + j, rows[ i ].transform, "label" );
 					cells[ i * columnCount + j ].fontData.alignment = TextAnchor.MiddleCenter;
 
 					cells[ i * columnCount + j ].layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -171,7 +171,7 @@ public class GUIHierarchyWindowQuizDobokocka : GUIHierarchyWindow
 
 		if( dobasButtonWrapper == null )
 		{
-			dobasButtonWrapper = uq.CreateGUIHierarchyElement( "dobasButtonWrapper", footerParent );
+			dobasButtonWrapper = manager.CreateGUIHierarchyElement( "dobasButtonWrapper", footerParent );
 		}
 
 		dobasButtonWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -187,8 +187,8 @@ public class GUIHierarchyWindowQuizDobokocka : GUIHierarchyWindow
 
 		if( dobasButton == null )
 		{
-			dobasButton = uq.CreateGUIHierarchyButton( "dobasButton", dobasButtonWrapper.transform, "GUI Window Button Highlight" );
-			dobasButton.label = uq.CreateGUIHierarchyLabel( "label", dobasButton.rectTransform, "label" );
+			dobasButton = manager.CreateGUIHierarchyButton( "dobasButton", dobasButtonWrapper.transform, "GUI Window Button Highlight" );
+			dobasButton.label = manager.CreateGUIHierarchyLabel( "label", dobasButton.rectTransform, "label" );
 		}
 
 		dobasButton.label.fontData.alignment = TextAnchor.MiddleCenter;

@@ -77,7 +77,7 @@ public class GUIHierarchyWindowQuizFecskefalva : GUIHierarchyWindowQuiz
 
 		if( helpButtonWrapper == null )
 		{
-			helpButtonWrapper = uq.CreateGUIHierarchyElement( "helpButtonWrapper", quizWrapper.transform );
+			helpButtonWrapper = manager.CreateGUIHierarchyElement( "helpButtonWrapper", quizWrapper.transform );
 		}
 
 		helpButtonWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -93,8 +93,8 @@ public class GUIHierarchyWindowQuizFecskefalva : GUIHierarchyWindowQuiz
 
 		if( helpButton == null )
 		{
-			helpButton = uq.CreateGUIHierarchyButton( "helpButton", helpButtonWrapper.transform, "GUI Window Button Highlight" );
-			helpButton.label = uq.CreateGUIHierarchyLabel( "label", helpButton.rectTransform, "label" );
+			helpButton = manager.CreateGUIHierarchyButton( "helpButton", helpButtonWrapper.transform, "GUI Window Button Highlight" );
+			helpButton.label = manager.CreateGUIHierarchyLabel( "label", helpButton.rectTransform, "label" );
 		}
 
 		helpButton.label.fontData.alignment = TextAnchor.MiddleCenter;

@@ -76,7 +76,7 @@ public class GUIHierarchyWindowQuizForgastestek : GUIHierarchyWindowQuiz
 
 		if( imageElement == null )
 		{
-			imageElement = uq.CreateGUIHierarchyImage( "imageElement", quizWrapper.transform, "" );
+			imageElement = manager.CreateGUIHierarchyImage( "imageElement", quizWrapper.transform, "" );
 		}
 
 		imageElement.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -105,7 +105,7 @@ public class GUIHierarchyWindowQuizForgastestek : GUIHierarchyWindowQuiz
 	/// </summary>
 	public virtual GUIHierarchyButton CreateQuarterButton( int index )
 	{
-		GUIHierarchyButton quarterButton = uq.CreateGUIHierarchyButton( "quarterButton_" + index, imageElement.transform, "" );
+		GUIHierarchyButton quarterButton = manager.CreateGUIHierarchyButton( "quarterButton_" + index, imageElement.transform, "" );
 
 		quarterButton.SetEmptyImage( true );
 		quarterButton.SetClickCallbackObject( gameObject );
@@ -121,7 +121,7 @@ public class GUIHierarchyWindowQuizForgastestek : GUIHierarchyWindowQuiz
 		quarterButton.rectTransform.sizeDelta = Vector2.zero;
 		quarterButton.rectTransform.anchoredPosition = Vector2.zero;
 
-		quarterOverlays[ index ] = uq.CreateGUIHierarchyImage( "quarterOverlay_" + index, quarterButton.transform, "" );
+		quarterOverlays[ index ] = manager.CreateGUIHierarchyImage( "quarterOverlay_" + index, quarterButton.transform, "" );
 		quarterOverlays[ index ].CreateRectTransformData( TextAnchor.MiddleCenter, Vector2.zero );
 		quarterOverlays[ index ].layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		quarterOverlays[ index ].layoutElementSettings.ignoreLayout = true;
@@ -149,7 +149,7 @@ public class GUIHierarchyWindowQuizForgastestek : GUIHierarchyWindowQuiz
 			imageElement.layoutElementSettings.preferredHeight = questionImage.height;
 			imageElement.SetLayoutElement( imageElement.layoutElementSettings );
 
-			uq.SetupImage( imageElement, questionImage );
+			manager.SetupImage( imageElement, questionImage );
 			imageElement.DoUpdateSprite();
 		}
 	}
@@ -180,7 +180,7 @@ public class GUIHierarchyWindowQuizForgastestek : GUIHierarchyWindowQuiz
 	{
 		if( index >= 0 && index < quarterOverlays.Length && quarterOverlays[ index ] != null && texture != null )
 		{
-			uq.SetupImage( quarterOverlays[ index ], texture );
+			manager.SetupImage( quarterOverlays[ index ], texture );
 			quarterOverlays[ index ].DoUpdateSprite();
 			quarterOverlays[ index ].SetVisibility( 1.0f );
 		}

@@ -114,7 +114,7 @@ public class GUIHierarchyWindowQuizIdospiral : GUIHierarchyWindowQuiz
 		GUIHierarchyWindowQuizIdospiralBlock block = new GUIHierarchyWindowQuizIdospiralBlock();
 
 		//Separator
-		GUIHierarchyImage upperSeparator = this.uq.CreateGUIHierarchyImage("upperSeparator", this.buttonsWrapper.transform, "GUI Help Link");
+		GUIHierarchyImage upperSeparator = this.manager.CreateGUIHierarchyImage("upperSeparator", this.buttonsWrapper.transform, "GUI Help Link");
 		// A line 1 unit high that spans the full width. The fitter below keeps its height at the
 		// preferred size, so the line stays thin.
 		upperSeparator.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -126,12 +126,12 @@ public class GUIHierarchyWindowQuizIdospiral : GUIHierarchyWindowQuiz
 		upperSeparator.contentSizeFitter.verticalFit = ContentSizeFitter.FitMode.PreferredSize;
 		upperSeparator.contentSizeFitter.horizontalFit = ContentSizeFitter.FitMode.Unconstrained;
 
-		GUIHierarchyButton headerButton = this.uq.CreateGUIHierarchyButton("headerButton", this.buttonsWrapper.transform, "GUI Window Button Highlight", "");
+		GUIHierarchyButton headerButton = this.manager.CreateGUIHierarchyButton("headerButton", this.buttonsWrapper.transform, "GUI Window Button Highlight", "");
 		headerButton.SetClickCallbackObject(this.gameObject);
 
 		
 
-		headerButton.label = this.uq.CreateGUIHierarchyLabel("textLabel_", headerButton.rectTransform, "label");
+		headerButton.label = this.manager.CreateGUIHierarchyLabel("textLabel_", headerButton.rectTransform, "label");
 		headerButton.label.fontData.alignment = TextAnchor.MiddleCenter;
 		
 		headerButton.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -143,7 +143,7 @@ public class GUIHierarchyWindowQuizIdospiral : GUIHierarchyWindowQuiz
         headerButton.layoutGroupSettings.childAlignmentMirror = true;
         headerButton.SetHorizontalLayoutGroup(headerButton.layoutGroupSettings);
 
-		GUIHierarchyImage lowerSeparator = this.uq.CreateGUIHierarchyImage("lowerSeparator", this.buttonsWrapper.transform, "GUI Help Link");
+		GUIHierarchyImage lowerSeparator = this.manager.CreateGUIHierarchyImage("lowerSeparator", this.buttonsWrapper.transform, "GUI Help Link");
 		lowerSeparator.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		lowerSeparator.layoutElementSettings.minHeight = 1.0f;
 		lowerSeparator.layoutElementSettings.flexibleWidth = 1.0f;
@@ -158,7 +158,7 @@ public class GUIHierarchyWindowQuizIdospiral : GUIHierarchyWindowQuiz
 		this.AddHierarchyGraphic(headerButton);
 		this.AddHierarchyGraphic(lowerSeparator);
 
-		GUIHierarchyElement textLabelWrapper = this.uq.CreateGUIHierarchyElement("textLabelWrapper", this.buttonsWrapper.transform);
+		GUIHierarchyElement textLabelWrapper = this.manager.CreateGUIHierarchyElement("textLabelWrapper", this.buttonsWrapper.transform);
 		textLabelWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         textLabelWrapper.layoutGroupSettings.padding = new RectOffset(4, 4, 5, 5);
         textLabelWrapper.layoutGroupSettings.paddingMirror = true;
@@ -166,7 +166,7 @@ public class GUIHierarchyWindowQuizIdospiral : GUIHierarchyWindowQuiz
         textLabelWrapper.layoutGroupSettings.childAlignmentMirror = true;
         textLabelWrapper.SetHorizontalLayoutGroup(textLabelWrapper.layoutGroupSettings);
 
-		GUIHierarchyLabel textLabel = this.uq.CreateGUIHierarchyLabel("textLabel_", textLabelWrapper.rectTransform, "label");
+		GUIHierarchyLabel textLabel = this.manager.CreateGUIHierarchyLabel("textLabel_", textLabelWrapper.rectTransform, "label");
 		this.AddHierarchyGraphic(textLabel);
 		textLabel.fontData.alignment = TextAnchor.MiddleCenter;
 
@@ -248,7 +248,7 @@ public class GUIHierarchyWindowQuizIdospiral : GUIHierarchyWindowQuiz
 
 	public override void SetManager(GUIHierarchyManager _manager)
 	{
-		this.uq = _manager;
+		this.manager = _manager;
 		this.SetManager();
 	}
 

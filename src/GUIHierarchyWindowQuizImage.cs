@@ -113,7 +113,7 @@ public class GUIHierarchyWindowQuizImage : GUIHierarchyWindowQuiz
 		// created.
 		if (this.imageElement == null)
 		{
-			this.imageElement = this.uq.CreateGUIHierarchyImage("imageElement", this.quizWrapper.transform, "");
+			this.imageElement = this.manager.CreateGUIHierarchyImage("imageElement", this.quizWrapper.transform, "");
 		}
 		this.imageElement.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
 
@@ -128,7 +128,7 @@ public class GUIHierarchyWindowQuizImage : GUIHierarchyWindowQuiz
 
 		if (this.nameLabelWrapper == null)
 		{
-			this.nameLabelWrapper = this.uq.CreateGUIHierarchyElement("nameLabelWrapper", this.quizWrapper.transform);
+			this.nameLabelWrapper = this.manager.CreateGUIHierarchyElement("nameLabelWrapper", this.quizWrapper.transform);
 		}
 		this.nameLabelWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         this.nameLabelWrapper.layoutGroupSettings.padding = new RectOffset(0, 0, 10, 10);
@@ -137,7 +137,7 @@ public class GUIHierarchyWindowQuizImage : GUIHierarchyWindowQuiz
         this.nameLabelWrapper.layoutGroupSettings.childAlignmentMirror = true;
         this.nameLabelWrapper.SetHorizontalLayoutGroup(this.nameLabelWrapper.layoutGroupSettings);
 
-		this.nameLabel = this.uq.CreateGUIHierarchyLabel("nameLabel", this.nameLabelWrapper.transform, "label");
+		this.nameLabel = this.manager.CreateGUIHierarchyLabel("nameLabel", this.nameLabelWrapper.transform, "label");
 
 		
 		// An empty name leaves the label with the text it was created with.
@@ -148,7 +148,7 @@ public class GUIHierarchyWindowQuizImage : GUIHierarchyWindowQuiz
 
 		if (this.nameSeparator == null)
 		{
-			this.nameSeparator = this.uq.CreateGUIHierarchyImage("nameSeparator", this.quizWrapper.transform, "GUI Help Link");
+			this.nameSeparator = this.manager.CreateGUIHierarchyImage("nameSeparator", this.quizWrapper.transform, "GUI Help Link");
 		}
 		this.nameSeparator.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		this.nameSeparator.layoutElementSettings.minHeight = 1.0f;
@@ -161,7 +161,7 @@ public class GUIHierarchyWindowQuizImage : GUIHierarchyWindowQuiz
 
 		if (this.answerLabelWrapper == null)
 		{
-			this.answerLabelWrapper = this.uq.CreateGUIHierarchyElement("answerLabelWrapper", this.quizWrapper.transform);
+			this.answerLabelWrapper = this.manager.CreateGUIHierarchyElement("answerLabelWrapper", this.quizWrapper.transform);
 		}
 
 		this.answerLabelWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -171,7 +171,7 @@ public class GUIHierarchyWindowQuizImage : GUIHierarchyWindowQuiz
         this.answerLabelWrapper.layoutGroupSettings.childAlignmentMirror = true;
         this.answerLabelWrapper.SetHorizontalLayoutGroup(this.answerLabelWrapper.layoutGroupSettings);
 
-		this.answerLabel = this.uq.CreateGUIHierarchyLabel("answerLabel", this.answerLabelWrapper.transform, "label");
+		this.answerLabel = this.manager.CreateGUIHierarchyLabel("answerLabel", this.answerLabelWrapper.transform, "label");
 
 		if (this.answerString != "")
 		{
@@ -238,7 +238,7 @@ public class GUIHierarchyWindowQuizImage : GUIHierarchyWindowQuiz
 					// textures go through the manager's image setup.
 					if (this.imageTexture.GetType() != typeof(RenderTexture))
 					{
-						this.uq.SetupImage(this.imageElement, this.imageTexture);
+						this.manager.SetupImage(this.imageElement, this.imageTexture);
 					}
 					else
 					{
@@ -282,7 +282,7 @@ public class GUIHierarchyWindowQuizImage : GUIHierarchyWindowQuiz
 
     public override void SetManager(GUIHierarchyManager _manager)
 	{
-		this.uq = _manager;
+		this.manager = _manager;
 		this.SetManager();
 	}
 

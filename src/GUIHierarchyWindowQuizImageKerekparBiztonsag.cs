@@ -100,7 +100,7 @@ public class GUIHierarchyWindowQuizImageKerekparBiztonsag : GUIHierarchyWindowQu
 
 		if (this.imageElement == null)
 		{
-			this.imageElement = this.uq.CreateGUIHierarchyImage("imageElement", this.quizWrapper.transform, "");
+			this.imageElement = this.manager.CreateGUIHierarchyImage("imageElement", this.quizWrapper.transform, "");
 		}
 		this.imageElement.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
 		this.imageElement.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -186,7 +186,7 @@ public class GUIHierarchyWindowQuizImageKerekparBiztonsag : GUIHierarchyWindowQu
 
 				if (this.imageTexture.GetType() != typeof(RenderTexture))
 				{
-					this.uq.SetupImage(this.imageElement, this.imageTexture);
+					this.manager.SetupImage(this.imageElement, this.imageTexture);
 				}
 				else
 				{
@@ -198,7 +198,7 @@ public class GUIHierarchyWindowQuizImageKerekparBiztonsag : GUIHierarchyWindowQu
 
     public override void SetManager(GUIHierarchyManager _manager)
 	{
-		this.uq = _manager;
+		this.manager = _manager;
 		this.SetManager();
 	}
 

@@ -98,7 +98,7 @@ public class GUIHierarchyWindowQuizIroasztal : GUIHierarchyWindowQuiz {
 		// Elements assigned in the inspector are reused; only missing ones are created, and the
 		// layout settings below are reapplied either way.
 		if(imageElement==null) {
-			imageElement = uq.CreateGUIHierarchyImage("imageElement", quizWrapper.transform, "");
+			imageElement = manager.CreateGUIHierarchyImage("imageElement", quizWrapper.transform, "");
 		}
 		imageElement.CreateRectTransformData(TextAnchor.MiddleCenter, new Vector2(0.0f, 0.0f));
 		imageElement.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -111,7 +111,7 @@ public class GUIHierarchyWindowQuizIroasztal : GUIHierarchyWindowQuiz {
 		if(labelWrapper==null) {
 			// The caption wrapper is a child of the image so the captions sit on top of the
 			// drawing.
-			labelWrapper = uq.CreateGUIHierarchyElement("labelWrapper", imageElement.transform);
+			labelWrapper = manager.CreateGUIHierarchyElement("labelWrapper", imageElement.transform);
 		}
 		labelWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, new Vector2(0.0f, 0.0f));
 		labelWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -132,20 +132,20 @@ public class GUIHierarchyWindowQuizIroasztal : GUIHierarchyWindowQuiz {
 
 
 		if(elolLabel==null) {
-			elolLabel = uq.CreateGUIHierarchyLabel("elolLabel", labelWrapper.transform, "label");
+			elolLabel = manager.CreateGUIHierarchyLabel("elolLabel", labelWrapper.transform, "label");
 		}
 		// An empty caption string keeps whatever text the label was created with.
 		if(labelElol!="")
 			elolLabel.label.SetNewText(labelElol);
 
 		if(oldalLabel==null) {
-			oldalLabel = uq.CreateGUIHierarchyLabel("oldalLabel", labelWrapper.transform, "label");
+			oldalLabel = manager.CreateGUIHierarchyLabel("oldalLabel", labelWrapper.transform, "label");
 		}
 		if(labelOldal!="")
 			oldalLabel.label.SetNewText(labelOldal);
 		
 		if(felulLabel==null) {
-			felulLabel = uq.CreateGUIHierarchyLabel("felulLabel", labelWrapper.transform, "label");
+			felulLabel = manager.CreateGUIHierarchyLabel("felulLabel", labelWrapper.transform, "label");
 		}
 		if(labelFelul!="")
 			felulLabel.label.SetNewText(labelFelul);
@@ -202,7 +202,7 @@ public class GUIHierarchyWindowQuizIroasztal : GUIHierarchyWindowQuiz {
 			// A RenderTexture goes to the raw image path; any other texture goes through the
 			// manager's image setup.
 			if(imageTexture.GetType()!=typeof(RenderTexture)) {
-				uq.SetupImage(imageElement, imageTexture);
+				manager.SetupImage(imageElement, imageTexture);
 			}
 			else {
 				imageElement.SetRawImage(imageTexture);
@@ -238,10 +238,10 @@ public class GUIHierarchyWindowQuizIroasztal : GUIHierarchyWindowQuiz {
 
 
 	public override void SetManager (GUIHierarchyManager _manager) {
-		uq = _manager;
+		manager = _manager;
 
 		// The manager is stored before the base setup runs, since the hierarchy creation code uses
-		// uq.
+		// manager.
 		SetManager();
 	}
 

@@ -102,7 +102,7 @@ public class GUIHierarchyWindowQuizNegyszinTetel : GUIHierarchyWindowQuiz {
 
 		// Inspector-assigned elements are kept; only missing ones are created.
 		if(colorButtonWrapper==null) {
-			colorButtonWrapper = uq.CreateGUIHierarchyElement("colorButtonWrapper", quizWrapper.transform);
+			colorButtonWrapper = manager.CreateGUIHierarchyElement("colorButtonWrapper", quizWrapper.transform);
 		}
 		colorButtonWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		colorButtonWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
@@ -110,7 +110,7 @@ public class GUIHierarchyWindowQuizNegyszinTetel : GUIHierarchyWindowQuiz {
 		colorButtonWrapper.SetVerticalLayoutGroup(colorButtonWrapper.layoutGroupSettings);
 
 		if(colorButtonRow1==null) {
-			colorButtonRow1 = uq.CreateGUIHierarchyElement("colorButtonRow1", colorButtonWrapper.transform);
+			colorButtonRow1 = manager.CreateGUIHierarchyElement("colorButtonRow1", colorButtonWrapper.transform);
 		}
 		colorButtonRow1.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		// The horizontal group is applied once with default settings and again with the padding
@@ -122,7 +122,7 @@ public class GUIHierarchyWindowQuizNegyszinTetel : GUIHierarchyWindowQuiz {
 		colorButtonRow1.SetHorizontalLayoutGroup(colorButtonRow1.layoutGroupSettings);
 
 		if(colorButtonRow2==null) {
-			colorButtonRow2 = uq.CreateGUIHierarchyElement("colorButtonRow2", colorButtonWrapper.transform);
+			colorButtonRow2 = manager.CreateGUIHierarchyElement("colorButtonRow2", colorButtonWrapper.transform);
 		}
 		colorButtonRow2.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		colorButtonRow2.SetHorizontalLayoutGroup(colorButtonRow2.layoutGroupSettings);
@@ -142,16 +142,16 @@ public class GUIHierarchyWindowQuizNegyszinTetel : GUIHierarchyWindowQuiz {
 		// The brush starts on the first colour button and needs at least one icon, or
 		// colorButtons[0] is out of range.
 		if(brushImage==null) {
-			brushImage = uq.CreateGUIHierarchyImage("brushImage", colorButtons[0].icon.transform, "???");
+			brushImage = manager.CreateGUIHierarchyImage("brushImage", colorButtons[0].icon.transform, "???");
 		}
 		brushImage.CreateRectTransformData(TextAnchor.MiddleCenter, new Vector2(0.0f, 0.0f));
 		brushImage.Initialize();
-		uq.SetupImage(brushImage, windowQuizNegyszinTetel.brush);
+		manager.SetupImage(brushImage, windowQuizNegyszinTetel.brush);
 
 
 
 		if(solutionSeparatorWrapper==null) {
-			solutionSeparatorWrapper = uq.CreateGUIHierarchyElement("solutionSeparatorWrapper", quizWrapper.transform);
+			solutionSeparatorWrapper = manager.CreateGUIHierarchyElement("solutionSeparatorWrapper", quizWrapper.transform);
 		}
 		solutionSeparatorWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		solutionSeparatorWrapper.layoutGroupSettings.padding = new RectOffset(0,0,10,10);
@@ -161,7 +161,7 @@ public class GUIHierarchyWindowQuizNegyszinTetel : GUIHierarchyWindowQuiz {
 
 
 		if(solutionSeparator==null) {
-			solutionSeparator = uq.CreateGUIHierarchyImage("solutionSeparator", solutionSeparatorWrapper.transform, "GUI Help Link");
+			solutionSeparator = manager.CreateGUIHierarchyImage("solutionSeparator", solutionSeparatorWrapper.transform, "GUI Help Link");
 		}
 		solutionSeparator.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		// A 1 unit high line that stretches across the full width as a divider.
@@ -176,8 +176,8 @@ public class GUIHierarchyWindowQuizNegyszinTetel : GUIHierarchyWindowQuiz {
 
 		// Created on every call, unlike the other elements, so running this again adds another
 		// button.
-		solutionButton = uq.CreateGUIHierarchyButton("solutionButton", quizWrapper.transform, "");
-		solutionButton.label = uq.CreateGUIHierarchyLabel("label", solutionButton.transform, "Evaluate Button Restart");
+		solutionButton = manager.CreateGUIHierarchyButton("solutionButton", quizWrapper.transform, "");
+		solutionButton.label = manager.CreateGUIHierarchyLabel("label", solutionButton.transform, "Evaluate Button Restart");
 		// Applies text stored by an earlier SetSolutionLabel; the button then keeps it.
 		if(!string.IsNullOrEmpty(solutionButtonText)) {
 			solutionButton.label.label.SetNewText(solutionButtonText);
@@ -208,7 +208,7 @@ public class GUIHierarchyWindowQuizNegyszinTetel : GUIHierarchyWindowQuiz {
 
 		// Always true because padding was just set to null; a new element is always created.
 		if(padding==null) {
-			padding = uq.CreateGUIHierarchyElement("colorButtonPadding_"+index, parent.transform);
+			padding = manager.CreateGUIHierarchyElement("colorButtonPadding_"+index, parent.transform);
 		}
 		padding.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		padding.layoutGroupSettings.padding = new RectOffset(4,4,2,2);
@@ -216,7 +216,7 @@ public class GUIHierarchyWindowQuizNegyszinTetel : GUIHierarchyWindowQuiz {
 		padding.SetHorizontalLayoutGroup(padding.layoutGroupSettings);
 
 		if(colorButton==null) {
-			colorButton = uq.CreateGUIHierarchyButton("colorButton_"+index, padding.transform, "???", "???");
+			colorButton = manager.CreateGUIHierarchyButton("colorButton_"+index, padding.transform, "???", "???");
 		}
 
 		colorButton.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -230,7 +230,7 @@ public class GUIHierarchyWindowQuizNegyszinTetel : GUIHierarchyWindowQuiz {
 		// Initialized before the icon setup below, which uses colorButton.icon.
 		colorButton.Initialize();
 
-		uq.SetupImage(colorButton.icon, windowQuizNegyszinTetel.icons[index]);
+		manager.SetupImage(colorButton.icon, windowQuizNegyszinTetel.icons[index]);
 		colorButton.icon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		colorButton.icon.layoutElementSettings.minWidth = 22.0f;
 		colorButton.icon.layoutElementSettings.minHeight = 22.0f;
@@ -301,9 +301,9 @@ public class GUIHierarchyWindowQuizNegyszinTetel : GUIHierarchyWindowQuiz {
 
 
 	public override void SetManager (GUIHierarchyManager _manager) {
-		uq = _manager;
+		manager = _manager;
 
-		// The manager is stored before the base setup, because the creation code relies on uq.
+		// The manager is stored before the base setup, because the creation code relies on manager.
 		SetManager();
 	}
 

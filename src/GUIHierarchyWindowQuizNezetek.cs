@@ -98,7 +98,7 @@ public class GUIHierarchyWindowQuizNezetek : GUIHierarchyWindowQuiz {
 
 
 		if(imageElement==null) {
-			imageElement = uq.CreateGUIHierarchyImage("imageElement", quizWrapper.transform, "");
+			imageElement = manager.CreateGUIHierarchyImage("imageElement", quizWrapper.transform, "");
 		}
 		imageElement.CreateRectTransformData(TextAnchor.MiddleCenter, new Vector2(0.0f, 0.0f));
 		imageElement.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -110,7 +110,7 @@ public class GUIHierarchyWindowQuizNezetek : GUIHierarchyWindowQuiz {
 
 
 		if(nameLabelWrapper==null) {
-			nameLabelWrapper = uq.CreateGUIHierarchyElement("nameLabelWrapper", quizWrapper.transform);
+			nameLabelWrapper = manager.CreateGUIHierarchyElement("nameLabelWrapper", quizWrapper.transform);
 		}
 		nameLabelWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		nameLabelWrapper.layoutGroupSettings.padding = new RectOffset(0,0,10,10);
@@ -123,14 +123,14 @@ public class GUIHierarchyWindowQuizNezetek : GUIHierarchyWindowQuiz {
 
 
 		// Created on every call, unlike the wrapper, so running this again adds another label.
-		nameLabel = uq.CreateGUIHierarchyLabel("nameLabel", nameLabelWrapper.transform, "label");
+		nameLabel = manager.CreateGUIHierarchyLabel("nameLabel", nameLabelWrapper.transform, "label");
 		if(nameString!="")
 			nameLabel.label.SetNewText(nameString);
 
 
 
 		if(nameSeparator==null) {
-			nameSeparator = uq.CreateGUIHierarchyImage("nameSeparator", quizWrapper.transform, "GUI Help Link");
+			nameSeparator = manager.CreateGUIHierarchyImage("nameSeparator", quizWrapper.transform, "GUI Help Link");
 		}
 		nameSeparator.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		nameSeparator.layoutElementSettings.minHeight = 1.0f;
@@ -144,7 +144,7 @@ public class GUIHierarchyWindowQuizNezetek : GUIHierarchyWindowQuiz {
 
 
 		if(answerLabelWrapper==null) {
-			answerLabelWrapper = uq.CreateGUIHierarchyElement("answerLabelWrapper", quizWrapper.transform);
+			answerLabelWrapper = manager.CreateGUIHierarchyElement("answerLabelWrapper", quizWrapper.transform);
 		}
 		answerLabelWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		answerLabelWrapper.layoutGroupSettings.padding = new RectOffset(0,0,10,0);
@@ -154,7 +154,7 @@ public class GUIHierarchyWindowQuizNezetek : GUIHierarchyWindowQuiz {
 		answerLabelWrapper.SetHorizontalLayoutGroup(answerLabelWrapper.layoutGroupSettings);
 		answerLabelWrapper.gameObject.SetActive(false);
 
-		answerLabel = uq.CreateGUIHierarchyLabel("answerLabel", answerLabelWrapper.transform, "label");
+		answerLabel = manager.CreateGUIHierarchyLabel("answerLabel", answerLabelWrapper.transform, "label");
 		if(answerString!="")
 			answerLabel.label.SetNewText(answerString);
 
@@ -229,7 +229,7 @@ public class GUIHierarchyWindowQuizNezetek : GUIHierarchyWindowQuiz {
 
 			// A RenderTexture goes to the raw image path; other textures go through the manager.
 			if(imageTexture.GetType()!=typeof(RenderTexture)) {
-				uq.SetupImage(imageElement, imageTexture);
+				manager.SetupImage(imageElement, imageTexture);
 			}
 			else {
 				imageElement.SetRawImage(imageTexture);
@@ -263,7 +263,7 @@ public class GUIHierarchyWindowQuizNezetek : GUIHierarchyWindowQuiz {
 
 
 	public override void SetManager (GUIHierarchyManager _manager) {
-		uq = _manager;
+		manager = _manager;
 
 		SetManager();
 	}

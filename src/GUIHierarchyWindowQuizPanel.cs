@@ -144,7 +144,7 @@ public class GUIHierarchyWindowQuizPanel : GUIHierarchyWindow
 		contentWrapper.SetVerticalLayoutGroup (contentWrapper.layoutGroupSettings);
 
 		if (explanationWrapper == null) {
-			explanationWrapper = uq.CreateGUIHierarchyElement ("explanationWrapper", contentWrapper.transform);
+			explanationWrapper = manager.CreateGUIHierarchyElement ("explanationWrapper", contentWrapper.transform);
 		}
 
 		explanationWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings ();
@@ -159,7 +159,7 @@ public class GUIHierarchyWindowQuizPanel : GUIHierarchyWindow
 		explanationWrapper.SetLayoutElement (explanationWrapper.layoutElementSettings); // otherwise window resize will take an weird effect (even if too huge it will be ignored) with new content
 
 		if (arrowIconPadding == null) {
-			arrowIconPadding = uq.CreateGUIHierarchyElement ("arrowIconPadding", explanationWrapper.transform);
+			arrowIconPadding = manager.CreateGUIHierarchyElement ("arrowIconPadding", explanationWrapper.transform);
 		}
 
 		arrowIconPadding.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings ();
@@ -173,7 +173,7 @@ public class GUIHierarchyWindowQuizPanel : GUIHierarchyWindow
 		arrowIconPadding.contentSizeFitter.horizontalFit = ContentSizeFitter.FitMode.MinSize;
 
 		if (arrowIcon == null) {
-			arrowIcon = uq.CreateGUIHierarchyImage ("arrowIcon", arrowIconPadding.transform, "GUI Panel Window Submenu Icon");
+			arrowIcon = manager.CreateGUIHierarchyImage ("arrowIcon", arrowIconPadding.transform, "GUI Panel Window Submenu Icon");
 		}
 
 		arrowIcon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings ();
@@ -184,7 +184,7 @@ public class GUIHierarchyWindowQuizPanel : GUIHierarchyWindow
 		arrowIcon.SetLayoutElement (arrowIcon.layoutElementSettings);
 
 		if (labelExplanation == null) {
-			labelExplanation = uq.CreateGUIHierarchyLabel ("labelExplanation", explanationWrapper.transform, "label");
+			labelExplanation = manager.CreateGUIHierarchyLabel ("labelExplanation", explanationWrapper.transform, "label");
 		}
 
 		// The label is initialized before any text is written to it.
@@ -235,9 +235,9 @@ public class GUIHierarchyWindowQuizPanel : GUIHierarchyWindow
 
 	public override void SetManager (GUIHierarchyManager _manager)
 	{
-		// The manager must be assigned before the base setup, since uq creates the missing child
+		// The manager must be assigned before the base setup, since manager creates the missing child
 		// elements.
-		uq = _manager;
+		manager = _manager;
 		SetManager ();
 	}
 

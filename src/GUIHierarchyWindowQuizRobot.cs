@@ -98,7 +98,7 @@ public class GUIHierarchyWindowQuizRobot : GUIHierarchyWindowQuiz
     	{
     		// The image element is created only when none was assigned, so a serialized one is
     		// reused.
-    		imageElement = uq.CreateGUIHierarchyImage("imageElement", quizWrapper.transform, "");
+    		imageElement = manager.CreateGUIHierarchyImage("imageElement", quizWrapper.transform, "");
     	}
     	imageElement.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
         imageElement.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -155,7 +155,7 @@ public class GUIHierarchyWindowQuizRobot : GUIHierarchyWindowQuiz
 	    	// type is widened.
 	    	if (imageTexture.GetType() != typeof(RenderTexture))
 	    	{
-	        	uq.SetupImage(imageElement, imageTexture);   
+	        	manager.SetupImage(imageElement, imageTexture);   
 	    	}
 	    	else
 	    	{
@@ -167,7 +167,7 @@ public class GUIHierarchyWindowQuizRobot : GUIHierarchyWindowQuiz
     // GUIHierarchyElement manager.
 	public override void SetManager(GUIHierarchyManager _manager)
 	{
-		uq = _manager;
+		manager = _manager;
 		SetManager();
 	}
 	public override void SetManager()

@@ -107,7 +107,7 @@ public class GUIHierarchyWindowQuizScale : GUIHierarchyWindowQuiz
         // elements, though the sum wrappers below are always created anew.
         if (!footerShowQuestionsContent)
         {
-            footerShowQuestionsContent = uq.CreateGUIHierarchyElement("footerShowQuestionsContent", footer.transform);
+            footerShowQuestionsContent = manager.CreateGUIHierarchyElement("footerShowQuestionsContent", footer.transform);
         }
         footerShowQuestionsContent.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
         footerShowQuestionsContent.layoutElementSettings.flexibleWidth = 1;
@@ -122,7 +122,7 @@ public class GUIHierarchyWindowQuizScale : GUIHierarchyWindowQuiz
         footerShowQuestionsContent.layoutGroupSettings.childForceExpandHeight = true;
         footerShowQuestionsContent.SetHorizontalLayoutGroup(footerShowQuestionsContent.layoutGroupSettings);
 
-        showQuestionsSumWrapper = uq.CreateGUIHierarchyElement("showQuestionsSumWrapper", footerShowQuestionsContent.transform);
+        showQuestionsSumWrapper = manager.CreateGUIHierarchyElement("showQuestionsSumWrapper", footerShowQuestionsContent.transform);
         showQuestionsSumWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         showQuestionsSumWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
         // One pixel of bottom padding, mirrored for right-to-left layouts.
@@ -133,21 +133,21 @@ public class GUIHierarchyWindowQuizScale : GUIHierarchyWindowQuiz
         showQuestionsSumWrapper.layoutElementSettings.flexibleWidth = 1;
         showQuestionsSumWrapper.SetLayoutElement(showQuestionsSumWrapper.layoutElementSettings);
 
-        showQuestionsSumIconWrapper = uq.CreateGUIHierarchyElement("showQuestionsSumIconWrapper", showQuestionsSumWrapper.transform);
+        showQuestionsSumIconWrapper = manager.CreateGUIHierarchyElement("showQuestionsSumIconWrapper", showQuestionsSumWrapper.transform);
         showQuestionsSumIconWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         showQuestionsSumIconWrapper.layoutGroupSettings.padding = new RectOffset(0, 5, 0, 0);
         showQuestionsSumIconWrapper.layoutGroupSettings.paddingMirror = true;
         showQuestionsSumIconWrapper.SetHorizontalLayoutGroup(showQuestionsSumIconWrapper.layoutGroupSettings);
-        showQuestionsSumIcon = uq.CreateGUIHierarchyImage("showQuestionsSumIcon", showQuestionsSumIconWrapper.transform, "GUI Quiz Game Score Icon All");
+        showQuestionsSumIcon = manager.CreateGUIHierarchyImage("showQuestionsSumIcon", showQuestionsSumIconWrapper.transform, "GUI Quiz Game Score Icon All");
         showQuestionsSumIcon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
         showQuestionsSumIcon.layoutElementSettings.preferredWidth = 26;
         showQuestionsSumIcon.layoutElementSettings.preferredHeight = 26;
         showQuestionsSumIcon.SetLayoutElement(showQuestionsSumIcon.layoutElementSettings);
-        showQuestionsSumLabel = uq.CreateGUIHierarchyLabel("showQuestionsSumLabel", showQuestionsSumWrapper.transform, "Quiz Game Score Label");
+        showQuestionsSumLabel = manager.CreateGUIHierarchyLabel("showQuestionsSumLabel", showQuestionsSumWrapper.transform, "Quiz Game Score Label");
 
         if (!showQuestionsStepButtonWrapper)
         {
-            showQuestionsStepButtonWrapper = uq.CreateGUIHierarchyElement("showQuestionsStepButtonWrapper", footerShowQuestionsContent.transform);
+            showQuestionsStepButtonWrapper = manager.CreateGUIHierarchyElement("showQuestionsStepButtonWrapper", footerShowQuestionsContent.transform);
         }
         showQuestionsStepButtonWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         showQuestionsStepButtonWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
@@ -157,7 +157,7 @@ public class GUIHierarchyWindowQuizScale : GUIHierarchyWindowQuiz
 
         if (!stepButtonSeparator1)
         {
-        	stepButtonSeparator1 = uq.CreateGUIHierarchyImage("stepButtonSeparator1", showQuestionsStepButtonWrapper.transform, "GUI Quiz Game Button Separator");
+        	stepButtonSeparator1 = manager.CreateGUIHierarchyImage("stepButtonSeparator1", showQuestionsStepButtonWrapper.transform, "GUI Quiz Game Button Separator");
         }
         stepButtonSeparator1.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
         stepButtonSeparator1.layoutElementSettings.preferredWidth = 1;
@@ -167,7 +167,7 @@ public class GUIHierarchyWindowQuizScale : GUIHierarchyWindowQuiz
 
         if (!showQuestionsPreviousButton)
         {
-            showQuestionsPreviousButton = uq.CreateGUIHierarchyButton("showQuestionsPreviousButton", showQuestionsStepButtonWrapper.transform, "GUI Tool Bar Button Back", "");
+            showQuestionsPreviousButton = manager.CreateGUIHierarchyButton("showQuestionsPreviousButton", showQuestionsStepButtonWrapper.transform, "GUI Tool Bar Button Back", "");
         }
         showQuestionsPreviousButton.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
         showQuestionsPreviousButton.layoutElementSettings.preferredWidth = 26;
@@ -179,7 +179,7 @@ public class GUIHierarchyWindowQuizScale : GUIHierarchyWindowQuiz
 
         if (!stepButtonSeparator2)
         {
-        	stepButtonSeparator2 = uq.CreateGUIHierarchyImage("stepButtonSeparator2", showQuestionsStepButtonWrapper.transform, "GUI Quiz Game Button Separator");
+        	stepButtonSeparator2 = manager.CreateGUIHierarchyImage("stepButtonSeparator2", showQuestionsStepButtonWrapper.transform, "GUI Quiz Game Button Separator");
         }
         stepButtonSeparator2.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
         stepButtonSeparator2.layoutElementSettings.preferredWidth = 1;
@@ -188,7 +188,7 @@ public class GUIHierarchyWindowQuizScale : GUIHierarchyWindowQuiz
 
         if (!showQuestionsNextButton)
         {
-            showQuestionsNextButton = uq.CreateGUIHierarchyButton("showQuestionsNextButton", showQuestionsStepButtonWrapper.transform, "GUI Tool Bar Button Forward", "");
+            showQuestionsNextButton = manager.CreateGUIHierarchyButton("showQuestionsNextButton", showQuestionsStepButtonWrapper.transform, "GUI Tool Bar Button Forward", "");
         }
         showQuestionsNextButton.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
         showQuestionsNextButton.layoutElementSettings.preferredWidth = 26;
@@ -198,13 +198,13 @@ public class GUIHierarchyWindowQuizScale : GUIHierarchyWindowQuiz
 
         // A second score row is placed in the main footer content, separate from the one in the
         // question-list footer.
-        iconsWrapper = uq.CreateGUIHierarchyElement("iconsWrapper", footerContent.transform);
+        iconsWrapper = manager.CreateGUIHierarchyElement("iconsWrapper", footerContent.transform);
         iconsWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
         iconsWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         iconsWrapper.layoutGroupSettings.padding = new RectOffset(0, 0, 4, 0);
         iconsWrapper.layoutGroupSettings.childForceExpandHeight = true;
         iconsWrapper.SetHorizontalLayoutGroup(iconsWrapper.layoutGroupSettings);
-        sumWrapper = uq.CreateGUIHierarchyElement("sumWrapper", iconsWrapper.transform);
+        sumWrapper = manager.CreateGUIHierarchyElement("sumWrapper", iconsWrapper.transform);
         sumWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         sumWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
         sumWrapper.layoutGroupSettings.padding = new RectOffset(0, 0, 0, 1);
@@ -213,17 +213,17 @@ public class GUIHierarchyWindowQuizScale : GUIHierarchyWindowQuiz
         sumWrapper.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
         sumWrapper.layoutElementSettings.flexibleWidth = 1;
         sumWrapper.SetLayoutElement(sumWrapper.layoutElementSettings);
-        sumIconWrapper = uq.CreateGUIHierarchyElement("sumIconWrapper", sumWrapper.transform);
+        sumIconWrapper = manager.CreateGUIHierarchyElement("sumIconWrapper", sumWrapper.transform);
         sumIconWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         sumIconWrapper.layoutGroupSettings.padding = new RectOffset(0, 5, 0, 0);
         sumIconWrapper.layoutGroupSettings.paddingMirror = true;
         sumIconWrapper.SetHorizontalLayoutGroup(sumIconWrapper.layoutGroupSettings);
-        sumIcon = uq.CreateGUIHierarchyImage("sumIcon", sumIconWrapper.transform, "GUI Quiz Game Score Icon All");
+        sumIcon = manager.CreateGUIHierarchyImage("sumIcon", sumIconWrapper.transform, "GUI Quiz Game Score Icon All");
         sumIcon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
         sumIcon.layoutElementSettings.preferredWidth = 26;
         sumIcon.layoutElementSettings.preferredHeight = 26;
         sumIcon.SetLayoutElement(sumIcon.layoutElementSettings);
-        sumLabel = uq.CreateGUIHierarchyLabel("sumLabel", sumWrapper.transform, "Quiz Game Score Label");
+        sumLabel = manager.CreateGUIHierarchyLabel("sumLabel", sumWrapper.transform, "Quiz Game Score Label");
 	}
 	public override void SetScores()
 	{
@@ -245,7 +245,7 @@ public class GUIHierarchyWindowQuizScale : GUIHierarchyWindowQuiz
     // GUIHierarchyElement manager.
 	public override void SetManager(GUIHierarchyManager _manager)
 	{
-		uq = _manager;
+		manager = _manager;
 		SetManager();
 	}
 	public override void SetManager()
@@ -384,27 +384,27 @@ public class GUIHierarchyWindowQuizScale : GUIHierarchyWindowQuiz
                 case QuizButtonState.Waiting:
                 {
                     // Image names are looked up in the manager; Evaluate shows the restart image.
-                    footerStateButton.SetImageData(uq.GetImageData("GUI Quiz State Button Waiting"));
+                    footerStateButton.SetImageData(manager.GetImageData("GUI Quiz State Button Waiting"));
                     break;
                 }
                 case QuizButtonState.Correct:
                 {
-                    footerStateButton.SetImageData(uq.GetImageData("GUI Quiz State Button Correct"));
+                    footerStateButton.SetImageData(manager.GetImageData("GUI Quiz State Button Correct"));
                     break;
                 }
                 case QuizButtonState.Wrong:
                 {
-                    footerStateButton.SetImageData(uq.GetImageData("GUI Quiz State Button Wrong"));
+                    footerStateButton.SetImageData(manager.GetImageData("GUI Quiz State Button Wrong"));
                     break;
                 }
                 case QuizButtonState.Next:
                 {
-                    footerStateButton.SetImageData(uq.GetImageData("GUI Quiz State Button Next"));
+                    footerStateButton.SetImageData(manager.GetImageData("GUI Quiz State Button Next"));
                     break;
                 }
                 case QuizButtonState.Evaluate:
                 {
-                    footerStateButton.SetImageData(uq.GetImageData("GUI Quiz State Button Restart"));
+                    footerStateButton.SetImageData(manager.GetImageData("GUI Quiz State Button Restart"));
                     break;
                 }
             }

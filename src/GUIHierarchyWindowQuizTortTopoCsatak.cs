@@ -162,7 +162,7 @@ public class GUIHierarchyWindowQuizTortTopoCsatak : GUIHierarchyWindowQuiz
     // GUIHierarchyElement manager.
 	public override void SetManager(GUIHierarchyManager _manager)
 	{
-		uq = _manager;
+		manager = _manager;
 		SetManager();
 	}
 	public override void SetManager()

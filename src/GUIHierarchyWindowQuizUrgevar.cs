@@ -64,7 +64,7 @@ public class GUIHierarchyWindowQuizUrgevar : GUIHierarchyWindowQuiz {
     /// use flexibleWidth 1, so they split the footer width evenly whatever the label lengths are.
     /// </summary>
     public override void InitializeFooterHierarchy() {
-        iconsWrapper = uq.CreateGUIHierarchyElement("iconsWrapper", footerContent.transform);
+        iconsWrapper = manager.CreateGUIHierarchyElement("iconsWrapper", footerContent.transform);
         iconsWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
         iconsWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         // Four units of top padding push the icon row down from the top of the footer.
@@ -72,7 +72,7 @@ public class GUIHierarchyWindowQuizUrgevar : GUIHierarchyWindowQuiz {
         iconsWrapper.layoutGroupSettings.childForceExpandHeight = true;
         iconsWrapper.SetHorizontalLayoutGroup(iconsWrapper.layoutGroupSettings);
         
-        correctWrapper = uq.CreateGUIHierarchyElement("correctWrapper", iconsWrapper.transform);
+        correctWrapper = manager.CreateGUIHierarchyElement("correctWrapper", iconsWrapper.transform);
         correctWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         correctWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
         correctWrapper.SetHorizontalLayoutGroup(correctWrapper.layoutGroupSettings);
@@ -80,7 +80,7 @@ public class GUIHierarchyWindowQuizUrgevar : GUIHierarchyWindowQuiz {
         correctWrapper.layoutElementSettings.flexibleWidth = 1;
         correctWrapper.SetLayoutElement(correctWrapper.layoutElementSettings);
         
-        correctIconWrapper = uq.CreateGUIHierarchyElement("correctIconWrapper", correctWrapper.transform);
+        correctIconWrapper = manager.CreateGUIHierarchyElement("correctIconWrapper", correctWrapper.transform);
         correctIconWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         correctIconWrapper.layoutGroupSettings.padding = new RectOffset(0, 5, 0, 0);
         // Padding of 0 left and 5 right leaves a small gap between the icon and its label; the
@@ -88,16 +88,16 @@ public class GUIHierarchyWindowQuizUrgevar : GUIHierarchyWindowQuiz {
         correctIconWrapper.layoutGroupSettings.paddingMirror = true;
         correctIconWrapper.SetHorizontalLayoutGroup(correctIconWrapper.layoutGroupSettings);
         
-        correctIcon = uq.CreateGUIHierarchyImage("correctIcon", correctIconWrapper.transform, "GUI Quiz Game Score Icon Correct");
+        correctIcon = manager.CreateGUIHierarchyImage("correctIcon", correctIconWrapper.transform, "GUI Quiz Game Score Icon Correct");
         correctIcon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
         // Both icons are fixed at 26 by 26 so the two halves line up.
         correctIcon.layoutElementSettings.preferredWidth = 26;
         correctIcon.layoutElementSettings.preferredHeight = 26;
         correctIcon.SetLayoutElement(correctIcon.layoutElementSettings);
         
-        correctLabel = uq.CreateGUIHierarchyLabel("correctLabel", correctWrapper.transform, "Quiz Game Score Label");
+        correctLabel = manager.CreateGUIHierarchyLabel("correctLabel", correctWrapper.transform, "Quiz Game Score Label");
         
-        wrongWrapper = uq.CreateGUIHierarchyElement("wrongWrapper", iconsWrapper.transform);
+        wrongWrapper = manager.CreateGUIHierarchyElement("wrongWrapper", iconsWrapper.transform);
         wrongWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         wrongWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
         wrongWrapper.SetHorizontalLayoutGroup(wrongWrapper.layoutGroupSettings);
@@ -105,19 +105,19 @@ public class GUIHierarchyWindowQuizUrgevar : GUIHierarchyWindowQuiz {
         wrongWrapper.layoutElementSettings.flexibleWidth = 1;
         wrongWrapper.SetLayoutElement(wrongWrapper.layoutElementSettings);
         
-        wrongIconWrapper = uq.CreateGUIHierarchyElement("wrongIconWrapper", wrongWrapper.transform);
+        wrongIconWrapper = manager.CreateGUIHierarchyElement("wrongIconWrapper", wrongWrapper.transform);
         wrongIconWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         wrongIconWrapper.layoutGroupSettings.padding = new RectOffset(0, 5, 0, 0);
         wrongIconWrapper.layoutGroupSettings.paddingMirror = true;
         wrongIconWrapper.SetHorizontalLayoutGroup(wrongIconWrapper.layoutGroupSettings);
         
-        wrongIcon = uq.CreateGUIHierarchyImage("wrongIcon", wrongIconWrapper.transform, "GUI Quiz Game Score Icon Wrong");
+        wrongIcon = manager.CreateGUIHierarchyImage("wrongIcon", wrongIconWrapper.transform, "GUI Quiz Game Score Icon Wrong");
         wrongIcon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
         wrongIcon.layoutElementSettings.preferredWidth = 26;
         wrongIcon.layoutElementSettings.preferredHeight = 26;
         wrongIcon.SetLayoutElement(wrongIcon.layoutElementSettings);
         
-        wrongLabel = uq.CreateGUIHierarchyLabel("wrongLabel", wrongWrapper.transform, "Quiz Game Score Label");
+        wrongLabel = manager.CreateGUIHierarchyLabel("wrongLabel", wrongWrapper.transform, "Quiz Game Score Label");
     }
     
     public override void UpdateSprite() {
@@ -155,10 +155,10 @@ public class GUIHierarchyWindowQuizUrgevar : GUIHierarchyWindowQuiz {
     
     /// <summary>
     /// The manager has to be stored before the parameterless overload runs, because that overload
-    /// works on uq.
+    /// works on manager.
     /// </summary>
     public override void SetManager(GUIHierarchyManager _manager) {
-        uq = _manager;
+        manager = _manager;
         SetManager();
     }
     

@@ -81,7 +81,7 @@ public class GUIHierarchyWindowReconPhotosAlphaSlider : GUIHierarchyWindowPlayer
     }
     
     public override void SetManager(GUIHierarchyManager _manager) {
-        uq = _manager;
+        manager = _manager;
         SetManager();
     }
     

@@ -114,10 +114,10 @@ public class GUIHierarchyWindowSoldarelModelSelect : GUIHierarchyWindow
 
     public virtual GUIHierarchyWindowSoldarelModelSelectContent CreateContent(string name, Transform parent, WindowSoldarelModelSelectData contentData, int contentIndex)
     {
-        // The manager is set before anything else because the content depends on uq from the
+        // The manager is set before anything else because the content depends on manager from the
         // start.
-        GUIHierarchyWindowSoldarelModelSelectContent content = uq.CreateUIElement(name, parent, null).gameObject.AddComponent<GUIHierarchyWindowSoldarelModelSelectContent>();
-        content.SetManager(uq);
+        GUIHierarchyWindowSoldarelModelSelectContent content = manager.CreateUIElement(name, parent, null).gameObject.AddComponent<GUIHierarchyWindowSoldarelModelSelectContent>();
+        content.SetManager(manager);
         content.SetGUIHierarchyWindowSoldarelModelSelect(this);
         content.contentData = contentData;
         RegisterContent(content, contentIndex);
@@ -162,7 +162,7 @@ public class GUIHierarchyWindowSoldarelModelSelect : GUIHierarchyWindow
 
     public override void SetManager(GUIHierarchyManager _manager)
     {
-        uq = _manager;
+        manager = _manager;
         SetManager();
     }
 

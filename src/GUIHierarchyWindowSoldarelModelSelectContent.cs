@@ -109,7 +109,7 @@ public class GUIHierarchyWindowSoldarelModelSelectContent : GUIHierarchyWindowCo
         contentSizeFitter.verticalFit = ContentSizeFitter.FitMode.PreferredSize;
         contentSizeFitter.horizontalFit = ContentSizeFitter.FitMode.Unconstrained;
 
-        if(labelWrapper == null) { labelWrapper = uq.CreateGUIHierarchyElement("labelWrapper", this.transform); }
+        if(labelWrapper == null) { labelWrapper = manager.CreateGUIHierarchyElement("labelWrapper", this.transform); }
         labelWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         labelWrapper.SetVerticalLayoutGroup(labelWrapper.layoutGroupSettings);
 
@@ -117,7 +117,7 @@ public class GUIHierarchyWindowSoldarelModelSelectContent : GUIHierarchyWindowCo
 
         if(contentData.selects.Length > 0)
         {
-	        if(selectWrapper == null) { selectWrapper = uq.CreateGUIHierarchyElement("selectWrapper", this.transform); }
+	        if(selectWrapper == null) { selectWrapper = manager.CreateGUIHierarchyElement("selectWrapper", this.transform); }
 	        selectWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 	        selectWrapper.layoutGroupSettings.padding = new RectOffset(20, 20, 20, 20);
 	        selectWrapper.layoutGroupSettings.paddingMirror = true;
@@ -144,7 +144,7 @@ public class GUIHierarchyWindowSoldarelModelSelectContent : GUIHierarchyWindowCo
 			{
 		        // Only elements not already assigned are created, so rows wired up ahead of time
 		        // are reused and only restyled.
-		        if(labels[i].row == null) { labels[i].row = uq.CreateGUIHierarchyElement("row_" + i, labelWrapper.transform); }
+		        if(labels[i].row == null) { labels[i].row = manager.CreateGUIHierarchyElement("row_" + i, labelWrapper.transform); }
 		        labels[i].row.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		        labels[i].row.layoutGroupSettings.padding = new RectOffset(10, 10, 5, 5);
 		        labels[i].row.layoutGroupSettings.paddingMirror = true;
@@ -159,7 +159,7 @@ public class GUIHierarchyWindowSoldarelModelSelectContent : GUIHierarchyWindowCo
 					labelDefinition = "Label Bold";
 				}
 
-				if(labels[i].label == null) { labels[i].label = uq.CreateGUIHierarchyLabel("label_" + i, labels[i].row.transform, labelDefinition); }
+				if(labels[i].label == null) { labels[i].label = manager.CreateGUIHierarchyLabel("label_" + i, labels[i].row.transform, labelDefinition); }
 				// A single heading with no body text is centred instead of left-aligned.
 				if(i == 0 && contentData.labels.Length == 1)
 				{
@@ -185,7 +185,7 @@ public class GUIHierarchyWindowSoldarelModelSelectContent : GUIHierarchyWindowCo
             {
 				// Button rows are parented to labelWrapper, so they sit directly under the text,
 				// not under the answer options.
-				if(buttons[i].row == null) { buttons[i].row = uq.CreateGUIHierarchyElement("row_" + i, labelWrapper.transform); }
+				if(buttons[i].row == null) { buttons[i].row = manager.CreateGUIHierarchyElement("row_" + i, labelWrapper.transform); }
 				buttons[i].row.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 				buttons[i].row.layoutGroupSettings.padding = new RectOffset(10, 10, 5, 5);
 				buttons[i].row.layoutGroupSettings.paddingMirror = true;
@@ -194,7 +194,7 @@ public class GUIHierarchyWindowSoldarelModelSelectContent : GUIHierarchyWindowCo
 				buttons[i].row.layoutGroupSettings.childForceExpandWidth = true;
 				buttons[i].row.SetHorizontalLayoutGroup(buttons[i].row.layoutGroupSettings);
 
-                if (buttons[i].button == null) { buttons[i].button = uq.CreateGUIHierarchyButton("button_" + i, buttons[i].row.transform, "Text2D Bg Colored", ""); }
+                if (buttons[i].button == null) { buttons[i].button = manager.CreateGUIHierarchyButton("button_" + i, buttons[i].row.transform, "Text2D Bg Colored", ""); }
                 buttons[i].button.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
                 buttons[i].button.layoutGroupSettings.padding = new RectOffset(20, 20, 10, 10);
                 buttons[i].button.layoutGroupSettings.paddingMirror = true;
@@ -210,7 +210,7 @@ public class GUIHierarchyWindowSoldarelModelSelectContent : GUIHierarchyWindowCo
                 // already initialized button.
                 buttons[i].button.Initialize();
 
-                if (buttons[i].button.label == null) { buttons[i].button.label = uq.CreateGUIHierarchyLabel("label_" + i, buttons[i].button.transform, "Label Bold"); }
+                if (buttons[i].button.label == null) { buttons[i].button.label = manager.CreateGUIHierarchyLabel("label_" + i, buttons[i].button.transform, "Label Bold"); }
                 buttons[i].button.label.SetMaxWidth(400);
                 buttons[i].button.label.label = contentData.buttons[i].label;
 
@@ -243,7 +243,7 @@ public class GUIHierarchyWindowSoldarelModelSelectContent : GUIHierarchyWindowCo
 					{
 						// All options of every select go into the one selectWrapper, so several
 						// selects show as one list.
-						if(selects[i].options[o].option == null) { selects[i].options[o].option = uq.CreateGUIHierarchyElement("option_" + o, selectWrapper.transform); }
+						if(selects[i].options[o].option == null) { selects[i].options[o].option = manager.CreateGUIHierarchyElement("option_" + o, selectWrapper.transform); }
 						selects[i].options[o].option.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 						selects[i].options[o].option.layoutGroupSettings.padding = new RectOffset(10, 10, 4, 4);
 						selects[i].options[o].option.layoutGroupSettings.paddingMirror = true;
@@ -251,11 +251,11 @@ public class GUIHierarchyWindowSoldarelModelSelectContent : GUIHierarchyWindowCo
 						selects[i].options[o].option.layoutGroupSettings.childAlignmentMirror = true;
 						selects[i].options[o].option.SetHorizontalLayoutGroup(selects[i].options[o].option.layoutGroupSettings);
 
-						RectTransform rtParent = uq.CreateUIElement("option_button_" + o, selects[i].options[o].option.rectTransform);
+						RectTransform rtParent = manager.CreateUIElement("option_button_" + o, selects[i].options[o].option.rectTransform);
                         // A new checkbox is always created, even if one was assigned before; only
                         // the new one is added to checkBoxes.
                         selects[i].options[o].checkBox = rtParent.gameObject.AddComponent<GUIHierarchyButton>();
-                        selects[i].options[o].checkBox = uq.SetupGUIHierarchyButton(selects[i].options[o].checkBox, "", "GUI Settings Toggle Icon");
+                        selects[i].options[o].checkBox = manager.SetupGUIHierarchyButton(selects[i].options[o].checkBox, "", "GUI Settings Toggle Icon");
                         selects[i].options[o].checkBox.SetClickCallbackObject(this.gameObject);
 
                         selects[i].options[o].checkBox.Initialize();
@@ -287,7 +287,7 @@ public class GUIHierarchyWindowSoldarelModelSelectContent : GUIHierarchyWindowCo
 
 						// The label is a child of the checkbox, so clicking the text also triggers
 						// the checkbox.
-						if(selects[i].options[o].label == null) { selects[i].options[o].label = uq.CreateGUIHierarchyLabel("option_label_" + o, selects[i].options[o].checkBox.transform, "label"); }
+						if(selects[i].options[o].label == null) { selects[i].options[o].label = manager.CreateGUIHierarchyLabel("option_label_" + o, selects[i].options[o].checkBox.transform, "label"); }
 						selects[i].options[o].label.SetMaxWidth(350);
 						selects[i].options[o].label.label = contentData.selects[i].options[o].label;
 					}
@@ -298,9 +298,9 @@ public class GUIHierarchyWindowSoldarelModelSelectContent : GUIHierarchyWindowCo
 
     public override void SetManager(GUIHierarchyManager _manager)
     {
-        // The manager is stored before the base setup so uq is available to any setup that uses
+        // The manager is stored before the base setup so manager is available to any setup that uses
         // it.
-        uq = _manager;
+        manager = _manager;
 
         SetManager();
     }

@@ -358,13 +358,13 @@ public class GUIHierarchyWindowSoldarelTextMenu : GUIHierarchyWindow {
             for (i = 0; i < this.windowSoldarelTextMenu.texts.Length; i++) {
                 // The GameObject name is built from the text's name, so texts with the same name
                 // produce buttons with the same name.
-                textButtons[i] = this.uq.CreateGUIHierarchyButton("labelButton_" + this.windowSoldarelTextMenu.texts[i].name, contentWrapper.transform, "", "");
+                textButtons[i] = this.manager.CreateGUIHierarchyButton("labelButton_" + this.windowSoldarelTextMenu.texts[i].name, contentWrapper.transform, "", "");
                 // Clicks are sent back to this object, where OnButtonClick maps the button to its
                 // text by index.
                 textButtons[i].SetClickCallbackObject(this.gameObject);
 
                 // Label
-                textButtons[i].label = this.uq.CreateGUIHierarchyLabel("label_" + this.windowSoldarelTextMenu.texts[i].name, textButtons[i].rectTransform, "EventGUI Button");
+                textButtons[i].label = this.manager.CreateGUIHierarchyLabel("label_" + this.windowSoldarelTextMenu.texts[i].name, textButtons[i].rectTransform, "EventGUI Button");
                 textButtons[i].label.label = this.windowSoldarelTextMenu.texts[i].label;
                 textButtons[i].label.fontData.alignment = TextAnchor.MiddleCenter;
                 textButtons[i].label.UseCustomFontData();
@@ -386,7 +386,7 @@ public class GUIHierarchyWindowSoldarelTextMenu : GUIHierarchyWindow {
                 textButtons[i].SetHorizontalLayoutGroup(textButtons[i].layoutGroupSettings);
 
                 // End Separator
-                separators[i] = this.uq.CreateGUIHierarchyImage("endSeparator", contentWrapper.transform, "GUI Help Link");
+                separators[i] = this.manager.CreateGUIHierarchyImage("endSeparator", contentWrapper.transform, "GUI Help Link");
                 separators[i].layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
                 // A minimum height of 1 together with the MinSize vertical fit below makes each
                 // separator a 1-unit line that stretches to the full width.
@@ -411,8 +411,8 @@ public class GUIHierarchyWindowSoldarelTextMenu : GUIHierarchyWindow {
     /// <param name="_manager">Reference to the GUIHierarchyManager instance that should be manager of this object</param>
     public override void SetManager(GUIHierarchyManager _manager) {
         // The manager is stored before the base SetManager runs, so the base code and the later
-        // Create calls through uq can use it.
-        this.uq = _manager;
+        // Create calls through manager can use it.
+        this.manager = _manager;
         this.SetManager();
     }
     /// <summary>

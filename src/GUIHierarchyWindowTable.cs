@@ -33,8 +33,8 @@ public class GUIHierarchyWindowTable : GUIHierarchyWindow {
     }
     
     public virtual GUIHierarchyWindowContent CreateContentWrapper(string name, Transform parent) {
-        GUIHierarchyWindowContent _e = uq.CreateUIElement(name, parent).gameObject.AddComponent<GUIHierarchyWindowContent>();
-        _e.SetManager(uq);
+        GUIHierarchyWindowContent _e = manager.CreateUIElement(name, parent).gameObject.AddComponent<GUIHierarchyWindowContent>();
+        _e.SetManager(manager);
         _e.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
         _e.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
         _e.SetHorizontalLayoutGroup(_e.layoutGroupSettings);
@@ -61,7 +61,7 @@ public class GUIHierarchyWindowTable : GUIHierarchyWindow {
                 // parented under the UI wrapper.
                 tables[i] = new GameObject("table").AddComponent<GUIHierarchyTable>();
                 tables[i].gameObject.AddComponent<RectTransform>();
-                tables[i].SetManager(uq);
+                tables[i].SetManager(manager);
                 tables[i].gameObject.transform.SetParent(windowContents[i].transform);
                 // The offset i*10 gives each table its own range of 10 per index.
                 tables[i].UseDraft(guiHierarchyTableManager.drafts[i], windowContents[i].rectTransform, i*10);
@@ -112,7 +112,7 @@ public class GUIHierarchyWindowTable : GUIHierarchyWindow {
     }
     
     public override void SetManager(GUIHierarchyManager _manager) {
-        uq = _manager;
+        manager = _manager;
         SetManager();
     }
     

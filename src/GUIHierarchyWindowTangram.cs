@@ -106,7 +106,7 @@ public class GUIHierarchyWindowTangram : GUIHierarchyWindowQuiz
 
 		if (imageElement == null)
 		{
-			imageElement = uq.CreateGUIHierarchyImage("imageElement", quizWrapper.transform, string.Empty);
+			imageElement = manager.CreateGUIHierarchyImage("imageElement", quizWrapper.transform, string.Empty);
 		}
 		imageElement.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
 		imageElement.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -118,7 +118,7 @@ public class GUIHierarchyWindowTangram : GUIHierarchyWindowQuiz
 
 		if (nameLabelWrapper == null)
         {
-			nameLabelWrapper = uq.CreateGUIHierarchyElement("nameLabelWrapper", quizWrapper.transform);
+			nameLabelWrapper = manager.CreateGUIHierarchyElement("nameLabelWrapper", quizWrapper.transform);
         }
 		nameLabelWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		nameLabelWrapper.layoutGroupSettings.padding = new RectOffset(0, 0, 10, 10);
@@ -132,7 +132,7 @@ public class GUIHierarchyWindowTangram : GUIHierarchyWindowQuiz
 
 		// The label is always created anew, even when the wrapper came from the scene. Stored text
 		// is applied only when it is not empty, so the default "label" text shows otherwise.
-		nameLabel = uq.CreateGUIHierarchyLabel("nameLabel", nameLabelWrapper.transform, "label");
+		nameLabel = manager.CreateGUIHierarchyLabel("nameLabel", nameLabelWrapper.transform, "label");
 		if (!string.IsNullOrEmpty(nameString))
 		{
 			nameLabel.label.SetNewText(nameString);
@@ -140,7 +140,7 @@ public class GUIHierarchyWindowTangram : GUIHierarchyWindowQuiz
 
 		if (nameSeparator == null)
 		{
-			nameSeparator = uq.CreateGUIHierarchyImage("nameSeparator", quizWrapper.transform, "GUI Help Link");
+			nameSeparator = manager.CreateGUIHierarchyImage("nameSeparator", quizWrapper.transform, "GUI Help Link");
 		}
 		nameSeparator.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		nameSeparator.layoutElementSettings.minHeight = 1f;
@@ -153,7 +153,7 @@ public class GUIHierarchyWindowTangram : GUIHierarchyWindowQuiz
 
 		if (answerLabelWrapper == null)
 		{
-			answerLabelWrapper = uq.CreateGUIHierarchyElement("answerLabelWrapper", quizWrapper.transform);
+			answerLabelWrapper = manager.CreateGUIHierarchyElement("answerLabelWrapper", quizWrapper.transform);
 		}
 		answerLabelWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		answerLabelWrapper.layoutGroupSettings.padding = new RectOffset(0, 0, 10, 0);
@@ -163,7 +163,7 @@ public class GUIHierarchyWindowTangram : GUIHierarchyWindowQuiz
 		answerLabelWrapper.SetHorizontalLayoutGroup(answerLabelWrapper.layoutGroupSettings);
 		answerLabelWrapper.gameObject.SetActive(false);
 
-		answerLabel = uq.CreateGUIHierarchyLabel("answerLabel", answerLabelWrapper.transform, "label");
+		answerLabel = manager.CreateGUIHierarchyLabel("answerLabel", answerLabelWrapper.transform, "label");
 		if (!string.IsNullOrEmpty(answerString))
 		{
 			answerLabel.label.SetNewText(answerString);
@@ -177,7 +177,7 @@ public class GUIHierarchyWindowTangram : GUIHierarchyWindowQuiz
 		// missing.
 		if (!footerShowQuestionsContent)
 		{
-			footerShowQuestionsContent = uq.CreateGUIHierarchyElement("footerShowQuestionsContent", footer.transform);
+			footerShowQuestionsContent = manager.CreateGUIHierarchyElement("footerShowQuestionsContent", footer.transform);
 		}
 		footerShowQuestionsContent.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		footerShowQuestionsContent.layoutElementSettings.flexibleWidth = 1f;
@@ -191,7 +191,7 @@ public class GUIHierarchyWindowTangram : GUIHierarchyWindowQuiz
 		footerShowQuestionsContent.layoutGroupSettings.childForceExpandHeight = true;
 		footerShowQuestionsContent.SetHorizontalLayoutGroup(footerShowQuestionsContent.layoutGroupSettings);
 
-		showQuestionsSumWrapper = uq.CreateGUIHierarchyElement("showQuestionsSumWrapper", footerShowQuestionsContent.transform);
+		showQuestionsSumWrapper = manager.CreateGUIHierarchyElement("showQuestionsSumWrapper", footerShowQuestionsContent.transform);
 		showQuestionsSumWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		showQuestionsSumWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
 		showQuestionsSumWrapper.layoutGroupSettings.padding = new RectOffset(0, 0, 0, 1);
@@ -201,22 +201,22 @@ public class GUIHierarchyWindowTangram : GUIHierarchyWindowQuiz
 		showQuestionsSumWrapper.layoutElementSettings.flexibleWidth = 1f;
 		showQuestionsSumWrapper.SetLayoutElement(showQuestionsSumWrapper.layoutElementSettings);
 
-		showQuestionsSumIconWrapper = uq.CreateGUIHierarchyElement("showQuestionsSumIconWrapper", showQuestionsSumWrapper.transform);
+		showQuestionsSumIconWrapper = manager.CreateGUIHierarchyElement("showQuestionsSumIconWrapper", showQuestionsSumWrapper.transform);
 		showQuestionsSumIconWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		showQuestionsSumIconWrapper.layoutGroupSettings.padding = new RectOffset(0, 5, 0, 0);
 		showQuestionsSumIconWrapper.layoutGroupSettings.paddingMirror = true;
 		showQuestionsSumIconWrapper.SetHorizontalLayoutGroup(showQuestionsSumIconWrapper.layoutGroupSettings);
-		showQuestionsSumIcon = uq.CreateGUIHierarchyImage("showQuestionsSumIcon", showQuestionsSumIconWrapper.transform, "GUI Quiz Game Score Icon All");
+		showQuestionsSumIcon = manager.CreateGUIHierarchyImage("showQuestionsSumIcon", showQuestionsSumIconWrapper.transform, "GUI Quiz Game Score Icon All");
 		showQuestionsSumIcon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		showQuestionsSumIcon.layoutElementSettings.preferredWidth = 26f;
 		showQuestionsSumIcon.layoutElementSettings.preferredHeight = 26f;
 		showQuestionsSumIcon.SetLayoutElement(showQuestionsSumIcon.layoutElementSettings);
 
-		showQuestionsSumLabel = uq.CreateGUIHierarchyLabel("showQuestionsSumLabel", showQuestionsSumWrapper.transform, "Quiz Game Score Label");
+		showQuestionsSumLabel = manager.CreateGUIHierarchyLabel("showQuestionsSumLabel", showQuestionsSumWrapper.transform, "Quiz Game Score Label");
 
 		if (showQuestionsStepButtonWrapper == null)
 		{
-			showQuestionsStepButtonWrapper = uq.CreateGUIHierarchyElement("showQuestionsStepButtonWrapper", footerShowQuestionsContent.transform);
+			showQuestionsStepButtonWrapper = manager.CreateGUIHierarchyElement("showQuestionsStepButtonWrapper", footerShowQuestionsContent.transform);
 		}
 		showQuestionsStepButtonWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		showQuestionsStepButtonWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
@@ -226,7 +226,7 @@ public class GUIHierarchyWindowTangram : GUIHierarchyWindowQuiz
 
 		if (stepButtonSeparator1 == null)
         {
-			stepButtonSeparator1 = uq.CreateGUIHierarchyImage("stepButtonSeparator1", showQuestionsStepButtonWrapper.transform, "GUI Quiz Game Button Separator");
+			stepButtonSeparator1 = manager.CreateGUIHierarchyImage("stepButtonSeparator1", showQuestionsStepButtonWrapper.transform, "GUI Quiz Game Button Separator");
 		}
 		stepButtonSeparator1.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		stepButtonSeparator1.layoutElementSettings.preferredWidth = 1f;
@@ -235,7 +235,7 @@ public class GUIHierarchyWindowTangram : GUIHierarchyWindowQuiz
 
 		if (showQuestionsPreviousButton == null)
 		{
-			showQuestionsPreviousButton = uq.CreateGUIHierarchyButton("showQuestionsPreviousButton", showQuestionsStepButtonWrapper.transform, "GUI Tool Bar Button Back", string.Empty);
+			showQuestionsPreviousButton = manager.CreateGUIHierarchyButton("showQuestionsPreviousButton", showQuestionsStepButtonWrapper.transform, "GUI Tool Bar Button Back", string.Empty);
 		}
 		showQuestionsPreviousButton.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		showQuestionsPreviousButton.layoutElementSettings.preferredWidth = 26f;
@@ -245,7 +245,7 @@ public class GUIHierarchyWindowTangram : GUIHierarchyWindowQuiz
 
 		if (stepButtonSeparator2 == null)
         {
-			stepButtonSeparator2 = uq.CreateGUIHierarchyImage("stepButtonSeparator2", showQuestionsStepButtonWrapper.transform, "GUI Quiz Game Button Separator");
+			stepButtonSeparator2 = manager.CreateGUIHierarchyImage("stepButtonSeparator2", showQuestionsStepButtonWrapper.transform, "GUI Quiz Game Button Separator");
 		}
 		stepButtonSeparator2.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		stepButtonSeparator2.layoutElementSettings.preferredWidth = 1f;
@@ -254,7 +254,7 @@ public class GUIHierarchyWindowTangram : GUIHierarchyWindowQuiz
 
 		if (showQuestionsNextButton == null)
 		{
-			showQuestionsNextButton = uq.CreateGUIHierarchyButton("showQuestionsNextButton", showQuestionsStepButtonWrapper.transform, "GUI Tool Bar Button Forward", string.Empty);
+			showQuestionsNextButton = manager.CreateGUIHierarchyButton("showQuestionsNextButton", showQuestionsStepButtonWrapper.transform, "GUI Tool Bar Button Forward", string.Empty);
 		}
 		showQuestionsNextButton.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		showQuestionsNextButton.layoutElementSettings.preferredWidth = 26f;
@@ -262,14 +262,14 @@ public class GUIHierarchyWindowTangram : GUIHierarchyWindowQuiz
 		showQuestionsNextButton.SetLayoutElement(showQuestionsNextButton.layoutElementSettings);
 		showQuestionsNextButton.SetClickCallbackObject(this.gameObject);
 
-		iconsWrapper = uq.CreateGUIHierarchyElement("iconsWrapper", footerContent.transform);
+		iconsWrapper = manager.CreateGUIHierarchyElement("iconsWrapper", footerContent.transform);
 		iconsWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, Vector2.zero);
 		iconsWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		iconsWrapper.layoutGroupSettings.padding = new RectOffset(0, 0, 4, 0);
 		iconsWrapper.layoutGroupSettings.childForceExpandHeight = true;
 		iconsWrapper.SetHorizontalLayoutGroup(iconsWrapper.layoutGroupSettings);
 
-		sumWrapper = uq.CreateGUIHierarchyElement("sumWrapper", iconsWrapper.transform);
+		sumWrapper = manager.CreateGUIHierarchyElement("sumWrapper", iconsWrapper.transform);
 		sumWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		sumWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
 		sumWrapper.layoutGroupSettings.padding = new RectOffset(0, 0, 0, 1);
@@ -279,20 +279,20 @@ public class GUIHierarchyWindowTangram : GUIHierarchyWindowQuiz
 		sumWrapper.layoutElementSettings.flexibleWidth = 1f;
 		sumWrapper.SetLayoutElement(sumWrapper.layoutElementSettings);
 
-		sumIconWrapper = uq.CreateGUIHierarchyElement("sumIconWrapper", sumWrapper.transform);
+		sumIconWrapper = manager.CreateGUIHierarchyElement("sumIconWrapper", sumWrapper.transform);
 		sumIconWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		sumIconWrapper.layoutGroupSettings.padding = new RectOffset(0, 5, 0, 0);
 		sumIconWrapper.layoutGroupSettings.paddingMirror = true;
 		sumIconWrapper.SetHorizontalLayoutGroup(sumIconWrapper.layoutGroupSettings);
-		sumIcon = uq.CreateGUIHierarchyImage("sumIcon", sumIconWrapper.transform, "GUI Quiz Game Score Icon All");
+		sumIcon = manager.CreateGUIHierarchyImage("sumIcon", sumIconWrapper.transform, "GUI Quiz Game Score Icon All");
 		sumIcon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		sumIcon.layoutElementSettings.preferredWidth = 26f;
 		sumIcon.layoutElementSettings.preferredHeight = 26f;
 		sumIcon.SetLayoutElement(sumIcon.layoutElementSettings);
 
-		sumLabel = uq.CreateGUIHierarchyLabel("sumLabel", sumWrapper.transform, "Quiz Game Score Label");
+		sumLabel = manager.CreateGUIHierarchyLabel("sumLabel", sumWrapper.transform, "Quiz Game Score Label");
 
-		correctWrapper = uq.CreateGUIHierarchyElement("correctWrapper", iconsWrapper.transform);
+		correctWrapper = manager.CreateGUIHierarchyElement("correctWrapper", iconsWrapper.transform);
 		correctWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		correctWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
 		correctWrapper.layoutGroupSettings.padding = new RectOffset(0, 0, 0, 1);
@@ -302,18 +302,18 @@ public class GUIHierarchyWindowTangram : GUIHierarchyWindowQuiz
 		correctWrapper.layoutElementSettings.flexibleWidth = 1f;
 		correctWrapper.SetLayoutElement(correctWrapper.layoutElementSettings);
 
-		correctIconWrapper = uq.CreateGUIHierarchyElement("correctIconWrapper", correctWrapper.transform);
+		correctIconWrapper = manager.CreateGUIHierarchyElement("correctIconWrapper", correctWrapper.transform);
 		correctIconWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		correctIconWrapper.layoutGroupSettings.padding = new RectOffset(0, 5, 0, 0);
 		correctIconWrapper.layoutGroupSettings.paddingMirror = true;
 		correctIconWrapper.SetHorizontalLayoutGroup(correctIconWrapper.layoutGroupSettings);
-		correctIcon = uq.CreateGUIHierarchyImage("correctIcon", correctIconWrapper.transform, "GUI Quiz Game Score Icon Correct");
+		correctIcon = manager.CreateGUIHierarchyImage("correctIcon", correctIconWrapper.transform, "GUI Quiz Game Score Icon Correct");
 		correctIcon.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 		correctIcon.layoutElementSettings.preferredWidth = 26f;
 		correctIcon.layoutElementSettings.preferredHeight = 26f;
 		correctIcon.SetLayoutElement(correctIcon.layoutElementSettings);
 
-		correctLabel = uq.CreateGUIHierarchyLabel("correctLabel", correctWrapper.transform, "Quiz Game Score Label");
+		correctLabel = manager.CreateGUIHierarchyLabel("correctLabel", correctWrapper.transform, "Quiz Game Score Label");
 	}
 
 	// Assets
@@ -391,7 +391,7 @@ public class GUIHierarchyWindowTangram : GUIHierarchyWindowQuiz
 			// Check If RenderTexture
 			if (imageTexture.GetType() != typeof(RenderTexture))
             {
-				imageElement.image.sprite = uq.CreateSprite(imageTexture);
+				imageElement.image.sprite = manager.CreateSprite(imageTexture);
 			}
 			else
             {
@@ -420,8 +420,8 @@ public class GUIHierarchyWindowTangram : GUIHierarchyWindowQuiz
 	public override void SetManager(GUIHierarchyManager _manager)
 	{
 		// Stores the manager before the base SetManager runs, because element creation goes
-		// through uq.
-		uq = _manager;
+		// through manager.
+		manager = _manager;
 		SetManager();
 	}
 

@@ -106,7 +106,7 @@ public class GUIHierarchyWindowText2D : GUIHierarchyWindow
 		if (texture && imageElement)
 		{
 			imageElement.SetRawImage(texture);
-			imageElement.rawImage.material = uq.imageMaterial;
+			imageElement.rawImage.material = manager.imageMaterial;
 			imageElement.DoUpdateSprite();
 			imageElement.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 			imageElement.layoutElementSettings.minWidth = imageWidth;
@@ -121,7 +121,7 @@ public class GUIHierarchyWindowText2D : GUIHierarchyWindow
 	{
 		base.InitializeHierarchy();
 
-		imageElement = uq.CreateGUIHierarchyImage("imageElement", contentWrapper.rectTransform, "EMPTY");
+		imageElement = manager.CreateGUIHierarchyImage("imageElement", contentWrapper.rectTransform, "EMPTY");
 		SetImage();
 
 		// Offsets are from the image centre. Labels are added in this order, so button k takes its
@@ -138,7 +138,7 @@ public class GUIHierarchyWindowText2D : GUIHierarchyWindow
 
 	public void AddLabel(Vector2 position, string name)
 	{
-		pivot = uq.CreateGUIHierarchyElement("pivot_" + name, imageElement.transform);
+		pivot = manager.CreateGUIHierarchyElement("pivot_" + name, imageElement.transform);
 		pivot.rectTransform.anchoredPosition = position;
 		pivot.rectTransform.anchoredPosition3D = position;
 		pivot.rectTransform.anchorMin = new Vector2(0.5f, 0.5f);
@@ -159,7 +159,7 @@ public class GUIHierarchyWindowText2D : GUIHierarchyWindow
 		pivot.SetHorizontalLayoutGroup(pivot.layoutGroupSettings);
 		pivots = pivots.Concat(new GUIHierarchyElement[] { pivot }).ToArray();
 
-		button = uq.CreateGUIHierarchyButton("buttonLabel_" + name, pivot.transform, "Text2D Bg Grey", string.Empty);
+		button = manager.CreateGUIHierarchyButton("buttonLabel_" + name, pivot.transform, "Text2D Bg Grey", string.Empty);
 		button.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		button.layoutGroupSettings.padding = new RectOffset(15, 15, 10, 10);
 		button.layoutGroupSettings.paddingMirror = true;
@@ -174,7 +174,7 @@ public class GUIHierarchyWindowText2D : GUIHierarchyWindow
 		button.contentSizeFitter.horizontalFit = ContentSizeFitter.FitMode.PreferredSize;
 		if (button.label == null)
 		{
-			button.label = uq.CreateGUIHierarchyLabel("button_label", button.transform, "Evaluate Button Restart");
+			button.label = manager.CreateGUIHierarchyLabel("button_label", button.transform, "Evaluate Button Restart");
 		}
 		if(windowText2D != null)
         {
@@ -202,7 +202,7 @@ public class GUIHierarchyWindowText2D : GUIHierarchyWindow
 	// COMMUNICATION
 	public override void SetManager(GUIHierarchyManager _manager)
 	{
-		uq = _manager;
+		manager = _manager;
 		SetManager();
 	}
 

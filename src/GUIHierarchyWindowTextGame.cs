@@ -38,18 +38,18 @@ public class GUIHierarchyWindowTextGame:GUIHierarchyWindowQuizBase
 	//--[layout default methods]---------------------------
 	public virtual void SetLayoutDefault(GUIHierarchyLayoutDefault _layoutDefault)
 	{
-		ur = _layoutDefault;
-		ur.AddMissingReferenceGUIHierarchyWindow(this);
+		layoutDefault = _layoutDefault;
+		layoutDefault.AddMissingReferenceGUIHierarchyWindow(this);
 	}
 	public virtual GUIHierarchyLayoutDefault GetLayoutDefault()
 	{
 		// Falls back to a scene search when no layout default was assigned. This returns null if
 		// none exists in the scene.
-		if(ur == null)
+		if(layoutDefault == null)
 		{
-			ur = GameObject.FindObjectOfType<GUIHierarchyLayoutDefault>();
+			layoutDefault = GameObject.FindObjectOfType<GUIHierarchyLayoutDefault>();
 		}
-		return ur;
+		return layoutDefault;
 	}
 	
 	//--[initialization methods]---------------------------
@@ -205,22 +205,22 @@ public class GUIHierarchyWindowTextGame:GUIHierarchyWindowQuizBase
 				case TextGameButtonState.None:
 					
 					button.SetEmptyImage(true);
-					button.label.SetFontData(new GUIFontDatabaseItem(uq.guiFontDatabase.GetFontData("Text Game Button Normal")));
+					button.label.SetFontData(new GUIFontDatabaseItem(manager.guiFontDatabase.GetFontData("Text Game Button Normal")));
 				
 				break;
 				
 				case TextGameButtonState.Selected:
 				
-					button.SetImageData(uq.GetImageData("GUI Window Button Highlight"));
+					button.SetImageData(manager.GetImageData("GUI Window Button Highlight"));
 					button.SetEmptyImage(false);
-					button.label.SetFontData(new GUIFontDatabaseItem(uq.guiFontDatabase.GetFontData("Text Game Button Selected")));
+					button.label.SetFontData(new GUIFontDatabaseItem(manager.guiFontDatabase.GetFontData("Text Game Button Selected")));
 					
 				break;
 				
 				case TextGameButtonState.Wrong:
 				
 					button.SetEmptyImage(true);
-					button.label.SetFontData(new GUIFontDatabaseItem(uq.guiFontDatabase.GetFontData("Text Game Button Wrong")));
+					button.label.SetFontData(new GUIFontDatabaseItem(manager.guiFontDatabase.GetFontData("Text Game Button Wrong")));
 					
 				break;
 			}
@@ -284,7 +284,7 @@ public class GUIHierarchyWindowTextGame:GUIHierarchyWindowQuizBase
 		//--[buttons wrapper]-------
 		if(buttonsWrapper == null)
 		{
-			buttonsWrapper = uq.CreateGUIHierarchyElement("buttonsWrapper", quizWrapper.transform);
+			buttonsWrapper = manager.CreateGUIHierarchyElement("buttonsWrapper", quizWrapper.transform);
 		}
 		
 		buttonsWrapper.contentSizeFitter = buttonsWrapper.gameObject.AddComponent<ContentSizeFitter>();
@@ -298,7 +298,7 @@ public class GUIHierarchyWindowTextGame:GUIHierarchyWindowQuizBase
 		//--[button clone wrapper parent]-----------
 		if(buttonCloneWrapperParent == null)
 		{
-			buttonCloneWrapperParent = uq.CreateGUIHierarchyElement("buttonCloneWrapperParent", bodyContent.transform);
+			buttonCloneWrapperParent = manager.CreateGUIHierarchyElement("buttonCloneWrapperParent", bodyContent.transform);
 		}
 		
 		buttonCloneWrapperParent.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
@@ -322,7 +322,7 @@ public class GUIHierarchyWindowTextGame:GUIHierarchyWindowQuizBase
 		{
 			// The clone wrapper sits directly under the window canvas, outside the scroll content.
 			// Its alpha follows the window visibility each frame in Update.
-			buttonCloneWrapper = uq.CreateGUIHierarchyElement("buttonCloneWrapper", windowCanvas.transform);
+			buttonCloneWrapper = manager.CreateGUIHierarchyElement("buttonCloneWrapper", windowCanvas.transform);
 		}
 		
 		buttonCloneWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, new Vector2(0.0f, 0.0f));
@@ -344,7 +344,7 @@ public class GUIHierarchyWindowTextGame:GUIHierarchyWindowQuizBase
 		//--[help button]-------
 		if(!helpButtonPadding == true)
 		{
-			helpButtonPadding = uq.CreateGUIHierarchyElement("helpButtonPadding", headerContentRight.rectTransform);
+			helpButtonPadding = manager.CreateGUIHierarchyElement("helpButtonPadding", headerContentRight.rectTransform);
 			headerContentRightChildren = headerContentRightChildren.Concat<GUIHierarchyElement>(new GUIHierarchyElement[] { helpButtonPadding } ).ToArray();
 		}
 		
@@ -361,7 +361,7 @@ public class GUIHierarchyWindowTextGame:GUIHierarchyWindowQuizBase
 		
 		if(!helpButton == true)
 		{
-			helpButton = uq.CreateGUIHierarchyButton("helpButton", helpButtonPadding.transform, "GUI Text Game Help Button Disabled");
+			helpButton = manager.CreateGUIHierarchyButton("helpButton", helpButtonPadding.transform, "GUI Text Game Help Button Disabled");
 		}
 		else
 		{
@@ -383,7 +383,7 @@ public class GUIHierarchyWindowTextGame:GUIHierarchyWindowQuizBase
 		//--[window mode button]-------
 		if(!windowModeButtonPadding == true)
 		{
-			windowModeButtonPadding = uq.CreateGUIHierarchyElement("windowModeButtonPadding", headerContentRight.rectTransform);
+			windowModeButtonPadding = manager.CreateGUIHierarchyElement("windowModeButtonPadding", headerContentRight.rectTransform);
 			headerContentRightChildren = headerContentRightChildren.Concat<GUIHierarchyElement>(new GUIHierarchyElement[] { windowModeButtonPadding } ).ToArray();
 		}
 		
@@ -398,7 +398,7 @@ public class GUIHierarchyWindowTextGame:GUIHierarchyWindowQuizBase
 		
 		if(!windowModeButton == true)
 		{
-			windowModeButton = uq.CreateGUIHierarchyButton("windowModeButton", windowModeButtonPadding.transform, "GUI Text Game Window Button Compact");
+			windowModeButton = manager.CreateGUIHierarchyButton("windowModeButton", windowModeButtonPadding.transform, "GUI Text Game Window Button Compact");
 		}
 		else
 		{
@@ -466,7 +466,7 @@ public class GUIHierarchyWindowTextGame:GUIHierarchyWindowQuizBase
 	//--[hierarchy methods]---------------------------
 	public override void SetManager(GUIHierarchyManager _manager)
 	{
-		uq = _manager;
+		manager = _manager;
 		SetManager();
 	}
 	public override void SetManager()
@@ -670,7 +670,7 @@ public class GUIHierarchyWindowTextGame:GUIHierarchyWindowQuizBase
 		if(!clone)
 		{
 			//--[button wrapper]--------
-			GUIHierarchyElement buttonWrapper = uq.CreateGUIHierarchyElement("buttonWrapper", buttonsWrapper.transform);
+			GUIHierarchyElement buttonWrapper = manager.CreateGUIHierarchyElement("buttonWrapper", buttonsWrapper.transform);
 			
 			buttonWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 			buttonWrapper.layoutGroupSettings.childForceExpandWidth = true;
@@ -690,11 +690,11 @@ public class GUIHierarchyWindowTextGame:GUIHierarchyWindowQuizBase
 		}
 		
 		//--[button]---------------
-		GUIHierarchyWindowTextGameButton button = uq.CreateUIElement("button_" + buttons.Length, buttonWrapperGet.transform).gameObject.AddComponent<GUIHierarchyWindowTextGameButton>();
-		uq.SetupGUIHierarchyButton(button, "", "");
+		GUIHierarchyWindowTextGameButton button = manager.CreateUIElement("button_" + buttons.Length, buttonWrapperGet.transform).gameObject.AddComponent<GUIHierarchyWindowTextGameButton>();
+		manager.SetupGUIHierarchyButton(button, "", "");
 		
 		//--[button content wrapper]-------
-		GUIHierarchyElement buttonContentWrapper = uq.CreateGUIHierarchyElement("buttonContentWrapper", button.transform);
+		GUIHierarchyElement buttonContentWrapper = manager.CreateGUIHierarchyElement("buttonContentWrapper", button.transform);
 		
 		buttonContentWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 		buttonContentWrapper.layoutGroupSettings.childAlignment = TextAnchor.MiddleCenter;
@@ -703,7 +703,7 @@ public class GUIHierarchyWindowTextGame:GUIHierarchyWindowQuizBase
 		
 		if(!button.label)
 		{
-			button.label = uq.CreateGUIHierarchyLabel("buttonLabel", buttonContentWrapper.transform, "Text Game Button Normal");
+			button.label = manager.CreateGUIHierarchyLabel("buttonLabel", buttonContentWrapper.transform, "Text Game Button Normal");
 		}
 		
 		if(button.label != null)
@@ -733,7 +733,7 @@ public class GUIHierarchyWindowTextGame:GUIHierarchyWindowQuizBase
 		{
 			// The separator is a sibling of the button inside the same wrapper, so it follows the
 			// button when the wrapper is reordered.
-			button.separator = uq.CreateGUIHierarchyImage(button.name + "_separator", buttonWrapperGet.transform, "GUI Text Game Button Separator");
+			button.separator = manager.CreateGUIHierarchyImage(button.name + "_separator", buttonWrapperGet.transform, "GUI Text Game Button Separator");
 			
 			button.separator.layoutElementSettings = new GUIHierarchyElementLayoutElementSettings();
 			button.separator.layoutElementSettings.preferredHeight = 1.0f;
@@ -875,11 +875,11 @@ public class GUIHierarchyWindowTextGame:GUIHierarchyWindowQuizBase
 		{
 			if(_helpButtonState)
 			{
-				helpButton.SetImageData(uq.GetImageData("GUI Text Game Help Button Disabled"));
+				helpButton.SetImageData(manager.GetImageData("GUI Text Game Help Button Disabled"));
 			}
 			else
 			{
-				helpButton.SetImageData(uq.GetImageData("GUI Text Game Help Button Enabled"));
+				helpButton.SetImageData(manager.GetImageData("GUI Text Game Help Button Enabled"));
 			}
 		}
 	}
@@ -891,7 +891,7 @@ public class GUIHierarchyWindowTextGame:GUIHierarchyWindowQuizBase
 			
 				if(windowModeButton != null)
 				{
-					windowModeButton.SetImageData(uq.GetImageData("GUI Text Game Window Button Full"));
+					windowModeButton.SetImageData(manager.GetImageData("GUI Text Game Window Button Full"));
 				}
 			
 			break;
@@ -900,7 +900,7 @@ public class GUIHierarchyWindowTextGame:GUIHierarchyWindowQuizBase
 			
 				if(windowModeButton != null)
 				{
-					windowModeButton.SetImageData(uq.GetImageData("GUI Text Game Window Button Compact"));
+					windowModeButton.SetImageData(manager.GetImageData("GUI Text Game Window Button Compact"));
 				}
 			
 			break;

@@ -174,7 +174,7 @@ public class GUIHierarchyWindowTextGameButton : GUIHierarchyButton, IDragHandler
         {
             if (isClone)
             {
-                uq.RegisterPointerEnter(this, null);
+                manager.RegisterPointerEnter(this, null);
             }
         }
 
@@ -196,11 +196,11 @@ public class GUIHierarchyWindowTextGameButton : GUIHierarchyButton, IDragHandler
         clone.name = gameObject.name + "_clone";
         clone.isClone = true;
         clone.source = this;
-        clone.SetImageData(uq.GetImageData("GUI Window Button Highlight"));
+        clone.SetImageData(manager.GetImageData("GUI Window Button Highlight"));
 
         clone.SetEmptyImage(false);
 
-        clone.label.SetFontData(new GUIFontDatabaseItem(uq.guiFontDatabase.GetFontData("Text Game Button Selected")));
+        clone.label.SetFontData(new GUIFontDatabaseItem(manager.guiFontDatabase.GetFontData("Text Game Button Selected")));
 
         guiHierarchyWindowTextGame.UpdateButton(clone);
 
@@ -334,7 +334,7 @@ public class GUIHierarchyWindowTextGameButton : GUIHierarchyButton, IDragHandler
     public override void OnPointerDown(PointerEventData eventData)
     {
         // Right-button presses never start a drag.
-        if (uq.RightMouseButtonDown())
+        if (manager.RightMouseButtonDown())
         {
             return;
         }
@@ -402,7 +402,7 @@ public class GUIHierarchyWindowTextGameButton : GUIHierarchyButton, IDragHandler
     {
         if (eventData != null)
         {
-            if (uq.LeftMouseButtonDown() && !uq.MiddleMouseButtonDown() && !uq.RightMouseButtonDown())
+            if (manager.LeftMouseButtonDown() && !manager.MiddleMouseButtonDown() && !manager.RightMouseButtonDown())
             {
                 if (isClone)
                 {
@@ -414,14 +414,14 @@ public class GUIHierarchyWindowTextGameButton : GUIHierarchyButton, IDragHandler
                     currentPosition = rectTransform.localPosition;
                     // Deltas are divided by the UI scale factor so movement matches local canvas
                     // units.
-                    dragDeltaPosition.x += (eventData.delta.x / uq.GetScaleFactor());
+                    dragDeltaPosition.x += (eventData.delta.x / manager.GetScaleFactor());
 
                     // Vertical drags within half the button width horizontally scroll the list
                     // instead of moving the clone; a larger sideways move ends scrolling for the
                     // rest of this drag.
                     if ((Mathf.Abs(dragDeltaPosition.x) < rectTransform.rect.width * 0.5f) && emulateScroll && betweenHeaderAndFooter)
                     {
-                        scrollPositionY += (eventData.delta.y / uq.GetScaleFactor());
+                        scrollPositionY += (eventData.delta.y / manager.GetScaleFactor());
 
                         clampedScrollPositionY = Mathf.Clamp(scrollPositionY, 0f, guiHierarchyWindowTextGame.scrollContentWrapper.rectTransform.rect.height - guiHierarchyWindowTextGame.windowScrollRect.rectTransform.rect.height);
 
@@ -439,7 +439,7 @@ public class GUIHierarchyWindowTextGameButton : GUIHierarchyButton, IDragHandler
                         guiHierarchyWindowTextGame.scrollContentWrapper.rectTransform.anchoredPosition = tmpV2;
                     }
 
-                    dragDeltaPosition.y += (eventData.delta.y / uq.GetScaleFactor());
+                    dragDeltaPosition.y += (eventData.delta.y / manager.GetScaleFactor());
 
                     // Once the scroll hits either end of its range, scrolling stops and the clone
                     // itself starts moving vertically.
@@ -486,7 +486,7 @@ public class GUIHierarchyWindowTextGameButton : GUIHierarchyButton, IDragHandler
         {
             // Only clones report pointer enter and exit, so hover tracking follows the draggable
             // copy.
-            uq.RegisterPointerEnter(this, eventData);
+            manager.RegisterPointerEnter(this, eventData);
         }
     }
 
@@ -496,7 +496,7 @@ public class GUIHierarchyWindowTextGameButton : GUIHierarchyButton, IDragHandler
 
         if (isClone)
         {
-            uq.RegisterPointerExit(this, eventData);
+            manager.RegisterPointerExit(this, eventData);
         }
     }
 }

@@ -234,7 +234,7 @@ internal class GUIHierarchyWindowWavesParameters :
 
 		if (controlWrapper == null)
 		{
-			controlWrapper = uq.CreateGUIHierarchyElement("controlWrapper", contentWrapper.transform);
+			controlWrapper = manager.CreateGUIHierarchyElement("controlWrapper", contentWrapper.transform);
 		}
 
 		controlWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -249,7 +249,7 @@ internal class GUIHierarchyWindowWavesParameters :
 
 		if (playButtonWrapper == null)
 		{
-			playButtonWrapper = uq.CreateGUIHierarchyElement("playButtonWrapper", controlWrapper.transform);
+			playButtonWrapper = manager.CreateGUIHierarchyElement("playButtonWrapper", controlWrapper.transform);
 		}
 
 		playButtonWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -264,7 +264,7 @@ internal class GUIHierarchyWindowWavesParameters :
 
 		if (buttonPlay == null)
 		{
-			buttonPlay = uq.CreateGUIHierarchyButton("buttonPlay", playButtonWrapper.transform, "GUI Button", "GUI Player Button Play");
+			buttonPlay = manager.CreateGUIHierarchyButton("buttonPlay", playButtonWrapper.transform, "GUI Button", "GUI Player Button Play");
 		}
 
 		buttonPlay.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -294,7 +294,7 @@ internal class GUIHierarchyWindowWavesParameters :
 
 		if (frequencyButtonWrapper == null)
 		{
-			frequencyButtonWrapper = uq.CreateGUIHierarchyElement("frequencyButtonWrapper", controlWrapper.transform);
+			frequencyButtonWrapper = manager.CreateGUIHierarchyElement("frequencyButtonWrapper", controlWrapper.transform);
 		}
 
 		frequencyButtonWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -322,7 +322,7 @@ internal class GUIHierarchyWindowWavesParameters :
 				{
 					if (frequencyButtons.Length <= i)
 					{
-						GUIHierarchyButton button = uq.CreateGUIHierarchyButton("frequencyButton" + i, frequencyButtonWrapper.transform, "GUI Button", "");
+						GUIHierarchyButton button = manager.CreateGUIHierarchyButton("frequencyButton" + i, frequencyButtonWrapper.transform, "GUI Button", "");
 						button.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
 						// The play button's layout settings are applied first, then replaced by
 						// the button's own settings after Initialize.
@@ -338,7 +338,7 @@ internal class GUIHierarchyWindowWavesParameters :
 						button.SetHorizontalLayoutGroup(button.layoutGroupSettings);
 						button.SetClickCallbackObject(gameObject);
 
-						button.label = uq.CreateGUIHierarchyLabel("frequencyButtonLabel" + i, button.transform, "Battle Title Label");
+						button.label = manager.CreateGUIHierarchyLabel("frequencyButtonLabel" + i, button.transform, "Battle Title Label");
 						button.label.Initialize();
 						button.label.label = buttonLabels[i];
 						button.AddHierarchyGraphic(button.label);
@@ -446,7 +446,7 @@ internal class GUIHierarchyWindowWavesParameters :
 
 		if (sliderData.sliderWrapper == null)
 		{
-			sliderData.sliderWrapper = uq.CreateGUIHierarchyElement(sliderData.id + "SliderWrapper", controlWrapper.transform);
+			sliderData.sliderWrapper = manager.CreateGUIHierarchyElement(sliderData.id + "SliderWrapper", controlWrapper.transform);
 		}
 
 		sliderData.sliderWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -462,7 +462,7 @@ internal class GUIHierarchyWindowWavesParameters :
 
 		if (sliderData.labelWrapper == null)
 		{
-			sliderData.labelWrapper = uq.CreateGUIHierarchyElement(sliderData.id + "LabelWrapper", sliderData.sliderWrapper.transform);
+			sliderData.labelWrapper = manager.CreateGUIHierarchyElement(sliderData.id + "LabelWrapper", sliderData.sliderWrapper.transform);
 		}
 
 		sliderData.labelWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -476,14 +476,14 @@ internal class GUIHierarchyWindowWavesParameters :
 
 		if (sliderData.label == null)
 		{
-			sliderData.label = uq.CreateGUIHierarchyLabel(sliderData.id + "Label", sliderData.labelWrapper.transform, "label");
+			sliderData.label = manager.CreateGUIHierarchyLabel(sliderData.id + "Label", sliderData.labelWrapper.transform, "label");
 			sliderData.label.Initialize();
 			sliderData.label.label = sliderData.labelGUITextData;
 		}
 
 		if (sliderData.leftRightLabelWrapper == null)
 		{
-			sliderData.leftRightLabelWrapper = uq.CreateGUIHierarchyElement(sliderData.id + "LeftRightLabelWrapper", sliderData.sliderWrapper.transform);
+			sliderData.leftRightLabelWrapper = manager.CreateGUIHierarchyElement(sliderData.id + "LeftRightLabelWrapper", sliderData.sliderWrapper.transform);
 		}
 
 		sliderData.leftRightLabelWrapper.layoutGroupSettings = new GUIHierarchyElementLayoutGroupSettings();
@@ -495,7 +495,7 @@ internal class GUIHierarchyWindowWavesParameters :
 
 		if (sliderData.leftRightLabelWrapperLeft == null)
 		{
-			sliderData.leftRightLabelWrapperLeft = uq.CreateGUIHierarchyElement(sliderData.id + "LeftRightLabelWrapperLeft", sliderData.leftRightLabelWrapper.transform);
+			sliderData.leftRightLabelWrapperLeft = manager.CreateGUIHierarchyElement(sliderData.id + "LeftRightLabelWrapperLeft", sliderData.leftRightLabelWrapper.transform);
 		}
 
 		sliderData.leftRightLabelWrapperLeft.CreateRectTransformData(TextAnchor.MiddleCenter, new Vector2());
@@ -516,7 +516,7 @@ internal class GUIHierarchyWindowWavesParameters :
 
 		if (sliderData.labelLeft == null)
 		{
-			sliderData.labelLeft = uq.CreateGUIHierarchyLabel(sliderData.id + "LabelLeft", sliderData.leftRightLabelWrapperLeft.transform, "label");
+			sliderData.labelLeft = manager.CreateGUIHierarchyLabel(sliderData.id + "LabelLeft", sliderData.leftRightLabelWrapperLeft.transform, "label");
 			sliderData.labelLeft.Initialize();
 			sliderData.labelLeft.label = sliderData.labelLeftGUITextData;
 		}
@@ -525,7 +525,7 @@ internal class GUIHierarchyWindowWavesParameters :
 
 		if (sliderData.leftRightLabelWrapperRight == null)
 		{
-			sliderData.leftRightLabelWrapperRight = uq.CreateGUIHierarchyElement(sliderData.id + "LeftRightLabelWrapperRight", sliderData.leftRightLabelWrapper.transform);
+			sliderData.leftRightLabelWrapperRight = manager.CreateGUIHierarchyElement(sliderData.id + "LeftRightLabelWrapperRight", sliderData.leftRightLabelWrapper.transform);
 		}
 
 		sliderData.leftRightLabelWrapperRight.CreateRectTransformData(TextAnchor.MiddleCenter, new Vector2());
@@ -544,14 +544,14 @@ internal class GUIHierarchyWindowWavesParameters :
 
 		if (sliderData.labelRight == null)
 		{
-			sliderData.labelRight = uq.CreateGUIHierarchyLabel(sliderData.id + "LabelRight", sliderData.leftRightLabelWrapperRight.transform, "label");
+			sliderData.labelRight = manager.CreateGUIHierarchyLabel(sliderData.id + "LabelRight", sliderData.leftRightLabelWrapperRight.transform, "label");
 			sliderData.labelRight.Initialize();
 			sliderData.labelRight.label = sliderData.labelRightGUITextData;
 		}
 
 		if (sliderData.slider == null)
 		{
-			sliderData.slider = uq.CreateGUIHierarchySlider(sliderData.id + "Slider", sliderData.sliderWrapper.transform, new Vector2(150, 25), 10);
+			sliderData.slider = manager.CreateGUIHierarchySlider(sliderData.id + "Slider", sliderData.sliderWrapper.transform, new Vector2(150, 25), 10);
 		}
 
 		sliderData.slider.sliderId = "GUI Horizontal ScrollBar";
@@ -573,7 +573,7 @@ internal class GUIHierarchyWindowWavesParameters :
 
 	public virtual void SetManager(GUIHierarchyManager _manager)
 	{
-		uq = _manager;
+		manager = _manager;
 		SetManager();
 	}
 
