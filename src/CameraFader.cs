@@ -369,7 +369,7 @@ public class CameraFader : MonoBehaviour {
 	}
 
 	public virtual float ClampAlpha (float alpha) {
-		return Mathf.Clamp(alpha, 0.0f, 0.5f);
+		return Mathf.Clamp(alpha, 0.0f, kConstants.CAMERA_FADER_MAX_ALPHA);
 	}
 	
 	public virtual void SetAlpha (FadingState state) {

@@ -1174,7 +1174,7 @@ public class DataFilterPopupMenu : kGUIBase
 			GUI.skin = kService.skinManager.GetCurrentGUISkin();
 				
 			// update alpha
-			GUI.depth = -150;
+			GUI.depth = kConstants.GUI_DEPTH_POPUPMENU;
 			this.tempColor = GUI.color;
 			this.tempColor.a = this.currentAlpha;
 			GUI.color = this.tempColor;

@@ -809,7 +809,7 @@ public class kContrastBar : kGUIBase
             if( k.service.UsingOnGUI() )
             {
                 GUI.skin = kService.skinManager.GetCurrentGUISkin();
-                GUI.depth = 301;
+                GUI.depth = kConstants.GUI_DEPTH_CONTRASTBAR;
                 var leftBar = GUI.skin.GetStyle( "Contrast Bar" );
                 var rightThumb = GUI.skin.GetStyle( "Contrast Bar Thumb" );
                 var height = kService.contrast.GetLeftRect().height - ( leftBar.margin.top + leftBar.margin.bottom );

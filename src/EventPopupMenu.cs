@@ -445,7 +445,7 @@ public class EventPopupMenu : kGUIBase
 				GUI.skin = k.skinManager.GetCurrentGUISkin();
 				
 				// update alpha
-				GUI.depth = -150;
+				GUI.depth = kConstants.GUI_DEPTH_POPUPMENU;
 				Color tempColor = GUI.color;
 				tempColor.a = currentAlpha;
 				GUI.color = tempColor;

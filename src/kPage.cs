@@ -528,8 +528,8 @@ public class kPage : kGUIBase {
 		if (contentEntireRect != kConstants.NULLRECT && contentScrollRect != kConstants.NULLRECT && contentEntireRect.height > contentScrollRect.height) {
 			// The 500 thumb size is added to the maximum, so the value range is 0..(content-view)
 			// and the thumb stays a fixed size.
-			scrollPosition.y = GUILayout.VerticalScrollbar(scrollPosition.y, 500, 0,
-				contentEntireRect.height - (contentScrollRect.height) + 500, GetPageStylePrefix("Scrollbar"), GUILayout.ExpandHeight(true));
+			scrollPosition.y = GUILayout.VerticalScrollbar(scrollPosition.y, kConstants.PAGE_SCROLLBAR_SIZE, 0,
+				contentEntireRect.height - (contentScrollRect.height) + kConstants.PAGE_SCROLLBAR_SIZE, GetPageStylePrefix("Scrollbar"), GUILayout.ExpandHeight(true));
 			scrollable = true;
 			// scrollSize is the largest scroll offset, used to clamp the touch target.
 			scrollSize = contentEntireRect.height - contentScrollRect.height;

@@ -111,12 +111,12 @@ public class kPlayer : kCustomWindow {
 
 		// Minimum size is 100 x 15 at skin size 1, scaled with the skin; at skinSize 2 a 150-wide
 		// request becomes 200.
-		if (newWidth < 100 * kGlobals.skinSize) {
-			newWidth = Mathf.FloorToInt(100 * kGlobals.skinSize);
+		if (newWidth < kConstants.PLAYER_MINIMUM_WIDTH * kGlobals.skinSize) {
+			newWidth = Mathf.FloorToInt(kConstants.PLAYER_MINIMUM_WIDTH * kGlobals.skinSize);
 		}
 		
-		if (newHeight < 15 * kGlobals.skinSize) {
-			newHeight = Mathf.FloorToInt(15 * kGlobals.skinSize);
+		if (newHeight < kConstants.PLAYER_MINIMUM_HEIGHT * kGlobals.skinSize) {
+			newHeight = Mathf.FloorToInt(kConstants.PLAYER_MINIMUM_HEIGHT * kGlobals.skinSize);
 		}
 		
 		width = newWidth;
