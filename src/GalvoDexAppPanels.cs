@@ -903,13 +903,11 @@ public class GalvoDexAppPanels : MonoBehaviour
                         if (historyStack.Length == 1)
                         {
                             CallPanelClose(historyStack[historyStack.Length - 1]);
+                            StartCoroutine(PanelTransitionAllOut());
+                            historyStack = new _Panel[] { };
                         }
                     }
                 }
-                // This starts after the In transition has already set isTransitioning, so in that
-                // case it does nothing, and the history is cleared in either case.
-                StartCoroutine(PanelTransitionAllOut());
-                historyStack = new _Panel[] { };
             }
         }
         else

@@ -260,6 +260,33 @@ public class MobileAppTests : PlayerWorld
         Assert.True(FramesUntil(() => app.panels.IsPanelActive("Login")));
     }
 
+    // ---- back key ----
+
+    [Fact]
+    public void BackKeyStepsBackThroughThePanelsOpenedOneAfterAnother()
+    {
+        server.Answer("/Mobile/api/auth", "{\"login_token\":\"t1\",\"premium\":\"0\",\"loginname\":\"Anna\",\"userNev\":\"Anna Kovacs\",\"userEmail\":\"anna@example.org\",\"country_code\":\"HU\",\"mwid\":\"m2\",\"legal_notice_status\":\"1\",\"avatar\":\"\"}");
+        Tap("LoginButton");
+        Type("LLogin", "Anna");
+        Type("LPassword", "secret");
+        Tap("LoginSubmit");
+        Assert.True(FramesUntil(() => app.login.IsLoggedIn() && !app.manager.IsLoading() && !app.panels.IsPanelActive()));
+
+        Tap("CategoryIcon");
+        Assert.True(FramesUntil(() => app.panels.IsPanelActive("CategoryBar") && !app.panels.isTransitioning));
+        Tap("ProfileButton");
+        Assert.True(FramesUntil(() => app.panels.IsPanelActive("Profile") && !app.panels.isTransitioning));
+        // The menu button's own call; the profile covers the header.
+        app.panels.PanelTransitionByName("Options");
+        Assert.True(FramesUntil(() => app.panels.IsPanelActive("Options") && !app.panels.isTransitioning));
+
+        Type(KeyCode.Escape);
+        Assert.True(FramesUntil(() => app.panels.IsPanelActive("Profile") && !app.panels.isTransitioning));
+        Type(KeyCode.Escape);
+        Assert.True(FramesUntil(() => app.panels.IsPanelActive("CategoryBar") && !app.panels.isTransitioning));
+        Assert.False(app.panels.IsPanelActive("Profile"));
+    }
+
     /// <summary>A tap on the field, then the text typed key by key (shift held for a capital and the '@' of its 2).</summary>
     void Type(string field, string text)
     {
