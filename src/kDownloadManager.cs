@@ -255,9 +255,7 @@ public class kDownloadManager : kAsset {
 
         _url = kUtils.AddHttpProtocol(_url);
 
-        if(UseProxy()) {
-            _url = kUtils.ForceNonSecureProtocol(_url);
-        } else {
+        if(!UseProxy()) {
             if (forceSecureProtocol && !UseProxy(_url)) {
                 if (!kUtils.StringsEqual(_url, kUtils.ForceSecureProtocol(_url))) {
                     secureProtocolForced = true;
@@ -306,9 +304,7 @@ public class kDownloadManager : kAsset {
 
         _url = kUtils.AddHttpProtocol(_url);
 
-        if (UseProxy()) {
-            _url = kUtils.ForceNonSecureProtocol(_url);
-        } else if (forceSecureProtocol && !UseProxy(_url)) {
+        if (!UseProxy() && forceSecureProtocol && !UseProxy(_url)) {
             if (!kUtils.StringsEqual(_url, kUtils.ForceSecureProtocol(_url))) {
                 secureProtocolForced = true;
             }

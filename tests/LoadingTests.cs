@@ -183,6 +183,16 @@ public class LoadingTests : PlayerWorld
     }
 
     [Fact]
+    public void ThroughAProxyTheOwnServersAreStillAskedOverHttps()
+    {
+        player.SetRenderPlayerProxySettings("{\"server\":\"" + server.Url + "\"}");
+
+        DownloadStruct download = RenderPlayer.downloadManager.CreateDownload("https://www.galvodex.example/Mobile/api/list.txt");
+
+        Assert.StartsWith("https://www.galvodex.example/", download.url);
+    }
+
+    [Fact]
     public void TheOfflineBundleListKeepsAcrossARestartTheBundlesThatAreStillCached()
     {
         server.Add("/proj.a3d", new byte[] { 1 });
