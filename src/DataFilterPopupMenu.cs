@@ -801,7 +801,7 @@ public class DataFilterPopupMenu : kGUIBase
 		{
 			// The extra width is added only once per style fetch. OnSkinChanged clears itemStyle
 			// so it is fetched again, instead of the width growing on every rebuild.
-			this.itemStyle = GUI.skin.GetStyle("Popup Menu Item");
+			this.itemStyle = kService.skinManager.GetCurrentGUISkin().GetStyle("Popup Menu Item");
 			this.itemStyle.fixedWidth = this.itemStyle.fixedWidth + (25 * kGlobals.skinSize);
 		}
 

@@ -442,6 +442,33 @@ public class Menu3DTests : PlayerWorld
     }
 
     [Fact]
+    public void FilterMenuIsSizedByTheItemStyleOfTheSkinItDrawsWith()
+    {
+        Project("quiz", icons: new[] { "3" });
+        var scene = new ServiceScene();
+        GameObject menu = scene.Object("DataFilterPopupMenu", Vector3.zero);
+        var filterManager = menu.AddComponent<Menu3DFilterManager>();
+        var popupMenu = menu.AddComponent<DataFilterPopupMenu>();
+        popupMenu.filterManager = filterManager;
+        catalogue.SetActive(true);
+        scene.Start();
+        k.data.ParseDbinit("{\"settings\":{},\"controls\":{},\"dataFilterPopupMenu\":{\"3\":{\"type\":\"common\",\"order\":1,\"visible\":true}}}");
+        k.settingsPage.Initialize();
+        Assert.True(FramesUntil(k.settingsPage.IsInitialized, 10));
+        var skin = (GUISkin)ScriptableObject.CreateInstance(typeof(GUISkin));
+        skin.customStyles = new[] { new GUIStyle { name = "Popup Menu Item", fixedWidth = 200f, fixedHeight = 30f } };
+        kSkinManager.skin.skinLTR = skin;
+        // Each OnGUI starts on the engine's default skin, not the one the menu draws with.
+        GUI.skin = (GUISkin)ScriptableObject.CreateInstance(typeof(GUISkin));
+
+        popupMenu.Show();
+        Frames(1);
+
+        // The skin's item width, with the menu's extra room for the item's toggle.
+        Assert.Equal(200f + 25f, popupMenu.GetRect().width);
+    }
+
+    [Fact]
     public void ImageInViewShowsTheIconsOfItsProjectAndHandsItsOverlayOnWhenItLeaves()
     {
         var menu = new GameObject("Menu3DManager");
