@@ -188,8 +188,8 @@ public class GUIHierarchyImageDataManager : MonoBehaviour {
 			// Runs at most once per play session after it succeeds, because
 			// compositeImageDataCreated is never reset.
 			if(!compositeImageDataCreated && createCompositeImageData){
-				CreateCompositeImageData();
 				createCompositeImageData = false;
+				CreateCompositeImageData();
 			}
 			if(printUnusedImageData){
 				PrintUnusedImageData();

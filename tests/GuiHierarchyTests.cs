@@ -311,4 +311,21 @@ public class GuiHierarchyTests : PlayerWorld
 
         Assert.Equal(new[] { "C", "B", "A" }, Enumerable.Range(0, 3).Select(i => row.transform.GetChild(i).name));
     }
+
+    [Fact]
+    public void SubmenuFlagIconsAreComposedOnAFrameAfterTheirDefaultIconsArrive()
+    {
+        var images = new GameObject("imageData").AddComponent<GUIHierarchyImageDataManager>();
+        images.AddImageData("Icon flag_hu");
+        images.createCompositeImageData = true;
+        Frames(1);
+        Assert.Null(images.GetImageData("GUI Submenu Icon Default hu"));
+
+        images.AddImageData("GUI Submenu Icon Default");
+        images.AddImageData("GUI Submenu Icon Default Narrated");
+        Frames(1);
+
+        Assert.NotNull(images.GetImageData("GUI Submenu Icon Default hu"));
+        Assert.NotNull(images.GetImageData("GUI Submenu Icon Default Narrated hu"));
+    }
 }
