@@ -107,9 +107,9 @@ public class GUIHierarchyLabel : GUIHierarchyGraphic {
 	}
 
 	public virtual void ResetFontData(){
-		// This assigns the stored object rather than a copy, so later edits to fontData also
-		// change originalFontData until it is recorded again.
-		fontData = originalFontData;
+		// A copy of the stored original is assigned, so later edits to fontData leave
+		// originalFontData as it was recorded.
+		fontData = new GUIFontDatabaseItem(originalFontData);
 		UpdateText();
 	}
 

@@ -313,6 +313,21 @@ public class GuiHierarchyTests : PlayerWorld
     }
 
     [Fact]
+    public void LabelResetToItsFontDataStillResetsAColourSetAfterwardsToItsOwn()
+    {
+        Start();
+        GUIHierarchyLabel label = gui.manager.CreateGUIHierarchyLabel("Label", gui.root.transform);
+        label.SetFontData(new GUIFontDatabaseItem { color = Color.black });
+        label.SetNewColor(Color.red);
+        label.ResetFontData();
+
+        label.SetNewColor(Color.white);
+        label.ResetColor();
+
+        Assert.Equal(Color.black, label.text.color);
+    }
+
+    [Fact]
     public void SubmenuFlagIconsAreComposedOnAFrameAfterTheirDefaultIconsArrive()
     {
         var images = new GameObject("imageData").AddComponent<GUIHierarchyImageDataManager>();
