@@ -292,10 +292,10 @@ public class GUIHierarchyWindowData : GUIHierarchyWindow
 
 	public virtual void SetContentWidth(float _newWidth, float _columnWidth1, float _columnWidth2)
 	{
-		// The width is held in skin-size units, rounded down. The stored value only changes once
-		// it is already positive, and labels refresh before it changes.
+		// The width is held in skin-size units, rounded down. The stored value only changes to a
+		// positive width, and labels refresh before it changes.
 		float newNewWidth = Mathf.Floor(_newWidth / kGlobals.skinSize);
-		if(newWidth != newNewWidth && newWidth > 0)
+		if(newWidth != newNewWidth && newNewWidth > 0)
 		{
 			UpdateLabels();
 			newWidth = newNewWidth;

@@ -119,6 +119,19 @@ public class GuiHierarchyTests : PlayerWorld
     }
 
     [Fact]
+    public void DataWindowTakesTheWidthItsWindowIsGiven()
+    {
+        var project = new RunningProject { dataXML = "<adatok cim=\"Heart\"><lap cim=\"Size\"><sor adatok1=\"Mass\" adatok2=\"300 g\"/></lap></adatok>" };
+        project.objects.Add(JsonNode.Parse("{\"name\":\"Heart Data\",\"components\":[{\"type\":\"WindowData\",\"fields\":{\"width\":600}}]}"));
+        project.Start();
+
+        GUIHierarchyWindowData window = Object.FindObjectOfType<GUIHierarchyWindowData>();
+        Assert.True(FramesUntil(() => window.windowAnimationState == GUIHierarchyWindowAnimationState.Opened, 90));
+
+        Assert.Equal(600, window.width);
+    }
+
+    [Fact]
     public void NotationWindowPagesTakeTheirOwnTitles()
     {
         var exceptions = new System.Collections.Generic.List<string>();
