@@ -116,7 +116,8 @@ public class GUIHierarchyWindowMap : GUIHierarchyWindow
 
 	public virtual void UpdateMapWrapperHeight()
 	{
-		if(mapWrapper != null)
+		// Without a map at mapIndex (none loaded yet, or a shorter list) the wrapper keeps its size.
+		if(mapWrapper != null && maps.Length > mapIndex)
 		{
 			// The tallest the map may be: the virtual screen height in skin units, minus the
 			// vertical offsets on both sides, the header and the footer.
@@ -125,8 +126,7 @@ public class GUIHierarchyWindowMap : GUIHierarchyWindow
 			mapWrapper.layoutElementSettings = mapWrapper.GetBaseLayoutElement();
 
 			// The height is the map texture height at minimum zoom in screen units, capped by
-			// layoutMaxHeight. maps must be non-empty and mapIndex in range, because this indexes
-			// without a bounds check.
+			// layoutMaxHeight.
 			mapWrapperHeight = Mathf.Clamp(maps[mapIndex].textureRect.height * zoomMin * manager.skinSize, 0, layoutMaxHeight);
 			// The width keeps mapImage's preferred aspect ratio at the clamped height. For
 			// example, a 400x200 image at height 150 gives width 300.

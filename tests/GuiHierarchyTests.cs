@@ -132,6 +132,22 @@ public class GuiHierarchyTests : PlayerWorld
     }
 
     [Fact]
+    public void MapWindowWithoutMapsIsLaidOutWithoutAnException()
+    {
+        var exceptions = new System.Collections.Generic.List<string>();
+        var project = new RunningProject();
+        Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text + stack); };
+        project.objects.Add(JsonNode.Parse("{\"name\":\"Town Map\",\"components\":[{\"type\":\"Map\"}]}"));
+        project.Start();
+
+        GUIHierarchyWindowMap window = Object.FindObjectOfType<GUIHierarchyWindowMap>();
+        Assert.True(FramesUntil(() => window.windowAnimationState == GUIHierarchyWindowAnimationState.Opened, 90));
+        Frames(10);
+
+        Assert.Empty(exceptions);
+    }
+
+    [Fact]
     public void NotationWindowPagesTakeTheirOwnTitles()
     {
         var exceptions = new System.Collections.Generic.List<string>();
