@@ -119,6 +119,35 @@ public class GuiHierarchyTests : PlayerWorld
     }
 
     [Fact]
+    public void DataWindowTakesTheWidthItsWindowIsGiven()
+    {
+        var project = new RunningProject { dataXML = "<adatok cim=\"Heart\"><lap cim=\"Size\"><sor adatok1=\"Mass\" adatok2=\"300 g\"/></lap></adatok>" };
+        project.objects.Add(JsonNode.Parse("{\"name\":\"Heart Data\",\"components\":[{\"type\":\"WindowData\",\"fields\":{\"width\":600}}]}"));
+        project.Start();
+
+        GUIHierarchyWindowData window = Object.FindObjectOfType<GUIHierarchyWindowData>();
+        Assert.True(FramesUntil(() => window.windowAnimationState == GUIHierarchyWindowAnimationState.Opened, 90));
+
+        Assert.Equal(600, window.width);
+    }
+
+    [Fact]
+    public void MapWindowWithoutMapsIsLaidOutWithoutAnException()
+    {
+        var exceptions = new System.Collections.Generic.List<string>();
+        var project = new RunningProject();
+        Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text + stack); };
+        project.objects.Add(JsonNode.Parse("{\"name\":\"Town Map\",\"components\":[{\"type\":\"Map\"}]}"));
+        project.Start();
+
+        GUIHierarchyWindowMap window = Object.FindObjectOfType<GUIHierarchyWindowMap>();
+        Assert.True(FramesUntil(() => window.windowAnimationState == GUIHierarchyWindowAnimationState.Opened, 90));
+        Frames(10);
+
+        Assert.Empty(exceptions);
+    }
+
+    [Fact]
     public void NotationWindowPagesTakeTheirOwnTitles()
     {
         var exceptions = new System.Collections.Generic.List<string>();
@@ -310,5 +339,37 @@ public class GuiHierarchyTests : PlayerWorld
         row.UpdateLayoutOrientation();
 
         Assert.Equal(new[] { "C", "B", "A" }, Enumerable.Range(0, 3).Select(i => row.transform.GetChild(i).name));
+    }
+
+    [Fact]
+    public void LabelResetToItsFontDataStillResetsAColourSetAfterwardsToItsOwn()
+    {
+        Start();
+        GUIHierarchyLabel label = gui.manager.CreateGUIHierarchyLabel("Label", gui.root.transform);
+        label.SetFontData(new GUIFontDatabaseItem { color = Color.black });
+        label.SetNewColor(Color.red);
+        label.ResetFontData();
+
+        label.SetNewColor(Color.white);
+        label.ResetColor();
+
+        Assert.Equal(Color.black, label.text.color);
+    }
+
+    [Fact]
+    public void SubmenuFlagIconsAreComposedOnAFrameAfterTheirDefaultIconsArrive()
+    {
+        var images = new GameObject("imageData").AddComponent<GUIHierarchyImageDataManager>();
+        images.AddImageData("Icon flag_hu");
+        images.createCompositeImageData = true;
+        Frames(1);
+        Assert.Null(images.GetImageData("GUI Submenu Icon Default hu"));
+
+        images.AddImageData("GUI Submenu Icon Default");
+        images.AddImageData("GUI Submenu Icon Default Narrated");
+        Frames(1);
+
+        Assert.NotNull(images.GetImageData("GUI Submenu Icon Default hu"));
+        Assert.NotNull(images.GetImageData("GUI Submenu Icon Default Narrated hu"));
     }
 }
