@@ -1233,9 +1233,10 @@ public class kCameraControl : kModifiedInput
     {
         if (cameraViewPortrait != null && cameraViewLandscape != null)
         {
-            // A width smaller than the height applies the landscape view, and the other case
-            // applies portrait. Both views must be set for either to apply.
-            if (Screen.width < Screen.height)
+            // A width at least the height applies the landscape view (a square screen counts as
+            // landscape, as in kCameraManager), and the other case applies portrait. Both views
+            // must be set for either to apply.
+            if (Screen.width >= Screen.height)
             {
                 ApplyCameraViewLandscape();
             }

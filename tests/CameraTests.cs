@@ -37,6 +37,8 @@ public class CameraTests : PlayerWorld
     public override void Dispose()
     {
         Input.touches = new Touch[0];
+        Screen.SetResolution(1280, 720, true);
+        Screen.orientation = ScreenOrientation.LandscapeLeft;
         base.Dispose();
     }
 
@@ -455,5 +457,23 @@ public class CameraTests : PlayerWorld
         Frames(30);
         Assert.Equal(1f, corner.GetAlpha());
         Assert.True(cornerRender.enabled);
+    }
+
+    [Fact]
+    public void TurningTheScreenToPortraitAppliesTheCamerasPortraitView()
+    {
+        NewScene();
+        kCameraOrbit orbit = Orbit("Orbit", new Vector3(0, 0, -10));
+        scene.Start();
+        // The camera manager keeps a view for each orientation; the 1280x720 screen takes the landscape one.
+        k.cameraManager.KeepCameraViewSize();
+        Assert.Equal(10f, Vector3.Distance(orbit.transform.position, target.transform.position), 2);
+
+        // The device turns: the screen is now narrower than tall, and the portrait view backs off to fit it.
+        Screen.SetResolution(720, 1280, true);
+        Screen.orientation = ScreenOrientation.Portrait;
+        Frames(2);
+
+        Assert.True(Vector3.Distance(orbit.transform.position, target.transform.position) > 20f);
     }
 }
