@@ -233,12 +233,11 @@ public class CameraRestrictionManager : MonoBehaviour
     }
 
     /// <summary>
-    /// MaximizeDefaultRestrictions runs before the cam lookup below, so cam must already be
-    /// assigned for that call.
+    /// MaximizeDefaultRestrictions runs after the cam lookup below, so it also works on a camera
+    /// that the lookup found.
     /// </summary>
     public virtual void Awake()
     {
-        MaximizeDefaultRestrictions();
         // Takes the kCameraOrbit on this object if it has a Camera, otherwise the one on the
         // parent if the parent has a Camera.
         if (!cam)
@@ -248,6 +247,7 @@ public class CameraRestrictionManager : MonoBehaviour
             else if (transform.parent && transform.parent.gameObject.GetComponent<Camera>())
                 cam = transform.parent.gameObject.GetComponent<kCameraOrbit>();
         }
+        MaximizeDefaultRestrictions();
         UpdatePoints();
         MAXHULLCOUNT = 5;
         panControl = Vector3.zero;

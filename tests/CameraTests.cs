@@ -476,4 +476,26 @@ public class CameraTests : PlayerWorld
 
         Assert.True(Vector3.Distance(orbit.transform.position, target.transform.position) > 20f);
     }
+
+    [Fact]
+    public void RestrictionPointsLimitTheZoomOfTheCameraThatTheManagerFindsItself()
+    {
+        NewScene();
+        kCameraOrbit orbit = Orbit("Orbit", new Vector3(0, 0, -10));
+        // The manager sits on the camera with its cam left unassigned; its one point allows 5 to 8 units.
+        CameraRestrictionManager restriction = orbit.gameObject.AddComponent<CameraRestrictionManager>();
+        restriction.dampening = 0;
+        var point = new GameObject("Point");
+        point.transform.SetParent(orbit.transform);
+        point.transform.position = new Vector3(0, 0, -8);
+        CameraRestrictionPoint limits = point.AddComponent<CameraRestrictionPoint>();
+        limits.minDistance = 5;
+        limits.maxDistance = 8;
+        limits.yMinLimit = -30;
+        limits.yMaxLimit = 30;
+        scene.Start();
+        Frames(120);
+
+        Assert.Equal(8f, Vector3.Distance(orbit.transform.position, target.transform.position), 1);
+    }
 }
