@@ -126,8 +126,8 @@ public class ButtonSettingsHandler: MonoBehaviour
 	    	j = 0;
 	    	while(j < data[i].cameras.Length)
 	    	{
-	    		// Each camera becomes an empty tag named after its GameObject, so names with
-	    		// spaces or "<" will not read back the same.
+	    		// Each camera becomes an empty tag named after its GameObject, so a name
+	    		// holding ">" will not read back the same.
 	    		newConfig += tab3+"<"+data[i].cameras[j].name+" />"+newLine;
 	    		j++;
 	    	}
@@ -258,7 +258,9 @@ public class ButtonSettingsHandler: MonoBehaviour
 		    	// Attributes are split on single spaces, so a quoted value holding a space is cut
 		    	// at that space.
 		    	string[] bits = tagStr.Split(' ');
-		    	newTag.name = bits[0];
+		    	// A tag without attributes is named by its whole text, so a camera name with
+		    	// spaces reads back whole.
+		    	newTag.name = tagStr.IndexOf("=\"") == -1 ? tagStr.TrimEnd('/', ' ') : bits[0];
 		    	newTag.parameters = GetHTMLParameters(bits);
 		    	string rest = null;
 		    	// A tag whose text holds "/" anywhere (self-closing, or a value with a slash) is

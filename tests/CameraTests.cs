@@ -498,4 +498,19 @@ public class CameraTests : PlayerWorld
 
         Assert.Equal(8f, Vector3.Distance(orbit.transform.position, target.transform.position), 1);
     }
+
+    [Fact]
+    public void ACameraGroupPrintedAndLoadedAgainKeepsACameraWhoseNameHasASpace()
+    {
+        var camera = new GameObject("Main Camera").AddComponent<Camera>();
+        ButtonSettingsHandler handler = new GameObject("Button Settings Handler").AddComponent<ButtonSettingsHandler>();
+        handler.data = new[] { new ButtonSettingsHandlerData { id = "overview", cameras = new[] { camera } } };
+        string printed = null;
+        Application.logMessageReceived += (text, stack, type) => printed = text;
+
+        handler.PrintConfig();
+        handler.LoadConfig(printed);
+
+        Assert.Equal(new[] { camera }, handler.data[0].cameras);
+    }
 }
