@@ -13,7 +13,7 @@ public class CameraPostProcess : MonoBehaviour {
 	}
 
     /// <summary>
-    /// With blur at zero no Blit happens, so destination is not written for this camera.
+    /// With blur at zero the image is copied to destination unblurred.
     /// </summary>
     void OnRenderImage(RenderTexture source, RenderTexture destination)
     {
@@ -25,6 +25,10 @@ public class CameraPostProcess : MonoBehaviour {
             Shader.SetGlobalFloat("_focusDistance", transform.GetComponentInChildren<CameraFocusComponent>().lookAtDistance);
 
             Graphics.Blit(source, destination, postprocessMaterial, 0);
+        }
+        else
+        {
+            Graphics.Blit(source, destination);
         }
     }
 
