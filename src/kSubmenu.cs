@@ -309,7 +309,7 @@ public class kSubmenu : kGUIBase
 	{
 		SubmenuItemStruct item = GetItem(parentId, id);
 		if (item != null)
-			item.SetText(altText);
+			item.SetAltText(altText);
 	}
 	
 	public virtual string GetItemAltText(string parentId, string id)

@@ -122,6 +122,20 @@ public class TextTests : PlayerWorld
     }
 
     [Fact]
+    public void AnAlternateTextSetOnALanguageInTheListGoesToItsAlternateLabel()
+    {
+        Languages(Language("HU", "Kilépés", "Szív"), Language("AR", "خروج", "قلب"));
+        StartWithDefaultLanguage();
+        string menu = k.popupMenu.GetItem("Languages").id;
+        string text = k.submenu.GetItemText(menu, "Languages_ar");
+
+        k.submenu.SetItemAltText(menu, "Languages_ar", "Arab");
+
+        Assert.Equal("Arab", k.submenu.GetItemAltText(menu, "Languages_ar"));
+        Assert.Equal(text, k.submenu.GetItemText(menu, "Languages_ar"));
+    }
+
+    [Fact]
     public void RightToLeftTheLanguageListOfAMenuAtTheLeftEdgeOpensRightBesideIt()
     {
         Languages(Language("HU", "Kilépés", "Szív"), Language("AR", "خروج", "قلب"));
