@@ -37,6 +37,8 @@ public class CameraTests : PlayerWorld
     public override void Dispose()
     {
         Input.touches = new Touch[0];
+        Screen.SetResolution(1280, 720, true);
+        Screen.orientation = ScreenOrientation.LandscapeLeft;
         base.Dispose();
     }
 
@@ -455,5 +457,60 @@ public class CameraTests : PlayerWorld
         Frames(30);
         Assert.Equal(1f, corner.GetAlpha());
         Assert.True(cornerRender.enabled);
+    }
+
+    [Fact]
+    public void TurningTheScreenToPortraitAppliesTheCamerasPortraitView()
+    {
+        NewScene();
+        kCameraOrbit orbit = Orbit("Orbit", new Vector3(0, 0, -10));
+        scene.Start();
+        // The camera manager keeps a view for each orientation; the 1280x720 screen takes the landscape one.
+        k.cameraManager.KeepCameraViewSize();
+        Assert.Equal(10f, Vector3.Distance(orbit.transform.position, target.transform.position), 2);
+
+        // The device turns: the screen is now narrower than tall, and the portrait view backs off to fit it.
+        Screen.SetResolution(720, 1280, true);
+        Screen.orientation = ScreenOrientation.Portrait;
+        Frames(2);
+
+        Assert.True(Vector3.Distance(orbit.transform.position, target.transform.position) > 20f);
+    }
+
+    [Fact]
+    public void RestrictionPointsLimitTheZoomOfTheCameraThatTheManagerFindsItself()
+    {
+        NewScene();
+        kCameraOrbit orbit = Orbit("Orbit", new Vector3(0, 0, -10));
+        // The manager sits on the camera with its cam left unassigned; its one point allows 5 to 8 units.
+        CameraRestrictionManager restriction = orbit.gameObject.AddComponent<CameraRestrictionManager>();
+        restriction.dampening = 0;
+        var point = new GameObject("Point");
+        point.transform.SetParent(orbit.transform);
+        point.transform.position = new Vector3(0, 0, -8);
+        CameraRestrictionPoint limits = point.AddComponent<CameraRestrictionPoint>();
+        limits.minDistance = 5;
+        limits.maxDistance = 8;
+        limits.yMinLimit = -30;
+        limits.yMaxLimit = 30;
+        scene.Start();
+        Frames(120);
+
+        Assert.Equal(8f, Vector3.Distance(orbit.transform.position, target.transform.position), 1);
+    }
+
+    [Fact]
+    public void ACameraGroupPrintedAndLoadedAgainKeepsACameraWhoseNameHasASpace()
+    {
+        var camera = new GameObject("Main Camera").AddComponent<Camera>();
+        ButtonSettingsHandler handler = new GameObject("Button Settings Handler").AddComponent<ButtonSettingsHandler>();
+        handler.data = new[] { new ButtonSettingsHandlerData { id = "overview", cameras = new[] { camera } } };
+        string printed = null;
+        Application.logMessageReceived += (text, stack, type) => printed = text;
+
+        handler.PrintConfig();
+        handler.LoadConfig(printed);
+
+        Assert.Equal(new[] { camera }, handler.data[0].cameras);
     }
 }
