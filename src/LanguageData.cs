@@ -203,9 +203,9 @@ public class LanguageData : kAsset
             }
             if (this.pendingLanguageDataLoad[l_index].langId == langId)
             {
-                // Only a requested language in the None or Done stage qualifies. A language that
-                // is currently loading is ignored, so no language switch is queued for it.
-                if (this.pendingLanguageDataLoad[l_index].stage == PendingLanguageDataLoadStage.None || this.pendingLanguageDataLoad[l_index].stage == PendingLanguageDataLoadStage.Done)
+                // Only a requested language in the None stage qualifies. A language that is
+                // loading or Done is ignored, so no language switch is queued for it.
+                if (this.pendingLanguageDataLoad[l_index].stage == PendingLanguageDataLoadStage.None)
                 {
                     l_pendingIndex2 = l_index;
                     l_pendingIndex2_L2 = i;
@@ -221,8 +221,6 @@ public class LanguageData : kAsset
             // waiting one and is kept in place.
             this.pendingLanguageDataLoadOrder[l_pendingIndex1_L2] = l_pendingIndex2;
 
-            // A request to an already Done language swaps only the order. The next waiting
-            // language then loads, and it is that language which gets switched to on Done.
             this.doLoadNextLanguage = true;
 
             if (primaryLanguage)

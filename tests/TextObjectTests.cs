@@ -154,6 +154,20 @@ public class TextObjectTests : PlayerWorld
     }
 
     [Fact]
+    public void SwitchToALanguageWhoseDataFailsSwitchesToNoOther()
+    {
+        Scene();
+        kText2D heart = Text2D("Heart", new Vector3(1f, 0f, 0f), 1);
+        // The Hungarian dbinit is broken: Hungarian loads, but it is not there to switch to.
+        Start("{\"texts\":");
+
+        // Asking for Hungarian neither loads nor switches to English.
+        Assert.NotEqual("en", kData.language.id);
+        Assert.NotEqual("Heart", heart.GetGUITextComponent().text);
+        Assert.False(k.data.IsLanguageAvailable("en"));
+    }
+
+    [Fact]
     public void Text2DStandsOverItsObjectAndATapSelectsItAndASecondTapClearsIt()
     {
         Scene();
