@@ -346,7 +346,10 @@ public class SceneDemoManager : MonoBehaviour
 	/// the demo does not run.
 	/// </summary>
 	public virtual void StartDemo () {
-		this.SetRotationSpeed();
+		// A restart while the demo runs keeps the speeds and the rotating flag it already set.
+		if (this.state != SceneDemoManagerState.Demo) {
+			this.SetRotationSpeed();
+		}
 
 		if (this.startEvent) {
 			this.state = SceneDemoManagerState.Demo;

@@ -169,4 +169,45 @@ public class TestModeTests : PlayerWorld
         Assert.False(second.IsActive());
         Assert.False(kGlobals.fullScreen);
     }
+
+    [Fact]
+    public void TheDemoLoopingAgainKeepsTheOrbitCamerasSpeedUpOnceAndTheMouseRestoresIt()
+    {
+        project.Start();
+        // The scene's orbit camera and its demo, built by the demo's own set-up: a button event, the demo's event
+        // that starts it and the restart event 5 s later, which starts the demo again.
+        var orbitObject = new GameObject("Orbit Camera");
+        orbitObject.SetActive(false);
+        orbitObject.AddComponent<Camera>();
+        var orbit = orbitObject.AddComponent<kCameraOrbit>();
+        orbit.target = new GameObject("Target").transform;
+        orbit.rotationSpeed = 10f;
+        orbitObject.SetActive(true);
+        var events = new GameObject("Template Events");
+        events.SetActive(false);
+        var manager = events.AddComponent<TemplateEventManager>();
+        var button = new GameObject("button").AddComponent<TemplateEvent>();
+        button.transform.SetParent(events.transform);
+        var demo = events.AddComponent<SceneDemoManager>();
+        demo.waitInterval = 1f;
+        demo.templateEventManager = manager;
+        demo.edit.buttons = new[] { button };
+        demo.edit.rotationSpeed = 2f;
+        demo.edit.cameraData = new[] { new SceneDemoManagerCameraData(orbit) };
+        demo.Initialize();
+        events.SetActive(true);
+        bool rotating = kGlobals.rotating;
+
+        Input.mousePosition = new Vector3(100, 100, 0);
+        Frames(70);
+        Assert.Equal(20f, orbit.rotationSpeed);
+        // Past the restart: the demo runs on at the same speed.
+        Frames(400);
+        Assert.Equal(20f, orbit.rotationSpeed);
+
+        Input.mousePosition = new Vector3(120, 100, 0);
+        Frames(1);
+        Assert.Equal(10f, orbit.rotationSpeed);
+        Assert.Equal(rotating, kGlobals.rotating);
+    }
 }
