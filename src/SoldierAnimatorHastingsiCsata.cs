@@ -70,11 +70,11 @@ public class SoldierAnimatorHastingsiCsata: MonoBehaviour {
             objPos.y = RAYCAST_DISTANCE;
             if (Physics.Raycast(objPos, -Vector3.up, out raycastHit, Mathf.Infinity, terrainLayerMask)) {
                 tempPos = soldiers[i].position;
+                // Ground height is RAYCAST_DISTANCE minus hit distance; e.g. a hit after 990 puts the
+                // soldier at y 10 plus yModifier.
+                tempPos.y = RAYCAST_DISTANCE - raycastHit.distance + yModifier;
+                soldiers[i].position = tempPos;
             }
-            // Ground height is RAYCAST_DISTANCE minus hit distance; e.g. a hit after 990 puts the
-            // soldier at y 10 plus yModifier.
-            tempPos.y = RAYCAST_DISTANCE - raycastHit.distance + yModifier;
-            soldiers[i].position = tempPos;
         }
     }
 }

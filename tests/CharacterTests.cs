@@ -335,4 +335,33 @@ public class CharacterTests : PlayerWorld
         Assert.Empty(hat.colors);
         Assert.Same(body, other.GetComponent<SkinnedMeshRenderer>().sharedMesh);
     }
+
+    [Fact]
+    public void SoldiersStandOnTheGroundAndOneOffTheGroundStaysWhereItStands()
+    {
+        var ground = new GameObject("Ground");
+        ground.layer = 8;
+        ground.transform.position = new Vector3(0, -1, 0);
+        ground.AddComponent<BoxCollider>().size = new Vector3(20, 2, 20);
+        var army = new GameObject("HastingsManagerObject");
+        army.SetActive(false);
+        Transform onGround = Soldier("1_Archer", army.transform, new Vector3(0, 5, 0));
+        Transform offGround = Soldier("2_Archer", army.transform, new Vector3(50, 5, 0));
+        var animator = army.AddComponent<SoldierAnimatorHastingsiCsata>();
+        animator.objectNames = new[] { "Archer" };
+        animator.terrainLayerMask = 1 << 8;
+        army.SetActive(true);
+        Frames(1);
+
+        Assert.Equal(0f, onGround.position.y, 3);
+        Assert.Equal(new Vector3(50, 5, 0), offGround.position);
+    }
+
+    static Transform Soldier(string name, Transform army, Vector3 position)
+    {
+        Transform soldier = new GameObject(name).transform;
+        soldier.SetParent(army);
+        soldier.position = position;
+        return soldier;
+    }
 }
