@@ -2,7 +2,6 @@ using System.Linq;
 using UnityEngine;
 
 [System.Serializable]
-[ExecuteInEditMode]
 internal class SoldarelManualEditorData
 {
     public Transform carParent;
@@ -17,6 +16,7 @@ internal class SoldarelManualEditorData
 }
 
 [System.Serializable]
+[ExecuteInEditMode]
 internal class SoldarelManualEditor : MonoBehaviour
 {
     public GameObject manualPrototype;
