@@ -261,14 +261,14 @@ public class WindowWavesParameters : kWindow
 
 		if (control.contentSetup.frequencyVisible)
 		{
-			// Wave length.
+			// Frequency.
 			GUILayout.BeginHorizontal ();
-			GUILayout.Label (waveLengthTextLabel.GetText());
+			GUILayout.Label (frequencyTextLabel.GetText());
 			GUILayout.EndHorizontal ();
 			
 			GUILayout.BeginHorizontal ();
-			GUILayout.Label (waveLengthTextLabelLeft.GetText(), leftLabelStyle);
-			GUILayout.Label (waveLengthTextLabelRight.GetText(), rightLabelStyle);
+			GUILayout.Label (frequencyTextLabelLeft.GetText(), leftLabelStyle);
+			GUILayout.Label (frequencyTextLabelRight.GetText(), rightLabelStyle);
 			GUILayout.EndHorizontal ();
 
 			GUILayout.BeginHorizontal ();
@@ -286,14 +286,14 @@ public class WindowWavesParameters : kWindow
 
 		if (control.contentSetup.waveLengthVisible)
 		{
-			// Frequency.
+			// Wave length.
 			GUILayout.BeginHorizontal ();
-			GUILayout.Label (frequencyTextLabel.GetText());
+			GUILayout.Label (waveLengthTextLabel.GetText());
 			GUILayout.EndHorizontal ();
 			
 			GUILayout.BeginHorizontal ();
-			GUILayout.Label (frequencyTextLabelLeft.GetText(), leftLabelStyle);
-			GUILayout.Label (frequencyTextLabelRight.GetText(), rightLabelStyle);
+			GUILayout.Label (waveLengthTextLabelLeft.GetText(), leftLabelStyle);
+			GUILayout.Label (waveLengthTextLabelRight.GetText(), rightLabelStyle);
 			GUILayout.EndHorizontal ();
 
 			GUILayout.BeginHorizontal ();
