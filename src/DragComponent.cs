@@ -207,8 +207,8 @@ public class DragComponent : MonoBehaviour
 
 		} else {
 
-			// The first call without resources only builds temp and sends nothing. Later calls
-			// send its entries from index 2 on.
+			// The first call without resources builds temp, which GameObjectoMeshToFile sends
+			// itself. Later calls send its entries from index 2 on again.
 			if (temp == null) {
 				temp = DragExporter.GameObjectoMeshToFile(gameObject);
 			} else {
