@@ -102,6 +102,16 @@ public class GuiHierarchyTests : PlayerWorld
         Assert.Empty(exceptions);
     }
 
+    /// <summary>The project started with the scene object given as JSON, once its window of type T has opened.</summary>
+    T OpenedWindow<T>(RunningProject project, string sceneObject) where T : GUIHierarchyWindow
+    {
+        project.objects.Add(JsonNode.Parse(sceneObject));
+        project.Start();
+        T window = Object.FindObjectOfType<T>();
+        Assert.True(FramesUntil(() => window.windowAnimationState == GUIHierarchyWindowAnimationState.Opened, 90));
+        return window;
+    }
+
     [Fact]
     public void DataWindowOnAPageWithoutRowsOpensWithoutAnException()
     {
@@ -109,11 +119,7 @@ public class GuiHierarchyTests : PlayerWorld
         var project = new RunningProject { dataXML = "<adatok cim=\"Heart\"><lap cim=\"Size\"><sor adatok1=\"Mass\" adatok2=\"300 g\"/></lap><lap cim=\"Notes\"/></adatok>" };
         Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text + stack); };
         // The scene's data window shows the heart's last page, which has no rows.
-        project.objects.Add(JsonNode.Parse("{\"name\":\"Heart Data\",\"components\":[{\"type\":\"WindowData\",\"fields\":{\"contentIndex\":1}}]}"));
-        project.Start();
-
-        GUIHierarchyWindowData window = Object.FindObjectOfType<GUIHierarchyWindowData>();
-        Assert.True(FramesUntil(() => window.windowAnimationState == GUIHierarchyWindowAnimationState.Opened, 90));
+        OpenedWindow<GUIHierarchyWindowData>(project, "{\"name\":\"Heart Data\",\"components\":[{\"type\":\"WindowData\",\"fields\":{\"contentIndex\":1}}]}");
         Frames(10);
         Assert.Empty(exceptions);
     }
@@ -122,11 +128,7 @@ public class GuiHierarchyTests : PlayerWorld
     public void DataWindowTakesTheWidthItsWindowIsGiven()
     {
         var project = new RunningProject { dataXML = "<adatok cim=\"Heart\"><lap cim=\"Size\"><sor adatok1=\"Mass\" adatok2=\"300 g\"/></lap></adatok>" };
-        project.objects.Add(JsonNode.Parse("{\"name\":\"Heart Data\",\"components\":[{\"type\":\"WindowData\",\"fields\":{\"width\":600}}]}"));
-        project.Start();
-
-        GUIHierarchyWindowData window = Object.FindObjectOfType<GUIHierarchyWindowData>();
-        Assert.True(FramesUntil(() => window.windowAnimationState == GUIHierarchyWindowAnimationState.Opened, 90));
+        GUIHierarchyWindowData window = OpenedWindow<GUIHierarchyWindowData>(project, "{\"name\":\"Heart Data\",\"components\":[{\"type\":\"WindowData\",\"fields\":{\"width\":600}}]}");
 
         Assert.Equal(600, window.width);
     }
@@ -137,11 +139,7 @@ public class GuiHierarchyTests : PlayerWorld
         var exceptions = new System.Collections.Generic.List<string>();
         var project = new RunningProject();
         Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text + stack); };
-        project.objects.Add(JsonNode.Parse("{\"name\":\"Town Map\",\"components\":[{\"type\":\"Map\"}]}"));
-        project.Start();
-
-        GUIHierarchyWindowMap window = Object.FindObjectOfType<GUIHierarchyWindowMap>();
-        Assert.True(FramesUntil(() => window.windowAnimationState == GUIHierarchyWindowAnimationState.Opened, 90));
+        OpenedWindow<GUIHierarchyWindowMap>(project, "{\"name\":\"Town Map\",\"components\":[{\"type\":\"Map\"}]}");
         Frames(10);
 
         Assert.Empty(exceptions);

@@ -405,11 +405,9 @@ public class Menu3DTests : PlayerWorld
 
     // ---- filter ----
 
-    [Fact]
-    public void AFilterItemClickedOnDeniesTheProjectsWithoutItAndClickedAgainLetsThemBack()
+    /// <summary>The filter popup menu with its filter manager on the service's scene, its one item (icon 3) read.</summary>
+    DataFilterPopupMenu FilterMenu()
     {
-        var withIcon = Project("quiz", icons: new[] { "3" });
-        var without = Project("plain", icons: new[] { "5" });
         var scene = new ServiceScene();
         GameObject menu = scene.Object("DataFilterPopupMenu", Vector3.zero);
         var filterManager = menu.AddComponent<Menu3DFilterManager>();
@@ -421,6 +419,16 @@ public class Menu3DTests : PlayerWorld
         k.data.ParseDbinit("{\"settings\":{},\"controls\":{},\"dataFilterPopupMenu\":{\"3\":{\"type\":\"common\",\"order\":1,\"visible\":true}}}");
         k.settingsPage.Initialize();
         Assert.True(FramesUntil(k.settingsPage.IsInitialized, 10));
+        return popupMenu;
+    }
+
+    [Fact]
+    public void AFilterItemClickedOnDeniesTheProjectsWithoutItAndClickedAgainLetsThemBack()
+    {
+        var withIcon = Project("quiz", icons: new[] { "3" });
+        var without = Project("plain", icons: new[] { "5" });
+        DataFilterPopupMenu popupMenu = FilterMenu();
+        Menu3DFilterManager filterManager = popupMenu.filterManager;
         // The menu measures its items with the skin's styles; the skin (art) is a blank one here.
         kSkinManager.skin.skinLTR = (GUISkin)ScriptableObject.CreateInstance(typeof(GUISkin));
         popupMenu.Show();
@@ -445,16 +453,7 @@ public class Menu3DTests : PlayerWorld
     public void FilterMenuIsSizedByTheItemStyleOfTheSkinItDrawsWith()
     {
         Project("quiz", icons: new[] { "3" });
-        var scene = new ServiceScene();
-        GameObject menu = scene.Object("DataFilterPopupMenu", Vector3.zero);
-        var filterManager = menu.AddComponent<Menu3DFilterManager>();
-        var popupMenu = menu.AddComponent<DataFilterPopupMenu>();
-        popupMenu.filterManager = filterManager;
-        catalogue.SetActive(true);
-        scene.Start();
-        k.data.ParseDbinit("{\"settings\":{},\"controls\":{},\"dataFilterPopupMenu\":{\"3\":{\"type\":\"common\",\"order\":1,\"visible\":true}}}");
-        k.settingsPage.Initialize();
-        Assert.True(FramesUntil(k.settingsPage.IsInitialized, 10));
+        DataFilterPopupMenu popupMenu = FilterMenu();
         var skin = (GUISkin)ScriptableObject.CreateInstance(typeof(GUISkin));
         skin.customStyles = new[] { new GUIStyle { name = "Popup Menu Item", fixedWidth = 200f, fixedHeight = 30f } };
         kSkinManager.skin.skinLTR = skin;
