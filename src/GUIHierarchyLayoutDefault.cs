@@ -1341,12 +1341,12 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
             k.imageDrop.SetScreenshotCallbackObject(gameObject);
         }
         // Both handlers are created after the canvases exist. With separateCanvases off, the
-        // text2D and overlay canvas data are never created, so this block needs them.
-        if(text2DCanvasWorldSpaceCanvasHandler == null)
+        // text2D and overlay canvas data are never created, so neither handler is.
+        if(text2DCanvasWorldSpaceCanvasHandler == null && text2DCanvasData != null)
         {
             text2DCanvasWorldSpaceCanvasHandler = text2DCanvasData.canvas.gameObject.AddComponent<GUIHierarchyWorldSpaceCanvasHandler>();
         }
-        if(overlayCanvasWorldSpaceCanvasHandler == null)
+        if(overlayCanvasWorldSpaceCanvasHandler == null && overlayCanvasData != null)
         {
             overlayCanvasWorldSpaceCanvasHandler = overlayCanvasData.canvas.gameObject.AddComponent<GUIHierarchyWorldSpaceCanvasHandler>();
             // The draw tool is registered as hidden on the overlay canvas handler.
@@ -1386,7 +1386,7 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
     {
         if(text2DWorldSpaceWrapper != null)
         {
-            guiHierarchyText2D.SetReferenceCanvas(worldSpaceCanvasData.canvas);
+            guiHierarchyText2D.SetReferenceCanvas(worldSpaceCanvasData != null ? worldSpaceCanvasData.canvas : manager.canvas);
             guiHierarchyText2D.transform.SetParent(text2DWorldSpaceWrapper.transform);
             guiHierarchyText2D.transform.localEulerAngles = Vector3.zero;
             guiHierarchyText2D.transform.localScale = Vector3.one; 

@@ -9,7 +9,8 @@ using Xunit;
 /// The GUI hierarchy that the default layout builds in a project scene (GuiScene): a project window opened
 /// and closed through its hierarchy window, the popup menu with the service's items, the side bars and
 /// their menu button, the info and help pages, a dialog answered with its button, the layout run without an
-/// exception (its hint's panel as wide as its label); a project opened from the start used with the mouse (its
+/// exception (its hint's panel as wide as its label), the layout built on one canvas (a screen text still taken
+/// into world space); a project opened from the start used with the mouse (its
 /// animation player's button, the tool bar's volume slider and zoom button, its help page), and one whose data window
 /// shows a page without rows; then the element rules they rest on:
 /// the queue of actions, layout sizes scaled by the skin size, right-to-left mirroring.
@@ -49,6 +50,23 @@ public class GuiHierarchyTests : PlayerWorld
         {
             Application.logMessageReceived -= logged;
         }
+    }
+
+    [Fact]
+    public void LayoutOnOneCanvasIsBuiltAndTakesAScreenTextIntoWorldSpace()
+    {
+        gui = new GuiScene();
+        RenderPlayer.renderPlayer.uiPrefab.GetComponentInChildren<GUIHierarchyLayoutDefault>().separateCanvases = false;
+        GameObject go = gui.scene.Object("Label", Vector3.zero);
+        gui.scene.WakeBeforeService(go);
+        kText2D label = go.AddComponent<kText2D>();
+        GUIHierarchyLayoutDefault layout = Start(gui);
+        Assert.True(layout.IsInitialized());
+
+        // As the screenshot tool moves a screen text for its capture.
+        label.TransferToWorldSpace();
+
+        Assert.Equal("text2DWorldSpaceWrapper", layout.guiHierarchyText2Ds.Single(text => text.text2D == label).transform.parent.name);
     }
 
     [Fact]
