@@ -1662,7 +1662,7 @@ public class GUIHierarchyLayoutDefault : GUIHierarchyElement
         {
             // A window counts as available when its hierarchy type is more specific than the plain
             // base window. The two listed type names are always available.
-            result = customWindow.GetGUIHierarchyWindowType().BaseType != typeof(GUIHierarchyWindow);
+            result = customWindow.GetGUIHierarchyWindowType() != typeof(GUIHierarchyWindow);
         }
         return result;
     }

@@ -208,6 +208,19 @@ public class GuiHierarchyTests : PlayerWorld
     }
 
     [Fact]
+    public void OnlyAWindowOnThePlainHierarchyWindowIsReportedAsHavingNoUI()
+    {
+        var reported = new System.Collections.Generic.List<string>();
+        Application.logMessageReceived += (text, stack, type) => { if (text.StartsWith("<color=#FF0000>")) reported.Add(text); };
+        gui = new GuiScene();
+        gui.Window<kWindow>("Notes");
+        gui.Window<WindowTable>("Table");
+        Start(gui);
+
+        Assert.Equal(new[] { "<color=#FF0000>kWindow</color>" }, reported);
+    }
+
+    [Fact]
     public void LongClickOpensThePopupMenuWithTheServiceItems()
     {
         GUIHierarchyPopupMenu menu = Start().popupMenu;
