@@ -470,7 +470,7 @@ public class GUIHierarchyWindowImages : GUIHierarchyWindow
 			// footer, button bar and content padding. The next check caps it by the available
 			// width over the aspect ratio. For example, with 800 available width and an aspect
 			// ratio of 2, the height is capped at 400.
-			maxImageHeight = virtualScreenRectTransform.rect.height*manager.skinSize - verticalOffset*2f - headerHeight - footerHeight - buttonWrapperHeight - contentWrapperPadding.top - contentWrapperPadding.bottom;
+			maxImageHeight = virtualScreenRectTransform.rect.height/manager.skinSize - verticalOffset*2f - headerHeight - footerHeight - buttonWrapperHeight - contentWrapperPadding.top - contentWrapperPadding.bottom;
 			maxImageWidth = ((virtualScreenRectTransform.rect.width/manager.skinSize - horizontalOffset*2 - GetContentOuterWidth()));
 
 			if(maxImageHeight > (maxImageWidth/this.groups[this.groupIndex].contents[this.contentIndex].imageAspectRatio)){

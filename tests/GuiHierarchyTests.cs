@@ -164,6 +164,19 @@ public class GuiHierarchyTests : PlayerWorld
     }
 
     [Fact]
+    public void ImagesWindowOnADoubleSkinSizeKeepsATallImageWithinTheScreen()
+    {
+        var project = new RunningProject { dataXML = "<kepek><csoport><kep nolang_file=\"tall\"/></csoport></kepek>" };
+        project.player.uiPrefab.GetComponentInChildren<GUIHierarchyManager>().skinSize = 2f;
+        GUIHierarchyWindowImages window = OpenedWindow<GUIHierarchyWindowImages>(project, "{\"name\":\"Pictures\",\"components\":[" +
+            "{\"type\":\"ImageLoader\",\"fields\":{\"internalImages\":[[100,3000,\"tall\"]]}},{\"type\":\"WindowImages\"}]}");
+        Frames(10);
+
+        // The image is capped to the screen's height in layout sizes, which the skin size scales.
+        Assert.InRange(window.GetRect().height, 0f, Screen.height);
+    }
+
+    [Fact]
     public void NotationWindowPagesTakeTheirOwnTitles()
     {
         var exceptions = new System.Collections.Generic.List<string>();
