@@ -11,8 +11,9 @@ using Xunit;
 /// their menu button, the info and help pages, a dialog answered with its button, the layout run without an
 /// exception (its hint's panel as wide as its label), the layout built on one canvas (a screen text still taken
 /// into world space); a project opened from the start used with the mouse (its
-/// animation player's button, the tool bar's volume slider and zoom button, its help page), and one whose data window
-/// shows a page without rows; then the element rules they rest on:
+/// animation player's button, the tool bar's volume slider and zoom button, its help page), one whose data window
+/// shows a page without rows, one whose images window keeps a tall image on the screen at a double skin size, and one
+/// whose event menu's icon acts on its own function's target menu; then the element rules they rest on:
 /// the queue of actions, layout sizes scaled by the skin size, right-to-left mirroring.
 /// </summary>
 public class GuiHierarchyTests : PlayerWorld
@@ -174,6 +175,22 @@ public class GuiHierarchyTests : PlayerWorld
 
         // The image is capped to the screen's height in layout sizes, which the skin size scales.
         Assert.InRange(window.GetRect().height, 0f, Screen.height);
+    }
+
+    [Fact]
+    public void EventMenuIconClickedActsOnItsOwnFunctionsTargetMenu()
+    {
+        var project = new RunningProject { dataXML = "<esemenyek><menu title=\"Main\"><item nolang_id=\"heart\" button=\"Heart\"/></menu>" +
+            "<menu title=\"Right\"><item nolang_id=\"heart\" button=\"Heart\"/></menu><menu title=\"Left\"><item nolang_id=\"heart\" button=\"Heart\"/></menu></esemenyek>" };
+        GUIHierarchyEventGUI window = OpenedWindow<GUIHierarchyEventGUI>(project, "{\"name\":\"Events\",\"components\":[{\"type\":\"EventGUI\",\"fields\":{\"menu\":[" +
+            "{\"menuItems\":[{\"id\":\"heart\"}]},{\"xmlChildNum\":1,\"menuItems\":[{\"id\":\"heart\"}]},{\"xmlChildNum\":2,\"menuItems\":[{\"id\":\"heart\"}]}]}},\"EventMenuSecondaryFunctions\"]}");
+        EventGUI eventGUI = Object.FindObjectOfType<EventGUI>();
+
+        // The icon before the label is the left-aligned function's, which was added second.
+        ClickAt(window.menu[0].menuItems[0].secondaryFunctionIcons[0].GetRect().center);
+
+        Assert.True(eventGUI.menu[2].menuItems[0].active);
+        Assert.False(eventGUI.menu[1].menuItems[0].active);
     }
 
     [Fact]
@@ -413,5 +430,16 @@ public class GuiHierarchyTests : PlayerWorld
 
         Assert.NotNull(images.GetImageData("GUI Submenu Icon Default hu"));
         Assert.NotNull(images.GetImageData("GUI Submenu Icon Default Narrated hu"));
+    }
+}
+
+/// <summary>A project's script that gives the item of its event menu a right-aligned function on menu 1, then a left-aligned one on menu 2.</summary>
+public class EventMenuSecondaryFunctions : MonoBehaviour
+{
+    void Awake()
+    {
+        var icon = new Texture2D(8, 8);
+        GetComponent<EventGUI>().AddSecondaryFunction(0, 0, icon, icon, HorizontalAlign.Right, 1);
+        GetComponent<EventGUI>().AddSecondaryFunction(0, 0, icon, icon, HorizontalAlign.Left, 2);
     }
 }
