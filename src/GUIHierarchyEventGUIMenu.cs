@@ -319,10 +319,7 @@ public class GUIHierarchyEventGUIMenu : GUIHierarchyWindowContent
 				if (menuItems[i].secondaryFunctionIcons[j].rectTransform == currentElement.rectTransform)
 				{
 					EventGUIMenuItemData _menuItemData = menuItems[i].menuItemData;
-					// The icons hold the item's left-aligned functions first, then its right-aligned ones.
-					EventGUIMenuItemSecondaryFunctionData[] _functions = Enumerable.Range(0, _menuItemData.GetSecondaryFunctionsLength()).Select(_menuItemData.GetSecondaryFunction).ToArray();
-					EventGUIMenuItemSecondaryFunctionData _secondaryFunction = _functions.Where(f => f.align == HorizontalAlign.Left).Concat(_functions.Where(f => f.align == HorizontalAlign.Right)).ElementAt(j);
-					EventGUIMenuData _destinationMenuData = guiHierarchyEventGUI.menu[_secondaryFunction.targetMenuIndex].menuData;
+					EventGUIMenuData _destinationMenuData = guiHierarchyEventGUI.menu[menuItems[i].secondaryFunctions[j].targetMenuIndex].menuData;
 					
 					_destinationMenuData.DoButtonClick(_menuItemData);
 					

@@ -12,6 +12,7 @@ public class GUIHierarchyEventGUIMenuItem : GUIHierarchyImage
 	public GUIHierarchyButton labelButton;
 	public GUIHierarchyButton subMenuButton;
 	public GUIHierarchyButton[] secondaryFunctionIcons = new GUIHierarchyButton[0];
+	public EventGUIMenuItemSecondaryFunctionData[] secondaryFunctions = new EventGUIMenuItemSecondaryFunctionData[0];
 	public EventGUIMenuItemData menuItemData;
 	public GUIHierarchyImage endSeparator;
 	public bool useSeparator;
@@ -110,7 +111,7 @@ public class GUIHierarchyEventGUIMenuItem : GUIHierarchyImage
 		for (i = 0; i < secondaryFunctionIcons.Length; i++)
 		{
 			secondaryFunctionIcons[i].visibility = visibility * desiredVisibility;
-			secondaryFunctionIcons[i].SetActiveState(menuItemData.GetSecondaryFunction(i).activeState);
+			secondaryFunctionIcons[i].SetActiveState(secondaryFunctions[i].activeState);
 		}
 	}
 	
@@ -329,6 +330,7 @@ public class GUIHierarchyEventGUIMenuItem : GUIHierarchyImage
 			_secondaryFunctionIcon.icon.imageData = manager.imageDataManager.AddImageData(secondaryFunction.enabledIcon, secondaryFunction.disabledIcon, "EventGUIMenuItemIcon_" + name);
 			
 			secondaryFunctionIcons = secondaryFunctionIcons.Concat(new GUIHierarchyButton[]{_secondaryFunctionIcon}).ToArray();
+			secondaryFunctions = secondaryFunctions.Concat(new EventGUIMenuItemSecondaryFunctionData[]{secondaryFunction}).ToArray();
 		}
 	}
 		

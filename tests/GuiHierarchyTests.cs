@@ -191,6 +191,9 @@ public class GuiHierarchyTests : PlayerWorld
 
         Assert.True(eventGUI.menu[2].menuItems[0].active);
         Assert.False(eventGUI.menu[1].menuItems[0].active);
+        // Each icon shows its own function's state, the left one menu 2's and the right one menu 1's.
+        Frames(2);
+        Assert.Equal(new[] { true, false }, window.menu[0].menuItems[0].secondaryFunctionIcons.Select(icon => icon.GetActiveState()));
     }
 
     [Fact]
