@@ -320,9 +320,10 @@ public class GUIHierarchyWindowTextGame:GUIHierarchyWindowQuizBase
 		//--["clone" buttons wrapper]-------
 		if(buttonCloneWrapper == null)
 		{
-			// The clone wrapper sits directly under the window canvas, outside the scroll content.
-			// Its alpha follows the window visibility each frame in Update.
-			buttonCloneWrapper = manager.CreateGUIHierarchyElement("buttonCloneWrapper", windowCanvas.transform);
+			// The clone wrapper sits directly under the window canvas (the manager's canvas when the
+			// layout has no separate window canvas), outside the scroll content. Its alpha follows
+			// the window visibility each frame in Update.
+			buttonCloneWrapper = manager.CreateGUIHierarchyElement("buttonCloneWrapper", windowCanvas != null ? windowCanvas.transform : manager.canvas.transform);
 		}
 		
 		buttonCloneWrapper.CreateRectTransformData(TextAnchor.MiddleCenter, new Vector2(0.0f, 0.0f));

@@ -9,7 +9,7 @@ using Xunit;
 /// The GUI hierarchy that the default layout builds in a project scene (GuiScene): a project window opened
 /// and closed through its hierarchy window, the popup menu with the service's items, the side bars and
 /// their menu button, the info and help pages, a dialog answered with its button, the layout run without an
-/// exception (its hint's panel as wide as its label), the layout built on one canvas (a screen text still taken
+/// exception (its hint's panel as wide as its label), the layout built on one canvas (a text game window on it, a screen text still taken
 /// into world space); a project opened from the start used with the mouse (its
 /// animation player's button, the tool bar's volume slider and zoom button, its help page), one whose data window
 /// shows a page without rows, one whose images window keeps a tall image on the screen at a double skin size, and one
@@ -61,8 +61,12 @@ public class GuiHierarchyTests : PlayerWorld
         GameObject go = gui.scene.Object("Label", Vector3.zero);
         gui.scene.WakeBeforeService(go);
         kText2D label = go.AddComponent<kText2D>();
+        gui.Window<kTextGameWindow>("TextGame"); // A window that lays out a part under its window canvas.
+        var exceptions = new System.Collections.Generic.List<string>();
+        Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text + stack); };
         GUIHierarchyLayoutDefault layout = Start(gui);
         Assert.True(layout.IsInitialized());
+        Assert.Empty(exceptions);
 
         // As the screenshot tool moves a screen text for its capture.
         label.TransferToWorldSpace();
