@@ -252,8 +252,8 @@ public class GUIHierarchyHelpPage : GUIHierarchyPage, IDragHandler
             contents = contents.Concat(new GUIHierarchyHelpPageContent[] { CreateContent(k.helpPage.GetContents()[i], "content" + i, scrollPanel.scrollContentRect.contentWrapper.rectTransform) }).ToArray();
         }
 
-        // Each entry was already registered once inside CreateContent, so after this loop every
-        // entry is added twice.
+        // Each entry was already registered once inside CreateContent, so AddHierarchyElement finds
+        // it in the list and adds it no second time.
         for (i = 0; i < contents.Length; i++)
         {
             AddHierarchyElement(contents[i]);
