@@ -319,7 +319,7 @@ public class GUIHierarchyEventGUIMenu : GUIHierarchyWindowContent
 				if (menuItems[i].secondaryFunctionIcons[j].rectTransform == currentElement.rectTransform)
 				{
 					EventGUIMenuItemData _menuItemData = menuItems[i].menuItemData;
-					EventGUIMenuData _destinationMenuData = guiHierarchyEventGUI.menu[_menuItemData.GetSecondaryFunction(j).targetMenuIndex].menuData;
+					EventGUIMenuData _destinationMenuData = guiHierarchyEventGUI.menu[menuItems[i].secondaryFunctions[j].targetMenuIndex].menuData;
 					
 					_destinationMenuData.DoButtonClick(_menuItemData);
 					

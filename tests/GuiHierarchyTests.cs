@@ -9,9 +9,11 @@ using Xunit;
 /// The GUI hierarchy that the default layout builds in a project scene (GuiScene): a project window opened
 /// and closed through its hierarchy window, the popup menu with the service's items, the side bars and
 /// their menu button, the info and help pages, a dialog answered with its button, the layout run without an
-/// exception (its hint's panel as wide as its label); a project opened from the start used with the mouse (its
-/// animation player's button, the tool bar's volume slider and zoom button, its help page), and one whose data window
-/// shows a page without rows; then the element rules they rest on:
+/// exception (its hint's panel as wide as its label), the layout built on one canvas (a text game window on it, a screen text still taken
+/// into world space); a project opened from the start used with the mouse (its
+/// animation player's button, the tool bar's volume slider and zoom button, its help page), one whose data window
+/// shows a page without rows, one whose images window keeps a tall image on the screen at a double skin size, and one
+/// whose event menu's icon acts on its own function's target menu; then the element rules they rest on:
 /// the queue of actions, layout sizes scaled by the skin size, right-to-left mirroring.
 /// </summary>
 public class GuiHierarchyTests : PlayerWorld
@@ -49,6 +51,27 @@ public class GuiHierarchyTests : PlayerWorld
         {
             Application.logMessageReceived -= logged;
         }
+    }
+
+    [Fact]
+    public void LayoutOnOneCanvasIsBuiltAndTakesAScreenTextIntoWorldSpace()
+    {
+        gui = new GuiScene();
+        RenderPlayer.renderPlayer.uiPrefab.GetComponentInChildren<GUIHierarchyLayoutDefault>().separateCanvases = false;
+        GameObject go = gui.scene.Object("Label", Vector3.zero);
+        gui.scene.WakeBeforeService(go);
+        kText2D label = go.AddComponent<kText2D>();
+        gui.Window<kTextGameWindow>("TextGame"); // A window that lays out a part under its window canvas.
+        var exceptions = new System.Collections.Generic.List<string>();
+        Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text + stack); };
+        GUIHierarchyLayoutDefault layout = Start(gui);
+        Assert.True(layout.IsInitialized());
+        Assert.Empty(exceptions);
+
+        // As the screenshot tool moves a screen text for its capture.
+        label.TransferToWorldSpace();
+
+        Assert.Equal("text2DWorldSpaceWrapper", layout.guiHierarchyText2Ds.Single(text => text.text2D == label).transform.parent.name);
     }
 
     [Fact]
@@ -146,6 +169,38 @@ public class GuiHierarchyTests : PlayerWorld
     }
 
     [Fact]
+    public void ImagesWindowOnADoubleSkinSizeKeepsATallImageWithinTheScreen()
+    {
+        var project = new RunningProject { dataXML = "<kepek><csoport><kep nolang_file=\"tall\"/></csoport></kepek>" };
+        project.player.uiPrefab.GetComponentInChildren<GUIHierarchyManager>().skinSize = 2f;
+        GUIHierarchyWindowImages window = OpenedWindow<GUIHierarchyWindowImages>(project, "{\"name\":\"Pictures\",\"components\":[" +
+            "{\"type\":\"ImageLoader\",\"fields\":{\"internalImages\":[[100,3000,\"tall\"]]}},{\"type\":\"WindowImages\"}]}");
+        Frames(10);
+
+        // The image is capped to the screen's height in layout sizes, which the skin size scales.
+        Assert.InRange(window.GetRect().height, 0f, Screen.height);
+    }
+
+    [Fact]
+    public void EventMenuIconClickedActsOnItsOwnFunctionsTargetMenu()
+    {
+        var project = new RunningProject { dataXML = "<esemenyek><menu title=\"Main\"><item nolang_id=\"heart\" button=\"Heart\"/></menu>" +
+            "<menu title=\"Right\"><item nolang_id=\"heart\" button=\"Heart\"/></menu><menu title=\"Left\"><item nolang_id=\"heart\" button=\"Heart\"/></menu></esemenyek>" };
+        GUIHierarchyEventGUI window = OpenedWindow<GUIHierarchyEventGUI>(project, "{\"name\":\"Events\",\"components\":[{\"type\":\"EventGUI\",\"fields\":{\"menu\":[" +
+            "{\"menuItems\":[{\"id\":\"heart\"}]},{\"xmlChildNum\":1,\"menuItems\":[{\"id\":\"heart\"}]},{\"xmlChildNum\":2,\"menuItems\":[{\"id\":\"heart\"}]}]}},\"EventMenuSecondaryFunctions\"]}");
+        EventGUI eventGUI = Object.FindObjectOfType<EventGUI>();
+
+        // The icon before the label is the left-aligned function's, which was added second.
+        ClickAt(window.menu[0].menuItems[0].secondaryFunctionIcons[0].GetRect().center);
+
+        Assert.True(eventGUI.menu[2].menuItems[0].active);
+        Assert.False(eventGUI.menu[1].menuItems[0].active);
+        // Each icon shows its own function's state, the left one menu 2's and the right one menu 1's.
+        Frames(2);
+        Assert.Equal(new[] { true, false }, window.menu[0].menuItems[0].secondaryFunctionIcons.Select(icon => icon.GetActiveState()));
+    }
+
+    [Fact]
     public void NotationWindowPagesTakeTheirOwnTitles()
     {
         var exceptions = new System.Collections.Generic.List<string>();
@@ -187,6 +242,19 @@ public class GuiHierarchyTests : PlayerWorld
         Assert.False(window.IsWindowShown());
         Assert.False(notes.enabled);
         Assert.False(window.GetComponent<CanvasGroup>().interactable);
+    }
+
+    [Fact]
+    public void OnlyAWindowOnThePlainHierarchyWindowIsReportedAsHavingNoUI()
+    {
+        var reported = new System.Collections.Generic.List<string>();
+        Application.logMessageReceived += (text, stack, type) => { if (text.StartsWith("<color=#FF0000>")) reported.Add(text); };
+        gui = new GuiScene();
+        gui.Window<kWindow>("Notes");
+        gui.Window<WindowTable>("Table");
+        Start(gui);
+
+        Assert.Equal(new[] { "<color=#FF0000>kWindow</color>" }, reported);
     }
 
     [Fact]
@@ -369,5 +437,16 @@ public class GuiHierarchyTests : PlayerWorld
 
         Assert.NotNull(images.GetImageData("GUI Submenu Icon Default hu"));
         Assert.NotNull(images.GetImageData("GUI Submenu Icon Default Narrated hu"));
+    }
+}
+
+/// <summary>A project's script that gives the item of its event menu a right-aligned function on menu 1, then a left-aligned one on menu 2.</summary>
+public class EventMenuSecondaryFunctions : MonoBehaviour
+{
+    void Awake()
+    {
+        var icon = new Texture2D(8, 8);
+        GetComponent<EventGUI>().AddSecondaryFunction(0, 0, icon, icon, HorizontalAlign.Right, 1);
+        GetComponent<EventGUI>().AddSecondaryFunction(0, 0, icon, icon, HorizontalAlign.Left, 2);
     }
 }
