@@ -378,7 +378,7 @@ public class Menu3DCategory : Menu3DElement
 
 		// Spreads leftovers evenly and rounds up, with at least 1 per slot. For example, 7
 		// leftovers over 3 slots gives 3, 3, 1. With no slots this divides by zero, and Ceil of
-		// infinity makes an unusable count.
+		// infinity makes an unusable count; the leftovers then go into one segment at the end.
 		int insertAmount = Mathf.FloorToInt(Mathf.Max (Mathf.Ceil ((leftoverScenes.Length + 0f) / insertOtherSceneIndexes.Length), 1));
 		Menu3DCategoryNeighbourSegment[] newSegmentArray = new Menu3DCategoryNeighbourSegment[]{};
 		int leftoverIndex = 0;
@@ -400,6 +400,11 @@ public class Menu3DCategory : Menu3DElement
 			if (newSegment.scenes.Length != 0) {
 				newSegmentArray = newSegmentArray.Concat (new Menu3DCategoryNeighbourSegment[]{ newSegment }).ToArray ();
 			}
+		}
+		if (insertOtherSceneIndexes.Length == 0 && leftoverScenes.Length != 0) {
+			Menu3DCategoryNeighbourSegment otherSegment = new Menu3DCategoryNeighbourSegment ();
+			otherSegment.scenes = leftoverScenes;
+			newSegmentArray = newSegmentArray.Concat (new Menu3DCategoryNeighbourSegment[]{ otherSegment }).ToArray ();
 		}
 		categoryNeighbourSegments = newSegmentArray;
 

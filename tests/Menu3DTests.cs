@@ -162,6 +162,27 @@ public class Menu3DTests : PlayerWorld
     }
 
     [Fact]
+    public void CategoryScenesNoNeighbourSegmentHoldsStayOnItsWallWhenNoTwoOwnSegmentsMeet()
+    {
+        var menu = new GameObject("Menu3DManager");
+        menu.SetActive(false);
+        menu.AddComponent<Menu3DManager>().data.settings.wallsParent = new GameObject("walls");
+        menu.SetActive(true);
+        Menu3DScene[] scenes = new[] { "s1", "s2", "s3" }.Select(id => new GameObject(id).AddComponent<Menu3DScene>()).ToArray();
+        var category = new GameObject("okor").AddComponent<Menu3DCategory>();
+        category.scenes = scenes;
+        // Own segment of the neighbour (s1), then its shared segment (s2): no two own segments meet.
+        var neighbour = new Menu3DCategoryNeighbourData(new GameObject("ujkor").AddComponent<Menu3DCategory>(), 1) { scenes = new[] { scenes[0] } };
+        neighbour.categoryNeighbourData = new[] { new Menu3DCategoryNeighbourData(new GameObject("jelenkor").AddComponent<Menu3DCategory>(), 1) { scenes = new[] { scenes[1] } } };
+        category.categoryNeighbourData = new[] { neighbour };
+
+        category.UpdateCategoryNeighbourData();
+        category.UpdateWall();
+
+        Assert.Equal(new[] { "s1", "s2", "s3" }, category.wall.rows.SelectMany(row => row.elements).Select(scene => scene.name).OrderBy(id => id));
+    }
+
+    [Fact]
     public void MainWallGivesEachCategoryATileAndShowsASharedProjectUnderItsMainCategoryOnly()
     {
         RenderPlayerMenuProjectData shared = Project("shared", 5);
