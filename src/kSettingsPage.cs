@@ -679,7 +679,7 @@ public class kSettingsPage : kPage
 					{
 						// Language items added before the group was built are moved into this
 						// group, and it then becomes languagesGroup; if none were added, the group
-						// stays empty here.
+						// stays empty here and later language items go into it.
 						if (languagesGroup != null)
 						{
 							settingsGroupStruct.label = languagesGroup.label;
@@ -689,8 +689,8 @@ public class kSettingsPage : kPage
 									.Concat(new SettingStruct[] { settingStruct })
 								.ToArray();
 							}
-							languagesGroup = settingsGroupStruct;
 						}
+						languagesGroup = settingsGroupStruct;
 					}
 					else
 					{

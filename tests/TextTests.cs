@@ -136,6 +136,19 @@ public class TextTests : PlayerWorld
     }
 
     [Fact]
+    public void LanguagesAddedAfterTheSettingsGroupsAreBuiltGoIntoTheSettingsPagesLanguagesGroup()
+    {
+        Languages(Language("HU", "Kilépés", "Szív"), Language("AR", "خروج", "قلب"));
+        k.data.ParseService("{\"settingsGroups\":{\"LanguagesGroup\":{\"order\":0,\"visible\":true}}," + Service.Substring(1));
+        k.settingsPage.Initialize();
+
+        StartWithDefaultLanguage();
+
+        SettingsGroupStruct group = kSettingsPage.groups.Single(g => g.id == "LanguagesGroup");
+        Assert.Equal(new[] { "Languages_hu", "Languages_ar" }, group.settings.Select(setting => setting.id));
+    }
+
+    [Fact]
     public void RightToLeftTheLanguageListOfAMenuAtTheLeftEdgeOpensRightBesideIt()
     {
         Languages(Language("HU", "Kilépés", "Szív"), Language("AR", "خروج", "قلب"));
