@@ -125,7 +125,8 @@ public class RenderPlayerMenuSearchData : MonoBehaviour {
 	{
 		int j = 0;
 		searchDataContainer.searchData = new RenderPlayerMenuSearchDataStruct[]{};
-		for (j = 0; j < searchDataContainer.serializedData.searchData.Length; j ++)
+		// The general container is not saved while it is empty, so it may have no serialized data.
+		for (j = 0; searchDataContainer.serializedData != null && j < searchDataContainer.serializedData.searchData.Length; j ++)
 		{
 			searchDataContainer.searchData = searchDataContainer.searchData.Concat(new RenderPlayerMenuSearchDataStruct[]{GetRenderPlayerMenuSearchData(searchDataContainer.serializedData.searchData[j])}).ToArray();
 		}

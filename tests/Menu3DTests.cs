@@ -75,6 +75,7 @@ public class Menu3DTests : PlayerWorld
         data.languageId = languageId;
         data.searchDataTitleContainer.serializedData = Words(titleWords);
         data.searchDataKeywordContainer.serializedData = Words(keywords);
+        data.searchDataCategoryContainer.serializedData = Words(new (string, string[])[0]);
         search.languageData = search.languageData.Append(data).ToArray();
     }
 
@@ -386,6 +387,19 @@ public class Menu3DTests : PlayerWorld
         Frames(1);
 
         Assert.Equal(expected, search.searchResults.Select(p => p.id));
+    }
+
+    [Fact]
+    public void SavedWordListWithoutTheGeneralListIsReadBack()
+    {
+        Project("lake");
+        RenderPlayerMenuSearchData data = Search("hu", ("viz", new[] { "lake" })).languageData[0];
+        catalogue.SetActive(true);
+
+        data.deserialize = true;
+        Frames(1);
+
+        Assert.Equal(new[] { "lake" }, data.searchDataTitleContainer.searchData.Single(entry => entry.word == "viz").projects.Select(p => p.id));
     }
 
     [Fact]
