@@ -153,6 +153,15 @@ public class RenderPlayerMenuSearchData : MonoBehaviour {
 		{
 			newSearchData.projects = newSearchData.projects.Concat(new RenderPlayerMenuProjectData[]{GetRenderPlayerMenuProjectData(serialzedSearchData.projects[k])}).ToArray();
 		}
+		// Entries saved as table indexes, with projects emptied, are read through the project
+		// table, as in FindProjectId.
+		for (k = 0; (serialzedSearchData.projects.Length == 0) && (projectTable != null) && k < serialzedSearchData.projectIndexes.Length; k ++)
+		{
+			if (serialzedSearchData.projectIndexes[k] < projectTable.GetProjectsLength())
+			{
+				newSearchData.projects = newSearchData.projects.Concat(new RenderPlayerMenuProjectData[]{GetRenderPlayerMenuProjectData(projectTable.GetProjectByIndex(serialzedSearchData.projectIndexes[k]))}).ToArray();
+			}
+		}
 
 		return newSearchData;
 	}

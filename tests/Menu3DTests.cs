@@ -403,6 +403,23 @@ public class Menu3DTests : PlayerWorld
     }
 
     [Fact]
+    public void SavedWordListTurnedIntoProjectTableIndexesIsReadBackWithItsProjects()
+    {
+        Project("lake");
+        Project("river");
+        RenderPlayerMenuSearchData data = Search("hu", ("viz", new[] { "lake", "river" })).languageData[0];
+        data.projectTable = data.gameObject.AddComponent<RenderPlayerMenuProjectTable>();
+        catalogue.SetActive(true);
+
+        data.updateProjectTable = true;
+        Frames(1);
+        data.deserialize = true;
+        Frames(1);
+
+        Assert.Equal(new[] { "lake", "river" }, data.searchDataTitleContainer.searchData.Single(entry => entry.word == "viz").projects.Select(p => p.id));
+    }
+
+    [Fact]
     public void TitleHitsComeBeforeKeywordHitsAndExcludedProjectsAreLeftOut()
     {
         Project("titled", 0);
