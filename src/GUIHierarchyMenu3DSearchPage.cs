@@ -108,16 +108,18 @@ public class GUIHierarchyMenu3DSearchPage : GUIHierarchyPage, IDragHandler
 
 		if (menu3DSearchPage != null && renderPlayerMenuSearch != null && inputField != null && inputField.inputField != null)
 		{
+			bool keywordEdited = renderPlayerMenuSearch.keyword != inputField.inputField.text;
 			renderPlayerMenuSearch.keyword = inputField.inputField.text;
 
 			bool resetScroll = false;
 
 			// A new keyword hides the current projects right away, but the rebuild waits for the
 			// countdown. Further edits during the countdown don't restart it, because it is only
-			// set when idle (-1).
+			// set when idle (-1), or by an edit on its last frame (0), where the search has not yet
+			// taken the new keyword and the build would list the older keyword's results.
 			if (renderPlayerMenuSearch.keyword != lastKeyword)
 			{
-				if (createListCounter == -1)
+				if (createListCounter == -1 || (createListCounter == 0 && keywordEdited))
 					{ createListCounter = 4; }
 				DestroyProjects ();
 				resetScroll = true;

@@ -339,11 +339,10 @@ public class Menu3DTests : PlayerWorld
         Assert.Equal(new[] { "river", "lake" }, search.searchResults.Select(p => p.id));
     }
 
-    [Fact]
-    public void WordTypedIntoTheClickedSearchFieldOfTheMenusProjectIsTheKeyword()
+    /// <summary>The menu's project with its catalogue, its search, its search page (drawn through the GUI hierarchy: its
+    /// InputField) and the search icon in front of the camera, whose click opens the page; the page opened and its field clicked.</summary>
+    GUIHierarchyMenu3DSearchPage OpenedSearchPage()
     {
-        // The menu's catalogue, its search, its search page (drawn through the GUI hierarchy: its InputField) and the search
-        // icon in front of the camera, whose click opens the page.
         var player = new RunningProject();
         player.objects.Add(new JsonObject
         {
@@ -357,15 +356,48 @@ public class Menu3DTests : PlayerWorld
                     new JsonObject { ["type"] = "ColliderClickHandler", ["fields"] = new JsonObject { ["onClickEvents"] = new JsonArray(new JsonObject { ["gameObject"] = "menu/searchPage", ["functionName"] = "CallShow" }) } }) }),
         });
         player.Start();
-        RenderPlayerMenuSearch search = Object.FindObjectOfType<RenderPlayerMenuSearch>();
         ClickAt(new Vector3(Screen.width / 2, Screen.height / 2));
         Assert.True(FramesUntil(() => k.pageManager.GetCurrentPage() is Menu3DSearchPage, 60));
         Frames(30);
-        ClickAt(Object.FindObjectOfType<GUIHierarchyMenu3DSearchPage>().inputField.inputField.GetComponent<RectTransform>());
+        GUIHierarchyMenu3DSearchPage page = Object.FindObjectOfType<GUIHierarchyMenu3DSearchPage>();
+        ClickAt(page.inputField.inputField.GetComponent<RectTransform>());
+        return page;
+    }
+
+    [Fact]
+    public void WordTypedIntoTheClickedSearchFieldOfTheMenusProjectIsTheKeyword()
+    {
+        OpenedSearchPage();
+        RenderPlayerMenuSearch search = Object.FindObjectOfType<RenderPlayerMenuSearch>();
 
         Type(KeyCode.V, KeyCode.I, KeyCode.Z, KeyCode.X, KeyCode.Backspace, KeyCode.Return, KeyCode.A);
 
         Assert.Equal("viz", search.keyword);
+    }
+
+    [Fact]
+    public void KeyTypedAsTheSearchPageBuildsItsListListsTheNewKeywordsResultsInTheirOrder()
+    {
+        GUIHierarchyMenu3DSearchPage page = OpenedSearchPage();
+        RenderPlayerMenuSearch search = Object.FindObjectOfType<RenderPlayerMenuSearch>();
+        dataManager = Object.FindObjectOfType<RenderPlayerMenuDataManager>();
+        foreach (string id in new[] { "lake", "river", "castle" })
+        {
+            var title = new GUITextData();
+            title.SetText(id);
+            Project(id).titles = new[] { new GUITextLanguageData("en", title) };
+        }
+        dataManager.InitSearchTable();
+        AddWords(search, search.languageId, new[] { ("viz", new[] { "lake", "river" }), ("var", new[] { "castle" }) }, new (string, string[])[0]);
+
+        // The second key reaches the page on the frame that its countdown for the first one ends.
+        Type(KeyCode.V);
+        Frames(2);
+        Type(KeyCode.I);
+        Frames(30);
+
+        Assert.Equal(new[] { "lake", "river" }, search.searchResults.Select(p => p.id));
+        Assert.Equal(new[] { "project_lake", "project_river" }, page.projects.Select(p => p.name));
     }
 
     [Theory]
