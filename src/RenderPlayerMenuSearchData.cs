@@ -125,7 +125,8 @@ public class RenderPlayerMenuSearchData : MonoBehaviour {
 	{
 		int j = 0;
 		searchDataContainer.searchData = new RenderPlayerMenuSearchDataStruct[]{};
-		for (j = 0; j < searchDataContainer.serializedData.searchData.Length; j ++)
+		// The general container is not saved while it is empty, so it may have no serialized data.
+		for (j = 0; searchDataContainer.serializedData != null && j < searchDataContainer.serializedData.searchData.Length; j ++)
 		{
 			searchDataContainer.searchData = searchDataContainer.searchData.Concat(new RenderPlayerMenuSearchDataStruct[]{GetRenderPlayerMenuSearchData(searchDataContainer.serializedData.searchData[j])}).ToArray();
 		}
@@ -151,6 +152,15 @@ public class RenderPlayerMenuSearchData : MonoBehaviour {
 		for (k = 0; k < serialzedSearchData.projects.Length; k ++)
 		{
 			newSearchData.projects = newSearchData.projects.Concat(new RenderPlayerMenuProjectData[]{GetRenderPlayerMenuProjectData(serialzedSearchData.projects[k])}).ToArray();
+		}
+		// Entries saved as table indexes, with projects emptied, are read through the project
+		// table, as in FindProjectId.
+		for (k = 0; (serialzedSearchData.projects.Length == 0) && (projectTable != null) && k < serialzedSearchData.projectIndexes.Length; k ++)
+		{
+			if (serialzedSearchData.projectIndexes[k] < projectTable.GetProjectsLength())
+			{
+				newSearchData.projects = newSearchData.projects.Concat(new RenderPlayerMenuProjectData[]{GetRenderPlayerMenuProjectData(projectTable.GetProjectByIndex(serialzedSearchData.projectIndexes[k]))}).ToArray();
+			}
 		}
 
 		return newSearchData;

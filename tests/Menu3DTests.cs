@@ -75,6 +75,7 @@ public class Menu3DTests : PlayerWorld
         data.languageId = languageId;
         data.searchDataTitleContainer.serializedData = Words(titleWords);
         data.searchDataKeywordContainer.serializedData = Words(keywords);
+        data.searchDataCategoryContainer.serializedData = Words(new (string, string[])[0]);
         search.languageData = search.languageData.Append(data).ToArray();
     }
 
@@ -159,6 +160,27 @@ public class Menu3DTests : PlayerWorld
         string[] layout = Layout(wall);
 
         Assert.Equal(new[] { "a", "b" }, layout.Where(id => id != "-").OrderBy(id => id));
+    }
+
+    [Fact]
+    public void CategoryScenesNoNeighbourSegmentHoldsStayOnItsWallWhenNoTwoOwnSegmentsMeet()
+    {
+        var menu = new GameObject("Menu3DManager");
+        menu.SetActive(false);
+        menu.AddComponent<Menu3DManager>().data.settings.wallsParent = new GameObject("walls");
+        menu.SetActive(true);
+        Menu3DScene[] scenes = new[] { "s1", "s2", "s3" }.Select(id => new GameObject(id).AddComponent<Menu3DScene>()).ToArray();
+        var category = new GameObject("okor").AddComponent<Menu3DCategory>();
+        category.scenes = scenes;
+        // Own segment of the neighbour (s1), then its shared segment (s2): no two own segments meet.
+        var neighbour = new Menu3DCategoryNeighbourData(new GameObject("ujkor").AddComponent<Menu3DCategory>(), 1) { scenes = new[] { scenes[0] } };
+        neighbour.categoryNeighbourData = new[] { new Menu3DCategoryNeighbourData(new GameObject("jelenkor").AddComponent<Menu3DCategory>(), 1) { scenes = new[] { scenes[1] } } };
+        category.categoryNeighbourData = new[] { neighbour };
+
+        category.UpdateCategoryNeighbourData();
+        category.UpdateWall();
+
+        Assert.Equal(new[] { "s1", "s2", "s3" }, category.wall.rows.SelectMany(row => row.elements).Select(scene => scene.name).OrderBy(id => id));
     }
 
     [Fact]
@@ -317,11 +339,10 @@ public class Menu3DTests : PlayerWorld
         Assert.Equal(new[] { "river", "lake" }, search.searchResults.Select(p => p.id));
     }
 
-    [Fact]
-    public void WordTypedIntoTheClickedSearchFieldOfTheMenusProjectIsTheKeyword()
+    /// <summary>The menu's project with its catalogue, its search, its search page (drawn through the GUI hierarchy: its
+    /// InputField) and the search icon in front of the camera, whose click opens the page; the page opened and its field clicked.</summary>
+    GUIHierarchyMenu3DSearchPage OpenedSearchPage()
     {
-        // The menu's catalogue, its search, its search page (drawn through the GUI hierarchy: its InputField) and the search
-        // icon in front of the camera, whose click opens the page.
         var player = new RunningProject();
         player.objects.Add(new JsonObject
         {
@@ -335,15 +356,48 @@ public class Menu3DTests : PlayerWorld
                     new JsonObject { ["type"] = "ColliderClickHandler", ["fields"] = new JsonObject { ["onClickEvents"] = new JsonArray(new JsonObject { ["gameObject"] = "menu/searchPage", ["functionName"] = "CallShow" }) } }) }),
         });
         player.Start();
-        RenderPlayerMenuSearch search = Object.FindObjectOfType<RenderPlayerMenuSearch>();
         ClickAt(new Vector3(Screen.width / 2, Screen.height / 2));
         Assert.True(FramesUntil(() => k.pageManager.GetCurrentPage() is Menu3DSearchPage, 60));
         Frames(30);
-        ClickAt(Object.FindObjectOfType<GUIHierarchyMenu3DSearchPage>().inputField.inputField.GetComponent<RectTransform>());
+        GUIHierarchyMenu3DSearchPage page = Object.FindObjectOfType<GUIHierarchyMenu3DSearchPage>();
+        ClickAt(page.inputField.inputField.GetComponent<RectTransform>());
+        return page;
+    }
+
+    [Fact]
+    public void WordTypedIntoTheClickedSearchFieldOfTheMenusProjectIsTheKeyword()
+    {
+        OpenedSearchPage();
+        RenderPlayerMenuSearch search = Object.FindObjectOfType<RenderPlayerMenuSearch>();
 
         Type(KeyCode.V, KeyCode.I, KeyCode.Z, KeyCode.X, KeyCode.Backspace, KeyCode.Return, KeyCode.A);
 
         Assert.Equal("viz", search.keyword);
+    }
+
+    [Fact]
+    public void KeyTypedAsTheSearchPageBuildsItsListListsTheNewKeywordsResultsInTheirOrder()
+    {
+        GUIHierarchyMenu3DSearchPage page = OpenedSearchPage();
+        RenderPlayerMenuSearch search = Object.FindObjectOfType<RenderPlayerMenuSearch>();
+        dataManager = Object.FindObjectOfType<RenderPlayerMenuDataManager>();
+        foreach (string id in new[] { "lake", "river", "castle" })
+        {
+            var title = new GUITextData();
+            title.SetText(id);
+            Project(id).titles = new[] { new GUITextLanguageData("en", title) };
+        }
+        dataManager.InitSearchTable();
+        AddWords(search, search.languageId, new[] { ("viz", new[] { "lake", "river" }), ("var", new[] { "castle" }) }, new (string, string[])[0]);
+
+        // The second key reaches the page on the frame that its countdown for the first one ends.
+        Type(KeyCode.V);
+        Frames(2);
+        Type(KeyCode.I);
+        Frames(30);
+
+        Assert.Equal(new[] { "lake", "river" }, search.searchResults.Select(p => p.id));
+        Assert.Equal(new[] { "project_lake", "project_river" }, page.projects.Select(p => p.name));
     }
 
     [Theory]
@@ -365,6 +419,36 @@ public class Menu3DTests : PlayerWorld
         Frames(1);
 
         Assert.Equal(expected, search.searchResults.Select(p => p.id));
+    }
+
+    [Fact]
+    public void SavedWordListWithoutTheGeneralListIsReadBack()
+    {
+        Project("lake");
+        RenderPlayerMenuSearchData data = Search("hu", ("viz", new[] { "lake" })).languageData[0];
+        catalogue.SetActive(true);
+
+        data.deserialize = true;
+        Frames(1);
+
+        Assert.Equal(new[] { "lake" }, data.searchDataTitleContainer.searchData.Single(entry => entry.word == "viz").projects.Select(p => p.id));
+    }
+
+    [Fact]
+    public void SavedWordListTurnedIntoProjectTableIndexesIsReadBackWithItsProjects()
+    {
+        Project("lake");
+        Project("river");
+        RenderPlayerMenuSearchData data = Search("hu", ("viz", new[] { "lake", "river" })).languageData[0];
+        data.projectTable = data.gameObject.AddComponent<RenderPlayerMenuProjectTable>();
+        catalogue.SetActive(true);
+
+        data.updateProjectTable = true;
+        Frames(1);
+        data.deserialize = true;
+        Frames(1);
+
+        Assert.Equal(new[] { "lake", "river" }, data.searchDataTitleContainer.searchData.Single(entry => entry.word == "viz").projects.Select(p => p.id));
     }
 
     [Fact]
