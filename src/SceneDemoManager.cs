@@ -342,12 +342,12 @@ public class SceneDemoManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Speeds are changed even when startEvent is missing, but then the state stays unchanged and
-	/// the demo does not run.
+	/// Without startEvent nothing changes: the speeds stay, the state stays unchanged and the demo
+	/// does not run.
 	/// </summary>
 	public virtual void StartDemo () {
 		// A restart while the demo runs keeps the speeds and the rotating flag it already set.
-		if (this.state != SceneDemoManagerState.Demo) {
+		if (this.startEvent && this.state != SceneDemoManagerState.Demo) {
 			this.SetRotationSpeed();
 		}
 

@@ -170,12 +170,13 @@ public class TestModeTests : PlayerWorld
         Assert.False(kGlobals.fullScreen);
     }
 
-    [Fact]
-    public void TheDemoLoopingAgainKeepsTheOrbitCamerasSpeedUpOnceAndTheMouseRestoresIt()
+    /// <summary>
+    /// The scene's orbit camera (speed 10) and its demo after 1 s idle at twice the speed; initialized, the
+    /// demo's own set-up builds its events: a button event, the demo's event that starts it and the restart
+    /// event 5 s later, which starts the demo again.
+    /// </summary>
+    static kCameraOrbit OrbitCameraAndDemo(bool initialized)
     {
-        project.Start();
-        // The scene's orbit camera and its demo, built by the demo's own set-up: a button event, the demo's event
-        // that starts it and the restart event 5 s later, which starts the demo again.
         var orbitObject = new GameObject("Orbit Camera");
         orbitObject.SetActive(false);
         orbitObject.AddComponent<Camera>();
@@ -194,8 +195,16 @@ public class TestModeTests : PlayerWorld
         demo.edit.buttons = new[] { button };
         demo.edit.rotationSpeed = 2f;
         demo.edit.cameraData = new[] { new SceneDemoManagerCameraData(orbit) };
-        demo.Initialize();
+        if (initialized) demo.Initialize();
         events.SetActive(true);
+        return orbit;
+    }
+
+    [Fact]
+    public void TheDemoLoopingAgainKeepsTheOrbitCamerasSpeedUpOnceAndTheMouseRestoresIt()
+    {
+        project.Start();
+        kCameraOrbit orbit = OrbitCameraAndDemo(true);
         bool rotating = kGlobals.rotating;
 
         Input.mousePosition = new Vector3(100, 100, 0);
@@ -207,6 +216,19 @@ public class TestModeTests : PlayerWorld
 
         Input.mousePosition = new Vector3(120, 100, 0);
         Frames(1);
+        Assert.Equal(10f, orbit.rotationSpeed);
+        Assert.Equal(rotating, kGlobals.rotating);
+    }
+
+    [Fact]
+    public void AnIdleDemoWithNoStartEventLeavesTheOrbitCamerasSpeedAndRotationAlone()
+    {
+        project.Start();
+        kCameraOrbit orbit = OrbitCameraAndDemo(false);
+        bool rotating = kGlobals.rotating;
+
+        Input.mousePosition = new Vector3(100, 100, 0);
+        Frames(130);
         Assert.Equal(10f, orbit.rotationSpeed);
         Assert.Equal(rotating, kGlobals.rotating);
     }
