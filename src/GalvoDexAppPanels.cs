@@ -1100,7 +1100,7 @@ public class GalvoDexAppPanels : MonoBehaviour
 
         if (!b.buttonConditions.user)
         {
-            if (app.manager.galvodexLoginInfo.subscriptionType == SubscriptionType.authenticating)
+            if (app.manager.galvodexLoginInfo.subscriptionType == SubscriptionType.freeUser)
             {
                 canShow = false;
             }

@@ -223,15 +223,21 @@ public class MobileAppTests : PlayerWorld
         Assert.False(app.login.IsLoggedIn());
     }
 
-    [Fact]
-    public void SignedInUserLogsOutBackToTheMainPage()
+    /// <summary>Anna, a user without premium, signs in through the header's sign-in button.</summary>
+    void SignIn()
     {
         server.Answer("/Mobile/api/auth", "{\"login_token\":\"t1\",\"premium\":\"0\",\"loginname\":\"Anna\",\"userNev\":\"Anna Kovacs\",\"userEmail\":\"anna@example.org\",\"country_code\":\"HU\",\"mwid\":\"m2\",\"legal_notice_status\":\"1\",\"avatar\":\"\"}");
-        server.Answer("/Mobile/api/logout", "{\"success\":true}");
         Tap("LoginButton");
         Type("LLogin", "Anna");
         Type("LPassword", "secret");
         Tap("LoginSubmit");
+    }
+
+    [Fact]
+    public void SignedInUserLogsOutBackToTheMainPage()
+    {
+        server.Answer("/Mobile/api/logout", "{\"success\":true}");
+        SignIn();
         Assert.True(FramesUntil(() => app.login.IsLoggedIn() && !app.manager.IsLoading()));
 
         Tap("ProfileButton");
@@ -265,11 +271,7 @@ public class MobileAppTests : PlayerWorld
     [Fact]
     public void BackKeyStepsBackThroughThePanelsOpenedOneAfterAnother()
     {
-        server.Answer("/Mobile/api/auth", "{\"login_token\":\"t1\",\"premium\":\"0\",\"loginname\":\"Anna\",\"userNev\":\"Anna Kovacs\",\"userEmail\":\"anna@example.org\",\"country_code\":\"HU\",\"mwid\":\"m2\",\"legal_notice_status\":\"1\",\"avatar\":\"\"}");
-        Tap("LoginButton");
-        Type("LLogin", "Anna");
-        Type("LPassword", "secret");
-        Tap("LoginSubmit");
+        SignIn();
         Assert.True(FramesUntil(() => app.login.IsLoggedIn() && !app.manager.IsLoading() && !app.panels.IsPanelActive()));
 
         Tap("CategoryIcon");
@@ -285,6 +287,25 @@ public class MobileAppTests : PlayerWorld
         Type(KeyCode.Escape);
         Assert.True(FramesUntil(() => app.panels.IsPanelActive("CategoryBar") && !app.panels.isTransitioning));
         Assert.False(app.panels.IsPanelActive("Profile"));
+    }
+
+    // ---- menu ----
+
+    [Fact]
+    public void MenuButtonNotForSignedInUsersIsHiddenOnceAUserWithoutPremiumSignsIn()
+    {
+        // A button on the options panel, which the panels set up as it opens, that signed-in users without premium don't get.
+        _Panel options = app.panels.storedPanels.Single(p => p._obj.name == "Options");
+        options.setPanel = true;
+        var button = new GameObject("NotForUsers").AddComponent<GalvoDexAppSandwichMenuButton>();
+        button.transform.SetParent(options._obj.transform, false);
+        button.buttonConditions.user = false;
+        SignIn();
+        Assert.True(FramesUntil(() => app.login.IsLoggedIn() && !app.manager.IsLoading() && !app.panels.IsPanelActive()));
+
+        Tap("MenuButton");
+        Assert.True(FramesUntil(() => app.panels.IsPanelActive("Options") && !app.panels.isTransitioning));
+        Assert.False(button.gameObject.activeSelf);
     }
 
     /// <summary>A tap on the field, then the text typed key by key (shift held for a capital and the '@' of its 2).</summary>
