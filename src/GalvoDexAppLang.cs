@@ -580,9 +580,8 @@ public class GalvoDexAppLang : MonoBehaviour
                 app.prefs.SetData(guestData);
             }
 
-            // htmlURL is built before languageId is reassigned, so it carries the id that was
-            // active before this change.
-            app.manager.htmlURL = FindObjectOfType<RenderPlayer>().galvoDexOpenUrlLangTemplate.Replace("LANGUAGETEMPLATE", LanguageData.GetUppercaseLanguageId(app.manager.languageId));
+            // htmlURL is built from the id picked, not from the languageId still active.
+            app.manager.htmlURL = FindObjectOfType<RenderPlayer>().galvoDexOpenUrlLangTemplate.Replace("LANGUAGETEMPLATE", LanguageData.GetUppercaseLanguageId(id));
             app.manager.languageId = id;
             // Texts must be rebuilt before the language elements are downloaded. The download runs
             // against the new languageId.
@@ -614,7 +613,7 @@ public class GalvoDexAppLang : MonoBehaviour
             app.header.ScrollToTop();
             changingLanguage = true;
 
-            app.manager.htmlURL = FindObjectOfType<RenderPlayer>().galvoDexOpenUrlLangTemplate.Replace("LANGUAGETEMPLATE", LanguageData.GetUppercaseLanguageId(app.manager.languageId));
+            app.manager.htmlURL = FindObjectOfType<RenderPlayer>().galvoDexOpenUrlLangTemplate.Replace("LANGUAGETEMPLATE", LanguageData.GetUppercaseLanguageId(id));
             app.manager.languageId = id;
             yield return StartCoroutine(SetLanguage());
 
@@ -639,7 +638,7 @@ public class GalvoDexAppLang : MonoBehaviour
 
             changingLanguage = true;
 
-            app.manager.htmlURL = FindObjectOfType<RenderPlayer>().galvoDexOpenUrlLangTemplate.Replace("LANGUAGETEMPLATE", LanguageData.GetUppercaseLanguageId(app.manager.languageId));
+            app.manager.htmlURL = FindObjectOfType<RenderPlayer>().galvoDexOpenUrlLangTemplate.Replace("LANGUAGETEMPLATE", LanguageData.GetUppercaseLanguageId(id));
             app.manager.languageId = id;
             yield return StartCoroutine(SetLanguage());
             yield return StartCoroutine(app.model.DownloadOnlyLanguageElements());

@@ -308,6 +308,24 @@ public class MobileAppTests : PlayerWorld
         Assert.False(button.gameObject.activeSelf);
     }
 
+    // ---- language ----
+
+    [Fact]
+    public void LanguagePickedIsTheOneInThePagesUrl()
+    {
+        player.galvoDexOpenUrlLangTemplate = "https://galvodex.example/LANGUAGETEMPLATE/";
+        // German among the player's languages, with the English texts.
+        InternalFileStruct files = player.internalDataService.internalFiles;
+        files.languages = files.languages.Append(new InternalFileLanguageStruct { id = "DE", service = files.languages[0].service }).ToArray();
+
+        // What the picker's German item does.
+        app.language.ChangeLanguage("DE");
+        Assert.True(FramesUntil(() => !app.manager.IsLoading()));
+
+        Assert.Equal("DE", app.manager.languageId);
+        Assert.Equal("https://galvodex.example/DE/", app.manager.htmlURL);
+    }
+
     /// <summary>A tap on the field, then the text typed key by key (shift held for a capital and the '@' of its 2).</summary>
     void Type(string field, string text)
     {
