@@ -72,8 +72,8 @@ public class LogicQuizClickKeresztezodes : LogicQuizClick
     }
 
     /// <summary>
-    /// Only the last right object decides each sound's range (200 or 0), because later iterations
-    /// overwrite earlier ones. With no right objects the ranges stay unchanged.
+    /// A sound that is one of the right objects gets range 200, every other sound 0. With no right
+    /// objects the ranges stay unchanged.
     /// </summary>
     public virtual void UpdateSounds()
     {
@@ -90,6 +90,7 @@ public class LogicQuizClickKeresztezodes : LogicQuizClick
                 if (rightClickObjects[j].click.name == sounds[i].name)
                 {
                     sounds[i].maxDistance = 200;
+                    break;
                 }
                 else
                 {

@@ -46,7 +46,7 @@ public class QuizTests : PlayerWorld
     /// <summary>The quiz of a project's template: its window, its logic and the control that runs the queue.</summary>
     static LogicControl Quiz(string queue, out WindowQuiz window) => Quiz<LogicQuiz>(queue, out window);
 
-    static LogicControl Quiz<T>(string queue, out WindowQuiz window) where T : LogicQuiz
+    static LogicControl Quiz<T>(string queue, out WindowQuiz window, System.Action<T> setup = null) where T : LogicQuiz
     {
         var template = new GameObject("Main Template");
         template.AddComponent<TemplateEventManager>();
@@ -56,8 +56,9 @@ public class QuizTests : PlayerWorld
         window = quiz.AddComponent<WindowQuiz>();
         var logicObject = new GameObject("Quiz Logic");
         logicObject.transform.SetParent(quiz.transform);
-        LogicQuiz logic = logicObject.AddComponent<T>();
+        T logic = logicObject.AddComponent<T>();
         logic.windowQuiz = window;
+        setup?.Invoke(logic);
         LogicControl control = quiz.AddComponent<LogicControl>();
         control.logics = new Logic[] { logic };
         control.gameQueue = queue;
@@ -215,6 +216,25 @@ public class QuizTests : PlayerWorld
         Assert.Equal(asked, window.GetQuestion());
         ClickAt(camera.WorldToScreenPoint(right.transform.position));
         Assert.Equal(1f, control.scores.scoreRight);
+    }
+
+    [Fact]
+    public void JunctionQuizKeepsTheSoundsOfEveryRightObjectAndSilencesTheOthers()
+    {
+        string data = "<quiz>";
+        for (int i = 1; i <= 5; i++) data += "<q kerdes=\"" + i + ". Melyik szol?\" nolang_click=\"a;b\"/>";
+        Service(data + "</quiz>");
+        AudioSource[] sounds = new[] { "a", "b", "c" }.Select(name => new GameObject(name, typeof(BoxCollider)).AddComponent<AudioSource>()).ToArray();
+        LogicControl control = Quiz<LogicQuizClickKeresztezodes>("0", out WindowQuiz window, logic =>
+        {
+            logic.sounds = sounds;
+            logic.clickObjects = sounds.Select(sound => new LogicQuizClickObjectData { gameObject = sound.gameObject, click = sound.GetComponent<Collider>() }).ToArray();
+        });
+
+        control.DoStartQueue();
+        Frames(2);
+
+        Assert.Equal(new[] { 200f, 200f, 0f }, sounds.Select(sound => sound.maxDistance).ToArray());
     }
 
     [Fact]
