@@ -46,8 +46,8 @@ public class PathCurve : MonoBehaviour {
         if (points.Length > 0) {
             for (i = 0; i < points.Length; i++) {
                 if (points[i].swapNext) {
-                    SwapPoint(i + 1, i);
                     points[i].swapNext = false;
+                    SwapPoint(i + 1, i);
                     break;
                 }
                 if (points[i].swapPrev) {

@@ -142,6 +142,21 @@ public class CharacterTests : PlayerWorld
         Assert.Equal(0f, Vector3.Distance(new Vector3(0, 0, 20), path.GetPosition(1f)), 2);
     }
 
+    [Theory]
+    [InlineData(1, true)]
+    public void APathPointSetToSwapMovesOnePlace(int index, bool next)
+    {
+        scene = new ServiceScene();
+        PathCurve path = Path(new Vector3(0, 0, 0), new Vector3(0, 0, 10), new Vector3(0, 0, 20), new Vector3(0, 0, 30));
+        PathCurvePoint[] before = (PathCurvePoint[])path.points.Clone();
+        if (next) path.points[index].swapNext = true;
+        else path.points[index].swapPrev = true;
+        scene.Start();
+        Frames(5);
+
+        Assert.Equal(new[] { before[0], before[2], before[1], before[3] }, path.points);
+    }
+
     [Fact]
     public void ACharacterTurnsAlongItsPathAndStopsWhileSomethingBlocksTheWay()
     {
