@@ -51,8 +51,8 @@ public class PathCurve : MonoBehaviour {
                     break;
                 }
                 if (points[i].swapPrev) {
-                    SwapPoint(i, i - 1);
                     points[i].swapPrev = false;
+                    SwapPoint(i, i - 1);
                     break;
                 }
             }

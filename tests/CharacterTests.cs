@@ -144,6 +144,7 @@ public class CharacterTests : PlayerWorld
 
     [Theory]
     [InlineData(1, true)]
+    [InlineData(2, false)]
     public void APathPointSetToSwapMovesOnePlace(int index, bool next)
     {
         scene = new ServiceScene();
