@@ -328,10 +328,10 @@ public class TemplateEventAnimatorsParameterSettingsStruct{
               
               frozenByTime = this.freezeInState[i].IsFrozenByTime((stateInfo.normalizedTime % 1) * stateInfo.length);
               frozenByProgress = this.freezeInState[i].IsFrozenByProgress(stateInfo.normalizedTime % 1);
-              // A state freezes the blend when its time is outside the set time range, its
+              // A state freezes the blend when its time is inside the set time range, its
               // progress is inside the progress range, or no ranges are set at all. Progress is
               // taken from normalizedTime modulo 1, so each loop counts again from 0.
-              if(frozenByTime == TemplateEventAnimatorCrossFadeFreezeType.None || frozenByProgress == TemplateEventAnimatorCrossFadeFreezeType.Progress){
+              if(frozenByTime == TemplateEventAnimatorCrossFadeFreezeType.Time || frozenByProgress == TemplateEventAnimatorCrossFadeFreezeType.Progress){
               	this.floatInterpolationData.frozen = true;
               	break;
               }else if(frozenByTime == TemplateEventAnimatorCrossFadeFreezeType.Any && frozenByProgress == TemplateEventAnimatorCrossFadeFreezeType.Any){
