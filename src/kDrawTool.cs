@@ -568,8 +568,8 @@ public class kDrawTool : kGUIBase {
 
 	/// <summary>
 	/// In fullscreen the mode switches at once. Otherwise the switch is queued and fullscreen is
-	/// requested; OnControlBarHide applies the queued mode later. Both paths switch to true, so
-	/// turning off goes through DoSettingDrawMode(false).
+	/// requested; OnControlBarHide applies the queued mode later. The queued path switches to true
+	/// only, so turning off outside fullscreen goes through DoSettingDrawMode(false).
 	/// </summary>
 	public virtual void SetDrawMode(bool _state) {
 		if (kGlobals.fullScreen) {
@@ -582,7 +582,7 @@ public class kDrawTool : kGUIBase {
 					k.menuButtonBar.Show();
 				}
 			}
-			DoSettingDrawMode(true);
+			DoSettingDrawMode(_state);
 		} else {
 			queuedDrawMode = true;
 			if (k.control) {

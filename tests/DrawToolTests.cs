@@ -130,6 +130,19 @@ public class DrawToolTests : PlayerWorld
     }
 
     [Fact]
+    public void HidingTheToolInFullScreenLeavesDrawMode()
+    {
+        new RunningProject().Start("{\"settings\":{\"fullScreen\":true}}");
+        tool = k.drawTool;
+        tool.SetDrawMode(true);
+        Assert.True(tool.GetDrawMode());
+
+        tool.SetVisible(false);
+
+        Assert.False(tool.GetDrawMode());
+    }
+
+    [Fact]
     public void DrawingFromThePopupMenuTakesThePanelsColourAndWidthWhileTimeStandsAndTheBarUndoesIt()
     {
         var project = new RunningProject();
