@@ -62,8 +62,7 @@ public class GuiHierarchyTests : PlayerWorld
         gui.scene.WakeBeforeService(go);
         kText2D label = go.AddComponent<kText2D>();
         gui.Window<kTextGameWindow>("TextGame"); // A window that lays out a part under its window canvas.
-        var exceptions = new System.Collections.Generic.List<string>();
-        Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text + stack); };
+        var exceptions = LoggedExceptions();
         GUIHierarchyLayoutDefault layout = Start(gui);
         Assert.True(layout.IsInitialized());
         Assert.Empty(exceptions);
@@ -77,9 +76,8 @@ public class GuiHierarchyTests : PlayerWorld
     [Fact]
     public void ProjectFromTheStartTakesTheMouseOnItsAnimationPlayerVolumeSliderAndHelpPage()
     {
-        var exceptions = new System.Collections.Generic.List<string>();
         var project = new RunningProject();
-        Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text + stack); };
+        var exceptions = LoggedExceptions();
         project.objects.Add(JsonNode.Parse("{\"name\":\"Door\",\"components\":[{\"type\":\"Animation\",\"fields\":{\"clip\":{\"name\":\"open\",\"length\":20}}}]}"));
         project.objects.Add(JsonNode.Parse("{\"name\":\"Animation Player\",\"components\":[{\"type\":\"kAnimationPlayer\",\"fields\":{\"animationList\":[{\"animations\":[\"Door\"]}]}}]}"));
         project.Start(serviceJson: "{\"toolButtons\":{\"Volume\":{\"type\":\"slider\",\"order\":0,\"visible\":true,\"sliderMin\":0,\"sliderMax\":1,\"sliderValue\":1}," +
@@ -138,9 +136,8 @@ public class GuiHierarchyTests : PlayerWorld
     [Fact]
     public void DataWindowOnAPageWithoutRowsOpensWithoutAnException()
     {
-        var exceptions = new System.Collections.Generic.List<string>();
         var project = new RunningProject { dataXML = "<adatok cim=\"Heart\"><lap cim=\"Size\"><sor adatok1=\"Mass\" adatok2=\"300 g\"/></lap><lap cim=\"Notes\"/></adatok>" };
-        Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text + stack); };
+        var exceptions = LoggedExceptions();
         // The scene's data window shows the heart's last page, which has no rows.
         OpenedWindow<GUIHierarchyWindowData>(project, "{\"name\":\"Heart Data\",\"components\":[{\"type\":\"WindowData\",\"fields\":{\"contentIndex\":1}}]}");
         Frames(10);
@@ -159,9 +156,8 @@ public class GuiHierarchyTests : PlayerWorld
     [Fact]
     public void MapWindowWithoutMapsIsLaidOutWithoutAnException()
     {
-        var exceptions = new System.Collections.Generic.List<string>();
         var project = new RunningProject();
-        Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text + stack); };
+        var exceptions = LoggedExceptions();
         OpenedWindow<GUIHierarchyWindowMap>(project, "{\"name\":\"Town Map\",\"components\":[{\"type\":\"Map\"}]}");
         Frames(10);
 
@@ -203,10 +199,9 @@ public class GuiHierarchyTests : PlayerWorld
     [Fact]
     public void NotationWindowPagesTakeTheirOwnTitles()
     {
-        var exceptions = new System.Collections.Generic.List<string>();
         var project = new RunningProject { dataXML = "<jelmagyarazat cim=\"Legend\"><lap cim=\"Bones\"><sor nolang_id=\"bone\" text=\"Bone\"/></lap>"
             + "<lap cim=\"Muscles\"><sor nolang_id=\"muscle\" text=\"Muscle\"/></lap></jelmagyarazat>" };
-        Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text + stack); };
+        var exceptions = LoggedExceptions();
         project.objects.Add(JsonNode.Parse("{\"name\":\"Legend\",\"components\":[{\"type\":\"NotationWindow\"}]}"));
         project.Start();
 

@@ -94,8 +94,7 @@ public class GuiTests : PlayerWorld
     [Fact]
     public void DataWindowDrawnThroughOnGUIOpensOnAPageWithoutRowsWithoutAnException()
     {
-        var exceptions = new System.Collections.Generic.List<string>();
-        Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text + stack); };
+        var exceptions = LoggedExceptions();
         // The scene's GUI draws through OnGUI.
         Program.CreateFirstScene(TextWriter.Null).uiPrefab.GetComponentInChildren<GUIHierarchyManager>().usingOnGUI = true;
         var parts = new ServiceParts();

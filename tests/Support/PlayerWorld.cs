@@ -99,6 +99,14 @@ public abstract class PlayerWorld : IDisposable
         }
     }
 
+    /// <summary>The exceptions logged from now on, each its message and stack.</summary>
+    protected static System.Collections.Generic.List<string> LoggedExceptions()
+    {
+        var exceptions = new System.Collections.Generic.List<string>();
+        Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text + stack); };
+        return exceptions;
+    }
+
     /// <summary>Runs n frames of 1/60 s.</summary>
     protected static void Frames(int n)
     {
